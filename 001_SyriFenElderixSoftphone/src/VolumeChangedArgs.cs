@@ -1,0 +1,12 @@
+namespace SyriFen.ElderixSoftphone {
+    /// <summary>
+    /// Carries the new volume exactly as set; no range is enforced here.
+    /// </summary>
+    public class VolumeChangedArgs : System.EventArgs {
+		public readonly int Value;
+
+		public VolumeChangedArgs( int v ) {
+			Value = v;
+		}
+    }
+}

@@ -1,0 +1,10 @@
+namespace SyriFen.Collaboration {
+	/// <summary>
+	/// Sets which participants may chat: nobody, hosts only, or hosts and presenters.
+	/// </summary>
+	public enum ChatType {
+		None,
+		HostsOnly,
+		HostsAndPresenters
+	}
+}

@@ -1,0 +1,22 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using SyriFen.Library;
+using SyriFen.Controls;
+using SyriFen.YA3.App;
+using SyriFen.YA3.Controls;
+using SyriFen.YA3.ShutterSystem.App;
+
+
+namespace SyriFen.YA3.Shutters.ContactShutter
+{
+	/// <summary>
+	/// Serializable so window position and size can be saved and restored.
+	/// </summary>
+	[Serializable]
+	internal class ContactInfoWindowSettings
+	{
+		public Point location;
+		public Size size;
+	}
+}

@@ -1,0 +1,9 @@
+namespace SyriFen.Application
+{
+	/// <summary>
+	/// Raised by an IPropertySheet through its Changed event.
+	/// </summary>
+	public delegate void PropertySheetChangedEventHandler(
+		object							sender,
+		PropertySheetChangedEventArgs	e);
+}

@@ -1,0 +1,7 @@
+namespace SyriFen.Concurrency
+{
+	/// <summary>
+	/// The invoker is passed in so the method can cooperate with interruption.
+	/// </summary>
+	public delegate void InterruptibleMethod(InterruptibleMethodInvoker invoker);
+}

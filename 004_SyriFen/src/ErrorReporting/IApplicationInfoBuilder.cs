@@ -1,0 +1,10 @@
+namespace SyriFen.ErrorReporting
+{
+	/// <summary>
+	/// Gathers application details for error reports.
+	/// </summary>
+	public interface IApplicationInfoBuilder
+	{
+		ApplicationInfo BuildApplicationInfo();
+	}
+}

@@ -1,0 +1,7 @@
+namespace SyriFen.PIM
+{
+	public sealed class PIMSourceFactories
+	{
+        private PIMSourceFactories() {}
+	}
+}

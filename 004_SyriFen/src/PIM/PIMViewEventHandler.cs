@@ -1,0 +1,7 @@
+namespace SyriFen.PIM
+{
+    /// <summary>
+    /// Handles a PIM-independent event command.
+    /// </summary>
+    public delegate void PIMViewEventHandler(object sender, PIMViewEventArgs e);
+}

@@ -1,0 +1,4 @@
+namespace TelephonyProxy
+{
+	public delegate void DisconnectHandler();
+}

@@ -1,0 +1,4 @@
+namespace TelephonyProxy
+{
+	public delegate void TelephonyHandler(string name, string number);
+}

@@ -1,0 +1,96 @@
+using System.Runtime.InteropServices;
+using System.Security;
+using System.Runtime.CompilerServices;
+
+/// <summary>
+/// Entry points bound straight to native functions of the same name; none of them checks its
+/// arguments, and security demands are suppressed, so callers are responsible for valid pointers
+/// and state.
+/// </summary>
+internal class Module {
+    /// <summary>
+    /// Runs the native DLL startup routine; its arguments are passed straight through as raw
+    /// pointers.
+    /// </summary>
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static unsafe int _DllMainCRTStartup(
+        void* p0, 
+        uint p1, 
+        void* p2);
+    
+    /// <summary>
+    /// Each declaration keeps the native signature as is, so native return codes arrive unchanged
+    /// and are not turned into exceptions.
+    /// </summary>
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static void Sleep(
+        uint p0);
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static unsafe int InterlockedExchange(
+        int* p0, 
+        int p1);
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static uint GetCurrentThreadId();
+    
+    /// <summary>
+    /// Fills a caller-supplied IPPHONEMACINFO buffer, which must stay allocated and pinned for the
+    /// call.
+    /// </summary>
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static unsafe int MSA_GetMacAddress(
+        IPPHONEMACINFO* p0);
+    
+    /// <summary>
+    /// The length in p2 bounds the copy; the target buffer must be at least that large.
+    /// </summary>
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static unsafe sbyte* strncpy(
+        sbyte* p0, 
+        sbyte* p1, 
+        uint p2);
+    
+    /// <summary>
+    /// p0 must be a zero-terminated ANSI string that stays valid for the duration of the call.
+    /// </summary>
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static unsafe int MiSslTunnelInit(
+        sbyte* p0);
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int MiSslTunnelQueryStatus();
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static unsafe int MiSslTunnelGenerateCertRequest(
+        sbyte* p0);
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int MiSslTunnelSendCertRequest();
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int MiSslTunnelQueryCertificateStatus();
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int MiSslTunnelRetrieveCertificate();
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int MiSslTunnelStartTunnels();
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static void MiSslTunnelStopTunnels();
+}

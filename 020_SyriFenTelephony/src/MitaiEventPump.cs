@@ -1,0 +1,85 @@
+namespace SyriFen.Telephony
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Diagnostics;
+    using Research.MiTaiClassLib;
+
+    /// <summary>
+    /// Distributes mitai events by monitor handle.
+    /// </summary>
+    internal class MitaiEventPump
+    {
+        // ReSharper disable InconsistentNaming
+        readonly Dictionary<int, List<Action<MiTaiEvent2>>> clients;
+        // ReSharper restore InconsistentNaming
+        readonly object sync = new object();
+
+
+        public MitaiEventPump()
+        {
+            clients = new Dictionary<int, List<Action<MiTaiEvent2>>>();
+        }
+
+        [DebuggerStepThrough]
+        public void Pump(int monitor, MiTaiEvent2 mitaiEvent)
+        {
+            List<Action<MiTaiEvent2>> actions;
+            lock (sync)
+            {
+                // Listeners run inside the lock, so a listener that registers or trades listeners
+                // on another thread's pump can deadlock. A listener added to this same list while
+                // it runs makes ForEach throw.
+                if (clients.TryGetValue(monitor, out actions))
+                {
+                   actions.ForEach(method => method(mitaiEvent));
+                }
+            }
+        }
+
+        public void AddListener(int monitor, Action<MiTaiEvent2> action)
+        {
+            // -1 marks a line with no monitor; listeners for it are never stored.
+            if (monitor == -1)
+                return;
+
+            lock (sync)
+            {
+                List<Action<MiTaiEvent2>> actions;
+                if (clients.TryGetValue(monitor, out actions))
+                    actions.Add(action);
+                else
+                {
+                    actions = new List<Action<MiTaiEvent2>> {action};
+                    lock(clients)
+                        clients.Add(monitor, actions);
+                }
+            }
+        }
+
+        public void TradeListeners(int oldMonitor, int newMonitor)
+        {
+            lock (sync)
+            {
+                List<Action<MiTaiEvent2>> actions;
+                if (clients.TryGetValue(oldMonitor, out actions))
+                {
+                    clients.Remove(oldMonitor);
+                    // Throws if newMonitor already has listeners. If oldMonitor has none, nothing
+                    // moves and newMonitor stays empty.
+                    clients.Add(newMonitor, actions);
+                }
+            }
+        }
+
+        public void ClearListeners(int monitor)
+        {
+            // Unlike the other members, this does not take the sync lock.
+            List<Action<MiTaiEvent2>> actions;
+            if (clients.TryGetValue(monitor, out actions))
+                actions.Clear();
+
+            clients.Remove(monitor);
+        }
+    }
+}

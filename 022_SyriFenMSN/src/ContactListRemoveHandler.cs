@@ -1,0 +1,7 @@
+namespace SyriFen.MSN {
+    /// <summary>
+    /// The provider is always WindowsMessenger when raised by WindowsMessengerClass.
+    /// </summary>
+    public delegate void ContactListRemoveHandler(IMessengerContact pContact, SyriFen.Contacts.PresenceProvider provider);
+
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+using System;
+
+namespace SyriFen.MSN {
+    /// <summary>
+    /// Contact and service lists are rebuilt on each read. MyStatus uses MISTATUS, while status
+    /// events deliver MISTATUSW.
+    /// </summary>
+    public interface IMessengerClass : IDisposable {
+        event MyStatusChangeHandler OnMyStatusChange;
+        event ContactStatusChangeHandler OnContactStatusChange;
+        event ContactListAddHandler OnContactListAdd;
+        event ContactListRemoveHandler OnContactListRemove;
+        event ContactFriendlyNameChangeHandler OnContactFriendlyNameChange;
+
+        List<IMessengerContact> MyContacts { get; }
+        object GetContact(string bstrSigninName, string bstrServiceId);
+        List<IMessengerService> Services { get; }
+        void SendMail(object p);
+        void InstantMessage(object p);
+        MISTATUS MyStatus { get; set; }
+    }
+
+}

@@ -1,0 +1,28 @@
+using System.Resources;
+
+namespace SyriFen.DesktopAssistant.PIM.ErrorMessages
+{
+	internal class ApplicationFailureErrorMessage : ErrorMessage
+	{
+		public ApplicationFailureErrorMessage()
+			: base()
+		{
+			this.InitializeComponent();
+		}
+
+		/// <summary>
+		/// Texts come from this type's resources; a missing key gives null rather than throwing.
+		/// </summary>
+		private void InitializeComponent()
+		{
+			ResourceManager resources = new ResourceManager(typeof(ApplicationFailureErrorMessage));
+
+			this.BodyText = resources.GetString("$this.BodyText");
+			this.ButtonText = resources.GetString("$this.ButtonText");
+			this.CaptionText = resources.GetString("$this.CaptionText");
+			this.DefaultText = resources.GetString("$this.DefaultText");
+			this.ErrorCode = PIM.ErrorCode.ApplicationFailure;
+			this.TitleText = resources.GetString("$this.TitleText");
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+/// <summary>
+/// Marker attribute with no members, declared outside any namespace.
+/// </summary>
+class DevelopmentalAttribute : Attribute {
+}
