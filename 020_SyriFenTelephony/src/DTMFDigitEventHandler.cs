@@ -1,0 +1,5 @@
+namespace SyriFen.Telephony
+{
+
+    public delegate void DTMFDigitEventHandler(object sender, DTMFDigitEventArgs e);
+}

@@ -1,0 +1,5 @@
+namespace SyriFen.Telephony
+{
+
+    public delegate void OutpulseDigitsEventHandler(object sender, OutpulseDigitsEventArgs args);
+}

@@ -1,0 +1,5 @@
+namespace SyriFen.Telephony
+{
+
+    public delegate void SetForwardingErrorHandler(object sender, SetForwardingErrorEventArgs args);
+}

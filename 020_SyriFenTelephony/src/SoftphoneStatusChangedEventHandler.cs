@@ -1,0 +1,5 @@
+namespace SyriFen.Telephony
+{
+
+    public delegate void SoftphoneStatusChangedEventHandler(object sender, SoftphoneStatusChangedEventArgs e);
+}

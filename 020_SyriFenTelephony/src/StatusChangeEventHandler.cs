@@ -1,0 +1,5 @@
+namespace SyriFen.Telephony
+{
+
+    public delegate void StatusChangeEventHandler(object sender, StatusChangeEventArgs e);
+}

@@ -1,0 +1,5 @@
+namespace SyriFen.Telephony
+{
+
+    public delegate void SwitchAvailabilityChangedHandler(object sender, SwitchAvailabilityChangedEventArgs e);
+}
