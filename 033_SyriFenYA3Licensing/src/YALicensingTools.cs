@@ -29,10 +29,10 @@ namespace SyriFen.YA3.Licensing
 		/// Each feature ID is the enum's integer value, which EnumToFeature casts back to YAFeature
 		/// when matching.
 		/// </summary>
-		private static readonly IFeature[] features = new IFeature[] { new Feature( (int)YAFeature.BaseYA, YAFeature.BaseYA.ToString(), "YA base functionality" ),
-																 new Feature( (int)YAFeature.SoftPhone, YAFeature.SoftPhone.ToString(), "YA Softphone" ),
-																 new Feature( (int)YAFeature.CorporateChat, YAFeature.CorporateChat.ToString(), "YA Corporate Chat" ),
-																 new Feature( (int)YAFeature.WindowsMessenger, YAFeature.CorporateChat.ToString(), "Windows Messenger" ) };
+		private static readonly IFeature[] features = new IFeature[] { new Feature( (int)YAFeature.YABase, YAFeature.YABase.ToString(), "YA base functionality" ),
+																 new Feature( (int)YAFeature.Softphone, YAFeature.Softphone.ToString(), "YA Softphone" ),
+																 new Feature( (int)YAFeature.Chat, YAFeature.Chat.ToString(), "YA Corporate Chat" ),
+																 new Feature( (int)YAFeature.MSN, YAFeature.Chat.ToString(), "Windows Messenger" ) };
 		#endregion
 	}
 

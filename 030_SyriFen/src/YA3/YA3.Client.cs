@@ -14,7 +14,7 @@ using Microsoft.Win32;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Licensing;
 using SyriFen.Database;
@@ -599,7 +599,7 @@ namespace SyriFen.YA3
                 try
                 {
                     // Migrates older data folders before libraries read ya.cfg.
-                    UpdateSettings.Update();
+                    YA.UpdateSettings.Update();
 
                     MainClass.InitializeLibraries("yac.log", "ya.cfg");
 

@@ -1,6 +1,5 @@
 using System;
 using SyriFen.Contacts;
-using SyriFen.CallHandling;
 using SyriFen.Presence.WiredRedService;
 
 namespace SyriFen.Presence 

@@ -104,6 +104,54 @@ namespace SyriFen.YA3 {
 		/// <summary>
 		/// LaunchPad
 		/// </summary>
-		LaunchPad
+		LaunchPad,
+		/// <summary>
+		/// Presence shown on demand.
+		/// </summary>
+		OnDemandPresence,
+		/// <summary>
+		/// Call recording.
+		/// </summary>
+		CallRecording,
+		/// <summary>
+		/// E-mail logging.
+		/// </summary>
+		EmailLogging,
+		/// <summary>
+		/// Collaboration administrator.
+		/// </summary>
+		CollaborationADMIN,
+		/// <summary>
+		/// PIN service.
+		/// </summary>
+		PINService,
+		/// <summary>
+		/// Personal directory.
+		/// </summary>
+		PersonalDirectory,
+		/// <summary>
+		/// Monitoring.
+		/// </summary>
+		Monitoring,
+		/// <summary>
+		/// ODP setting.
+		/// </summary>
+		ODPSetting,
+		/// <summary>
+		/// Skype.
+		/// </summary>
+		Skype,
+		/// <summary>
+		/// Slim form factor.
+		/// </summary>
+		SlimFormFactor,
+		/// <summary>
+		/// Slim form factor, small size.
+		/// </summary>
+		SlimFormFactorSmallSize,
+		/// <summary>
+		/// Zephyr in/out.
+		/// </summary>
+		ZephyrInOut
 	}
 }

@@ -8,4 +8,12 @@ namespace SyriFen.YA3 {
 	/// <param name="e">The event argument.</param>
 	public delegate void YAPeerRelationshipChangedEventHandler(object sender, YAPeerRelationshipChangedEvent e);
 
+	/// <summary>
+	/// Argument of IYAPeerRelationshipService.Changed.
+	/// </summary>
+	[System.Serializable]
+	public class YAPeerRelationshipChangedEvent : System.EventArgs
+	{
+	}
+
 }

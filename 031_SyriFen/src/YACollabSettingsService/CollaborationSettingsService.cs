@@ -4,8 +4,6 @@ namespace SyriFen.YACollabSettingsService {
 	using System.Timers;
 
 	using SyriFen.YA3;
-	using NHSystem = SyriFen.SystemLibrary;
-	using NHlog = SyriFen.Logger;
 
 	/// <summary>
 	/// Notify all collab manager if serverinfos changes

@@ -14,7 +14,7 @@ namespace SyriFen.YA.YA32UpgradeType
 	//types
 	///This represents the connection and location type that datasource holds
 	[Serializable]
-	public class ActDataSourceParameters : SyriFen.YA3.IDataSourceParameters
+	public class ActDataSourceParameters : IDataSourceParameters
 	{
 
 		#region members
@@ -31,14 +31,14 @@ namespace SyriFen.YA.YA32UpgradeType
 
 		///<summary> The ID used to identify which parameters object is being used </summary>
 		///<returns> string with ID</returns>
-		string SyriFen.YA3.IDataSourceParameters.DataSourceTypeID
+		string IDataSourceParameters.DataSourceTypeID
 		{
 			get { return String.Empty; }
 		}
 
 		///<summary> returns an object containing all the parameters </summary>
 		///<returns> an object with parameters </returns>
-		object SyriFen.YA3.IDataSourceParameters.Parameters
+		object IDataSourceParameters.Parameters
 		{
 			get { return this; }
 		}
@@ -118,16 +118,16 @@ namespace SyriFen.YA.YA32UpgradeType
 
 
 	[Serializable]
-	internal class OutlookDataSourceParameters : SyriFen.YA3.IDataSourceParameters
+	internal class OutlookDataSourceParameters : IDataSourceParameters
 	{
 		#region IDataSourceParameters Members
 
-		string SyriFen.YA3.IDataSourceParameters.DataSourceTypeID
+		string IDataSourceParameters.DataSourceTypeID
 		{
 			get { return String.Empty; }
 		}
 
-		object SyriFen.YA3.IDataSourceParameters.Parameters
+		object IDataSourceParameters.Parameters
 		{
 			get { return null; }
 		}
@@ -148,7 +148,7 @@ namespace SyriFen.YA.YA32UpgradeType
 	}//OutlookDataSourceParameters
 
 	[Serializable]
-	public class NotesDataSourceParameters : SyriFen.YA3.IDataSourceParameters
+	public class NotesDataSourceParameters : IDataSourceParameters
 	{
         private string m_password;
 

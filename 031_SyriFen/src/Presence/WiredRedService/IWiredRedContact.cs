@@ -9,7 +9,8 @@ namespace SyriFen.Presence.WiredRedService {
     Dnd,
     NotAvailable,
     Unknown,
-    Forwarded
+    Forwarded,
+    Offline
   }
 
   /// <summary>

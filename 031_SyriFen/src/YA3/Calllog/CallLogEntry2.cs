@@ -14,7 +14,7 @@ namespace SyriFen.YA3.Calllog {
             set { lock(this) { if(value == null)
                         annotation = value;
                 else
-                        annotation = value.CompressBlanks(); } }
+                        annotation = StringTools.CompressBlanks(value); } }
         }
 
         DateTime ICallLogEntry2.Date {
@@ -36,7 +36,7 @@ namespace SyriFen.YA3.Calllog {
             set { lock(this) { if(value == null)
                         id = value;
                 else
-                        id = value.CompressBlanks(); } }
+                        id = StringTools.CompressBlanks(value); } }
         }
 
         string ICallLogEntry2.Name {
@@ -44,7 +44,7 @@ namespace SyriFen.YA3.Calllog {
             set { lock(this) { if(value == null)
                         name = value;
                 else
-                        name = value.CompressBlanks(); } }
+                        name = StringTools.CompressBlanks(value); } }
         }
 
         string ICallLogEntry2.Number {
@@ -55,8 +55,8 @@ namespace SyriFen.YA3.Calllog {
                         // The dialable form is extracted from the compressed number.
                         // DialableNumber has no setter, so after construction this is the only way
                         // it changes.
-                        number = value.CompressBlanks();
-                        dialableNumber = number.ExtractNumber(); } } }
+                        number = StringTools.CompressBlanks(value);
+                        dialableNumber = StringTools.ExtractNumber(number); } } }
         }
 
         string ICallLogEntry2.Recording {
