@@ -16,7 +16,7 @@ namespace ESDK
 	[ComSourceInterfaces("ESDK.IESDKXEvents\0\0")]
 	[ClassInterface(((short)(0)))]
 	[ComImport()]
-	public class ESDKXClass : IESDKX, ESDKX, IESDKXEvents_Event
+	public partial class ESDKXClass : IESDKX, ESDKX, IESDKXEvents_Event
 	{
 		
 		// 

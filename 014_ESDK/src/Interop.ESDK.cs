@@ -1342,9 +1342,9 @@ namespace ESDK
         /// </summary>
         public void Dispose()
         {
-            // Runs the Finalize cleanup now. GC.SuppressFinalize then tells the garbage collector
+            // Runs the finalizer's cleanup now. GC.SuppressFinalize then tells the garbage collector
             // not to finalize this object a second time.
-            this.Finalize();
+            this.Unadvise();
             //GC::SuppressFinalize
             GC.SuppressFinalize(this);
         }

@@ -1,0 +1,8 @@
+namespace ESDK
+{
+	using System.Runtime.InteropServices;
+	
+	
+	[ComVisible(false)]
+	public delegate void IESDKXEvents_OnChatRoomEventHandler(string HID);
+}
