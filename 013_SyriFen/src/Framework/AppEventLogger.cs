@@ -1,4 +1,4 @@
-using SyriFen.Library;
+using SyriFen.Diagnostics;
 
 namespace SyriFen.Framework
 {

@@ -11,7 +11,7 @@ using System.Collections.Specialized;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Library;
-using SyriFen.Runtime.Remoting;
+using SyriFen.Text;
 
 namespace SyriFen.Framework
 {

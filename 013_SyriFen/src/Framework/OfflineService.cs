@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Library;
-using SyriFen.Runtime.Remoting;
 
 namespace SyriFen.Framework
 {

@@ -16,10 +16,10 @@ namespace SyriFen.Framework {
 	[Bootable(BootableType.Service)]
 	[Prerequisite("SyriFen.Framework.StoreService")]
 	public class RingtoneService : StandardService, IBootable{
-		public static readonly string DistributedRingtonesDirectory = Application.StartupPath + @"\ringtones\";
+		public static readonly string DistributedRingtonesDirectory = System.Windows.Forms.Application.StartupPath + @"\ringtones\";
 		public static readonly string CustomRingtonesDirectory = Win32Utility.RoamableUserDataDirectory + @"\ringtones\";
 
-		public static readonly string DefaultRingtonesDirectory = Application.StartupPath + @"\sounds\";
+		public static readonly string DefaultRingtonesDirectory = System.Windows.Forms.Application.StartupPath + @"\sounds\";
 
 		private static RingtoneService instance = null;
 

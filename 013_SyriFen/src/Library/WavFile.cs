@@ -7,7 +7,7 @@ namespace SyriFen.Library
 	/// <summary>
 	/// Provides methods for manipulating wav files
 	/// </summary>
-	public class WavFile
+	public partial class WavFile
 	{
         /// <summary>
 		/// RIFF header struct
