@@ -3,10 +3,7 @@ using System.Threading;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using GenuineChannels.DataSerialization;
 
-using Research.MiTaiClassLib;
-using SyriFen.ACD.Interfaces;
 using SyriFen.Application;
 using SyriFen.Diagnostics;
 using SyriFen.Research.MiTaiClassLib;
@@ -707,7 +704,7 @@ namespace SyriFen.Telephony
             {
                 // One on/off value is derived for the event; it is used only for the three device
                 // features below, and other features are ignored.
-                bool state = MitaiCall.GetFeatureEnableStatus(me.State) == FeatureEnableStatus.FeatureOn;
+                bool state = MitaiCall.GetFeatureEnableStatus(me.State) == FeatureEnableStatus.Enabled;
 
                 switch (me.EventFeature)
                 {

@@ -1,8 +1,5 @@
-using MiTAIdotNET;
 using SyriFen.Library;
-using SyriFen.Telephony.Scripting;
 using SyriFen.Telephony.MiTai;
-using SyriFen.Framework;
 
 namespace SyriFen.Telephony
 {

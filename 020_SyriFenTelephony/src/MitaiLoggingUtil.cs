@@ -50,7 +50,7 @@ namespace SyriFen.Telephony
             {
                 // Most names copy the constant name, but the two account-code causes are spelled
                 // out as AccountCode, so log searches must use that spelling.
-                case MiTaiEvent.CauseACCodeSetSuccess:
+                case MiTaiEvent.CauseAccountCodeSetSuccess:
                     return "CauseAccountCodeSetSuccess";
                 case MiTaiEvent.CauseACDCallReceived:
                     return "CauseACDCallReceived";
@@ -102,7 +102,7 @@ namespace SyriFen.Telephony
                     return "CauseHardHold";
                 case MiTaiEvent.CauseHardHoldInvoked:
                     return "CauseHardHoldInvoked";
-                case MiTaiEvent.CauseInvalidACCode:
+                case MiTaiEvent.CauseInvalidAccountCode:
                     return "CauseInvalidAccountCode";
                 case MiTaiEvent.CauseNetworkBusy:
                     return "CauseNetworkBusy";

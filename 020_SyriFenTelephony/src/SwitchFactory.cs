@@ -1,5 +1,3 @@
-using SyriFen.Comms;
-using SyriFen.Framework;
 using SyriFen.Telephony.MiTai;
 
 

@@ -1,5 +1,5 @@
 using System;
-using Interop.WAVEAndSoftphoneLib;
+using WAVEAndSoftphoneLib;
 using System.Collections.Generic;
 
 using SyriFen.ElderixSoftphone;

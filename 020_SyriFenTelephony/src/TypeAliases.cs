@@ -2,11 +2,8 @@ namespace SyriFen.Telephony
 {
 using System;
 
-using MiTAIdotNET;
 
 using SyriFen.Library;
-using SyriFen.Framework;
-using SyriFen.Telephony.Scripting;
 using SyriFen.Telephony.MiTai;
 
 

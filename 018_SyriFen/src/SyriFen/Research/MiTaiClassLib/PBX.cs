@@ -45,7 +45,7 @@ namespace SyriFen.Research.MiTaiClassLib
 		public void ForceFinalizeDeviceInfo2() {System.GC.SuppressFinalize(this);}
 	}
 	[Serializable]
-	public class MiTaiEvent
+	public partial class MiTaiEvent
 	{
 	#region CONSTANTS
 		//Event States
