@@ -74,7 +74,7 @@ namespace SyriFen.Controls {
             this.comboBox.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
             this.comboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.comboBox.DrawMode = System.Windows.Forms.DrawMode.OwnerDrawFixed;
-            this.comboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+            this.comboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             this.comboBox.Location = new System.Drawing.Point(0, 91);
             this.comboBox.Name = "comboBox";
             this.comboBox.Size = new System.Drawing.Size(208, 21);

@@ -151,8 +151,8 @@ namespace SyriFen.Controls
 
 			int top = itemRectangle.Y + 1;
 
-			// Long mode rows sit one pixel lower than Short rows to match the taller control.
-			if (this.mode == ComboBoxControlDisplayMode.Long)
+			// Tall mode rows sit one pixel lower than Short rows to match the taller control.
+			if (this.mode == ComboBoxControlDisplayMode.Tall)
 				++top;
 
 			r = new Rectangle(e.Bounds.X + 3, top, e.Bounds.Width - 5, e.Bounds.Height);

@@ -308,7 +308,7 @@ namespace SyriFen.Controls
 				this.Height = 19;
 				this.textBox.Top = 3;
 			}
-			else if (this.mode == ComboBoxControlDisplayMode.Long)
+			else if (this.mode == ComboBoxControlDisplayMode.Tall)
 			{
 				this.Height = 22;
 				this.textBox.Top = 4;

@@ -91,7 +91,7 @@ namespace SyriFen.Controls
 			// point. Paint the arrow first, or the focus mark lands near the top-left corner,
 			// since the point starts at 0,0.
 			TriangleStartPoint.X = rightToLeft == RightToLeft.Yes ? 5 : clientRectangle.Width - 11;  
-			TriangleStartPoint.Y =      mode == ComboBoxControlDisplayMode.DropDown  ? 10 : 8;
+			TriangleStartPoint.Y =      mode == ComboBoxControlDisplayMode.Tall  ? 10 : 8;
 			g.TranslateTransform(TriangleStartPoint.X,TriangleStartPoint.Y);
 
 			g.FillPath(enabled ?  AppColors.FlatControl.Text.SolidBrush : AppColors.FlatControl.DisabledText.SolidBrush,trianglePath);
@@ -116,7 +116,7 @@ namespace SyriFen.Controls
 			// The pressed arrow sits one pixel right and one pixel down from the normal one. With
 			// Width 100 the normal X is 89 and the pressed X is 90.
 			TriangleStartPoint.X = rightToLeft == RightToLeft.Yes ?  6 :  clientRectangle.Width - 10;
-			TriangleStartPoint.Y =     mode == ComboBoxControlDisplayMode.DropDown   ? 11 : 9;
+			TriangleStartPoint.Y =     mode == ComboBoxControlDisplayMode.Tall   ? 11 : 9;
 
 			g.TranslateTransform(TriangleStartPoint.X,TriangleStartPoint.Y);
 			g.FillPath(AppColors.FlatControl.Text.SolidBrush,trianglePath);

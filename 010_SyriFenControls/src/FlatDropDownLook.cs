@@ -111,8 +111,8 @@ namespace SyriFen.Controls
 			g.SmoothingMode = SmoothingMode.None;
 
 			// Arrow offset: 11 pixels in from the right, or 5 from the left when mirrored. It is
-			// drawn lower (y 10) in DropDown mode than in other modes (y 8).
-			if (mode == ComboBoxControlDisplayMode.DropDown)
+			// drawn lower (y 10) in Tall mode than in other modes (y 8).
+			if (mode == ComboBoxControlDisplayMode.Tall)
 			{
 				if (rightToLeft == RightToLeft.Yes)
 					g.TranslateTransform(5,10);
@@ -142,7 +142,7 @@ namespace SyriFen.Controls
 
 			g.SmoothingMode = SmoothingMode.None;
 
-			if (mode == ComboBoxControlDisplayMode.DropDown)
+			if (mode == ComboBoxControlDisplayMode.Tall)
 			{
 				// The pressed position is one pixel right and down from the normal arrow, which
 				// makes it look pushed in.

@@ -409,7 +409,7 @@ namespace SyriFen.Controls
 			msgbox.helpString = helpString;
 			msgbox.ShowInTaskbar = true;
 			// Processes pending messages before the modal loop starts.
-			Application.DoEvents();
+			System.Windows.Forms.Application.DoEvents();
 			msgbox.TopMost = true;
 			msgbox.ShowDialog();
 			msgbox.TopMost = false;
@@ -445,7 +445,7 @@ namespace SyriFen.Controls
 			msgbox.AcceptButton = msgbox.RightButton;
 			msgbox.helpString = helpString;
 			msgbox.ShowInTaskbar = true;
-			Application.DoEvents();
+			System.Windows.Forms.Application.DoEvents();
 			msgbox.TopMost = true;
 			msgbox.ShowDialog();
 			msgbox.TopMost = false;
@@ -678,7 +678,7 @@ namespace SyriFen.Controls
 			// 
 			resources.ApplyResources(this.richTextBoxMessage, "richTextBoxMessage");
 			this.richTextBoxMessage.BackColor = Color.FromArgb(248, 161, 114);
-			this.richTextBoxMessage.BorderStyle = BorderStyle.None;
+			this.richTextBoxMessage.BorderStyle = System.Windows.Forms.BorderStyle.None;
 			this.richTextBoxMessage.Cursor = Cursors.Default;
 			this.richTextBoxMessage.Name = "richTextBoxMessage";
 			this.richTextBoxMessage.ReadOnly = true;

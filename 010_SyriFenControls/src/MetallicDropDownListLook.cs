@@ -202,10 +202,10 @@ namespace SyriFen.Controls
 
 			// main triangle
 			if (rightToLeft == RightToLeft.No)
-				if (mode == ComboBoxControlDisplayMode.DropDown)
+				if (mode == ComboBoxControlDisplayMode.Tall)
 				{			
 					// The arrow sits 11 pixels in from the right edge. It is drawn lower in
-					// DropDown mode (y 10) than in other modes (y 8).
+					// Tall mode (y 10) than in other modes (y 8).
 					g.TranslateTransform(rect.Width - 11 , 10);
 				}
 				else
@@ -213,7 +213,7 @@ namespace SyriFen.Controls
 					g.TranslateTransform(rect.Width - 11 , 8);
 				}
 			else
-				if (mode == ComboBoxControlDisplayMode.DropDown)
+				if (mode == ComboBoxControlDisplayMode.Tall)
 				{			
 					g.TranslateTransform(6 , 10);
 				}
@@ -238,7 +238,7 @@ namespace SyriFen.Controls
 
 			// black triangle
 			if (rightToLeft == RightToLeft.No)
-				if (mode == ComboBoxControlDisplayMode.DropDown)
+				if (mode == ComboBoxControlDisplayMode.Tall)
 				{			
 				// The pressed arrow is shifted one pixel right and down, for example from
 				// Width-11,10 to Width-10,11. When mirrored it moves from 6 to 7.
@@ -250,7 +250,7 @@ namespace SyriFen.Controls
 				}
 
 			else
-				if (mode == ComboBoxControlDisplayMode.DropDown)
+				if (mode == ComboBoxControlDisplayMode.Tall)
 				{			
 				g.TranslateTransform(7 , 11);
 				}

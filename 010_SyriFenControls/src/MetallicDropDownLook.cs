@@ -275,7 +275,7 @@ namespace SyriFen.Controls
 
             if (this.rightToLeft == RightToLeft.No)
             {
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     // The widescreen mode drops the arrow 2 pixels lower than regular mode (8
                     // against 6) plus the shared 2-pixel offset.
@@ -288,7 +288,7 @@ namespace SyriFen.Controls
             }
             else
             {
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     g.TranslateTransform(4 + 2, 8 + 2);
                 }
@@ -328,7 +328,7 @@ namespace SyriFen.Controls
 
             if (this.rightToLeft == RightToLeft.No)
             {
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     // The selected arrow is one pixel further right and down than in the normal
                     // state, which gives a pressed look.
@@ -341,7 +341,7 @@ namespace SyriFen.Controls
             }
             else
             {
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     g.TranslateTransform(4 + 3, 8 + 3);
                 }

@@ -310,7 +310,7 @@ namespace SyriFen.Controls
 
             if (this.rightToLeft == RightToLeft.No)
             {
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     g.TranslateTransform(r.Width - 11, 8 + 2);
                 }
@@ -321,7 +321,7 @@ namespace SyriFen.Controls
             }
             else
             {
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     g.TranslateTransform(4 + 2, 8 + 2);
                 }
@@ -359,7 +359,7 @@ namespace SyriFen.Controls
                 g.FillRectangle(MixedDropDownListLook.DropButtonBrush,
                     r.Width - 16, 1, 15, 20);
 
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     g.TranslateTransform(r.Width - 10, 8 + 3);
                 }
@@ -373,7 +373,7 @@ namespace SyriFen.Controls
                 g.FillRectangle(MixedDropDownListLook.DropButtonBrush,
                     1, 1, 15, 20);
 
-                if (this.mode == ComboBoxControlDisplayMode.WidescreenRectangle)
+                if (this.mode == ComboBoxControlDisplayMode.Tall)
                 {
                     g.TranslateTransform(4 + 3, 8 + 3);
                 }

@@ -36,7 +36,7 @@ namespace SyriFen.Controls.ListViewControl
       this.controller = controller;
       // Application.Idle is static, so this subscription keeps the monitor alive until Dispose
       // removes it.
-      Application.Idle += ApplicationIdleHandler;
+      System.Windows.Forms.Application.Idle += ApplicationIdleHandler;
       scrollTimer.Tick += ScrollTimerTickHandler;
     }
 
@@ -837,7 +837,7 @@ namespace SyriFen.Controls.ListViewControl
           DetachFromControl(view.Control);
         }
         view = null;
-        Application.Idle -= ApplicationIdleHandler;
+        System.Windows.Forms.Application.Idle -= ApplicationIdleHandler;
         if(scrollTimer != null)
         {
           scrollTimer.Tick -= ScrollTimerTickHandler;

@@ -225,7 +225,7 @@ namespace SyriFen.Controls.SafeFolderBrowser {
             // The new dialog style needs the thread to be initialized for OLE, which requires an
             // STA thread.
             if ( ( dwFlags & 64 ) != 0 )
-                Application.OleRequired();
+                System.Windows.Forms.Application.OleRequired();
             IntPtr selectedPidl = IntPtr.Zero;
             try {
                 var bi = new Win32API.Shell32.BROWSEINFO();

@@ -422,7 +422,7 @@ namespace SyriFen.Controls.Services
         /// Static, so it holds one value for the process rather than one per instance. It is
         /// written to the store from CommitChanges.
         /// </summary>
-        private static SurfaceStyle surfaceStyle = SurfaceStyle.SliverMetal;
+        private static SurfaceStyle surfaceStyle = SurfaceStyle.SilverMetal;
         
         public SurfaceStyle SurfaceStyle
         {
