@@ -1,0 +1,114 @@
+// Stand-in for Domino.NotesSession (the Lotus Notes/Domino COM classes, Interop.Domino). Every session sees the same local data directory (LocalDatabases) and notes.ini (Environment), as sessions of one Notes client do.
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+
+namespace Domino
+{
+	public class NotesSession : ISession
+	{
+		/// <summary>
+		/// The databases this Notes client can open, local and on servers.
+		/// </summary>
+		public static readonly List<NotesDatabase> LocalDatabases = new List<NotesDatabase>();
+
+		/// <summary>
+		/// The notes.ini variables; user variables are kept with their leading "$".
+		/// </summary>
+		public static readonly Dictionary<string, string> Environment = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+		/// <summary>
+		/// The user of the Notes ID, its password (null: none) and the client's release text.
+		/// </summary>
+		public static string UserName = "Notes User";
+		public static string Password;
+		public static string Version = "Release 8.5";
+
+		private bool initialized;
+
+		public string NotesVersion
+		{
+			get { return Version; }
+		}
+
+		public NotesName UserNameObject
+		{
+			get { return initialized ? new NotesName(UserName) : null; }
+		}
+
+		/// <summary>
+		/// The address books among the databases, as an array; null before Initialize.
+		/// </summary>
+		public object AddressBooks
+		{
+			get
+			{
+				if (!initialized)
+					return null;
+				List<NotesDatabase> books = new List<NotesDatabase>();
+				lock (LocalDatabases)
+				{
+					foreach (NotesDatabase db in LocalDatabases)
+					{
+						if (db.IsPrivateAddressBook || db.IsPublicAddressBook)
+							books.Add(db);
+					}
+				}
+				return books.ToArray();
+			}
+		}
+
+		/// <summary>
+		/// A null password uses the ID as it is (the client's own prompt or login); a wrong one fails.
+		/// </summary>
+		public void Initialize(object Password)
+		{
+			string given = Password as string;
+			if (given != null && NotesSession.Password != null && given != NotesSession.Password)
+				throw new COMException("Wrong Password. (Passwords are case sensitive - be sure to use correct upper and lower case.)");
+			initialized = true;
+		}
+
+		/// <summary>
+		/// Finds the database by server and file path; a missing one gives null, or a new empty
+		/// database when CreateOnFail is true.
+		/// </summary>
+		public NotesDatabase GetDatabase(string Server, string DbFile, object CreateOnFail)
+		{
+			string server = Server ?? string.Empty;
+			lock (LocalDatabases)
+			{
+				foreach (NotesDatabase db in LocalDatabases)
+				{
+					if (string.Equals(db.Server, server, StringComparison.OrdinalIgnoreCase) &&
+						(string.Equals(db.FilePath, DbFile, StringComparison.OrdinalIgnoreCase) ||
+						 string.Equals(db.FileName, DbFile, StringComparison.OrdinalIgnoreCase)))
+						return db;
+				}
+				if (CreateOnFail is bool && (bool)CreateOnFail)
+				{
+					NotesDatabase created = new NotesDatabase(server, DbFile, DbFile);
+					LocalDatabases.Add(created);
+					return created;
+				}
+			}
+			return null;
+		}
+
+		public string GetEnvironmentString(string Name, object IsSystem)
+		{
+			string key = IsSystem is bool && (bool)IsSystem ? Name : "$" + Name;
+			lock (Environment)
+			{
+				string value;
+				return Environment.TryGetValue(key, out value) ? value : string.Empty;
+			}
+		}
+
+		public void SetEnvironmentVar(string Name, object Value, object IsSystem)
+		{
+			string key = IsSystem is bool && (bool)IsSystem ? Name : "$" + Name;
+			lock (Environment) Environment[key] = Convert.ToString(Value);
+		}
+	}
+}
