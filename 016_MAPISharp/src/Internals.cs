@@ -241,7 +241,7 @@ namespace MAPISharp
     /// Base for wrappers of a native interface pointer; the pointer is released once on dispose and
     /// then set to null to mark the object disposed.
     /// </summary>
-    internal class MAPIObject : IMAPIObject, IMAPIFactory
+    internal partial class MAPIObject : IMAPIObject, IMAPIFactory
     {
         protected unsafe void ThrowIfDisposed()
         {

@@ -47,7 +47,7 @@ namespace MAPISharp
         }
     }
 
-    public abstract class MAPIViewer
+    public abstract partial class MAPIViewer
     {
         static unsafe MAPIViewer()
         {
