@@ -177,6 +177,20 @@ namespace MAPISharp
         }
 
         /// <summary>
+        /// The type half is taken from the low 16 bits of tag (a type code or a whole tag), as
+        /// the Type overload takes it from TranslateType.
+        /// </summary>
+        public MAPITagName(string guid, int id, int tag)
+        {
+            Tag = 0;
+            Guid = new Guid(guid);
+            ID = id;
+            Name = null;
+            Tag = Tag & ~0xFFFF | tag & 0xFFFF;
+            CoTag = 0;
+        }
+
+        /// <summary>
         /// A ready tag keeps both halves as given, and the Guid stays empty.
         /// </summary>
         public MAPITagName(int tag)

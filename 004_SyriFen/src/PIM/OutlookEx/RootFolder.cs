@@ -107,7 +107,7 @@ namespace SyriFen.PIM.OutlookEx
 
 			// A deleted object can no longer be opened, so handlers receive a decoy item built
 			// from the subscription key.
-			if( info.Code == MAPIObjectEventCode.ObjectDeleted )
+			if( info.Code == MAPIObjectEventCode.Deleted )
 			{
 				IAddressBookItem deleted = new DecoyAddressBookItem( this, sink.ID );
 				Events.RaiseAsync( sink.Handlers, Source, new ItemChangedEventArgs(deleted) );
@@ -301,7 +301,7 @@ namespace SyriFen.PIM.OutlookEx
 		/// </summary>
 		public ICollection GetFolders( byte[] entryid, MAPIContainerFlags flags )
 		{
-			if( Object is IMAPIAddressBook && (flags & MAPIContainerFlags.Subcontainers) != 0 )
+			if( Object is IMAPIAddressBook && (flags & MAPIContainerFlags.SubContainers) != 0 )
 				return new FolderCollection( this, entryid );
 			if( Object is IMAPIStore )
 				return new FolderCollection( this, entryid );
@@ -738,7 +738,7 @@ namespace SyriFen.PIM.OutlookEx
 					{
 						try
 						{
-							sink.Ticket = Session.Advise( entryid, sink, MAPIObjectEventCode.ObjectCreated | MAPIObjectEventCode.ObjectDeleted | MAPIObjectEventCode.ObjectModified | MAPIObjectEventCode.ObjectMoved | MAPIObjectEventCode.ObjectCopied );
+							sink.Ticket = Session.Advise( entryid, sink, MAPIObjectEventCode.Created | MAPIObjectEventCode.Deleted | MAPIObjectEventCode.Modified | MAPIObjectEventCode.Moved | MAPIObjectEventCode.Copied );
 							// Opening and releasing the entry once after subscribing; a failure
 							// here is only logged.
 							Tools.Dispose( Session.OpenEntry( entryid ) );

@@ -180,7 +180,7 @@ namespace SyriFen.PIM.WAB
 					// The advise ticket is kept so Close can cancel the subscription before the
 					// address book is disposed.
 					ticket = wab.Advise(null, new EventGenerator(this, rootFolder),
-						MAPIObjectEventCode.ObjectModified);
+						MAPIObjectEventCode.Modified);
 				}
 				catch (MAPIException ex)
 				{
