@@ -33,7 +33,7 @@ namespace SyriFen.PIM.WAB
 
 		private static bool CheckCurrentUser()
 		{
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(PIMSource.RegPath, false);
+			RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(PIMSource.RegPath, false);
 			if (key != null)
 			{
 				key.Close();
@@ -44,7 +44,7 @@ namespace SyriFen.PIM.WAB
 
 		private static string GetInstallPath()
 		{
-			RegistryKey key = Registry.LocalMachine.OpenSubKey(
+			RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(
 				PIMSource.RegPath + "\\DLLPath", false);
 			if (key == null)
 				return null;
