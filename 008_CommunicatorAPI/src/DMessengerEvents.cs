@@ -221,20 +221,17 @@ namespace CommunicatorAPI
     ///DMessengerEvents_OnSigninEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnSigninEventHandler([System.Runtime.InteropServices.InAttribute()] int hr);
 
     /// <summary>
     ///DMessengerEvents_OnSignoutEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnSignoutEventHandler();
 
     /// <summary>
     ///DMessengerEvents_OnAppShutdownEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnAppShutdownEventHandler();
 
@@ -242,20 +239,17 @@ namespace CommunicatorAPI
     ///DMessengerEvents_OnContactListAddEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnContactListAddEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMContact);
 
     /// <summary>
     ///DMessengerEvents_OnContactListRemoveEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactListRemoveEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMContact);
 
     /// <summary>
     ///DMessengerEvents_OnMyFriendlyNameChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnMyFriendlyNameChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string bstrPrevFriendlyName);
 
@@ -263,55 +257,47 @@ namespace CommunicatorAPI
     ///DMessengerEvents_OnMyStatusChangeEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnMyStatusChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MISTATUS")] MISTATUS mMyStatus);
 
     /// <summary>
     ///DMessengerEvents_OnMyPhoneChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnMyPhoneChangeEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MPHONE_TYPE")] MPHONE_TYPE PhoneType, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string bstrNumber);
 
     /// <summary>
     ///DMessengerEvents_OnMyPropertyChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnMyPropertyChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MCONTACTPROPERTY")] MCONTACTPROPERTY ePropType, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object vPropVal);
 
     /// <summary>
     ///DMessengerEvents_OnContactFriendlyNameChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactFriendlyNameChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMContact, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string bstrPrevFriendlyName);
 
     /// <summary>
     ///DMessengerEvents_OnContactStatusChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactStatusChangeEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMContact, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MISTATUS")] MISTATUS mStatus);
 
     /// <summary>
     ///DMessengerEvents_OnContactPropertyChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactPropertyChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pContact, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MCONTACTPROPERTY")] MCONTACTPROPERTY ePropType, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.Struct)] object vPropVal);
 
     /// <summary>
     ///DMessengerEvents_OnContactBlockChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactBlockChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pContact, [System.Runtime.InteropServices.InAttribute()] bool pBoolBlock);
 
     /// <summary>
     ///DMessengerEvents_OnContactPagerChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactPagerChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pContact, [System.Runtime.InteropServices.InAttribute()] bool pBoolPage);
 
@@ -319,20 +305,17 @@ namespace CommunicatorAPI
     ///DMessengerEvents_OnContactPhoneChangeEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnContactPhoneChangeEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pContact, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MPHONE_TYPE")] MPHONE_TYPE PhoneType, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.BStr)] string bstrNumber);
 
     /// <summary>
     ///DMessengerEvents_OnUnreadEmailChangeEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnUnreadEmailChangeEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.ComAliasNameAttribute("CommunicatorAPI.MUAFOLDER")] MUAFOLDER mFolder, [System.Runtime.InteropServices.InAttribute()] int cUnreadEmail, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.OutAttribute()] ref bool pBoolfEnableDefault);
 
     /// <summary>
     ///DMessengerEvents_OnGroupAddedEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnGroupAddedEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMGroup);
 
@@ -340,41 +323,35 @@ namespace CommunicatorAPI
     ///DMessengerEvents_OnGroupRemovedEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnGroupRemovedEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMGroup);
 
     /// <summary>
     ///DMessengerEvents_OnGroupNameChangedEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnGroupNameChangedEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMGroup);
 
     /// <summary>
     ///DMessengerEvents_OnContactAddedToGroupEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactAddedToGroupEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMGroup, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMContact);
 
     /// <summary>
     ///DMessengerEvents_OnContactRemovedFromGroupEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnContactRemovedFromGroupEventHandler([System.Runtime.InteropServices.InAttribute()] int hr, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMGroup, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pMContact);
 
     /// <summary>
     ///DMessengerEvents_OnIMWindowCreatedEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnIMWindowCreatedEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pIMWindow);
 
     /// <summary>
     ///DMessengerEvents_OnIMWindowDestroyedEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnIMWindowDestroyedEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pIMWindow);
 
@@ -382,13 +359,11 @@ namespace CommunicatorAPI
     ///DMessengerEvents_OnIMWindowContactAddedEventHandler Delegate
     ///</summary>
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     public delegate void DMessengerEvents_OnIMWindowContactAddedEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pContact, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pIMWindow);
 
     /// <summary>
     ///DMessengerEvents_OnIMWindowContactRemovedEventHandler Delegate
     ///</summary>
-    [System.Runtime.InteropServices.TypeLibTypeAttribute(((short)(16)))]
     [System.Runtime.InteropServices.ComVisibleAttribute(false)]
     public delegate void DMessengerEvents_OnIMWindowContactRemovedEventHandler([System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pContact, [System.Runtime.InteropServices.InAttribute()] [System.Runtime.InteropServices.MarshalAsAttribute(System.Runtime.InteropServices.UnmanagedType.IDispatch)] object pIMWindow);
 }

@@ -11,7 +11,7 @@ namespace CommunicatorAPI
 	[ComImport]
 	[Guid("D50C3386-0F89-48F8-B204-3604629DEE10")]
 	[TypeLibType((short)4160)]
-	public interface IMessenger3 : IMessenger2
+	public partial interface IMessenger3 : IMessenger2
 	{
 		/// <summary>
 		/// Contact arguments go in as VARIANTs, so the object passed through vContact must be

@@ -271,7 +271,7 @@ namespace CommunicatorAPI
     [System.Runtime.InteropServices.ComSourceInterfacesAttribute("CommunicatorAPI.DMessengerEvents\0\0")]
     [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.None)]
     [System.Runtime.InteropServices.ComImportAttribute()]
-    public class MessengerClass : IMessenger3, Messenger, DMessengerEvents_Event
+    public partial class MessengerClass : IMessenger3, Messenger, DMessengerEvents_Event
     {
         
         #region Methods

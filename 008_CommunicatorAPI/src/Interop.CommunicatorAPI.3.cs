@@ -10,7 +10,7 @@ namespace CommunicatorAPI
     /// match its type library exactly or calls will bind to the wrong entry.
     /// </summary>
     [ComImport, Guid("013921E1-A5CE-4FAC-88B0-68E310174EC2"), TypeLibType((short) 11), ClassInterface((short) 0), ComSourceInterfaces("CommunicatorAPI.DMessengerEvents\0\0")]
-    public class MessengerNativeClass : IMessenger3, MessengerNative, DMessengerEvents_Event
+    public partial class MessengerNativeClass : IMessenger3, MessengerNative, DMessengerEvents_Event
     {
         /// <summary>
         /// Each DispId identifies the method to the server; changing or reusing a DispId silently

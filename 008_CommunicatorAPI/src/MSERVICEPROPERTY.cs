@@ -1,0 +1,7 @@
+namespace CommunicatorAPI
+{
+    public enum MSERVICEPROPERTY
+    {
+        MSERVICEPROP_INVALID_PROPERTY = -1
+    }
+}
