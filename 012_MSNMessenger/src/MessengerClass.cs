@@ -11,7 +11,7 @@ namespace MSNMessenger
     /// so event sinks hook DMessengerEvents.
     /// </summary>
     [ComImport, ComSourceInterfaces("MSNMessenger.DMessengerEvents\0\0"), Guid("F81CD990-910B-4BBF-9CB3-6A77F3D697B3"), ClassInterface(ClassInterfaceType.None), TypeLibType(TypeLibTypeFlags.FAppObject | TypeLibTypeFlags.FCanCreate | TypeLibTypeFlags.FPreDeclId)]
-    public class MessengerClass : IMessenger3, Messenger, DMessengerEvents_Event
+    public partial class MessengerClass : IMessenger3, Messenger, DMessengerEvents_Event
     {
         /// <summary>
         /// Contacts are passed as VARIANTs, so vContact may be a contact object or other value the

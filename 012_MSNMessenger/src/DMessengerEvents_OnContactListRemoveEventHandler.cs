@@ -1,0 +1,7 @@
+using System.Runtime.InteropServices;
+
+namespace MSNMessenger
+{
+    [ComVisible(false)]
+    public delegate void DMessengerEvents_OnContactListRemoveEventHandler([In] int hr, [In, MarshalAs(UnmanagedType.IDispatch)] object pMContact);
+}
