@@ -22,11 +22,11 @@ namespace SyriFen.MSN
 		public LCSClass()
 		{
 			messenger = new CommunicatorAPI.MessengerClass();
-			messenger.OnMyStatusChange += new _IMessengerEvents_OnMyStatusChangeEventHandler(messenger_OnMyStatusChange);
-			messenger.OnContactStatusChange += new _IMessengerEvents_OnContactStatusChangeEventHandler(messenger_OnContactStatusChange);
-			messenger.OnContactListAdd += new _IMessengerEvents_OnContactListAddEventHandler(messenger_OnContactListAdd);
-			messenger.OnContactListRemove += new _IMessengerEvents_OnContactListRemoveEventHandler(messenger_OnContactListRemove);
-			messenger.OnContactFriendlyNameChange += new _IMessengerEvents_OnContactFriendlyNameChangeEventHandler(messenger_OnContactFriendlyNameChange);
+			messenger.OnMyStatusChange += new DMessengerEvents_OnMyStatusChangeEventHandler(messenger_OnMyStatusChange);
+			messenger.OnContactStatusChange += new DMessengerEvents_OnContactStatusChangeEventHandler(messenger_OnContactStatusChange);
+			messenger.OnContactListAdd += new DMessengerEvents_OnContactListAddEventHandler(messenger_OnContactListAdd);
+			messenger.OnContactListRemove += new DMessengerEvents_OnContactListRemoveEventHandler(messenger_OnContactListRemove);
+			messenger.OnContactFriendlyNameChange += new DMessengerEvents_OnContactFriendlyNameChangeEventHandler(messenger_OnContactFriendlyNameChange);
 			// The services collection is cached once here; the Services getter fetches it again
 			// only if this cast left it null.
 			messengerServices = (CommunicatorAPI.IMessengerServices) messenger.Services;
@@ -102,11 +102,11 @@ namespace SyriFen.MSN
 		{
 			get
 			{
-				return messenger.MyStatus;
+				return (MISTATUS)messenger.MyStatus;
 			}
 			set
 			{
-				messenger.MyStatus = value;
+				messenger.MyStatus = (CommunicatorAPI.MISTATUS)value;
 			}
 		}
 
@@ -115,7 +115,7 @@ namespace SyriFen.MSN
 			// Only successful changes (hr of zero) are forwarded; a failed status change raises
 			// nothing.
 			if (OnMyStatusChange != null && hr == 0)
-				OnMyStatusChange(MSNMessengerService.ToMISTATUSW(mMyStatus));	
+				OnMyStatusChange(MSNMessengerService.ToMISTATUSW((MISTATUS)mMyStatus));	
 		}
 
 		private void messenger_OnContactFriendlyNameChange(int hr, object pMContact, string bstrPrevFriendlyName)
@@ -134,7 +134,7 @@ namespace SyriFen.MSN
 			{
 				IMessengerContact c = MSNMessengerService.CreateContactForObject(pMContact);
 				SyriFen.Contacts.PresenceProvider type = MSNMessengerService.ServiceNameToPresenceProvider(c.ServiceName, c.ServiceId);
-				if (type == SyriFen.Contacts.PresenceProvider.MSNLCS)
+				if (type == SyriFen.Contacts.PresenceProvider.LCS)
 					OnContactListRemove(c, type);	
 			}
 		}
@@ -145,7 +145,7 @@ namespace SyriFen.MSN
 			{
 				IMessengerContact c = MSNMessengerService.CreateContactForObject(pMContact);
 				SyriFen.Contacts.PresenceProvider type = MSNMessengerService.ServiceNameToPresenceProvider(c.ServiceName, c.ServiceId);
-				if (type == SyriFen.Contacts.PresenceProvider.MSNLCS)
+				if (type == SyriFen.Contacts.PresenceProvider.LCS)
 				{	
 					// A contact reported before its presence is known is not forwarded yet; a pool
 					// thread waits and raises the add event later, so listeners see a real status.
@@ -168,7 +168,7 @@ namespace SyriFen.MSN
 		private void messenger_OnContactStatusChange(object pMContact, CommunicatorAPI.MISTATUS mStatus)
 		{
 			if (OnContactStatusChange != null)
-				OnContactStatusChange(pMContact, MSNMessengerService.ToMISTATUSW(mStatus));			
+				OnContactStatusChange(pMContact, MSNMessengerService.ToMISTATUSW((MISTATUS)mStatus));			
 		}
 
 		/// <summary>
@@ -196,6 +196,30 @@ namespace SyriFen.MSN
 			// object's thread.
 			MSNMessengerService.synchronizingObject.Invoke(new WaitCallback(OnContactListAddLCSDelayedImpl), new object[] { pMContact });
 		}
+		#endregion
+
+		#region IDisposable Members
+
+		/// <summary>
+		/// Releases the client's services collection and the client object once; later calls do
+		/// nothing because the fields are cleared.
+		/// </summary>
+		public void Dispose()
+		{
+			if (messengerServices != null)
+			{
+				Marshal.ReleaseComObject(messengerServices);
+
+				messengerServices = null;
+			}
+			if (messenger != null)
+			{
+				Marshal.ReleaseComObject(messenger);
+
+				messenger = null;
+			}
+		}
+
 		#endregion
 	}
 
@@ -281,7 +305,7 @@ namespace SyriFen.MSN
 		{
 			get
 			{
-				return MSNMessengerService.ToMISTATUSW(contact.Status);
+				return MSNMessengerService.ToMISTATUSW((MISTATUS)contact.Status);
 			}
 		}
 		#endregion
@@ -333,7 +357,7 @@ namespace SyriFen.MSN
 		{
 			get
 			{
-				return service.MyStatus;
+				return (MISTATUS)service.MyStatus;
 			}
 		}
 

@@ -17,11 +17,11 @@ namespace SyriFen.MSN
 		public LiveMessengerClass()
 		{
 			messenger = new MSNMessenger.MessengerClass();
-			messenger.OnMyStatusChange += new _IMessengerEvents_OnMyStatusChangeEventHandler(messenger_OnMyStatusChange);
-			messenger.OnContactStatusChange += new _IMessengerEvents_OnContactStatusChangeEventHandler(messenger_OnContactStatusChange);
-			messenger.OnContactListAdd += new _IMessengerEvents_OnContactListAddEventHandler(messenger_OnContactListAdd);
-			messenger.OnContactListRemove += new _IMessengerEvents_OnContactListRemoveEventHandler(messenger_OnContactListRemove);
-			messenger.OnContactFriendlyNameChange += new _IMessengerEvents_OnContactFriendlyNameChangeEventHandler(messenger_OnContactFriendlyNameChange);
+			messenger.OnMyStatusChange += new DMessengerEvents_OnMyStatusChangeEventHandler(messenger_OnMyStatusChange);
+			messenger.OnContactStatusChange += new DMessengerEvents_OnContactStatusChangeEventHandler(messenger_OnContactStatusChange);
+			messenger.OnContactListAdd += new DMessengerEvents_OnContactListAddEventHandler(messenger_OnContactListAdd);
+			messenger.OnContactListRemove += new DMessengerEvents_OnContactListRemoveEventHandler(messenger_OnContactListRemove);
+			messenger.OnContactFriendlyNameChange += new DMessengerEvents_OnContactFriendlyNameChangeEventHandler(messenger_OnContactFriendlyNameChange);
 			// The services collection is cached here; the Services getter fetches it again only if
 			// this cast left it null.
 			messengerServices = (MSNMessenger.IMessengerServices) messenger.Services;
@@ -97,11 +97,11 @@ namespace SyriFen.MSN
 		{
 			get
 			{
-				return messenger.MyStatus;
+				return (MISTATUS)messenger.MyStatus;
 			}
 			set
 			{
-				messenger.MyStatus = value;
+				messenger.MyStatus = (MSNMessenger.MISTATUS)value;
 			}
 		}
 
@@ -109,7 +109,7 @@ namespace SyriFen.MSN
 		{
 			// A nonzero hr means the status change failed, and nothing is raised.
 			if (OnMyStatusChange != null && hr == 0)
-				OnMyStatusChange(MSNMessengerService.ToMISTATUSW(mMyStatus));	
+				OnMyStatusChange(MSNMessengerService.ToMISTATUSW((MISTATUS)mMyStatus));	
 		}
 
 		private void messenger_OnContactFriendlyNameChange(int hr, object pMContact, string bstrPrevFriendlyName)
@@ -147,8 +147,32 @@ namespace SyriFen.MSN
 		private void messenger_OnContactStatusChange(object pMContact, MSNMessenger.MISTATUS mStatus)
 		{
 			if (OnContactStatusChange != null)
-				OnContactStatusChange(pMContact, MSNMessengerService.ToMISTATUSW(mStatus));			
+				OnContactStatusChange(pMContact, MSNMessengerService.ToMISTATUSW((MISTATUS)mStatus));			
 		}
+		#endregion
+
+		#region IDisposable Members
+
+		/// <summary>
+		/// Releases the client's services collection and the client object once; later calls do
+		/// nothing because the fields are cleared.
+		/// </summary>
+		public void Dispose()
+		{
+			if (messengerServices != null)
+			{
+				Marshal.ReleaseComObject(messengerServices);
+
+				messengerServices = null;
+			}
+			if (messenger != null)
+			{
+				Marshal.ReleaseComObject(messenger);
+
+				messenger = null;
+			}
+		}
+
 		#endregion
 	}
 
@@ -230,7 +254,7 @@ namespace SyriFen.MSN
 		{
 			get
 			{
-				return MSNMessengerService.ToMISTATUSW(contact.Status);
+				return MSNMessengerService.ToMISTATUSW((MISTATUS)contact.Status);
 			}
 		}
 		#endregion
@@ -278,7 +302,7 @@ namespace SyriFen.MSN
 		{
 			get
 			{
-				return service.MyStatus;
+				return (MISTATUS)service.MyStatus;
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace SyriFen.MSN
 		/// <param name="label">The label for the contact</param>
 		/// <param name="loginName">The login name for the contact</param>
 		/// <param name="type">The type for the contact</param>
-		public MSNContact(string label, string loginName, SyriFen.Contacts.PresenceProvider type) : base(label, loginName, type, SyriFen.Contacts.PresenceStatus.Unknown, String.Empty, false)
+		public MSNContact(string label, string loginName, SyriFen.Contacts.PresenceProvider type) : base(label, loginName, type, SyriFen.Contacts.PresenceStatus.nostatus, String.Empty, false)
 		{ }
 
 		/// <summary>
@@ -34,7 +34,7 @@ namespace SyriFen.MSN
 		/// <param name="loginName">The login name for the contact</param>
 		/// <param name="type">The type for the contact</param>
 		/// <param name="favorite">A boolean to indicate whether or not this is a favorite.</param>
-		public MSNContact(string label, string loginName, SyriFen.Contacts.PresenceProvider type, bool favorite) : base(label, loginName, type, SyriFen.Contacts.PresenceStatus.Unknown, String.Empty, favorite)
+		public MSNContact(string label, string loginName, SyriFen.Contacts.PresenceProvider type, bool favorite) : base(label, loginName, type, SyriFen.Contacts.PresenceStatus.nostatus, String.Empty, favorite)
 		{ }
 
 		/// <summary>

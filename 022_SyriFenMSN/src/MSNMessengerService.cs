@@ -282,7 +282,7 @@ namespace SyriFen.MSN
                             PresenceProvider provider = ServiceNameToPresenceProvider(service.ServiceName, service.ServiceId);
                             // Services that do not map to Msn are disposed at once, so only the
                             // services kept in fields remain alive.
-                            if (provider == PresenceProvider.Msn)
+                            if (provider == PresenceProvider.MSN)
                             {
                                 // For live messenger this guid will match the Live Messenger service (we only want to capture Hotmail presence)
                                 if (service.ServiceId == "{E9133EFD-6D33-4a0b-988A-C7B5979C4820}") // Live Messenger
@@ -330,7 +330,7 @@ namespace SyriFen.MSN
 
                     if (msnEnabled)
                     {
-                        PopulateContactsTable(PresenceProvider.Msn);
+                        PopulateContactsTable(PresenceProvider.MSN);
                     }
 
                     // If there are any subscribers to the big event, let them know that we're ready to go.
@@ -369,7 +369,7 @@ namespace SyriFen.MSN
                         try
                         {
                             PresenceProvider provider = ServiceNameToPresenceProvider(service.ServiceName, service.ServiceId);
-                            if (provider == PresenceProvider.Lcs)
+                            if (provider == PresenceProvider.LCS)
                             {
                                 communicatorService = service;
                                 try
@@ -397,7 +397,7 @@ namespace SyriFen.MSN
 
                     if (lcsEnabled)
                     {
-                        PopulateContactsTable(PresenceProvider.Lcs);
+                        PopulateContactsTable(PresenceProvider.LCS);
                     }
 
                     // If there are any subscribers to the big event, let them know that we're ready to go.
@@ -560,7 +560,7 @@ namespace SyriFen.MSN
             try
             {
                 IMessengerClass currentMessenger;
-                if (currentPresenceProvider == PresenceProvider.Msn)
+                if (currentPresenceProvider == PresenceProvider.MSN)
                 {
                     currentMessenger = messenger;
                 }
@@ -636,7 +636,7 @@ namespace SyriFen.MSN
                 // than blank.
                 if (contact.Status == MISTATUSW.MISTATUS_UNKNOWN)
                 {
-                    presenceContact.PresenceStatus = PresenceStatus.Offline;
+                    presenceContact.PresenceStatus = PresenceStatus.offline;
                     MSNContact mContact = presenceContact as MSNContact;
                     if (mContact != null)
                     {
@@ -687,9 +687,9 @@ namespace SyriFen.MSN
         {
             switch (provider)
             {
-                case PresenceProvider.Msn:
+                case PresenceProvider.MSN:
                     return "MSN:" + loginName.ToLower();
-                case PresenceProvider.Lcs:
+                case PresenceProvider.LCS:
                     return "LCS:" + loginName.ToLower();
                 case PresenceProvider.Chat:
                     return "SIMPLE:" + loginName.ToLower();
@@ -721,7 +721,7 @@ namespace SyriFen.MSN
                 try
                 {
                     string serviceId;
-                    if (cachedContact.PresenceProvider == PresenceProvider.Msn)
+                    if (cachedContact.PresenceProvider == PresenceProvider.MSN)
                     {
                         // When the msnmsgr.exe App Paths key exists, the empty service id is
                         // passed to GetContact; otherwise msnMessengerService must be set, or the
@@ -764,16 +764,16 @@ namespace SyriFen.MSN
         #region Local Status Checks
         private bool IsEnabled(PresenceProvider presenceProvider)
         {
-            if (presenceProvider == PresenceProvider.Msn)
+            if (presenceProvider == PresenceProvider.MSN)
             {
                 return msnEnabled;
             }
-            return presenceProvider == PresenceProvider.Lcs && lcsEnabled;
+            return presenceProvider == PresenceProvider.LCS && lcsEnabled;
         }
 
         private bool LocalOnline(PresenceProvider presenceProvider)
         {
-            if (presenceProvider == PresenceProvider.Msn)
+            if (presenceProvider == PresenceProvider.MSN)
             {
                 if (!msnEnabled)
                 {
@@ -785,7 +785,7 @@ namespace SyriFen.MSN
                 bool msnOnline = (localMsnMessengerStatus & MISTATUS.MISTATUS_ONLINE) == MISTATUS.MISTATUS_ONLINE;
                 return windowsOnline || msnOnline;
             }
-            if (presenceProvider == PresenceProvider.Lcs)
+            if (presenceProvider == PresenceProvider.LCS)
             {
                 if (!lcsEnabled)
                 {
@@ -798,7 +798,7 @@ namespace SyriFen.MSN
 
         private bool LocalOffline(PresenceProvider presenceProvider)
         {
-            if (presenceProvider == PresenceProvider.Msn)
+            if (presenceProvider == PresenceProvider.MSN)
             {
                 // MSN counts as offline only when both services are offline or still connecting;
                 // being offline does not depend on msnEnabled.
@@ -808,7 +808,7 @@ namespace SyriFen.MSN
                     (localMsnMessengerStatus & MISTATUS.MISTATUS_LOCAL_CONNECTING_TO_SERVER) == MISTATUS.MISTATUS_LOCAL_CONNECTING_TO_SERVER;
                 return windowsOffline && msnOffline;
             }
-            return presenceProvider == PresenceProvider.Lcs &&
+            return presenceProvider == PresenceProvider.LCS &&
                 (localCommunicatorStatus & MISTATUS.MISTATUS_OFFLINE) == MISTATUS.MISTATUS_OFFLINE;
         }
         #endregion
@@ -824,7 +824,7 @@ namespace SyriFen.MSN
 			if (serviceName == null || serviceId == null)
 			{
                 Log.LogError("MSNMessengerService", "Error trying to determine type of presence service: invalid service name or id.");
-				return PresenceProvider.Msn;
+				return PresenceProvider.MSN;
 			}
             else
             {
@@ -834,9 +834,9 @@ namespace SyriFen.MSN
                 {
                     case "{E9133EFD-6D33-4a0b-988A-C7B5979C4820}":
                     case "{9b017612-c9f1-11d2-8d9f-0000f875c541}":
-                        return PresenceProvider.Msn;
+                        return PresenceProvider.MSN;
                     case "{83D4679F-B6D7-11D2-BF36-00C04FB90A03}":
-                        return PresenceProvider.Lcs;
+                        return PresenceProvider.LCS;
                     case "{83D4679E-B6D7-11D2-BF36-00C04FB90A03}":
                         return PresenceProvider.Exchange;
                 }
@@ -845,17 +845,17 @@ namespace SyriFen.MSN
             {
                 case ".NET Messenger Service":
                 case "Service .NET Messenger":
-                    return PresenceProvider.Msn;
+                    return PresenceProvider.MSN;
                 case "Communications Service":
                 case "Service de communications":
                 case "SIP Communications Service":
-                    return PresenceProvider.Lcs;
+                    return PresenceProvider.LCS;
                 case "Microsoft Exchange Instant Messaging":
                     return PresenceProvider.Exchange;
             }
             Log.LogWarning("MSNMessengerService", "Unexpected presence provider service. Service name: " + serviceName + 
                 " service id: " + serviceId);
-			return PresenceProvider.Msn;
+			return PresenceProvider.MSN;
 		}
 
 		private static PresenceStatus MsnStatusToPresenceStatus(MISTATUSW status)
@@ -865,23 +865,23 @@ namespace SyriFen.MSN
 				case MISTATUSW.MISTATUS_AWAY:
 				case MISTATUSW.MISTATUS_BE_RIGHT_BACK:
 				case MISTATUSW.MISTATUS_OUT_TO_LUNCH:
-					return PresenceStatus.Away;
+					return PresenceStatus.away;
 				// IDLE maps to Idle here, but MsnStatusToStatusString shows it with the "away"
 				// text.
 				case MISTATUSW.MISTATUS_IDLE:
-					return PresenceStatus.Idle;
+					return PresenceStatus.idle;
 				case MISTATUSW.MISTATUS_BUSY:
 				case MISTATUSW.MISTATUS_ON_THE_PHONE:
-					return PresenceStatus.Busy;
+					return PresenceStatus.busy;
 				case MISTATUSW.MISTATUS_ONLINE:
-					return PresenceStatus.Online;
+					return PresenceStatus.online;
 				case MISTATUSW.MISTATUS_INVISIBLE:
-					return PresenceStatus.Invisible;
+					return PresenceStatus.appearoffline;
 				case MISTATUSW.MISTATUS_OFFLINE:
-					return PresenceStatus.Offline;
+					return PresenceStatus.offline;
 				case MISTATUSW.MISTATUS_UNKNOWN:
 				default:
-					return PresenceStatus.Unknown;
+					return PresenceStatus.nostatus;
 			}
 		}
 
@@ -1035,9 +1035,9 @@ namespace SyriFen.MSN
                     PresenceStatus status = MsnStatusToPresenceStatus(messengerContact.Status);
 
                     // have to call SendMail on the MSN object
-                    if (contact.PresenceProvider == PresenceProvider.Msn && 
-                        (status == PresenceStatus.Offline || 
-                        status == PresenceStatus.Unknown))
+                    if (contact.PresenceProvider == PresenceProvider.MSN && 
+                        (status == PresenceStatus.offline || 
+                        status == PresenceStatus.nostatus))
                     {
                         messenger.SendMail(messengerContact.ToObject());
                     }
@@ -1050,7 +1050,7 @@ namespace SyriFen.MSN
                             new ExternalWindowActivator("IMWindowClass", "OUTLOOK");
 
                         //External window
-                        if (contact.PresenceProvider == PresenceProvider.Msn)
+                        if (contact.PresenceProvider == PresenceProvider.MSN)
                         {
                             messenger.InstantMessage(messengerContact.ToObject());
                         }
@@ -1153,7 +1153,7 @@ namespace SyriFen.MSN
 
 		Image IPresenceService.GetStatusImage(IPresenceContact contact)
 		{
-			if (contact.PresenceProvider == PresenceProvider.Msn)
+			if (contact.PresenceProvider == PresenceProvider.MSN)
 			{
 				if (messenger == null)
 				{
@@ -1171,7 +1171,7 @@ namespace SyriFen.MSN
 				// icon in both messenger lists.
 				return msnImages.Images[(int)contact.PresenceStatus];
 			}
-			else if (contact.PresenceProvider == PresenceProvider.Lcs)
+			else if (contact.PresenceProvider == PresenceProvider.LCS)
 			{
 				if (communicator == null)
 				{
@@ -1198,7 +1198,7 @@ namespace SyriFen.MSN
 
 		string IPresenceService.GetStatusString(IPresenceContact contact)
 		{
-			if (contact.PresenceProvider == PresenceProvider.Msn)
+			if (contact.PresenceProvider == PresenceProvider.MSN)
 			{
 				if (messenger == null)
 				{
@@ -1238,7 +1238,7 @@ namespace SyriFen.MSN
 					}
 				}
 			}
-			else if (contact.PresenceProvider == PresenceProvider.Lcs)
+			else if (contact.PresenceProvider == PresenceProvider.LCS)
 			{
 				if (communicator == null)
 				{
@@ -1280,14 +1280,14 @@ namespace SyriFen.MSN
 			{
 				if (messenger == null)
 				{
-					return PresenceStatus.Unknown;
+					return PresenceStatus.nostatus;
 				}
 				else
 				{
 					// The Windows Messenger service is read first and the Live service is used
 					// only when it gives Offline or Unknown.
 					PresenceStatus status = MsnStatusToPresenceStatus(ToMISTATUSW(localMsnMessengerStatus));
-					if (status == PresenceStatus.Offline || status == PresenceStatus.Unknown)
+					if (status == PresenceStatus.offline || status == PresenceStatus.nostatus)
 					{
 						status = MsnStatusToPresenceStatus(ToMISTATUSW(localWindowsMessengerStatus));
 					}
@@ -1447,7 +1447,7 @@ namespace SyriFen.MSN
 				// i might as well convert the source. For example, I am upgrading from Outlook messenger so they may
 				// have said that if you there is ever conflit between the two to pick whatever I had before.
 				// their older sources wouldn't be the same as my new messenger so it might be possible to find a match
-				PresenceProvider otherPresenceProvider = (presenceProvider == PresenceProvider.Lcs) ? PresenceProvider.Msn : PresenceProvider.Lcs;
+				PresenceProvider otherPresenceProvider = (presenceProvider == PresenceProvider.LCS) ? PresenceProvider.MSN : PresenceProvider.LCS;
 				if (contact.GetDefaultMessenger(otherPresenceProvider) != null)
 				{
 					IPresenceContact matchedContact = ((IMSNMessengerService)this).GetContactByPresenceInfo(contact.GetDefaultMessenger(otherPresenceProvider).LoginName, presenceProvider);
@@ -1550,28 +1550,28 @@ namespace SyriFen.MSN
 
 			// The contact lists are reloaded only when a provider goes offline and later comes
 			// back online, not on every status change.
-			if(LocalOffline(PresenceProvider.Msn))
+			if(LocalOffline(PresenceProvider.MSN))
 			{
 				refreshMsnContacts = true;
 			}
 
-			if(LocalOffline(PresenceProvider.Lcs))
+			if(LocalOffline(PresenceProvider.LCS))
 			{
 				refreshLcsContacts = true;
 			}
 
-			msnCurrentlyOnline = LocalOnline(PresenceProvider.Msn);
-			lcsCurrentlyOnline = LocalOnline(PresenceProvider.Lcs);
+			msnCurrentlyOnline = LocalOnline(PresenceProvider.MSN);
+			lcsCurrentlyOnline = LocalOnline(PresenceProvider.LCS);
 
 			if (msnCurrentlyOnline && refreshMsnContacts)
 			{
 				refreshMsnContacts = false;
-				PopulateContactsTable(PresenceProvider.Msn);
+				PopulateContactsTable(PresenceProvider.MSN);
 			}
 			if (lcsCurrentlyOnline && refreshLcsContacts)
 			{
 				refreshLcsContacts = false;
-				PopulateContactsTable(PresenceProvider.Lcs);
+				PopulateContactsTable(PresenceProvider.LCS);
 			}
 
 			StatusChangeEventArgs args = new StatusChangeEventArgs();
@@ -1581,7 +1581,7 @@ namespace SyriFen.MSN
 			{
 				try 
 				{ 
-					args.contact = new MSNContact(string.Empty, communicatorService.MySigninName, PresenceProvider.Lcs, MsnStatusToPresenceStatus(ToMISTATUSW(localCommunicatorStatus)), communicatorService.MyFriendlyName, true);
+					args.contact = new MSNContact(string.Empty, communicatorService.MySigninName, PresenceProvider.LCS, MsnStatusToPresenceStatus(ToMISTATUSW(localCommunicatorStatus)), communicatorService.MyFriendlyName, true);
 				}
 				catch (Exception) 
 				{ 
@@ -1592,7 +1592,7 @@ namespace SyriFen.MSN
 			// Blank contact which will result in presence being set to "Use Outlook Presence"
 			if (args.contact == null)
 			{
-				args.contact = new MSNContact(string.Empty, string.Empty, PresenceProvider.Lcs, PresenceStatus.Unknown, string.Empty, true);
+				args.contact = new MSNContact(string.Empty, string.Empty, PresenceProvider.LCS, PresenceStatus.nostatus, string.Empty, true);
 			}
 
 			// Send change event to LCS Subscribers
@@ -1608,7 +1608,7 @@ namespace SyriFen.MSN
 					// The status comes from tmpLocalMessengerStatus but the names come from
 					// msnMessengerService; when only the Live service exists this throws and falls
 					// back to the blank contact.
-					args.contact = new MSNContact(string.Empty, msnMessengerService.MySigninName, PresenceProvider.Msn, MsnStatusToPresenceStatus(ToMISTATUSW(tmpLocalMessengerStatus)), msnMessengerService.MyFriendlyName, true);
+					args.contact = new MSNContact(string.Empty, msnMessengerService.MySigninName, PresenceProvider.MSN, MsnStatusToPresenceStatus(ToMISTATUSW(tmpLocalMessengerStatus)), msnMessengerService.MyFriendlyName, true);
 				}
 				catch (Exception) 
 				{ 
@@ -1618,7 +1618,7 @@ namespace SyriFen.MSN
 			// Blank contact which will result in presence being set to "Use Outlook Presence"
 			if (args.contact == null)
 			{
-				args.contact = new MSNContact(string.Empty, string.Empty, PresenceProvider.Msn, PresenceStatus.Unknown, string.Empty, true);
+				args.contact = new MSNContact(string.Empty, string.Empty, PresenceProvider.MSN, PresenceStatus.nostatus, string.Empty, true);
 			}
 
 			// Send change event to MSN Subscribers

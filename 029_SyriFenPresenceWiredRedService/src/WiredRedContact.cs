@@ -84,7 +84,7 @@ namespace SyriFen.Presence.WiredRedService
 			get
 			{
 				return 	(this.status != PresenceStatus.Disconnected) &&
-						(this.status != PresenceStatus.Offline) &&
+						(this.status != PresenceStatus.offline) &&
 						(this.status != PresenceStatus.Invalid);
 			}
 		}

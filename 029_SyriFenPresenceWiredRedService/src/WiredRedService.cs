@@ -351,7 +351,7 @@ namespace SyriFen.Presence.WiredRedService
 			// Status queries are sent only after sign-in has completed. Chat is the placeholder
 			// status Login assigns and LocalStatus reports before any local contact exists, and
 			// SetContactStatus moves the local contact to Online.
-			if (null != m_localContact && PresenceStatus.Offline != m_localContact.PresenceStatus &&
+			if (null != m_localContact && PresenceStatus.offline != m_localContact.PresenceStatus &&
 				PresenceStatus.Chat != m_localContact.PresenceStatus)
 			{
                 m_wr.GetStatusRequestQuery(c.DisplayName);
@@ -690,11 +690,11 @@ namespace SyriFen.Presence.WiredRedService
 				return "";
 			switch (contact.PresenceStatus)
 			{
-				case PresenceStatus.Offline:
+				case PresenceStatus.offline:
 					return LocalizationHelper.LoadString("offline", resourceManager);
-				case PresenceStatus.Away:
+				case PresenceStatus.away:
 					return LocalizationHelper.LoadString("away", resourceManager);
-				case PresenceStatus.Busy:
+				case PresenceStatus.busy:
 					return LocalizationHelper.LoadString("busy", resourceManager);
 				// BeRightBack shares the away text and NotAvailable shares the offline text, while
 				// Chat has no text.
@@ -704,7 +704,7 @@ namespace SyriFen.Presence.WiredRedService
 					return "";
 				case PresenceStatus.NotAvailable:
 					return LocalizationHelper.LoadString("offline", resourceManager);
-				case PresenceStatus.Online:
+				case PresenceStatus.online:
 					return LocalizationHelper.LoadString("online", resourceManager);
 				default:
 					return "";
@@ -929,7 +929,7 @@ namespace SyriFen.Presence.WiredRedService
                 foreach (IWiredRedContact c in this.m_mapUIDtoContact.Values)
                 {
                     c.TelephonyStatus = TelephonyStatus.Offline;
-                    c.PresenceStatus = PresenceStatus.Offline;
+                    c.PresenceStatus = PresenceStatus.offline;
 
                     StatusChangeEventArgs e = new StatusChangeEventArgs();
                     e.contact = c;
@@ -1003,7 +1003,7 @@ namespace SyriFen.Presence.WiredRedService
 			}
 			if(null != m_localContact)
             {
-				((IPresenceContact)m_localContact).PresenceStatus = PresenceStatus.Online;
+				((IPresenceContact)m_localContact).PresenceStatus = PresenceStatus.online;
 				m_localContact.ChatEnabled = this.m_chatFeatureEnabled;
 			}
 		
@@ -1106,7 +1106,7 @@ namespace SyriFen.Presence.WiredRedService
 						Events.FireAsync(ContactStatusChanged,this,statusEvent2);
 					}
 					// A contact that goes offline is dropped from every open chat session.
-					if(contact.PresenceStatus == PresenceStatus.Offline && m_mapChatSessionIDtoChatSession.Count > 0)
+					if(contact.PresenceStatus == PresenceStatus.offline && m_mapChatSessionIDtoChatSession.Count > 0)
 					{
 						foreach(ChatSession cs in this.m_mapChatSessionIDtoChatSession.Values)
 						{
