@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.YA3;
 using System.Resources;
