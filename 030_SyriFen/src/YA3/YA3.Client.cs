@@ -816,8 +816,8 @@ namespace SyriFen.YA3
         {
             try
             {
-                if ((args.BootAction == FastBootManager.BootActionType.Boot) &&
-                    (args.BootPhase == FastBootManager.BootPhaseType.PhaseInit) &&
+                if ((args.BootAction == FastBootManager.BootActionType.Complete) &&
+                    (args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup) &&
                     (args.BootableName == "App Settings Service"))
                 {
                     AppSettingsService settings =
