@@ -1,0 +1,57 @@
+using System.IO;
+using SyriFen.Licensing;
+using SyriFen.YA3.Licensing;
+using Xunit;
+
+namespace YA.Tests
+{
+	public class LicensingTests
+	{
+		private static LicenseLoader.Result SaveAndLoad(ILicense license)
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				string error;
+				Assert.Equal(LicenseLoader.Result.OK, LicenseLoader.SaveLicense(file, license, out error));
+				ILicense loaded;
+				return LicenseLoader.LoadLicense(LicenseIdentityFactory.CreateYAClientLicenseIdentity(), file, out loaded, out error, false);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void TheDefaultClientLicenseLoadsAsADemonstration()
+		{
+			Assert.Equal(LicenseLoader.Result.Demonstration, SaveAndLoad(YALicenseFactory.CreateDefaultYAClientLicense()));
+		}
+
+		[Fact]
+		public void UnsignedForeignOrBrokenLicensesAreRefused()
+		{
+			ILicense withFeatures = YALicenseFactory.CreateDefaultYAClientLicense();
+			withFeatures.Features = new IFeature[] { new Feature(1, "YABase", "The assistant") };
+			Assert.Equal(LicenseLoader.Result.Invalid, SaveAndLoad(withFeatures));
+
+			ILicense otherUser = new License(new LicenseIdentity("YAClient", "3.0.0", "somebody-else"), null);
+			Assert.Equal(LicenseLoader.Result.Invalid, SaveAndLoad(otherUser));
+
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllText(file, "not a license");
+				ILicense loaded;
+				string error;
+				Assert.Equal(LicenseLoader.Result.Corrupted,
+					LicenseLoader.LoadLicense(LicenseIdentityFactory.CreateYAClientLicenseIdentity(), file, out loaded, out error, false));
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+	}
+}
