@@ -727,6 +727,11 @@ namespace SyriFen.Research.MiTaiClassLib
 		}
 		public void Shutdown() { shuttingDown = true; m_sem.Signal(); }
 		public void Enqueue(MiTaiEvent2 mte2) { m_q.Enqueue(mte2); m_sem.Signal(); }
+		// Waits for the next event; null once Shutdown has been called.
+		public MiTaiEvent2 Dequeue() {
+			while(m_q.Count == 0 && !shuttingDown) { m_sem.AquireLockWait(); }
+			return shuttingDown ? null : (MiTaiEvent2)m_q.Dequeue();
+		}
 
 		bool shuttingDown;
 		Queue m_q;
