@@ -700,7 +700,7 @@ namespace SyriFen.Telephony
 
         internal void HandleMitaiEvent(MiTaiEvent2 me)
         {
-            if (me.EventType == (short)MiTaiEventType.Device)
+            if (me.EventType == (short)MitaiEventType.Device)
             {
                 // One on/off value is derived for the event; it is used only for the three device
                 // features below, and other features are ignored.
@@ -723,7 +723,7 @@ namespace SyriFen.Telephony
                         break;
                 }
             }
-            else if (me.EventType == (short)MiTaiEventType.DeviceFNUpdate)
+            else if (me.EventType == (short)MitaiEventType.DeviceFNUpdate)
             {
                 // The forwarding update carries no detail, so the cache is dropped and the next
                 // get reads it again from the switch.

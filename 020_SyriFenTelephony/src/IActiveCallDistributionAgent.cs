@@ -18,6 +18,8 @@ namespace SyriFen.Telephony
         void CancelTimer();
         void StartMonitoringACDGroup(string acdGroupDN);
         void StopMonitoringACDGroup();
+        int GroupMonitor { get; }
+        System.Collections.Generic.Dictionary<string, string> LastRemotePathNameTable { get; }
 
         event EventHandler<AcdEventRoutingRequestedEventArgs> StartRoutingRequested;
         event EventHandler<AcdEventRoutingRequestedEventArgs> StopRoutingRequested;

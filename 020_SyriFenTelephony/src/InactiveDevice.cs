@@ -1,6 +1,6 @@
 using System;
 
-using Research.MiTaiClassLib;
+using SyriFen.Research.MiTaiClassLib;
 using SyriFen.Telephony.MiTai;
 
 namespace SyriFen.Telephony

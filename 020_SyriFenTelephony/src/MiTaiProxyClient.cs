@@ -12,7 +12,7 @@ using SyriFen.DistributedEventService;
 using SyriFen.Application;
 using SyriFen.Research.MiTaiClassLib;
 using SyriFen.Library;
-using AdapterProperties = SyriFen.Library.Win32Utility.AdapterProperties;
+using AdapterProperties = SyriFen.Networking.AdapterProperties;
 
 namespace SyriFen.Telephony
 {
@@ -144,13 +144,13 @@ namespace SyriFen.Telephony
 					foreach (AdapterProperties o in adapters) {
 						// Adapters without a MAC cannot be keyed in the table and are ignored
 						// entirely, so they never raise connect or disconnect notifications.
-						if (o.MAC == null || o.MAC.Length == 0) {
+						if (o.Mac == null || o.Mac.Length == 0) {
 							continue;
 						}
-						if (macAddressToAdapterTable.ContainsKey(o.MAC)) {
-							removedMACAddresses.Remove(o.MAC);
+						if (macAddressToAdapterTable.ContainsKey(o.Mac)) {
+							removedMACAddresses.Remove(o.Mac);
 							AdapterProperties existingAdapter = 
-								macAddressToAdapterTable[o.MAC] as AdapterProperties;
+								macAddressToAdapterTable[o.Mac] as AdapterProperties;
 							// don"t copy the mac address:
 							// We"ll use it to compare the new objects we"re getting from the
 							// MIB2 agent.
@@ -181,13 +181,13 @@ namespace SyriFen.Telephony
 							}
 
 							// update the object on the registry.
-							macAddressToAdapterTable[o.MAC] = o;
+							macAddressToAdapterTable[o.Mac] = o;
 						}
 						// Its the MAC address that really identifies
 						// an adapter.
 						else if (Win32Utility.IsAdapterConnected(o)) {
 							// new connection. Save for firing the event
-							macAddressToAdapterTable.Add(o.MAC, o);
+							macAddressToAdapterTable.Add(o.Mac, o);
 							addedCount++;
 							addList.Add(o);
 						}

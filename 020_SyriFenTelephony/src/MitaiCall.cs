@@ -9,6 +9,7 @@ namespace SyriFen.Telephony
     using SyriFen.Library;
     using SyriFen.Research.MiTaiClassLib;
     using SyriFen.Telephony.MiTai;
+    using SyriFen.Text;
 
     public class MitaiCall : ICall, IDisposable
     {
@@ -853,7 +854,7 @@ namespace SyriFen.Telephony
                             // party is set to hold. When a trunk number was stored as the number,
                             // it is swapped for the DN and the trunk is kept as the redirecting
                             // number.
-                            if (this.IsSameParty(LastEvent.ConnectedDevice, p) && !found)
+                            if (IsSameParty(LastEvent.ConnectedDevice, p) && !found)
                             {
                                 p.Status = LineStatus.TransConfIdle;
                                 if (p.Number == LastEvent.ConnectedDevice.TRUNK_NUMBER)
@@ -2061,9 +2062,9 @@ namespace SyriFen.Telephony
             StringTools.ParseNumber(out dialnum, out accountCode, number);
             // A leading '^' on the account code is removed before the code is dialled. For
             // example, "^1234" becomes "1234".
-            if (StringTools.LeftStr(accountCode, 1) == "^")
+            if (StringTools.LeftString(accountCode, 1) == "^")
             {
-                accountCode = StringTools.RightStr(accountCode, accountCode.Length - 1);
+                accountCode = StringTools.RightString(accountCode, accountCode.Length - 1);
             }
 
             // Cannot issue empty MakeCall

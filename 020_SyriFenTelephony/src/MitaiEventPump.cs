@@ -11,20 +11,20 @@ namespace SyriFen.Telephony
     internal class MitaiEventPump
     {
         // ReSharper disable InconsistentNaming
-        readonly Dictionary<int, List<Action<MiTaiEvent2>>> clients;
+        readonly Dictionary<int, List<System.Action<MiTaiEvent2>>> clients;
         // ReSharper restore InconsistentNaming
         readonly object sync = new object();
 
 
         public MitaiEventPump()
         {
-            clients = new Dictionary<int, List<Action<MiTaiEvent2>>>();
+            clients = new Dictionary<int, List<System.Action<MiTaiEvent2>>>();
         }
 
         [DebuggerStepThrough]
         public void Pump(int monitor, MiTaiEvent2 mitaiEvent)
         {
-            List<Action<MiTaiEvent2>> actions;
+            List<System.Action<MiTaiEvent2>> actions;
             lock (sync)
             {
                 // Listeners run inside the lock, so a listener that registers or trades listeners
@@ -37,7 +37,7 @@ namespace SyriFen.Telephony
             }
         }
 
-        public void AddListener(int monitor, Action<MiTaiEvent2> action)
+        public void AddListener(int monitor, System.Action<MiTaiEvent2> action)
         {
             // -1 marks a line with no monitor; listeners for it are never stored.
             if (monitor == -1)
@@ -45,12 +45,12 @@ namespace SyriFen.Telephony
 
             lock (sync)
             {
-                List<Action<MiTaiEvent2>> actions;
+                List<System.Action<MiTaiEvent2>> actions;
                 if (clients.TryGetValue(monitor, out actions))
                     actions.Add(action);
                 else
                 {
-                    actions = new List<Action<MiTaiEvent2>> {action};
+                    actions = new List<System.Action<MiTaiEvent2>> {action};
                     lock(clients)
                         clients.Add(monitor, actions);
                 }
@@ -61,7 +61,7 @@ namespace SyriFen.Telephony
         {
             lock (sync)
             {
-                List<Action<MiTaiEvent2>> actions;
+                List<System.Action<MiTaiEvent2>> actions;
                 if (clients.TryGetValue(oldMonitor, out actions))
                 {
                     clients.Remove(oldMonitor);
@@ -75,7 +75,7 @@ namespace SyriFen.Telephony
         public void ClearListeners(int monitor)
         {
             // Unlike the other members, this does not take the sync lock.
-            List<Action<MiTaiEvent2>> actions;
+            List<System.Action<MiTaiEvent2>> actions;
             if (clients.TryGetValue(monitor, out actions))
                 actions.Clear();
 

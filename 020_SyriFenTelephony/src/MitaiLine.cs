@@ -705,7 +705,7 @@ namespace SyriFen.Telephony
 
             // This runs for every event type, including Connected, MonitorError and
             // QueryConnectedDevice, which skip the block above.
-            foreach (var party in me.Parties)
+            foreach (DeviceInfo party in me.Parties)
             {
                 if (party.DN != Extension && party.TRUNK_NUMBER != "0")
                 {

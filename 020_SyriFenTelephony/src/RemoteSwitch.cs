@@ -10,6 +10,7 @@ using SyriFen.ElderixSoftphone;
 using SyriFen.Research.MiTaiClassLib;
 using SyriFen.Telephony.MiTai;
 using Timer = System.Timers.Timer;
+using SharedQueue = SyriFen.Library.SharedQueue;
 
 namespace SyriFen.Telephony
 {

@@ -831,9 +831,9 @@ public static unsafe class Module1
 			{
 				case 2015: d.Dnd = on != 0; eventFeature = 1001; break;
 				case 2004: d.AutoAnswer = on != 0; eventFeature = 1000; break;
-				case 2003: d.MakeBusy = on != 0; eventFeature = 1004; type = EvAcdAgent; break;
+				case 2003: d.MakeBusy = on != 0; eventFeature = 1004; break;
 				case 2114: d.MakeBusyReason = int.Parse(value); return Ok;
-				case 2031: d.AcdAgent = on != 0 ? value : ""; eventFeature = 0; type = EvAcdAgent; break;
+				case 2031: d.AcdAgent = on != 0 ? value : ""; eventFeature = 1100; type = EvAcdAgent; break;
 				case 2005: type = EvWorkTimerExpired; eventFeature = 0; break;
 				case 2086: case 2087: case 2088: case 2089: case 2090:
 					if (on != 0 && GetDevice(sw, value) == null)
@@ -851,7 +851,7 @@ public static unsafe class Module1
 			}
 			foreach (Mon m in d.Monitors)
 			{
-				if (type != EvAcdAgent && type != EvWorkTimerExpired && !m.Features)
+				if (type != EvAcdAgent && type != EvWorkTimerExpired && feature != 2003 && !m.Features)
 					continue;
 				SXEvent ev = NewEvent(m, type, on != 0 ? StFeatureOn : StFeatureOff, 0);
 				ev.Feature = eventFeature;

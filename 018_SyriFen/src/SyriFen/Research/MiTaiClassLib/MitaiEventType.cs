@@ -1,11 +1,13 @@
 namespace SyriFen.Research.MiTaiClassLib
 {
 	/// <summary>
-	/// Line event types (MiTaiEvent.EventType). Values that MiTaiEvent names too are the same as there.
+	/// Line and device event types (MiTaiEvent.EventType). Values that MiTaiEvent names too are the same as there.
 	/// </summary>
 	public enum MitaiEventType
 	{
 		AttemptCompleted		= 3040,
+		Device					= 3027,
+		DeviceFNUpdate			= 3029,
 		CallCompleted			= 3041,
 		CallInformation			= 3042,
 		Connected				= 3043,
