@@ -308,6 +308,28 @@ namespace SyriFen.Search.Engine
             }
         }
 
+        public virtual void RegisterDataSourceFactory(string dataSourceTypeID, IDataSourceFactory dsf)
+        {
+            Monitor.Enter(dsFactories);
+
+            try
+            {
+                if (dataSourceTypeID != null && dataSourceTypeID.Length > 0)
+                {
+                    dsFactories[dataSourceTypeID] = dsf;
+                }
+                else
+                {
+                    throw new ArgumentException("argument cannot be a null or an empty string",
+                        "dataSourceTypeID");
+                }
+            }
+            finally
+            {
+                Monitor.Exit(dsFactories);
+            }
+        }
+
         public virtual void UnregisterDataSourceFactory(string dataSourceTypeID)
         {
             Monitor.Enter(dsFactories);

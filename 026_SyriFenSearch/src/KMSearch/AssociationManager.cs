@@ -353,13 +353,13 @@ namespace SyriFen.Search.KMSearch
 		private void CreateAssociationsTable (DbSettings settings)
 		{
 			FieldInfo[] fields = new FieldInfo [7];
-			fields [0] = new FieldInfo (-1, "ASSOCIATIONID", FieldInfo.DataType.INT, true, true, false, false, true );
-			fields [1] = new FieldInfo (255, "CONTACTID", FieldInfo.DataType.STRING, false, false, false, false, false);
-			fields [2] = new FieldInfo (-1, "CONTACTTYPE", FieldInfo.DataType.INT, false, false, false, false, false);
-			fields [3] = new FieldInfo (-1, "PIMTYPE", FieldInfo.DataType.INT, false, false, false, false, false);
-			fields [4] = new FieldInfo (512, "DOCUMENTPATH", FieldInfo.DataType.STRING, false, false, false, false, false);
-			fields [5] = new FieldInfo (255, "DOCUMENTID", FieldInfo.DataType.STRING, false, false, true, true, false);
-			fields [6] = new FieldInfo (-1, "DOCUMENTTYPE", FieldInfo.DataType.INT, false, false, false, false, false);
+			fields [0] = new FieldInfo (-1, "ASSOCIATIONID", FieldInfo.DataType.INTEGER, true, true, false, false, true );
+			fields [1] = new FieldInfo (255, "CONTACTID", FieldInfo.DataType.VARCHAR, false, false, false, false, false);
+			fields [2] = new FieldInfo (-1, "CONTACTTYPE", FieldInfo.DataType.INTEGER, false, false, false, false, false);
+			fields [3] = new FieldInfo (-1, "PIMTYPE", FieldInfo.DataType.INTEGER, false, false, false, false, false);
+			fields [4] = new FieldInfo (512, "DOCUMENTPATH", FieldInfo.DataType.VARCHAR, false, false, false, false, false);
+			fields [5] = new FieldInfo (255, "DOCUMENTID", FieldInfo.DataType.VARCHAR, false, false, true, true, false);
+			fields [6] = new FieldInfo (-1, "DOCUMENTTYPE", FieldInfo.DataType.INTEGER, false, false, false, false, false);
 
 			string path = Path.GetDirectoryName (settings.Path);
 			string filename = Path.GetFileName (settings.Path);
@@ -369,7 +369,7 @@ namespace SyriFen.Search.KMSearch
 			if (! DbTools.ContainsTable (path, filename, tableName))
 			{
 				CreationResult result = DbTools.CreateTable (path, filename, tableName, fields);
-				if (result.Result == CreationResultEnum.TABLE_NOT_CREATED)
+				if (result.Result == CreationResultEnum.Failed)
 				{
 					throw new ApplicationException ("DBTools failed to create table " + tableName);
 				} 

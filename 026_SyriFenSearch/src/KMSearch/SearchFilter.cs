@@ -197,7 +197,7 @@ namespace SyriFen.Search.KMSearch {
 		
 		public SearchType SearchType {
 			get {
-				return SearchType.Simple;
+				return SearchType.Text;
 			}
 		}
 	}

@@ -127,7 +127,7 @@ namespace SyriFen.Search.PIMSearch
 		    {
 			      get
 			      {
-				        return SearchType.Contact;
+				        return SearchType.Field;
 			      }
 		    }
 		    #endregion

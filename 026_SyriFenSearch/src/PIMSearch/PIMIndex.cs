@@ -14,7 +14,7 @@ namespace SyriFen.Search.PIMSearch
 	  /// Keeps one index per registered data source type ID and indexes the active one on a
 	  /// schedule; a 15-second timer checks whether AutoIndexTime has been reached.
 	  /// </summary>
-	  [Bootable(BootableType.DataLevel1)]
+	  [Bootable(BootableType.Service)]
 	  [Prerequisite("SyriFen.Search.PIMSearch.PIMSearchService")]
 	  
 	  public class PIMIndex : DtsSearchEngine

@@ -5,7 +5,7 @@ using SyriFen.PIM;
 using SyriFen.PIM.Act;
 using SyriFen.Contacts;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.PIMFramework.Services;
 
 namespace SyriFen.DesktopAssistant.PIM

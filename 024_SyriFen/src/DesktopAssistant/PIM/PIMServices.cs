@@ -19,7 +19,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 	/// <summary>
 	/// Defines a service for integration with the host application.
 	/// </summary>
-	[Bootable(BootableType.Hard)]
+	[Bootable(BootableType.Service)]
 	[Prerequisite("SyriFen.Framework.StoreService")]
 	[Prerequisite("SyriFen.Framework.LanguageService")]
 	[Prerequisite("SyriFen.Contacts.ContactsService")]

@@ -11,7 +11,7 @@ using SyriFen.Branding;
 using SyriFen.Controls;
 using SyriFen.Library;
 using SyriFen.Framework.User;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Framework.Presentation;
 
 namespace SyriFen.DesktopAssistant.PIM

@@ -15,7 +15,7 @@ using SyriFen.Filters.Actions;
 using SyriFen.Filters.LogicalComposites;
 using SyriFen.Filters.Logicals;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Framework.User;
 using SyriFen.Library;
 using SyriFen.PIM;

@@ -1,0 +1,10 @@
+// Stand-in for the native structure dtsErrorInfo of the search engine library NHSEngine.dll (no
+// registry serves it): the errors of a job: five message strings and an error code. 027's
+// NativeModule reaches it only through pointers; the indexing and the search are done by 027's
+// CdtSearchWrapper.
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Pack = 1, Size = 40)]
+public struct dtsErrorInfo
+{
+}

@@ -1,0 +1,10 @@
+// Stand-in for the native structure dtsMessage of the search engine library NHSEngine.dll (no
+// registry serves it): a message from a running job to its callback: parameter block, result and
+// command code. 027's NativeModule reaches it only through pointers; the indexing and the search
+// are done by 027's CdtSearchWrapper.
+using System.Runtime.InteropServices;
+
+[StructLayout(LayoutKind.Sequential, Pack = 1, Size = 24)]
+public struct dtsMessage
+{
+}
