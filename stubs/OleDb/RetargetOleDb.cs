@@ -13,7 +13,7 @@ public class RetargetOleDb : Task
 	public string Assembly { get; set; }
 
 	[Required]
-	public string SearchDirectory { get; set; }
+	public string[] SearchDirectories { get; set; }
 
 	[Required]
 	public string Cecil { get; set; }
@@ -21,7 +21,8 @@ public class RetargetOleDb : Task
 	public override bool Execute()
 	{
 		DefaultAssemblyResolver resolver = new DefaultAssemblyResolver();
-		resolver.AddSearchDirectory(SearchDirectory);
+		foreach (string directory in SearchDirectories)
+			resolver.AddSearchDirectory(directory);
 		byte[] image = File.ReadAllBytes(Assembly);
 		bool changed = false;
 		using (ModuleDefinition module = ModuleDefinition.ReadModule(new MemoryStream(image), new ReaderParameters { AssemblyResolver = resolver }))
