@@ -326,6 +326,20 @@ namespace WAVEAndSoftphoneLib
         [System.Runtime.InteropServices.DispIdAttribute(8)]
         [MethodImpl(MethodImplOptions.InternalCall)]
         public virtual extern void SetLoggingLevel([System.Runtime.InteropServices.InAttribute()] int level);
+
+        public virtual extern event _ISoftphoneEvents_OnPhoneStateEventHandler OnPhoneState;
+
+        public virtual extern event _ISoftphoneEvents_OnPhoneDisplayEventHandler OnPhoneDisplay;
+
+        public virtual extern event _ISoftphoneEvents_OnPhoneDTMFDigitEventHandler OnPhoneDTMFDigit;
+
+        public virtual extern event _ISoftphoneEvents_OnMediaRXOpenEventHandler OnMediaRXOpen;
+
+        public virtual extern event _ISoftphoneEvents_OnMediaRxCloseEventHandler OnMediaRxClose;
+
+        public virtual extern event _ISoftphoneEvents_OnMediaTxOpenEventHandler OnMediaTxOpen;
+
+        public virtual extern event _ISoftphoneEvents_OnMediaTxCloseEventHandler OnMediaTxClose;
     }
 
     /// <summary>

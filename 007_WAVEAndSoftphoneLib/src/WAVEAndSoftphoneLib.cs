@@ -194,6 +194,10 @@ namespace WAVEAndSoftphoneLib
         [MethodImpl(MethodImplOptions.InternalCall), DispId(-4)]
         [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(EnumeratorToEnumVariantMarshaler))]
         public virtual extern System.Collections.IEnumerator GetEnumerator();
+        [DispId(0)]
+        public virtual extern object this[[In] int index] { [MethodImpl(MethodImplOptions.InternalCall), DispId(0)] [return: MarshalAs(UnmanagedType.Struct)] get; }
+        [DispId(1)]
+        public virtual extern int Count { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
         /// <summary>
         /// The value is marshalled as a VARIANT, so any type that converts to a VARIANT can be
         /// stored; the shown code adds no type check.
@@ -212,6 +216,13 @@ namespace WAVEAndSoftphoneLib
         [DispId(-4), MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.CustomMarshaler, MarshalTypeRef=typeof(EnumeratorToEnumVariantMarshaler))]
         new System.Collections.IEnumerator GetEnumerator();
+        /// <summary>
+        /// One-based, as COM collections are: the first entry is at 1.
+        /// </summary>
+        [DispId(0)]
+        object this[[In] int index] { [MethodImpl(MethodImplOptions.InternalCall), DispId(0)] [return: MarshalAs(UnmanagedType.Struct)] get; }
+        [DispId(1)]
+        int Count { [MethodImpl(MethodImplOptions.InternalCall), DispId(1)] get; }
         [MethodImpl(MethodImplOptions.InternalCall), DispId(2)]
         void Add([In, MarshalAs(UnmanagedType.Struct)] object pVal);
     }

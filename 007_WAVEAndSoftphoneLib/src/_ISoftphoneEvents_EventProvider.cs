@@ -4,7 +4,7 @@ namespace WAVEAndSoftphoneLib {
     /// its own sink helper and its own Advise cookie, and the connection point is released once the
     /// last helper is removed.
     /// </summary>
-    internal sealed class _ISoftphoneEvents_EventProvider : _ISoftphoneEvents_Event, System.IDisposable {
+    internal sealed partial class _ISoftphoneEvents_EventProvider : _ISoftphoneEvents_Event, System.IDisposable {
         private System.Runtime.InteropServices.ComTypes.IConnectionPointContainer m_ConnectionPointContainer;
         private System.Collections.ArrayList m_aEventSinkHelpers;
         private System.Runtime.InteropServices.ComTypes.IConnectionPoint m_ConnectionPoint;
