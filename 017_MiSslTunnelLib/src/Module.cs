@@ -93,4 +93,15 @@ internal class Module {
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static void MiSslTunnelStopTunnels();
+    
+    /// <summary>
+    /// Starts and stops the native CRT of the library; ManagedCRTHelper calls them.
+    /// </summary>
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int __crt_dll_initialize();
+    
+    [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+    [SuppressUnmanagedCodeSecurityAttribute()]
+    public extern static int __crt_dll_terminate();
 }

@@ -284,5 +284,48 @@ namespace SyriFen.MiSslTunnelLib
 		{
 			Module.MiSslTunnelStopTunnels();
 		}
+
+		/// <summary>
+		/// Calculates the virtual MAC address the native library derives from a directory number.
+		/// </summary>
+		/// <param name="dn">The directory number.</param>
+		/// <returns>The MAC address as 12 hexadecimal digits, or an empty string if the native call fails.</returns>
+		public static string CalculateVirtualMAC(string dn)
+		{
+			if (!ManagedCRTHelper.isInitialized())
+			{
+				ManagedCRTHelper.minitialize();
+			}
+
+			IntPtr dnUnmanagedString = IntPtr.Zero;
+			try
+			{
+				// Translate string to native type.
+				dnUnmanagedString = Marshal.StringToHGlobalAnsi(dn);
+
+				unsafe
+				{
+					IPPHONEMACINFO info = new IPPHONEMACINFO();
+					// One byte is kept back so the copied number always ends with a zero.
+					Module.strncpy(info.dn, (sbyte*)dnUnmanagedString.ToPointer(), 31);
+					if (Module.MSA_GetMacAddress(&info) != 0)
+					{
+						return string.Empty;
+					}
+
+					System.Text.StringBuilder mac = new System.Text.StringBuilder(12);
+					for (int i = 0; i < 6; i++)
+					{
+						mac.Append(info.mac[i].ToString("X2"));
+					}
+					return mac.ToString();
+				}
+			}
+			finally
+			{
+				// Free the allocated memory, since string was passed by value.
+				Marshal.FreeHGlobal(dnUnmanagedString);
+			}
+		}
 	}
 }
