@@ -22,7 +22,7 @@ namespace SyriFen.HidService
 		/// <param name="button">Information about the button.</param>
 		public HidButtonActionEventArgs(HidButtonAction action, IHidButtonControl button)
 		{
-			// When no mapping matches a press, action is Unbound and button is a control with an
+			// When no mapping matches a press, action is Undefined and button is a control with an
 			// empty name built from the raw usage page and ID.
 			this.action = action;
 			this.button = button;

@@ -90,7 +90,7 @@ namespace SyriFen.HidService
             {
                 HidButtonActionEventArgs actionArgs;
                 IHidButtonControl ctrl = null;
-                HidButtonAction action = HidButtonAction.Unbound;
+                HidButtonAction action = HidButtonAction.Undefined;
 
                 // Only the mapping reference and its lookup are locked. ActionRequested is raised
                 // outside the lock.
@@ -102,7 +102,7 @@ namespace SyriFen.HidService
                     }
                 }
 
-                // An unmapped code still raises an event, with action Unbound and a nameless
+                // An unmapped code still raises an event, with action Undefined and a nameless
                 // control built from the raw codes.
                 if (ctrl == null)
                 {
