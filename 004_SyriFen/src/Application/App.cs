@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Drawing;
 using System.Windows.Forms;
 
+using SyriFen.Library;
 using SyriFen.Utilities;
 
 

@@ -4,6 +4,7 @@ namespace SyriFen.Application
 	using System.Windows.Forms;
 	using Microsoft.Win32;
 	using SyriFen.Application.BootStrapper;
+	using SyriFen.Library;
 	using SyriFen.Utilities;
 
 	/// <summary>

@@ -5,7 +5,6 @@ namespace SyriFen.Application
 	using System.Windows.Forms;
 	using System.Collections;
 
-	using SyriFen.Properties;
 
 	/// <summary>
 	/// Table of available features

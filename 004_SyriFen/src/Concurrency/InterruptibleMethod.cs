@@ -1,7 +1,9 @@
+using SyriFen.Library;
+
 namespace SyriFen.Concurrency
 {
 	/// <summary>
 	/// The invoker is passed in so the method can cooperate with interruption.
 	/// </summary>
-	public delegate void InterruptibleMethod(InterruptibleMethodInvoker invoker);
+	public delegate void InterruptibleMethod(InterruptableMethodInvoker invoker);
 }

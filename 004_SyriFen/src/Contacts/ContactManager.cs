@@ -1974,7 +1974,7 @@ namespace SyriFen.Contacts
 			fields[ 2 ] = new FieldInfo( 60 , "PhoneNumber" , FieldInfo.DataType.VARCHAR , false , true , true , true , false );
 			fields[ 3 ] = new FieldInfo( 127 , "Label" , FieldInfo.DataType.VARCHAR , false , false , true , true , false );
 			// Labels and names become NVARCHAR only on SQL Server; Access keeps VARCHAR.
-			if ( settings.DBType == DBSourceType.SQLServer )
+			if ( settings.DBType == DbTypes.SQLServer )
 				fields[ 3 ].Type = FieldInfo.DataType.NVARCHAR;
 			fields[ 4 ] = new FieldInfo( -1 , "Favorite" , FieldInfo.DataType.BIT , false , false , true , true , false );
 			fields[ 5 ] = new FieldInfo( -1 , "ContactType" , FieldInfo.DataType.INTEGER , false , false , false , true , false );
@@ -1994,7 +1994,7 @@ namespace SyriFen.Contacts
 			fields[ 1 ] = new FieldInfo( -1 , "ContactId" , FieldInfo.DataType.INTEGER , false , true , false , true , false );
 			fields[ 2 ] = new FieldInfo( 255 , "Email" , FieldInfo.DataType.VARCHAR , false , true , true , true , false );
 			fields[ 3 ] = new FieldInfo( 127 , "Label" , FieldInfo.DataType.VARCHAR , false , false , true , true , false );
-			if ( settings.DBType == DBSourceType.SQLServer )
+			if ( settings.DBType == DbTypes.SQLServer )
 				fields[ 3 ].Type = FieldInfo.DataType.NVARCHAR;
 			fields[ 4 ] = new FieldInfo( -1 , "Favorite" , FieldInfo.DataType.BIT , false , false , true , true , false );
 			fields[ 5 ] = new FieldInfo( -1 , "ContactType" , FieldInfo.DataType.INTEGER , false , false , false , true , false );
@@ -2008,14 +2008,14 @@ namespace SyriFen.Contacts
 			fields[ 1 ] = new FieldInfo( -1 , "ContactId" , FieldInfo.DataType.INTEGER , false , true , false , true , false );
 			fields[ 2 ] = new FieldInfo( 127 , "LoginName" , FieldInfo.DataType.VARCHAR , false , true , true , true , false );
 			fields[ 3 ] = new FieldInfo( 127 , "Label" , FieldInfo.DataType.VARCHAR , false , false , true , true , false );
-			if ( settings.DBType == DBSourceType.SQLServer )
+			if ( settings.DBType == DbTypes.SQLServer )
 				fields[ 3 ].Type = FieldInfo.DataType.NVARCHAR;
 			fields[ 4 ] = new FieldInfo( -1 , "Type" , FieldInfo.DataType.INTEGER , false , true , true , true , false );
 			fields[ 5 ] = new FieldInfo( -1 , "Favorite" , FieldInfo.DataType.BIT , false , false , true , true , false );
 			fields[ 6 ] = new FieldInfo( -1 , "ContactType" , FieldInfo.DataType.INTEGER , false , false , false , true , false );
 			fields[ 7 ] = new FieldInfo( -1 , "IsDefault" , FieldInfo.DataType.BIT , false , false , true , true , false );
 			fields[ 8 ] = new FieldInfo( 255 , "DisplayName" , FieldInfo.DataType.VARCHAR , false , false , true , true , false );
-			if ( settings.DBType == DBSourceType.SQLServer )
+			if ( settings.DBType == DbTypes.SQLServer )
 				fields[ 8 ].Type = FieldInfo.DataType.NVARCHAR;
 			this.CreateTable( settings , "MESSENGERS" , fields );
 		}
@@ -2025,7 +2025,7 @@ namespace SyriFen.Contacts
 			FieldInfo[] fields = new FieldInfo[ 5 ];
 			fields[ 0 ] = new FieldInfo( -1 , "GroupId" , FieldInfo.DataType.INTEGER , true , true , false , true , true );
 			fields[ 1 ] = new FieldInfo( 127 , "Name" , FieldInfo.DataType.VARCHAR , false , true , false , true , false );
-			if ( settings.DBType == DBSourceType.SQLServer )
+			if ( settings.DBType == DbTypes.SQLServer )
 				fields[ 1 ].Type = FieldInfo.DataType.NVARCHAR;
 			fields[ 2 ] = new FieldInfo( -1 , "GroupType" , FieldInfo.DataType.INTEGER , false , false , true , true , false );
 			fields[ 3 ] = new FieldInfo( -1 , "ParentGroupId" , FieldInfo.DataType.INTEGER , false , true , true , true , false );
@@ -2053,7 +2053,7 @@ namespace SyriFen.Contacts
 			fields[ 5 ] = new FieldInfo( 127 , "MiddleName" , FieldInfo.DataType.VARCHAR , false , true , true , true , false );
 			fields[ 6 ] = new FieldInfo( 255 , "Address" , FieldInfo.DataType.VARCHAR , false , false , true , true , false );
 			fields[ 7 ] = new FieldInfo( 255 , "CompanyName" , FieldInfo.DataType.VARCHAR , false , true , true , true , false );
-			if ( settings.DBType == DBSourceType.SQLServer )
+			if ( settings.DBType == DbTypes.SQLServer )
 			{
 				fields[ 3 ].Type = FieldInfo.DataType.NVARCHAR;
 				fields[ 4 ].Type = FieldInfo.DataType.NVARCHAR;
@@ -2085,7 +2085,7 @@ namespace SyriFen.Contacts
 		/// </summary>
 		private void CreateTable( DbSettings settings , string tableName , FieldInfo[] fields )
 		{
-			if ( settings.DBType == DBSourceType.MSAccess )
+			if ( settings.DBType == DbTypes.MSAccess )
 			{
 				string directory = Path.GetDirectoryName( settings.Path );
 				string fileName = Path.GetFileName( settings.Path );
@@ -2118,7 +2118,7 @@ namespace SyriFen.Contacts
 					}
 				}
 			}
-			else if ( settings.DBType == DBSourceType.SQLServer )
+			else if ( settings.DBType == DbTypes.SQLServer )
 			{
 				if ( !DbTools.ContainsTable( settings.Server , settings.Username , settings.Password , settings.Database , tableName ) )
 				{
@@ -2141,7 +2141,7 @@ namespace SyriFen.Contacts
 		/// </summary>
 		private void TestReload()
 		{
-			if ( this.dbSettings.DBType != DBSourceType.SQLServer )
+			if ( this.dbSettings.DBType != DbTypes.SQLServer )
 				return;
 
 			// Reloads only when the shared sequence row in CONTACTSLASTUPDATED has grown past the
@@ -2162,7 +2162,7 @@ namespace SyriFen.Contacts
 			{
 				int sequence = -1;
 
-				if ( this.dbSettings.DBType == DBSourceType.SQLServer )
+				if ( this.dbSettings.DBType == DbTypes.SQLServer )
 				{
 					using ( OleDbConnection conn = DbTools.OpenDatabaseConnection( this.dbSettings.Server , this.dbSettings.Username , this.dbSettings.Password , this.dbSettings.Database ) )
 					{
@@ -2201,7 +2201,7 @@ namespace SyriFen.Contacts
 		{
 			try
 			{
-				if ( this.dbSettings.DBType == DBSourceType.SQLServer )
+				if ( this.dbSettings.DBType == DbTypes.SQLServer )
 				{
 					this.lastUpdateInDB = this.GetLastUpdateInDB();
 
@@ -2234,7 +2234,7 @@ namespace SyriFen.Contacts
 		{
 			try
 			{
-				if ( this.dbSettings.DBType == DBSourceType.SQLServer )
+				if ( this.dbSettings.DBType == DbTypes.SQLServer )
 				{
 					using ( OleDbConnection conn = DbTools.OpenDatabaseConnection( this.dbSettings.Server , this.dbSettings.Username , this.dbSettings.Password , this.dbSettings.Database ) )
 					{
@@ -2374,7 +2374,7 @@ namespace SyriFen.Contacts
 		public IContact[] GetContactsByNameTokens( string[] nameTokens, bool exactMatch )
 		{
 			// Only Access databases are supported; any other type throws NotImplementedException.
-			if ( this.dbSettings.DBType != DBSourceType.MSAccess )
+			if ( this.dbSettings.DBType != DbTypes.MSAccess )
 				throw new NotImplementedException();
 
 			OleDbDataReader reader = null;
@@ -2695,7 +2695,7 @@ namespace SyriFen.Contacts
 						// A true DialAsNumber column maps to DialType.Phone, and only then is the
 						// detail read. AddPhoneEntry writes the column as (DialType == Phone), so
 						// the two sides stay consistent.
-						cinfo.DialType = DbTools.DBBoolToBool( reader[ NameToNumber( "PHONES.DialAsNumber" ) ] ) == true ? DialType.Phone : DialType.Number;
+						cinfo.DialType = DbTools.DBBoolToBool( reader[ NameToNumber( "PHONES.DialAsNumber" ) ] ) == true ? DialType.Phone : DialType.SIP;
 
 						if ( cinfo.DialType == DialType.Phone )
 						{

@@ -192,12 +192,12 @@ namespace SyriFen.Contacts
                 crits.Add(SQLFormatter.FormatStringCriteria("CONTACTS.ForeignKey", f.Contact.ForeignKey, false));
             }
 
-            if (f.Contact.PIMType != PIMType.Unknown)
+            if (f.Contact.PIMType != PIMType.Unspecified)
             {
                 crits.Add(SQLFormatter.FormatIntegerCriteria("CONTACTS.PIMType", (int)f.Contact.PIMType));
             }
 
-            if (f.Contact.ContactType != ContactType.Unknown)
+            if (f.Contact.ContactType != ContactType.Unspecified)
             {
                 crits.Add(SQLFormatter.FormatIntegerCriteria("CONTACTS.ContactType", (int)f.Contact.ContactType));
             }

@@ -10,7 +10,7 @@ namespace SyriFen.Contacts
 	/// the ContactManager class to provide an API to the corporate
 	/// directory.
 	/// </summary>
-	public interface IContactManager
+	public partial interface IContactManager
 	{
 		#region Manager Control
 

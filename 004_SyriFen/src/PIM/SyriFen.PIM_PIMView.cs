@@ -10,7 +10,6 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using SyriFen.PIM.Threading;
 using System.Security.Permissions;
-using SyriFen.PIM.Exceptions;
 
 namespace SyriFen.PIM
 {

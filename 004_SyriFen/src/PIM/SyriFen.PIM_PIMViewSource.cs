@@ -1,15 +1,11 @@
-using SyriFen.PIM.Factories;
-using SyriFen.PIM.Parts;
 using System;
 using System.Collections;
 using System.IO;
 using SyriFen.PIM.BaseClasses;
 using SyriFen.Utilities;
-using SyriFen.PIM.Plugins;
 using SyriFen.PIM.Threading;
 using System.Threading;
 using System.Runtime.Serialization;
-using SyriFen.PIM.Exceptions;
 using SyriFen.Application;
 
 namespace SyriFen.PIM

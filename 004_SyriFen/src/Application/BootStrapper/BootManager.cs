@@ -7,6 +7,7 @@ namespace SyriFen.Application.BootStrapper
 	using System.Reflection;
 
 	using SyriFen.Diagnostics;
+	using SyriFen.Library;
 	using SyriFen.Utilities;
 
 	/// <summary>

@@ -1,7 +1,6 @@
 using System.Diagnostics;
 
 using Domino;
-using SyriFen.Globalization;
 using SyriFen.PIM.BaseClasses;
 
 namespace SyriFen.PIM.LotusNotes

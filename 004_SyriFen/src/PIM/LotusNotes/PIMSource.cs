@@ -12,7 +12,6 @@ using Microsoft.Win32;
 using SyriFen.Application;
 using SyriFen.PIM.BaseClasses;
 using Domino;
-using SyriFen.Utility;
 
 namespace SyriFen.PIM.LotusNotes
 {
