@@ -133,7 +133,7 @@ namespace SyriFen.PatternMatching {
 
 		protected virtual string WrapFinalRegularExpression(string ruleRegularExpression, MatchOptions options) {
 			// With both options set, "12?" becomes "^(?i)12.$".
-			if ((options & MatchOptions.IgnoreCase) > 0)
+			if ((options & MatchOptions.CaseInsensitive) > 0)
 				ruleRegularExpression = "(?i)" + ruleRegularExpression;
 			if ((options & MatchOptions.BeginningToEnd) > 0)
 				ruleRegularExpression = "^" + ruleRegularExpression + "$";

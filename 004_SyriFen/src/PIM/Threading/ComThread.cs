@@ -157,12 +157,12 @@ namespace SyriFen.PIM.Threading
 			PostThreadMessage(WM_HELLO);
 
 			// use OLE in all cases
-			Application.OleRequired();
+			System.Windows.Forms.Application.OleRequired();
 
 			// the magic necessary for dispatching on the posted messages; it hooks
 			// in and eavesdrops on the messages looking for our cute little deal
-			Application.AddMessageFilter(this);
-			Application.Idle += OnIdle;
+			System.Windows.Forms.Application.AddMessageFilter(this);
+			System.Windows.Forms.Application.Idle += OnIdle;
 
 			// signal the ready flag
 			lock (sync)
@@ -173,7 +173,7 @@ namespace SyriFen.PIM.Threading
 			}
 
 			// start main loop: this runs until we get a WM_QUIT message
-			Application.Run();
+			System.Windows.Forms.Application.Run();
 			// Wakes any remaining Wait callers once the loop exits after WM_QUIT.
 			SignalIdle();
 		}

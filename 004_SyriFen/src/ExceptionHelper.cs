@@ -1,6 +1,6 @@
 using System;
 
-namespace SyriFen.Application
+namespace SyriFen
 {
 	/// <summary>
 	/// Argument and state checks that throw the matching exception. Messages named by a key are
