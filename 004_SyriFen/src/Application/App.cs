@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Drawing;
 using System.Windows.Forms;
 
-using SyriFen.Library;
 using SyriFen.Utilities;
 
 
@@ -20,7 +19,7 @@ namespace SyriFen.Application
 		private static Registry     dockingManagersRegistry   = new Registry();
 		private static Registry     propertySheetManagerRegistry   = new Registry();
 		private static FeatureTable featureTable              = new FeatureTable();
-		private static UIThread     mainUIThread              = null;
+		private static SyriFen.Library.UIThread     mainUIThread              = null;
 		private static Icon         appIcon                   = null;
 		private static string       appDisplayName            = string.Empty;
 		private static string       appDataCompanyName        = string.Empty;
@@ -52,13 +51,13 @@ namespace SyriFen.Application
 		{
 			get{return featureTable;}
 		}
-		public static UIThread MainUIThread
+		public static SyriFen.Library.UIThread MainUIThread
 		{
 			get
 			{ 
 				// The null check sits inside the lock so concurrent first callers create only one
 				// UIThread; every caller gets the same instance.
-				lock(typeof(App)){if (mainUIThread == null){mainUIThread = new UIThread("MainUIThread");}}
+				lock(typeof(App)){if (mainUIThread == null){mainUIThread = new SyriFen.Library.UIThread("MainUIThread");}}
 
 				return mainUIThread;
 			}

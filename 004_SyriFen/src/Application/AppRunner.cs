@@ -4,7 +4,6 @@ namespace SyriFen.Application
 	using System.Windows.Forms;
 	using Microsoft.Win32;
 	using SyriFen.Application.BootStrapper;
-	using SyriFen.Library;
 	using SyriFen.Utilities;
 
 	/// <summary>
@@ -15,11 +14,11 @@ namespace SyriFen.Application
 		private readonly string appName;
 		private readonly bool	runMessagePump;
 		private readonly bool   runAsSingleton;
-		private readonly UIThread uiThread;
+		private readonly SyriFen.Library.UIThread uiThread;
 		private BootManager theBootManager;
 		private SingletonChecker singletonChecker;
 
-		protected AppRunner(string appName, UIThread uiThread)
+		protected AppRunner(string appName, SyriFen.Library.UIThread uiThread)
 			:
 		this(appName, true, true, uiThread)
 		{
@@ -31,7 +30,7 @@ namespace SyriFen.Application
 		{
 		}
 
-		protected AppRunner(string appName, bool runMessagePump, bool runAsSingleton, UIThread uiThread)
+		protected AppRunner(string appName, bool runMessagePump, bool runAsSingleton, SyriFen.Library.UIThread uiThread)
 		{
 			ExceptionHelper.ThrowIfStringNullOrEmpty(appName, "appName");
 			this.appName = appName;
@@ -64,7 +63,7 @@ namespace SyriFen.Application
 			}
 		}
 
-		public UIThread UIThread
+		public SyriFen.Library.UIThread UIThread
 		{
 			get
 			{

@@ -7,7 +7,6 @@ namespace SyriFen.Application.BootStrapper
 	using System.Reflection;
 
 	using SyriFen.Diagnostics;
-	using SyriFen.Library;
 	using SyriFen.Utilities;
 
 	/// <summary>
@@ -24,7 +23,7 @@ namespace SyriFen.Application.BootStrapper
 			Reset();
 		}
 
-		public BootManager(UIThread uiThread)
+		public BootManager(SyriFen.Library.UIThread uiThread)
 		{
 			Reset();
 			this.uiThread = uiThread;
@@ -74,7 +73,7 @@ namespace SyriFen.Application.BootStrapper
 			}
 		}
 
-		public UIThread UIThread
+		public SyriFen.Library.UIThread UIThread
 		{
 			get
 			{
@@ -845,7 +844,7 @@ namespace SyriFen.Application.BootStrapper
 
 		private bool booted;
 		private bool logBootingTimes;
-		private UIThread uiThread;
+		private SyriFen.Library.UIThread uiThread;
 
 		private ArrayList registeredServices;
 		private ArrayList registeredModules;

@@ -10,7 +10,6 @@ namespace SyriFen.PIM.Act
 	using global::Act.Framework.CalendarDelegates;
 	using global::Act.Framework.Companies;
 	using global::Act.Framework.Contacts;
-	using global::Act.Framework.EmailAccounts.Smtp;
 	using global::Act.Framework.Entities;
 	using global::Act.Framework.MutableEntities;
 	using global::Act.Framework.Phones;
