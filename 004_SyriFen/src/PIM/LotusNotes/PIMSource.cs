@@ -19,7 +19,7 @@ namespace SyriFen.PIM.LotusNotes
     /// LotusNotesPIMSource class represents access to Lotus Notes Integration PIM provider.
     /// It is singleton class.
     /// </summary>
-    internal class PIMSource : BasePIMSource, ILotusNotesPIMSource
+    internal class PIMSource : BasePIMSource, ILotusNotesPIMSource, ILotusNotesPIMApplication
     {
         /// <summary>
         /// Definite lotus notes extention manager dll for detecting lotus plugin.
