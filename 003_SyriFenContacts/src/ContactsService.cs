@@ -5,16 +5,15 @@ using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Database;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
-using SyriFen.Library.Data;
 
 namespace SyriFen.Contacts
 {
 
     [Prerequisite( "SyriFen.Framework.StoreService" )]
     [Prerequisite( "SyriFen.Framework.DatabaseStoreService" )]
-    [Bootable( BootableType.Normal )]
+    [Bootable( BootableType.Service )]
     public class ContactsService : ContactManager, IContactsService, IBootable
     {
 
