@@ -1,8 +1,6 @@
 using System.Collections;
 
 using Belikov.GenuineChannels.GenuineTcp;
-using Belikov.GenuineChannels.Security;
-using Belikov.GenuineChannels.Logbook;
 using System.Runtime.Remoting.Channels;
 
 namespace SyriFen.Library
