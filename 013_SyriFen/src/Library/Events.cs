@@ -49,6 +49,20 @@ namespace SyriFen.Library
 			}
 		}
 
+		/// <summary>
+		/// Names the subscriber of a handler by the type that holds its method, without dots,
+		/// so it can stand in a dotted counter name; an empty handler gives "None".
+		/// </summary>
+		public static string GetSubscriberName(Delegate d)
+		{
+			if (d == null)
+			{
+				return "None";
+			}
+			Type subscriber = d.Target != null ? d.Target.GetType() : d.Method.DeclaringType;
+			return subscriber.FullName.Replace(".", "_").Replace("+", "_");
+		}
+
 		private static void Invoke(Delegate sink, object[] args)
 		{
 			try
