@@ -177,6 +177,20 @@ namespace MAPISharp
         }
 
         /// <summary>
+        /// The type half is taken from the low 16 bits of tag (a type code or a whole tag), as
+        /// the Type overload takes it from TranslateType.
+        /// </summary>
+        public MAPITagName(string guid, int id, int tag)
+        {
+            Tag = 0;
+            Guid = new Guid(guid);
+            ID = id;
+            Name = null;
+            Tag = Tag & ~0xFFFF | tag & 0xFFFF;
+            CoTag = 0;
+        }
+
+        /// <summary>
         /// A ready tag keeps both halves as given, and the Guid stays empty.
         /// </summary>
         public MAPITagName(int tag)
@@ -241,7 +255,7 @@ namespace MAPISharp
     /// Base for wrappers of a native interface pointer; the pointer is released once on dispose and
     /// then set to null to mark the object disposed.
     /// </summary>
-    internal class MAPIObject : IMAPIObject, IMAPIFactory
+    internal partial class MAPIObject : IMAPIObject, IMAPIFactory
     {
         protected unsafe void ThrowIfDisposed()
         {
