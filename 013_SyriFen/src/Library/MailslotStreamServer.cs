@@ -66,6 +66,11 @@ namespace SyriFen.Library
 				Log.LogError("MailslotStreamServer", "Mailslots are not available here: " + name, e);
 				return;
 			}
+			catch (EntryPointNotFoundException e)
+			{
+				Log.LogError("MailslotStreamServer", "Mailslots are not available here: " + name, e);
+				return;
+			}
 			if (!IsMailslotCreated)
 			{
 				if (error == ERROR_ALREADY_EXISTS)

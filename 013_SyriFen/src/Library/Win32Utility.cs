@@ -238,11 +238,20 @@ namespace SyriFen.Library
 			}
 			catch (DllNotFoundException)
 			{
-				Form form = Control.FromHandle(hWnd) as Form;
-				if (form != null)
-				{
-					form.TopMost = true;
-				}
+				MakeTopMost(hWnd);
+			}
+			catch (EntryPointNotFoundException)
+			{
+				MakeTopMost(hWnd);
+			}
+		}
+
+		private static void MakeTopMost(IntPtr hWnd)
+		{
+			Form form = Control.FromHandle(hWnd) as Form;
+			if (form != null)
+			{
+				form.TopMost = true;
 			}
 		}
 
