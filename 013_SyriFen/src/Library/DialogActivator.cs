@@ -1,0 +1,55 @@
+using System.Windows.Forms;
+
+namespace SyriFen.Library
+{
+	/// <summary>
+	/// Brings a dialog window on screen and gives it the focus.
+	/// </summary>
+	public sealed class DialogActivator
+	{
+		private DialogActivator()
+		{
+		}
+
+		/// <summary>
+		/// Shows the dialog if it is hidden, restores it if minimized, and activates it.
+		/// </summary>
+		public static void Activate(Form dialog)
+		{
+			if (!dialog.Visible)
+			{
+				dialog.Show();
+			}
+			if (dialog.WindowState == FormWindowState.Minimized)
+			{
+				dialog.WindowState = FormWindowState.Normal;
+			}
+			dialog.Activate();
+		}
+
+		/// <summary>
+		/// Makes the dialog a window of the owner, so it stays above it, and activates it.
+		/// </summary>
+		public static void Activate(Form owner, Form dialog)
+		{
+			if (owner != null && owner != dialog && dialog.Owner != owner)
+			{
+				dialog.Owner = owner;
+			}
+			Activate(dialog);
+		}
+
+		/// <summary>
+		/// Activates the window and puts it above the others even while another application has
+		/// the focus.
+		/// </summary>
+		public static void ForceActivate(Form form)
+		{
+			Activate(form);
+			bool topMost = form.TopMost;
+			form.TopMost = true;
+			form.TopMost = topMost;
+			form.Activate();
+		}
+	}
+}
