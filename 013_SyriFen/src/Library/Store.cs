@@ -7,7 +7,7 @@ namespace SyriFen.Library
 	/// <summary>
 	/// Named values kept in a SOAP file: Load reads them, Save writes them.
 	/// </summary>
-	public class Store
+	public class Store : IStore
 	{
 		private bool initialized;
 		private Hashtable data;
