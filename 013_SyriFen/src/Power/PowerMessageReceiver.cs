@@ -20,7 +20,9 @@ namespace SyriFen.Power
 		{
 			try
 			{
-				CreateHandle(new CreateParams());
+				CreateParams cp = new CreateParams();
+				cp.Caption = GetType().Name;
+				CreateHandle(cp);
 				return Handle != IntPtr.Zero;
 			}
 			catch (Exception e)
