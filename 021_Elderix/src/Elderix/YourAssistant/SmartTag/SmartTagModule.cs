@@ -159,7 +159,7 @@ namespace Elderix.YourAssistant.SmartTag
 				{
 					e.CommitProc(pos+text.IndexOf(token), token.Length);	
 					i=cnt-2; 
-					pos+=text.Length;
+					pos+=last.Length;
 					continue;
 				}
 
