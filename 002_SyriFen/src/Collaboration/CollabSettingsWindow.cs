@@ -17,6 +17,7 @@ namespace SyriFen.Collaboration
 	using SyriFen.Framework;
 	using SyriFen.YA3;
 	using SyriFen.Library;
+	using SyriFen.YA3;
 
 	/// <summary>
 	/// Window for entering the settings of a collaboration session.

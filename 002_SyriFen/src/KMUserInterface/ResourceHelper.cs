@@ -1,7 +1,7 @@
 using System.Resources;
 using System.Reflection;
 
-namespace SyriFen.KMUserInterface
+namespace SyriFen.YA3
 {
 	internal class ResourceHelper
 	{

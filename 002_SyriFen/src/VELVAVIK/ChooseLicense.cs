@@ -10,6 +10,7 @@ using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Library.Collections;
 using SyriFen.Licensing;
+using SyriFen.YA3;
 
 #endregion
 

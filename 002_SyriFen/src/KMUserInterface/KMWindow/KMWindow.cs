@@ -22,6 +22,7 @@ using SyriFen.KMData;
 using SyriFen.Library;
 using SyriFen.Search.Engine;
 using SyriFen.Search.KMSearch;
+using SyriFen.YA3;
 
 namespace SyriFen.KMUserInterface.KMWindow
 {

@@ -4,6 +4,7 @@ using SyriFen.Search.KMSearch;
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using SyriFen.YA3;
 
 namespace SyriFen.KMUserInterface.PropertySheet
 {

@@ -17,6 +17,7 @@ using SyriFen.Service;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.KMCore;
+using SyriFen.YA3;
 
 namespace SyriFen.KMUserInterface.PropertySheet {
     public class KMPropertySheet : UserControl, IPropertySheet, IDialogHolderClient {
