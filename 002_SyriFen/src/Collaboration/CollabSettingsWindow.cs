@@ -12,7 +12,6 @@ namespace SyriFen.Collaboration
 	using System.Runtime.CompilerServices;
 	using SyriFen.Controls;
 	using SyriFen.Controls.Services;
-	using SyriFen.Controls.Dialogs;
 	using SyriFen.Controls.Library;
 	using SyriFen.Framework;
 	using SyriFen.YA3;

@@ -8,18 +8,16 @@ using System.Windows.Forms;
 using Contacts = SyriFen.Contacts;
 using Search = SyriFen.Search;
 using SyriFen.BootStrapper;
-using SyriFen.Contacts.Search;
 using SyriFen.Controls;
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.Library.Exception;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.YA3;
 
 namespace SyriFen.Collaboration
 {
-	[BootableAttribute(BootableType.Lazy)]
+	[BootableAttribute(BootableType.Service)]
 	[PrerequisiteAttribute("SyriFen.YA3.AppSettingsService")]
 	[PrerequisiteAttribute("SyriFen.Presence.WiredRedService.WiredRedClientService")]
 	[PrerequisiteAttribute("SyriFen.Framework.ActionListService")]

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
-using SyriFen.Collections;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Telephony;
@@ -12,7 +11,7 @@ using System.Threading;
 
 namespace SyriFen.Telephony
 {
-	[BootableAttribute(BootableType.StandardService)]
+	[BootableAttribute(BootableType.Service)]
 	[Prerequisite("SyriFen.Framework.ActionListService")]
 	[Prerequisite("SyriFen.YA3.AppSettingsService")]
 	[Prerequisite("SyriFen.Telephony.TelephonyControllerService")]

@@ -6,16 +6,14 @@ using System.Drawing.Design;
 using System.Runtime.Remoting.Channels;
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
-using SyriFen.Framework.Services;
-using SyriFen.Logger;
+using static SyriFen.Framework.App;
 using SyriFen.Power;
 using SyriFen.YA3;
 using Belikov.GenuineChannels.GenuineTcp;
 
 namespace SyriFen.Telephony
 {
-    [Bootable(BootableType.None), Prerequisite("SyriFen.YA3.AppSettingsService"), Prerequisite("SyriFen.Power.PowerService"), Prerequisite("SyriFen.YA3.SslTunnelService")]
+    [Bootable(BootableType.Service), Prerequisite("SyriFen.YA3.AppSettingsService"), Prerequisite("SyriFen.Power.PowerService"), Prerequisite("SyriFen.YA3.SslTunnelService")]
     public class TelephonyControllerService : StandardService, IBootable
     {
         private ITelephonyService telephonyService = null;

@@ -8,7 +8,6 @@ using System.Resources;
 
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.Library.Collections;
 using SyriFen.Licensing;
 using SyriFen.YA3;
 
@@ -263,7 +262,7 @@ namespace SyriFen.VELVAVIK
 				// so both the check and the saved copy carry it.
 				if (license.UserId.Length == 0)
 				{
-					license.UserId = UserInfo.CurrentUserFullName;
+					license.UserId = SyriFen.Application.Environment.CurrentUserFullName;
 				}
 
 				// Check the validity

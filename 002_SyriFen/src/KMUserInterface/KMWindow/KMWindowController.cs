@@ -13,7 +13,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 	[Prerequisite("SyriFen.Contacts.ContactsService")]
 	[Prerequisite("SyriFen.KMCore.KMService")]
 	[Prerequisite("SyriFen.Framework.ActionListService")]
-	[Bootable(BootableType.SingleThreadedStartup)]
+	[Bootable(BootableType.DockingManager)]
 	[MainUIThreadMember]
 	public class KMWindowController : StandardService, IBootable
 	{

@@ -13,7 +13,6 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.SafeFolderBrowser;
 using SyriFen.Application;
-using SyriFen.Service;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.KMCore;

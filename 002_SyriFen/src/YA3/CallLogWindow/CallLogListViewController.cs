@@ -1,7 +1,7 @@
 using System;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.YA3.Calllog;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using System.Collections.Generic;
 
 namespace SyriFen.YA3.CallLogWindow {

@@ -7,24 +7,19 @@ using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 
-using EldeRix.YA;
-using SyriFen.Actions;
 using SyriFen.Application;
 using SyriFen.Branding;
 using SyriFen.BootStrapper;
-using SyriFen.Calllog;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.MiTAI;
 using SyriFen.Telephony;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.Services.DialService;
 using System.IO;
 
-using Mitai = SyriFen.MiTAI;
 using SortOrder = SyriFen.YA3.Calllog.SortOrder;
 
 namespace SyriFen.YA3.CallLogWindow

@@ -9,7 +9,7 @@ namespace SyriFen.YA3.CallLogWindow
     /// Singleton controller for the call log window. Its "ShowCallLogWindow" action can fire before
     /// the controller is started, and the handler then starts it lazily.
     /// </summary>
-    [BootableAttribute(BootableType.Runtime, true)]
+    [BootableAttribute(BootableType.DockingManager, true)]
     [Prerequisite (typeof(ActionListService))]
     [MainUIThreadMember]
     public class CallLogWindowController : StandardWindowController, IBootable
@@ -189,13 +189,13 @@ namespace SyriFen.YA3.CallLogWindow
         }
 
         /// <summary>
-        /// Registers the action as soon as ActionListService powers up in PreRuntime3, before this
+        /// Registers the action as soon as ActionListService powers up, before this
         /// controller starts, so a request can trigger the lazy start.
         /// </summary>
         public override void HandleFastBootManagerProgress(FastBootManager.ProgressEventArgs args)
         {
-            if (args.BootAction == FastBootManager.BootActionType.Powerup &&
-                args.BootPhase == FastBootManager.BootPhaseType.PreRuntime3 &&
+            if (args.BootAction == FastBootManager.BootActionType.Complete &&
+                args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup &&
                 args.BootableID == typeof(ActionListService).FullName)
             {
                 actionlistservice = (ActionListService)SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(ActionListService).FullName);

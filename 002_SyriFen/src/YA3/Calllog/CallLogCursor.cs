@@ -138,7 +138,7 @@ namespace SyriFen.YA3.Calllog
                     entry.Recording = null;
                     entry.StopWatch = new TimeSpan();
                     entry.RecordingLength = new TimeSpan();
-                    entry.Type = (CallType)(int)CallTypeValues.Unknown;
+                    entry.Type = CallType.Unspecified;
                     entry.Extension = null;
 
                     // The result set must include every named column, because a missing name gives

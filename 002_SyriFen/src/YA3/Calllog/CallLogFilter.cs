@@ -21,7 +21,7 @@ namespace SyriFen.YA3.Calllog
 		private string spExtension = null;
 		private string dpExtension = null;
 		private SortOrder[] sortOrder = new SortOrder[] {};
-		private CallType type = CallType.AnyExtension;
+		private CallType type = CallType.Unspecified;
 
 		#region ICallLogFilter Members
 		bool ICallLogFilter.Ascending
@@ -366,11 +366,11 @@ namespace SyriFen.YA3.Calllog
 					// With no specific call type, the extension limit applies only to
 					// not-connected calls; incoming and outgoing calls pass whatever their
 					// extension.
-					if (type == CallType.AnyExtension)
+					if (type == CallType.Unspecified)
 						whereString = "( "
 							+ SQLFormatter.FormatIntegerCriteria("calltype",(int)CallType.Incoming)
 							+ " OR " + SQLFormatter.FormatIntegerCriteria("calltype",(int)CallType.Outgoing)
-							+ " OR ( " + SQLFormatter.FormatIntegerCriteria("calltype",(int)CallType.NotConnected)
+							+ " OR ( " + SQLFormatter.FormatIntegerCriteria("calltype",(int)CallType.Missed)
 							+ " AND " + whereString + " ) )";
 					where.Add(whereString);
 				}
@@ -379,7 +379,7 @@ namespace SyriFen.YA3.Calllog
 			// Only the minimum date enables the date filter; a maximum set without a minimum is
 			// ignored.
 			if (minDate != new System.DateTime(0)) where.Add(SQLFormatter.FormatDateCriteria("calldate",minDate,maxDate));
-			if (type != CallType.AnyExtension) where.Add(SQLFormatter.FormatIntegerCriteria("calltype",(int)type));
+			if (type != CallType.Unspecified) where.Add(SQLFormatter.FormatIntegerCriteria("calltype",(int)type));
 			
 			if (where.Count > 0)
 			{

@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using SyriFen.Contacts;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 
 namespace SyriFen.YA3.Calllog {
 

@@ -9,7 +9,7 @@ namespace SyriFen.YA3.ChatLogWindow
     /// Singleton controller for the chat log window. The window is built on first show and its
     /// reference is dropped through CloseWindow.
     /// </summary>
-    [BootableAttribute(BootableType.Runtime, true)]
+    [BootableAttribute(BootableType.DockingManager, true)]
     [Prerequisite(typeof(ActionListService))]
     [MainUIThreadMember]
     public class ChatLogWindowController : StandardWindowController, IBootable
@@ -164,13 +164,13 @@ namespace SyriFen.YA3.ChatLogWindow
         }
 
         /// <summary>
-        /// Registers the action as soon as ActionListService powers up in PreRuntime3, before this
+        /// Registers the action as soon as ActionListService powers up, before this
         /// controller starts, so a request can trigger the lazy start.
         /// </summary>
         public override void HandleFastBootManagerProgress(FastBootManager.ProgressEventArgs args)
         {
-            if (args.BootAction == FastBootManager.BootActionType.Powerup &&
-                args.BootPhase == FastBootManager.BootPhaseType.PreRuntime3 &&
+            if (args.BootAction == FastBootManager.BootActionType.Complete &&
+                args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup &&
                 args.BootableID == typeof(ActionListService).FullName)
             {
                 // Get references to other services

@@ -17,7 +17,7 @@ namespace SyriFen.YA3.ChatWindow
 	/// Chat windows are unique per-session.  If there is already a Session for a given session
 	/// then the controller will bring the window for that session instance to the front.
 	/// </summary>
-	[Bootable(BootableType.LAZY | BootableType.MAIN_UI_THREAD, true),
+	[Bootable(BootableType.DockingManager, true),
 	MainUIThreadMember,
 	Prerequisite("SyriFen.MSN.MSNMessengerService"),
 	Prerequisite("SyriFen.Framework.ActionListService"),
@@ -349,7 +349,7 @@ namespace SyriFen.YA3.ChatWindow
 		{	
 			// When the action list service is lazy booted after this controller, its actions are
 			// registered here once the service finishes booting.
-			if((args.BootAction == FastBootManager.BootActionType.LAZY_BOOT) && (args.BootPhase == FastBootManager.BootPhaseType.END) && (args.BootableID == typeof(ActionListService).FullName))
+			if((args.BootAction == FastBootManager.BootActionType.Complete) && (args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup) && (args.BootableID == typeof(ActionListService).FullName))
 			{
 				//Get the action list and register the actions
 				actionListService = App.ServiceRegistry.Lookup(typeof(ActionListService).FullName) as ActionListService;

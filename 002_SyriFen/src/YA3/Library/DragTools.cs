@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 
 using SyriFen.PIM;
-using SyriFen.PIM.Contacts;
 using SyriFen.Contacts;
 using SyriFen.PIM.OutlookEx;
 

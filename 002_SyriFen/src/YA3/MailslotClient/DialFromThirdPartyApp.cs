@@ -10,21 +10,19 @@ using SyriFen.Application;
 using SyriFen.Contacts;
 using SyriFen.Search.Engine;
 using SyriFen.Telephony;
-using SyriFen.YA3.Engines;
 using SyriFen.YA3.Services.DialService;
 using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.IPC;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
-using SyriFen.Framework.ActionList;
 
 namespace SyriFen.YA3.MailslotClient
 {
     /// <summary>
     /// Singleton service that implements IBootable
     /// </summary>
-    [Bootable( BootableType.TASK_APPLICATION )]
+    [Bootable( BootableType.Service )]
     [Prerequisite( "SyriFen.Telephony.TelephonyService" )]
     [Prerequisite( "SyriFen.YA3.AppSettingsService" )]
     [Prerequisite("SyriFen.Framework.ActionListService")]

@@ -9,7 +9,7 @@ using SyriFen.YA3.Services;
 
 namespace SyriFen.YA3.MailslotClient {
 	[MainUIThreadMember]
-	[Bootable(BootableType.MessageHandler)]
+	[Bootable(BootableType.Module)]
 	public class TSPHandler : AbstractMailslotMessageHandler {
 		private delegate void DialDelegate(string number);
 

@@ -8,7 +8,7 @@ using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Contacts;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using System.Resources;
 
@@ -19,7 +19,7 @@ namespace SyriFen.YA3.Services {
     /// </summary>
     [Prerequisite("SyriFen.YA3.AppSettingsService")]
     [Prerequisite("SyriFen.Framework.StoreService")]
-    [Bootable(BootableType.User)]
+    [Bootable(BootableType.Service)]
     public class ContactDisplaySettingsService : StandardService, IBootable {
         /// <summary>
         /// Shared default settings; override lookups compare against this by value through the ==

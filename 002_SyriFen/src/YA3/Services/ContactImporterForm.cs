@@ -5,7 +5,6 @@ using SyriFen.DesktopAssistant.PIM;
 using SyriFen.PIM;
 using SyriFen.Library;
 using SyriFen.Controls.Library;
-using SyriFen.YA3.AddinTree;
 
 namespace SyriFen.YA3.Services
 {

@@ -8,9 +8,7 @@ using SyriFen.Contacts;
 using SyriFen.DesktopAssistant.PIM;
 using System.Windows.Forms;
 using System.Threading;
-using SyriFen.YA3.AddinTree;
 using System.Collections;
-using SyriFen.YA3.UI.MiTFormsDesktopAssistant;
 using SyriFen.YA3.Shutters.ContactShutter;
 using SyriFen.YA3.ContactImportCheckerService;
 
@@ -18,7 +16,7 @@ namespace SyriFen.YA3.Services
 {
 	[Prerequisite("SyriFen.Contacts.ContactsService")]
     [Prerequisite("SyriFen.Framework.StoreService")]
-    [Bootable(BootableType.FirstPackage)]
+    [Bootable(BootableType.Service)]
 	public class ContactImporterService : StandardService, IBootable
 	{
 

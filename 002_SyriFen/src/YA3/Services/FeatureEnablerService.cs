@@ -3,7 +3,6 @@ using SyriFen.BootStrapper;
 using SyriFen.Framework;
 using SyriFen.MSN;
 using SyriFen.Telephony;
-using SyriFen.Logging;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 
@@ -12,10 +11,10 @@ namespace SyriFen.YA3.Services
 	/// <summary>
 	/// (initially) enables/disables the DND, MWI, CCFW, ANSR features
 	/// </summary>
-	[BootableAttribute(BootableType.Boot)]
+	[BootableAttribute(BootableType.Service)]
 	[Prerequisite("SyriFen.Telephony.TelephonyControllerService")]
 	[Prerequisite("SyriFen.YA3.CallForwardProfilesService")]
-	[Prerequisite("SyriFen.YA3.TrayIcon.TrayIconController")]
+	[Prerequisite("SyriFen.YA3.Services.TelephonyService.PhoneWatcherSetupService")]
 	[Prerequisite("SyriFen.MSN.MSNMessengerService")]
 	[Prerequisite("SyriFen.Presence.WiredRedService.WiredRedClientService")]
 	[Prerequisite("SyriFen.YA3.AppSettingsService")]

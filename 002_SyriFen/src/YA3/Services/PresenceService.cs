@@ -99,7 +99,7 @@ namespace SyriFen.YA3.Services
 	[Prerequisite("SyriFen.Presence.WiredRedService.WiredRedClientService")]
 	[Prerequisite("SyriFen.YA3.SslTunnelService")]
 	[Prerequisite("SyriFen.Framework.StoreService")]
-	[Bootable(BootableType.Startup)]
+	[Bootable(BootableType.Service)]
 	public class PresenceService : StandardService, IBootable
 	{
 		#region private variables

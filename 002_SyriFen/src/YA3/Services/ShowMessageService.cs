@@ -3,14 +3,14 @@ using System.Resources;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Controls;
 
 namespace SyriFen.YA3.Services
 {
 	[Prerequisite("SyriFen.Framework.ActionListService")]
-	[Bootable(BootableType.Sync)]
+	[Bootable(BootableType.Service)]
 	public class ShowMessageService : StandardService, IBootable
 	{
 		ActionListService actionListService;

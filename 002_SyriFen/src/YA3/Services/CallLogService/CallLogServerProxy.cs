@@ -1,7 +1,5 @@
 using System;
 using System.Windows.Forms;
-using SyriFen.YA3.Logging;
-using SyriFen.YA3.Security;
 using SyriFen.YA3.Calllog;
 using SyriFen.Library;
 

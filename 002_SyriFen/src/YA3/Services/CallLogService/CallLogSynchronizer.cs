@@ -1,6 +1,5 @@
 using System;
 using SyriFen.Application;
-using SyriFen.CallLogServices;
 using SyriFen.Library;
 using SyriFen.Contacts;
 using SyriFen.YA3.Calllog;
@@ -17,7 +16,7 @@ namespace SyriFen.YA3.Services.CallLogService {
 		/// </summary>
 		public static SyriFen.YA3.Calllog.ICallLogEntry2[] Synchronize(string callid, DateTime lastCallTime) {
 			// call web services to get call log data
-			string userID = WindowsAuthentication.CurrentUserFullName;
+			string userID = SyriFen.Application.Environment.CurrentUserFullName;
 		    // The user's full name is written to the info log on every sync.
 		    Log.LogInfo("CallLogSynchronizer" , "Calling server with following credentials: " + userID);
 			ICallLogEntry2[] entries = CallLogServerProxy.GetEntries(userID, callid, lastCallTime);

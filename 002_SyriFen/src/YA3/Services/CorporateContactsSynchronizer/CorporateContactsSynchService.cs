@@ -17,7 +17,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
 	/// </summary>
 	[PrerequisiteAttribute( "SyriFen.YA3.SslTunnelService" )]
 	[PrerequisiteAttribute( "SyriFen.Contacts.ContactsService" )]
-	[BootableAttribute( BootableType.Application )]
+	[BootableAttribute( BootableType.Service )]
 	[PrerequisiteAttribute("SyriFen.Framework.StoreService")]
   [PrerequisiteAttribute("SyriFen.Framework.OfflineService")]
 	public class CorporateContactsSynchService : StandardService, IBootable

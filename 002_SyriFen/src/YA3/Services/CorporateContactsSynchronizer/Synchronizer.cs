@@ -5,7 +5,7 @@ using System.Text;
 using SyriFen.Application;
 using SyriFen.Contacts;
 using SyriFen.CorporateDirectory;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 
 namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
 {

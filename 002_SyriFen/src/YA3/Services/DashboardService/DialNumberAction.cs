@@ -1,5 +1,5 @@
 using System.Resources;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.YA3.Services.DialService;
 

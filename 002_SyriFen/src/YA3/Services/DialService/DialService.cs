@@ -15,7 +15,7 @@ namespace SyriFen.YA3.Services.DialService
 	[Prerequisite("SyriFen.Contacts.ContactsService")]
 	[Prerequisite("SyriFen.Framework.ActionListService")]
 	[Prerequisite("SyriFen.Telephony.TelephonyControllerService")]
-	[Bootable(BootableType.Singleton)]
+	[Bootable(BootableType.Service)]
 	public class DialService : SyriFen.Telephony.Management.ICallHandler
 	{
 		private const int MatchLength = 6;

@@ -10,8 +10,6 @@ using SyriFen.YA3.PopupWindow;
 using SyriFen.YA3.Shutters.CommunicationsShutter;
 using SyriFen.BootStrapper;
 using SyriFen.Presence.WiredRedService;
-using SyriFen.YA3.OutlookComRef;
-using SyriFen.YA3.ActionListService;
 using SyriFen.MSN;
 
 namespace SyriFen.YA3.Services.TelephonyService
@@ -26,7 +24,7 @@ namespace SyriFen.YA3.Services.TelephonyService
     [Prerequisite("SyriFen.YA3.MainWindowController")]
     [Prerequisite("SyriFen.Telephony.TelephonyControllerService")]
     [Prerequisite("SyriFen.Presence.WiredRedService.WiredRedClientService")]
-    [Bootable(BootableType.TaskLast)]
+    [Bootable(BootableType.Service)]
     [Prerequisite("SyriFen.YA3.AppSettingsService")]
     public class PhoneWatcherSetupService : StandardService,  IBootable 
     {
