@@ -19,6 +19,7 @@ using SyriFen.Search;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Acceleration;
 using SyriFen.YA3.Library;
+using SyriFen.VELVAVIK.ChatWindow;
 
 namespace SyriFen.YA3.ChatWindow
 {

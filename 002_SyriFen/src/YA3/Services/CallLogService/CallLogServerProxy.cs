@@ -50,7 +50,7 @@ namespace SyriFen.YA3.Services.CallLogService
                 RemotingTcpChannel.RegisterChannel();
                 // The proxy is cast to the call log service interface; a failed cast yields null,
                 // and the method then returns null.
-                IYACallLogServerService2 service = Activator.GetObject(typeof(IYALoginService), "tcp://" + stringServerIP + ":" + stringServerPort + "/YAServer/YACallLogServerService2") as IYACallLogServerService2;
+                IYACallLogServerService2 service = Activator.GetObject(typeof(IYACallLogServerService2), "tcp://" + stringServerIP + ":" + stringServerPort + "/YAServer/YACallLogServerService2") as IYACallLogServerService2;
 
 				if(service!=null)
 				{
