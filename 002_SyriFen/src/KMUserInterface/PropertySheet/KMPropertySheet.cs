@@ -13,10 +13,10 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.SafeFolderBrowser;
 using SyriFen.Application;
-using SyriFen.Service;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.KMCore;
+using SyriFen.YA3;
 
 namespace SyriFen.KMUserInterface.PropertySheet {
     public class KMPropertySheet : UserControl, IPropertySheet, IDialogHolderClient {
