@@ -6,11 +6,9 @@ using System.Resources;
 
 using SyriFen.Application;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.BootStrapper;
 using SyriFen.Library;
-using SyriFen.MiSslTunnelLib;
-using SyriFen.MSNMessengerService;
 
 namespace SyriFen.YA3
 {
