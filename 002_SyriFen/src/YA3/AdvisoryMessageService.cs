@@ -9,14 +9,16 @@ using System.Runtime.Serialization;
 using SyriFen.BootStrapper;
 using SyriFen.DesktopAssistant.PIM;
 using SyriFen.Library;
+using SyriFen.Text;
 
 
 namespace SyriFen.YA3
 {
+    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     [Prerequisite("SyriFen.Framework.OfflineService")]
     [Prerequisite("SyriFen.Framework.ActionListService")]
     [Prerequisite("SyriFen.Framework.StoreService")]
-    [Bootable(BootableType.Early)]
+    [Bootable(BootableType.Service)]
     public class AdvisoryMessageService : Framework.StandardService, IBootable
     {
         public const int NumOfMessages = 4;

@@ -2,7 +2,6 @@ using SyriFen.Application;
 using SyriFen.Telephony;
 using SyriFen.YA3;
 using SyriFen.Framework;
-using SyriFen.YA3.Telephony;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
 using SyriFen.Controls;
@@ -17,6 +16,7 @@ using System.Resources;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class AnnotationWindow : Form, IAttachable
 	{
 		

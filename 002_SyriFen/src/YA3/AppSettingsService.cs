@@ -6,16 +6,18 @@ using System.Windows.Forms;
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.Library.Serialization;
+using SyriFen.Text;
 using SyriFen.Telephony;
+using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// This service owns the user's preferences. It loads them from StoreService during Initialize
 	/// and writes them back during Shutdown. Most setters notify Changed listeners.
 	/// </summary>
-	[BootableAttribute(BootableType.Normal)]
+	[BootableAttribute(BootableType.Service)]
 	[PrerequisiteAttribute("SyriFen.Framework.HelpService.HelpService")]
 	[PrerequisiteAttribute("SyriFen.Framework.StoreService")]
 	public class AppSettingsService : StandardService, IBootable
@@ -40,7 +42,7 @@ namespace SyriFen.YA3
 			public string kmFolders = "";
 			public string Country = "northamerica";
 			public DeviceType DefaultDevice = DeviceType.DeskPhone;
-			public NameDisplayFormat DefaultNameFormat = NameDisplayFormat.FirstLast;
+			public NameDisplayFormat DefaultNameFormat = NameDisplayFormat.FirstMiddleLast;
 			public string DiallingPrefix = "";
 			public string dpExtension = "";
 			public bool FirstRun = true;
@@ -631,7 +633,7 @@ namespace SyriFen.YA3
 		{
 			get
 			{
-				return Application.StartupPath;
+				return System.Windows.Forms.Application.StartupPath;
 			}
 		}
 
@@ -642,9 +644,9 @@ namespace SyriFen.YA3
 				// A null or empty stored name falls back to the initializer value of a fresh
 				// Settings, which is "System Default".
 				Settings definaltSettings = new Settings();
-				if (settings.audioAlertDevice.NotNull().Length == 0)
+				if (StringTools.NotNull(settings.audioAlertDevice).Length == 0)
 					return definaltSettings.audioAlertDevice;
-				return settings.audioAlertDevice.NotNull();
+				return StringTools.NotNull(settings.audioAlertDevice);
 			}}  //Gets the alert device
 			set
 			{
@@ -661,9 +663,9 @@ namespace SyriFen.YA3
 			get {lock(this)
 			{
 				Settings definaltSettings = new Settings();
-				if (settings.audioInputDevice.NotNull().Length == 0)
+				if (StringTools.NotNull(settings.audioInputDevice).Length == 0)
 					return definaltSettings.audioInputDevice;
-				return settings.audioInputDevice.NotNull();
+				return StringTools.NotNull(settings.audioInputDevice);
 			}}
 			set
 			{
@@ -680,9 +682,9 @@ namespace SyriFen.YA3
 			get {lock(this)
 			{
 				Settings definaltSettings = new Settings();
-				if (settings.audioOutputDevice.NotNull().Length == 0)
+				if (StringTools.NotNull(settings.audioOutputDevice).Length == 0)
 					return definaltSettings.audioOutputDevice;
-				return settings.audioOutputDevice.NotNull();
+				return StringTools.NotNull(settings.audioOutputDevice);
 			}}
 			set
 			{
@@ -709,7 +711,7 @@ namespace SyriFen.YA3
 
 		public string CollabPassword
 		{
-			get {lock(this){ return settings.collab_password.NotNull();}}
+			get {lock(this){ return StringTools.NotNull(settings.collab_password);}}
 			set
 			{
 				lock(this)
@@ -722,7 +724,7 @@ namespace SyriFen.YA3
 
 		public string CollabServerIP
 		{
-			get {lock(this) {return settings.collab_serverip.NotNull();}}
+			get {lock(this) {return StringTools.NotNull(settings.collab_serverip);}}
 			set
 			{
 				lock(this)
@@ -735,7 +737,7 @@ namespace SyriFen.YA3
 
 		public string CollabServerPort
 		{
-			get {lock(this) {return settings.collab_serverPort.NotNull();}}
+			get {lock(this) {return StringTools.NotNull(settings.collab_serverPort);}}
 			set
 			{
 				lock(this)
@@ -748,7 +750,7 @@ namespace SyriFen.YA3
 
 		public string CollabUserName
 		{
-			get {lock(this) {return settings.collab_userName.NotNull();}}
+			get {lock(this) {return StringTools.NotNull(settings.collab_userName);}}
 			set
 			{
 				lock(this)
@@ -765,10 +767,10 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					string val = settings.Country.NotNull();
+					string val = StringTools.NotNull(settings.Country);
 					// An empty or null country falls back to the enum name lower-cased, which is
 					// "northamerica".
-					return (val.Length==0)? Convert.ToString(ToneRegion.NorthAmerica).ToLower():val;
+					return (val.Length==0)? Convert.ToString(ToneHelper.Country.NorthAmerica).ToLower():val;
 				}
 			}
 			set
@@ -844,7 +846,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.DiallingPrefix.NotNull();
+					return StringTools.NotNull(settings.DiallingPrefix);
 				}
 			}
 			set
@@ -863,7 +865,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.dpExtension.NotNull();
+					return StringTools.NotNull(settings.dpExtension);
 				}
 			}
 			set
@@ -954,7 +956,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					string val = settings.Language.NotNull();
+					string val = StringTools.NotNull(settings.Language);
 					// An empty or null language reads as "english".
 					return (val.Length==0)? "english":val;
 				}
@@ -1108,7 +1110,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.receivedFilesDirectory.NotNull();
+					return StringTools.NotNull(settings.receivedFilesDirectory);
 				}
 			}
 			set
@@ -1127,7 +1129,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.registrationCode.NotNull();
+					return StringTools.NotNull(settings.registrationCode);
 				}
 			}
 			set
@@ -1275,7 +1277,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.spExtension.NotNull();
+					return StringTools.NotNull(settings.spExtension);
 				}
 			}
 			set
@@ -1313,7 +1315,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.switchIP.NotNull();
+					return StringTools.NotNull(settings.switchIP);
 				}
 			}
 			set
@@ -1367,7 +1369,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.Version.NotNull();
+					return StringTools.NotNull(settings.Version);
 				}
 			}
 			set
@@ -1386,7 +1388,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.VoicemailNumber.NotNull();
+					return StringTools.NotNull(settings.VoicemailNumber);
 				}
 			}
 			set
@@ -1491,7 +1493,7 @@ namespace SyriFen.YA3
 						url = settings.webDefaultURL;
 					}
 
-					url = url.NotNull();
+					url = StringTools.NotNull(url);
 					if (url.Length > 0 && url.IndexOf("://") < 0 && url.ToLower() != "about:blank")
 					{
 						url = "http://" + url;
@@ -1554,7 +1556,7 @@ namespace SyriFen.YA3
 			{
 				lock(this)
 				{
-					return settings.wiredRedUID.NotNull();
+					return StringTools.NotNull(settings.wiredRedUID);
 				}
 			}
 			set

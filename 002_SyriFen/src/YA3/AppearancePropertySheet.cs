@@ -9,9 +9,11 @@ using SyriFen.Library;
 using SyriFen.Framework;
 using SyriFen.Application;
 using SyriFen.YA3.ConfigurationWindow;
+using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3
 {
+    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     /// <summary>
     /// Property sheet for colour scheme, surface style, interface language and name order. Edits
     /// are held on the sheet until Save writes them to the appearance, language and app settings
@@ -285,13 +287,13 @@ namespace SyriFen.YA3
             if (disposed)
                 return;
 
-            if (((this.defaultnameformat == NameDisplayFormat.FirstLast)
+            if (((this.defaultnameformat == NameDisplayFormat.FirstMiddleLast)
                 && (this.radioButtonFirst.Checked))
-                || (this.defaultnameformat == NameDisplayFormat.LastFirst)
+                || (this.defaultnameformat == NameDisplayFormat.LastFirstMiddle)
                 && (this.radioButtonLast.Checked))
             {
                 this.defaultnameformat = this.appsettingsservice.DefaultNameFormat;
-                if (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstLast)
+                if (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast)
                 {
                     // Setting Checked to its current value raises no CheckedChanged, so the event
                     // is fired directly to tell the host.
@@ -395,7 +397,7 @@ namespace SyriFen.YA3
 
             this.appsettingsservice = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
             this.defaultnameformat = appsettingsservice.DefaultNameFormat;
-            if (this.defaultnameformat == NameDisplayFormat.FirstLast)
+            if (this.defaultnameformat == NameDisplayFormat.FirstMiddleLast)
             {
                 this.radioButtonFirst.Checked = true;
             }
@@ -426,9 +428,9 @@ namespace SyriFen.YA3
             {
                 if ((this.colorSchemeToolStrip1.SelectedColorScheme != this.appearanceService.Scheme)
                     || !this.currentLanguage.Equals(this.storedLanguage)
-                    || (((this.defaultnameformat == NameDisplayFormat.FirstLast)
+                    || (((this.defaultnameformat == NameDisplayFormat.FirstMiddleLast)
                         && (this.radioButtonLast.Checked))
-                    || ((this.defaultnameformat == NameDisplayFormat.LastFirst)
+                    || ((this.defaultnameformat == NameDisplayFormat.LastFirstMiddle)
                         && (this.radioButtonFirst.Checked))
                         || (this.selectedSurfaceStyle != this.appearanceService.SurfaceStyle)
                        )
@@ -457,7 +459,7 @@ namespace SyriFen.YA3
             }
             // Both buttons are set explicitly so the pair shows the saved format whichever one was
             // checked before.
-            this.radioButtonFirst.Checked = (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstLast);
+            this.radioButtonFirst.Checked = (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast);
             this.radioButtonLast.Checked = (!this.radioButtonFirst.Checked);
 
             // Assigning SelectedItem does not raise SelectionChangeCommitted, so no language
@@ -488,11 +490,11 @@ namespace SyriFen.YA3
         {
             if (radioButtonFirst.Checked)
             {
-                this.defaultnameformat = NameDisplayFormat.FirstLast;
+                this.defaultnameformat = NameDisplayFormat.FirstMiddleLast;
             }
             else
             {
-                this.defaultnameformat = NameDisplayFormat.LastFirst;
+                this.defaultnameformat = NameDisplayFormat.LastFirstMiddle;
             }
             this.appsettingsservice.DefaultNameFormat = this.defaultnameformat;
             try

@@ -3,7 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using SyriFen.Framework.App;
+using SyriFen.Framework;
+using static SyriFen.Framework.App;
 using SyriFen.Telephony;
 using SyriFen.YA3.CommunicationWindow;
 

@@ -1,5 +1,6 @@
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	using System;
 	using System.Drawing;
     using System.Collections;
@@ -80,7 +81,7 @@ namespace SyriFen.YA3
             policyNameTextBox.Text = policy.Name;
 
             // Initialize condition radio buttons
-            bool isPolicyEveryone = (policy.Condition == PolicyConditionEnum.Always);
+            bool isPolicyEveryone = (policy.Condition == PolicyConditionEnum.None);
             everyoneRadioButton.Checked = isPolicyEveryone;
             conditionRadioButton.Checked = !isPolicyEveryone;
 
@@ -715,7 +716,7 @@ namespace SyriFen.YA3
             policy.EffectiveImmediately = effectiveImmediatielyRadioButton.Checked;
             if (everyoneRadioButton.Checked)
             {
-                policy.Condition = PolicyConditionEnum.Always;
+                policy.Condition = PolicyConditionEnum.None;
             }
             else
             {
@@ -728,7 +729,7 @@ namespace SyriFen.YA3
                 catch(Exception exc)
                 {
                     SyriFen.Application.Log.LogException("CallForwardPolicyWindow", exc);
-                    policy.Condition = PolicyConditionEnum.Always;
+                    policy.Condition = PolicyConditionEnum.None;
                 }
             }
             policy.Destination = destinationComboBox.SelectedItem as Destination;            

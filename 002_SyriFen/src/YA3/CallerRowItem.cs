@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
-using SyriFen.YourAssistant;
 
 namespace SyriFen.YA3
 {

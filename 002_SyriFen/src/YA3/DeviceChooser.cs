@@ -9,13 +9,13 @@ using SyriFen.BootStrapper;
 using SyriFen.Controls;
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.Library.Advisory;
 using SyriFen.Licensing;
 using SyriFen.ElderixSoftphone;
 using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// This class pulls together functionality performed at the top level for
 	/// acquiring the device and its associated lines, establishes the 

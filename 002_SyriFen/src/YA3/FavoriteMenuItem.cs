@@ -9,13 +9,13 @@ using SyriFen.MSN;
 using SyriFen.Presence;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Services.DialService;
-using SyriFen.YA3.Services.PresenceService ;
 using SyriFen.Library;
 using SyriFen.BootStrapper;
 using ServiceRegistry = SyriFen.Framework.App.ServiceRegistry;
 
 namespace SyriFen.YA3
 {
+        using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
         /// <summary>
         /// This class is used to generate the dial options on the MainWindow submenus
         /// like YA2000.

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using SyriFen.Framework;
 
-using SyriFen.PIMFramework.ActionProvider;
 
 using SyriFen.YA3.Services;
 
@@ -14,7 +13,7 @@ using SyriFen.KMUserInterface;
 using SyriFen.Library;
 
 using SyriFen.YA3.Services.DialService;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using m = SyriFen.YA3.Messages;
 
 using SyriFen.Presence;

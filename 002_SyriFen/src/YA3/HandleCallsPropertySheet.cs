@@ -11,7 +11,7 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.ElderixSoftphone;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.ConfigurationWindow;
@@ -20,6 +20,7 @@ using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Property sheet for choosing the phone and audio devices used to handle calls.
 	/// </summary>

@@ -1,5 +1,6 @@
 namespace SyriFen.YA3
 {
+    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     using System;
 	using System.Collections ;
     using System.Collections.Generic ;
@@ -9,14 +10,11 @@ namespace SyriFen.YA3
     using SyriFen.Application;
     using SyriFen.BootStrapper ;
 	using SyriFen.Controls ;
-    using SyriFen.Exceptions ;
 	using SyriFen.Framework ;
     using SyriFen.Library ;
     using SyriFen.Licensing;
-	using SyriFen.Phone ;
     using SyriFen.Security ;
     using SyriFen.Telephony;
-    using SyriFen.Telephony.Interfaces;
 	
 	/// <summary>
 	/// Static helpers used during startup. They check the signed-in user, put the licensed features

@@ -19,6 +19,7 @@ using SyriFen.Presence.WiredRedService;
 
 namespace SyriFen.YA3
 {
+    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     /// <summary>
     /// Main class that handles all of the presentation.
     /// </summary>

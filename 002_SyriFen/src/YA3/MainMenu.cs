@@ -7,25 +7,16 @@ using System.Windows.Forms;
 using SyriFen.Contacts;
 using SyriFen.DesktopAssistant.PIM;
 using SyriFen.Framework;
-using SyriFen.Framework.OS;
 using SyriFen.Library;
 using SyriFen.MSN;
 using SyriFen.YA3.Services;
-using SyriFen.YA3.Services.AppSettings;
-using SyriFen.YA3.Services.Collaboration;
-using SyriFen.YA3.Services.Contacts;
-using SyriFen.YA3.Services.DialManager;
 using SyriFen.YA3.Services.DialService;
-using SyriFen.YA3.Telephony;
-using SyriFen.YA3.Telephony.Sip;
-using SyriFen.YA3.Util;
-using SyriFen.YA3.WiredRed;
-using SyriFen.YA3.YAClient;
 using SyriFen.YA3.QuickConference;
 using System.Resources;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class MainMenuStrip : MenuStrip
 	{
 		private bool collabEnabled;

@@ -3,10 +3,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.ComponentModel;
-using SyriFen.Framework.Features;
 using SyriFen.Controls;
-using SyriFen.Logging;
-using SyriFen.Skins;
 
 namespace SyriFen.YA3
 {

@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Summary description for Policy.
 	/// </summary>
@@ -69,9 +70,9 @@ namespace SyriFen.YA3
 				this.condition = PolicyConditionEnum.None;
 				string condString = info.GetString("Condition");
 				if (condString.Equals(LocalizationHelper.LoadString("isoneof", ResourceHelper.GetResourceManager())))
-					this.condition = PolicyConditionEnum.In;
+					this.condition = PolicyConditionEnum.IsOneOf;
 				else if (condString.Equals(LocalizationHelper.LoadString("isnotoneof", ResourceHelper.GetResourceManager())))
-					this.condition = PolicyConditionEnum.NotIn;
+					this.condition = PolicyConditionEnum.IsNotOneOf;
 			}
 			// A missing entry keeps the empty CallerList default from the field setup, but a
 			// stored null leaves the list null, and Equals then returns false.

@@ -6,14 +6,14 @@ using System.Collections;
 using System.Collections.Generic;
 using SyriFen.Application;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
-using SyriFen.MiSiServices;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class PresencePropertySheet : System.Windows.Forms.UserControl, IPropertySheet, IDialogHolderClient
 	{
 		#region Private Vars

@@ -3,7 +3,8 @@
 using System;
 using System.ComponentModel;
 using System.IO;
-using SyriFen.Framework.App;
+using SyriFen.Framework;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 
 #endregion Namespace declarations

@@ -15,7 +15,7 @@ namespace SyriFen.YA3
     /// </summary>
     [SyriFen.BootStrapper.Prerequisite("SyriFen.Telephony.TelephonyControllerService")]
     [SyriFen.BootStrapper.Prerequisite("SyriFen.YA3.AppSettingsService")]
-    [SyriFen.BootStrapper.Bootable(SyriFen.BootStrapper.BootableType.OnDemand)]
+    [SyriFen.BootStrapper.Bootable(SyriFen.BootStrapper.BootableType.Service)]
     public class RecordingService : SyriFen.Framework.StandardService, SyriFen.BootStrapper.IBootable
     {
         private enum RecordingStatus : int
@@ -164,8 +164,8 @@ namespace SyriFen.YA3
 
                 foreach (Telephony.ICall call in ((Telephony.IPhone)this.activeDevice).GetActiveCalls())
                 {
-                    if (call.CallData.Status == Telephony.LineStatus.InProgress ||
-                         call.CallData.Status == Telephony.LineStatus.Held)
+                    if (call.CallData.Status == Telephony.LineStatus.Ringback ||
+                         call.CallData.Status == Telephony.LineStatus.ConversationHold)
                     {
                         callFound = true;
                         break;
@@ -804,8 +804,8 @@ namespace SyriFen.YA3
                         Telephony.ICall[] lines = ((Telephony.IPhone)this.activeDevice).GetActiveCalls();
                         foreach (Telephony.ICall line in lines)
                         {
-                            if ((line.CallData.Status == Telephony.LineStatus.InProgress) ||
-                                (line.CallData.Status == Telephony.LineStatus.Held))
+                            if ((line.CallData.Status == Telephony.LineStatus.Ringback) ||
+                                (line.CallData.Status == Telephony.LineStatus.ConversationHold))
                             {
                                 // A desk phone call qualifies only if a consultation call can be
                                 // made from it, since the softphone is added through one.
@@ -871,12 +871,12 @@ namespace SyriFen.YA3
                     this.hardPhoneDevice = tcs.GetSwitch(this.appSettings.SwitchIP).GetDevice(this.appSettings.DPExtension);
                 }
 
-                if (Framework.App.FeatureTable[(int)YAFeatures.Softphone].Enabled && tcs.GetSwitch(this.appSettings.SwitchIP).IsDeviceAvailable(this.appSettings.SPExtension))
+                if (Framework.App.FeatureTable[(int)YAFeature.Softphone].Enabled && tcs.GetSwitch(this.appSettings.SwitchIP).IsDeviceAvailable(this.appSettings.SPExtension))
                 {
                     this.softPhoneDevice = tcs.GetSwitch(this.appSettings.SwitchIP).GetDevice(this.appSettings.SPExtension);
                 }
 
-                if (this.appSettings.DefaultDevice == DeviceType.Hardphone)
+                if (this.appSettings.DefaultDevice == Telephony.DeviceType.DeskPhone)
                 {
                     this.activeDevice = this.hardPhoneDevice;
                 }

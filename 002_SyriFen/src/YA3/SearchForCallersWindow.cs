@@ -10,6 +10,7 @@ using SyriFen.Contacts;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.YA3.Services;
+using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3
 {

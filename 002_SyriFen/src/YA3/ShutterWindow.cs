@@ -12,7 +12,6 @@ using SyriFen.Controls.Library;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.PIM;
-using SyriFen.MSNMessengerService;
 using System.Runtime.Serialization;
 using System.Resources;
 using Microsoft.Win32;

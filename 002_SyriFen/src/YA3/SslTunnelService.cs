@@ -11,6 +11,7 @@ using SyriFen.MiSslTunnelLib;
 
 namespace SyriFen.YA3
 {
+    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     /// <summary>
     /// This class is the frontend wrapper for the SyriFen SSL Tunnel API.
     /// Because this is a wrapper around unmanaged code, the work is simply to
@@ -18,7 +19,7 @@ namespace SyriFen.YA3
     /// to this, instead of being signaled globally, the events are signaled 
     /// locally so that they can be picked up by multiple listeners.
     /// </summary>
-    [Bootable( BootableType.Local )]
+    [Bootable(BootableType.Service)]
     [Prerequisite( "SyriFen.YA3.AppSettingsService" )]
     [Prerequisite( "SyriFen.Framework.StoreService" )]
     public class SslTunnelService : StandardService, IBootable

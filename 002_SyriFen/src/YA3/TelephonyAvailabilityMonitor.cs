@@ -6,11 +6,11 @@ using SyriFen.Controls;
 using SyriFen.Framework;
 using SyriFen.BootStrapper;
 using SyriFen.Telephony;
-using SyriFen.Telephony.SQL;
 
 namespace SyriFen.YA3
 {
-    [Bootable(BootableType.CorePostLogin)]
+    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
+    [Bootable(BootableType.Service)]
     [Prerequisite("SyriFen.YA3.AppSettingsService")]
     [Prerequisite("SyriFen.Framework.OfflineService")]
     [Prerequisite("SyriFen.Telephony.TelephonyControllerService")]

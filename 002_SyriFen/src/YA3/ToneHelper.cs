@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Application;
 
 namespace SyriFen.YA3

@@ -9,6 +9,7 @@ using SyriFen.Framework;
 using static SyriFen.Framework.App;
 using SyriFen.BootStrapper;
 using SyriFen.Library;
+using SyriFen.MiSslTunnelLib;
 
 namespace SyriFen.YA3
 {

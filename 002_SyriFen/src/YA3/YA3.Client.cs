@@ -10,37 +10,23 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using SyriFen.Features;
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.Library.PublicFederationService;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Branding;
 using SyriFen.Collaboration;
-using SyriFen.Configuration;
-using SyriFen.Action;
 using SyriFen.Controls;
-using SyriFen.Controls.AppToolbar;
-using SyriFen.DesktopAssistant.PIM.NotesApp;
-using SyriFen.DesktopAssistant.PIM.TasksApp;
 
-using SyriFen.Forms.Dependency;
-using SyriFen.Media;
-using SyriFen.Resources;
-using SyriFen.UMS.CMDCenter.HID.Service;
-using SyriFen.UMS.AudioCapabilitiesService;
 using SyriFen.Search;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
-using SyriFen.Telephony.Providers;
-using SyriFen.WiredRed.Sounds;
-using SyriFen.UMS.Services.Telephony.SR3.Providers;
 using SyriFen.Licensing;
 using SyriFen.YA3.IPC;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Summary description for Splash.
 	/// </summary>

@@ -2,10 +2,7 @@ using System.Windows.Forms;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
-using SyriFen.Framework.UI;
-using SyriFen.PIM.Interfaces;
 using SyriFen.PIM;
-using SyriFen.Common.EnumStrings;
 using SyriFen.Telephony;
 using SyriFen.YA3.Services.DialService;
 using SyriFen.Branding;
