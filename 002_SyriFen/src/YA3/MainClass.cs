@@ -546,8 +546,8 @@ namespace SyriFen.YA3
             try
             {
                 FastBootManager bm = FastBootManager.Instance;
-                if (args.BootAction == FastBootManager.BootActionType.Boot &&
-                    args.BootPhase == FastBootManager.BootPhaseType.Running)
+                if (args.BootAction == FastBootManager.BootActionType.Complete &&
+                    args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup)
                 {
                     // Once app settings are running, the language is applied to this thread, the
                     // UI thread and the localization helper before any later text is loaded.
@@ -585,8 +585,8 @@ namespace SyriFen.YA3
                         SslTunnelService.Instance.RetrieveCertificate();
                     }
                 }
-                else if (args.BootAction == FastBootManager.BootActionType.Boot
-                    && args.BootPhase == FastBootManager.BootPhaseType.PreShutdown)
+                else if (args.BootAction == FastBootManager.BootActionType.Initialize
+                    && args.BootPhase == FastBootManager.BootPhaseType.ServiceShutdown)
                 {
                     if (args.BootableID == "SyriFen.Telephony.TelephonyControllerService")
                     {

@@ -82,16 +82,16 @@ namespace SyriFen.YA3
 		{
             try
             {
-                // Only two boot steps matter here: startup Phase2 shows the window, shutdown
-                // Phase15 saves the dock layout. Every other phase is ignored.
-                if(args.BootAction == SyriFen.BootStrapper.FastBootManager.BootActionType.StartUp && args.BootPhase == SyriFen.BootStrapper.FastBootManager.BootPhaseType.Phase2)
+                // Only two boot steps matter here: the end of power-up shows the window, the
+                // start of shutdown saves the dock layout. Every other phase is ignored.
+                if(args.BootAction == SyriFen.BootStrapper.FastBootManager.BootActionType.Complete && args.BootPhase == SyriFen.BootStrapper.FastBootManager.BootPhaseType.Powerup)
                 {
                     // The setting is compared as text with "True"; a missing key or any other
                     // value shows the window.
                     if(MainClass.YASettings["StartInTray"] != true.ToString())
                         this.mainWindow.Show();
                 }
-                else if(args.BootAction == SyriFen.BootStrapper.FastBootManager.BootActionType.Shutdown && args.BootPhase == SyriFen.BootStrapper.FastBootManager.BootPhaseType.Phase15)
+                else if(args.BootAction == SyriFen.BootStrapper.FastBootManager.BootActionType.Initialize && args.BootPhase == SyriFen.BootStrapper.FastBootManager.BootPhaseType.ShutDown)
                 { 
                     if (started)
                         this.mainWindow.SaveDockablesOrder();

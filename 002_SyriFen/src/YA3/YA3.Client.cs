@@ -267,17 +267,17 @@ namespace SyriFen.YA3
         }
 
         /// <summary>
-        /// Only the start of the Loading, Initializing, Enabling or Activating phases updates the
-        /// label. A module with an empty name leaves the previous text showing.
+        /// Only the start of the service, docking manager, property sheet manager or module power-up
+        /// phases updates the label. A module with an empty name leaves the previous text showing.
         /// </summary>
         private void Instance_Progress(FastBootManager.ProgressEventArgs args)
         {
-            if (args.BootAction == FastBootManager.BootActionType.Starting)
+            if (args.BootAction == FastBootManager.BootActionType.Initialize)
             {
-                if ((args.BootPhase == FastBootManager.BootPhaseType.Loading) ||
-                    (args.BootPhase == FastBootManager.BootPhaseType.Initializing) ||
-                    (args.BootPhase == FastBootManager.BootPhaseType.Enabling) ||
-                    (args.BootPhase == FastBootManager.BootPhaseType.Activating))
+                if ((args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup) ||
+                    (args.BootPhase == FastBootManager.BootPhaseType.DockingManagerPowerup) ||
+                    (args.BootPhase == FastBootManager.BootPhaseType.PropertySheetManagerPowerup) ||
+                    (args.BootPhase == FastBootManager.BootPhaseType.ModulePowerup))
                 {
                     if (args.BootableName != string.Empty)
                     {
