@@ -119,8 +119,8 @@ namespace SyriFen.YA3
 			this.call.TransConfDialtone += new StatusChangeEventHandler(OnlineTransConfDialtone);
 			// Recording may only start while the line is connected or offering. Later call events
 			// set this flag, and UpdateRecorderInterface reads it.
-			recordingButtonsEnabled = this.call.CallData.Status == LineStatus.INCONNECTION ||
-				this.call.CallData.Status == LineStatus.OFFERING;
+			recordingButtonsEnabled = this.call.CallData.Status == LineStatus.Connected ||
+				this.call.CallData.Status == LineStatus.Offering;
 
 			// Captured once. OnLineConnected matches against this id, while the other handlers
 			// compare with the call's current id.
@@ -155,7 +155,7 @@ namespace SyriFen.YA3
 			UpdateBackgroundColor();
 			// With recording unavailable the page is removed entirely. Every later use of
 			// recorderPage first checks that the tab control still contains it.
-			bool hasRecordingFeature = App.FeatureTable[(int) AppFeatures.Features.Recording].Enabled
+			bool hasRecordingFeature = App.FeatureTable[(int) YAFeature.CallRecording].Enabled
 				&& YAApplication.IsSoftPhoneAvailable;
 			if (!hasRecordingFeature)
 				tabControl1.Controls.Remove(recorderPage);
@@ -196,7 +196,7 @@ namespace SyriFen.YA3
 		{
 			if (offlineService.GetOffline() && call != null) {
 				OnLineDisconnected(this, new StatusChangeEventArgs(-1,
-					LineStatus.DISCONNECTED, call.CallData, false));
+					LineStatus.Disconnected, call.CallData, false));
 			}
 		}
 		#endregion
@@ -308,7 +308,7 @@ namespace SyriFen.YA3
 			this.stopwatchStopButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.stopwatchStopButton, "stopwatchStopButton");
 			this.stopwatchStopButton.Image = null;
-			this.stopwatchStopButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.stopwatchStopButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.stopwatchStopButton.Name = "stopwatchStopButton";
 			this.stopwatchStopButton.TabStop = false;
 			this.stopwatchStopButton.Click += new System.EventHandler(this.stopwatchStopButton_Click);
@@ -319,7 +319,7 @@ namespace SyriFen.YA3
 			this.stopwatchResetButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.stopwatchResetButton, "stopwatchResetButton");
 			this.stopwatchResetButton.Image = null;
-			this.stopwatchResetButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.stopwatchResetButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.stopwatchResetButton.Name = "stopwatchResetButton";
 			this.stopwatchResetButton.TabStop = false;
 			this.stopwatchResetButton.Click += new System.EventHandler(this.OnStopwatchResetButtonClick);
@@ -330,7 +330,7 @@ namespace SyriFen.YA3
 			this.stopwatchStartButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.stopwatchStartButton, "stopwatchStartButton");
 			this.stopwatchStartButton.Image = null;
-			this.stopwatchStartButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.stopwatchStartButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.stopwatchStartButton.Name = "stopwatchStartButton";
 			this.stopwatchStartButton.TabStop = false;
 			this.stopwatchStartButton.Click += new System.EventHandler(this.stopwatchStartButton_Click);
@@ -371,7 +371,7 @@ namespace SyriFen.YA3
 			this.recorderResetButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.recorderResetButton, "recorderResetButton");
 			this.recorderResetButton.Image = null;
-			this.recorderResetButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.recorderResetButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.recorderResetButton.Name = "recorderResetButton";
 			this.recorderResetButton.TabStop = false;
 			this.recorderResetButton.Click += new System.EventHandler(this.OnRecorderResetButtonClick);
@@ -382,7 +382,7 @@ namespace SyriFen.YA3
 			this.recorderControlButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.recorderControlButton, "recorderControlButton");
 			this.recorderControlButton.Image = null;
-			this.recorderControlButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.recorderControlButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.recorderControlButton.Name = "recorderControlButton";
 			this.recorderControlButton.TabStop = false;
 			this.recorderControlButton.Click += new System.EventHandler(this.OnRecorderControlButtonClick);
@@ -892,7 +892,7 @@ namespace SyriFen.YA3
 				recordingButtonsEnabled = true;
 			} else if (args.CallData.Parties.Length >= ConferencePartiesMax &&
 				annotation.RecordingState == RecordingState.stopped &&
-				deviceType == DeviceType.Phone) {
+				deviceType == DeviceType.DeskPhone) {
 				recordingButtonsEnabled = false;
 			} else {
 				recordingButtonsEnabled = true;

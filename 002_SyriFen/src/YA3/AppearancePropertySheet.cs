@@ -374,7 +374,7 @@ namespace SyriFen.YA3
             
                 
             // The style combo indexes follow the order added above: 0 is Metal, 1 is Glass.
-            if (this.appearanceService.SurfaceStyle == SurfaceStyle.Glass)
+            if (this.appearanceService.SurfaceStyle == SurfaceStyle.BlackGlass)
             {
                 // Setting SelectedIndex raises OnSelectedStyleChanged, which copies the service
                 // style into selectedSurfaceStyle, so Dirty starts out false.
@@ -449,7 +449,7 @@ namespace SyriFen.YA3
         void IPropertySheet.Reset()
         {
             this.colorSchemeToolStrip1.SelectedColorScheme = this.appearanceService.Scheme;
-            if (this.appearanceService.SurfaceStyle == SurfaceStyle.Glass)
+            if (this.appearanceService.SurfaceStyle == SurfaceStyle.BlackGlass)
             {
                 this.styleComboBoxControl.SelectedIndex = 1;
             }
@@ -560,17 +560,17 @@ namespace SyriFen.YA3
         {
             if (this.styleComboBoxControl.SelectedIndex == 0)
             {
-                if (this.selectedSurfaceStyle != SurfaceStyle.Metal)
+                if (this.selectedSurfaceStyle != SurfaceStyle.SilverMetal)
                 {
-                    this.selectedSurfaceStyle = SurfaceStyle.Metal;
+                    this.selectedSurfaceStyle = SurfaceStyle.SilverMetal;
                     this.FireEvent();
                 }
             }
             else if (this.styleComboBoxControl.SelectedIndex == 1)
             {
-                if (this.selectedSurfaceStyle != SurfaceStyle.Glass)
+                if (this.selectedSurfaceStyle != SurfaceStyle.BlackGlass)
                 {
-                    this.selectedSurfaceStyle = SurfaceStyle.Glass;
+                    this.selectedSurfaceStyle = SurfaceStyle.BlackGlass;
                     this.FireEvent();
                 }
             }

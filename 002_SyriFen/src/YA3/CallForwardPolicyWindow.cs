@@ -264,7 +264,7 @@ namespace SyriFen.YA3
             // View updates are suspended while the controller is wired up, so the view is
             // refreshed once at the end.
             callersListController.DisableViewUpdates();
-            callersListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.Multiple;
+            callersListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection;
             callersListController.TopRow = 0;
             callersListController.AddView(callersListViewContainer);
             callersListController.SelectedRowsChanged += UpdateRemoveCallerButton;
@@ -535,7 +535,7 @@ namespace SyriFen.YA3
 			this.removeCallerButton.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(232)), ((System.Byte)(235)), ((System.Byte)(240)));
 			this.removeCallerButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.removeCallerButton.Image = null;
-			this.removeCallerButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.removeCallerButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.removeCallerButton.Name = "removeCallerButton";
 			this.removeCallerButton.Click += new EventHandler(OnRemoveCallerButtonClick);
 			// 
@@ -545,7 +545,7 @@ namespace SyriFen.YA3
 			this.searchButton.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(232)), ((System.Byte)(235)), ((System.Byte)(240)));
 			this.searchButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.searchButton.Image = null;
-			this.searchButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.searchButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.searchButton.Name = "searchButton";
 			this.searchButton.Click += new EventHandler(OnSearchForCallersClick);
 			// 
@@ -628,7 +628,7 @@ namespace SyriFen.YA3
 			this.buttonControl2.DialogResult = System.Windows.Forms.DialogResult.OK;
 			resources.ApplyResources(this.buttonControl2, "buttonControl2");
 			this.buttonControl2.Image = null;
-			this.buttonControl2.Look = SyriFen.Controls.ButtonLookStyle.Default;
+			this.buttonControl2.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonControl2.Name = "buttonControl2";
 			this.buttonControl2.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 
@@ -638,7 +638,7 @@ namespace SyriFen.YA3
 			this.buttonControl1.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			resources.ApplyResources(this.buttonControl1, "buttonControl1");
 			this.buttonControl1.Image = null;
-			this.buttonControl1.Look = SyriFen.Controls.ButtonLookStyle.Default;
+			this.buttonControl1.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonControl1.Name = "buttonControl1";
 			this.buttonControl1.Click += new System.EventHandler(this.OnCancelButtonClick);
 			// 

@@ -71,7 +71,7 @@ namespace SyriFen.YA3
 				this.hardPhoneAvailable = this.telephonyService.GetSwitch(this.appSettings.SwitchIP).IsDeviceAvailable(this.appSettings.DPExtension);
 			}
 
-			if (App.FeatureTable[FeatureNumber.SP].Enabled)
+			if (App.FeatureTable[(int)YAFeature.Softphone].Enabled)
 			{
 				this.softPhoneAvailable = this.telephonyService.GetSwitch(this.appSettings.SwitchIP).IsDeviceAvailable(this.appSettings.SPExtension);
 			}
@@ -112,16 +112,16 @@ namespace SyriFen.YA3
 			//both phones available
 			if (this.hardPhoneAvailable && this.softPhoneAvailable)
 			{
-				values = new DeviceType[2] { DeviceType.HardPhone, DeviceType.SoftPhone };
+				values = new DeviceType[2] { DeviceType.DeskPhone, DeviceType.SoftPhone };
 			}
 			else
 				//Hard phone only
 			if (this.hardPhoneAvailable)
 			{
-				values = new DeviceType[1] { DeviceType.HardPhone };
+				values = new DeviceType[1] { DeviceType.DeskPhone };
 				// This writes the setting while the dialog is being built, so it holds even if the
 				// user then cancels.
-				this.appSettings.DefaultDevice = DeviceType.HardPhone;
+				this.appSettings.DefaultDevice = DeviceType.DeskPhone;
 				// Item 1 is removed so the single remaining item sits at index 0 and matches
 				// values[0], which is HardPhone.
 				this.cbPhone.Items.RemoveAt(1);
@@ -139,7 +139,7 @@ namespace SyriFen.YA3
 			else
 			{
 				// must be offline
-				values = new DeviceType[2] { DeviceType.HardPhone, DeviceType.SoftPhone };
+				values = new DeviceType[2] { DeviceType.DeskPhone, DeviceType.SoftPhone };
 				this.cbPhone.Enabled = false;
 			}
 
@@ -258,7 +258,7 @@ namespace SyriFen.YA3
 			this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.btnCancel.Image = null;
 			resources.ApplyResources(this.btnCancel, "btnCancel");
-			this.btnCancel.Look = SyriFen.Controls.ButtonLookStyle.Dark;
+			this.btnCancel.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.btnCancel.Name = "btnCancel";
 			this.btnCancel.Click += new System.EventHandler(this.OnCancel);
 			// 
@@ -268,7 +268,7 @@ namespace SyriFen.YA3
 			this.btnOK.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.btnOK.Image = null;
 			resources.ApplyResources(this.btnOK, "btnOK");
-			this.btnOK.Look = SyriFen.Controls.ButtonLookStyle.Dark;
+			this.btnOK.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.btnOK.Name = "btnOK";
 			this.btnOK.Click += new System.EventHandler(this.OnOK);
 			// 
@@ -451,7 +451,7 @@ namespace SyriFen.YA3
 			bool isHardphoneAvailable = telephonyService.GetSwitch(appSettings.RealSwitchIP).IsDeviceAvailable(
 					appSettings.DPExtension);
 
-			bool isSoftphoneAvailable = (App.FeatureTable[FeatureNumber.SP].Enabled && ((appSettings.SPExtension != string.Empty) && (telephonyService.GetSwitch(appSettings.RealSwitchIP).IsDeviceAvailable(appSettings.SPExtension))));
+			bool isSoftphoneAvailable = (App.FeatureTable[(int)YAFeature.Softphone].Enabled && ((appSettings.SPExtension != string.Empty) && (telephonyService.GetSwitch(appSettings.RealSwitchIP).IsDeviceAvailable(appSettings.SPExtension))));
 			bool hiddenSplashScreen = false;
 
 			// teleworker mode check
@@ -538,14 +538,14 @@ namespace SyriFen.YA3
 			// the other phone.
 			if (appSettings.FirstRun)
 			{
-				if (!isHardphoneAvailable && (appSettings.DefaultDevice == DeviceType.HardPhone))
+				if (!isHardphoneAvailable && (appSettings.DefaultDevice == DeviceType.DeskPhone))
 				{
 					appSettings.DefaultDevice = DeviceType.SoftPhone;
 				}
 				if (!isSoftphoneAvailable &&
 					(appSettings.DefaultDevice == DeviceType.SoftPhone))
 				{
-					appSettings.DefaultDevice = DeviceType.HardPhone;
+					appSettings.DefaultDevice = DeviceType.DeskPhone;
 				}
 			}
 
@@ -558,7 +558,7 @@ namespace SyriFen.YA3
 			}
 			else if (appSettings.CitrixMode)
 			{
-				appSettings.DefaultDevice = DeviceType.HardPhone;
+				appSettings.DefaultDevice = DeviceType.DeskPhone;
 			}
 
 			// A missing default device shows an error and then always opens the dialog, even when
@@ -572,7 +572,7 @@ namespace SyriFen.YA3
 							appSettings.SwitchIP, string.Empty, ResourceHelper.GetResourceManager());
 
 			}
-			else if (!isHardphoneAvailable && (appSettings.DefaultDevice == DeviceType.HardPhone))
+			else if (!isHardphoneAvailable && (appSettings.DefaultDevice == DeviceType.DeskPhone))
 			{
 				splashScreen.Invoke(new MethodInvoker(splashScreen.HideSplash));
 				hiddenSplashScreen = true;

@@ -209,7 +209,7 @@ namespace SyriFen.YA3
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
 			this.cancelButton.Image = null;
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.ListPopup;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.OnButtonClick);
 			// 
@@ -219,7 +219,7 @@ namespace SyriFen.YA3
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			resources.ApplyResources(this.okButton, "okButton");
 			this.okButton.Image = null;
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.ListPopup;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OnButtonClick);
 			// 

@@ -36,7 +36,7 @@ namespace SyriFen.YA3
 			ProcessShutdownSynchronizer meltafenShutdownSynchronizer = new ProcessShutdownSynchronizer("wave", "Meltafen.Wave.Exe.SharedMem");
 			meltafenShutdownSynchronizer.ShutDownAndWait();
 
-			if(App.FeatureTable[Features.SoftphoneExtension].Enabled)
+			if(App.FeatureTable[(int)YAFeature.Softphone].Enabled)
 			{
 				SoundFactory.Configure(false);
 			}
@@ -107,7 +107,7 @@ namespace SyriFen.YA3
 				settings.SoundRoot, settings.Country, settings.DefaultDevice, settings.AudioInputDevice,
 				settings.AudioOutputDevice));
 
-			if(App.FeatureTable[Features.SoftphoneExtension].Enabled)
+			if(App.FeatureTable[(int)YAFeature.Softphone].Enabled)
 			{
 				if(offline== false)
 				{
@@ -200,7 +200,7 @@ namespace SyriFen.YA3
 
 			// Need to reset the default line type
 			if(settings.RunInTeleworkerMode
-				|| (settings.DefaultDevice == DeviceType.DesktopPhone
+				|| (settings.DefaultDevice == DeviceType.DeskPhone
 				&& !switchObj.IsDeviceAvailable(settings.DPExtension)
 				&& switchObj.IsDeviceAvailable(settings.SPExtension))
 			)
@@ -216,13 +216,13 @@ namespace SyriFen.YA3
 				&& switchObj.IsDeviceAvailable(settings.DPExtension)
 			)
 			{
-				settings.DefaultDevice = DeviceType.DesktopPhone;
+				settings.DefaultDevice = DeviceType.DeskPhone;
 			}
 
 			// set the default (active) and inactive phones
 			Device activePhone = null;
 			Device inactivePhone = null;
-			if(settings.DefaultDevice == DeviceType.DesktopPhone
+			if(settings.DefaultDevice == DeviceType.DeskPhone
 				&& switchObj.IsDeviceAvailable(settings.DPExtension))
 			{
 				activePhone = (Device)switchObj.GetDevice(settings.DPExtension);
@@ -273,7 +273,7 @@ namespace SyriFen.YA3
 			{
 				Device dp = (Device)telephonyService.GetSwitch(settings.SwitchIP).GetDevice(settings.DPExtension);
 				Device sp1 = (Device)telephonyService.GetSwitch(settings.SwitchIP).GetDevice(settings.SPExtension);
-				LineForwardInfo lineForwardInfo = new LineForwardInfo(LineForwardState.StatusServer);
+				LineForwardInfo lineForwardInfo = new LineForwardInfo(LineForwardState.Off);
 				// An empty unconditional target clears any forwarding already set on both phones
 				// when the softphone is the default.
 				lineForwardInfo.Unconditional = ""; //Bug5421: If calls forwarded to wrong phone currently, clear forwarding when user is telecommuting
@@ -339,7 +339,7 @@ namespace SyriFen.YA3
 
 				sp.DND = false;
 				sp.AutoAnswer = false;
-				LineForwardInfo lineForwardInfo = new LineForwardInfo(LineForwardState.StatusServer);
+				LineForwardInfo lineForwardInfo = new LineForwardInfo(LineForwardState.Unconditional);
 				// On close, softphone calls are forwarded unconditionally to the desk phone
 				// extension, and DND and auto-answer are turned off.
 				lineForwardInfo.Unconditional = ((IPhone)dp).Extension;

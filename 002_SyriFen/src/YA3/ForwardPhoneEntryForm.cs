@@ -98,7 +98,7 @@ namespace SyriFen.YA3
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.okButton, "okButton");
 			this.okButton.Image = null;
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Rectangle;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 
@@ -108,7 +108,7 @@ namespace SyriFen.YA3
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.cancelButton.Image = null;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Rectangle;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.OnCancelButtonClick);
 			// 

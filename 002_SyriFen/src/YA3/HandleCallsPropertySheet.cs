@@ -113,7 +113,7 @@ namespace SyriFen.YA3
 				// Index 0 means hard phone only while both phone entries are present in
 				// deviceCombo; when only one entry is left, index 0 is whichever phone is
 				// available.
-				propertystore.DefaultDevice = (defaultStatus.device == 0) ? DeviceType.HardPhone : DeviceType.SoftPhone;
+				propertystore.DefaultDevice = (defaultStatus.device == 0) ? DeviceType.DeskPhone : DeviceType.SoftPhone;
 			}
 			else if(softAvailable)
 			{
@@ -744,7 +744,7 @@ namespace SyriFen.YA3
             this.btnConfigure.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnConfigure.Image = null;
             resources.ApplyResources(this.btnConfigure, "btnConfigure");
-            this.btnConfigure.Look = SyriFen.Controls.ButtonLookStyle.Default;
+            this.btnConfigure.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.btnConfigure.Name = "btnConfigure";
             this.btnConfigure.Click += new System.EventHandler(this.btnConfigure_Click);
             // 
@@ -869,7 +869,7 @@ namespace SyriFen.YA3
 				{
 					// SelectedItem throws or falls through if this entry was removed on an earlier
 					// run; the catch falls back to the first item.
-					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.HardPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
+					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.DeskPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
 				}
 				catch
 				{
@@ -907,7 +907,7 @@ namespace SyriFen.YA3
 
 				if (hardAvailable && softAvailable)
 				{
-					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.HardPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
+					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.DeskPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
 				}
 				else
 				{

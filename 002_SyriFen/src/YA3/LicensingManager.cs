@@ -243,7 +243,7 @@ namespace SyriFen.YA3
 			// both read App.FeatureTable as it is filled here.
 			EnableLicensedFeatures(license.Features, appSettings);
 
-			if (!App.FeatureTable[(int)YAFeature.QueueCallers].Enabled)
+			if (!App.FeatureTable[(int)YAFeature.ACD].Enabled)
 			{
 				// The account settings are only copied when QueueCallers is not enabled.
 				SetAppSettings (userSettings, appSettings) ;
@@ -544,14 +544,14 @@ namespace SyriFen.YA3
 
 						break ;
 
-					case (int)YAFeature.QueueCallers:
-						App.FeatureTable[(int)YAFeature.QueueCallers] =
+					case (int)YAFeature.ACD:
+						App.FeatureTable[(int)YAFeature.ACD] =
 							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
 
 						break ;
 
-					case (int)YAFeature.Conferencing:
-						App.FeatureTable[(int)YAFeature.Conferencing] =
+					case (int)YAFeature.QCIntegration:
+						App.FeatureTable[(int)YAFeature.QCIntegration] =
 							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
 
 						break ;
@@ -568,14 +568,14 @@ namespace SyriFen.YA3
 
 						break ;
 					
-					case (int)YAFeature.CTISupport:
-						App.FeatureTable[(int)YAFeature.CTISupport] =
+					case (int)YAFeature.NHTSP:
+						App.FeatureTable[(int)YAFeature.NHTSP] =
 							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
 
 						break ;
 
-                    case (int)YAFeature.SIPSupport:
-						App.FeatureTable[(int)YAFeature.SIPSupport] =
+                    case (int)YAFeature.SIPCallControl:
+						App.FeatureTable[(int)YAFeature.SIPCallControl] =
 							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
 
 						break ;
@@ -612,7 +612,7 @@ namespace SyriFen.YA3
 
 					// Dialing is a known ID but changes nothing in the table. Only unknown IDs are
 					// logged as warnings.
-					case (int)YAFeature.Dialing:
+					case (int)YAFeature.DialFromExternal:
 						break ;
 
 					//  Unknown feature line

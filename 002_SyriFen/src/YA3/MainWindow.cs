@@ -186,7 +186,7 @@ namespace SyriFen.YA3
 
             // The web pane starts only when the feature is on, the setting asks for it and the URL
             // is longer than minimumUrlLength.
-            if ( App.FeatureTable[(int)AppFeatureCode.WebWindow].Enabled  &&
+            if ( App.FeatureTable[(int)YAFeature.WebWindow].Enabled  &&
                  appSettingsService.WebShowWebWindow                      &&
                  StringTools.NotNull(appSettingsService.WebURL).Length > minimumUrlLength )
             {
@@ -894,7 +894,7 @@ namespace SyriFen.YA3
 
                 collabSettings.IsAudioEnabled = false;
 
-                if ( !App.FeatureTable[ (int)AppFeatureCode.VideoCollaboration].Enabled )
+                if ( !App.FeatureTable[ (int)YAFeature.Collab].Enabled )
                 {
                     collabSettings.IsSharingEnabled = false;
                     collabSettings.IsUserListVisible = false;
@@ -989,7 +989,7 @@ namespace SyriFen.YA3
 
             collabSettingsWindow.JoinCollabURLPrefix = serverIP;
 
-            collabSettingsWindow.VideoOnly = !App.FeatureTable[ (int)AppFeatureCode.VideoCollaboration].Enabled;
+            collabSettingsWindow.VideoOnly = !App.FeatureTable[ (int)YAFeature.Collab].Enabled;
 
             if ( args != null && args.Length > 0 )
             {
@@ -1256,7 +1256,7 @@ namespace SyriFen.YA3
             // Code related to softphone (NOT as web client) operation mode, moved here.
             // MainClass.Exit() was supposed to close the app only in web client mode, that's
             // why it did nothing in full app mode that we have now.
-            if ( !offlineService.GetOffline()  && DeviceType.Softphone == devType )
+            if ( !offlineService.GetOffline()  && DeviceType.SoftPhone == devType )
             {
                 FinalizeSoftphoneDevice();
             }
@@ -1674,7 +1674,7 @@ namespace SyriFen.YA3
 
         private void InitializeWebWindow()
         {
-            if ( !App.FeatureTable[ (int)AppFeatureCode.WebWindow].Enabled )
+            if ( !App.FeatureTable[ (int)YAFeature.WebWindow].Enabled )
             {
                 return;
             }
@@ -1882,8 +1882,8 @@ namespace SyriFen.YA3
         /// </summary>
         private void SetOfflineStatus()
         {
-            bool collabFlag = App.FeatureTable[ (int)AppFeatureCode.VideoCollaboration ].Enabled;
-            bool qcFlag = App.FeatureTable[ (int)AppFeatureCode.QuickConference ].Enabled;
+            bool collabFlag = App.FeatureTable[ (int)YAFeature.Collab ].Enabled;
+            bool qcFlag = App.FeatureTable[ (int)YAFeature.QCIntegration ].Enabled;
             bool offlinestate = offlineService.GetOffline();
 
             // File menu item 0 is enabled only in the logged-out-from-switch state.

@@ -602,7 +602,7 @@ namespace SyriFen.YA3.CommunicationWindow
             this.transConfButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.transConfButton.Image = null;
             resources.ApplyResources(this.transConfButton, "transConfButton");
-            this.transConfButton.Look = SyriFen.Controls.ButtonLookStyle.Forward;
+            this.transConfButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.transConfButton.Name = "transConfButton";
             this.transConfButton.Click += new System.EventHandler(this.OnTransConfButtonClick);
             // 
@@ -612,7 +612,7 @@ namespace SyriFen.YA3.CommunicationWindow
             this.consultButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.consultButton.Image = null;
             resources.ApplyResources(this.consultButton, "consultButton");
-            this.consultButton.Look = SyriFen.Controls.ButtonLookStyle.Forward;
+            this.consultButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.consultButton.Name = "consultButton";
             this.consultButton.Click += new System.EventHandler(this.OnConsultButtonClick);
             // 
@@ -622,7 +622,7 @@ namespace SyriFen.YA3.CommunicationWindow
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.cancelButton.Image = null;
             resources.ApplyResources(this.cancelButton, "cancelButton");
-            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Forward;
+            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Click += new System.EventHandler(this.OnCancelButtonClick);
             // 

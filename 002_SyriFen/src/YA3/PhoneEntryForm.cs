@@ -89,7 +89,7 @@ namespace SyriFen.YA3
 			this.okButton.Enabled = false;
 			this.okButton.Image = null;
 			this.okButton.Location = new System.Drawing.Point(2, 2);
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Double;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.okButton.Name = "okButton";
 			this.okButton.Size = new System.Drawing.Size(76, 24);
 			this.okButton.TabIndex = 0;
@@ -102,7 +102,7 @@ namespace SyriFen.YA3
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.cancelButton.Image = null;
 			this.cancelButton.Location = new System.Drawing.Point(79, 2);
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Double;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Size = new System.Drawing.Size(76, 24);
 			this.cancelButton.TabIndex = 1;

@@ -232,7 +232,7 @@ namespace SyriFen.YA3
 			this.buttonFolderChooser.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.buttonFolderChooser, "buttonFolderChooser");
 			this.buttonFolderChooser.Image = null;
-			this.buttonFolderChooser.Look = SyriFen.Controls.ButtonLookStyle.Rectangular;
+			this.buttonFolderChooser.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonFolderChooser.Name = "buttonFolderChooser";
 			this.buttonFolderChooser.Click += new System.EventHandler(this.buttonFolderChooser_Click);
 			// 

@@ -71,7 +71,7 @@ namespace SyriFen.YA3
 			// View updates stay off while the controller is configured, then one refresh shows the
 			// empty list.
 			searchResultsController.DisableViewUpdates();
-			searchResultsController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.Multi;
+			searchResultsController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection;
 			searchResultsController.TopRow = 0;
 			searchResultsController.AddView(searchResultsListViewContainer);
 			ArrayList searchResultsData = new ArrayList();
@@ -199,7 +199,7 @@ namespace SyriFen.YA3
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.okButton, "okButton");
 			this.okButton.Image = null;
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Horizontal;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 
@@ -209,7 +209,7 @@ namespace SyriFen.YA3
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
 			this.cancelButton.Image = null;
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Horizontal;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.OnCancelButtonClick);
 			// 
@@ -271,7 +271,7 @@ namespace SyriFen.YA3
 			this.clearButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.clearButton.Image = null;
 			resources.ApplyResources(this.clearButton, "clearButton");
-			this.clearButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.clearButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.clearButton.Name = "clearButton";
 			this.clearButton.Click += new System.EventHandler(this.OnClearButtonClick);
 			// 
@@ -281,7 +281,7 @@ namespace SyriFen.YA3
 			this.searchButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.searchButton.Image = null;
 			resources.ApplyResources(this.searchButton, "searchButton");
-			this.searchButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.searchButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.searchButton.Name = "searchButton";
 			this.searchButton.Click += new System.EventHandler(this.OnSearchButtonClick);
 			// 

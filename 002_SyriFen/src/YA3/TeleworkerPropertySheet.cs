@@ -221,7 +221,7 @@ namespace SyriFen.YA3
 			this.twRetreiveButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.twRetreiveButton.Image = null;
 			resources.ApplyResources(this.twRetreiveButton, "twRetreiveButton");
-			this.twRetreiveButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.twRetreiveButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.twRetreiveButton.Name = "twRetreiveButton";
 			this.twRetreiveButton.Click += new System.EventHandler(this.OnRetrieveCertificateClick);
 			// 

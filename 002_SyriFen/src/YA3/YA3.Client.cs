@@ -503,21 +503,21 @@ namespace SyriFen.YA3
             lastEventDetail = msg;
             switch (args.Status)
             {
-                case LineStatus.connected:
+                case LineStatus.Connected:
                     lastEvent = Connected;
                     SendToAxControl(Connected, msg);
                     break;
-                case LineStatus.disconnected:
+                case LineStatus.Disconnected:
                     lastEvent = Disconnected;
                     SendToAxControl(Disconnected);
                     ClearCallEventHandlers(lastCall);
                     lastCall = null;
                     break;
-                case LineStatus.offering:
+                case LineStatus.Offering:
                     lastEvent = Offering;
                     SendToAxControl(Offering, msg);
                     break;
-                case LineStatus.ringback:
+                case LineStatus.Ringback:
                     lastEvent = Ringback;
                     SendToAxControl(Ringback, msg);
                     break;
