@@ -11,7 +11,7 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.ElderixSoftphone;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.ConfigurationWindow;
@@ -20,6 +20,7 @@ using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Property sheet for choosing the phone and audio devices used to handle calls.
 	/// </summary>
@@ -112,7 +113,7 @@ namespace SyriFen.YA3
 				// Index 0 means hard phone only while both phone entries are present in
 				// deviceCombo; when only one entry is left, index 0 is whichever phone is
 				// available.
-				propertystore.DefaultDevice = (defaultStatus.device == 0) ? DeviceType.HardPhone : DeviceType.SoftPhone;
+				propertystore.DefaultDevice = (defaultStatus.device == 0) ? DeviceType.DeskPhone : DeviceType.SoftPhone;
 			}
 			else if(softAvailable)
 			{
@@ -743,7 +744,7 @@ namespace SyriFen.YA3
             this.btnConfigure.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnConfigure.Image = null;
             resources.ApplyResources(this.btnConfigure, "btnConfigure");
-            this.btnConfigure.Look = SyriFen.Controls.ButtonLookStyle.Default;
+            this.btnConfigure.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.btnConfigure.Name = "btnConfigure";
             this.btnConfigure.Click += new System.EventHandler(this.btnConfigure_Click);
             // 
@@ -868,7 +869,7 @@ namespace SyriFen.YA3
 				{
 					// SelectedItem throws or falls through if this entry was removed on an earlier
 					// run; the catch falls back to the first item.
-					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.HardPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
+					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.DeskPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
 				}
 				catch
 				{
@@ -906,7 +907,7 @@ namespace SyriFen.YA3
 
 				if (hardAvailable && softAvailable)
 				{
-					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.HardPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
+					deviceCombo.SelectedItem = (((int)(propertystore.DefaultDevice)) == ((int)DeviceType.DeskPhone) ? deviceIsHardPhone : deviceIsSoftPhone);
 				}
 				else
 				{

@@ -14,6 +14,7 @@ using System.Runtime.Remoting.Messaging;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class TeleworkerPropertySheet : System.Windows.Forms.UserControl, IPropertySheet, IDialogHolderClient
 	{
 		private readonly IContainer components = null;
@@ -220,7 +221,7 @@ namespace SyriFen.YA3
 			this.twRetreiveButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.twRetreiveButton.Image = null;
 			resources.ApplyResources(this.twRetreiveButton, "twRetreiveButton");
-			this.twRetreiveButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.twRetreiveButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.twRetreiveButton.Name = "twRetreiveButton";
 			this.twRetreiveButton.Click += new System.EventHandler(this.OnRetrieveCertificateClick);
 			// 

@@ -10,37 +10,23 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 
-using SyriFen.Features;
 using SyriFen.Framework;
 using SyriFen.Library;
-using SyriFen.Library.PublicFederationService;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Branding;
 using SyriFen.Collaboration;
-using SyriFen.Configuration;
-using SyriFen.Action;
 using SyriFen.Controls;
-using SyriFen.Controls.AppToolbar;
-using SyriFen.DesktopAssistant.PIM.NotesApp;
-using SyriFen.DesktopAssistant.PIM.TasksApp;
 
-using SyriFen.Forms.Dependency;
-using SyriFen.Media;
-using SyriFen.Resources;
-using SyriFen.UMS.CMDCenter.HID.Service;
-using SyriFen.UMS.AudioCapabilitiesService;
 using SyriFen.Search;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
-using SyriFen.Telephony.Providers;
-using SyriFen.WiredRed.Sounds;
-using SyriFen.UMS.Services.Telephony.SR3.Providers;
 using SyriFen.Licensing;
 using SyriFen.YA3.IPC;
 
 namespace SyriFen.YA3
 {
+	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Summary description for Splash.
 	/// </summary>
@@ -281,17 +267,17 @@ namespace SyriFen.YA3
         }
 
         /// <summary>
-        /// Only the start of the Loading, Initializing, Enabling or Activating phases updates the
-        /// label. A module with an empty name leaves the previous text showing.
+        /// Only the start of the service, docking manager, property sheet manager or module power-up
+        /// phases updates the label. A module with an empty name leaves the previous text showing.
         /// </summary>
         private void Instance_Progress(FastBootManager.ProgressEventArgs args)
         {
-            if (args.BootAction == FastBootManager.BootActionType.Starting)
+            if (args.BootAction == FastBootManager.BootActionType.Initialize)
             {
-                if ((args.BootPhase == FastBootManager.BootPhaseType.Loading) ||
-                    (args.BootPhase == FastBootManager.BootPhaseType.Initializing) ||
-                    (args.BootPhase == FastBootManager.BootPhaseType.Enabling) ||
-                    (args.BootPhase == FastBootManager.BootPhaseType.Activating))
+                if ((args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup) ||
+                    (args.BootPhase == FastBootManager.BootPhaseType.DockingManagerPowerup) ||
+                    (args.BootPhase == FastBootManager.BootPhaseType.PropertySheetManagerPowerup) ||
+                    (args.BootPhase == FastBootManager.BootPhaseType.ModulePowerup))
                 {
                     if (args.BootableName != string.Empty)
                     {
@@ -517,21 +503,21 @@ namespace SyriFen.YA3
             lastEventDetail = msg;
             switch (args.Status)
             {
-                case LineStatus.connected:
+                case LineStatus.Connected:
                     lastEvent = Connected;
                     SendToAxControl(Connected, msg);
                     break;
-                case LineStatus.disconnected:
+                case LineStatus.Disconnected:
                     lastEvent = Disconnected;
                     SendToAxControl(Disconnected);
                     ClearCallEventHandlers(lastCall);
                     lastCall = null;
                     break;
-                case LineStatus.offering:
+                case LineStatus.Offering:
                     lastEvent = Offering;
                     SendToAxControl(Offering, msg);
                     break;
-                case LineStatus.ringback:
+                case LineStatus.Ringback:
                     lastEvent = Ringback;
                     SendToAxControl(Ringback, msg);
                     break;
