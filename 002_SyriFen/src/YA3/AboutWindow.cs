@@ -8,7 +8,6 @@ using SyriFen.Library;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 
 	/// <summary>
 	/// Shows the product name and version over the splash image. The branding enforcer colours and

@@ -14,7 +14,6 @@ using SyriFen.Text;
 
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     [Prerequisite("SyriFen.Framework.OfflineService")]
     [Prerequisite("SyriFen.Framework.ActionListService")]
     [Prerequisite("SyriFen.Framework.StoreService")]

@@ -12,7 +12,6 @@ using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// This service owns the user's preferences. It loads them from StoreService during Initialize
 	/// and writes them back during Shutdown. Most setters notify Changed listeners.

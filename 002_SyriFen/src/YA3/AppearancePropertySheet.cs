@@ -13,7 +13,6 @@ using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     /// <summary>
     /// Property sheet for colour scheme, surface style, interface language and name order. Edits
     /// are held on the sheet until Save writes them to the appearance, language and app settings

@@ -6,7 +6,6 @@ using SyriFen.Library;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// A named number that calls may be forwarded to. A destination whose name comes from a
 	/// string resource keeps the resource tag, so TranslateName can show the name in the current

@@ -15,7 +15,6 @@ using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// This class pulls together functionality performed at the top level for
 	/// acquiring the device and its associated lines, establishes the 

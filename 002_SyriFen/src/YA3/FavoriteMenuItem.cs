@@ -15,7 +15,6 @@ using ServiceRegistry = SyriFen.Framework.App.ServiceRegistry;
 
 namespace SyriFen.YA3
 {
-        using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
         /// <summary>
         /// This class is used to generate the dial options on the MainWindow submenus
         /// like YA2000.

@@ -49,7 +49,7 @@ namespace SyriFen.YA3
 
 		public FavoriteToolStripMenuItem(string favLabel, string favValue, FavoriteType favType, IContact contact)
 		{
-			resourceManager = SyriFen.KMUserInterface.ResourceHelper.GetResourceManager();
+			resourceManager = ResourceHelper.GetResourceManager();
 			label = favLabel;
 			value = favValue;
 			type = favType;

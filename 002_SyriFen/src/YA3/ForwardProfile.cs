@@ -6,7 +6,6 @@ using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// A ForwardProfile is an object which contains all the FORWARD data which might be set as a group.
 	/// </summary>

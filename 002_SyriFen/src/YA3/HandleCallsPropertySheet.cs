@@ -20,7 +20,6 @@ using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Property sheet for choosing the phone and audio devices used to handle calls.
 	/// </summary>

@@ -1,6 +1,5 @@
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     using System;
 	using System.Collections ;
     using System.Collections.Generic ;

@@ -19,7 +19,6 @@ using SyriFen.Presence.WiredRedService;
 
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     /// <summary>
     /// Main class that handles all of the presentation.
     /// </summary>

@@ -16,7 +16,6 @@ using System.Resources;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class MainMenuStrip : MenuStrip
 	{
 		private bool collabEnabled;

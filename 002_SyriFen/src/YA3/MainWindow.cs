@@ -28,7 +28,6 @@ using Application=System.Windows.Forms.Application;
 
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     using Acceleration;
     using QuickConference;
     using Services;

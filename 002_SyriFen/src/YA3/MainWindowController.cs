@@ -27,7 +27,7 @@ namespace SyriFen.YA3
 		/// Display name written into the settings store whenever a removed device is replaced by
 		/// the system default; loaded once per controller.
 		/// </summary>
-		private readonly string SystemDefaultDisplay = SyriFen.Library.LocalizationHelper.LoadString(SyriFen.ElderixSoftphone.Sound.defaultDeviceNameTag, SyriFen.KMUserInterface.ResourceHelper.GetResourceManager());
+		private readonly string SystemDefaultDisplay = SyriFen.Library.LocalizationHelper.LoadString(SyriFen.ElderixSoftphone.Sound.defaultDeviceNameTag, SyriFen.YA3.ResourceHelper.GetResourceManager());
 		public MainWindowController()
 		{
 			this.started = false;
@@ -134,7 +134,7 @@ namespace SyriFen.YA3
                                 // other device leaves settings unchanged and no message is shown.
                                 if(arg.name == pss.AudioInputDevice)
                                 {
-                                changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_microphone", SyriFen.KMUserInterface.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
+                                changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_microphone", SyriFen.YA3.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
                                     sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.WaveIn, sound.DefaultDevice);
                                     // The saved setting gets the localized default name, not the
                                     // device's own name, so the UI shows the default entry as
@@ -145,7 +145,7 @@ namespace SyriFen.YA3
                             case ElderixSoftphone.SoundDevice.WaveOut:
                                 if(arg.name == pss.AudioOutputDevice)
                                 {
-                                changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_speaker", SyriFen.KMUserInterface.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
+                                changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_speaker", SyriFen.YA3.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
                                     sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.WaveOut, sound.DefaultDevice);
                                     pss.AudioOutputDevice = SystemDefaultDisplay;
                                 }
@@ -153,7 +153,7 @@ namespace SyriFen.YA3
                             case ElderixSoftphone.SoundDevice.WaveOutAlert: 
                                 if(arg.name == pss.AudioAlertDevice)
                                 {
-                                changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_alert", SyriFen.KMUserInterface.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
+                                changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_alert", SyriFen.YA3.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
                                     sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.WaveOutAlert, sound.DefaultDevice);
                                     pss.AudioAlertDevice = SystemDefaultDisplay;
                                 }
@@ -170,7 +170,7 @@ namespace SyriFen.YA3
                 "infolowercase", 
                 "rs_audiochange%%"+changedDevices, 
                 string.Empty, 
-                SyriFen.KMUserInterface.ResourceHelper.GetResourceManager());
+                SyriFen.YA3.ResourceHelper.GetResourceManager());
         }
     }
 }

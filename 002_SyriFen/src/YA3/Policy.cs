@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Summary description for Policy.
 	/// </summary>

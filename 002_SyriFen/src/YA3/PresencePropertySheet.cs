@@ -13,7 +13,6 @@ using SyriFen.Library;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class PresencePropertySheet : System.Windows.Forms.UserControl, IPropertySheet, IDialogHolderClient
 	{
 		#region Private Vars

@@ -11,7 +11,6 @@ using SyriFen.MiSslTunnelLib;
 
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     /// <summary>
     /// This class is the frontend wrapper for the SyriFen SSL Tunnel API.
     /// Because this is a wrapper around unmanaged code, the work is simply to

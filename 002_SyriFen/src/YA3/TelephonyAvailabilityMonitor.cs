@@ -9,7 +9,6 @@ using SyriFen.Telephony;
 
 namespace SyriFen.YA3
 {
-    using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
     [Bootable(BootableType.Service)]
     [Prerequisite("SyriFen.YA3.AppSettingsService")]
     [Prerequisite("SyriFen.Framework.OfflineService")]

@@ -14,7 +14,6 @@ using System.Runtime.Remoting.Messaging;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	public class TeleworkerPropertySheet : System.Windows.Forms.UserControl, IPropertySheet, IDialogHolderClient
 	{
 		private readonly IContainer components = null;

@@ -3,7 +3,6 @@ using SyriFen.Library;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Summary description for USBDeviceEntry.
 	/// </summary>

@@ -26,7 +26,6 @@ using SyriFen.YA3.IPC;
 
 namespace SyriFen.YA3
 {
-	using ResourceHelper = global::SyriFen.KMUserInterface.ResourceHelper;
 	/// <summary>
 	/// Summary description for Splash.
 	/// </summary>
