@@ -72,7 +72,7 @@ namespace SyriFen.YA3
 			{
 				if (!started)
 				{
-					App.ServiceRegistry.Add(GetType().FullName, this);
+					SyriFen.Framework.App.ServiceRegistry.Add(GetType().FullName, this);
 					started = true;
 				}
 			}
@@ -94,7 +94,7 @@ namespace SyriFen.YA3
 						}
 					}
 
-					App.ServiceRegistry.Remove(GetType().FullName);
+					SyriFen.Framework.App.ServiceRegistry.Remove(GetType().FullName);
 				}
 			}
 		}
