@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.Controls
 {

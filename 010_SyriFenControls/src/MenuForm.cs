@@ -768,7 +768,7 @@ namespace SyriFen.Controls
 					// The width is text plus 16 + 6 padding, capped at menuMaximumWidth. Text 120
 					// pixels wide gives 142, and text 390 pixels wide gives 400.
 					using (Font font = new Font(this.Font, item.DefaultItem ? FontStyle.Bold : FontStyle.Regular))
-						menuTextWidth = SyriFen.Library.StringTools.MeasureAccurateStringWidth(e.Graphics, item.Text, font) +
+						menuTextWidth = SyriFen.Text.StringTools.MeasureAccurateStringWidth(e.Graphics, item.Text, font) +
 							menuTextLeftPadding + menuTextRightPadding;
 				}
 				// Return the width, limited to the maximum menu width

@@ -9,6 +9,7 @@ using SyriFen.Framework;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;
+using SyriFen.Text;
 
 
 namespace SyriFen.Controls

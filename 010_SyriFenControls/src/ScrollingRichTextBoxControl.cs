@@ -364,7 +364,7 @@ namespace SyriFen.Controls
             // Set the lineSize by creating a text box with 10 test lines, and finding the height of 1 line.
             RichTextBox testRich = new RichTextBox();
             testRich.Multiline = true;
-            testRich.BorderStyle = BorderStyle.None;
+            testRich.BorderStyle = System.Windows.Forms.BorderStyle.None;
             testRich.Height = 2;
             // The test box is given exactly ten lines, so dividing its height by 10 gives one
             // line's height.

@@ -252,7 +252,7 @@ public class ScrollingRichTextPanelControl : UserControl {
           System.Windows.Forms.AnchorStyles.Bottom |
           System.Windows.Forms.AnchorStyles.Left |
           System.Windows.Forms.AnchorStyles.Right));
-      richTextBox.BorderStyle = BorderStyle.None;
+      richTextBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
       richTextBox.Cursor = Cursors.Default;
       richTextBox.Location = new Point(4,
                                        4);
@@ -378,7 +378,7 @@ public class ScrollingRichTextPanelControl : UserControl {
       // Make sure we initialize lineSize:
       System.Windows.Forms.RichTextBox rtb = new System.Windows.Forms.RichTextBox();
       rtb.Multiline = true;
-      rtb.BorderStyle = BorderStyle.None;
+      rtb.BorderStyle = System.Windows.Forms.BorderStyle.None;
       rtb.Height = 2;
       rtb.Text = "ten" +
                  "Yy\r\n" +

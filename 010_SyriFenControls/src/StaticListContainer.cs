@@ -181,7 +181,7 @@ namespace SyriFen.Controls
         private void AttachToList()
         {
             list.RowAllocated += new ListContainer.ListRowAllocatedEventHandler(this.ListRowAllocated);
-            list.RowDeallocated += new ListContainer.ListRowDeallocatedEventHandler(this.ListRowDeallocated);
+            list.RowDeallocated += new ListContainer.ListRowDeallocatedEventHandler(ListRowDeallocated);
             list.RowClick += new ListContainer.ListEventHandler(this.ListRowClick);
             list.RowDoubleClick += new ListContainer.ListEventHandler(this.ListRowDoubleClick);
             list.ListEmpty += new EventHandler(this.OnListEmpty);
@@ -199,7 +199,7 @@ namespace SyriFen.Controls
         private void DetachFromList()
         {
             list.RowAllocated -= new ListContainer.ListRowAllocatedEventHandler(this.ListRowAllocated);
-            list.RowDeallocated -= new ListContainer.ListRowDeallocatedEventHandler(this.ListRowDeallocated);
+            list.RowDeallocated -= new ListContainer.ListRowDeallocatedEventHandler(ListRowDeallocated);
             list.RowClick -= new ListContainer.ListEventHandler(this.ListRowClick);
             list.RowDoubleClick -= new ListContainer.ListEventHandler(this.ListRowDoubleClick);
             list.ListEmpty -= new EventHandler(this.OnListEmpty);

@@ -401,7 +401,7 @@ namespace SyriFen.Controls {
             SuspendLayout();
 
             textBox.Anchor = AnchorStyles.Top|AnchorStyles.Left|AnchorStyles.Right;
-            textBox.BorderStyle = BorderStyle.None;
+            textBox.BorderStyle = System.Windows.Forms.BorderStyle.None;
             textBox.Font = new Font("Tahoma", 8.25F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
             textBox.Location = new Point(8, 8);
             textBox.Name = "textBox";

@@ -9,6 +9,7 @@ namespace SyriFen.Controls
 	using SyriFen.Controls.Library;
 	using SyriFen.Controls.Services;
 	using SyriFen.Library;
+	using SyriFen.Text;
 	using SyriFen.YA3;
 
 	/// <summary>

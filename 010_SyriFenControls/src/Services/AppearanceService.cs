@@ -7,11 +7,11 @@ using SyriFen.BootStrapper;
 namespace SyriFen.Controls.Services
 {
     /// <summary>
-    /// Registered as a system bootable that depends on the store service, so the stored scheme and
+    /// Registered as a service bootable that depends on the store service, so the stored scheme and
     /// surface style can be read during Initialize.
     /// </summary>
     [Prerequisite("SyriFen.Framework.StoreService")]
-    [Bootable(BootableType.System)]
+    [Bootable(BootableType.Service)]
     public class AppearanceService : Framework.StandardService, IBootable
     {
         /// <summary>
