@@ -523,7 +523,7 @@ namespace SyriFen.Controls {
             // Items.
             if (storeKey.Length == 0)
                 return; // no store key
-            StoreService storeService = (StoreService) App.ServiceRegistry.Lookup(typeof(StoreService).FullName);
+            StoreService storeService = (StoreService) SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(StoreService).FullName);
             // An empty list is never written, so the last saved list stays in the store.
             if (storeService != null && Items.Count > 0) {
                 string[] itemsCopy = new string[Items.Count];
@@ -540,7 +540,7 @@ namespace SyriFen.Controls {
             StoreService storeService = null;
             // A failed service lookup is only logged. The current items are then left untouched.
             try {
-                storeService = (StoreService) App.ServiceRegistry.Lookup(typeof(StoreService).FullName);
+                storeService = (StoreService) SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(StoreService).FullName);
             }
             catch {
                 SyriFen.Application.Log.LogInfo("ComboBoxControl", "No saved drop down list");
