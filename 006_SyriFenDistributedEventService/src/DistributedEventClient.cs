@@ -294,7 +294,7 @@ namespace SyriFen.DistributedEventService
 			DistributedEventSourceRemotingProxy.RemotingConfigurations.DistributedServerPort = this.distributedServerPort;
 
 
-			eventSink = new DistributedEventSink(SyriFen.Library.WindowsAuthentication.CurrentUserFullName);
+			eventSink = new DistributedEventSink(SyriFen.Licensing.UserInfo.CurrentUserFullName);
 			isAliveTimer = new System.Timers.Timer();
 			isAliveTimer.Interval = IsAliveTimeSpan.TotalMilliseconds;
 			isAliveTimer.Elapsed += new ElapsedEventHandler(isAliveTimer_Elapsed);

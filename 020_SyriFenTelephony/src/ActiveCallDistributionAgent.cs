@@ -7,6 +7,7 @@ using System.Threading;
 using Microsoft.Win32;
 using SyriFen.Application;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Research.MiTaiClassLib;
 

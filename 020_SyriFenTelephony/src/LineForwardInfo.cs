@@ -14,6 +14,7 @@ namespace SyriFen.Telephony
         private string busyInternal;
         private string naExternal;
         private string naInternal;
+        private int rings;
 
         public LineForwardInfo()
         {
@@ -58,6 +59,15 @@ namespace SyriFen.Telephony
         {
             get { return naInternal; }
             set { naInternal = value; }
+        }
+
+        /// <summary>
+        /// How many times the phone rings before an unanswered call is forwarded.
+        /// </summary>
+        public int Rings
+        {
+            get { return rings; }
+            set { rings = value; }
         }
     }
 }

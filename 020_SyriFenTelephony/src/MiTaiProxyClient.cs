@@ -1422,7 +1422,7 @@ namespace SyriFen.Telephony
 			}
 
 			String serverIP = String.Empty;
-			String[] ipAddresses = SyriFen.Library.Network.GetIPAddressesByName(s);
+			String[] ipAddresses = SyriFen.Networking.Dns.GetIPAddressesByName(s);
 			if( ipAddresses.Length > 0 ) {
 				serverIP = ipAddresses[0];
 			}

@@ -119,9 +119,9 @@ namespace SyriFen.Telephony
             try
             {
                 // Persist WAVE settings for restoration once stopped
-                string speakerDevice = SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Speaker);
-                string microphoneDevice = SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Microphone);
-                string ringerDevice = SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Ringer);
+                string speakerDevice = SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Output);
+                string microphoneDevice = SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Input);
+                string ringerDevice = SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Alert);
                 bool muted = SoundFactory.SoundInstance.Muted;
                 bool speakerOn = SoundFactory.SoundInstance.SpeakerOn;
                 int speakerVolume = SoundFactory.SoundInstance.SpeakerVolume;
@@ -137,11 +137,11 @@ namespace SyriFen.Telephony
                 SoundFactory.Restart();
 
                 // Restore the following audio settings if we were restarting
-                try { SoundFactory.SoundInstance.SetWaveDevice(SoundDevice.Speaker, speakerDevice); }
+                try { SoundFactory.SoundInstance.SetWaveDevice(SoundDevice.Output, speakerDevice); }
                 catch { }
-                try { SoundFactory.SoundInstance.SetWaveDevice(SoundDevice.Microphone, microphoneDevice); }
+                try { SoundFactory.SoundInstance.SetWaveDevice(SoundDevice.Input, microphoneDevice); }
                 catch { }
-                try { SoundFactory.SoundInstance.SetWaveDevice(SoundDevice.Ringer, ringerDevice); }
+                try { SoundFactory.SoundInstance.SetWaveDevice(SoundDevice.Alert, ringerDevice); }
                 catch { }
 
                 // Restore on/off settings for bridges

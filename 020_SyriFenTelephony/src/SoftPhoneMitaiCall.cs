@@ -7,6 +7,9 @@ namespace SyriFen.Telephony
 	using SyriFen.Framework;
     using SyriFen.Application;
     using SyriFen.Telephony.MiTai;
+    using SyriFen.YA3;
+    using SyriFen.Text;
+    using ToneType = SyriFen.YA3.ToneHelper.ToneType;
 	
 	public class SoftPhoneMitaiCall : MitaiCall
 	{
@@ -165,13 +168,13 @@ namespace SyriFen.Telephony
                                 // we still want to play callmeback even if in dnd format
                                 if (this.ActiveCall != null && this.ActiveCall.StatusDetail == LineStatusDetail.CASetup)
                                 {
-                                    this.sound.WavePlaySound(SoundDevice.Speaker, tonesRoot + toneHelper.GetTone(ToneType.RingBack), true);
-                                    this.sound.WavePlaySound(SoundDevice.Headset, tonesRoot + toneHelper.GetTone(ToneType.RingBack), true);
+                                    this.sound.WavePlaySound(SoundDevice.Output, tonesRoot + toneHelper.GetTone(ToneType.RingBack), true);
+                                    this.sound.WavePlaySound(SoundDevice.Phone, tonesRoot + toneHelper.GetTone(ToneType.RingBack), true);
                                     playingCallMeBack = true;
                                 }
                                 else
                                 {
-                                    string ringTone = tonesRoot + toneHelper.GetTone(ToneType.Ring);
+                                    string ringTone = tonesRoot + toneHelper.GetTone(ToneType.Offering);
 
                                     // A ringtone associated with the extension replaces the
                                     // country ring tone only when it has a non-empty file path.
@@ -184,8 +187,8 @@ namespace SyriFen.Telephony
                                         }
                                     }
 
-                                    this.sound.WavePlaySound(SoundDevice.Speaker, ringTone, true);
-                                    this.sound.WavePlaySound(SoundDevice.Headset, ringTone, true);
+                                    this.sound.WavePlaySound(SoundDevice.Output, ringTone, true);
+                                    this.sound.WavePlaySound(SoundDevice.Phone, ringTone, true);
                                 }
 							}
 						}
@@ -217,15 +220,15 @@ namespace SyriFen.Telephony
 					{
                         if (playingCallMeBack)
                         {
-                            this.sound.WaveStopPlayingSound(SoundDevice.Speaker);
-                            this.sound.WaveStopPlayingSound(SoundDevice.Headset);
+                            this.sound.WaveStopPlayingSound(SoundDevice.Output);
+                            this.sound.WaveStopPlayingSound(SoundDevice.Phone);
                             playingCallMeBack = false;
                         }
 
 						playingSound = true;
 						if (this.Device.IsActive)
 						{
-							this.sound.WavePlaySound(SoundDevice.Speaker, tonesRoot + toneHelper.GetTone(ToneType.Ringback), true);
+							this.sound.WavePlaySound(SoundDevice.Output, tonesRoot + toneHelper.GetTone(ToneType.RingBack), true);
 						}
 					}
 				}
@@ -246,7 +249,7 @@ namespace SyriFen.Telephony
 						playingSound = true;
 						if (this.Device.IsActive)
 						{
-							this.sound.WavePlaySound(SoundDevice.Speaker, tonesRoot + toneHelper.GetTone(ToneType.Fail), true);
+							this.sound.WavePlaySound(SoundDevice.Output, tonesRoot + toneHelper.GetTone(ToneType.BusyTone), true);
 						}
 					}
 				}
@@ -277,7 +280,7 @@ namespace SyriFen.Telephony
 					// next call can play.
 					if (this.Device.IsActive)
 					{
-						this.sound.WaveStopPlayingSound(SoundDevice.Speaker);
+						this.sound.WaveStopPlayingSound(SoundDevice.Output);
 					}
 
 					lineIdPlayingOffering = -1;
@@ -335,8 +338,8 @@ namespace SyriFen.Telephony
                     if (this.Device.IsActive)
                     {
                         playingCallMeBack = false;
-                        this.sound.WaveStopPlayingSound(SoundDevice.Speaker);
-                        this.sound.WaveStopPlayingSound(SoundDevice.Headset);
+                        this.sound.WaveStopPlayingSound(SoundDevice.Output);
+                        this.sound.WaveStopPlayingSound(SoundDevice.Phone);
                     }
 
                     lineIdPlayingOffering = -1;

@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using SyriFen.Application;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.ElderixSoftphone;
 using SyriFen.Research.MiTaiClassLib;

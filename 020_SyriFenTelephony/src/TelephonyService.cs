@@ -80,7 +80,7 @@ namespace SyriFen.Telephony
             {
                 if (!name2ip.TryGetValue(name, out ip))
                 {
-                    ip = Network.GetIPAddressesByName(name)[0];
+                    ip = SyriFen.Networking.Dns.GetIPAddressesByName(name)[0];
                 }
             }
 
@@ -452,7 +452,7 @@ namespace SyriFen.Telephony
 
                 // The switch's configured address is resolved again on every availability change.
                 // An empty result leaves all the maps untouched.
-                string[] ips = Network.GetIPAddressesByName(theSwitch.IP);
+                string[] ips = SyriFen.Networking.Dns.GetIPAddressesByName(theSwitch.IP);
 
                 if (ips == null || ips.Length == 0)
                 {

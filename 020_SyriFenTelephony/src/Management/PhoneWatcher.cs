@@ -1,0 +1,134 @@
+namespace SyriFen.Telephony.Management
+{
+    using System;
+    using System.Collections.Generic;
+
+
+    /// <summary>
+    /// Watches phones for new calls and passes each new call once to every call handler. A
+    /// handler that wants only the calls of the default phone gets no calls of the other phones.
+    /// </summary>
+    public class PhoneWatcher
+    {
+        private readonly IPhone defaultPhone;
+        private readonly List<IPhone> phones = new List<IPhone>();
+        private readonly List<ICallHandler> callHandlers = new List<ICallHandler>();
+        private readonly List<ICall> knownCalls = new List<ICall>();
+
+        /// <param name="defaultPhone">The phone of the user's default extension.</param>
+        public PhoneWatcher(IPhone defaultPhone)
+        {
+            this.defaultPhone = defaultPhone;
+        }
+
+        public List<ICallHandler> CallHandlers
+        {
+            get { return callHandlers; }
+        }
+
+        public void AddPhoneToWatch(IPhone phone)
+        {
+            if (phone == null)
+            {
+                throw new ArgumentNullException("phone");
+            }
+
+            lock (phones)
+            {
+                if (phones.Contains(phone))
+                {
+                    return;
+                }
+                phones.Add(phone);
+            }
+            phone.Ringing += Phone_Ringing;
+        }
+
+        /// <summary>
+        /// Passes on the calls the watched phones already have that have not been passed on yet,
+        /// such as calls that were up before the client started.
+        /// </summary>
+        public void QueryNewCallsSuggested()
+        {
+            IPhone[] watched;
+            lock (phones)
+            {
+                watched = phones.ToArray();
+            }
+
+            foreach (IPhone phone in watched)
+            {
+                foreach (ICall call in phone.GetActiveCalls())
+                {
+                    NewCall(phone, call);
+                }
+            }
+        }
+
+        private void Phone_Ringing(object sender, PhoneRingingEventArgs e)
+        {
+            if (e.Call != null)
+            {
+                NewCall((IPhone)sender, e.Call);
+            }
+        }
+
+        private void NewCall(IPhone phone, ICall call)
+        {
+            lock (knownCalls)
+            {
+                if (knownCalls.Contains(call))
+                {
+                    return;
+                }
+                knownCalls.Add(call);
+            }
+            call.Disconnected += Call_Disconnected;
+
+            bool isDefaultPhone = IsDefaultPhone(phone);
+
+            ICallHandler[] handlers;
+            lock (callHandlers)
+            {
+                handlers = callHandlers.ToArray();
+            }
+
+            foreach (ICallHandler handler in handlers)
+            {
+                if (handler.DefaultPhoneOnly && !isDefaultPhone)
+                {
+                    continue;
+                }
+
+                // One failing handler must not keep the call from the others.
+                try
+                {
+                    handler.OnNewCall(call);
+                }
+                catch (Exception ex)
+                {
+                    SyriFen.Application.Log.LogError("PhoneWatcher", "Call handler " + handler.GetType().FullName + " failed on a new call", ex);
+                }
+            }
+        }
+
+        private bool IsDefaultPhone(IPhone phone)
+        {
+            if (defaultPhone == null)
+            {
+                return false;
+            }
+            return object.ReferenceEquals(phone, defaultPhone) || phone.Extension == defaultPhone.Extension;
+        }
+
+        private void Call_Disconnected(object sender, StatusChangeEventArgs e)
+        {
+            ICall call = (ICall)sender;
+            call.Disconnected -= Call_Disconnected;
+            lock (knownCalls)
+            {
+                knownCalls.Remove(call);
+            }
+        }
+    }
+}
