@@ -37,7 +37,7 @@ namespace SyriFen.Telephony
         }
 
         /// <summary>
-        /// Deregisters the softphone from the switch and releases the component.
+        /// Deregisters the softphone from the switch, then unhooks and releases the component.
         /// </summary>
         internal void Shutdown()
         {
@@ -45,20 +45,19 @@ namespace SyriFen.Telephony
 
             try
             {
+                softphone.Deregister();
+
                 softphone.OnPhoneState -= new _ISoftphoneEvents_OnPhoneStateEventHandler(softphone_OnPhoneState);
                 softphone.OnPhoneDTMFDigit -= new _ISoftphoneEvents_OnPhoneDTMFDigitEventHandler(softphone_OnPhoneDTMFDigit);
                 softphone.OnMediaRXOpen -= new _ISoftphoneEvents_OnMediaRXOpenEventHandler(softphone_OnMediaRXOpen);
                 softphone.OnMediaRxClose -= new _ISoftphoneEvents_OnMediaRxCloseEventHandler(softphone_OnMediaRxClose);
                 softphone.OnMediaTxOpen -= new _ISoftphoneEvents_OnMediaTxOpenEventHandler(softphone_OnMediaTxOpen);
                 softphone.OnMediaTxClose -= new _ISoftphoneEvents_OnMediaTxCloseEventHandler(softphone_OnMediaTxClose);
-
-                softphone.Deregister();
             }
             finally
             {
                 Marshal.ReleaseComObject(softphone);
                 softphone = null;
-                status = Telephony.SoftphoneStatus.Closed;
             }
         }
 
