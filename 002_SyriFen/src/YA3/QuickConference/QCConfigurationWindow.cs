@@ -4,10 +4,6 @@ using System.Windows.Forms;
 
 using SyriFen.Controls;
 using SyriFen.Framework;
-using SyriFen.Release7;
-using SyriFen.Release7.PIM.QuickConferencing;
-using SyriFen.Release7.PIM.QuickConferencing.Defs;
-using SyriFen.Release7.UI.PIM.QuickConferencing;
 
 namespace SyriFen.YA3.QuickConference
 {

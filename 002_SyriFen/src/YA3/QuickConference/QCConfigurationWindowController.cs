@@ -4,7 +4,7 @@ namespace SyriFen.YA3.QuickConference
 	using SyriFen.Framework;
 	using SyriFen.BootStrapper;
 
-	[Bootable (BootableType.Normal, true), 
+	[Bootable (BootableType.DockingManager, true), 
 		MainUIThreadMember,
 		Prerequisite("SyriFen.Framework.ActionListService")]
 	public class QCConfigurationWindowController: 
@@ -142,8 +142,8 @@ namespace SyriFen.YA3.QuickConference
 		public override void HandleFastBootManagerProgress(FastBootManager.ProgressEventArgs args)
 		{
 			// Registers the action when ActionListService boots after this controller.
-			if((args.BootAction == FastBootManager.BootActionType.Boot)
-				&&(args.BootPhase == FastBootManager.BootPhaseType.Now)
+			if((args.BootAction == FastBootManager.BootActionType.Complete)
+				&&(args.BootPhase == FastBootManager.BootPhaseType.ServicePowerup)
 				&&(args.BootableID==typeof(ActionListService).FullName))
 			{
 				this.actionListService = (ActionListService)

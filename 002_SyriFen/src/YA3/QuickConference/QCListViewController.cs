@@ -1,6 +1,5 @@
 using System;
 
-using SyriFen.Storage;
 using SyriFen.Framework;
 using SyriFen.Controls;
 using SyriFen.Library;

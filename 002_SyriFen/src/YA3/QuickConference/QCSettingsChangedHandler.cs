@@ -1,0 +1,4 @@
+namespace SyriFen.YA3.QuickConference
+{
+	public delegate void QCSettingsChangedHandler(QCSettingsChangedArgs args);
+}

@@ -1,0 +1,4 @@
+namespace SyriFen.YA3.WebWindow
+{
+	public delegate void DocumentCompleteEventHandler(object sender, DocumentCompleteEventArgs e);
+}
