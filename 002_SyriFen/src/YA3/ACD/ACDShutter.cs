@@ -1005,9 +1005,9 @@ namespace SyriFen.YA3.ACD
 			AvailabilityPanel.BackColor = AppColors.FlatControl.Basis.Color;
 			StatusPanel.BackColor = Color.Transparent;		
 
-			LoginStatusLeftLabel.ForeColor = ( AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Window3D ) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
-			TimerLabel.ForeColor = ( AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Window3D ) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
-			m_StatusIcon.Color = ( AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Window3D ) ? AppColors.Surface : AppColors.FlatArea;
+			LoginStatusLeftLabel.ForeColor = ( AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
+			TimerLabel.ForeColor = ( AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
+			m_StatusIcon.Color = ( AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ) ? AppColors.Surface : AppColors.FlatArea;
 			ParentPanel.BackColor = AppColors.FlatArea.Basis.Color;
 
 			this.Refresh();

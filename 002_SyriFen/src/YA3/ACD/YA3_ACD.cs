@@ -1,13 +1,8 @@
 using System;
 using SyriFen.Library;
-using SyriFen.YA3.LOBCOM;
 using SyriFen.YA3.Shutters.ACD;
 using SyriFen.Application;
 using SyriFen.YA3;
-using SyriFen.YA3.COMFacade;
-using SyriFen.YA3.Tapi;
-using SyriFen.YA3.Globalization;
-using SyriFen.MiTAI;
 using System.Windows.Forms;
 using SyriFen.PIM;
 using SyriFen.Branding;
@@ -21,7 +16,6 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Runtime.Remoting.Services;
 using SyriFen.DesktopAssistant.PIM;
-using SyriFen.Controls.PDA;
 
 namespace SyriFen.YA3.ACD
 {

@@ -248,7 +248,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			// Volume controls exist only for the Elderix softphone device. The setter removes them,
 			// and 30 px of layout, for other devices, because the designer starts with them
 			// present.
-			this.HasVolumeControls = this.appSettingsSvc.DefaultDevice == SyriFen.Telephony.DeviceType.Elderix;
+			this.HasVolumeControls = this.appSettingsSvc.DefaultDevice == SyriFen.Telephony.DeviceType.SoftPhone;
 			// The collaboration panel is kept if any of these features is on, although
 			// UpdateCollabSection only enables its button for the two collaboration features.
 			this.HasCollabControls = App.FeatureTable[(int)FeatureType.CollaborationTalk].Enabled || App.FeatureTable[(int)FeatureType.CollaborationMeet].Enabled || App.FeatureTable[(int)FeatureType.DialToneDetection].Enabled;
@@ -292,7 +292,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			offlineService.Change +=new OfflineService.OfflineChanged(offlineService_Change);
 			contactService.PIMChanged += new PIMChangedEventHandler(contactService_PIMChanged);
 
-			this.listViewController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiExtended;
+			this.listViewController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection;
 			this.listViewController.TopRow = 0;
 			AttachToController(this.listViewController);
 			this.listViewController.AddView(listViewContainer1);
@@ -308,13 +308,13 @@ namespace SyriFen.YA3.CommunicationWindow
 			collabTimer.Interval = 10000;
 			collabTimer.Tick += new System.EventHandler(OnCollabTimerTick);
 
-			this.callStateLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Dark) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
-			this.noParticipantsLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Dark) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
+			this.callStateLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
+			this.noParticipantsLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
 
 			this.interdigitTimeoutTimer = null;
 			// Digit batching is enabled only for the Telephony device with dial-tone detection. In
 			// every other case interdigitTimeoutTimer stays null, and all code guards on that.
-			if (this.appSettingsSvc.DefaultDevice == DeviceType.Telephony && App.FeatureTable[(int)FeatureType.DialToneDetection].Enabled)
+			if (this.appSettingsSvc.DefaultDevice == DeviceType.DeskPhone && App.FeatureTable[(int)FeatureType.DialToneDetection].Enabled)
 			{
 				this.interdigitTimeoutTimer = new System.Windows.Forms.Timer();
 				int interdigitTimeout = 3;
@@ -865,7 +865,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			qcButton.DialogResult = DialogResult.None;
 			qcButton.Image = null;
 			resources.ApplyResources(qcButton, "qcButton");
-			qcButton.Look = ButtonLookStyle.Raised;
+			qcButton.Look = ButtonLookStyle.Metallic;
 			qcButton.Name = "qcButton";
 			qcButton.Click += new System.EventHandler(this.OnQCButtonClicked);
 			// 
@@ -875,7 +875,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			collabKey1.DialogResult = DialogResult.None;
 			collabKey1.Image = null;
 			resources.ApplyResources(collabKey1, "collabKey1");
-			collabKey1.Look = ButtonLookStyle.Raised;
+			collabKey1.Look = ButtonLookStyle.Metallic;
 			collabKey1.Name = "collabKey1";
 			collabKey1.Click += new System.EventHandler(OnCollabKey1Click);
 			// 
@@ -905,7 +905,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			ccKey4.DialogResult = DialogResult.None;
 			ccKey4.Image = null;
 			resources.ApplyResources(ccKey4, "ccKey4");
-			ccKey4.Look = ButtonLookStyle.Raised;
+			ccKey4.Look = ButtonLookStyle.Metallic;
 			ccKey4.Name = "ccKey4";
 			ccKey4.Click += new System.EventHandler(this.OnCCKey4Click);
 			// 
@@ -915,7 +915,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			ccKey5.DialogResult = DialogResult.None;
 			ccKey5.Image = null;
 			resources.ApplyResources(ccKey5, "ccKey5");
-			ccKey5.Look = ButtonLookStyle.Raised;
+			ccKey5.Look = ButtonLookStyle.Metallic;
 			ccKey5.Name = "ccKey5";
 			ccKey5.Click += new System.EventHandler(this.OnCCKey5Click);
 			// 
@@ -925,7 +925,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			ccKey3.DialogResult = DialogResult.None;
 			ccKey3.Image = null;
 			resources.ApplyResources(ccKey3, "ccKey3");
-			ccKey3.Look = ButtonLookStyle.Raised;
+			ccKey3.Look = ButtonLookStyle.Metallic;
 			ccKey3.Name = "ccKey3";
 			ccKey3.Click += new System.EventHandler(this.OnCCKey3Click);
 			// 
@@ -943,7 +943,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			ccKey2.DialogResult = DialogResult.None;
 			ccKey2.Image = null;
 			resources.ApplyResources(ccKey2, "ccKey2");
-			ccKey2.Look = ButtonLookStyle.Raised;
+			ccKey2.Look = ButtonLookStyle.Metallic;
 			ccKey2.Name = "ccKey2";
 			ccKey2.Click += new System.EventHandler(this.OnCCKey2Click);
 			// 
@@ -953,7 +953,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			ccKey1.DialogResult = DialogResult.None;
 			ccKey1.Image = null;
 			resources.ApplyResources(ccKey1, "ccKey1");
-			ccKey1.Look = ButtonLookStyle.Raised;
+			ccKey1.Look = ButtonLookStyle.Metallic;
 			ccKey1.Name = "ccKey1";
 			ccKey1.Click += new System.EventHandler(this.OnCCKey1Click);
 			// 
@@ -1222,8 +1222,8 @@ namespace SyriFen.YA3.CommunicationWindow
 		private void OnAppearanceChanged()
 		{
 			statusLabel.ForeColor = AppColors.Surface.Text.Color;
-			callStateLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Dark) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
-			noParticipantsLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Dark) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
+			callStateLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
+			noParticipantsLabel.ForeColor = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface.Text.Color : AppColors.FlatArea.Text.Color;
 			Refresh();
 		}
 		#endregion
@@ -2097,7 +2097,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		/// <returns></returns>
 		private bool InSoftHardConference(ICallData theCallData)
 		{
-			if(this.appSettingsSvc.DefaultDevice == SyriFen.Telephony.DeviceType.Telephony)
+			if(this.appSettingsSvc.DefaultDevice == SyriFen.Telephony.DeviceType.DeskPhone)
 			{
 				Device softPhone = YAApplication.SoftPhone;
 				if(softPhone != null)

@@ -51,7 +51,7 @@ namespace SyriFen.YA3.CommunicationWindow
             offlineService.Change += OnOfflineServiceChanged;
 		    // The device choice is read once here; the tone thread reads DefaultDevice again for
 		    // each digit.
-		    usingSoftphone = appSettings.DefaultDevice == DeviceType.Softphone;
+		    usingSoftphone = appSettings.DefaultDevice == DeviceType.SoftPhone;
 		    activeDevice = YAApplication.Phone;
             windows = new Dictionary<ICall, CommunicationWindow>();
 
@@ -265,8 +265,8 @@ namespace SyriFen.YA3.CommunicationWindow
 				        {
                             try
                             {
-                                if (appSettings.DefaultDevice == DeviceType.Softphone)
-                                    iSound.WavePlaySound(SoundDevice.HandSet, soundFileRoot + "tone" + strTone + ".wav", false);
+                                if (appSettings.DefaultDevice == DeviceType.SoftPhone)
+                                    iSound.WavePlaySound(SoundDevice.Phone, soundFileRoot + "tone" + strTone + ".wav", false);
                                 else
                                     iSound.PlaySound(soundFileRoot + "tone" + strTone + ".wav", false);
                                 // Waits 200 ms after each tone so consecutive digits stay audibly
@@ -655,7 +655,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		/// </summary>
 		public static bool InSoftHardConference(ICallData callData)
 		{
-			if (AppSettingsService.Instance.DefaultDevice == DeviceType.Phone)
+			if (AppSettingsService.Instance.DefaultDevice == DeviceType.DeskPhone)
 			{
 				var device = YAApplication.SoftPhone;
 				if (device != null)

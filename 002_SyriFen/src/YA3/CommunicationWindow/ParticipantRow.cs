@@ -770,7 +770,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					// ParseNameToFirstMiddleLast is read as three entries: first, middle and last.
 					contact.Phones		= new Phone[]{new Phone(LocalizationHelper.LoadString("phone", ResourceHelper.GetResourceManager()), rdata.ResolvedContact.Number)};
 					
-					ArrayList name		= SyriFen.Library.StringTools.ParseNameToFirstMiddleLast(rdata.ResolvedContact.DisplayName);
+					ArrayList name		= SyriFen.Text.StringTools.ParseNameToFirstMiddleLast(rdata.ResolvedContact.DisplayName);
 					contact.FirstName	= name[0] as string;
 					contact.MiddleName	= name[1] as string;
 					contact.LastName	= name[2] as string;

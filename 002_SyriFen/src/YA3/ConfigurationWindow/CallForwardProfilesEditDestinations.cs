@@ -322,7 +322,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             this.buttonClose.Image = null;
             this.buttonClose.ImeMode = ((System.Windows.Forms.ImeMode)(resources.GetObject("buttonClose.ImeMode")));
             this.buttonClose.Location = ((System.Drawing.Point)(resources.GetObject("buttonClose.Location")));
-            this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Image;
+            this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonClose.Name = "buttonClose";
             this.buttonClose.RightToLeft = ((System.Windows.Forms.RightToLeft)(resources.GetObject("buttonClose.RightToLeft")));
             this.buttonClose.Size = ((System.Drawing.Size)(resources.GetObject("buttonClose.Size")));
@@ -421,7 +421,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             this.buttonDelete.Image = null;
             this.buttonDelete.ImeMode = ((System.Windows.Forms.ImeMode)(resources.GetObject("buttonDelete.ImeMode")));
             this.buttonDelete.Location = ((System.Drawing.Point)(resources.GetObject("buttonDelete.Location")));
-            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.RectangleText;
+            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonDelete.Name = "buttonDelete";
             this.buttonDelete.RightToLeft = ((System.Windows.Forms.RightToLeft)(resources.GetObject("buttonDelete.RightToLeft")));
             this.buttonDelete.Size = ((System.Drawing.Size)(resources.GetObject("buttonDelete.Size")));
@@ -444,7 +444,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             this.buttonAdd.Image = null;
             this.buttonAdd.ImeMode = ((System.Windows.Forms.ImeMode)(resources.GetObject("buttonAdd.ImeMode")));
             this.buttonAdd.Location = ((System.Drawing.Point)(resources.GetObject("buttonAdd.Location")));
-            this.buttonAdd.Look = SyriFen.Controls.ButtonLookStyle.RectangleText;
+            this.buttonAdd.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonAdd.Name = "buttonAdd";
             this.buttonAdd.RightToLeft = ((System.Windows.Forms.RightToLeft)(resources.GetObject("buttonAdd.RightToLeft")));
             this.buttonAdd.Size = ((System.Drawing.Size)(resources.GetObject("buttonAdd.Size")));
@@ -467,7 +467,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             this.buttonUpdate.Image = null;
             this.buttonUpdate.ImeMode = ((System.Windows.Forms.ImeMode)(resources.GetObject("buttonUpdate.ImeMode")));
             this.buttonUpdate.Location = ((System.Drawing.Point)(resources.GetObject("buttonUpdate.Location")));
-            this.buttonUpdate.Look = SyriFen.Controls.ButtonLookStyle.RectangleText;
+            this.buttonUpdate.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonUpdate.Name = "buttonUpdate";
             this.buttonUpdate.RightToLeft = ((System.Windows.Forms.RightToLeft)(resources.GetObject("buttonUpdate.RightToLeft")));
             this.buttonUpdate.Size = ((System.Drawing.Size)(resources.GetObject("buttonUpdate.Size")));

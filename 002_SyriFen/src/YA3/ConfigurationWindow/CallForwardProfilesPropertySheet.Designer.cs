@@ -182,7 +182,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.activeProfileButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.activeProfileButton.Image = null;
             resources.ApplyResources( this.activeProfileButton, "activeProfileButton" );
-            this.activeProfileButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.activeProfileButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.activeProfileButton.Name = "activeProfileButton";
             this.activeProfileButton.Click += new System.EventHandler(this.OnActiveProfileButtonClick);
             // 
@@ -192,7 +192,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.deleteProfileButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.deleteProfileButton.Image = null;
             resources.ApplyResources( this.deleteProfileButton, "deleteProfileButton" );
-            this.deleteProfileButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.deleteProfileButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.deleteProfileButton.Name = "deleteProfileButton";
             this.deleteProfileButton.Click += new System.EventHandler(this.OnDeleteProfileButtonClick);
             // 
@@ -202,7 +202,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.newProfileButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.newProfileButton.Image = null;
             resources.ApplyResources( this.newProfileButton, "newProfileButton" );
-            this.newProfileButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.newProfileButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.newProfileButton.Name = "newProfileButton";
             this.newProfileButton.Click += new System.EventHandler(this.OnNewProfileButtonClick);
             // 
@@ -242,7 +242,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.cfNewButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.cfNewButton.Image = null;
             resources.ApplyResources( this.cfNewButton, "cfNewButton" );
-            this.cfNewButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.cfNewButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.cfNewButton.Name = "cfNewButton";
             this.cfNewButton.Click += new System.EventHandler(this.OnNewPolicyButtonClick);
             // 
@@ -253,7 +253,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.cfMoveUpButton.Direction = System.Windows.Forms.ArrowDirection.Up;
             this.cfMoveUpButton.Image = null;
             resources.ApplyResources( this.cfMoveUpButton, "cfMoveUpButton" );
-            this.cfMoveUpButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.cfMoveUpButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.cfMoveUpButton.Name = "cfMoveUpButton";
             this.cfMoveUpButton.Click += new System.EventHandler(this.OnMoveUpPolicyClick);
             // 
@@ -264,7 +264,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.cfMoveDownButton.Direction = System.Windows.Forms.ArrowDirection.Down;
             this.cfMoveDownButton.Image = null;
             resources.ApplyResources( this.cfMoveDownButton, "cfMoveDownButton" );
-            this.cfMoveDownButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.cfMoveDownButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.cfMoveDownButton.Name = "cfMoveDownButton";
             this.cfMoveDownButton.Click += new System.EventHandler(this.OnMoveDownPolicyClick);
             // 
@@ -300,7 +300,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.cfChangeButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.cfChangeButton.Image = null;
             resources.ApplyResources( this.cfChangeButton, "cfChangeButton" );
-            this.cfChangeButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.cfChangeButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.cfChangeButton.Name = "cfChangeButton";
             this.cfChangeButton.Click += new System.EventHandler(this.OnChangePolicyClick);
             // 
@@ -425,7 +425,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.cfDeleteButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.cfDeleteButton.Image = null;
             resources.ApplyResources( this.cfDeleteButton, "cfDeleteButton" );
-            this.cfDeleteButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+            this.cfDeleteButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.cfDeleteButton.Name = "cfDeleteButton";
             this.cfDeleteButton.Click += new System.EventHandler(this.OnDeletePolicyClick);
             // 
@@ -592,7 +592,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 
             profilesListController = new SyriFen.Controls.ListViewControl.ArrayListViewController();
             profilesListController.DisableViewUpdates();
-            profilesListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SelectOne;
+            profilesListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
             profilesListController.TopRow = 0;
             profilesListController.AddView( profilesListViewContainer );
             profilesListController.SelectedRowsChanged += new System.EventHandler( this.OnProfilesListControllerSelectedRowsChanged );
@@ -613,7 +613,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 
             policiesListController = new SyriFen.Controls.ListViewControl.ArrayListViewController();
             policiesListController.DisableViewUpdates();
-            policiesListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SelectOne;
+            policiesListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
             policiesListController.TopRow = 0;
             policiesListController.AddView( policiesListViewContainer );
             policiesListController.SelectedRowsChanged += new System.EventHandler( this.OnPoliciesListControllerSelectedRowsChanged );
@@ -1484,14 +1484,14 @@ namespace SyriFen.YA3.ConfigurationWindow
 				return;
 			}
 			Destination newDestination;
-			if (text.Length > 0 && !SyriFen.Library.StringTools.IsValidPhone(text) && callForwardProfilesService.DefaultDestination != null)
+			if (text.Length > 0 && !SyriFen.Text.StringTools.IsValidPhone(text) && callForwardProfilesService.DefaultDestination != null)
 			{
 				newDestination = callForwardProfilesService.DefaultDestination;
                 SyriFen.Controls.MessageHelper.ShowModalMessage("warningeditprofiles", "warninguppercase", "invaliddestination#defaultdestinationusedinstead%%" + text + "%%" + newDestination.Name, string.Empty, ResourceHelper.GetResourceManager() );
 				cb.SelectedItem = newDestination;
 				cb.Text = cb.SelectedItem.ToString();
 			}
-			else if (text.Length > 0 && !SyriFen.Library.StringTools.IsValidPhone(text))
+			else if (text.Length > 0 && !SyriFen.Text.StringTools.IsValidPhone(text))
 			{
                 SyriFen.Controls.MessageHelper.ShowModalMessage("warningeditprofiles", "warninguppercase", "invaliddestination%%" + text, string.Empty, ResourceHelper.GetResourceManager() );
 				cb.Text = "";
@@ -1691,15 +1691,15 @@ namespace SyriFen.YA3.ConfigurationWindow
 			// calc forward state
             if ( afAlwaysForwardCheckBox.Checked )
 			{
-                selectedProfile.LineForwardInfo.State = SyriFen.Telephony.LineForwardState.EnabledAlways;
+                selectedProfile.LineForwardInfo.State = SyriFen.Telephony.LineForwardState.Unconditional;
 			}
             else if ( cfNoAnswerExCheckBox.Checked || cfNoAnswerInCheckBox.Checked || cfWhenBusyExCheckBox.Checked || cfWhenBusyInCheckBox.Checked )
 			{
-                selectedProfile.LineForwardInfo.State = SyriFen.Telephony.LineForwardState.EnabledConditional;
+                selectedProfile.LineForwardInfo.State = SyriFen.Telephony.LineForwardState.Conditional;
 			}
 			else
 			{
-                selectedProfile.LineForwardInfo.State = SyriFen.Telephony.LineForwardState.DisabledNoCodeConfigured;
+                selectedProfile.LineForwardInfo.State = SyriFen.Telephony.LineForwardState.Off;
 			}
 
             selectedProfile.PoliciesActive = cfAccordingToPoliciesCheckBox.Checked;

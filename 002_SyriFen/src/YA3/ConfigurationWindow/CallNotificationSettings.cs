@@ -1,6 +1,5 @@
 using SyriFen.YA3.ConfigurationWindow;
 using SyriFen.Framework;
-using SyriFen.Dialer;
 
 namespace SyriFen.YA3.ConfigurationWindow
 {

@@ -162,7 +162,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             // stopButton
             // 
             resources.ApplyResources(this.stopButton, "stopButton");
-            this.stopButton.ButtonType = PlaybackButton.Type.StopRingtone;
+            this.stopButton.ButtonType = PlaybackButton.Type.Stop;
             this.stopButton.Dimmed = false;
             this.stopButton.Name = "stopButton";
             this.stopButton.Click += new EventHandler(this.OnStopButtonClick);
@@ -170,7 +170,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             // playButton
             // 
             resources.ApplyResources(this.playButton, "playButton");
-            this.playButton.ButtonType = PlaybackButton.Type.PlayRingtone;
+            this.playButton.ButtonType = PlaybackButton.Type.Play;
             this.playButton.Dimmed = false;
             this.playButton.Name = "playButton";
             this.playButton.Click += new EventHandler(this.OnPlayButtonClick);
@@ -529,12 +529,12 @@ namespace SyriFen.YA3.ConfigurationWindow
             {
                 // Any sound already playing on the loudspeaker is stopped first, so repeated
                 // clicks restart the ringtone rather than overlap.
-                sound.WaveStopPlayingSound(SoundDevice.Loudspeaker);
+                sound.WaveStopPlayingSound(SoundDevice.Output);
             }
 
             if (sound != null && this.data != null && this.data.Settings.AssociatedRingtone != null)
             {
-                sound.WavePlaySound(SoundDevice.Loudspeaker, this.data.Settings.AssociatedRingtone.FilePath, false);
+                sound.WavePlaySound(SoundDevice.Output, this.data.Settings.AssociatedRingtone.FilePath, false);
             }
         }
 
@@ -544,7 +544,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 
             if (sound != null)
             {
-                sound.WaveStopPlayingSound(SoundDevice.Loudspeaker);
+                sound.WaveStopPlayingSound(SoundDevice.Output);
             }
         }
 

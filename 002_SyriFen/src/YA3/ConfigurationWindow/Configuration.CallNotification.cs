@@ -13,6 +13,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 	using SyriFen.Library;
 	using SyriFen.Search.KMSearch;
 	using SyriFen.Telephony;
+	using RingtoneType = SyriFen.Framework.Ringtone.RingtoneType;
 
 	/// <summary>
 	/// Summary description for CallNotificationPropertySheet.
@@ -436,7 +437,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			foreach(var key in keys)
 			{
 				holdTable[key.Extension] = (ScreenPopInfo)table[key.Extension].Clone();
-				holdTable[key.Extension].IsSoftphone = DeviceType.Client == appSettings.DefaultDevice;
+				holdTable[key.Extension].IsSoftphone = DeviceType.SoftPhone == appSettings.DefaultDevice;
 			}
 
 			return holdTable;
@@ -450,7 +451,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 				if (!table.Contains(key.Extension))
 				{
 					var newInfo = new ScreenPopInfo(key.Extension);
-					newInfo.IsSoftphone = DeviceType.Client == appSettings.DefaultDevice;
+					newInfo.IsSoftphone = DeviceType.SoftPhone == appSettings.DefaultDevice;
 					table.Add(newInfo);
 				}
 			}

@@ -243,7 +243,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
 			this.cancelButton.Image = null;
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.OnCancelButtonClick);
 			// 
@@ -253,7 +253,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			this.applyButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.applyButton, "applyButton");
 			this.applyButton.Image = null;
-			this.applyButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+			this.applyButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.applyButton.Name = "applyButton";
 			this.applyButton.Click += new System.EventHandler(this.OnApplyButtonClick);
 			// 
@@ -263,7 +263,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.okButton, "okButton");
 			this.okButton.Image = null;
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Button;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 

@@ -17,7 +17,7 @@ namespace SyriFen.YA3.ConfigurationWindow
     /// name what must already be running before Powerup.
     /// </summary>
     [
-    Bootable(BootableType.SingleThreaded, true),
+    Bootable(BootableType.PropertySheetManager, true),
     Prerequisite("SyriFen.Controls.Services.AppearanceService"),
     Prerequisite("SyriFen.YA3.MainWindowController"),
     Prerequisite("SyriFen.Framework.ActionListService"),
@@ -392,8 +392,8 @@ namespace SyriFen.YA3.ConfigurationWindow
 			// We need to watch for the Action List Service and the App Settings
 			// Service to register the ConfigurationWindowController actions.
 			
-			if ((FastBootManager.BootActionType.Started == args.BootAction) && 
-                (FastBootManager.BootPhaseType.Booting == args.BootPhase) &&
+			if ((FastBootManager.BootActionType.Complete == args.BootAction) && 
+                (FastBootManager.BootPhaseType.ServicePowerup == args.BootPhase) &&
                 (typeof(ActionListService).FullName==args.BootableID))
 			{
 				actionListService = (ActionListService)App.ServiceRegistry.Lookup(
@@ -408,8 +408,8 @@ namespace SyriFen.YA3.ConfigurationWindow
 
 			// Reuses the actionListService captured above. This relies on ActionListService
 			// starting before AppSettingsService.
-			if ((FastBootManager.BootActionType.Started == args.BootAction) 
-                && (FastBootManager.BootPhaseType.Booting == args.BootPhase)
+			if ((FastBootManager.BootActionType.Complete == args.BootAction) 
+                && (FastBootManager.BootPhaseType.ServicePowerup == args.BootPhase)
                 && (typeof(AppSettingsService).FullName==args.BootableID) 
                 && App.FeatureTable[(int)ProductFeatureId.CallForwardProfiles].Available
 				) 

@@ -1,7 +1,7 @@
 using System;
 using SyriFen.Telephony;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 
 namespace SyriFen.YA3.ConfigurationWindow
 {

@@ -74,12 +74,12 @@ namespace SyriFen.YA3.ConfigurationWindow
 			// The frame is drawn after the base paint so it sits on top.
 			base.OnPaint(pevent);
 
-			if (this.displayMode == HidActionButtonDisplayMode.None)
+			if (this.displayMode == HidActionButtonDisplayMode.Standard)
 			{
 				return;
 			}
 
-			// Any mode other than None and Red draws green.
+			// Any mode other than Standard and Red draws green.
 			Pen pen = (this.displayMode == HidActionButtonDisplayMode.Red)?RedPen:GreenPen;
 			Rectangle rect = this.ClientRectangle;
 			// Shrinking by 3 on each side keeps the 4-pixel pen, which straddles the path by 2,

@@ -12,6 +12,7 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Framework;
 using SyriFen.ElderixSoftphone;
+using RingtoneType = SyriFen.Framework.Ringtone.RingtoneType;
 
 namespace SyriFen.YA3.ConfigurationWindow
 {
@@ -153,7 +154,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			this.buttonClose.DialogResult = DialogResult.None;
 			this.buttonClose.Image = null;
 			resources.ApplyResources( this.buttonClose , "buttonClose" );
-			this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+			this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonClose.Name = "buttonClose";
 			this.buttonClose.Click += new System.EventHandler( this.OnClose );
 			//
@@ -263,7 +264,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			// Views stay frozen until PopulateRingtonesList has set RowData and re-enabled
 			// updates.
 			this.ringtonesListController.DisableViewUpdates();
-			this.ringtonesListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSimple;
+			this.ringtonesListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection;
 			this.ringtonesListController.TopRow = 0;
 			this.ringtonesListController.AddView( this.ringtonesListViewContainer );
 			this.ringtonesListController.SelectedRowsChanged += OnRingtonesListSelectedRowsChanged;

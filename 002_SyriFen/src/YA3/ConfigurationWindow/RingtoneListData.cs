@@ -1,6 +1,7 @@
 using System;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Controls;
+using RingtoneType = SyriFen.Framework.Ringtone.RingtoneType;
 
 namespace SyriFen.YA3.ConfigurationWindow
 {
@@ -32,7 +33,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			}
 			// The order is System < Default < Custom. For example, Default vs Custom gives -1, and
 			// Custom vs System gives 1.
-			if( this.Ringtone.Type == RingtoneType.System || ( this.Ringtone.Type == RingtoneType.Default && other.Ringtone.Type == RingtoneType.Custom ) ) {
+			if( this.Ringtone.Type == RingtoneType.SystemRingtone || ( this.Ringtone.Type == RingtoneType.Default && other.Ringtone.Type == RingtoneType.Custom ) ) {
 				return -1;
 			}
 			return 1;

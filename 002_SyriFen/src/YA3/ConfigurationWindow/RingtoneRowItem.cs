@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using RingtoneType = SyriFen.Framework.Ringtone.RingtoneType;
 
 namespace SyriFen.YA3.ConfigurationWindow
 {
@@ -204,10 +205,10 @@ namespace SyriFen.YA3.ConfigurationWindow
 			OnClick( e );
 			ISound soundService = SoundFactory.SoundInstance;
 			if ( soundService != null ) {
-				soundService.WaveStopPlayingSound( SoundDevice.Wave );
+				soundService.WaveStopPlayingSound( SoundDevice.Output );
 			}
 			if ( soundService != null && data != null && data.Ringtone != null ) {
-				soundService.WavePlaySound( SoundDevice.Wave, data.Ringtone.FilePath, false );
+				soundService.WavePlaySound( SoundDevice.Output, data.Ringtone.FilePath, false );
 			}
 		}
 
@@ -215,7 +216,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 		{
 			ISound soundService = SoundFactory.SoundInstance;
 			if ( soundService != null ) {
-				soundService.WaveStopPlayingSound( SoundDevice.Wave );
+				soundService.WaveStopPlayingSound( SoundDevice.Output );
 			}
 		}
 		#endregion

@@ -124,7 +124,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnCancel.BackColor = System.Drawing.SystemColors.Control;
             this.btnCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.btnCancel.Image = null;
-            this.btnCancel.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+            this.btnCancel.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnCancel.Name = "btnCancel";
             this.btnCancel.Click += new System.EventHandler(this.OnCancelButtonClick);
             // 
@@ -134,7 +134,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnOK.BackColor = System.Drawing.SystemColors.Control;
             this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOK.Image = null;
-            this.btnOK.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+            this.btnOK.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnOK.Name = "btnOK";
             this.btnOK.Click += new System.EventHandler(this.OnOKButtonClick);
             // 
@@ -162,7 +162,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnReset.BackColor = System.Drawing.Color.FromArgb(246, 245, 242);
             this.btnReset.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnReset.Image = null;
-            this.btnReset.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnReset.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnReset.Name = "btnReset";
             this.btnReset.Click += new System.EventHandler(this.OnResetButtonClick);
             // 
@@ -455,7 +455,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_POUND.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_POUND, "btnDTMF_POUND");
             this.btnDTMF_POUND.Image = null;
-            this.btnDTMF_POUND.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_POUND.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_POUND.Name = "btnDTMF_POUND";
             this.btnDTMF_POUND.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_POUND.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -468,7 +468,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_0.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_0, "btnDTMF_0");
             this.btnDTMF_0.Image = null;
-            this.btnDTMF_0.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_0.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_0.Name = "btnDTMF_0";
             this.btnDTMF_0.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_0.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -481,7 +481,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_STAR.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_STAR, "btnDTMF_STAR");
             this.btnDTMF_STAR.Image = null;
-            this.btnDTMF_STAR.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_STAR.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_STAR.Name = "btnDTMF_STAR";
             this.btnDTMF_STAR.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_STAR.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -494,7 +494,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_9.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_9, "btnDTMF_9");
             this.btnDTMF_9.Image = null;
-            this.btnDTMF_9.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_9.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_9.Name = "btnDTMF_9";
             this.btnDTMF_9.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_9.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -507,7 +507,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_8.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_8, "btnDTMF_8");
             this.btnDTMF_8.Image = null;
-            this.btnDTMF_8.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_8.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_8.Name = "btnDTMF_8";
             this.btnDTMF_8.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_8.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -520,7 +520,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_7.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_7, "btnDTMF_7");
             this.btnDTMF_7.Image = null;
-            this.btnDTMF_7.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_7.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_7.Name = "btnDTMF_7";
             this.btnDTMF_7.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_7.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -533,7 +533,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_6.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_6, "btnDTMF_6");
             this.btnDTMF_6.Image = null;
-            this.btnDTMF_6.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_6.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_6.Name = "btnDTMF_6";
             this.btnDTMF_6.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_6.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -546,7 +546,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_5.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_5, "btnDTMF_5");
             this.btnDTMF_5.Image = null;
-            this.btnDTMF_5.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_5.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_5.Name = "btnDTMF_5";
             this.btnDTMF_5.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_5.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -559,7 +559,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_4.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_4, "btnDTMF_4");
             this.btnDTMF_4.Image = null;
-            this.btnDTMF_4.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_4.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_4.Name = "btnDTMF_4";
             this.btnDTMF_4.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_4.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -572,7 +572,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_3.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_3, "btnDTMF_3");
             this.btnDTMF_3.Image = null;
-            this.btnDTMF_3.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_3.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_3.Name = "btnDTMF_3";
             this.btnDTMF_3.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_3.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -585,7 +585,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_2.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_2, "btnDTMF_2");
             this.btnDTMF_2.Image = null;
-            this.btnDTMF_2.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_2.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_2.Name = "btnDTMF_2";
             this.btnDTMF_2.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_2.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -598,7 +598,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDTMF_1.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDTMF_1, "btnDTMF_1");
             this.btnDTMF_1.Image = null;
-            this.btnDTMF_1.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDTMF_1.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDTMF_1.Name = "btnDTMF_1";
             this.btnDTMF_1.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDTMF_1.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -611,7 +611,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnMuteUnmute.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnMuteUnmute, "btnMuteUnmute");
             this.btnMuteUnmute.Image = null;
-            this.btnMuteUnmute.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnMuteUnmute.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnMuteUnmute.Name = "btnMuteUnmute";
             this.btnMuteUnmute.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnMuteUnmute.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -624,7 +624,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnVolumeDown.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnVolumeDown, "btnVolumeDown");
             this.btnVolumeDown.Image = null;
-            this.btnVolumeDown.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnVolumeDown.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnVolumeDown.Name = "btnVolumeDown";
             this.btnVolumeDown.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnVolumeDown.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -637,7 +637,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnVolumeUp.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnVolumeUp, "btnVolumeUp");
             this.btnVolumeUp.Image = null;
-            this.btnVolumeUp.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnVolumeUp.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnVolumeUp.Name = "btnVolumeUp";
             this.btnVolumeUp.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnVolumeUp.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -650,7 +650,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnHangUp.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnHangUp, "btnHangUp");
             this.btnHangUp.Image = null;
-            this.btnHangUp.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnHangUp.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnHangUp.Name = "btnHangUp";
             this.btnHangUp.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnHangUp.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -663,7 +663,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnAnswer.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnAnswer, "btnAnswer");
             this.btnAnswer.Image = null;
-            this.btnAnswer.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnAnswer.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnAnswer.Name = "btnAnswer";
             this.btnAnswer.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnAnswer.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -676,7 +676,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnDial.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnDial, "btnDial");
             this.btnDial.Image = null;
-            this.btnDial.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnDial.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnDial.Name = "btnDial";
             this.btnDial.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnDial.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -689,7 +689,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnHoldUnhold.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnHoldUnhold, "btnHoldUnhold");
             this.btnHoldUnhold.Image = null;
-            this.btnHoldUnhold.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnHoldUnhold.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnHoldUnhold.Name = "btnHoldUnhold";
             this.btnHoldUnhold.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnHoldUnhold.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);
@@ -702,7 +702,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.btnAnswerHangup.DisplayMode = HidActionButtonDisplayMode.Standard;
             resources.ApplyResources(this.btnAnswerHangup, "btnAnswerHangup");
             this.btnAnswerHangup.Image = null;
-            this.btnAnswerHangup.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.btnAnswerHangup.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.btnAnswerHangup.Name = "btnAnswerHangup";
             this.btnAnswerHangup.Click += new System.EventHandler(this.OnActionButtonClick);
             this.btnAnswerHangup.MouseDown += new System.Windows.Forms.MouseEventHandler(this.OnActionButtonMouseDown);

@@ -245,7 +245,7 @@ namespace SyriFen.YA3.PopupWindow
 		/// </summary>
 		public bool HandlePlaySound(string appkey, string sndkey, string wavfile)
 		{
-			return (appSettingsService.DefaultDevice != SyriFen.Telephony.DeviceType.LocalAudio);
+			return (appSettingsService.DefaultDevice != SyriFen.Telephony.DeviceType.SoftPhone);
 		}
 		
 		public string ACDGroupName
@@ -553,7 +553,7 @@ namespace SyriFen.YA3.PopupWindow
 			this.callForwardButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.callForwardButton, "callForwardButton");
 			this.callForwardButton.Image = null;
-			this.callForwardButton.Look = SyriFen.Controls.ButtonLookStyle.PopupDialog;
+			this.callForwardButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.callForwardButton.Name = "callForwardButton";
 			this.callForwardButton.Click += new System.EventHandler(this.OnForwardButtonClick);
 			// 
@@ -563,7 +563,7 @@ namespace SyriFen.YA3.PopupWindow
 			this.voiceMailButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.voiceMailButton, "voiceMailButton");
 			this.voiceMailButton.Image = null;
-			this.voiceMailButton.Look = SyriFen.Controls.ButtonLookStyle.PopupDialog;
+			this.voiceMailButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.voiceMailButton.Name = "voiceMailButton";
 			this.voiceMailButton.Click += new System.EventHandler(this.OnButton2Click);
 			// 
@@ -573,7 +573,7 @@ namespace SyriFen.YA3.PopupWindow
 			this.answerButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.answerButton, "answerButton");
             this.answerButton.Image = null;
-			this.answerButton.Look = SyriFen.Controls.ButtonLookStyle.PopupDialog;
+			this.answerButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.answerButton.Name = "answerButton";
 			this.answerButton.Click += new System.EventHandler(this.OnAnswerButtonClick);
 			// 

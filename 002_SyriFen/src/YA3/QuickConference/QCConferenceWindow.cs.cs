@@ -252,7 +252,7 @@ namespace SyriFen.YA3.QuickConference
 			this.buttonControl2.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonControl2.Image = null;
 			resources.ApplyResources(this.buttonControl2, "buttonControl2");
-			this.buttonControl2.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+			this.buttonControl2.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonControl2.Name = "buttonControl2";
 			this.buttonControl2.TabStop = false;
 			this.buttonControl2.Click += new System.EventHandler(this.OnCancelClick);
@@ -263,7 +263,7 @@ namespace SyriFen.YA3.QuickConference
 			this.buttonControl1.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonControl1.Image = null;
 			resources.ApplyResources(this.buttonControl1, "buttonControl1");
-			this.buttonControl1.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+			this.buttonControl1.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonControl1.Name = "buttonControl1";
 			this.buttonControl1.TabStop = false;
 			this.buttonControl1.Click += new System.EventHandler(this.OnOkClicked);

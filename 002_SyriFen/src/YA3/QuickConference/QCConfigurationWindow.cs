@@ -262,7 +262,7 @@ namespace SyriFen.YA3.QuickConference
             this.closeButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.closeButton.Image = null;
             resources.ApplyResources(this.closeButton, "closeButton");
-            this.closeButton.Look = SyriFen.Controls.ButtonLookStyle.Close;
+            this.closeButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.closeButton.Name = "closeButton";
             this.closeButton.Click += new System.EventHandler(this.OnCloseClick);
             // 
@@ -425,7 +425,7 @@ namespace SyriFen.YA3.QuickConference
             this.buttonJoin.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonJoin.Image = null;
             resources.ApplyResources(this.buttonJoin, "buttonJoin");
-            this.buttonJoin.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonJoin.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonJoin.Name = "buttonJoin";
             this.buttonJoin.Click += new System.EventHandler(this.OnJoinQC);
             // 
@@ -435,7 +435,7 @@ namespace SyriFen.YA3.QuickConference
             this.buttonDelete.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonDelete.Image = null;
             resources.ApplyResources(this.buttonDelete, "buttonDelete");
-            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonDelete.Name = "buttonDelete";
             this.buttonDelete.Click += new System.EventHandler(this.OnDeleteQC);
             // 
@@ -445,7 +445,7 @@ namespace SyriFen.YA3.QuickConference
             this.buttonClone.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonClone.Image = null;
             resources.ApplyResources(this.buttonClone, "buttonClone");
-            this.buttonClone.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonClone.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonClone.Name = "buttonClone";
             this.buttonClone.Click += new System.EventHandler(this.OnCloneQC);
             // 
@@ -455,7 +455,7 @@ namespace SyriFen.YA3.QuickConference
             this.buttonEdit.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonEdit.Image = null;
             resources.ApplyResources(this.buttonEdit, "buttonEdit");
-            this.buttonEdit.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonEdit.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonEdit.Name = "buttonEdit";
             this.buttonEdit.Click += new System.EventHandler(this.OnEditQC);
             // 
@@ -465,7 +465,7 @@ namespace SyriFen.YA3.QuickConference
             this.buttonNew.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonNew.Image = null;
             resources.ApplyResources(this.buttonNew, "buttonNew");
-            this.buttonNew.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonNew.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonNew.Name = "buttonNew";
             this.buttonNew.Click += new System.EventHandler(this.OnNewQC);
             // 
