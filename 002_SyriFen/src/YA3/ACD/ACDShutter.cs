@@ -10,7 +10,6 @@ using SyriFen.Framework;
 using SyriFen.Controls.Services;
 using SyriFen.Controls.Library;
 using SyriFen.Controls;
-using SyriFen.YA3.ActiveX;
 
 namespace SyriFen.YA3.ACD
 {

@@ -8,11 +8,8 @@ using SyriFen.Controls;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.ElderixSoftphone;
-using SyriFen.Resources;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
-using SyriFen.Framework.PIM.Models;
-using SyriFen.Singleton;
 
 
 namespace SyriFen.YA3.CommunicationWindow

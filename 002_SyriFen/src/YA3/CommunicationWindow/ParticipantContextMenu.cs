@@ -12,8 +12,6 @@ using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.Shutters.ContactShutter;
 
 using SyriFen.Library;
-using SyriFen.SyriFenService;
-using SyriFen.NHMisc;
 
 namespace SyriFen.YA3.CommunicationWindow {
 	/// <summary>

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
-using SyriFen.Controls.Properties;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.ElderixSoftphone;

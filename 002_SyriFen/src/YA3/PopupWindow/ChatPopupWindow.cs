@@ -16,9 +16,7 @@ using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 
 using SyriFen.Contacts;
-using SyriFen.Contacts.Import;
 
-using SyriFen.YA3.MiscUtilities;
 
 using SyriFen.Controls.Library;
 

@@ -5,15 +5,12 @@ using System.Drawing.Imaging;
 using System.Threading;
 using System.Windows.Forms;
 
-using SyriFen.Utility;
 using SyriFen.Framework.HeartbeatService;
 using SyriFen.Framework;
 using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Telephony;
-using SyriFen.YA3.Plugins.SettingsService;
 using SyriFen.Library;
-using SyriFen.Messenger.AddressHandlers;
 using SyriFen.Presence.WiredRedService;
 
 namespace SyriFen.YA3.PopupWindow

@@ -12,7 +12,6 @@ using SyriFen.Application;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Telephony;
-using SyriFen.YA3.Lib.App;
 
 namespace SyriFen.YA3.PopupWindow
 {

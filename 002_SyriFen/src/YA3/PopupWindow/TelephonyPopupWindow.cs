@@ -10,7 +10,6 @@ using SyriFen.Presence;
 using SyriFen.Telephony;
 using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.Acceleration;
-using SyriFen.YA3.CustomControls;
 using SyriFen.Library.Advisory;
 using SyriFen.YA3.Services;
 using SyriFen.Presence.WiredRedService;
