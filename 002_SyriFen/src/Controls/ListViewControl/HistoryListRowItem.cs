@@ -4,7 +4,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 
 using SyriFen.Library;
-using SyriFen.Library.Logging;
 
 using SyriFen.Controls.Library;
 using SyriFen.Controls.ListViewControl;

@@ -5,7 +5,6 @@ using System.Globalization;
 
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
-using SyriFen.Library.Threading;
 
 namespace SyriFen.DesktopAssistant.PIM
 {

@@ -9,7 +9,7 @@ using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Search;
 using SyriFen.Contacts;
-using ContactImportChecker;
+using static SyriFen.YA3.ContactImportCheckerService.ContactImportChecker;
 using SyriFen.YA3.Shutters.ContactShutter;
 
 namespace SyriFen.YA3.ContactImportCheckerService
@@ -256,7 +256,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
 			this.button2.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.button2.Image = null;
 			resources.ApplyResources(this.button2, "button2");
-			this.button2.Look = SyriFen.Controls.ButtonLookStyle.Text;
+			this.button2.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.button2.Name = "button2";
 			this.button2.Click += new System.EventHandler(this.button2_Click);
 			// 
@@ -266,7 +266,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
 			this.button1.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.button1.Image = null;
 			resources.ApplyResources(this.button1, "button1");
-			this.button1.Look = SyriFen.Controls.ButtonLookStyle.Text;
+			this.button1.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.button1.Name = "button1";
 			this.button1.Click += new System.EventHandler(this.button1_Click);
 			// 
@@ -308,7 +308,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
 			this.skipButton.BackColor = System.Drawing.Color.Transparent;
 			this.skipButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.skipButton.Image = null;
-			this.skipButton.Look = SyriFen.Controls.ButtonLookStyle.BasisText;
+			this.skipButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.skipButton.Name = "skipButton";
 			this.skipButton.Click += new System.EventHandler(this.skipButton_Click);
 			// 
@@ -318,7 +318,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
 			this.cancelButton.BackColor = System.Drawing.Color.Transparent;
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.cancelButton.Image = null;
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.BasisText;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
 			// 
@@ -328,7 +328,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
 			this.okButton.BackColor = System.Drawing.Color.Transparent;
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.okButton.Image = null;
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.BasisText;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.okButton_Click);
 			// 

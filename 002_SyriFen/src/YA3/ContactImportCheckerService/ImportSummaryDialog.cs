@@ -201,7 +201,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
             this.okButton.BackColor = System.Drawing.Color.Transparent;
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.okButton.Image = null;
-            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.okButton.Name = "okButton";
             this.okButton.Click += new System.EventHandler(this.OnButtonClick);
             // 

@@ -221,7 +221,7 @@ namespace SyriFen.YA3.ContactResolver
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             this.cancelButton.Image = null;
             resources.ApplyResources(this.cancelButton, "cancelButton");
-            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.OK;
+            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Click += new System.EventHandler(this.OnButtonClick);
             // 
@@ -231,7 +231,7 @@ namespace SyriFen.YA3.ContactResolver
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.okButton.Image = null;
             resources.ApplyResources(this.okButton, "okButton");
-            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.OK;
+            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.okButton.Name = "okButton";
             this.okButton.Click += new System.EventHandler(this.OnButtonClick);
             // 

@@ -7,6 +7,7 @@ using SyriFen.BootStrapper;
 using SyriFen.Search.Engine;
 using SyriFen.Search.PIMSearch;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.ContactResolver
 {
@@ -14,7 +15,7 @@ namespace SyriFen.YA3.ContactResolver
 	/// Boot service that resolves a party's number to contacts, one Request per distinct number,
 	/// with callbacks fired asynchronously once resolution completes.
 	/// </summary>
-	[Bootable(BootableType.Default)]
+	[Bootable(BootableType.Service)]
 	[Prerequisite("SyriFen.DesktopAssistant.PIM.PIMServices")]
 	[Prerequisite("SyriFen.Contacts.ContactsService")]
 	[Prerequisite("SyriFen.YA3.AppSettingsService")]
@@ -283,13 +284,13 @@ namespace SyriFen.YA3.ContactResolver
 						{
 							if (isInternalNumber)
 							{
-								if (SyriFen.Library.StringTools.ParseTargetNumber(phone.Number) == SyriFen.Library.StringTools.ParseTargetNumber(req.Number))
+								if (SyriFen.Text.StringTools.ParseTargetNumber(phone.Number) == SyriFen.Text.StringTools.ParseTargetNumber(req.Number))
 								{
 									filteredResults.Add(contact);
 									break;
 								}
 							}
-							else if (SyriFen.Library.StringTools.PhoneNumbersMatch(phone.Number, req.Number))
+							else if (SyriFen.Text.StringTools.PhoneNumbersMatch(phone.Number, req.Number))
 							{
 								filteredResults.Add(contact);
 								break;
@@ -301,7 +302,7 @@ namespace SyriFen.YA3.ContactResolver
 					{
 						// A failed or timed-out job leaves the contacts unset but still falls
 						// through to the local contact list and presence lookups.
-						if (result.CompletionCode == SearchCompletionCode.JobCompletedSuccessfully)
+						if (result.CompletionCode == SearchCompletionCode.OK)
 						{
                             SyriFen.Contacts.IContact[] resultsContacts = new Contacts.Contact[filteredResults.Count];
 

@@ -8,7 +8,6 @@ using SyriFen.Contacts;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Framework;
 using SyriFen.Library;
-using YA3.Services;
 
 namespace SyriFen.YA3.ContactResolver
 {

@@ -142,7 +142,7 @@ namespace SyriFen.YA3.SettingsShutter
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.Cancel;
             resources.ApplyResources(this.cancelButton, "cancelButton");
             this.cancelButton.Image = null;
-            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.AntiAliasWhiteGraphiteText;
+            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Click += new System.EventHandler(this.OnCancelButtonClick);
             // 
@@ -152,7 +152,7 @@ namespace SyriFen.YA3.SettingsShutter
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.OK;
             resources.ApplyResources(this.okButton, "okButton");
             this.okButton.Image = null;
-            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.AntiAliasWhiteGraphiteText;
+            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.okButton.Name = "okButton";
             this.okButton.Click += new System.EventHandler(this.OnOkButtonClick);
             // 

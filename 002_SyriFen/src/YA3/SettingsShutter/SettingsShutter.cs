@@ -176,9 +176,9 @@ namespace SyriFen.YA3.SettingsShutter
 			this.dndIcon.On = DndOn;
 			this.autoAnswerIcon.On = AutoAnswerOn;
 
-			this.dndIcon.Color = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Plain) ? AppColors.Surface : AppColors.FlatArea;
-			this.forwardIcon.Color = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Plain) ? AppColors.Surface : AppColors.FlatArea;
-			this.autoAnswerIcon.Color = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Plain) ? AppColors.Surface : AppColors.FlatArea;
+			this.dndIcon.Color = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface : AppColors.FlatArea;
+			this.forwardIcon.Color = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface : AppColors.FlatArea;
+			this.autoAnswerIcon.Color = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface : AppColors.FlatArea;
 			AppearanceService.Instance.Change += new AppearanceService.AppearanceChanged(OnAppearanceServiceChanged);
 
 			Assembly thisAssembly = Assembly.GetExecutingAssembly();
@@ -284,7 +284,7 @@ namespace SyriFen.YA3.SettingsShutter
 			AttachToList();
 			listViewContainer1.RowType = typeof(SettingsListItem);
 			listViewController.DisableViewUpdates();
-			listViewController.SelectionMode = SelectionMode.One;
+			listViewController.SelectionMode = SelectionMode.SingleSelection;
 			listViewController.TopRow = 0;
 			listViewController.AddView(listViewContainer1);
 			listViewController.EnableViewUpdates();
@@ -295,7 +295,7 @@ namespace SyriFen.YA3.SettingsShutter
 
 		private void OnAppearanceServiceChanged()
 		{
-			AppColor background = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Plain) ? AppColors.Surface : AppColors.FlatArea;
+			AppColor background = (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass) ? AppColors.Surface : AppColors.FlatArea;
 			dndIcon.Color = background;
 			forwardIcon.Color = background;
 			autoAnswerIcon.Color = background;

@@ -4,15 +4,11 @@ using System.Windows.Forms;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
-using SyriFen.Framework.UI;
 using SyriFen.Branding;
 using SyriFen.MSN;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
-using SyriFen.Telephony.Events;
-using SyriFen.Telephony.Messaging;
 using SyriFen.PIM;
-using SyriFen.PIM.Interfaces;
 using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.Shutters.CommunicationsShutter;
 using SyriFen.YA3.Shutters.ACD;
@@ -25,7 +21,7 @@ namespace SyriFen.YA3.Shutters
 	/// Booted as a main-UI service on the UI thread. The listed prerequisites are the services
 	/// Initialize looks up or relies on, so they must be started before this one.
 	/// </summary>
-	[Bootable(BootableType.MainUI)]
+	[Bootable(BootableType.DockingManager)]
 	[Prerequisite("SyriFen.Presence.WiredRedService.WiredRedClientService")]
 	[Prerequisite("SyriFen.YA3.AppSettingsService")]
 	[Prerequisite("SyriFen.YA3.Services.DialService.DialService")]
@@ -61,17 +57,17 @@ namespace SyriFen.YA3.Shutters
             
             // The settings panel is built when at least one of these features is available, or
             // when the app is offline even if none of them is.
-            if (App.FeatureTable[FeatureKey.ExtensionsShutter].Available ||
-                App.FeatureTable[FeatureKey.CorporateDirectoryShutter].Available ||
-                App.FeatureTable[FeatureKey.LASTNShutter].Available ||
-                App.FeatureTable[FeatureKey.MeetMeShutter].Available ||
+            if (App.FeatureTable[(int)YAFeature.CallForwarding].Available ||
+                App.FeatureTable[(int)YAFeature.DoNotDisturb].Available ||
+                App.FeatureTable[(int)YAFeature.AutoAnswer].Available ||
+                App.FeatureTable[(int)YAFeature.Presence].Available ||
                 offlineService.GetOffline())
             {
                 shutters.Add((ShutterWindow)ConfigureSettingsShutter());
             }
 
             // Unlike the settings test, this checks Enabled rather than Available.
-            if (App.FeatureTable[FeatureKey.DashboardShutter].Enabled)
+            if (App.FeatureTable[(int)YAFeature.LaunchPad].Enabled)
             {
                 shutters.Add(ConfigureDashboardShutter());
             }
@@ -80,7 +76,7 @@ namespace SyriFen.YA3.Shutters
 
 		    // The agent controller is not a panel. It only joins the call handlers, so it is not
 		    // docked and is shut down on its own.
-		    if (App.FeatureTable[FeatureKey.ACDAgent].Enabled)
+		    if (App.FeatureTable[(int)YAFeature.ACD].Enabled)
 			{
 				acdShutterController = new ACDShutterController();
 				phoneWatcher.CallHandlers.Add(acdShutterController);

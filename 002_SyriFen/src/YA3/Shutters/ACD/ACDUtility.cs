@@ -1,7 +1,6 @@
 using System;
 
 using Microsoft.Win32;
-using MiGroupWebService;
 using SyriFen.Framework;
 using SyriFen.Telephony;
 

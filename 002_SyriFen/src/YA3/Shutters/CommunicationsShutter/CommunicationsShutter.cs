@@ -17,8 +17,6 @@ using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.Services;
-using SyriFen.Controls.ToolTips;
-using SyriFen.Controls.RichList.Utility;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Presence.WiredRedService;
@@ -614,11 +612,11 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 						{
 							statusLocalized = LocalizationHelper.LoadString("yaidle", resourceManager);
 						}
-						else if (callData != null && callData.Status == LineStatus.NotAvailable)
+						else if (callData != null && callData.Status == LineStatus.Unknown)
 						{
 							statusLocalized = LocalizationHelper.LoadString("yainuse", resourceManager);
 						}
-						else if (callData != null && callData.Status == LineStatus.OnHold && callData.StatusDetail == LineStatusDetail.CallOnHold)
+						else if (callData != null && callData.Status == LineStatus.ConversationHold && callData.StatusDetail == LineStatusDetail.SITE_OPEN)
 						{
 							line.ListItem.Party = LocalizationHelper.LoadString("callonhold", resourceManager);
 							statusLocalized = LocalizationHelper.LoadString("yaonhold", resourceManager);
@@ -703,51 +701,39 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 				// For Busy or Disconnecting calls, the reason is appended to the party text and
 				// also used as the tooltip status. Any detail not listed below clears the party
 				// text.
-				if (status == LineStatus.Busy || status == LineStatus.Disconnecting)
+				if (status == LineStatus.Busy || status == LineStatus.Disconnected)
 				{
 					switch (statusDetail)
 					{
-						case LineStatusDetail.Busy:
+						case LineStatusDetail.BUSY:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("busy", resourceManager);
 							statustips = LocalizationHelper.LoadString("busy", resourceManager);
 							break;
-						case LineStatusDetail.DoNotDisturb:
-							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("donotdisturb", resourceManager);
-							statustips = LocalizationHelper.LoadString("donotdisturb", resourceManager);
-							break;
-						case LineStatusDetail.InvalidNumber:
+						case LineStatusDetail.INVALID_ADDRESS:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("invalidnumber", resourceManager);
 							statustips = LocalizationHelper.LoadString("invalidnumber", resourceManager);
 							break;
-						case LineStatusDetail.Blocked:
+						case LineStatusDetail.BAD_TRUNK:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("blocked", resourceManager);
 							statustips = LocalizationHelper.LoadString("blocked", resourceManager);
 							break;
-						case LineStatusDetail.Cancelled:
-							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("cancelled", resourceManager);
-							statustips = LocalizationHelper.LoadString("cancelled", resourceManager);
-							break;
-						case LineStatusDetail.NoAnswer:
+						case LineStatusDetail.NO_ANSWER:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("noanswer", resourceManager);
 							statustips = LocalizationHelper.LoadString("noanswer", resourceManager);
 							break;
-						case LineStatusDetail.Forwarded:
-							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("forwarded", resourceManager);
-							statustips = LocalizationHelper.LoadString("forwarded", resourceManager);
-							break;
-						case LineStatusDetail.NoDialTone:
+						case LineStatusDetail.NETWORK_CONGESTION:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("nodialtone", resourceManager);
 							statustips = LocalizationHelper.LoadString("nodialtone", resourceManager);
 							break;
-						case LineStatusDetail.Rejected:
+						case LineStatusDetail.GENERAL_FAILURE:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("rejected", resourceManager);
 							statustips = LocalizationHelper.LoadString("rejected", resourceManager);
 							break;
-						case LineStatusDetail.Timeout:
+						case LineStatusDetail.RING_TIMEOUT:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("timeout", resourceManager);
 							statustips = LocalizationHelper.LoadString("timeout", resourceManager);
 							break;
-						case LineStatusDetail.Disconnected:
+						case LineStatusDetail.NormalClearing:
 							line.ListItem.Party = line.ListItem.Party + " " + LocalizationHelper.LoadString("disconnected", resourceManager);
 							statustips = LocalizationHelper.LoadString("disconnected", resourceManager);
 							break;
@@ -787,8 +773,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 					{
 						return LocalizationHelper.LoadString("yatalking", resourceManager);
 					}
-				case LineStatus.DialConnected:
-				case LineStatus.DialTone:
+				case LineStatus.Dialtone:
 					{
 						return LocalizationHelper.LoadString("yadialtone", resourceManager);
 					}
@@ -796,11 +781,11 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 					{
 						return LocalizationHelper.LoadString("yaidle", resourceManager);
 					}
-				case LineStatus.Held:
+				case LineStatus.HoldLine:
 					{
 						return LocalizationHelper.LoadString("yaheldby", resourceManager);
 					}
-				case LineStatus.OnHold:
+				case LineStatus.ConversationHold:
 					{
 						return LocalizationHelper.LoadString("yaonhold", resourceManager);
 					}
@@ -809,16 +794,12 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 						return LocalizationHelper.LoadString("yaoutofservice", resourceManager);
 					}
 				case LineStatus.Ringing:
-				case LineStatus.Dialing:
+				case LineStatus.Ringback:
 				case LineStatus.Offering:
 					{
 						return LocalizationHelper.LoadString("yaringing", resourceManager);
 					}
-				case LineStatus.Accepted:
-					{
-						return LocalizationHelper.LoadString("yaconnected", resourceManager);
-					}
-				case LineStatus.NotAvailable:
+				case LineStatus.Unknown:
 					{
 						return LocalizationHelper.LoadString("yainuse", resourceManager);
 					}
@@ -846,31 +827,29 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			switch (callData.Status)
 			{
 				case LineStatus.Busy:
-				case LineStatus.Held:
-				case LineStatus.OnHold:
+				case LineStatus.HoldLine:
+				case LineStatus.ConversationHold:
 					return onHoldIconKey;
 
-				case LineStatus.Accepted:
 				case LineStatus.Conferenced:
 				case LineStatus.Connected:
 					return talkingIconKey;
 
-				case LineStatus.Dialing:
+				case LineStatus.Ringback:
 				case LineStatus.Offering:
 				case LineStatus.Ringing:
 					return ringingIconKey;
 
-				case LineStatus.DialConnected:
-				case LineStatus.DialTone:
+				case LineStatus.Dialtone:
 					return offhookIconKey;
 
 				case LineStatus.Idle:
 					return idleIconKey;
 
-				case LineStatus.Disconnecting:
+				case LineStatus.Disconnected:
 					return offhookIconKey;
 
-				case LineStatus.NotAvailable:
+				case LineStatus.Unknown:
 					return inuseIconKey;
 
 				default:
@@ -1172,7 +1151,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 				// A chooser dialog opened for this line is closed without dialling once the line
 				// leaves Idle or DialTone, because its number would no longer be dialled on a free
 				// line. The handler is detached first so closing it does not start a dial.
-				if (lineDialogIfAny != null && e.CallData.Status != LineStatus.Idle && e.CallData.Status != LineStatus.DialTone)
+				if (lineDialogIfAny != null && e.CallData.Status != LineStatus.Idle && e.CallData.Status != LineStatus.Dialtone)
 				{
 					lineDialogIfAny.DialogClosed -= new ContactNumberChooserDialog.DialogClosedHandler(OnContactNumberChooserDialogClosed);
 					this.contactNumberChooserDialogToLine.Remove(lineDialogIfAny);
@@ -1212,11 +1191,11 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 						{
 							statustips = "yaidle";
 						}
-						else if (e.CallData != null && e.CallData.Status == LineStatus.NotAvailable)
+						else if (e.CallData != null && e.CallData.Status == LineStatus.Unknown)
 						{
 							statustips = "yainuse";
 						}
-						else if (e.CallData != null && e.CallData.Status == LineStatus.OnHold && e.CallData.StatusDetail == LineStatusDetail.CallOnHold)
+						else if (e.CallData != null && e.CallData.Status == LineStatus.ConversationHold && e.CallData.StatusDetail == LineStatusDetail.SITE_OPEN)
 						{
 							line.ListItem.Party = LocalizationHelper.LoadString("callonhold", resourceManager);
 							statustips = "yaonhold";
@@ -1558,7 +1537,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			LineStatus status = line.DeviceLine.Call.CallData.Status;
 			// Toggles the hold state: it retrieves a call that is on hold and otherwise puts the
 			// call on hold.
-			if (status == LineStatus.OnHold && line.DeviceLine.Call.CanUnhold)
+			if (status == LineStatus.ConversationHold && line.DeviceLine.Call.CanUnhold)
 			{
 				line.DeviceLine.Call.Unhold();
 			}
@@ -1674,16 +1653,16 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 				bool showLcs = false;
 				if (result != null)
 				{
-					showChat = App.FeatureTable[(int) FeatureEnum.UseChat].Enabled && result.WiredRedContact != null && result.WiredRedContact.IsOnline && result.WiredRedContact.ChatEnabled;
-					showMsn = App.FeatureTable[(int) FeatureEnum.UseMSN].Enabled && result.MsnMessengerContact != null;
-					showLcs = App.FeatureTable[(int) FeatureEnum.UseLCS].Enabled && result.LcsMessengerContact != null;
+					showChat = App.FeatureTable[(int) YAFeature.Chat].Enabled && result.WiredRedContact != null && result.WiredRedContact.IsOnline && result.WiredRedContact.ChatEnabled;
+					showMsn = App.FeatureTable[(int) YAFeature.MSN].Enabled && result.MsnMessengerContact != null;
+					showLcs = App.FeatureTable[(int) YAFeature.LCSPresence].Enabled && result.LcsMessengerContact != null;
 				}
 
 				bool showKM = false;
 				if (result != null)
 				{
 
-					showKM = App.FeatureTable[(int) FeatureEnum.UseKnowledgeManagement].Enabled && result.SelectedContact != null;
+					showKM = App.FeatureTable[(int) YAFeature.KnowledgeManagement].Enabled && result.SelectedContact != null;
 				}
 
 				// A single divider separates the chat items from the standard ones, and it is
@@ -1732,7 +1711,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 		    {
                 string holdTitle = LocalizationHelper.LoadString("hold", rm);
                 // On a held call, the hold item becomes a retrieve item.
-                if (callData.Status == LineStatus.OnHold)
+                if (callData.Status == LineStatus.ConversationHold)
                 {
                     holdTitle = LocalizationHelper.LoadString("retrieveheld", rm);
                 }
@@ -1754,7 +1733,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
                 MenuFormMenuItem callMeBack = null;
                 // Call-me-back is offered only while the call is ringing or was refused as busy,
                 // and only when the call allows it.
-                if (callData.Status == LineStatus.Ringing || (callData.Status == LineStatus.Busy && callData.StatusDetail == LineStatusDetail.Busy))
+                if (callData.Status == LineStatus.Ringing || (callData.Status == LineStatus.Busy && callData.StatusDetail == LineStatusDetail.BUSY))
                 {
                     if (commShutter.lines[this.lineId].DeviceLine.Call.CanSetCallMeBack)
                     {

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using SyriFen.PIMFramework.ExternalData;
 using SyriFen.Controls;
 using SyriFen.Framework;
 using AppColors = SyriFen.Controls.Library.AppColors;
@@ -114,7 +113,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
             resources.ApplyResources(this.Skip, "Skip");
             this.Skip.DialogResult = System.Windows.Forms.DialogResult.None;
             this.Skip.Image = null;
-            this.Skip.Look = SyriFen.Controls.ButtonLookStyle.Stock;
+            this.Skip.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.Skip.Name = "Skip";
             //
             // Cancel
@@ -123,7 +122,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
             this.Cancel.DialogResult = System.Windows.Forms.DialogResult.None;
             this.Cancel.Image = null;
             resources.ApplyResources(this.Cancel, "Cancel");
-            this.Cancel.Look = SyriFen.Controls.ButtonLookStyle.Stock;
+            this.Cancel.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.Cancel.Name = "Cancel";
             this.Cancel.Click += new System.EventHandler(this.CancelImporting);
             //

@@ -3,9 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SyriFen.Library;
 using SyriFen.Controls;
-using SyriFen.YA3.App;
-using SyriFen.YA3.Controls;
-using SyriFen.YA3.ShutterSystem.App;
 
 
 namespace SyriFen.YA3.Shutters.ContactShutter

@@ -18,7 +18,6 @@ using SyriFen.Library;
 using SyriFen.Presence;
 using nhC = SyriFen.Contacts;
 using nhM = SyriFen.MSN;
-using MessageBox = SyriFen.YA3.Common.YAMessageBox;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {

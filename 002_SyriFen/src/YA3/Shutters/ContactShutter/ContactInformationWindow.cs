@@ -12,6 +12,7 @@ using SyriFen.Contacts;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.YA3.Services;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {
@@ -341,7 +342,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			// RowData is assigned.
 			listController.DisableViewUpdates();
 			
-			listController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SelectionVisible;
+			listController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
 
 			listController.TopRow = 0;
 
@@ -1690,7 +1691,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.cancelButton.Image = null;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.CancelButtonClickHandler);
 			// 
@@ -1701,7 +1702,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			this.okButton.Image = null;
 			resources.ApplyResources(this.okButton, "okButton");
 
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OKButtonClickHandler);
 			// 

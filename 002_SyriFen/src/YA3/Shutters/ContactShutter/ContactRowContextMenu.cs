@@ -5,14 +5,11 @@ using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Collaboration;
 using SyriFen.Framework;
-using SyriFen.Framework.FeatureAPI.FeatureClient;
-using SyriFen.Framework.ProductFeatures;
 using SyriFen.Library;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Services.DialService;
 using SyriFen.MSN;
-using SyriFen.YA3.Shutters.PhoneShutter;
 using System.Resources;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
@@ -46,7 +43,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			appSettingsService = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
 			presenceService = (PresenceService)App.ServiceRegistry.Lookup(typeof(PresenceService).FullName);
 			offlineService = (OfflineService)App.ServiceRegistry.Lookup(typeof(OfflineService).FullName);
-        	presenceAvailable = App.FeatureTable[(int)FeatureType.Presence].Available;
+        	presenceAvailable = App.FeatureTable[(int)YAFeature.Presence].Available;
 			msn = App.ServiceRegistry.Lookup(typeof(MSNMessengerService).FullName) as MSNMessengerService;
         }
 
@@ -236,7 +233,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
         /// </summary>
         private bool AddCollabItem(int position, PCLRowData[] rows)
         {
-            if (!(App.FeatureTable[(int)FeatureType.CollaborateClient].Enabled || App.FeatureTable[(int)FeatureType.VideoBridge].Enabled))
+            if (!(App.FeatureTable[(int)YAFeature.Collab].Enabled || App.FeatureTable[(int)YAFeature.Video].Enabled))
             {
                 return false;
             }
@@ -244,7 +241,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             bool retval = false;
             if (CanCollaborate(rows))
             {
-                string resourceKey = App.FeatureTable[(int)FeatureType.CollaborateClient].Enabled ? "startCollaboration" : "startVideo";
+                string resourceKey = App.FeatureTable[(int)YAFeature.Collab].Enabled ? "startCollaboration" : "startVideo";
                 MenuFormMenuItem collabmenuitem = this.CreateMenuItem(resourceKey, new EventHandler(OnCollabItemClick));
 
                 MenuItems.Add(position, collabmenuitem);
@@ -404,7 +401,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
         /// <returns>True if a km item should be added. False otherwise.</returns>
         private bool AddKMItem(int position)
         {
-            if (App.FeatureTable[(int)FeatureType.KM].Enabled)
+            if (App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
             {
                 string resourceKey = "knowledgemanagement";
                 MenuFormMenuItem kmitemmenuitem  = CreateMenuItem(resourceKey, new EventHandler(OnKmItemClick));
@@ -550,7 +547,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                 this.MenuItems.Add(itemPosition++, CommonPIM[0].CloneMenu());
             }
 
-            else if (viewType == ViewType.FullFeature)
+            else if (viewType == ViewType.Personal)
             {
                 this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.RelatedGroups].CloneMenu());
                 this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.DeleteContacts].CloneMenu());
@@ -697,7 +694,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				addedAnyCommands = false;
 			}
 
-            else if (viewType == ViewType.FullFeature)
+            else if (viewType == ViewType.Personal)
             {
 				MenuItem delete = CommonPIM[(uint)PCLCommonMenu.DeleteContacts].CloneMenu();
 				delete.Text = LocalizationHelper.LoadString("deletecontacts", resourceManager);

@@ -3,21 +3,20 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using SyriFen.BootStrapper;
 using SyriFen.Contacts;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.MSN;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.YA3.Services;
-using SyriFen.YA3.Services.NotificationClient;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {
 	/// <summary>
 	/// Class that acts as an intermediary between the container and the ContactShutterWindow
 	/// </summary>
-	[Bootable( (BootableType)(BootableType.NewThread | BootableType.MainUIThreadMember) )]
+	[Bootable(BootableType.DockingManager)]
 	[MainUIThreadMember]
 	[Prerequisite("SyriFen.YA3.Services.FeatureEnablerService")]
 	[Prerequisite("SyriFen.Framework.ActionListService")]

@@ -7,11 +7,10 @@ using Microsoft.Office.Interop.Outlook;
 using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
-using SyriFen.Controls.TreeViewControl;
 using SyriFen.Library;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
-using SyriFen.VisualBasicConverter;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {

@@ -5,13 +5,9 @@ using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
-using SyriFen.Library.VS_Serializable;
 using SyriFen.Presence;
-using SyriFen.YA3.Groups;
-using SyriFen.YA3.Protocols;
-using SyriFen.WindowPlacement;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {

@@ -78,7 +78,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				// to the empty menu.
 				if(row.Data is ContactTreeGroupItem)
 				{
-					if(viewType == ViewType.User)
+					if(viewType == ViewType.Personal)
 					{
 						return instance.groupContextMenu;
 					}

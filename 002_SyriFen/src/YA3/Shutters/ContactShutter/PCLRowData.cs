@@ -4,11 +4,9 @@ using SyriFen.Contacts;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Presence.WiredRedService;
-using SyriFen.YA3.CommunicationWindow.Util;
-using SyriFen.YA3.AddressZone;
-using SyriFen.SipSwitch.Plugin;
 using SyriFen.YA3.Services;
 using System.Text;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {

@@ -7,8 +7,6 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Reflection;
 using SyriFen.Library;
-using SyriFen.Library.CopyHandler;
-using SyriFen.Library.Printing;
 using SyriFen.Contacts;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
@@ -19,6 +17,7 @@ using SyriFen.Controls.ListViewControl;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Services.DialService;
 using SyriFen.DesktopAssistant.PIM;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {

@@ -11,15 +11,14 @@ using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.PIM;
 using SyriFen.PIM.DragAndDrop;
 using SyriFen.PIMFramework.Services;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.ContactImportCheckerService;
-using SyriFen.YA3.Desk;
-using SyriFen.YA3.ResourceService;
+using SyriFen.Text;
 
 
 namespace SyriFen.YA3.Shutters.ContactShutter 

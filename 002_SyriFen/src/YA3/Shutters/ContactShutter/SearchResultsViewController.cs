@@ -3,7 +3,6 @@ using System.Collections;
 using System.Text.RegularExpressions;
 
 using SyriFen.Library;
-using SyriFen.Library.Logging;
 
 using SyriFen.Framework;
 

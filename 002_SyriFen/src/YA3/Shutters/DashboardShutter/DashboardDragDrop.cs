@@ -8,6 +8,7 @@ using SyriFen.Contacts;
 using SyriFen.Library;
 using SyriFen.YA3.Library;
 using SyriFen.YA3.Services.DashboardService;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Shutters.DashboardShutter
 {

@@ -147,7 +147,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			this.buttonControl3.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonControl3.Image = null;
 			resources.ApplyResources(this.buttonControl3, "buttonControl3");
-			this.buttonControl3.Look = SyriFen.Controls.ButtonLookStyle.Raised;
+			this.buttonControl3.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonControl3.Name = "buttonControl3";
 			this.buttonControl3.Click += new System.EventHandler(this.OnOkButtonClick);
 			// 
@@ -157,7 +157,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonClose.Image = null;
 			resources.ApplyResources(this.buttonClose, "buttonClose");
-			this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Raised;
+			this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonClose.Name = "buttonClose";
 			this.buttonClose.Click += new System.EventHandler(this.OnClose);
 			// 
@@ -335,7 +335,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			// Views stay frozen until the first population enables them, which avoids drawing a
 			// half-configured list.
 			this.dashboardItemsListController.DisableViewUpdates();
-			this.dashboardItemsListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiExtended;
+			this.dashboardItemsListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection;
 
 
 			dashboardItemsListController.TopRow = 0;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
-using SyriFen.Logging;
 using SyriFen.YA3.Services.DashboardService;
 
 namespace SyriFen.YA3.Shutters.DashboardShutter{

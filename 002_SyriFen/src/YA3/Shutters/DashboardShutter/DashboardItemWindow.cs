@@ -14,6 +14,7 @@ using SyriFen.Controls.Services;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.YA3.Services.DashboardService;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Shutters.DashboardShutter
 {
@@ -263,7 +264,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			this.browseButtonControl.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.browseButtonControl.Image = null;
 			resources.ApplyResources(this.browseButtonControl, "browseButtonControl");
-			this.browseButtonControl.Look = SyriFen.Controls.ButtonLookStyle.Button;
+			this.browseButtonControl.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.browseButtonControl.Name = "browseButtonControl";
 			this.browseButtonControl.Click += new System.EventHandler(this.OnBrowseButtonClick);
 			// 

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using SyriFen.YA3.Services.DashboardService;
 using SyriFen.Library;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Controls;
 
 namespace SyriFen.YA3.Shutters.DashboardShutter

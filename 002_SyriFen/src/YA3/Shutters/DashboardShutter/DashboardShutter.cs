@@ -6,15 +6,12 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
-using SyriFen.Framework.App;
-using SyriFen.Framework.Log;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Controls;
 using SyriFen.Controls.Services;
 using SyriFen.YA3.Services.DashboardService;
 using SyriFen.YA3.Shutters.DashboardShutter;
-using SyriFen.YA3.Services.PIMMessageMonitorService;
-using SyriFen.Desktop.Assistant.Services.PhonesService;
 
 namespace SyriFen.YA3.Shutters.DashboardShutter
 {

@@ -1,6 +1,6 @@
 using System;
 using SyriFen.Controls.ListViewControl;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Application;
 using System.Windows.Forms;
 

@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using SyriFen.Framework;
 using SyriFen.YA3.Calllog;
-using SyriFen.YA3.Services.FeedbackService;
 using SyriFen.YA3.Services.DialService;
 
 using YA3 = SyriFen.YA3;
@@ -102,7 +101,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             // The list builds its rows from this row type, so it must be set before AddView.
             this.listView.RowType = new HistoryListRowItem().GetType();
             this.controller.DisableViewUpdates();
-            this.controller.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.Single;
+            this.controller.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
             this.controller.TopRow = 0;
             this.controller.AddView( this.listView );
             controller.EnableViewUpdates();
@@ -123,9 +122,9 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             this.listIcon.Color = SyriFen.Controls.Library.AppColors.FlatControl;
             // In the Uber surface style the icons use the Surface colour, otherwise FlatArea.
             // OnAppearanceServiceChanged repeats the same choice at runtime.
-            this.missedCallsIcon.Color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.Uber ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
-            this.incomingCallsIcon.Color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.Uber ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
-            this.outgoingCallsIcon.Color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.Uber ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
+            this.missedCallsIcon.Color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.BlackGlass ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
+            this.incomingCallsIcon.Color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.BlackGlass ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
+            this.outgoingCallsIcon.Color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.BlackGlass ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
 
             // hook appearance service
             SyriFen.Controls.Services.AppearanceService.Instance.Change += new SyriFen.Controls.Services.AppearanceService.AppearanceChanged( OnAppearanceServiceChanged );
@@ -188,7 +187,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 
         private void OnAppearanceServiceChanged()
         {
-            Controls.Library.AppColor color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.Uber ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
+            Controls.Library.AppColor color = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.BlackGlass ? SyriFen.Controls.Library.AppColors.Surface : SyriFen.Controls.Library.AppColors.FlatArea;
             this.missedCallsIcon.Color = color;
             this.incomingCallsIcon.Color = color;
             this.outgoingCallsIcon.Color = color;
@@ -837,7 +836,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             newContact.Phones = new Contacts.IPhone[]{new Contacts.Phone( SyriFen.Library.LocalizationHelper.LoadString( "phone", this.resourceManager ), entry.Number )};
             // The parsed name list is read at indexes 0 to 2, so it is expected to have at least
             // three slots for first, middle and last names.
-            ArrayList subtypeName = SyriFen.Library.StringTools.ParseNameToFirstMiddleLast(entry.Name);
+            ArrayList subtypeName = SyriFen.Text.StringTools.ParseNameToFirstMiddleLast(entry.Name);
             newContact.FirstName = subtypeName[0] as string;
             newContact.MiddleName = subtypeName[1] as string;
             newContact.LastName = subtypeName[2] as string;
