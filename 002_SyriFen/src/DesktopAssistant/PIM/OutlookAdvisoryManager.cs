@@ -91,7 +91,7 @@ namespace SyriFen.DesktopAssistant.PIM
 		#endregion
 
 		#region outlook
-		private Application outlookApp = null;
+		private Microsoft.Office.Interop.Outlook.Application outlookApp = null;
 		private NameSpace outlookNS = null;
 		private MAPIFolder theCalender = null;
 		private Items theOutlookAppointments = null;
