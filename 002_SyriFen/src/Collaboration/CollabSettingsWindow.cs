@@ -12,11 +12,11 @@ namespace SyriFen.Collaboration
 	using System.Runtime.CompilerServices;
 	using SyriFen.Controls;
 	using SyriFen.Controls.Services;
-	using SyriFen.Controls.Dialogs;
 	using SyriFen.Controls.Library;
 	using SyriFen.Framework;
 	using SyriFen.YA3;
 	using SyriFen.Library;
+	using SyriFen.YA3;
 
 	/// <summary>
 	/// Window for entering the settings of a collaboration session.

@@ -9,6 +9,7 @@ using System.Runtime.Serialization;
 using SyriFen.BootStrapper;
 using SyriFen.DesktopAssistant.PIM;
 using SyriFen.Library;
+using SyriFen.Text;
 
 
 namespace SyriFen.YA3
@@ -16,7 +17,7 @@ namespace SyriFen.YA3
     [Prerequisite("SyriFen.Framework.OfflineService")]
     [Prerequisite("SyriFen.Framework.ActionListService")]
     [Prerequisite("SyriFen.Framework.StoreService")]
-    [Bootable(BootableType.Early)]
+    [Bootable(BootableType.Service)]
     public class AdvisoryMessageService : Framework.StandardService, IBootable
     {
         public const int NumOfMessages = 4;

@@ -9,6 +9,7 @@ using SyriFen.Library;
 using SyriFen.Framework;
 using SyriFen.Application;
 using SyriFen.YA3.ConfigurationWindow;
+using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3
 {
@@ -285,13 +286,13 @@ namespace SyriFen.YA3
             if (disposed)
                 return;
 
-            if (((this.defaultnameformat == NameDisplayFormat.FirstLast)
+            if (((this.defaultnameformat == NameDisplayFormat.FirstMiddleLast)
                 && (this.radioButtonFirst.Checked))
-                || (this.defaultnameformat == NameDisplayFormat.LastFirst)
+                || (this.defaultnameformat == NameDisplayFormat.LastFirstMiddle)
                 && (this.radioButtonLast.Checked))
             {
                 this.defaultnameformat = this.appsettingsservice.DefaultNameFormat;
-                if (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstLast)
+                if (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast)
                 {
                     // Setting Checked to its current value raises no CheckedChanged, so the event
                     // is fired directly to tell the host.
@@ -372,7 +373,7 @@ namespace SyriFen.YA3
             
                 
             // The style combo indexes follow the order added above: 0 is Metal, 1 is Glass.
-            if (this.appearanceService.SurfaceStyle == SurfaceStyle.Glass)
+            if (this.appearanceService.SurfaceStyle == SurfaceStyle.BlackGlass)
             {
                 // Setting SelectedIndex raises OnSelectedStyleChanged, which copies the service
                 // style into selectedSurfaceStyle, so Dirty starts out false.
@@ -395,7 +396,7 @@ namespace SyriFen.YA3
 
             this.appsettingsservice = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
             this.defaultnameformat = appsettingsservice.DefaultNameFormat;
-            if (this.defaultnameformat == NameDisplayFormat.FirstLast)
+            if (this.defaultnameformat == NameDisplayFormat.FirstMiddleLast)
             {
                 this.radioButtonFirst.Checked = true;
             }
@@ -426,9 +427,9 @@ namespace SyriFen.YA3
             {
                 if ((this.colorSchemeToolStrip1.SelectedColorScheme != this.appearanceService.Scheme)
                     || !this.currentLanguage.Equals(this.storedLanguage)
-                    || (((this.defaultnameformat == NameDisplayFormat.FirstLast)
+                    || (((this.defaultnameformat == NameDisplayFormat.FirstMiddleLast)
                         && (this.radioButtonLast.Checked))
-                    || ((this.defaultnameformat == NameDisplayFormat.LastFirst)
+                    || ((this.defaultnameformat == NameDisplayFormat.LastFirstMiddle)
                         && (this.radioButtonFirst.Checked))
                         || (this.selectedSurfaceStyle != this.appearanceService.SurfaceStyle)
                        )
@@ -447,7 +448,7 @@ namespace SyriFen.YA3
         void IPropertySheet.Reset()
         {
             this.colorSchemeToolStrip1.SelectedColorScheme = this.appearanceService.Scheme;
-            if (this.appearanceService.SurfaceStyle == SurfaceStyle.Glass)
+            if (this.appearanceService.SurfaceStyle == SurfaceStyle.BlackGlass)
             {
                 this.styleComboBoxControl.SelectedIndex = 1;
             }
@@ -457,7 +458,7 @@ namespace SyriFen.YA3
             }
             // Both buttons are set explicitly so the pair shows the saved format whichever one was
             // checked before.
-            this.radioButtonFirst.Checked = (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstLast);
+            this.radioButtonFirst.Checked = (this.appsettingsservice.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast);
             this.radioButtonLast.Checked = (!this.radioButtonFirst.Checked);
 
             // Assigning SelectedItem does not raise SelectionChangeCommitted, so no language
@@ -488,11 +489,11 @@ namespace SyriFen.YA3
         {
             if (radioButtonFirst.Checked)
             {
-                this.defaultnameformat = NameDisplayFormat.FirstLast;
+                this.defaultnameformat = NameDisplayFormat.FirstMiddleLast;
             }
             else
             {
-                this.defaultnameformat = NameDisplayFormat.LastFirst;
+                this.defaultnameformat = NameDisplayFormat.LastFirstMiddle;
             }
             this.appsettingsservice.DefaultNameFormat = this.defaultnameformat;
             try
@@ -558,17 +559,17 @@ namespace SyriFen.YA3
         {
             if (this.styleComboBoxControl.SelectedIndex == 0)
             {
-                if (this.selectedSurfaceStyle != SurfaceStyle.Metal)
+                if (this.selectedSurfaceStyle != SurfaceStyle.SilverMetal)
                 {
-                    this.selectedSurfaceStyle = SurfaceStyle.Metal;
+                    this.selectedSurfaceStyle = SurfaceStyle.SilverMetal;
                     this.FireEvent();
                 }
             }
             else if (this.styleComboBoxControl.SelectedIndex == 1)
             {
-                if (this.selectedSurfaceStyle != SurfaceStyle.Glass)
+                if (this.selectedSurfaceStyle != SurfaceStyle.BlackGlass)
                 {
-                    this.selectedSurfaceStyle = SurfaceStyle.Glass;
+                    this.selectedSurfaceStyle = SurfaceStyle.BlackGlass;
                     this.FireEvent();
                 }
             }

@@ -9,7 +9,6 @@ using SyriFen.MSN;
 using SyriFen.Presence;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Services.DialService;
-using SyriFen.YA3.Services.PresenceService ;
 using SyriFen.Library;
 using SyriFen.BootStrapper;
 using ServiceRegistry = SyriFen.Framework.App.ServiceRegistry;

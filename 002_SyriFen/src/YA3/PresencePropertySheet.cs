@@ -6,11 +6,10 @@ using System.Collections;
 using System.Collections.Generic;
 using SyriFen.Application;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
-using SyriFen.MiSiServices;
 
 namespace SyriFen.YA3
 {
@@ -232,7 +231,7 @@ namespace SyriFen.YA3
 			this.buttonFolderChooser.DialogResult = System.Windows.Forms.DialogResult.None;
 			resources.ApplyResources(this.buttonFolderChooser, "buttonFolderChooser");
 			this.buttonFolderChooser.Image = null;
-			this.buttonFolderChooser.Look = SyriFen.Controls.ButtonLookStyle.Rectangular;
+			this.buttonFolderChooser.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonFolderChooser.Name = "buttonFolderChooser";
 			this.buttonFolderChooser.Click += new System.EventHandler(this.buttonFolderChooser_Click);
 			// 

@@ -18,7 +18,7 @@ namespace SyriFen.YA3
     /// to this, instead of being signaled globally, the events are signaled 
     /// locally so that they can be picked up by multiple listeners.
     /// </summary>
-    [Bootable( BootableType.Local )]
+    [Bootable(BootableType.Service)]
     [Prerequisite( "SyriFen.YA3.AppSettingsService" )]
     [Prerequisite( "SyriFen.Framework.StoreService" )]
     public class SslTunnelService : StandardService, IBootable
