@@ -1060,7 +1060,7 @@ namespace SyriFen.YA3.SettingsShutter
 			}
 		}
 
-		private void OnWiredRedServiceMyStatusChanged(object sender, StatusChangeEventArgs args)
+		private void OnWiredRedServiceMyStatusChanged(object sender, SyriFen.Presence.StatusChangeEventArgs args)
 		{
 			if (this.disposed)
 			{

@@ -19,6 +19,7 @@ using SyriFen.PIMFramework.Services;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.ContactImportCheckerService;
 using SyriFen.Text;
+using ListViewControl = SyriFen.Controls.ListViewControl;
 
 
 namespace SyriFen.YA3.Shutters.ContactShutter 

@@ -257,7 +257,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 							SyriFen.YA3.Calllog.CallType save = this.displayedCallListType;
 							this.SetDisplayList(call.Type);
 
-							this.GetRowFromId(args.ids[0], out row);
+							this.GetRowFromId(args.ids[0], ref row);
 							if (row != null)
 								this.Select(row);
 
@@ -296,36 +296,36 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 			/// <summary>
 			/// Gets a row by index from the cache.
 			/// </summary>
-			public override bool GetRowAt(int index, out IRowData row)
+			public override bool GetRowAt(int index, ref IRowData row)
 			{
 				HistoryList actList = GetList(this.displayedCallListType);
 				row = (IRowData) actList[index];
-				// The row set here is passed on as the base call's out argument, which then
-				// assigns it.
-				return base.GetRowAt(index, out row);
+				// The row set here is passed on to the base call, which syncs its selection and
+				// focus flags.
+				return base.GetRowAt(index, ref row);
 			}
 
 			/// <summary>
 			/// Gets a row by id from the cache.
 			/// </summary>
-			public override bool GetRowFromId(string id, out IRowData row)
+			public override bool GetRowFromId(string id, ref IRowData row)
 			{
 				HistoryList actList = GetList(this.displayedCallListType);
 				row = actList.GetDataById(id);
-				return base.GetRowFromId(id, out row);
+				return base.GetRowFromId(id, ref row);
 			}
 
 			/// <summary>
 			/// Gets a section of rows from the cache.
 			/// </summary>
-			public override bool GetRowsAt(int index, int count, out IRowData[] rows)
+			public override bool GetRowsAt(int index, int count, ref IRowData[] rows)
 			{
 				// The array is sized by the caller's count; CopyTo needs index plus count within
 				// the list's current size.
 				rows = new IRowData[count];
 				HistoryList actList = GetList(this.displayedCallListType);
 				actList.CopyTo(index, rows, 0, count);
-				return base.GetRowsAt(index, count, out rows);
+				return base.GetRowsAt(index, count, ref rows);
 			}
 
 			/// <summary>
