@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using SyriFen.Contacts;
+using SyriFen.Database;
+using Xunit;
+
+namespace YA.Tests
+{
+	public class ContactManagerTests
+	{
+		[Fact]
+		public void AContactStoredWithAPhoneNumberIsFoundByThatNumber()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			try
+			{
+				DbTools.CreateDatabase(folder, "contacts.mdb");
+				DbSettings settings = new DbSettings();
+				settings.Path = Path.Combine(folder, "contacts.mdb");
+				ContactManager manager = new ContactManager(settings);
+
+				IContact contact = new Contact("Ada", "Lovelace");
+				contact.Phones = new IPhone[] { new Phone("Work", "5551234") };
+				manager.CreateContact(contact);
+
+				IContactFilter filter = new ContactFilter();
+				filter.Contact.Phones = new IPhone[] { new Phone("", "5551234") };
+				IContact[] found = manager.GetContacts(filter);
+
+				Assert.Single(found);
+				Assert.Equal("Lovelace", found[0].LastName);
+				Assert.Equal("5551234", found[0].Phones[0].Number);
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			}
+		}
+	}
+}
