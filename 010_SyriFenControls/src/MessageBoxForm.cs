@@ -10,6 +10,7 @@ using SyriFen.Controls.Library;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;
 using SyriFen.Text;
+using SyriFen.ErrorReporting;
 
 
 namespace SyriFen.Controls
@@ -181,7 +182,7 @@ namespace SyriFen.Controls
 				this.cbDontAsk.Visible = true;
 			}
 			if (sendErrorReport == null || sendErrorReport.Length == 0
-				|| SelfErrorReporter.ReportSettings.ReportType != ErrorReportType.Prompt)
+				|| !ErrorDetector.PromptUser)
 			{
 				this.cbSendError.Text = string.Empty;
 				this.cbSendError.Visible = false;
@@ -456,7 +457,9 @@ namespace SyriFen.Controls
 			if (msgbox.DialogResult == DialogResult.OK
 				&& msgbox.SendReport)
 			{
-				SelfErrorReporter.ReportError(exception);
+				ErrorInfo errorInfo = new ErrorInfo();
+				errorInfo.Exception = exception;
+				ErrorReporter.ReportError(ErrorDetector.ServerUri, ErrorDetector.ApplicationInfoBuilder, errorInfo, false);
 			}
 		}
 

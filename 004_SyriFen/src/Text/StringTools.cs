@@ -686,6 +686,24 @@ namespace SyriFen.Text
 		}
 
 		/// <summary>
+		/// Measures the width of text as drawn with the given format (alignment, flags); the
+		/// format itself is left unchanged.
+		/// </summary>
+		public static int MeasureAccurateStringWidth(System.Drawing.Graphics g, string text, System.Drawing.Font font, System.Drawing.StringFormat format)
+		{
+			using (System.Drawing.StringFormat sf = (System.Drawing.StringFormat)format.Clone())
+			{
+				System.Drawing.CharacterRange[] cr = {new System.Drawing.CharacterRange(0, text.Length)};
+
+				sf.SetMeasurableCharacterRanges(cr);
+
+				System.Drawing.Region[] r = g.MeasureCharacterRanges(text, font, new System.Drawing.RectangleF(0, 0, 10000, 10000), sf);
+
+				return (int)System.Math.Ceiling(r[0].GetBounds(g).Right);
+			}
+		}
+
+		/// <summary>
 		/// Determines whether the specified String is null or an Empty string.
 		/// </summary>
 		public static bool IsNullOrEmpty(string s)

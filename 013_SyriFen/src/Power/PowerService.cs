@@ -5,6 +5,7 @@ namespace SyriFen.Power
 	using SyriFen.Application;
 	using SyriFen.BootStrapper;
 	using SyriFen.Framework;
+	using App = SyriFen.Framework.App;
 
 	[Bootable(BootableType.Service)]
 	public class PowerService : StandardService, IBootable

@@ -11,7 +11,6 @@ using Domino;
 
 using Microsoft.Win32;
 using SyriFen.Application;
-using SyriFen.Application.Lotus;
 using SyriFen.PIM.BaseClasses;
 using System.Management;
 
@@ -87,7 +86,7 @@ namespace SyriFen.PIM.LotusNotes
             // A notice that matches no pooled item makes the Notes source rebuild its session.
             if (!found)
             {
-               SyriFen.PIM.LotusNotes.PIMSource notesSource = Application.Providers.PIMSources.LotusNotes as SyriFen.PIM.LotusNotes.PIMSource;
+               SyriFen.PIM.LotusNotes.PIMSource notesSource = PIMSources.LotusNotes as SyriFen.PIM.LotusNotes.PIMSource;
                if (notesSource != null)
                {
                   notesSource.RecreateSession();

@@ -54,7 +54,7 @@ namespace SyriFen.PIM.OutlookEx
 			Session = session;
 			ID = BuildID( "Store", storeid );
 			DisplayName = name;
-			Scope = def ? FolderScope.PrimaryStore : FolderScope.SecondaryStore;
+			Scope = def ? FolderScope.Personal : FolderScope.Shared;
 
 			try
 			{

@@ -51,5 +51,35 @@ namespace SyriFen.PIM.OutlookEx.Helpers
 				Free(Contact);
 			}
 		}
+
+		// DisplayItem() - opens the inspector of the specified store item
+		//
+		// same approach as DisplayRecipient: a new application object in a new session on the
+		// given profile; the item is looked up and displayed through late binding, as its type
+		// is known only at run time
+
+		public static void DisplayItem(string profile, string id, string storeid)
+		{
+			o.Application App = null;
+			o.NameSpace NSpace = null;
+			object Item = null;
+
+			try
+			{
+				App = new o.Application();
+				NSpace = App.GetNamespace("MAPI");
+				NSpace.Logon(profile, null, false, true);
+				// Bound late like Display: the item may be of any type.
+				try { Item = NSpace.GetType().InvokeMember("GetItemFromID", System.Reflection.BindingFlags.InvokeMethod, null, NSpace, new object[] { id, storeid }); }
+				catch (System.Reflection.TargetInvocationException x) when (x.InnerException is COMException) { throw new ProfileException(); }
+				Item.GetType().InvokeMember("Display", System.Reflection.BindingFlags.InvokeMethod, null, Item, new object[] { false });
+			}
+			finally
+			{
+				Free(App);
+				Free(NSpace);
+				Free(Item);
+			}
+		}
 	}
 }

@@ -2,8 +2,6 @@ using System.Web;
 using System.Collections;
 using System.Collections.Generic;
 using SyriFen;
-using SyriFen.PIM.Support;
-using SyriFen.WinForms;
 
 namespace SyriFen.PIM.OutlookEx.Helpers
 {
