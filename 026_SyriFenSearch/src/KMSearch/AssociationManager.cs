@@ -15,7 +15,6 @@ namespace SyriFen.Search.KMSearch
 	using SyriFen.Application;
 	using SyriFen.Contacts;
 	using SyriFen.Database;
-	using SyriFen.PropertyTable;
 	using SyriFen.Search.PIMSearch;
     using SyriFen.Utilities;
 

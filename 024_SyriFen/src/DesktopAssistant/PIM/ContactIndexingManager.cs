@@ -2,7 +2,6 @@ using System;
 
 using SyriFen.Library;
 using SyriFen.Contacts;
-using SyriFen.Contacts.ContactsStorage;
 using SyriFen.Search.Engine;
 using SyriFen.Search.PIMSearch;
 

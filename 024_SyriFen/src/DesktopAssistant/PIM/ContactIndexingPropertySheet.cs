@@ -6,10 +6,8 @@ namespace SyriFen.DesktopAssistant.PIM {
 	using SyriFen.Controls;
 	using SyriFen.Controls.Library;
   using SyriFen.Library;
-  using SyriFen.ContactsService;
 	using SyriFen.Framework;
   using SyriFen.PIM;
-  using SyriFen.PIM.Native;
 
   public class ContactIndexingPropertySheet : ContactIndexingPanel, IPropertySheet, IDialogHolderClient {
 		public ContactIndexingPropertySheet(string name) {

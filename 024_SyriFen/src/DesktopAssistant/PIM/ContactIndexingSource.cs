@@ -7,7 +7,6 @@ using SyriFen.Contacts;
 using SyriFen.PIM;
 using SyriFen.PIMSearch;
 using SyriFen.Search.Engine;
-using SyriFen.Search.Engine.DTSearch;
 using SyriFen.Search.PIMSearch;
 
 namespace SyriFen.DesktopAssistant.PIM

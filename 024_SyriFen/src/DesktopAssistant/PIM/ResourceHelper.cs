@@ -2,17 +2,12 @@ using System.Resources;
 using System.Reflection;
 using System.Runtime.Remoting;
 
-using SyriFen.Filters.Presentation;
-using SyriFen.PropertyPages;
-using SyriFen.SearchFramework;
 using SyriFen.Search.Engine;
 
 using SyriFen.Branding;
 using SyriFen.Controls;
 using SyriFen.Library;
-using SyriFen.Framework.User;
 using static SyriFen.Framework.App;
-using SyriFen.Framework.Presentation;
 
 namespace SyriFen.DesktopAssistant.PIM
 {

@@ -4,19 +4,11 @@ using System.Threading;
 using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.PIMFramework;
-using SyriFen.PIMFramework.PIMProviders; 
-using SyriFen.SearchFramework;
 using SyriFen.Controls;
 using SyriFen.Contacts;
 using SyriFen.DesktopAssistant.PIM;
-using SyriFen.Data;
-using SyriFen.Filters.BaseComponents;
-using SyriFen.Filters.Actions;
-using SyriFen.Filters.LogicalComposites;
-using SyriFen.Filters.Logicals;
 using SyriFen.Framework;
 using static SyriFen.Framework.App;
-using SyriFen.Framework.User;
 using SyriFen.Library;
 using SyriFen.PIM;
 using SyriFen.Search;
@@ -885,7 +877,7 @@ namespace SyriFen.PIMFramework.Services
                 Log.LogWarning("PIMSynchronizerService", "Caught ProfileException.");
                 profileExceptionMessage = SyriFen.Controls.MessageHelper.ShowMessage
                     ("warninguppercase", "warninguppercase", "outlook_wrong_profile", null, "Outlook.html",
-                     ResourceHelper.GetResourceManager());
+                     SyriFen.DesktopAssistant.PIM.ResourceHelper.GetResourceManager());
                 profileExceptionMessage.Closed += new EventHandler(mb_Closed);
             }
             else

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using SyriFen.Presentation;
 
 namespace SyriFen.DesktopAssistant.PIM.UserInterface
 {
