@@ -8,11 +8,8 @@ using SyriFen.Controls;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.ElderixSoftphone;
-using SyriFen.Resources;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
-using SyriFen.Framework.PIM.Models;
-using SyriFen.Singleton;
 
 
 namespace SyriFen.YA3.CommunicationWindow
@@ -51,7 +48,7 @@ namespace SyriFen.YA3.CommunicationWindow
             offlineService.Change += OnOfflineServiceChanged;
 		    // The device choice is read once here; the tone thread reads DefaultDevice again for
 		    // each digit.
-		    usingSoftphone = appSettings.DefaultDevice == DeviceType.Softphone;
+		    usingSoftphone = appSettings.DefaultDevice == DeviceType.SoftPhone;
 		    activeDevice = YAApplication.Phone;
             windows = new Dictionary<ICall, CommunicationWindow>();
 
@@ -265,8 +262,8 @@ namespace SyriFen.YA3.CommunicationWindow
 				        {
                             try
                             {
-                                if (appSettings.DefaultDevice == DeviceType.Softphone)
-                                    iSound.WavePlaySound(SoundDevice.HandSet, soundFileRoot + "tone" + strTone + ".wav", false);
+                                if (appSettings.DefaultDevice == DeviceType.SoftPhone)
+                                    iSound.WavePlaySound(SoundDevice.Phone, soundFileRoot + "tone" + strTone + ".wav", false);
                                 else
                                     iSound.PlaySound(soundFileRoot + "tone" + strTone + ".wav", false);
                                 // Waits 200 ms after each tone so consecutive digits stay audibly
@@ -655,7 +652,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		/// </summary>
 		public static bool InSoftHardConference(ICallData callData)
 		{
-			if (AppSettingsService.Instance.DefaultDevice == DeviceType.Phone)
+			if (AppSettingsService.Instance.DefaultDevice == DeviceType.DeskPhone)
 			{
 				var device = YAApplication.SoftPhone;
 				if (device != null)
