@@ -75,7 +75,7 @@ namespace SyriFen.DesktopAssistant.PIM
                     // Only the first matching contact is re-synced, but the whole match array is
                     // saved back.
                     PIMSynchronizerService.SyncContact(contacts[0]);
-                    service.UpdateContacts(contacts, OperationContext.None);
+                    service.UpdateContacts(contacts, OperationContext.DontCare);
                 }
             }
         }

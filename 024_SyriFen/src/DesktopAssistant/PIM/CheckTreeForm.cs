@@ -104,7 +104,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.cancelButton.Image = null;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.OnCancelClick);
 			// 
@@ -114,7 +114,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.okButton.Image = null;
 			resources.ApplyResources(this.okButton, "okButton");
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Dialog;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OnOKClick);
 			// 

@@ -120,10 +120,10 @@ namespace SyriFen.DesktopAssistant.PIM
          //
          this.pimChooserCombo.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(248)), ((System.Byte)(175)), ((System.Byte)(135)));
          this.pimChooserCombo.Border = true;
-         this.pimChooserCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Rounded;
+         this.pimChooserCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
          this.pimChooserCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
          this.pimChooserCombo.DropDownWidth = 112;
-         this.pimChooserCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.WindowsClassic;
+         this.pimChooserCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
          resources.ApplyResources(this.pimChooserCombo, "pimChooserCombo");
          this.pimChooserCombo.MaxTextLength = 32767;
          this.pimChooserCombo.Name = "pimChooserCombo";
@@ -154,7 +154,7 @@ namespace SyriFen.DesktopAssistant.PIM
          resources.ApplyResources(this.daysCombo, "daysCombo");
          this.daysCombo.BackColor = System.Drawing.Color.White;
          this.daysCombo.Border = true;
-         this.daysCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Rounded;
+         this.daysCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
          this.daysCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
          this.daysCombo.DropDownWidth = 160;
          this.daysCombo.Items.AddRange(new object[] {
@@ -166,7 +166,7 @@ namespace SyriFen.DesktopAssistant.PIM
             resources.GetString("daysCombo.Items5"),
             resources.GetString("daysCombo.Items6"),
             resources.GetString("daysCombo.Items7")});
-         this.daysCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.WindowsClassic;
+         this.daysCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
          this.daysCombo.MaxSavingItemsLength = 10;
          this.daysCombo.MaxTextLength = 32767;
          this.daysCombo.Name = "daysCombo";
@@ -260,7 +260,7 @@ namespace SyriFen.DesktopAssistant.PIM
          this.locationsContainer.Name = "locationsContainer";
          this.locationsContainer.RowHeight = 18;
          this.locationsContainer.SelectedIndex = -1;
-         this.locationsContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Extended;
+         this.locationsContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multi;
          this.locationsContainer.SelectedIndexChanged += new System.EventHandler(this.locationsContainer_SelectedIndexChanged);
          this.locationsContainer.ListEmpty += new System.EventHandler(this.OnListEmpty);
          //

@@ -113,7 +113,7 @@ namespace SyriFen.DesktopAssistant.PIM
             if (PIMTools.ShouldDiscardFolder(folder))
                 return;
 
-            if (folder.FolderType == FolderType.Contacts)
+            if (folder.FolderType == FolderType.AddressBook)
                 ScanItems(folder.Items);
 
             if (recursive)
@@ -146,7 +146,7 @@ namespace SyriFen.DesktopAssistant.PIM
             catch(Exception ex)
             {
                 Log.LogException("PIM", ex);
-                LanguageService svc = ((LanguageService)(App.ServiceRegistry.Lookup(typeof(LanguageService).FullName)));
+                LanguageService svc = ((LanguageService)(SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(LanguageService).FullName)));
                 svc.SetCurrentLanguageOnThread(Thread.CurrentThread);
                 MessageHelper.ShowModalMessage("warninglowercase", "warninguppercase", "warningpimreadingfailure", string.Empty, ResourceHelper.GetResourceManager());
             }

@@ -121,12 +121,12 @@ namespace SyriFen.DesktopAssistant.PIM
                 throw new ArgumentNullException("source");
 
             // A store-level location has an empty folder name and path, and Object set to
-            // MsgStore.
+            // RootFolder.
             sourceName = source.DisplayName;
             folderName = String.Empty;
             folderPath = String.Empty;
             id = source.ID;
-            obj = WellKnownObject.MsgStore;
+            obj = WellKnownObject.RootFolder;
         }
         
         /// <summary>Initializes a new ContactLocation instance.</summary>

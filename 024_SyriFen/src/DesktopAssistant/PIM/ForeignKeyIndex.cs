@@ -13,20 +13,19 @@ namespace SyriFen.DesktopAssistant.PIM
 		private readonly IContactManager contactManager;
 
         /// <summary>
-        /// Added and modified contacts are reread. ModificationStarted clears their keys, so a
-        /// contact being edited cannot be found by foreign key until a later Added or Modified
-        /// event.
+        /// Created and updated contacts are reread. DestroyContact clears their keys, so a
+        /// destroyed contact cannot be found by foreign key.
         /// </summary>
         private void OnChanged(object sender, PIMChangedEventArgs args)
         {
             switch (args.Operation)
             {
-                case Operation.Added:
-                case Operation.Modified:
+                case Operation.CreateContact:
+                case Operation.UpdateContact:
                     IContact[] contacts = contactManager.GetContactsByIdsFromMem(args.IDs);
                     UpdateIndex(contacts);
                     break;
-                case Operation.ModificationStarted:
+                case Operation.DestroyContact:
                     ClearIndex(args.IDs);
                     break;
 

@@ -155,7 +155,7 @@ namespace SyriFen.DesktopAssistant.PIM
             this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.cancelButton.Image = null;
             resources.ApplyResources(this.cancelButton, "cancelButton");
-            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Standalone;
+            this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.cancelButton.Name = "cancelButton";
             this.cancelButton.Click += new System.EventHandler(this.cancelButton_Click);
             // 
@@ -165,7 +165,7 @@ namespace SyriFen.DesktopAssistant.PIM
             this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.okButton.Image = null;
             resources.ApplyResources(this.okButton, "okButton");
-            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Standalone;
+            this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.okButton.Name = "okButton";
             this.okButton.Click += new System.EventHandler(this.okButton_Click);
             // 

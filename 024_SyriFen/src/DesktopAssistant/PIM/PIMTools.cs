@@ -35,7 +35,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 		private PIMTools() {}
 
 		/// <summary>
-		/// Caches the default Contacts folder checked and recursive, and recurses into other
+		/// Caches the contacts folders checked and recursive, and recurses into other
 		/// contact-scoped folders. Returns true if anything at or below this level was cached, so
 		/// the caller expands its node.
 		/// </summary>
@@ -58,10 +58,12 @@ namespace SyriFen.DesktopAssistant.PIM {
 
 				// Folders that are not contact-scoped are skipped together with everything beneath
 				// them.
-				if (folder.FolderScope == FolderScope.Contacts) {
+				if (folder.FolderType == FolderType.AddressBook) {
 					// Folder is itself contact-scoped, so count it as a contact folder.
 
-					if (folder.FolderType == FolderType.DefaultContact) { // Just the default Contacts folder.
+					// The PIM layer marks no folder as the default Contacts folder, so each contacts
+					// folder reached here is taken.
+					if (folder.FolderType == FolderType.AddressBook) { // A contacts folder.
 
 						treeInfo.Cache.Add(childInfo);
 						expand = true;

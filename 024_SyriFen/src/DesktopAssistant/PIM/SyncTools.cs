@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Resources;
 using SyriFen.BootStrapper;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Contacts;
 using SyriFen.PIM;
 using SyriFen.PIM.OutlookEx;
@@ -14,7 +15,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 
 		/// <summary>
 		/// Strategy for Merge. Compare matches entries by label, ignoring case. Create and Update
-		/// copy source fields and mark the entry Public. Keep is true for non-Public local entries,
+		/// copy source fields and mark the entry PIM. Keep is true for non-PIM local entries,
 		/// which are kept untouched.
 		/// </summary>
 		private interface IMerger : IComparer {
@@ -44,7 +45,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			public void Update(object a, object b) {
 				IEmail aa = (IEmail)a, bb = (IEmail)b;
 
-				aa.ContactType = ContactType.Public;
+				aa.ContactType = ContactType.PIM;
 
 				aa.Label = bb.Label;
 				aa.Email = bb.Email;
@@ -53,7 +54,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			public bool Keep(object a) {
 				IEmail aa = (IEmail)a;
 
-				return !(aa.ContactType == ContactType.Public);
+				return !(aa.ContactType == ContactType.PIM);
 			}
 
 		}
@@ -82,7 +83,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			public void Update(object a, object b) {
 				IPhone aa = (IPhone)a, bb = (IPhone)b;
 
-				aa.ContactType = ContactType.Public;
+				aa.ContactType = ContactType.PIM;
 
 				aa.AccountCodes = bb.AccountCodes;
 				aa.Label = bb.Label;
@@ -92,7 +93,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			public bool Keep(object a) {
 				IPhone aa = (IPhone)a;
 
-				return !(aa.ContactType == ContactType.Public);
+				return !(aa.ContactType == ContactType.PIM);
 			}
 
 			/// <summary>
@@ -180,7 +181,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 			public void Update(object a, object b) {
 				IPresenceContact aa = (IPresenceContact)a, bb = (IPresenceContact)b;
 
-				aa.ContactType = ContactType.Public;
+				aa.ContactType = ContactType.PIM;
 
 				aa.DisplayName = bb.DisplayName;
 				aa.Label = bb.Label;
@@ -194,7 +195,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 
 			public bool Keep(object a) {
 				IPresenceContact aa = (IPresenceContact)a;
-				return !(aa.ContactType == ContactType.Public);
+				return !(aa.ContactType == ContactType.PIM);
 			}
 
 			public int Compare(object x, object y) {
@@ -207,24 +208,24 @@ namespace SyriFen.DesktopAssistant.PIM {
 
 
 		/// <summary>
-		/// Unlinks the contact from its mail program and marks it and all its details Private.
+		/// Unlinks the contact from its mail program and marks it and all its details Personal.
 		/// Later merges then keep those details (Keep is true).
 		/// </summary>
 		public static void MakeContactPersonal(IContact contact) {
-			contact.ContactType = ContactType.Private;
-			contact.PIMType = PIMType.None;
+			contact.ContactType = ContactType.Personal;
+			contact.PIMType = PIMType.Unspecified;
 			contact.ForeignKey = String.Empty;
 
 			foreach (IEmail email in contact.Emails) {
-				email.ContactType = ContactType.Private;
+				email.ContactType = ContactType.Personal;
 			}
 
 			foreach (IPhone phone in contact.Phones) {
-				phone.ContactType = ContactType.Private;
+				phone.ContactType = ContactType.Personal;
 			}
 
 			foreach (IPresenceContact presenceContact in contact.Messengers) {
-				presenceContact.ContactType = ContactType.Private;
+				presenceContact.ContactType = ContactType.Personal;
 			}
 		}
 
@@ -352,15 +353,15 @@ namespace SyriFen.DesktopAssistant.PIM {
 		}
 
 		public static void SyncContactMessengers(IContact target, IContact source) {
-			object targetMessenger = (object)target.GetDefaultMessenger(PresenceProvider.None);
-			object sourceMessenger = (object)source.GetDefaultMessenger(PresenceProvider.None);
+			object targetMessenger = (object)target.GetDefaultMessenger(PresenceProvider.Unknown);
+			object sourceMessenger = (object)source.GetDefaultMessenger(PresenceProvider.Unknown);
 
 			Array messenger = Merge(target.Messengers, source.Messengers, new MessengerMerger(), ref targetMessenger, ref sourceMessenger);
 
 			// The Skype and Msn defaults are taken before the list is replaced. They are set again
 			// only if the same object survived the merge, after the overall default.
 			IPresenceContact firstSkype = target.GetDefaultMessenger(PresenceProvider.Skype);
-			IPresenceContact firstMsn = target.GetDefaultMessenger(PresenceProvider.Msn);
+			IPresenceContact firstMsn = target.GetDefaultMessenger(PresenceProvider.MSN);
 			target.Messengers = null;
 			target.Messengers = (IPresenceContact[])messenger;
 			if (targetMessenger != null) {
@@ -380,11 +381,11 @@ namespace SyriFen.DesktopAssistant.PIM {
 		}
 
 		/// <summary>
-		/// Marks the target Public and links it to the source item. The source's first, middle and
+		/// Marks the target PIM and links it to the source item. The source's first, middle and
 		/// last names must not be null; CompanyName may be null.
 		/// </summary>
 		public static void SyncContactInfo(IContact target, IContact source) {
-			target.ContactType = ContactType.Public;
+			target.ContactType = ContactType.PIM;
 
 			target.PIMType = source.PIMType;
 			target.ForeignKey = source.ForeignKey;
@@ -423,7 +424,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 		}
 
 		/// <summary>
-		/// Copies contact details, then merges e-mails, phones and messengers. Private entries on
+		/// Copies contact details, then merges e-mails, phones and messengers. Personal entries on
 		/// the target survive.
 		/// </summary>
 		public static void SyncContact(IContact target, IContact source) {

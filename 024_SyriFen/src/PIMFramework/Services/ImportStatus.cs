@@ -10,10 +10,10 @@ namespace SyriFen.PIMFramework.Services {
 		public int Max;
 
 		/// <summary>
-		/// Gives Done or Prepare. Text stays null and Pos and Max stay zero.
+		/// Gives Done or Saving. Text stays null and Pos and Max stay zero.
 		/// </summary>
 		public ImportStatus(bool done) {
-			Stage = (done ? ImportStage.Done : ImportStage.Prepare);
+			Stage = (done ? ImportStage.Done : ImportStage.Saving);
 		}
 
 		public ImportStatus(string text, int pos, int max) {

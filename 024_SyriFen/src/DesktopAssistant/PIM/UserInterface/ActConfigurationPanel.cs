@@ -162,7 +162,7 @@ namespace SyriFen.DesktopAssistant.PIM.UserInterface
 			this.testSettingsButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.testSettingsButton.Image = null;
 			resources.ApplyResources(this.testSettingsButton, "testSettingsButton");
-			this.testSettingsButton.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+			this.testSettingsButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.testSettingsButton.Name = "testSettingsButton";
 			this.testSettingsButton.Click += new System.EventHandler(this.OnTestSettingsButtonClick);
 			// 
@@ -192,7 +192,7 @@ namespace SyriFen.DesktopAssistant.PIM.UserInterface
 			this.buttonFindDatabase.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonFindDatabase.Image = null;
 			resources.ApplyResources(this.buttonFindDatabase, "buttonFindDatabase");
-			this.buttonFindDatabase.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+			this.buttonFindDatabase.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonFindDatabase.Name = "buttonFindDatabase";
 			this.buttonFindDatabase.Click += new System.EventHandler(this.OnFindDatabaseButtonClick);
 			// 

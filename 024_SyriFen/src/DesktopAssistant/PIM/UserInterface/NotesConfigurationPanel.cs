@@ -122,7 +122,7 @@ namespace SyriFen.DesktopAssistant.PIM.UserInterface
 			this.testSettingsButton.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(205)), ((System.Byte)(219)), ((System.Byte)(239)));
 			this.testSettingsButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.testSettingsButton.Image = null;
-			this.testSettingsButton.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+			this.testSettingsButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.testSettingsButton.Name = "testSettingsButton";
 			this.testSettingsButton.Click += new System.EventHandler(this.testSettingsButton_Click);
 			// 
