@@ -15,7 +15,7 @@ using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Contacts;
 using SyriFen.Framework;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Presence;
 using MSNMessenger;
@@ -23,7 +23,7 @@ using MSNMessenger;
 namespace SyriFen.MSN
 {
     #region MSNMessengerService
-    [Bootable(BootableType.OnDemand)]
+    [Bootable(BootableType.Service)]
     [Prerequisite("SyriFen.YA3.Services.ShowMessageService")]
     public class MSNMessengerService : StandardService, IMSNMessengerService
 	{
@@ -426,7 +426,7 @@ namespace SyriFen.MSN
             // The good thing here is that we make it so that the presence information is correct
             // when YA first starts up so we don't have to wait for an OnStatusChange event.
 
-            RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\communicator.exe");
+            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\communicator.exe");
 
             // Check to see if it's already running...
             bool running;
@@ -691,7 +691,7 @@ namespace SyriFen.MSN
                     return "MSN:" + loginName.ToLower();
                 case PresenceProvider.LCS:
                     return "LCS:" + loginName.ToLower();
-                case PresenceProvider.Chat:
+                case PresenceProvider.SIP:
                     return "SIMPLE:" + loginName.ToLower();
                 default:
                     return "???:" + loginName;
@@ -726,7 +726,7 @@ namespace SyriFen.MSN
                         // When the msnmsgr.exe App Paths key exists, the empty service id is
                         // passed to GetContact; otherwise msnMessengerService must be set, or the
                         // NullReferenceException is caught below and null is returned.
-                        RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\msnmsgr.exe");
+                        RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\App Paths\\msnmsgr.exe");
                         if (key != null)
                         {
                             serviceId = string.Empty;
@@ -838,7 +838,7 @@ namespace SyriFen.MSN
                     case "{83D4679F-B6D7-11D2-BF36-00C04FB90A03}":
                         return PresenceProvider.LCS;
                     case "{83D4679E-B6D7-11D2-BF36-00C04FB90A03}":
-                        return PresenceProvider.Exchange;
+                        return PresenceProvider.LCS;
                 }
             }
             switch (serviceName)
@@ -851,7 +851,7 @@ namespace SyriFen.MSN
                 case "SIP Communications Service":
                     return PresenceProvider.LCS;
                 case "Microsoft Exchange Instant Messaging":
-                    return PresenceProvider.Exchange;
+                    return PresenceProvider.LCS;
             }
             Log.LogWarning("MSNMessengerService", "Unexpected presence provider service. Service name: " + serviceName + 
                 " service id: " + serviceId);
@@ -1183,7 +1183,7 @@ namespace SyriFen.MSN
 				}
                 return communicatorImages.Images[(int)contact.PresenceStatus];
             }
-            else if (contact.PresenceProvider == PresenceProvider.Chat)
+            else if (contact.PresenceProvider == PresenceProvider.SIP)
             {
                 if (localCommunicatorStatus == MISTATUS.MISTATUS_OFFLINE)
                 {

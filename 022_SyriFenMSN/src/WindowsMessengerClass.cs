@@ -7,6 +7,15 @@ namespace SyriFen.MSN {
         MessengerClass messenger;
         IMessengerServices messengerServices;
 
+        public WindowsMessengerClass() {
+            messenger = new MessengerClass();
+            messenger.OnMyStatusChange += new DMessengerEvents_OnMyStatusChangeEventHandler(messenger_OnMyStatusChange);
+            messenger.OnContactStatusChange += new DMessengerEvents_OnContactStatusChangeEventHandler(messenger_OnContactStatusChange);
+            messenger.OnContactListAdd += new DMessengerEvents_OnContactListAddEventHandler(messenger_OnContactListAdd);
+            messenger.OnContactListRemove += new DMessengerEvents_OnContactListRemoveEventHandler(messenger_OnContactListRemove);
+            messenger.OnContactFriendlyNameChange += new DMessengerEvents_OnContactFriendlyNameChangeEventHandler(messenger_OnContactFriendlyNameChange);
+        }
+
         #region IMessengerClass Members
 
         public event MyStatusChangeHandler OnMyStatusChange;
@@ -80,7 +89,7 @@ namespace SyriFen.MSN {
         void messenger_OnMyStatusChange(int hr, MessengerAPI.MISTATUS mMyStatus) {
             // Only a zero result is forwarded; failed status changes are dropped silently.
             if (OnMyStatusChange != null && hr == 0) {
-                OnMyStatusChange(MSNMessengerService.ToMISTATUSW(mMyStatus));
+                OnMyStatusChange(MSNMessengerService.ToMISTATUSW((MISTATUS)mMyStatus));
             }
         }
 
@@ -95,11 +104,11 @@ namespace SyriFen.MSN {
         void messenger_OnContactListRemove(int hr, object pMContact) {
             if (OnContactListRemove != null && hr == 0) {
                 IMessengerContact contact = MSNMessengerService.CreateContactForObject(pMContact);
-                // Removals are raised only for contacts whose service maps to WindowsMessenger;
+                // Removals are raised only for contacts whose service maps to MSN;
                 // others are ignored.
                 switch (MSNMessengerService.ServiceNameToPresenceProvider(contact.ServiceName, contact.ServiceId)) {
-                    case SyriFen.Contacts.PresenceProvider.WindowsMessenger:
-                        OnContactListRemove(contact, SyriFen.Contacts.PresenceProvider.WindowsMessenger);
+                    case SyriFen.Contacts.PresenceProvider.MSN:
+                        OnContactListRemove(contact, SyriFen.Contacts.PresenceProvider.MSN);
                         break;
                     default:
                         break;
@@ -115,7 +124,7 @@ namespace SyriFen.MSN {
 
         void messenger_OnContactStatusChange(object pMContact, MessengerAPI.MISTATUS mStatus) {
             if (OnContactStatusChange != null) {
-                OnContactStatusChange(pMContact, MSNMessengerService.ToMISTATUSW(mStatus));
+                OnContactStatusChange(pMContact, MSNMessengerService.ToMISTATUSW((MISTATUS)mStatus));
             }
         }
 

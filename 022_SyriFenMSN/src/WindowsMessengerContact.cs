@@ -52,7 +52,7 @@ namespace SyriFen.MSN {
         /// it cannot be cast directly.
         /// </summary>
         public MISTATUSW Status {
-            get { return MSNMessengerService.ToMISTATUSW(contact.Status); }
+            get { return MSNMessengerService.ToMISTATUSW((MISTATUS)contact.Status); }
         }
 
         #endregion

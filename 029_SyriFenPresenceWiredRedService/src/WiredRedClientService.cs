@@ -8,6 +8,8 @@ using SyriFen.BootStrapper;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.YA3;
+using SyriFen.Text;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.Presence.WiredRedService
 {
@@ -76,7 +78,7 @@ namespace SyriFen.Presence.WiredRedService
 					// Set before Disconnect so that the resulting disconnect event does not start
 					// another login thread.
 					this.ignoreWiredRedDisconnect = true;
-					m_wrs.CommsError -= new CommsErrorHandler(this.m_wrs_CommsError);
+					m_wrs.CommsError -= new CommsErrorHandler(m_wrs_CommsError);
 					m_wrs.Disconnected -= new DisconnectedHandler(this.m_wrs_Disconnected);
 					m_wrs.ConnectComplete -= new ConnectCompleteHandler(this.m_wrs_ConnectComplete);
 

@@ -7,20 +7,20 @@ namespace SyriFen.Presence.WiredRedService
 	[Serializable]
 	public class WiredRedContact : PresenceContactBase, IWiredRedContact
 	{
-		private TelephonyStatus	m_teleStatus = TelephonyStatus.TeleApplnUnknown;
+		private TelephonyStatus	m_teleStatus = TelephonyStatus.Unknown;
 		private string				m_statusMessage = "";
 		private bool				chatEnabled;
 
 		/// <summary>
 		/// Deserialisation constructor. The presence status is not stored and always starts as
-		/// Disconnected. chatEnabled is not stored either.
+		/// offline. chatEnabled is not stored either.
 		/// </summary>
 		public WiredRedContact(SerializationInfo info, StreamingContext context)
 		{
 			this.favorite = info.GetBoolean("favorite");
 			this.label = info.GetString("label");
 			this.type = PresenceProvider.WiredRed;
-			this.status = PresenceStatus.Disconnected;
+			this.status = PresenceStatus.offline;
 
 			this.displayName = info.GetString("displayName");
 			this.loginName = info.GetString("loginName");
@@ -41,13 +41,13 @@ namespace SyriFen.Presence.WiredRedService
 		/// always holds the uID argument.
 		/// </summary>
 		public WiredRedContact(string uID, string label, string loginName, PresenceProvider type)
-			: base(label, loginName, type, PresenceStatus.Disconnected, "", false)
+			: base(label, loginName, type, PresenceStatus.offline, "", false)
 		{
 			this.loginName = uID;
 		}
 
 		public WiredRedContact(string uID, string label, string loginName, PresenceProvider type, bool favorite)
-			: base(label, loginName, type, PresenceStatus.Disconnected, "", favorite)
+			: base(label, loginName, type, PresenceStatus.offline, "", favorite)
 		{
 			this.loginName = uID;
 		}
@@ -83,9 +83,8 @@ namespace SyriFen.Presence.WiredRedService
 		{
 			get
 			{
-				return 	(this.status != PresenceStatus.Disconnected) &&
-						(this.status != PresenceStatus.offline) &&
-						(this.status != PresenceStatus.Invalid);
+				return 	(this.status != PresenceStatus.offline) &&
+						(this.status != PresenceStatus.nostatus);
 			}
 		}
 		

@@ -6,6 +6,7 @@ using SyriFen.Application;
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
 using SyriFen.Library;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.Presence.WiredRedService
 {
@@ -103,7 +104,7 @@ namespace SyriFen.Presence.WiredRedService
 		{
 			// Uses the first address of the local host as the default when the configuration does
 			// not supply one.
-			string ip = Network.GetIPAddressesByName(string.Empty)[0];
+			string ip = SyriFen.Networking.Dns.GetIPAddressesByName(string.Empty)[0];
 			
 			NameValueCollection settings = ConfigurationManager.GetSection("YAServerSettings") as NameValueCollection;
 			if (settings == null)	return ip;
@@ -151,13 +152,13 @@ namespace SyriFen.Presence.WiredRedService
 
 			if (subscribe)
 			{
-				m_wrs.CommsError	+= new CommsErrorHandler(this.OnWrsCommsError);
+				m_wrs.CommsError	+= new CommsErrorHandler(OnWrsCommsError);
 				m_wrs.Disconnected	+= new DisconnectedHandler(this.OnWrsDisconnected);
 				m_wrs.ConnectComplete+=new ConnectCompleteHandler(this.OnWrsConnectComplete);
 			}
 			else
 			{
-				m_wrs.CommsError	-= new CommsErrorHandler(this.OnWrsCommsError);
+				m_wrs.CommsError	-= new CommsErrorHandler(OnWrsCommsError);
 				m_wrs.Disconnected	-= new DisconnectedHandler(this.OnWrsDisconnected);
 				m_wrs.ConnectComplete-=new ConnectCompleteHandler(this.OnWrsConnectComplete);
 			}

@@ -9,9 +9,10 @@ using System.Threading;
 using System.Windows.Forms;
 using SyriFen.Application;
 using SyriFen.Contacts;
-using SyriFen.Framework.App;
+using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Presence;
+using SyriFen.Text;
 
 namespace SyriFen.Presence.WiredRedService
 {
@@ -348,11 +349,11 @@ namespace SyriFen.Presence.WiredRedService
 
 		public void RequestStatusFor(IWiredRedContact c)
 		{
-			// Status queries are sent only after sign-in has completed. Chat is the placeholder
+			// Status queries are sent only after sign-in has completed. nostatus is the placeholder
 			// status Login assigns and LocalStatus reports before any local contact exists, and
 			// SetContactStatus moves the local contact to Online.
 			if (null != m_localContact && PresenceStatus.offline != m_localContact.PresenceStatus &&
-				PresenceStatus.Chat != m_localContact.PresenceStatus)
+				PresenceStatus.nostatus != m_localContact.PresenceStatus)
 			{
                 m_wr.GetStatusRequestQuery(c.DisplayName);
 			}
@@ -394,7 +395,7 @@ namespace SyriFen.Presence.WiredRedService
 					return LocalizationHelper.LoadString("dnd", resourceManager);
 				case SyriFen.Presence.WiredRedService.TelephonyStatus.Offline:
 					return "";
-				case SyriFen.Presence.WiredRedService.TelephonyStatus.None:
+				case SyriFen.Presence.WiredRedService.TelephonyStatus.Unknown:
 					return "";
 				case TelephonyStatus.NotAvailable:
 					return "";
@@ -451,7 +452,7 @@ namespace SyriFen.Presence.WiredRedService
 				// A resolution failure is treated like an empty result. The method returns false
 				// before the control is touched.
 				try {
-					ipStrings = Network.GetIPAddressesByName(serverIP);
+					ipStrings = SyriFen.Networking.Dns.GetIPAddressesByName(serverIP);
 				}
 				catch {
 				}
@@ -461,10 +462,10 @@ namespace SyriFen.Presence.WiredRedService
 				}
 				string ip = ipStrings[0];
 
-				// The local contact starts as Chat and becomes Online only when SetContactStatus
+				// The local contact starts as nostatus and becomes Online only when SetContactStatus
 				// runs.
 				m_localContact = new WiredRedContact(uid);
-				((IPresenceContact)m_localContact).PresenceStatus = PresenceStatus.Chat;
+				((IPresenceContact)m_localContact).PresenceStatus = PresenceStatus.nostatus;
 				((IPresenceContact)m_localContact).DisplayName = displayName;
 
 				m_wr.Register = false;               
@@ -696,13 +697,13 @@ namespace SyriFen.Presence.WiredRedService
 					return LocalizationHelper.LoadString("away", resourceManager);
 				case PresenceStatus.busy:
 					return LocalizationHelper.LoadString("busy", resourceManager);
-				// BeRightBack shares the away text and NotAvailable shares the offline text, while
-				// Chat has no text.
-				case PresenceStatus.BeRightBack:
+				// idle shares the away text and appearoffline shares the offline text, while
+				// nostatus has no text.
+				case PresenceStatus.idle:
 					return LocalizationHelper.LoadString("away", resourceManager);
-				case PresenceStatus.Chat:
+				case PresenceStatus.nostatus:
 					return "";
-				case PresenceStatus.NotAvailable:
+				case PresenceStatus.appearoffline:
 					return LocalizationHelper.LoadString("offline", resourceManager);
 				case PresenceStatus.online:
 					return LocalizationHelper.LoadString("online", resourceManager);
@@ -717,7 +718,7 @@ namespace SyriFen.Presence.WiredRedService
 			{
 				if (null == m_localContact) 
 				{
-					return PresenceStatus.Chat;
+					return PresenceStatus.nostatus;
 				} 
 				else 
 				{
@@ -1199,7 +1200,7 @@ namespace SyriFen.Presence.WiredRedService
 						{
 							if(pc.PresenceProvider == PresenceProvider.WiredRed)
 							{
-								senderContact = new WiredRedContact(senderUID, string.Empty, pc.LoginName, pc.PresenceProvider, PresenceStatus.Chat, pc.DisplayName);
+								senderContact = new WiredRedContact(senderUID, string.Empty, pc.LoginName, pc.PresenceProvider, PresenceStatus.nostatus, pc.DisplayName);
 								break;
 							}
 						}

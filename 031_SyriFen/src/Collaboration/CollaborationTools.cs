@@ -63,9 +63,9 @@ namespace SyriFen.Collaboration
 			{
 				foreach (IPresenceContact imContact in contact.Messengers)
 				{
-					// Returns the first messenger whose provider is PGi; later matches are
+					// Returns the first messenger whose provider is Collaboration (PGi); later matches are
 					// ignored.
-					if (imContact.PresenceProvider == PresenceProvider.PGi)
+					if (imContact.PresenceProvider == PresenceProvider.Collaboration)
 						return imContact;
 				}
 			}

@@ -1,5 +1,6 @@
 using System;
 using SyriFen.Library;
+using SyriFen.Text;
 using System.Runtime.Serialization;
 
 namespace SyriFen.YA3

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using SyriFen.Library;
+using SyriFen.Text;
 using System.Runtime.Serialization;
 
 namespace SyriFen.YA3

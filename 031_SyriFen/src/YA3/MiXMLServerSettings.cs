@@ -1,5 +1,6 @@
 using System;
 using SyriFen.Library;
+using SyriFen.Text;
 using System.Runtime.Serialization;
 
 namespace SyriFen.YA3
@@ -43,7 +44,7 @@ namespace SyriFen.YA3
 			get{ return ip; }
 			set
 			{
-				if( StringTools.IsValideIP( value ) )
+				if( AddressValidator.IsValidIP( value ) )
 				{
 					ip = value;
 				}

@@ -2,6 +2,7 @@ using System;
 using System.Runtime.Serialization;
 
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3
 {

@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 
 using SyriFen.YA3;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3
 {

@@ -1,5 +1,6 @@
 using System;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.Calllog {
     /// <summary>
