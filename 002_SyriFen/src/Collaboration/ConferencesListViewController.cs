@@ -44,7 +44,7 @@ namespace SyriFen.Collaboration
 			{
 				// Each pass reformats the name it formatted last time, so the format must give the
 				// same result when applied twice.
-				conf.OwnerDisplayName = SyriFen.Library.StringTools.FormatDisplayName( conf.OwnerDisplayName, appSettingsService.DefaultNameFormat );
+				conf.OwnerDisplayName = SyriFen.Text.StringTools.FormatDisplayName( conf.OwnerDisplayName, appSettingsService.DefaultNameFormat );
 			}
 
 			// Sort uses the default comparer of the row type, so the settings type must be

@@ -14,7 +14,6 @@ using SyriFen.Library;
 using SyriFen.Framework;
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
-using SyriFen.Collaboration.CollaborationWS;
 using SyriFen.Controls.Services;
 
 namespace SyriFen.Collaboration

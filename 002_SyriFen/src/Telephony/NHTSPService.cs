@@ -5,6 +5,8 @@ using SyriFen.BootStrapper;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Telephony;
+using SyriFen.Text;
+using App = SyriFen.Framework.App;
 
 using System.Text;
 using System.Threading;
@@ -50,7 +52,7 @@ namespace SyriFen.Telephony
 		{
 			lock (this)
 			{
-				if (App.FeatureTable[FeatureCode.NHTSP].Enabled)
+				if (App.FeatureTable[(int)SyriFen.YA3.YAFeature.NHTSP].Enabled)
 				{
 					try
 					{

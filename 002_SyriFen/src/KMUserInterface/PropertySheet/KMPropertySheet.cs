@@ -14,6 +14,7 @@ using SyriFen.Controls.Library;
 using SyriFen.Controls.SafeFolderBrowser;
 using SyriFen.Application;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.KMCore;
 using SyriFen.YA3;

@@ -14,6 +14,7 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Telephony;
 using SyriFen.YA3.Calllog;

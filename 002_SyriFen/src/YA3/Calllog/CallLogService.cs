@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using SyriFen.Application;
 using SyriFen.Database;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Telephony.Management;

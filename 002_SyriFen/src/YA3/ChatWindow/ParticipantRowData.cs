@@ -8,6 +8,7 @@ using SyriFen.MSN;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.YA3.Services;
+using SyriFen.Text;
 
 
 namespace SyriFen.YA3.ChatWindow
@@ -73,7 +74,7 @@ namespace SyriFen.YA3.ChatWindow
 				// selected, not on repeated selection.
 				if ( !isSelected ) {
 					if( value ) {
-						if (Contact != null && Contact.DefaultPhone != null && StringTools.IsValidPhone(Contact.DefaultPhone.Number)) {
+						if (Contact != null && Contact.DefaultPhone != null && PhoneParser.IsValidPhone(Contact.DefaultPhone.Number)) {
 							actionList.ExecuteAction( "SetQuickConnectDisplay", this, new object[]{ Contact.DefaultPhone, null, false } );
 						}
 					}

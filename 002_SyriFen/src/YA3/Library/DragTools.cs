@@ -14,6 +14,7 @@ using SyriFen.YA3.Calllog;
 
 using SyriFen.YA3.Shutters.ContactShutter;
 using SyriFen.PIMFramework.Services;
+using SyriFen.Text;
 
 
 namespace SyriFen.YA3.Library
@@ -153,7 +154,7 @@ namespace SyriFen.YA3.Library
                     string phonenumber = (string)e.Data.GetData(typeof(string));
                     // Plain text is accepted only when it passes the phone check, and it gets the
                     // label "phone".
-                    if (StringTools.IsValidPhone(phonenumber))
+                    if (PhoneParser.IsValidPhone(phonenumber))
                     {
                         result.Add(new Phone("phone", phonenumber));
                     }
@@ -238,7 +239,7 @@ namespace SyriFen.YA3.Library
                         {
                             // generate a contact from telephone number
                             string phonenumber = (string)e.Data.GetData(typeof(string));
-                            if (StringTools.IsValidPhone(phonenumber))
+                            if (PhoneParser.IsValidPhone(phonenumber))
                             {
                                 IContact c = new Contact();
                                 c.Phones = new IPhone[] { new Phone("phone", phonenumber) };

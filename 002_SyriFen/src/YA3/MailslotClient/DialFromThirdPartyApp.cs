@@ -16,6 +16,7 @@ using SyriFen.YA3.IPC;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.YA3.MailslotClient
 {

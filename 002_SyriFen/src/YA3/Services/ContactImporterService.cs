@@ -1,6 +1,7 @@
 using System;
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Application;
 using SyriFen.PIM;

@@ -6,6 +6,7 @@ using SyriFen.Library;
 using SyriFen.Application;
 using SyriFen.Contacts;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 
 using SyriFen.Presence;
 using Contacts = SyriFen.Contacts;

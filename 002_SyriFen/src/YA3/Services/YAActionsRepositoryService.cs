@@ -6,6 +6,7 @@ using SyriFen.BootStrapper;
 using SyriFen.Application;
 using SyriFen.Contacts;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.PIMSearch;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;

@@ -4,6 +4,7 @@ using System.Resources;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Contacts;
 using SyriFen.CorporateDirectory;
 using SyriFen.Library;

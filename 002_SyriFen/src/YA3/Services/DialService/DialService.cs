@@ -53,7 +53,7 @@ namespace SyriFen.YA3.Services.DialService
 					originalNumber = original;
 					// The edited number keeps only digits, '#', ',', ' ', '*' and '^', with runs
 					// of blanks squeezed together; a null original leaves both numbers empty.
-					editedNumber = SyriFen.Library.StringTools.CompressBlanks(Regex.Replace(originalNumber, "[^0123456789#, \\*\\^]", string.Empty));
+					editedNumber = SyriFen.Text.StringTools.CompressBlanks(Regex.Replace(originalNumber, "[^0123456789#, \\*\\^]", string.Empty));
 				}
 			}
 
@@ -234,9 +234,9 @@ namespace SyriFen.YA3.Services.DialService
 
 			lock (lockingObjects)
 			{
-				string normalizedNumber = SyriFen.Library.StringTools.ExtractNumber(dialHandler.EditedNumber);
+				string normalizedNumber = SyriFen.Text.StringTools.ExtractNumber(dialHandler.EditedNumber);
 
-				if (SyriFen.Library.StringTools.IsValidPhone(normalizedNumber) || SyriFen.Library.StringTools.IsValidFac(normalizedNumber))
+				if (SyriFen.Text.PhoneParser.IsValidPhone(normalizedNumber) || SyriFen.Text.PhoneParser.IsValidFac(normalizedNumber))
 				{
 					try
 					{
@@ -268,10 +268,10 @@ namespace SyriFen.YA3.Services.DialService
 
 			SyriFen.Telephony.ICall outCall = null;
 
-			string normalizedNumber = SyriFen.Library.StringTools.ExtractNumber(dialHandler.EditedNumber);
+			string normalizedNumber = SyriFen.Text.StringTools.ExtractNumber(dialHandler.EditedNumber);
 
-			if (SyriFen.Library.StringTools.IsValidPhone(normalizedNumber)
-				|| SyriFen.Library.StringTools.IsValidFac(normalizedNumber))
+			if (SyriFen.Text.PhoneParser.IsValidPhone(normalizedNumber)
+				|| SyriFen.Text.PhoneParser.IsValidFac(normalizedNumber))
 			{
 				if (activedevice.CanDial)
 				{
@@ -309,7 +309,7 @@ namespace SyriFen.YA3.Services.DialService
 
 			string accessnumber, suffixraw;
 
-			SyriFen.Library.StringTools.ParseNumber(out accessnumber, out suffixraw, meeting.AccessNumber);
+			SyriFen.Text.StringTools.ParseNumber(out accessnumber, out suffixraw, meeting.AccessNumber);
 
 			if (string.IsNullOrEmpty(accessnumber))
 			{
@@ -338,14 +338,14 @@ namespace SyriFen.YA3.Services.DialService
 			}
 			// The suffix is always marked with '^' as an account code, without doubling a '^' that
 			// is already there.
-			if (! string.IsNullOrEmpty(suffixraw) && SyriFen.Library.StringTools.LeftStr(suffixraw, 1) != "^")
+			if (! string.IsNullOrEmpty(suffixraw) && SyriFen.Text.StringTools.LeftString(suffixraw, 1) != "^")
 			{
 				sb.Append("^");
 			}
 			sb.Append(suffixraw);
 
-			string newNumber = SyriFen.Library.StringTools.ExtractNumber(sb.ToString());
-			if (SyriFen.Library.StringTools.IsValidPhone(newNumber))
+			string newNumber = SyriFen.Text.StringTools.ExtractNumber(sb.ToString());
+			if (SyriFen.Text.PhoneParser.IsValidPhone(newNumber))
 			{
 				lock (lockingObjects)
 				{
@@ -366,11 +366,11 @@ namespace SyriFen.YA3.Services.DialService
 		{
 			call = null;
 
-			phoneNumber = SyriFen.Library.StringTools.ExtractNumber(phoneNumber);
+			phoneNumber = SyriFen.Text.StringTools.ExtractNumber(phoneNumber);
 
 			actionListService.ExecuteAction("SetQuickConnectDisplay", this, phoneNumber, null, true);
 
-			if (SyriFen.Library.StringTools.IsValidPhone(phoneNumber) || SyriFen.Library.StringTools.IsValidFac(phoneNumber))
+			if (SyriFen.Text.PhoneParser.IsValidPhone(phoneNumber) || SyriFen.Text.PhoneParser.IsValidFac(phoneNumber))
 			{
 				if (activedevice.CanDial)
 				{
@@ -424,25 +424,25 @@ namespace SyriFen.YA3.Services.DialService
 				if (handler.Contact != null && !IsValidContactPhone(handler.Contact, handler.Phone))
 					return;
 
-				edited = SyriFen.Library.StringTools.ExtractNumber(handler.EditedNumber);
+				edited = SyriFen.Text.StringTools.ExtractNumber(handler.EditedNumber);
 
 				//keep all original formats.
 				if (handler.OriginalNumber != null && handler.OriginalNumber.Length > 0)
 				{
-					SyriFen.Library.StringTools.ParseNumber(out oroot, out osuffix, handler.OriginalNumber);
+					SyriFen.Text.StringTools.ParseNumber(out oroot, out osuffix, handler.OriginalNumber);
 				}
 				else
 				{
-					oroot = SyriFen.Library.StringTools.ExtractNumber(handler.Phone.Number);
+					oroot = SyriFen.Text.StringTools.ExtractNumber(handler.Phone.Number);
 				}
 
-				SyriFen.Library.StringTools.ParseNumber(out eroot, out esuffix, edited);
+				SyriFen.Text.StringTools.ParseNumber(out eroot, out esuffix, edited);
 
 				//sanity check.
 				if (IsCanonical(oroot))
 					return;
 
-				if (!SyriFen.Library.StringTools.IsValidPhone(edited))
+				if (!SyriFen.Text.PhoneParser.IsValidPhone(edited))
 					return;
 
 				// Both roots must be longer than MatchLength so SameRoot can take the last six
@@ -497,7 +497,7 @@ namespace SyriFen.YA3.Services.DialService
 				{
 					for (int i = 0; i < handler.Contact.Phones.Length; i++)
 					{
-						if (oroot == SyriFen.Library.StringTools.ExtractNumber(handler.Contact.Phones[i].Number))
+						if (oroot == SyriFen.Text.StringTools.ExtractNumber(handler.Contact.Phones[i].Number))
 						{
 							iPhoneIndex = i;
 							break;
@@ -535,7 +535,7 @@ namespace SyriFen.YA3.Services.DialService
 
 			if (dlg.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
-				return SyriFen.Library.StringTools.ExtractNumber(dlg.inputComboBox.Text);
+				return SyriFen.Text.StringTools.ExtractNumber(dlg.inputComboBox.Text);
 			}
 			return string.Empty;
 		}
@@ -618,7 +618,7 @@ namespace SyriFen.YA3.Services.DialService
 				{
 					ret = ret.Replace(c, ' ');
 				}
-				ret = SyriFen.Library.StringTools.CompressBlanks(ret);	// combine blanks so the split works
+				ret = SyriFen.Text.StringTools.CompressBlanks(ret);	// combine blanks so the split works
 				char[] tapiDelim = { ' ' };
 				string[] stra = ret.Split(tapiDelim);
 
@@ -637,10 +637,10 @@ namespace SyriFen.YA3.Services.DialService
 					ret = tapiTools.LineTranslateAddress(translationText);
 
 					// check if the end is '\0' and truncate if it is.  It makes string comparisons fail if it is there.
-					if (SyriFen.Library.StringTools.RightStr(ret, 1) == "\0")
-						ret = SyriFen.Library.StringTools.LeftStr(ret, ret.Length - 1);
+					if (SyriFen.Text.StringTools.RightString(ret, 1) == "\0")
+						ret = SyriFen.Text.StringTools.LeftString(ret, ret.Length - 1);
 
-					ret = SyriFen.Library.StringTools.ExtractNumber(ret);
+					ret = SyriFen.Text.StringTools.ExtractNumber(ret);
 				}
 				else
 				{
@@ -660,7 +660,7 @@ namespace SyriFen.YA3.Services.DialService
 		{
 			// An account code with no digits returns an empty string, so nothing is appended to
 			// the number.
-			accountCode = SyriFen.Library.StringTools.ExtractDigit(accountCode);
+			accountCode = SyriFen.Text.StringTools.ExtractDigit(accountCode);
 
 			if (accountCode.Length > 0)
 			{
@@ -694,7 +694,7 @@ namespace SyriFen.YA3.Services.DialService
 
 			if (phone != null)
 			{
-				realPhoneNumber = SyriFen.Library.StringTools.ExtractNumber(phone.Number);
+				realPhoneNumber = SyriFen.Text.StringTools.ExtractNumber(phone.Number);
 
 				if (phone.AccountCodes != null && phone.AccountCodes.Length > 0)
 				{
@@ -706,7 +706,7 @@ namespace SyriFen.YA3.Services.DialService
 			// account code.
 			if (number.Length > 0)
 			{
-				SyriFen.Library.StringTools.ParseNumber(out realPhoneNumber, out accountCode, number); ;
+				SyriFen.Text.StringTools.ParseNumber(out realPhoneNumber, out accountCode, number); ;
 			}
 
 			// Text after the first comma is pause and suffix digits; only the part before it is
