@@ -16,6 +16,7 @@ using SyriFen.Controls.Library;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Database;
 using SyriFen.Framework;
+using SyriFen.Audio;
 using App = SyriFen.Framework.App;
 using SyriFen.Library.Advisory;
 using SyriFen.KMCore;

@@ -46,7 +46,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 
 		public void Initialize() {
 			// With the feature disabled, nothing is started or registered.
-			if (!App.FeatureTable[FeatureTable.KnowledgeManagement].Enabled) return;
+			if (!App.FeatureTable[(int)SyriFen.YA3.YAFeature.KnowledgeManagement].Enabled) return;
 
 			KMIndex kmindex;
 
@@ -70,7 +70,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 		}
 
 		public void Shutdown() {
-			if (!App.FeatureTable[FeatureTable.KnowledgeManagement].Enabled) return;
+			if (!App.FeatureTable[(int)SyriFen.YA3.YAFeature.KnowledgeManagement].Enabled) return;
 
 			KMIndex kmindex;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SyriFen.Controls;
 using SyriFen.Controls.Services;
-using SyriFen.Controls.PlatformInvoke;
 using SyriFen.Controls.Library;
 using SyriFen.Framework;
 using SyriFen.Presence.WiredRedService;

@@ -12,6 +12,7 @@ using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Controls.Services;
 using SyriFen.Framework;
+using SyriFen.Audio;
 using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;

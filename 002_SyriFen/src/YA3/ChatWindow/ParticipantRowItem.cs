@@ -125,7 +125,7 @@ namespace SyriFen.YA3.ChatWindow
 
 			// knowledgeManagementIconBox stays null when the feature is off.
 			// UpdateKnowledgeManagement tests the same flag before touching it.
-			if(App.FeatureTable[(int)AppFeature.KnowledgeManagement].Enabled)
+			if(App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
 			{
 				knowledgeManagementIconBox = expandablePanelOfIcons1.AddIcon();
 				knowledgeManagementIconBox.DoubleClick += new System.EventHandler(knowledgeManagementIconBox_DoubleClick);
@@ -546,7 +546,7 @@ namespace SyriFen.YA3.ChatWindow
 
 		private void UpdateKnowledgeManagement()
 		{
-			if(!App.FeatureTable[(int)AppFeature.KnowledgeManagement].Enabled)
+			if(!App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
 			{
 				return;
 			}

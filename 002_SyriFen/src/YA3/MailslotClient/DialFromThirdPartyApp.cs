@@ -291,7 +291,7 @@ namespace SyriFen.YA3.MailslotClient
         {
             // Checks run in order (licence, offline, line busy), and the first failure shows its
             // error and stops.
-            if ( !App.FeatureTable[FeatureID.DIAL_FROM_THIRD_PARTY].Enabled)
+            if ( !App.FeatureTable[(int)YAFeature.DialFromExternal].Enabled)
             {
                 ErrorMessages.ShowLicenseError(featurename);
                 return;

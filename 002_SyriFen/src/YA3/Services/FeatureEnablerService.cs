@@ -53,14 +53,14 @@ namespace SyriFen.YA3.Services
 			// Profile DND and auto-answer are applied in here only when those features are
 			// enabled. The checks below handle the disabled case.
 			SetCallForwarding(cd);
-			if(!SyriFen.Framework.App.FeatureTable[Feature.DND].Enabled)
+			if(!SyriFen.Framework.App.FeatureTable[(int)YAFeature.DoNotDisturb].Enabled)
 			{
 				if(cd.DND)
 				{
 					cd.DND = false;
 				}
 			}
-			if(!SyriFen.Framework.App.FeatureTable[Feature.AutoAnswer].Enabled)
+			if(!SyriFen.Framework.App.FeatureTable[(int)YAFeature.AutoAnswer].Enabled)
 			{
 				if(cd.AutoAnswer)
 				{
@@ -69,11 +69,11 @@ namespace SyriFen.YA3.Services
 			}
 			IMSNMessengerService msnsvc = 
 				(IMSNMessengerService)SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(MSNMessengerService).FullName);
-			msnsvc.SetEnabled((bool)SyriFen.Framework.App.FeatureTable[Feature.IM].Enabled, (bool)SyriFen.Framework.App.FeatureTable[Feature.IMPolling].Enabled);
+			msnsvc.SetEnabled((bool)SyriFen.Framework.App.FeatureTable[(int)YAFeature.MSN].Enabled, (bool)SyriFen.Framework.App.FeatureTable[(int)YAFeature.LCSPresence].Enabled);
 			WiredRedClientService clientSvc = 
 				(WiredRedClientService)SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(WiredRedClientService).FullName);
 			WiredRedService wrs = clientSvc.WiredRedService;
-			wrs.ChatFeatureEnabled = SyriFen.Framework.App.FeatureTable[Feature.Chat].Enabled;
+			wrs.ChatFeatureEnabled = SyriFen.Framework.App.FeatureTable[(int)YAFeature.Chat].Enabled;
 			wrs.SetContactStatus();
 		}
 		private void SetCallForwarding(IDevice activeDevice)
@@ -90,7 +90,7 @@ namespace SyriFen.YA3.Services
 			lfi.BusyInternal = vmNumber;
 			lfi.NaExternal = vmNumber;
 			lfi.NaInternal = vmNumber;
-			if(SyriFen.Framework.App.FeatureTable[Feature.CFW].Enabled)
+			if(SyriFen.Framework.App.FeatureTable[(int)YAFeature.CallForwarding].Enabled)
 			{
 				CallForwardProfilesService cfwSvc = 
 					(CallForwardProfilesService)SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(CallForwardProfilesService).FullName);
@@ -119,14 +119,14 @@ namespace SyriFen.YA3.Services
 			}
 			// fp is null when forwarding is unlicensed or no profile is active. In that case DND
 			// is left as it is.
-			if(SyriFen.Framework.App.FeatureTable[Feature.DND].Enabled && fp != null)
+			if(SyriFen.Framework.App.FeatureTable[(int)YAFeature.DoNotDisturb].Enabled && fp != null)
 			{
 				if(activeDevice.DND != fp.DND)
 				{
 					activeDevice.DND = fp.DND;
 				}
 			}
-			if(SyriFen.Framework.App.FeatureTable[Feature.AutoAnswer].Enabled && fp != null)
+			if(SyriFen.Framework.App.FeatureTable[(int)YAFeature.AutoAnswer].Enabled && fp != null)
 			{
 				if(activeDevice.AutoAnswer != fp.AutoAnswer)
 				{

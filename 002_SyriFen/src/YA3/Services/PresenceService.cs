@@ -654,7 +654,7 @@ namespace SyriFen.YA3.Services
          
 			// Stored subscriptions are loaded only when the feature is available and the settings
 			// select OnDemand. Otherwise the empty table from construction is kept.
-			if(App.FeatureTable[FeatureName.OnDemandPresence].Available && Mode == PresenceMode.OnDemand)
+			if(App.FeatureTable[(int)YAFeature.OnDemandPresence].Available && Mode == PresenceMode.OnDemand)
 			{
 				// The store entry is keyed by the full type name, matching SaveSubscriptions.
 				// Anything that is not a Hashtable is treated as if nothing were stored.

@@ -581,7 +581,7 @@ namespace SyriFen.YA3.TrayIcon
 			//
 			// MenuItemDND
 			//
-			this.menuItemDND.Enabled = App.FeatureTable[FeatureKey.DND].Enabled;
+			this.menuItemDND.Enabled = App.FeatureTable[(int)YAFeature.DoNotDisturb].Enabled;
 			this.menuItemDND.Checked = dnd;
 
 			//
@@ -749,7 +749,7 @@ namespace SyriFen.YA3.TrayIcon
 						this.notifyIcon.Text = LocalizationHelper.LoadString("newmessages", this.resourceManager);
 						return;
 					}
-					else if (App.FeatureTable[FeatureKey.CallForwarding].Enabled &&
+					else if (App.FeatureTable[(int)YAFeature.CallForwarding].Enabled &&
 						this.callForwardingProfileService != null &&
 						this.callForwardingProfileService.ActiveProfile != null &&
 						this.callForwardingProfileService.ActiveProfile.LineForwardInfo.State == LineForwardState.ForwardedAlways)
@@ -829,7 +829,7 @@ namespace SyriFen.YA3.TrayIcon
 
 			// Get profile names
 			ForwardProfileList profiles = this.callForwardingProfileService.Profiles;
-			this.menuItemCallForwarding.Enabled = profiles.Count > 0 && App.FeatureTable[FeatureKey.CallForwarding].Enabled;
+			this.menuItemCallForwarding.Enabled = profiles.Count > 0 && App.FeatureTable[(int)YAFeature.CallForwarding].Enabled;
 			if (this.menuItemCallForwarding.Enabled)
 			{
 				// Menu text may be shortened, so the full profile name is kept per item and used
@@ -862,8 +862,8 @@ namespace SyriFen.YA3.TrayIcon
 			}
 			else
 			{
-				this.menuItemDND.Enabled = App.FeatureTable[FeatureKey.DND].Enabled;
-				this.menuItemCallForwarding.Enabled = App.FeatureTable[FeatureKey.CallForwarding].Enabled;
+				this.menuItemDND.Enabled = App.FeatureTable[(int)YAFeature.DoNotDisturb].Enabled;
+				this.menuItemCallForwarding.Enabled = App.FeatureTable[(int)YAFeature.CallForwarding].Enabled;
 			}
 		}
 
@@ -1307,8 +1307,8 @@ namespace SyriFen.YA3.TrayIcon
 				}
 				else
 				{
-					this.menuItemDND.Enabled = App.FeatureTable[FeatureKey.DND].Enabled;
-					this.menuItemCallForwarding.Enabled = App.FeatureTable[FeatureKey.CallForwarding].Enabled;
+					this.menuItemDND.Enabled = App.FeatureTable[(int)YAFeature.DoNotDisturb].Enabled;
+					this.menuItemCallForwarding.Enabled = App.FeatureTable[(int)YAFeature.CallForwarding].Enabled;
 				}
 				
 				this.UpdateIcon();

@@ -74,14 +74,14 @@ namespace SyriFen.YA3.Services.TelephonyService
                  hidService );
              // Knowledge popups are registered only when the KnowledgeManagement feature is
              // enabled.
-             if (App.FeatureTable[FeatureID.KnowledgeManagement].Enabled)
+             if (App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
              {
                  phoneWatcher.CallHandlers.Add
                      (new KnowledgeManagement.KMPopupModule());
              }
 
              // Add Telephony Status Monitor Call Handler
-             if (App.FeatureTable[FeatureID.MSN].Enabled)
+             if (App.FeatureTable[(int)YAFeature.MSN].Enabled)
              {
                  // The status monitor works with messenger presence, so it is added only when the
                  // MSN feature is enabled.
