@@ -84,7 +84,7 @@ namespace SyriFen.Collaboration
 			this.Icon = SyriFen.Framework.App.AppIcon;
 
 			// Fetch location saved, and move the window back.
-			IFrameworkService svc = App.ServiceRegistry.Lookup ("SyriFen.Framework.StoreService");
+			object svc = App.ServiceRegistry.Lookup ("SyriFen.Framework.StoreService");
 			if (svc != null) 
 			{
 				StoreService store = (StoreService)svc;
@@ -262,7 +262,7 @@ namespace SyriFen.Collaboration
 			this.bt_startconference.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.bt_startconference.Image = null;
 			resources.ApplyResources(this.bt_startconference, "bt_startconference");
-			this.bt_startconference.Look = SyriFen.Controls.ButtonLookStyle.FlatDark;
+			this.bt_startconference.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.bt_startconference.Name = "bt_startconference";
 			this.bt_startconference.Click += new System.EventHandler(this.OnStartConferenceClick);
 			// 
@@ -272,7 +272,7 @@ namespace SyriFen.Collaboration
 			this.bt_startnjoinconfernece.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.bt_startnjoinconfernece.Image = null;
 			resources.ApplyResources(this.bt_startnjoinconfernece, "bt_startnjoinconfernece");
-			this.bt_startnjoinconfernece.Look = SyriFen.Controls.ButtonLookStyle.FlatDark;
+			this.bt_startnjoinconfernece.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.bt_startnjoinconfernece.Name = "bt_startnjoinconfernece";
 			this.bt_startnjoinconfernece.Click += new System.EventHandler(this.OnStartNJoinConferenceClick);
 			// 
@@ -282,7 +282,7 @@ namespace SyriFen.Collaboration
 			this.bt_cancel.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.bt_cancel.Image = null;
 			resources.ApplyResources(this.bt_cancel, "bt_cancel");
-			this.bt_cancel.Look = SyriFen.Controls.ButtonLookStyle.FlatDark;
+			this.bt_cancel.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.bt_cancel.Name = "bt_cancel";
 			this.bt_cancel.Click += new System.EventHandler(this.OnCancelClick);
 			// 
@@ -329,15 +329,15 @@ namespace SyriFen.Collaboration
 			// cb_confdefaultlayout
 			// 
 			this.cb_confdefaultlayout.Border = true;
-			this.cb_confdefaultlayout.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confdefaultlayout.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confdefaultlayout.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confdefaultlayout.DropDownWidth = 170;
 			resources.ApplyResources(this.cb_confdefaultlayout, "cb_confdefaultlayout");
-			this.cb_confdefaultlayout.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confdefaultlayout.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.cb_confdefaultlayout.MaxTextLength = 32;
 			this.cb_confdefaultlayout.Name = "cb_confdefaultlayout";
 			this.cb_confdefaultlayout.SelectionStart = 0;
-			this.cb_confdefaultlayout.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confdefaultlayout.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confdefaultlayout.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// label9
@@ -380,15 +380,15 @@ namespace SyriFen.Collaboration
 			// cb_confprivatetextchat
 			// 
 			this.cb_confprivatetextchat.Border = true;
-			this.cb_confprivatetextchat.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confprivatetextchat.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confprivatetextchat.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confprivatetextchat.DropDownWidth = 170;
-			this.cb_confprivatetextchat.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confprivatetextchat.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confprivatetextchat, "cb_confprivatetextchat");
 			this.cb_confprivatetextchat.MaxTextLength = 64;
 			this.cb_confprivatetextchat.Name = "cb_confprivatetextchat";
 			this.cb_confprivatetextchat.SelectionStart = 0;
-			this.cb_confprivatetextchat.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confprivatetextchat.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confprivatetextchat.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// dialogInnerPanel2
@@ -490,31 +490,31 @@ namespace SyriFen.Collaboration
 			// cb_confstartonyear
 			// 
 			this.cb_confstartonyear.Border = true;
-			this.cb_confstartonyear.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confstartonyear.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confstartonyear.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confstartonyear.DropDownWidth = 60;
-			this.cb_confstartonyear.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confstartonyear.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confstartonyear, "cb_confstartonyear");
 			this.cb_confstartonyear.MaxSavingItemsLength = 27;
 			this.cb_confstartonyear.MaxTextLength = 4;
 			this.cb_confstartonyear.Name = "cb_confstartonyear";
 			this.cb_confstartonyear.SelectionStart = 0;
-			this.cb_confstartonyear.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confstartonyear.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confstartonyear.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// cb_confstartonday
 			// 
 			this.cb_confstartonday.Border = true;
-			this.cb_confstartonday.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confstartonday.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confstartonday.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confstartonday.DropDownWidth = 44;
-			this.cb_confstartonday.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confstartonday.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confstartonday, "cb_confstartonday");
 			this.cb_confstartonday.MaxSavingItemsLength = 31;
 			this.cb_confstartonday.MaxTextLength = 3;
 			this.cb_confstartonday.Name = "cb_confstartonday";
 			this.cb_confstartonday.SelectionStart = 0;
-			this.cb_confstartonday.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confstartonday.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confstartonday.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// rbt_confstarton
@@ -526,7 +526,7 @@ namespace SyriFen.Collaboration
 			// cb_confstartonmonth
 			// 
 			this.cb_confstartonmonth.Border = true;
-			this.cb_confstartonmonth.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confstartonmonth.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confstartonmonth.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confstartonmonth.DropDownWidth = 84;
 			this.cb_confstartonmonth.Items.AddRange(new object[] {
@@ -542,13 +542,13 @@ namespace SyriFen.Collaboration
 			resources.GetString("cb_confstartonmonth.Items9"),
 			resources.GetString("cb_confstartonmonth.Items10"),
 			resources.GetString("cb_confstartonmonth.Items11")});
-			this.cb_confstartonmonth.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confstartonmonth.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confstartonmonth, "cb_confstartonmonth");
 			this.cb_confstartonmonth.MaxSavingItemsLength = 12;
 			this.cb_confstartonmonth.MaxTextLength = 16;
 			this.cb_confstartonmonth.Name = "cb_confstartonmonth";
 			this.cb_confstartonmonth.SelectionStart = 0;
-			this.cb_confstartonmonth.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confstartonmonth.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confstartonmonth.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// rbt_confstartnow
@@ -570,46 +570,46 @@ namespace SyriFen.Collaboration
 			// cb_confstartonampm
 			// 
 			this.cb_confstartonampm.Border = true;
-			this.cb_confstartonampm.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confstartonampm.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confstartonampm.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confstartonampm.DropDownWidth = 42;
-			this.cb_confstartonampm.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confstartonampm.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confstartonampm, "cb_confstartonampm");
 			this.cb_confstartonampm.MaxSavingItemsLength = 2;
 			this.cb_confstartonampm.MaxTextLength = 2;
 			this.cb_confstartonampm.Name = "cb_confstartonampm";
 			this.cb_confstartonampm.SelectionStart = 0;
-			this.cb_confstartonampm.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confstartonampm.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confstartonampm.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// cb_confstartonminute
 			// 
 			this.cb_confstartonminute.Border = true;
-			this.cb_confstartonminute.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confstartonminute.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confstartonminute.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confstartonminute.DropDownWidth = 41;
-			this.cb_confstartonminute.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confstartonminute.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confstartonminute, "cb_confstartonminute");
 			this.cb_confstartonminute.MaxSavingItemsLength = 4;
 			this.cb_confstartonminute.MaxTextLength = 2;
 			this.cb_confstartonminute.Name = "cb_confstartonminute";
 			this.cb_confstartonminute.SelectionStart = 0;
-			this.cb_confstartonminute.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confstartonminute.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confstartonminute.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// cb_confstartonhour
 			// 
 			this.cb_confstartonhour.Border = true;
-			this.cb_confstartonhour.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.cb_confstartonhour.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cb_confstartonhour.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cb_confstartonhour.DropDownWidth = 41;
-			this.cb_confstartonhour.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.cb_confstartonhour.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cb_confstartonhour, "cb_confstartonhour");
 			this.cb_confstartonhour.MaxSavingItemsLength = 12;
 			this.cb_confstartonhour.MaxTextLength = 2;
 			this.cb_confstartonhour.Name = "cb_confstartonhour";
 			this.cb_confstartonhour.SelectionStart = 0;
-			this.cb_confstartonhour.Style = SyriFen.Controls.ComboBoxControlStyle.System;
+			this.cb_confstartonhour.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cb_confstartonhour.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// label7
@@ -784,20 +784,20 @@ namespace SyriFen.Collaboration
 			this.tb_confId.Text = String.Empty;
 
 			// Initialize layout left boxes.
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_style1" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_style2" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_style3" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_webinar" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_shareonly" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_videoonly" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_fullscreen" , ResourceHelper.GetResourceManager()));
-			this.cb_confdefaultlayout.SelectedItem = LocalizationHelper.LoadString("collab_layout_style1", ResourceHelper.GetResourceManager());
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_style1" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_style2" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_style3" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_webinar" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_shareonly" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_videoonly" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.Items.Add(LocalizationHelper.LoadString("collab_layout_fullscreen" , YA3.ResourceHelper.GetResourceManager()));
+			this.cb_confdefaultlayout.SelectedItem = LocalizationHelper.LoadString("collab_layout_style1", YA3.ResourceHelper.GetResourceManager());
 
 			// Default is checked.
 			this.cb_confchangelayout.Checked = true;
 			
 			// Initialize chat right boxes.
-			ResourceManager resource = ResourceHelper.GetResourceManager();
+			ResourceManager resource = YA3.ResourceHelper.GetResourceManager();
 			this.cb_confprivatetextchat.Items.Add(LocalizationHelper.LoadString(ChatType.None.ToString(), resource));
 			this.cb_confprivatetextchat.Items.Add(LocalizationHelper.LoadString(ChatType.HostsOnly.ToString(), resource));
 			this.cb_confprivatetextchat.Items.Add(LocalizationHelper.LoadString(ChatType.HostsAndPresenters.ToString(), resource));
@@ -855,8 +855,8 @@ namespace SyriFen.Collaboration
 
             // Initialize am/pm box.
             this.cb_confstartonampm.Items.AddRange(new string[] { 
-                                                      LocalizationHelper.LoadString("rs_am_1", ResourceHelper.GetResourceManager()),
-                                                      LocalizationHelper.LoadString("rs_pm_1", ResourceHelper.GetResourceManager()) });
+                                                      LocalizationHelper.LoadString("rs_am_1", YA3.ResourceHelper.GetResourceManager()),
+                                                      LocalizationHelper.LoadString("rs_pm_1", YA3.ResourceHelper.GetResourceManager()) });
             // Hours 12 to 23 are PM, so noon selects PM and midnight selects AM.
             this.cb_confstartonampm.SelectedIndex = startDateTime.Hour > 11 ? 1 : 0;
             this.cb_confstartonampm.Enabled = false;
@@ -884,7 +884,7 @@ namespace SyriFen.Collaboration
 														   "wrongdttitle",
 														   "pastdttext",
 														   String.Empty,
-														   ResourceHelper.GetResourceManager());
+														   YA3.ResourceHelper.GetResourceManager());
 							return false;
 						}
 					}
@@ -894,7 +894,7 @@ namespace SyriFen.Collaboration
 													   "wrongdttitle",
 													   "wrongdttext",
 													   String.Empty,
-													   ResourceHelper.GetResourceManager());
+													   YA3.ResourceHelper.GetResourceManager());
 						return false;
 					}
 				}
@@ -903,7 +903,7 @@ namespace SyriFen.Collaboration
 				LayoutType layoutType = (LayoutType)(this.cb_confdefaultlayout.SelectedIndex + 1); // Not 0 indexed.
 
 				// Let's prepare for the chating params.
-				ResourceManager resource = ResourceHelper.GetResourceManager();
+				ResourceManager resource = YA3.ResourceHelper.GetResourceManager();
 				string chattypeSelectedString = this.cb_confprivatetextchat.SelectedItem as string;
 
 				settings = new CollaborationSettings(this.tb_conftopic.Text,
@@ -915,7 +915,7 @@ namespace SyriFen.Collaboration
 					layoutType,
 					this.cb_confshowuserslist.Checked,
 					this.cb_confchangelayout.Checked,
-					VideoType.Audio | VideoType.Video,
+					VideoType.AlwaysOnEveryone,
 					true); // Default to true for the first time calling.
 
 				// Always enable video.
@@ -927,8 +927,8 @@ namespace SyriFen.Collaboration
 				if (this.cb_confchatwitheveryone.Checked)
 				{
 					// The corresponding room should be the internal all-users-chatroom.
-					tempChatSetting.Add(new ChatRoomSettings((int)(ChatType.ToAll|ChatType.FromAll),
-						LocalizationHelper.LoadString("participants", ResourceHelper.GetResourceManager())));
+					tempChatSetting.Add(new ChatRoomSettings((int)ChatParticipantType.Participants,
+						LocalizationHelper.LoadString("participants", YA3.ResourceHelper.GetResourceManager())));
 				}
 
 				// The chat choice is recognised by comparing the displayed localized text, so
@@ -936,13 +936,13 @@ namespace SyriFen.Collaboration
 				// branch and adds no private room.
 				if (chattypeSelectedString == LocalizationHelper.LoadString(ChatType.HostsOnly.ToString(), resource))
 				{
-					tempChatSetting.Add(new ChatRoomSettings((int)ChatType.HostsOnly,
-						LocalizationHelper.LoadString("rs_hosts", ResourceHelper.GetResourceManager())));
+					tempChatSetting.Add(new ChatRoomSettings((int)ChatParticipantType.Hosts,
+						LocalizationHelper.LoadString("rs_hosts", YA3.ResourceHelper.GetResourceManager())));
 				}
 				else if (chattypeSelectedString == LocalizationHelper.LoadString(ChatType.HostsAndPresenters.ToString(), resource))
 				{
-					tempChatSetting.Add(new ChatRoomSettings((int)ChatType.HostsOnly|(int)ChatType.PresentersOnly,
-															 LocalizationHelper.LoadString("rs_hosts_and_presenters", ResourceHelper.GetResourceManager())));
+					tempChatSetting.Add(new ChatRoomSettings((int)ChatParticipantType.Hosts|(int)ChatParticipantType.Presenters,
+															 LocalizationHelper.LoadString("rs_hosts_and_presenters", YA3.ResourceHelper.GetResourceManager())));
 				}
 
 				settings.Chats = (ChatRoomSettings[])tempChatSetting.ToArray(typeof(ChatRoomSettings));
@@ -959,7 +959,7 @@ namespace SyriFen.Collaboration
 					LayoutType.Style1,
 					false,
 					false,
-					VideoType.Audio | VideoType.Video,
+					VideoType.AlwaysOnEveryone,
 					true);
 			}
 
@@ -970,7 +970,7 @@ namespace SyriFen.Collaboration
 			this.collabSettings = settings;
 
 			// Expose event.
-			Events.FireAsync (this.windowClosedHandler, new object[] { type, settings });
+			SyriFen.Library.Events.FireAsync (this.windowClosedHandler, new object[] { type, settings });
 
 			// Cancel never fails validation, so only Start and Start-and-join can keep the dialog
 			// open.
@@ -1040,7 +1040,7 @@ namespace SyriFen.Collaboration
 			if (this.WindowState != FormWindowState.Minimized)
 			{
 				// Save the window location.
-				IFrameworkService svc = App.ServiceRegistry.Lookup ("SyriFen.Framework.StoreService");
+				object svc = App.ServiceRegistry.Lookup ("SyriFen.Framework.StoreService");
 				if (svc != null)
 				{
 					StoreService store = (StoreService)svc;
@@ -1101,17 +1101,17 @@ namespace SyriFen.Collaboration
 				this.cb_confshowuserslist.Enabled = !value;	
 				this.cb_confshowuserslist.Checked = !value;
 				if (value)
-					this.cb_confdefaultlayout.SelectedItem = LocalizationHelper.LoadString("collab_layout_videoonly" , ResourceHelper.GetResourceManager());
+					this.cb_confdefaultlayout.SelectedItem = LocalizationHelper.LoadString("collab_layout_videoonly" , YA3.ResourceHelper.GetResourceManager());
 				else
-					this.cb_confdefaultlayout.SelectedItem = LocalizationHelper.LoadString("collab_layout_style1" , ResourceHelper.GetResourceManager());
+					this.cb_confdefaultlayout.SelectedItem = LocalizationHelper.LoadString("collab_layout_style1" , YA3.ResourceHelper.GetResourceManager());
 				if (value)
 				{
-					this.titlebarControl1.Text = LocalizationHelper.LoadString("collab_SettingsWindow_Title_Video" , ResourceHelper.GetResourceManager());
+					this.titlebarControl1.Text = LocalizationHelper.LoadString("collab_SettingsWindow_Title_Video" , YA3.ResourceHelper.GetResourceManager());
 					this.Text = this.titlebarControl1.Text;
 				}
 				else
 				{
-					this.titlebarControl1.Text = LocalizationHelper.LoadString("collab_SettingsWindow_Title_Collab" , ResourceHelper.GetResourceManager());
+					this.titlebarControl1.Text = LocalizationHelper.LoadString("collab_SettingsWindow_Title_Collab" , YA3.ResourceHelper.GetResourceManager());
 					this.Text = this.titlebarControl1.Text;
 				}
 				this.Refresh();

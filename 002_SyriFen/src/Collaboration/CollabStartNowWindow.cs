@@ -78,7 +78,7 @@ namespace SyriFen.Collaboration
             }
 
 
-            System.Resources.ResourceManager resman = ResourceHelper.GetResourceManager();
+            System.Resources.ResourceManager resman = YA3.ResourceHelper.GetResourceManager();
 
             if (SyriFen.Framework.App.FeatureTable[9].Enabled)
             {
@@ -99,8 +99,8 @@ namespace SyriFen.Collaboration
             }
             else
             {
-                label1.Text = LocalizationHelper.LoadString("collab_StartNow_Description_Video", ResourceHelper.GetResourceManager());
-                cb_confpublic.Text = LocalizationHelper.LoadString("collab_StartNow_isPublic_Video", ResourceHelper.GetResourceManager());
+                label1.Text = LocalizationHelper.LoadString("collab_StartNow_Description_Video", YA3.ResourceHelper.GetResourceManager());
+                cb_confpublic.Text = LocalizationHelper.LoadString("collab_StartNow_isPublic_Video", YA3.ResourceHelper.GetResourceManager());
 
                 string titleString = LocalizationHelper.LoadString("startnowVideo#dashyourassistant", resman);
                 // Same width rule as the other branch, with the video strings.
@@ -217,7 +217,7 @@ namespace SyriFen.Collaboration
             this.bt_cancel.DialogResult = System.Windows.Forms.DialogResult.None;
             this.bt_cancel.Image = null;
             resources.ApplyResources(this.bt_cancel, "bt_cancel");
-            this.bt_cancel.Look = SyriFen.Controls.ButtonLookStyle.FlatColor;
+            this.bt_cancel.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.bt_cancel.Name = "bt_cancel";
             this.bt_cancel.Click += new System.EventHandler(this.bt_cancel_Click);
             //
@@ -227,7 +227,7 @@ namespace SyriFen.Collaboration
             this.bt_startandjoin.DialogResult = System.Windows.Forms.DialogResult.None;
             this.bt_startandjoin.Image = null;
             resources.ApplyResources(this.bt_startandjoin, "bt_startandjoin");
-            this.bt_startandjoin.Look = SyriFen.Controls.ButtonLookStyle.FlatColor;
+            this.bt_startandjoin.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.bt_startandjoin.Name = "bt_startandjoin";
             this.bt_startandjoin.Click += new System.EventHandler(this.bt_startandjoin_Click);
             //

@@ -374,14 +374,14 @@ namespace SyriFen.Collaboration
 				return;
 
 			CollaborationType collabType;
-			// The highest enabled feature wins: feature 9 gives HDT, otherwise 8 gives ADT, else
-			// ADG.
+			// Feature 9 (collaboration) invites to a web collaboration; otherwise the invitation is
+			// to a video conference.
 			if(App.FeatureTable[9].Enabled)
-				collabType=CollaborationType.HDT;
+				collabType=CollaborationType.Web;
 			else if(App.FeatureTable[8].Enabled)
-				collabType=CollaborationType.ADT;
+				collabType=CollaborationType.Video;
 			else
-				collabType=CollaborationType.ADG;
+				collabType=CollaborationType.Video;
 
 			for ( int i = 0; i < contacts.Length; ++i )
 			{
@@ -476,7 +476,7 @@ namespace SyriFen.Collaboration
 			if ( Interlocked.CompareExchange(ref this.startingCollaboration, 0, 0) == 1 )
 			{
 				MessageHelper.ShowMessage("infolowercase", "unabletostartconference",
-						"conferencestartingup", null, ResourceHelper.GetResourceManager());
+						"conferencestartingup", null, YA3.ResourceHelper.GetResourceManager());
 				return;
 			}
 
@@ -505,6 +505,53 @@ namespace SyriFen.Collaboration
 					Interlocked.CompareExchange(ref startingCollaboration, 0, 1);
 					throw;
 				}
+			}
+		}
+
+		/// <summary>
+		/// Runs on a pool thread: creates the collaboration on the YA server, invites the chosen
+		/// contacts, mails the link the server returns to the e-mail recipients and opens the host
+		/// link when the user joins. A failure is logged and shown; either way the start flag is
+		/// cleared at the end so the next request can run.
+		/// </summary>
+		private void DoStartCollaboration(object state)
+		{
+			StartCollaborationSettings settings = (StartCollaborationSettings)state;
+			try
+			{
+				string collabURLForHost;
+				string[] collabURLsForParticipants;
+				string collabURL = CreateCollaboration(settings.collabSettings, settings.contacts,
+					out collabURLForHost, out collabURLsForParticipants);
+
+				Invite(settings.contacts, collabURLsForParticipants);
+
+				if ( settings.inviteEmailRecipients != null && settings.inviteEmailRecipients.Length > 0 )
+				{
+					// LaunchEmail joins its arguments as recipients, so the parameters go after
+					// the last one.
+					object[] recipients = new object[settings.inviteEmailRecipients.Length];
+					settings.inviteEmailRecipients.CopyTo(recipients, 0);
+					recipients[recipients.Length - 1] = recipients[recipients.Length - 1]
+						+ "?subject=" + Uri.EscapeDataString(settings.collabSettings.Topic)
+						+ "&body=" + Uri.EscapeDataString(collabURL);
+					actionListService.ExecuteAction("LaunchEmail", this, recipients);
+				}
+
+				if ( settings.join )
+				{
+					OpenURL(collabURLForHost);
+				}
+			}
+			catch(Exception ex)
+			{
+				SyriFen.Application.Log.LogError("CollaborationServiceProxy", "Unable to start the collaboration", ex);
+				actionListService.ExecuteAction("ShowMessage", this, "errorlowercase", "erroruppercase",
+					"unabletostartconference", ex.ToString());
+			}
+			finally
+			{
+				Interlocked.Exchange(ref startingCollaboration, 0);
 			}
 		}
 		#endregion

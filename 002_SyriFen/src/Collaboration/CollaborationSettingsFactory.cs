@@ -30,7 +30,7 @@ namespace SyriFen.Collaboration
 			collabSettings.IsPublic = isPublic;
 			
 			collabSettings.IsVideoEnabled = true;
-			collabSettings.VideoType = VideoType.HighDef;
+			collabSettings.VideoType = VideoType.AlwaysOnEveryone;
 			
 			collabSettings.IsAudioEnabled = false;
 
@@ -45,9 +45,9 @@ namespace SyriFen.Collaboration
                 collabSettings.Chats = new ChatRoomSettings[] {
                     new ChatRoomSettings(
                         4
-                        , Library.LocalizationHelper.LoadString("participants", ResourceHelper.GetResourceManager())) };
+                        , Library.LocalizationHelper.LoadString("participants", YA3.ResourceHelper.GetResourceManager())) };
 
-				collabSettings.Layout = LayoutType.ThreeWindowHDTExpress;
+				collabSettings.Layout = LayoutType.Style3;
 			}
 			else
 			{
@@ -58,7 +58,7 @@ namespace SyriFen.Collaboration
 				// check.
 				collabSettings.Chats = new ChatRoomSettings[0];
 
-				collabSettings.Layout = LayoutType.Basic;
+				collabSettings.Layout = LayoutType.Style1;
 			}
 
 			return collabSettings;

@@ -80,7 +80,7 @@ namespace SyriFen.Collaboration
             this.conferencesListViewController.DisableViewUpdates();
             this.conferencesListViewController.AddView(conferencesListViewContainer);
             this.conferencesListViewController.TopRow = 0;
-            this.conferencesListViewController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.One;
+            this.conferencesListViewController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
             this.conferencesListViewController.EnableViewUpdates();
             this.conferencesListViewController.UpdateView();
             this.conferencesListViewController.SelectedRowsChanged += new System.EventHandler(this.OnConferencesListViewControllerSelectedRowsChanged);
@@ -365,7 +365,7 @@ namespace SyriFen.Collaboration
             this.refreshButton.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.refreshButton, "refreshButton");
             this.refreshButton.Image = null;
-            this.refreshButton.Look = SyriFen.Controls.ButtonLookStyle.Square;
+            this.refreshButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.refreshButton.Name = "refreshButton";
             this.refreshButton.Click += new System.EventHandler(this.OnRefreshButtonClick);
             // 
@@ -375,7 +375,7 @@ namespace SyriFen.Collaboration
             this.closeButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.closeButton.Image = null;
             resources.ApplyResources(this.closeButton, "closeButton");
-            this.closeButton.Look = SyriFen.Controls.ButtonLookStyle.Square;
+            this.closeButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.closeButton.Name = "closeButton";
             this.closeButton.Click += new System.EventHandler(this.OnCloseButtonClick);
             // 
@@ -385,7 +385,7 @@ namespace SyriFen.Collaboration
             this.deleteButton.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.deleteButton, "deleteButton");
             this.deleteButton.Image = null;
-            this.deleteButton.Look = SyriFen.Controls.ButtonLookStyle.Square;
+            this.deleteButton.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.deleteButton.Name = "deleteButton";
             this.deleteButton.Click += new System.EventHandler(this.DeleteSelectedConferences);
             // 

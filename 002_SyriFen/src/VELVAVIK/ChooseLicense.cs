@@ -296,12 +296,12 @@ namespace SyriFen.VELVAVIK
 			switch (eResult)
 			{
 				case SyriFen.Licensing.LicenseLoader.Result.FilePermissions:
-					string strFPError = LocalizationHelper.LoadString("rs_the_license_file_is_corrupted_cannot_save_license", ResourceHelper.GetResourceManager()) + strError;
+					string strFPError = LocalizationHelper.LoadString("rs_the_license_file_is_corrupted_cannot_save_license", YA3.ResourceHelper.GetResourceManager()) + strError;
 					SyriFen.Application.Log.LogError("LicensingManager", strFPError);
 					throw new System.Exception(strFPError);
 
 				case SyriFen.Licensing.LicenseLoader.Result.IOError:
-					string strLoadError = LocalizationHelper.LoadString("rs_an_io_error_occurred_while_saving_the_license", ResourceHelper.GetResourceManager()) + strError;
+					string strLoadError = LocalizationHelper.LoadString("rs_an_io_error_occurred_while_saving_the_license", YA3.ResourceHelper.GetResourceManager()) + strError;
 					SyriFen.Application.Log.LogError("LicensingManager", strLoadError);
 					throw new System.Exception(strLoadError);
 			}
@@ -325,12 +325,12 @@ namespace SyriFen.VELVAVIK
 			{
                 // The restart notice follows a successful save; on failure the form stays open for
                 // another choice.
-                SyriFen.Controls.MessageHelper.ShowMessage("warninglowercase", "warninguppercase", "changesneedrestart", null, ResourceHelper.GetResourceManager());
+                SyriFen.Controls.MessageHelper.ShowMessage("warninglowercase", "warninguppercase", "changesneedrestart", null, YA3.ResourceHelper.GetResourceManager());
 				Close();
 			}
 			else
 			{
-				SyriFen.Controls.MessageHelper.ShowMessage("errorlowercase", "erroruppercase", "invalidlicensefile", null, ResourceHelper.GetResourceManager());
+				SyriFen.Controls.MessageHelper.ShowMessage("errorlowercase", "erroruppercase", "invalidlicensefile", null, YA3.ResourceHelper.GetResourceManager());
 			}
 		}
 	}

@@ -276,7 +276,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			}
 			catch (Exception)
 			{
-				criteria.Append(" ( " + LocalizationHelper.LoadString("nofilter", ResourceHelper.GetResourceManager()) + " )");
+				criteria.Append(" ( " + LocalizationHelper.LoadString("nofilter", YA3.ResourceHelper.GetResourceManager()) + " )");
 			}
 
 			labelSearchCriteria.Text = criteria.ToString();
@@ -287,7 +287,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 		{
 			using (System.Drawing.Graphics g = this.CreateGraphics())
 			{
-				string t = " - " +  LocalizationHelper.LoadString("knowledgemanagement", ResourceHelper.GetResourceManager());
+				string t = " - " +  LocalizationHelper.LoadString("knowledgemanagement", YA3.ResourceHelper.GetResourceManager());
 				string a = this.kmService.KMToDisplayName(contact);
 			
 				// Save the contact's full name for use elsewhere
@@ -481,7 +481,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 				this.modalMessageForm = MessageHelper.ShowMessage(
 					"kmwindow","kmwindow",
 					errorResource, details,
-					ResourceHelper.GetResourceManager());
+					YA3.ResourceHelper.GetResourceManager());
 
 				// messageBox_Closed clears modalMessageForm so the next message can open a new
 				// form.
@@ -859,7 +859,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			this.openFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
             this.openFileDialog1.Multiselect = false;
 			StringBuilder sb = new StringBuilder();
-			ResourceManager rm = ResourceHelper.GetResourceManager();
+			ResourceManager rm = YA3.ResourceHelper.GetResourceManager();
 
 			sb.Append(rm.GetString("rs_document_files", OSCI) + " (");
 			sb.Append("*.*)|*.*");
@@ -1158,7 +1158,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			}
 			catch (Exception exception)
 			{
-			    ShowMessageBox(LocalizationHelper.LoadString("rs_failtoretrieveassociations", ResourceHelper.GetResourceManager()), exception.Message);
+			    ShowMessageBox(LocalizationHelper.LoadString("rs_failtoretrieveassociations", YA3.ResourceHelper.GetResourceManager()), exception.Message);
 				// Same for the association fetch: marking it done keeps the window from waiting
 				// forever.
 				this.assocget_done = true;

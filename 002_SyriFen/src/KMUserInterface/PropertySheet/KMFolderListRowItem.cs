@@ -27,7 +27,7 @@ namespace SyriFen.KMUserInterface.PropertySheet
             savedFont = label.Font;
             recursive = false;
 
-            labelDeleted.Text = LocalizationHelper.LoadString("kmolfolderunresolved", ResourceHelper.GetResourceManager());
+            labelDeleted.Text = LocalizationHelper.LoadString("kmolfolderunresolved", YA3.ResourceHelper.GetResourceManager());
         }
         public KMFolderListRowItem(string text) : this()
         {

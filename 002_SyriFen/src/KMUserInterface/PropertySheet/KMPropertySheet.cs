@@ -443,7 +443,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
 
             //Only index if the folder lists are changed.  Path changes -> reindex
             if (outlookDirty || filesDirty) {
-                MessageHelper.ShowMessage("kmnotification", "kmnotification", "kmindexing", string.Empty, ResourceHelper.GetResourceManager());
+                MessageHelper.ShowMessage("kmnotification", "kmnotification", "kmindexing", string.Empty, YA3.ResourceHelper.GetResourceManager());
                 if (outlookDirty) {
                     if (filesDirty) {
                         DoIndex(IndexChoice.IndexAll);
@@ -617,7 +617,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
         private void OnIndexNow(object sender, EventArgs e) {
             if (disposed) { return; }
             if (((IPropertySheet)this).Dirty) {
-                MessageBoxForm m = MessageHelper.AskUserModal("indexkm", "kmsourcechanged", "applybeforeindex", (string)null, (string)null, ResourceHelper.GetResourceManager());
+                MessageBoxForm m = MessageHelper.AskUserModal("indexkm", "kmsourcechanged", "applybeforeindex", (string)null, (string)null, YA3.ResourceHelper.GetResourceManager());
                 if (m.DialogResult == DialogResult.Cancel) {
                     return;
                 }
@@ -853,7 +853,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
                         selected = true;
                         break;
                     } catch (UnauthorizedAccessException) {
-                        MessageHelper.ShowMessage("kmfileselection", "kmfileselection", "kmfileselectionerror", null, ResourceHelper.GetResourceManager());
+                        MessageHelper.ShowMessage("kmfileselection", "kmfileselection", "kmfileselectionerror", null, YA3.ResourceHelper.GetResourceManager());
                     }
                 }
                 // A folder counts as a duplicate whether it is stored plain or with the recursive
@@ -995,7 +995,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
                 // an error occurred
                 if (args.Exception != null) {
                     Log.LogError("KMPropertySheet", "Indexing failed", args.Exception);
-                    MessageHelper.ShowMessage("kmnotification", "kmnotification", "kmindexingerror", args.Exception.Message, ResourceHelper.GetResourceManager());
+                    MessageHelper.ShowMessage("kmnotification", "kmnotification", "kmindexingerror", args.Exception.Message, YA3.ResourceHelper.GetResourceManager());
                 }
             } else if (completionCode == IndexingCompletionCode.Cancelled) {
                 Log.LogInfo("KMPropertySheet", "Indexing cancelled");
