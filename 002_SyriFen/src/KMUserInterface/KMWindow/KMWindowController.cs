@@ -124,7 +124,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 		private string ContactKey(IContact contact) {
 			SyriFen.Search.PIMSearch.PIMContact pimc=contact as SyriFen.Search.PIMSearch.PIMContact;
 			if (pimc!=null) return pimc.PimID;
-			if (contact.ContactType==ContactType.Imported) return contact.ForeignKey;
+			if (contact.ContactType==ContactType.PIM) return contact.ForeignKey;
 			return Convert.ToString(contact.ID, 10);
 		}
 

@@ -20,7 +20,7 @@ using SyriFen.KMCore;
 using SyriFen.YA3;
 
 namespace SyriFen.KMUserInterface.PropertySheet {
-    public class KMPropertySheet : UserControl, IPropertySheet, IDialogHolderClient {
+    public class KMPropertySheet : UserControl, SyriFen.Framework.IPropertySheet, SyriFen.Framework.IDialogHolderClient {
         public class RowComparer : IComparer<ListRow> {
             /// <summary>
             /// Rows with a tag (Outlook folders) sort before rows without one (disk folders).
@@ -43,22 +43,22 @@ namespace SyriFen.KMUserInterface.PropertySheet {
         private delegate void DisposeIndexCriteriaDialogDelegate(KMPropertySheetIndexCriteria dlg);
         private delegate void DisposeOutlookFolderBrowserDelegate(OutlookFolderBrowser dlg);
 
-        public event PropertySheetChangedEventHandler Changed
+        public event SyriFen.Framework.PropertySheetChangedEventHandler Changed
         {
             // Synchronized accessors serialize subscription changes on this instance.
             [MethodImpl(MethodImplOptions.Synchronized)]
             add
             {
-                this.m_onChanged = (PropertySheetChangedEventHandler) Delegate.Combine(this.m_onChanged, value);
+                this.m_onChanged = (SyriFen.Framework.PropertySheetChangedEventHandler) Delegate.Combine(this.m_onChanged, value);
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                this.m_onChanged = (PropertySheetChangedEventHandler) Delegate.Remove(this.m_onChanged, value);
+                this.m_onChanged = (SyriFen.Framework.PropertySheetChangedEventHandler) Delegate.Remove(this.m_onChanged, value);
             }
         }
 
-        private DialogHolder theDialogHolder = null;
+        private SyriFen.Framework.DialogHolder theDialogHolder = null;
         private bool disposed;
         private readonly string propertySheetName;
         private global::SyriFen.Search.KMSearch.KMIndex kmService = null;
@@ -84,7 +84,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
         private ButtonControl buttonIndexNow;
         private System.Windows.Forms.Label labelIndexing;
         private ButtonControl buttonChange;
-        private PropertySheetChangedEventHandler m_onChanged;
+        private SyriFen.Framework.PropertySheetChangedEventHandler m_onChanged;
 
         /// <summary>
         /// Outside the designer, controls are built only in Initialize, so the page cannot be used
@@ -358,17 +358,17 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             buttonNewOutlookFolder.Enabled = (outlookInstalled);
         }
 
-        Panel IPropertySheet.Content {
+        Panel SyriFen.Framework.IPropertySheet.Content {
             get {
                 return dialogInnerPanel;
             }
         }
 
-        bool IPropertySheet.QueryClose() {
+        bool SyriFen.Framework.IPropertySheet.QueryClose() {
             return true;
         }
 
-        bool IPropertySheet.Dirty {
+        bool SyriFen.Framework.IPropertySheet.Dirty {
             get {
                 // Any parse failure, such as an empty or non-numeric day count, leaves the page
                 // reported as dirty.
@@ -381,23 +381,23 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             }
         }
 
-        string IPropertySheet.Name {
+        string SyriFen.Framework.IPropertySheet.Name {
             get {
                 return propertySheetName;
             }
         }
 
-        string IPropertySheet.SortName {
+        string SyriFen.Framework.IPropertySheet.SortName {
             get {
                 return "Knowledge Management";
             }
         }
 
-        void IPropertySheet.Reset() {
-            ((IPropertySheet)this).Load();
+        void SyriFen.Framework.IPropertySheet.Reset() {
+            ((SyriFen.Framework.IPropertySheet)this).Load();
         }
 
-        void IPropertySheet.Load() {
+        void SyriFen.Framework.IPropertySheet.Load() {
             // Edits are made on a clone. The live service settings change only in Save or Index
             // Now, and Dirty compares against them.
             KMSettings = kmService.KMIndexSettings.Clone() as KMIndexSettings;
@@ -419,12 +419,12 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             setKMSourceControlsState();
         }
 
-        bool IPropertySheet.Validate() {
+        bool SyriFen.Framework.IPropertySheet.Validate() {
             bool result = true;
             return result;
         }
 
-        void IPropertySheet.Save() {
+        void SyriFen.Framework.IPropertySheet.Save() {
             ValidateNumberOfDays();
 
             // Both comparisons must run before the edited settings are assigned to the service, or
@@ -459,7 +459,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
 
         #region IDialogHolderClient Members
 
-        void IDialogHolderClient.SetDialogHolder(DialogHolder dialogHolder) {
+        void SyriFen.Framework.IDialogHolderClient.SetDialogHolder(SyriFen.Framework.DialogHolder dialogHolder) {
             this.theDialogHolder = dialogHolder;
         }
 
@@ -616,7 +616,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
 
         private void OnIndexNow(object sender, EventArgs e) {
             if (disposed) { return; }
-            if (((IPropertySheet)this).Dirty) {
+            if (((SyriFen.Framework.IPropertySheet)this).Dirty) {
                 MessageBoxForm m = MessageHelper.AskUserModal("indexkm", "kmsourcechanged", "applybeforeindex", (string)null, (string)null, YA3.ResourceHelper.GetResourceManager());
                 if (m.DialogResult == DialogResult.Cancel) {
                     return;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
-using d = SyriFen.Framework.Diagnostics;
 using SyriFen.Search.KMSearch;
 using SyriFen.Search;
 using System.Runtime.Remoting.Messaging;

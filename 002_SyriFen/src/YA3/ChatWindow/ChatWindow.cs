@@ -1090,7 +1090,7 @@ namespace SyriFen.YA3.ChatWindow
                     firstname,
                     lastname
                     );
-                iContact.ContactType = ContactType.Unknown;
+                iContact.ContactType = ContactType.Unspecified;
                 iContact.MiddleName = middlename;
                 }
             return iContact;

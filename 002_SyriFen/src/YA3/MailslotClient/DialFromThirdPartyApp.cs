@@ -329,7 +329,7 @@ namespace SyriFen.YA3.MailslotClient
                 if (theResult == null || theResult.Length == 0)
                 {
                     IContact theNewContact = new Contact(nameTokens[0], nameTokens[1]);
-                    theNewContact.ContactType = ContactType.NAME_ONLY;
+                    theNewContact.ContactType = ContactType.Personal;
 
                     // args[0] is IContact, Action add the contact 
                     actionListService.ExecuteAction("AddContactWithInitInfo", this, theNewContact);

@@ -10,6 +10,8 @@ using SyriFen.Contacts;
 using SyriFen.Framework;
 using static SyriFen.Framework.App;
 using SyriFen.Library;
+using SyriFen.Text;
+using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 using System.Resources;
 
 namespace SyriFen.YA3.Services {

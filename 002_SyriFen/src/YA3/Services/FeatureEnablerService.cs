@@ -85,7 +85,7 @@ namespace SyriFen.YA3.Services
 			LineForwardInfo lfi = new LineForwardInfo();
 			// Default is busy and no-answer to voicemail. Unconditional and rings are left unset.
 			string vmNumber = appSettings.VoicemailNumber;
-			lfi.State = LineForwardState.To_Voicemail;
+			lfi.State = LineForwardState.Conditional;
 			lfi.BusyExternal = vmNumber;
 			lfi.BusyInternal = vmNumber;
 			lfi.NaExternal = vmNumber;

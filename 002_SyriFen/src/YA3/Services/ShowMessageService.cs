@@ -111,7 +111,7 @@ namespace SyriFen.YA3.Services
 			string buttonString = LocalizationHelper.LoadString("ok", rm);
 
 			MessageBoxForm dlg =
-				new MessageBoxForm(title, titleBar, mainMessage, string.Empty, extraMessage, string.Empty, MessageBoxType.Information);
+				new MessageBoxForm(title, titleBar, mainMessage, string.Empty, extraMessage, string.Empty, 1);
 			dlg.ShowInTaskbar = true;
 			dlg.SetRightButton(buttonString, DialogResult.OK);
 

@@ -156,7 +156,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
         if ( corporateRootGroup == null )
         {
           corporateRootGroup = new Group( -1, Globals.CorporateContactsRootName );
-          contactsService.CreateGroup( corporateRootGroup, rootNode, OperationContext.Local );
+          contactsService.CreateGroup( corporateRootGroup, rootNode, OperationContext.DontCare );
           // A freshly created group is empty, so the full directory must be fetched.
           lastUpdateTime = DateTime.MinValue;
         }

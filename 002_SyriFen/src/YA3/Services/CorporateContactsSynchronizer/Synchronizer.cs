@@ -93,8 +93,8 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
         else
         {// If there is no group with this name in the tree create one
           // An ID of -1 marks a group that is not yet stored.
-          oldGroup = new Group(-1, newGroupName, GroupType.ContactGroup);
-          contactsService.CreateGroup(oldGroup, oldGroupsRoot, OperationContext.Undefined);
+          oldGroup = new Group(-1, newGroupName, GroupType.Personal);
+          contactsService.CreateGroup(oldGroup, oldGroupsRoot, OperationContext.DontCare);
           newGroup.Group = oldGroup;
         }
 
@@ -551,7 +551,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
       bool isDefaultPhone = false;
       foreach (IPhone phone in oldContact.Phones)
       {
-        if (phone.ContactType == ContactType.Private)
+        if (phone.ContactType == ContactType.Personal)
         {
           phones.Add(phone);
           if (oldContact.DefaultPhone == phone)
@@ -593,7 +593,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
       isDefaultPhone = false;
       foreach (IEmail email in oldContact.Emails)
       {
-        if (email.ContactType == ContactType.Private)
+        if (email.ContactType == ContactType.Personal)
         {
           emails.Add(email);
           if (oldContact.DefaultEmail == email)
@@ -634,7 +634,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
       Hashtable defaultMessening = new Hashtable();
       foreach (IPresenceContact messenger in oldContact.Messengers)
       {
-        if (messenger.ContactType == ContactType.Private)
+        if (messenger.ContactType == ContactType.Personal)
         {
           messengers.Add(messenger);
           if (oldContact.GetDefaultMessenger(messenger.PresenceProvider) == messenger)

@@ -214,7 +214,7 @@ namespace SyriFen.YA3.Services.DialService
 				throw new System.ArgumentNullException("entry", "CallLogEntry can not be null");
 			}
 
-			if (entry.Type == SyriFen.YA3.Calllog.CallType.SPECIALNUMBER)
+			if (entry.Type == SyriFen.YA3.Calllog.CallType.Unspecified)
 			{
 				dialHandler = new DialHandler(null, null, entry.DialableNumber);
 				// Special numbers are returned as they are, with no prefix or cache lookup; false
@@ -349,7 +349,7 @@ namespace SyriFen.YA3.Services.DialService
 			{
 				lock (lockingObjects)
 				{
-					SyriFen.Telephony.ICall outCall = ((SyriFen.Telephony.Phone<SyriFen.Telephony.MitaiLine>)activedevice).Dial(newNumber);
+					SyriFen.Telephony.MitaiCall outCall = (SyriFen.Telephony.MitaiCall)((SyriFen.Telephony.Phone<SyriFen.Telephony.MitaiLine>)activedevice).Dial(newNumber);
 					// Throws if Dial returns null; unlike the other paths, the result is not
 					// checked.
 					outCall.QCOriented = true;
@@ -418,7 +418,7 @@ namespace SyriFen.YA3.Services.DialService
 				}
 
 				//never edit for quick connect
-				if (handler.Contact != null && handler.Contact.ContactType == SyriFen.Contacts.ContactType.QuickConnect)
+				if (handler.Contact != null && handler.Contact.ContactType == SyriFen.Contacts.ContactType.Unspecified)
 					return;
 
 				if (handler.Contact != null && !IsValidContactPhone(handler.Contact, handler.Phone))
@@ -472,7 +472,7 @@ namespace SyriFen.YA3.Services.DialService
 
 				// Only a real Contact phone whose root actually changed is written back to the
 				// contact; quick connect numbers and unchanged roots only update the cache.
-				if (handler.Contact == null  || handler.Contact.ContactType == SyriFen.Contacts.ContactType.QuickConnect || handler.Phone.ContactType != SyriFen.Contacts.ContactType.Contact
+				if (handler.Contact == null  || handler.Contact.ContactType == SyriFen.Contacts.ContactType.Unspecified || handler.Phone.ContactType != SyriFen.Contacts.ContactType.Personal
 					|| eroot == oroot)
 				{
 					return;
@@ -519,7 +519,7 @@ namespace SyriFen.YA3.Services.DialService
 
 				if (fUpdatedOk)
 				{
-					pimService.UpdateContact(handler.Contact, SyriFen.Contacts.OperationContext.Call);
+					pimService.UpdateContact(handler.Contact, SyriFen.Contacts.OperationContext.DontCare);
 				}
 			}
 		}
@@ -763,7 +763,7 @@ namespace SyriFen.YA3.Services.DialService
 							isCached = true;
 						}
 					}
-					else if (phone.ContactType == SyriFen.Contacts.ContactType.QuickConnect || (contact.ContactType == SyriFen.Contacts.ContactType.QuickConnect && phone.ContactType == SyriFen.Contacts.ContactType.Unknown))
+					else if (phone.ContactType == SyriFen.Contacts.ContactType.Unspecified || (contact.ContactType == SyriFen.Contacts.ContactType.Unspecified && phone.ContactType == SyriFen.Contacts.ContactType.Unspecified))
 					{
 						//@Patch: stand alone quick connect phone, 
 						realPhoneNumber = this.appSettingsService.DiallingPrefix + realPhoneNumber;
@@ -771,7 +771,7 @@ namespace SyriFen.YA3.Services.DialService
 					}
 					else
 					{
-						if (contact.ContactType == SyriFen.Contacts.ContactType.Contact || phone.ContactType == SyriFen.Contacts.ContactType.Contact)
+						if (contact.ContactType == SyriFen.Contacts.ContactType.Personal || phone.ContactType == SyriFen.Contacts.ContactType.Personal)
 						{
 							//only cache for Contact search result
 							if (this.IsCached(realPhoneNumber + numberSuffix))
@@ -857,10 +857,9 @@ namespace SyriFen.YA3.Services.DialService
 
 			lock (lockingObjects)
 			{
-				// Only PhoneNotProvisioned and SetTimeout count as a bad number and undo the
-				// learned edit; for any other failure the undo record is discarded and the edit
-				// stays.
-				if (args.StatusDetail != SyriFen.Telephony.LineStatusDetail.PhoneNotProvisioned && args.StatusDetail != SyriFen.Telephony.LineStatusDetail.SetTimeout)
+				// Only an invalid address counts as a bad number and undoes the learned edit; for
+				// any other failure the undo record is discarded and the edit stays.
+				if (args.StatusDetail != SyriFen.Telephony.LineStatusDetail.INVALID_ADDRESS)
 				{
 					lastChanges.Remove(call);
 					return;
@@ -900,7 +899,7 @@ namespace SyriFen.YA3.Services.DialService
 							// Puts back the number that RememberEdit overwrote and saves the
 							// contact again, undoing the stored correction.
 							oldData.Contact.Phones[oldData.PhoneIndex].Number = oldData.OldPhoneNumber;
-							pimService.UpdateContact(oldData.Contact, SyriFen.Contacts.OperationContext.Call);
+							pimService.UpdateContact(oldData.Contact, SyriFen.Contacts.OperationContext.DontCare);
 						}
 					}
 				}
