@@ -25,7 +25,6 @@ using SyriFen.Presence.WiredRedService;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Services.DialService;
 using SyriFen.YA3.Library;
-using SyriFen.YA3.IconCache;
 using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.Acceleration;
 using SyriFen.YA3.Calllog;
@@ -418,8 +417,8 @@ namespace SyriFen.YA3.CommunicationWindow
 				Log.LogWarning("CommunicationWindow", "State of call changed while attaching to call " + status + "->" + callData.Status);
 				// This is scary; we replicate the work from EventDispatcher having been too late to attach.
 				// Unfortunately, async attachment is important enough we have to deal with it.
-				if (callData.Status == LineStatus.Idle)
-					this.BeginInvoke(new StatusChangeEventHandler(OnStatusChanged), new object[] { this, new StatusChangeEventArgs(call.Line.LineNumber, LineStatus.Idle, call.CallData, false) });
+				if (callData.Status == LineStatus.Disconnected)
+					this.BeginInvoke(new StatusChangeEventHandler(OnStatusChanged), new object[] { this, new StatusChangeEventArgs(call.Line.LineNumber, LineStatus.Disconnected, call.CallData, false) });
 			}
 		}
 
@@ -1239,20 +1238,20 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			switch (callData.Status) 
 			{
-				case LineStatus.Talking:
-				case LineStatus.Conference:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
 				// HeldBy and ImpairedCampOff also map to Hold, matching the Hold label shown for
 				// those states.
-				case LineStatus.HeldBy:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.HoldLine:
+				case LineStatus.TransConfFailed:
 					call.Hold();
 					break;
 
-				case LineStatus.Held:
+				case LineStatus.ConversationHold:
 					call.Unhold();
 					break;
 
-				case LineStatus.Ringing:  
+				case LineStatus.Offering:  
 					call.Answer();
 					break;
 			}
@@ -1269,7 +1268,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			ICallData callData = call.CallData;
 
 			switch (callData.Status) {
-				case LineStatus.Ringing:
+				case LineStatus.Offering:
 					// Ringing: the second key sends the call to voicemail. With no voicemail
 					// number a message dialog is shown instead, tracked as modalDialog so
 					// activation goes to it. The button itself is enabled only for numbers longer
@@ -1283,7 +1282,7 @@ namespace SyriFen.YA3.CommunicationWindow
 						call.Redirect(appSettingsSvc.VoicemailNumber);
 					break;
 
-				case LineStatus.Held:
+				case LineStatus.ConversationHold:
 					call.UnholdAndHangup();
 					break;
 
@@ -1303,26 +1302,26 @@ namespace SyriFen.YA3.CommunicationWindow
 			}
 			ICallData callData = call.CallData;
 			switch (callData.Status) {
-				case LineStatus.Talking:
-				case LineStatus.Conference:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
 				{
 					// During a transfer completion, both Transfer and Conference finish the call
 					// as a conference.
-					if(callData.StatusDetail == LineStatusDetail.TransferCompletion)
+					if(callData.StatusDetail == LineStatusDetail.CALL_CONSULTED)
 						call.CompleteConference();
 					else
 						TransInit();
 					break;
 				}
 
-				case LineStatus.Ringing:
+				case LineStatus.Offering:
 					ForwardInit();
 					break;
 
 				// In the camped states this key is "Release me", which completes the transfer and
 				// drops this party.
-				case LineStatus.Camper:
-				case LineStatus.ImpairedCampOn:
+				case LineStatus.TransConfIdle:
+				case LineStatus.TransConfRingback:
 					call.CompleteTransfer();
 					break;
 			}
@@ -1340,16 +1339,16 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			switch (callData.Status)
 			{
-				case LineStatus.Talking:
-				case LineStatus.Conference:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
 				{
-					if(callData.StatusDetail == LineStatusDetail.TransferCompletion)
+					if(callData.StatusDetail == LineStatusDetail.CALL_CONSULTED)
 						call.CompleteConference();
 					else
 						ConfInit();
 					break;
 				}
-				case LineStatus.Camper: // second tone heard
+				case LineStatus.TransConfIdle: // second tone heard
 					call.CompleteConference();
 					break;
 			}
@@ -1366,18 +1365,18 @@ namespace SyriFen.YA3.CommunicationWindow
 			ICallData callData = call.CallData;
 
 			switch (callData.Status) {
-				case LineStatus.Finished:
+				case LineStatus.Failed:
 				// Paging is a camping state, and in Paging and Finished this key offers
 				// call-me-back.
-				case LineStatus.Paging:
+				case LineStatus.Ringback:
 					call.SetCallMeBack();
 					break;
 
-				case LineStatus.Camper: // second tone heard
+				case LineStatus.TransConfIdle: // second tone heard
 					call.Trade();
 					break;
 
-				case LineStatus.Conference:
+				case LineStatus.Conferenced:
 					call.Split();
 					break;
 			}
@@ -1415,8 +1414,8 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			// Tones are sent only while there is an audio path; in other states key presses are
 			// ignored.
-			if (callData.Status == LineStatus.Talking || callData.Status == LineStatus.Conference ||
-				callData.Status == LineStatus.Camper)
+			if (callData.Status == LineStatus.Connected || callData.Status == LineStatus.Conferenced ||
+				callData.Status == LineStatus.TransConfIdle)
 			{
 				string digit;
 				switch(args.ButtonValue)
@@ -1535,8 +1534,8 @@ namespace SyriFen.YA3.CommunicationWindow
 				if (null == device || null == call || null == callData)
 					return;
 
-				if (callData.Status == LineStatus.Talking || callData.Status == LineStatus.Conference ||
-					callData.Status == LineStatus.Camper)
+				if (callData.Status == LineStatus.Connected || callData.Status == LineStatus.Conferenced ||
+					callData.Status == LineStatus.TransConfIdle)
 				{
 					Log.LogInfo("CommunicationWindow", "Sending DTMF " + dtmfDigits);
 					call.GenerateDigits(dtmfDigits, 0);
@@ -1785,7 +1784,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 				if(device == null)
 				{
-					if(args.Status == LineStatus.Idle)
+					if(args.Status == LineStatus.Disconnected)
 						UpdateParticipantsInfo(callData, false);
 					return;
 				}
@@ -1793,7 +1792,7 @@ namespace SyriFen.YA3.CommunicationWindow
 				// After a consultation started from the transfer/conference dialog reaches
 				// Transferring, the dialed number is passed once to the quick-connect display and
 				// then cleared. An invalid number skips the rest of this update.
-				if(args.Status == LineStatus.Transferring && this.transConfNumber.Length > 0)
+				if(args.Status == LineStatus.TransConfDialtone && this.transConfNumber.Length > 0)
 				{
 					string num = this.transConfNumber;
 					this.transConfNumber = string.Empty;
@@ -1804,12 +1803,12 @@ namespace SyriFen.YA3.CommunicationWindow
 
 				UpdateCallInfo(callData);
 
-				if(args.Status == LineStatus.Idle)
+				if(args.Status == LineStatus.Disconnected)
 				{
 					// Only endings caused by this side or the remote party close the window. It
 					// stays open while the annotation window is shown, and closing the annotation
 					// later closes it.
-					if(args.StatusDetail == LineStatusDetail.EndedLocally || args.StatusDetail == LineStatusDetail.RemoteParty)
+					if(args.StatusDetail == LineStatusDetail.DISCONNECT_THIS || args.StatusDetail == LineStatusDetail.NONE)
 					{
 						DetachFromLine();
 						if(!HasAnnotationOpen)
@@ -1831,13 +1830,13 @@ namespace SyriFen.YA3.CommunicationWindow
 			{
 				this.qcConsole.EnableButtons(this.call != null
 					&& !this.call.IsOutpulsingDigits && this.call.CallData != null
-					&& (this.call.CallData.Status == LineStatus.Talking || this.call.CallData.Status == LineStatus.Conference || this.call.CallData.Status == LineStatus.Camper));
+					&& (this.call.CallData.Status == LineStatus.Connected || this.call.CallData.Status == LineStatus.Conferenced || this.call.CallData.Status == LineStatus.TransConfIdle));
 			}
 		}
 
 		private void OnLineOutpulseDigits(object sender, OutpulseDigitsEventArgs args)
 		{
-			this.dialingLabel.Visible = args.CurrentState == OutpulseState.Start;
+			this.dialingLabel.Visible = args.CurrentState == OutpulseState.Outpulsing;
 			UpdateQCConsoleButtonState();
 		}
 
@@ -1861,7 +1860,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			// Update call control button text based on the call status
 			switch(theCallData.Status)
 			{
-				case LineStatus.Ringing:
+				case LineStatus.Offering:
 				{
 					ccKey1.Text = LocalizationHelper.LoadString("ampanswer", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("ampsendtovoicemail", resourceManager);
@@ -1887,7 +1886,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey5.Visible = false;
 					break;
 				}
-				case LineStatus.Talking:
+				case LineStatus.Connected:
 				{
 					ccKey1.Text = LocalizationHelper.LoadString("amphold", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("amphangup", resourceManager);
@@ -1908,10 +1907,10 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey5.Visible = false;
 					break;
 				}
-				case LineStatus.DTMF:
-				case LineStatus.Idle:
-				case LineStatus.Finished:
-				case LineStatus.Paging:
+				case LineStatus.Dialtone:
+				case LineStatus.Disconnected:
+				case LineStatus.Failed:
+				case LineStatus.Ringback:
 				{ // Paging == camping state
 					ccKey1.Text = LocalizationHelper.LoadString("amphold", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("amphangup", resourceManager);
@@ -1930,8 +1929,8 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey3.Visible = true;
 					ccKey4.Visible = true;
 					ccKey5.Visible = false;
-					if(theCallData.Status == LineStatus.Paging ||
-						theCallData.Status == LineStatus.Finished && theCallData.StatusDetail == LineStatusDetail.Busy)
+					if(theCallData.Status == LineStatus.Ringback ||
+						theCallData.Status == LineStatus.Failed && theCallData.StatusDetail == LineStatusDetail.BUSY)
 					{
 						if(call.CanSetCallMeBack)
 						{
@@ -1942,10 +1941,10 @@ namespace SyriFen.YA3.CommunicationWindow
 					}
 					break;
 				}
-				case LineStatus.HeldBy:   
-				case LineStatus.Held:  
+				case LineStatus.HoldLine:   
+				case LineStatus.ConversationHold:  
 				{
-					if(theCallData.Status == LineStatus.Held)
+					if(theCallData.Status == LineStatus.ConversationHold)
 					{
 						ccKey1.Text = LocalizationHelper.LoadString("ampretrieveheld", resourceManager);
 						ccKey1.Enabled = call.CanUnhold;
@@ -1975,7 +1974,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey5.Visible = false;
 					break;
 				}
-				case LineStatus.ImpairedCampOn:
+				case LineStatus.TransConfRingback:
 				{  // second tone heard
 					ccKey1.Text = LocalizationHelper.LoadString("amphold", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("ampbacktoheld", resourceManager);
@@ -2001,8 +2000,8 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey5.Visible = true;
 					break;
 				}
-				case LineStatus.Transferring:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.TransConfDialtone:
+				case LineStatus.TransConfFailed:
 				{
 					ccKey1.Text = LocalizationHelper.LoadString("amphold", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("ampbacktoheld", resourceManager);
@@ -2023,7 +2022,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey5.Visible = true;
 					break;
 				}
-				case LineStatus.Camper:
+				case LineStatus.TransConfIdle:
 				{ // Second tone heard
 					ccKey1.Text = LocalizationHelper.LoadString("amphold", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("ampbacktoheld", resourceManager);
@@ -2045,7 +2044,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					ccKey5.Visible = true;
 					break;
 				}
-				case LineStatus.Conference:
+				case LineStatus.Conferenced:
 				{
 					ccKey1.Text = LocalizationHelper.LoadString("amphold", resourceManager);
 					ccKey2.Text = LocalizationHelper.LoadString("amphangup", resourceManager);
@@ -2055,7 +2054,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 					ccKey1.Enabled = call.CanHold;
 					ccKey2.Enabled = call.CanHangup;
-					ccKey3.Enabled = call.CanMakeConsultationCall && theCallData.StatusDetail != LineStatusDetail.TransferCompletion;
+					ccKey3.Enabled = call.CanMakeConsultationCall && theCallData.StatusDetail != LineStatusDetail.CALL_CONSULTED;
 					// Conference stays enabled only below ConferencePartiesMax, which is 7
 					// parties.
 					ccKey4.Enabled = call.CanMakeConsultationCall && (theCallData.Parties != null && theCallData.Parties.Length < ConferencePartiesMax);
@@ -2180,70 +2179,52 @@ namespace SyriFen.YA3.CommunicationWindow
 			string callStateString;
 			switch(theCallData.Status)
 			{
-				case LineStatus.Talking:
-				case LineStatus.Camper:
+				case LineStatus.Connected:
+				case LineStatus.TransConfIdle:
 				{
 					callStateString = LocalizationHelper.LoadString("talking", resourceManager) + " " + ComputeCallDuration(theCallData);
 					break;
 				}
-				case LineStatus.Conference:
+				case LineStatus.Conferenced:
 					callStateString = LocalizationHelper.LoadString("conference", resourceManager) + " " + ComputeCallDuration(theCallData);
 					break;
-				case LineStatus.DTMF:
-				case LineStatus.Transferring:
+				case LineStatus.Dialtone:
+				case LineStatus.TransConfDialtone:
 					callStateString = LocalizationHelper.LoadString("dialtone", resourceManager);
 					break;
-				case LineStatus.Paging:
-				case LineStatus.ImpairedCampOn:
+				case LineStatus.Ringback:
+				case LineStatus.TransConfRingback:
 					callStateString = LocalizationHelper.LoadString("ringing", resourceManager);
 					break;
-				case LineStatus.HeldBy:
+				case LineStatus.HoldLine:
 					callStateString = LocalizationHelper.LoadString("heldby", resourceManager) + " "+ ComputeCallDuration(theCallData);
 					break;
-				case LineStatus.Held:
+				case LineStatus.ConversationHold:
 					callStateString = LocalizationHelper.LoadString("onhold", resourceManager) + " "+ ComputeCallDuration(theCallData);
 					break;
-				case LineStatus.Finished:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.Failed:
+				case LineStatus.TransConfFailed:
 					switch(theCallData.StatusDetail)
 					{
-						case LineStatusDetail.Busy:
+						case LineStatusDetail.BUSY:
 							callStateString = LocalizationHelper.LoadString("messengerbusy", resourceManager);
 							break;
-						case LineStatusDetail.DND:
-							callStateString = LocalizationHelper.LoadString("donotdisturb", resourceManager);
-							break;
-						case LineStatusDetail.InvalidNumber:
+						case LineStatusDetail.INVALID_ADDRESS:
 							callStateString = LocalizationHelper.LoadString("invalidnumber", resourceManager);
 							break;
-						case LineStatusDetail.Blocked:
-							callStateString = LocalizationHelper.LoadString("blocked", resourceManager);
-							break;
-						case LineStatusDetail.Cancelled:
-							callStateString = LocalizationHelper.LoadString("cancelled", resourceManager);
-							break;
-						case LineStatusDetail.NoAnswer:
+						case LineStatusDetail.NO_ANSWER:
 							callStateString = LocalizationHelper.LoadString("noanswer", resourceManager);
 							break;
-						case LineStatusDetail.NoOne:
-							callStateString = LocalizationHelper.LoadString("forwarded", resourceManager);
-							break;
-						case LineStatusDetail.NoDialTone:
+						case LineStatusDetail.OUT_OF_SERVICE:
 							callStateString = LocalizationHelper.LoadString("nodialtone", resourceManager);
 							break;
-						case LineStatusDetail.Reject:
-							callStateString = LocalizationHelper.LoadString("rejected", resourceManager);
-							break;
-						case LineStatusDetail.Timeout:
+						case LineStatusDetail.RING_TIMEOUT:
 							callStateString = LocalizationHelper.LoadString("timeout", resourceManager);
 							break;
-						case LineStatusDetail.Waiting:
-							callStateString = LocalizationHelper.LoadString("waiting", resourceManager);
-							break;
-						case LineStatusDetail.InvalidAcctCode:
+						case LineStatusDetail.AC_FAIL:
 							callStateString = LocalizationHelper.LoadString("invalidaccountcode", resourceManager);
 							break;
-						case LineStatusDetail.RemoteParty:
+						case LineStatusDetail.NONE:
 							// activeCallParties is set by UpdateParticipantsInfo, which
 							// UpdateCallInfo calls before this method. A finished call with no
 							// remaining parties is shown as dial tone rather than disconnected.
@@ -2346,9 +2327,9 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			// The participant count is shown only in connected or idle states; while ringing,
 			// dialing or finished the label is blank.
-			if(activeCallData.Status == LineStatus.HeldBy || activeCallData.Status == LineStatus.Held || 
-				activeCallData.Status == LineStatus.Talking || activeCallData.Status == LineStatus.Camper ||
-				activeCallData.Status == LineStatus.Conference || activeCallData.Status == LineStatus.Idle)
+			if(activeCallData.Status == LineStatus.HoldLine || activeCallData.Status == LineStatus.ConversationHold || 
+				activeCallData.Status == LineStatus.Connected || activeCallData.Status == LineStatus.TransConfIdle ||
+				activeCallData.Status == LineStatus.Conferenced || activeCallData.Status == LineStatus.Disconnected)
 			{
 				if(activeCallParties.Length == 1)
 					noParticipantsLabel.Text = activeCallParties.Length + " " + LocalizationHelper.LoadString("participant", resourceManager);
@@ -2871,10 +2852,10 @@ namespace SyriFen.YA3.CommunicationWindow
 			// Only for consults
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Camper:
-				case LineStatus.Transferring:
-				case LineStatus.ImpairedCampOn:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.TransConfIdle:
+				case LineStatus.TransConfDialtone:
+				case LineStatus.TransConfRingback:
+				case LineStatus.TransConfFailed:
 					this.OnCCKey2Click(null, System.EventArgs.Empty);
 					break;
 				default:
@@ -2887,16 +2868,16 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Talking:
-				case LineStatus.Conference:
-				case LineStatus.DTMF:
-				case LineStatus.Idle:
-				case LineStatus.Finished:
-				case LineStatus.HeldBy:
-				case LineStatus.Held:
-				case LineStatus.Paging:
-				case LineStatus.Transferring:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
+				case LineStatus.Dialtone:
+				case LineStatus.Disconnected:
+				case LineStatus.Failed:
+				case LineStatus.HoldLine:
+				case LineStatus.ConversationHold:
+				case LineStatus.Ringback:
+				case LineStatus.TransConfDialtone:
+				case LineStatus.TransConfFailed:
 					this.OnCCKey4Click(null, System.EventArgs.Empty);
 					break;
 			}
@@ -2907,14 +2888,14 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Talking:
-				case LineStatus.Conference:
-				case LineStatus.DTMF:
-				case LineStatus.Idle:
-				case LineStatus.Finished:
-				case LineStatus.HeldBy:
-				case LineStatus.Held:
-				case LineStatus.Paging:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
+				case LineStatus.Dialtone:
+				case LineStatus.Disconnected:
+				case LineStatus.Failed:
+				case LineStatus.HoldLine:
+				case LineStatus.ConversationHold:
+				case LineStatus.Ringback:
 					this.OnCCKey2Click(null, System.EventArgs.Empty);
 					break;
 			}
@@ -2925,17 +2906,17 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Talking:
-				case LineStatus.Conference:
-				case LineStatus.DTMF:
-				case LineStatus.Idle:
-				case LineStatus.Finished:
-				case LineStatus.HeldBy:
-				case LineStatus.Paging:
-				case LineStatus.Camper:
-				case LineStatus.Transferring:
-				case LineStatus.ImpairedCampOn:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
+				case LineStatus.Dialtone:
+				case LineStatus.Disconnected:
+				case LineStatus.Failed:
+				case LineStatus.HoldLine:
+				case LineStatus.Ringback:
+				case LineStatus.TransConfIdle:
+				case LineStatus.TransConfDialtone:
+				case LineStatus.TransConfRingback:
+				case LineStatus.TransConfFailed:
 					this.OnCCKey1Click(null, System.EventArgs.Empty);
 					break;
 			}
@@ -2946,8 +2927,8 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Camper:
-				case LineStatus.ImpairedCampOn:
+				case LineStatus.TransConfIdle:
+				case LineStatus.TransConfRingback:
 					this.OnCCKey4Click(null, System.EventArgs.Empty);
 					break;
 			}
@@ -2958,8 +2939,8 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Camper:
-				case LineStatus.ImpairedCampOn:
+				case LineStatus.TransConfIdle:
+				case LineStatus.TransConfRingback:
 					this.OnCCKey3Click(null, System.EventArgs.Empty);
 					break;
 			}
@@ -2970,7 +2951,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			// This fetches call.CallData without a null check; it needs an attached call.
 			LineStatus status = call.CallData.Status;
-			if(status != LineStatus.Held)
+			if(status != LineStatus.ConversationHold)
 			{
 				return;
 			}
@@ -2982,7 +2963,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		public void CommWindowSplit()
 		{
 			LineStatus status = call.CallData.Status;
-			if(status != LineStatus.Conference)
+			if(status != LineStatus.Conferenced)
 			{
 				return;
 			}
@@ -3004,10 +2985,10 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Camper:
-				case LineStatus.Transferring:
-				case LineStatus.ImpairedCampOn:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.TransConfIdle:
+				case LineStatus.TransConfDialtone:
+				case LineStatus.TransConfRingback:
+				case LineStatus.TransConfFailed:
 					this.OnCCKey5Click(null, System.EventArgs.Empty);
 					break;
 			}
@@ -3018,16 +2999,16 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			switch(call.CallData.Status)
 			{
-				case LineStatus.Talking:
-				case LineStatus.Conference:
-				case LineStatus.DTMF:
-				case LineStatus.Idle:
-				case LineStatus.Finished:
-				case LineStatus.HeldBy:
-				case LineStatus.Held:
-				case LineStatus.Paging:
-				case LineStatus.Transferring:
-				case LineStatus.ImpairedCampOff:
+				case LineStatus.Connected:
+				case LineStatus.Conferenced:
+				case LineStatus.Dialtone:
+				case LineStatus.Disconnected:
+				case LineStatus.Failed:
+				case LineStatus.HoldLine:
+				case LineStatus.ConversationHold:
+				case LineStatus.Ringback:
+				case LineStatus.TransConfDialtone:
+				case LineStatus.TransConfFailed:
 					this.OnCCKey3Click(null, System.EventArgs.Empty);
 					break;
 			}

@@ -114,23 +114,19 @@ namespace SyriFen.YA3.CommunicationWindow
             statusIcons = new Hashtable();
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetExecutingAssembly();
             var ringingIcon = Gfx.LoadImage(asm, "SyriFen.YA3.Resources.icon_ringing.gif");
-            statusIcons.Add(LineStatus.Ringing, ringingIcon);
-            statusIcons.Add(LineStatus.RingingHigh, ringingIcon);
-            statusIcons.Add(LineStatus.RingingHighStutter, ringingIcon);
+            statusIcons.Add(LineStatus.Offering, ringingIcon);
+            statusIcons.Add(LineStatus.Ringback, ringingIcon);
 
             var onHoldIcon = Gfx.LoadImage(asm, "SyriFen.YA3.Resources.icon_onhold.gif");
-            statusIcons.Add(LineStatus.Held, onHoldIcon);
-            statusIcons.Add(LineStatus.HeldOther, onHoldIcon);
-            statusIcons.Add(LineStatus.Parked, onHoldIcon);
+            statusIcons.Add(LineStatus.ConversationHold, onHoldIcon);
+            statusIcons.Add(LineStatus.HoldLine, onHoldIcon);
 
             var talkingIcon = Gfx.LoadImage(asm, "SyriFen.YA3.Resources.icon_talking.gif");
             statusIcons.Add(LineStatus.Connected, talkingIcon);
-            statusIcons.Add(LineStatus.ConnectedCritical, talkingIcon);
-            statusIcons.Add(LineStatus.ConnectedMuted, talkingIcon);
+            statusIcons.Add(LineStatus.Conferenced, talkingIcon);
 
             var offhook = Gfx.LoadImage(asm, "SyriFen.YA3.Resources.icon_offhook.gif");
-            statusIcons.Add(LineStatus.Disconnect, offhook);
-            statusIcons.Add(LineStatus.OffhookOther, offhook);
+            statusIcons.Add(LineStatus.Disconnected, offhook);
         }
 
 	    /// <summary>
@@ -195,12 +191,12 @@ namespace SyriFen.YA3.CommunicationWindow
 			        }
 
 			        // Disconnect typically corresponds to line going back on hook.
-			        if (args.Status == LineStatus.Disconnect)
+			        if (args.Status == LineStatus.Disconnected)
 			        {
 			            // Only a Normal or Busy disconnect ends the call. Other disconnect details
 			            // keep the handlers and the window, and ShouldShowCommWindowFromStatus
 			            // treats them as a reason to show the window.
-			            if (args.StatusDetail == LineStatusDetail.Normal || args.StatusDetail == LineStatusDetail.Busy)
+			            if (args.StatusDetail == LineStatusDetail.NONE || args.StatusDetail == LineStatusDetail.BUSY)
 			            {
 			                // Unsubscribing here balances the subscriptions made in OnNewCall, so
 			                // a finished call no longer holds a reference to this controller.
@@ -224,20 +220,20 @@ namespace SyriFen.YA3.CommunicationWindow
 
 	    private bool ShouldShowCommWindowFromOtherStuff(ICall call, StatusChangeEventArgs args)
 	    {        
-            if (args.CallData.Origin == Origin.Outgoing)
+            if (args.CallData.Origin == Origin.Park)
                 return (appSettings.ScreenPopInfoTable[call.Extension].ComWindowOnOutgoingCall ||  usingSoftphone);
-            if (args.CallData.Origin == Origin.Incoming)
+            if (args.CallData.Origin == Origin.Offered)
                 return (appSettings.ScreenPopInfoTable[call.Extension].ComWindowOnIncomingCall || usingSoftphone); 
 	        return false;
         }
 
 	    private static bool ShouldShowCommWindowFromStatus(StatusChangeEventArgs args)
 	    {
-	        return args.Status == LineStatus.Connected || args.Status == LineStatus.Ringing ||
-                   args.Status == LineStatus.Parked || args.Status == LineStatus.Offhook ||
-                   args.Status == LineStatus.ConnectedCritical ||
-                   (args.Status == LineStatus.Disconnect || args.Status == LineStatus.OffhookOther) &&
-                   args.StatusDetail != LineStatusDetail.Normal && args.StatusDetail != LineStatusDetail.Busy;
+	        return args.Status == LineStatus.Connected || args.Status == LineStatus.Offering ||
+                   args.Status == LineStatus.ConversationHold || args.Status == LineStatus.Dialtone ||
+                   args.Status == LineStatus.Conferenced ||
+                   args.Status == LineStatus.Disconnected &&
+                   args.StatusDetail != LineStatusDetail.NONE && args.StatusDetail != LineStatusDetail.BUSY;
 	    }
 
 		private void playSoundThreadFn()
@@ -306,7 +302,7 @@ namespace SyriFen.YA3.CommunicationWindow
         {
             lock(this)
             {
-                if(args.CurrentState == OutpulseState.Normal && args.Digits != null && args.Digits.Length > 0)
+                if(args.CurrentState == OutpulseState.Outpulsing && args.Digits != null && args.Digits.Length > 0)
                 {
                     // play the sound for each digit in the string.
                     for (var digitsIndex = 0; digitsIndex < args.Digits.Length; digitsIndex++) 
@@ -324,7 +320,7 @@ namespace SyriFen.YA3.CommunicationWindow
                         toneDigitQueue.Enqueue(toneToPlay);
                     }
                 }
-                else if (args.CurrentState == OutpulseState.Failed)
+                else if (args.CurrentState == OutpulseState.Aborted)
 			    {
 			        // A failed outpulse discards the tones that have not played yet. The tone
 			        // currently playing is not interrupted.
@@ -432,7 +428,7 @@ namespace SyriFen.YA3.CommunicationWindow
             lock (this)
             {
                 ICall call = (ICall) args[0];
-                LineStatus status = LineStatus.Disconnect;
+                LineStatus status = LineStatus.Disconnected;
 
                 // The call's own status is used only when the action was raised without an
                 // explicit status. If neither is available, the status defaults to Disconnect.

@@ -372,6 +372,8 @@ namespace SyriFen.YA3.ConfigurationWindow
 
 	}
 
+	public delegate void CallNotificationSettingsChangedEventHandler(object sender, CallNotificationSettingsChangedEventArgs e);
+
 	public class CallNotificationSettingsChangedEventArgs : EventArgs
 	{
 		private readonly CallNotificationSettings settings;

@@ -8,7 +8,6 @@ using SyriFen.Controls.Library;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.ElderixSoftphone;
-using SyriFen.YA3.ConfigurationHelper;
 using Ringtone = SyriFen.Framework.Ringtone;
 
 namespace SyriFen.YA3.ConfigurationWindow

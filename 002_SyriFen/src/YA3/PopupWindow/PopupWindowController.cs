@@ -686,7 +686,7 @@ namespace SyriFen.YA3.PopupWindow
                             {
                                 if (c.CallData == null)
                                     continue;
-                                if (c.CallData.Status != LineStatus.Ended && c.CallData.Status != LineStatus.Offering)
+                                if (c.CallData.Status != LineStatus.Disconnected && c.CallData.Status != LineStatus.Offering)
                                 {
                                     // Only your phone is Busy..
                                     BlockForAAIfYouAreBusy = true;
@@ -823,10 +823,9 @@ namespace SyriFen.YA3.PopupWindow
                         }
 					}
 						// Must be in active call - Not ending and call matches active
-					else if (e.Status == Telephony.LineStatus.Ended ||
+					else if (e.Status == Telephony.LineStatus.Disconnected ||
 						e.Status == Telephony.LineStatus.Idle ||
-						e.Status == Telephony.LineStatus.Error ||
-						e.Status == Telephony.LineStatus.HangingUp)
+						e.Status == Telephony.LineStatus.Failed)
 					{
 						CloseTelephonyPopup((ICall)sender);
 					}
@@ -854,7 +853,7 @@ namespace SyriFen.YA3.PopupWindow
 					}
 
 					// Ended calls are unsubscribed so their handler does not stay attached.
-					if (e.Status == Telephony.LineStatus.Ended)
+					if (e.Status == Telephony.LineStatus.Disconnected)
 					{
 						((ICall)sender).StatusChanged -= new SyriFen.Telephony.StatusChangeEventHandler(OnLineStatusChanged);
 					}
