@@ -5,7 +5,6 @@ using System.Globalization;
 
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
-using SyriFen.Library.Threading;
 
 namespace SyriFen.DesktopAssistant.PIM
 {
@@ -92,7 +91,7 @@ namespace SyriFen.DesktopAssistant.PIM
 		#endregion
 
 		#region outlook
-		private Application outlookApp = null;
+		private Microsoft.Office.Interop.Outlook.Application outlookApp = null;
 		private NameSpace outlookNS = null;
 		private MAPIFolder theCalender = null;
 		private Items theOutlookAppointments = null;
