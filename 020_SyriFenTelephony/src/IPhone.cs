@@ -9,6 +9,7 @@ namespace SyriFen.Telephony
     public interface IPhone
     {
         string Extension { get; }
+        bool HasFreeLine { get; }
         ICall[] GetActiveCalls();
 
         event EventHandler<PhoneRingingEventArgs> Ringing;

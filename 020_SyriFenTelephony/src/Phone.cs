@@ -40,6 +40,14 @@ namespace SyriFen.Telephony
             return lines.Find(delegate(T l) { return !l.CallInProgress; });
         }
 
+        /// <summary>
+        /// True when at least one line has no call.
+        /// </summary>
+        public bool HasFreeLine
+        {
+            get { return GetFreeLine() != null; }
+        }
+
         public ICall[] GetActiveCalls()
         {
             List<ICall> calls = new List<ICall>();
