@@ -5,15 +5,19 @@ namespace SyriFen.Telephony.Management
 
 
     /// <summary>
-    /// Watches phones for new calls and passes each new call once to every call handler. A
-    /// handler that wants only the calls of the default phone gets no calls of the other phones.
+    /// Watches phones for new calls and passes each call once to every call handler, including
+    /// handlers added after the call came up (see QueryNewCallsSuggested). A handler that wants
+    /// only the calls of the default phone gets no calls of the other phones.
     /// </summary>
     public class PhoneWatcher
     {
         private readonly IPhone defaultPhone;
         private readonly List<IPhone> phones = new List<IPhone>();
         private readonly List<ICallHandler> callHandlers = new List<ICallHandler>();
-        private readonly List<ICall> knownCalls = new List<ICall>();
+        /// <summary>
+        /// The handlers each call has been passed to, until the call disconnects.
+        /// </summary>
+        private readonly Dictionary<ICall, List<ICallHandler>> knownCalls = new Dictionary<ICall, List<ICallHandler>>();
 
         /// <param name="defaultPhone">The phone of the user's default extension.</param>
         public PhoneWatcher(IPhone defaultPhone)
@@ -45,8 +49,9 @@ namespace SyriFen.Telephony.Management
         }
 
         /// <summary>
-        /// Passes on the calls the watched phones already have that have not been passed on yet,
-        /// such as calls that were up before the client started.
+        /// Passes the calls the watched phones already have to every handler that has not had them
+        /// yet, such as calls that were up before the client started or before a handler was
+        /// added.
         /// </summary>
         public void QueryNewCallsSuggested()
         {
@@ -75,16 +80,6 @@ namespace SyriFen.Telephony.Management
 
         private void NewCall(IPhone phone, ICall call)
         {
-            lock (knownCalls)
-            {
-                if (knownCalls.Contains(call))
-                {
-                    return;
-                }
-                knownCalls.Add(call);
-            }
-            call.Disconnected += Call_Disconnected;
-
             bool isDefaultPhone = IsDefaultPhone(phone);
 
             ICallHandler[] handlers;
@@ -93,13 +88,30 @@ namespace SyriFen.Telephony.Management
                 handlers = callHandlers.ToArray();
             }
 
-            foreach (ICallHandler handler in handlers)
+            List<ICallHandler> toTell = new List<ICallHandler>();
+            lock (knownCalls)
             {
-                if (handler.DefaultPhoneOnly && !isDefaultPhone)
+                List<ICallHandler> told;
+                if (!knownCalls.TryGetValue(call, out told))
                 {
-                    continue;
+                    told = new List<ICallHandler>();
+                    knownCalls.Add(call, told);
+                    call.Disconnected += Call_Disconnected;
                 }
 
+                foreach (ICallHandler handler in handlers)
+                {
+                    if ((handler.DefaultPhoneOnly && !isDefaultPhone) || told.Contains(handler))
+                    {
+                        continue;
+                    }
+                    told.Add(handler);
+                    toTell.Add(handler);
+                }
+            }
+
+            foreach (ICallHandler handler in toTell)
+            {
                 // One failing handler must not keep the call from the others.
                 try
                 {
