@@ -2436,7 +2436,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			modalDialog = null;
 		}
 
-		private void OnContactNumberChooserDialogClosed(Object sender, IContact contact, IPhone phone)
+		private void OnContactNumberChooserDialogClosed(Object sender, IContact contact, SyriFen.Contacts.IPhone phone)
 		{
 			ContactNumberChooserDialog ncDialog = sender as ContactNumberChooserDialog;
 			if (ncDialog != null)

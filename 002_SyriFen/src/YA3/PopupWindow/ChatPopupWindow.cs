@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 
 using SyriFen.Framework;
+using SyriFen.Audio;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;
 

@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Threading;
 using System.Windows.Forms;
 
-using SyriFen.Framework.HeartbeatService;
 using SyriFen.Framework;
 using SyriFen.Contacts;
 using SyriFen.Controls;

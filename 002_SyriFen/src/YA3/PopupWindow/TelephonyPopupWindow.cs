@@ -6,6 +6,7 @@ using SyriFen.Contacts;
 using SyriFen.Library;
 
 using SyriFen.Framework;
+using SyriFen.Audio;
 using SyriFen.Presence;
 using SyriFen.Telephony;
 using SyriFen.YA3.ContactResolver;
