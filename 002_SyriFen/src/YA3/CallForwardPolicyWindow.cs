@@ -887,7 +887,7 @@ namespace SyriFen.YA3
             // Invalid text takes the default destination when one exists and the user is warned.
             // Without a default, the text is cleared. Valid unknown numbers become new
             // destinations named by the number itself.
-            if (newText.Length > 0 && !SyriFen.Library.StringTools.IsValidPhone(newText) &&
+            if (newText.Length > 0 && !SyriFen.Text.PhoneParser.IsValidPhone(newText) &&
                 callForwardProfilesService.DefaultDestination != null)
             {
                 // Not a valid number: fall back to the default destination
@@ -898,7 +898,7 @@ namespace SyriFen.YA3
                 cb.SelectedItem = defaultDestination;
                 cb.Text = cb.SelectedItem.ToString();
             }
-            else if (newText.Length > 0 && !SyriFen.Library.StringTools.IsValidPhone(newText))
+            else if (newText.Length > 0 && !SyriFen.Text.PhoneParser.IsValidPhone(newText))
             {
                 SyriFen.Controls.MessageHelper.ShowModalMessage("warningeditprofiles", "warninguppercase", "invaliddestination%%" + newText, string.Empty, ResourceHelper.GetResourceManager());
                 cb.Text = "";

@@ -394,9 +394,9 @@ namespace SyriFen.YA3
 		{
 			ISound soundControl = SoundFactory.SoundInstance;
 
-			if (!soundControl.IsDeviceAvailable(SoundDevice.Speaker, appSettings.AudioInputDevice))
+			if (!soundControl.IsDeviceAvailable(SoundDevice.Output, appSettings.AudioInputDevice))
 			{
-				if (!soundControl.AreAnyDevicesAvailable(SoundDevice.Speaker))
+				if (!soundControl.AreAnyDevicesAvailable(SoundDevice.Output))
 				{
 					MessageHelper.ShowModalMessage("errorlowercase", "erroruppercase", "unabletostartyamessage#\\n#noaudioinput", string.Empty, ResourceHelper.GetResourceManager());
 					return false;
@@ -404,9 +404,9 @@ namespace SyriFen.YA3
 				MessageHelper.ShowModalMessage("warninglowercase", "selectedaudioinputnotfound", "audionotavailable%%" + appSettings.AudioInputDevice, string.Empty, ResourceHelper.GetResourceManager());
 				appSettings.AudioInputDevice = soundControl.DefaultDevice;
 			}
-			if (!soundControl.IsDeviceAvailable(SoundDevice.Microphone, appSettings.AudioOutputDevice))
+			if (!soundControl.IsDeviceAvailable(SoundDevice.Input, appSettings.AudioOutputDevice))
 			{
-				if (!soundControl.AreAnyDevicesAvailable(SoundDevice.Microphone))
+				if (!soundControl.AreAnyDevicesAvailable(SoundDevice.Input))
 				{
 					MessageHelper.ShowModalMessage("errorlowercase", "unabletostartya", "noaudiooutput", string.Empty, ResourceHelper.GetResourceManager());
 					return false;
@@ -414,9 +414,9 @@ namespace SyriFen.YA3
 				MessageHelper.ShowModalMessage("warninglowercase", "selectedaudiooutputnotfound", "audionotavailable%%" + appSettings.AudioOutputDevice, string.Empty, ResourceHelper.GetResourceManager());
 				appSettings.AudioOutputDevice = soundControl.DefaultDevice;
 			}
-			if (!soundControl.IsDeviceAvailable(SoundDevice.AlertSpeaker, appSettings.AudioAlertDevice))
+			if (!soundControl.IsDeviceAvailable(SoundDevice.Alert, appSettings.AudioAlertDevice))
 			{
-				if (!soundControl.AreAnyDevicesAvailable(SoundDevice.AlertSpeaker))
+				if (!soundControl.AreAnyDevicesAvailable(SoundDevice.Alert))
 				{
 					MessageHelper.ShowModalMessage("errorlowercase", "unabletostartya", "noaudioalert", string.Empty, ResourceHelper.GetResourceManager());
 					return false;

@@ -492,7 +492,7 @@ namespace SyriFen.YA3
 			try
 			{
 				if(!(SoundFactory.SoundInstance).SetWaveDevice(
-					SoundDevice.Ring, alertAudioDevice))
+					SoundDevice.Alert, alertAudioDevice))
 				{
 					if(alertAudioDevice == Sound.defaultDeviceName)
 					{

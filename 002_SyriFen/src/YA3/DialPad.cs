@@ -763,7 +763,7 @@ namespace SyriFen.YA3
                     // Any other setting uses the normal sound output.
                     if (appSettingsSvc.DefaultDevice == DeviceType.TAPI)
                     {
-                        sound.WavePlaySound(SoundDevice.TAPI, url, false);
+                        sound.WavePlaySound(SoundDevice.Phone, url, false);
                     }
                     else
                     {

@@ -18,7 +18,6 @@ using m = SyriFen.YA3.Messages;
 
 using SyriFen.Presence;
 using SyriFen.MSN;
-using ContactsData = SyriFen.YA3.Services.ContactsData;
 
 namespace SyriFen.YA3
 {

@@ -916,7 +916,7 @@ namespace SyriFen.YA3
 				if (softAvailable)
 				{
 					ISound sound = SoundFactory.SoundInstance;
-					string[] deviceNames = sound.GetDeviceNames(SoundDevice.Microphone);
+					string[] deviceNames = sound.GetDeviceNames(SoundDevice.Input);
 					foreach (string dn in deviceNames)
 					{
 						// Names with this prefix are resource keys, shown in localized form; other
@@ -938,7 +938,7 @@ namespace SyriFen.YA3
 						microphoneCombo.SelectedItem = inputDeviceNames[propertystore.AudioInputDevice];
 					}
 
-					deviceNames = sound.GetDeviceNames(SoundDevice.Speaker);
+					deviceNames = sound.GetDeviceNames(SoundDevice.Output);
 					foreach (string dn in deviceNames)
 					{
 						if (dn.StartsWith("rs_"))
@@ -1094,8 +1094,8 @@ namespace SyriFen.YA3
 					// SystemDefault name here. Any other display string is passed as it is, even
 					// when it was localized from a resource key.
 					SetWaveDevice(SoundDevice.Alert, (defaultStatus.alert == systemDefaultDisplay) ? SystemDefault : defaultStatus.alert);
-					SetWaveDevice(SoundDevice.Microphone, (defaultStatus.microphone == systemDefaultDisplay) ? SystemDefault : defaultStatus.microphone);
-					SetWaveDevice(SoundDevice.Speaker, (defaultStatus.speaker == systemDefaultDisplay) ? SystemDefault : defaultStatus.speaker);
+					SetWaveDevice(SoundDevice.Input, (defaultStatus.microphone == systemDefaultDisplay) ? SystemDefault : defaultStatus.microphone);
+					SetWaveDevice(SoundDevice.Output, (defaultStatus.speaker == systemDefaultDisplay) ? SystemDefault : defaultStatus.speaker);
 				}
 			}
 			catch (Exception e)

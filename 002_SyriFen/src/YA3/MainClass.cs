@@ -331,21 +331,22 @@ namespace SyriFen.YA3
 		}
 		
 		public static Assembly ResolveAssembly(Object sender, ResolveEventArgs e){
-			// Only the simple name before the first comma is compared, so the version, culture and
+			// These parts now build into this one assembly. Only the simple name before the first
+			// comma is compared, so the version, culture and
 			// key token of the request are ignored.
 			string name=e.Name.Split(',')[0];
 			switch(name){
 				case "ContactsService":
 				case "IContactsService":
-					return Assembly.Load("SyriFen.Contacts");
+					return Assembly.GetExecutingAssembly();
 				case "PIMSearchService":
 				case "PIMFramework":
 				case "SearchService":
-					return Assembly.Load("SyriFen.DesktopAssistant.PIM");
+					return Assembly.GetExecutingAssembly();
 				case "SyriFen.Database":
-					return Assembly.Load("CoreLibrary");
+					return Assembly.GetExecutingAssembly();
 				case "SyriFen.PIM":
-					return Assembly.Load("CoreLibrary");
+					return Assembly.GetExecutingAssembly();
 			}
 			// Returning null lets the runtime report the usual load failure for any name not
 			// redirected here.
@@ -379,6 +380,15 @@ namespace SyriFen.YA3
 
 				PIMRegistry.AddSource((IPIMSource)PIMSources.LotusNotes);
                 PIMRegistry.AddSource(PIMSources.Act);
+
+                SyriFen.PIM.DragAndDrop.DragSourceManager.RegisterDragSourceFactory(new SyriFen.PIM.DragAndDrop.OutlookDragSourceFactory());
+                SyriFen.PIM.DragAndDrop.DragSourceManager.RegisterDragSourceFactory(new SyriFen.PIM.DragAndDrop.GoldMineDragSourceFactory());
+                SyriFen.PIM.DragAndDrop.DragSourceManager.RegisterDragSourceFactory(new SyriFen.PIM.DragAndDrop.ACTDragSourceFactory());
+                SyriFen.PIM.DragAndDrop.DragSourceManager.RegisterDragSourceFactory(new SyriFen.PIM.DragAndDrop.AddressBookDragSourceFactory());
+                SyriFen.PIM.DragAndDrop.DragSourceManager.RegisterDragSourceFactory(new SyriFen.PIM.DragAndDrop.WordPhoneDragSourceFactory());
+                System.Collections.Hashtable notes = new System.Collections.Hashtable();
+                notes["PASSWORD"] = PIMSources.LotusNotes.Configuration["Password"].Data;
+                SyriFen.PIM.DragAndDrop.DragSourceManager.RegisterDragSourceFactory(new SyriFen.PIM.DragAndDrop.LotusNotes6DragSourceFactory(), notes);
 
                 PIMSources.OutlookEx.SetRenderer((SyriFen.PIM.OutlookEx.OutlookDataObjectRenderer)new SyriFen.PIM.OutlookEx.OutlookPrivateMessagesRenderer());
 

@@ -1143,7 +1143,7 @@ namespace SyriFen.YA3
         /// <summary>
         /// A connected call turns the dial-pad warning on, until all calls are gone.
         /// </summary>
-        void MainWindow_OnConnected( object sender, StatusChangeEventArgs args )
+        void MainWindow_OnConnected( object sender, SyriFen.Telephony.StatusChangeEventArgs args )
         {
             //when there is a call active allow the dialpad warning.
             displayDPWarning = true;
@@ -1153,7 +1153,7 @@ namespace SyriFen.YA3
         /// Each call unsubscribes itself on disconnect. The warning flag is cleared only when no
         /// calls remain in progress.
         /// </summary>
-        private void MainWindow_OnDisconnected( object sender, StatusChangeEventArgs args )
+        private void MainWindow_OnDisconnected( object sender, SyriFen.Telephony.StatusChangeEventArgs args )
         {
             ( (SyriFen.Telephony.ICall)sender ).Connected -= MainWindow_OnConnected;
             ( (SyriFen.Telephony.ICall)sender ).Disconnected -= MainWindow_OnDisconnected;
@@ -1893,7 +1893,7 @@ namespace SyriFen.YA3
                 // Offline state
                 // ui shows offline
                 // ui makes dialing impossible
-                if ( offlineService.AppState == OfflineService.ApplicationState.LoggedOutFromSwitch )
+                if ( offlineService.AppState == 3 )
                 {
                     labelStatus.Text = loggedoutMessage;
                     mainMenu.fileMenuItem.DropDownItems[ 0 ].Enabled = true;

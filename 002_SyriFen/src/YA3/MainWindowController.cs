@@ -125,36 +125,36 @@ namespace SyriFen.YA3
             foreach (SyriFen.ElderixSoftphone.DeviceChangeArg arg in args.args)
             {
                 // Only removals matter; added or other changes leave the chosen devices alone.
-                if(arg.changeType == SyriFen.ElderixSoftphone.ChangeType.Removed)
+                if(arg.changeType == SyriFen.ElderixSoftphone.ChangeType.Remove)
                 {
                         switch (arg.soundDeviceType)
                         {
-                            case ElderixSoftphone.SoundDevice.WaveIn:
+                            case ElderixSoftphone.SoundDevice.Input:
                                 // Only a device the user had selected is switched; removing some
                                 // other device leaves settings unchanged and no message is shown.
                                 if(arg.name == pss.AudioInputDevice)
                                 {
                                 changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_microphone", SyriFen.YA3.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
-                                    sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.WaveIn, sound.DefaultDevice);
+                                    sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.Input, sound.DefaultDevice);
                                     // The saved setting gets the localized default name, not the
                                     // device's own name, so the UI shows the default entry as
                                     // selected.
                                     pss.AudioInputDevice = SystemDefaultDisplay;
                                 }
                                 break;
-                            case ElderixSoftphone.SoundDevice.WaveOut:
+                            case ElderixSoftphone.SoundDevice.Output:
                                 if(arg.name == pss.AudioOutputDevice)
                                 {
                                 changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_speaker", SyriFen.YA3.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
-                                    sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.WaveOut, sound.DefaultDevice);
+                                    sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.Output, sound.DefaultDevice);
                                     pss.AudioOutputDevice = SystemDefaultDisplay;
                                 }
                                 break;
-                            case ElderixSoftphone.SoundDevice.WaveOutAlert: 
+                            case ElderixSoftphone.SoundDevice.Alert: 
                                 if(arg.name == pss.AudioAlertDevice)
                                 {
                                 changedDevices += (SyriFen.Library.LocalizationHelper.LoadString("rs_alert", SyriFen.YA3.ResourceHelper.GetResourceManager())) + ": " + arg.name + "\n ";
-                                    sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.WaveOutAlert, sound.DefaultDevice);
+                                    sound.SetWaveDevice(SyriFen.ElderixSoftphone.SoundDevice.Alert, sound.DefaultDevice);
                                     pss.AudioAlertDevice = SystemDefaultDisplay;
                                 }
                                 break;

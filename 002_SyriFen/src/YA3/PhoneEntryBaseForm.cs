@@ -267,7 +267,7 @@ namespace SyriFen.YA3
 			userButtonClicked = true;
 
 			// only input that is a valid phone number can be used to place a call
-			if(SyriFen.Library.StringTools.IsValidPhone(inputComboBox.Text))
+			if(SyriFen.Text.PhoneParser.IsValidPhone(inputComboBox.Text))
 			{
 				// The number goes into the dropdown history only after it has been checked as a
 				// valid phone number.
@@ -642,7 +642,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		/// </summary>
 		protected override void InputChanged()
 		{
-			bool validPhone = SyriFen.Library.StringTools.IsValidPhone(this.InputText);
+			bool validPhone = SyriFen.Text.PhoneParser.IsValidPhone(this.InputText);
 			this.transConfButton.Enabled = validPhone;
 			this.consultButton.Enabled = validPhone;
 		}

@@ -680,13 +680,13 @@ namespace SyriFen.YA3
             Log.LogMsg("RecordingThread", "Playing recording tone");
             try
             {
-                player.WavePlaySound(ElderixSoftphone.SoundDevice.Handset, SoundRoot + toneHelper.GetRecordingTone(), false);
-                player.WavePlaySound(ElderixSoftphone.SoundDevice.Speaker, SoundRoot + toneHelper.GetRecordingTone(), false);
+                player.WavePlaySound(ElderixSoftphone.SoundDevice.Phone, SoundRoot + toneHelper.GetRecordingTone(), false);
+                player.WavePlaySound(ElderixSoftphone.SoundDevice.Output, SoundRoot + toneHelper.GetRecordingTone(), false);
                 // sleep to let the recording tone ring
                 Thread.Sleep(toneHelper.GetRecordingDelay());
                 // stop the ring sounds
-                player.WaveStopPlayingSound(ElderixSoftphone.SoundDevice.Speaker);
-                player.WaveStopPlayingSound(ElderixSoftphone.SoundDevice.Handset);
+                player.WaveStopPlayingSound(ElderixSoftphone.SoundDevice.Output);
+                player.WaveStopPlayingSound(ElderixSoftphone.SoundDevice.Phone);
             }
             catch (FileNotFoundException e)
             {
@@ -781,8 +781,8 @@ namespace SyriFen.YA3
                     lock (this)
                     {
                         // check that we have a mic
-                        if (!ElderixSoftphone.SoundFactory.SoundInstance.AreAnyDevicesAvailable(ElderixSoftphone.SoundDevice.Microphone) ||
-                            (!ElderixSoftphone.SoundFactory.SoundInstance.AreAnyDevicesAvailable(ElderixSoftphone.SoundDevice.Handset)))
+                        if (!ElderixSoftphone.SoundFactory.SoundInstance.AreAnyDevicesAvailable(ElderixSoftphone.SoundDevice.Input) ||
+                            (!ElderixSoftphone.SoundFactory.SoundInstance.AreAnyDevicesAvailable(ElderixSoftphone.SoundDevice.Phone)))
                         {
                             return false;
                         }

@@ -278,7 +278,7 @@ namespace SyriFen.YA3
                 tunnel = new MiSslTunnel();
 
                 TunnelOperationResults initRes = tunnel.Initialize( cfgFile );
-                if (initRes != TunnelOperationResults.Success)
+                if (initRes != TunnelOperationResults.SUCCESS)
                 {
                     errorMsg = "rs_sslinvalidconfigfile";
                     return false;
@@ -307,10 +307,10 @@ namespace SyriFen.YA3
                 }
 
                 TunnelStatus tunnelStatus = tunnel.QueryTunnelStatus();
-                if (tunnelStatus == TunnelStatus.CertificateValid)
+                if (tunnelStatus == TunnelStatus.READY_TO_GO)
                 {
                     TunnelOperationResults res = tunnel.StartTunnels();
-                    if( res == TunnelOperationResults.Success )
+                    if( res == TunnelOperationResults.SUCCESS )
                         return true;
                     else
                         errorMsg = "rs_sslnetworkerror";   
@@ -319,7 +319,7 @@ namespace SyriFen.YA3
                 {
                     // Tunnels already established count as started. Any status other than
                     // CertificateValid or Established is reported as a connection error.
-                    if( tunnelStatus == TunnelStatus.Established )
+                    if( tunnelStatus == TunnelStatus.TUNNELS_RUNNING )
                         return true;
 
                     errorMsg = "rs_sslconnectionerror";
@@ -411,8 +411,8 @@ namespace SyriFen.YA3
                     if( !tunnelInit ) return false;
 
                     TunnelStatus stat = tunnel.QueryTunnelStatus();
-                    return (stat == TunnelStatus.CertificatePending ||
-                        stat == TunnelStatus.CertificateDownloaded );
+                    return (stat == TunnelStatus.CERT_REQUEST_NOT_SENT ||
+                        stat == TunnelStatus.AWAITING_CERTIFICATE );
                 }
             }
         }
@@ -435,8 +435,8 @@ namespace SyriFen.YA3
                     if( !tunnelInit ) return false;
 
                     TunnelStatus stat = tunnel.QueryTunnelStatus();
-                    return (stat == TunnelStatus.CertificateValid ||
-                        stat == TunnelStatus.Established );
+                    return (stat == TunnelStatus.READY_TO_GO ||
+                        stat == TunnelStatus.TUNNELS_RUNNING );
                 }
             }
         }
@@ -500,7 +500,7 @@ namespace SyriFen.YA3
                 lock( syncObj )
                 {
                     TunnelStatus stat = tunnel.QueryTunnelStatus();
-                    if( stat == TunnelStatus.StatusNotAvailable )
+                    if( stat == TunnelStatus.UNINITIALIZED )
                     {
                         HandleTunnelEvent( TunnelOperation.InitTunnel, true, "rs_initializingtunnelservice" );
                         // InitTunnel takes syncObj again while this thread already holds it.
@@ -511,7 +511,7 @@ namespace SyriFen.YA3
                             return;
                         }
                     }
-                    else if( stat == TunnelStatus.Established )
+                    else if( stat == TunnelStatus.TUNNELS_RUNNING )
                     {
                         tunnel.StopTunnels();
                     }
@@ -530,33 +530,33 @@ namespace SyriFen.YA3
                         TunnelStatus stat = tunnel.QueryTunnelStatus();
                         switch( stat )
                         {
-                            case TunnelStatus.CertificateNotAvailable:
+                            case TunnelStatus.CERT_REQUEST_NOT_CREATED:
                                 HandleTunnelEvent( TunnelOperation.GenerateCertRequest, true, "rs_generatingcertrq" );
                                 res = tunnel.GenerateCertRequest( settings.MAC );
-                                if( res != TunnelOperationResults.Success )
+                                if( res != TunnelOperationResults.SUCCESS )
                                 {
                                     lastError = "rs_generatecertrqfails";
                                     HandleTunnelEvent( TunnelOperation.GenerateCertRequest, false, lastError );
                                     return;
                                 }
                                 break;
-                            case TunnelStatus.CertificatePending:
+                            case TunnelStatus.CERT_REQUEST_NOT_SENT:
                                 HandleTunnelEvent( TunnelOperation.SendCertRequest, true, "rs_sendingcertrq" );
                                 res = tunnel.SendCertRequest( );
-                                if( res != TunnelOperationResults.Success )
+                                if( res != TunnelOperationResults.SUCCESS )
                                 {
                                     lastError = "rs_sendcertrqfails";
                                     HandleTunnelEvent( TunnelOperation.SendCertRequest, false, lastError );
                                     return;
                                 }
                                 break;
-                            case TunnelStatus.CertificateDownloaded:
+                            case TunnelStatus.AWAITING_CERTIFICATE:
                                 // A downloaded request is checked again on every pass. Pending or
                                 // generating results only report progress and keep the loop
                                 // polling.
                                 res = tunnel.QueryCertificateStatus();
-                                if( res == TunnelOperationResults.CertificateKeyMismatch || 
-                                    res == TunnelOperationResults.CertificateRejected )
+                                if( res == TunnelOperationResults.CERT_NO_MATCH || 
+                                    res == TunnelOperationResults.STATUS_REJECTED )
                                 {
                                     lastError = "rs_certrejected";
                                     HandleTunnelEvent( TunnelOperation.QueryCert, false, lastError );
@@ -581,10 +581,10 @@ namespace SyriFen.YA3
                                     }
                                     return;
                                 }
-                                else if( res == TunnelOperationResults.CertificateStatusPending ||
-                                    res == TunnelOperationResults.CertificateGenerating )
+                                else if( res == TunnelOperationResults.STATUS_PENDINGREQUEST ||
+                                    res == TunnelOperationResults.STATUS_QUEUED )
                                     HandleTunnelEvent( TunnelOperation.QueryCert, true, "rs_waitingforcert" );
-                                else if( res == TunnelOperationResults.Success )  // the SSL tunnel service retrieves it automatically.
+                                else if( res == TunnelOperationResults.SUCCESS )  // the SSL tunnel service retrieves it automatically.
                                     tunnel.RetrieveCertificate();
                                 else
                                 {
@@ -593,7 +593,7 @@ namespace SyriFen.YA3
                                     return;
                                 }
                                 break;
-                            case TunnelStatus.CertificateValid:
+                            case TunnelStatus.READY_TO_GO:
                                 // The only successful RetrieveCert event. OnTunnelEventFired
                                 // reacts to it by showing the certificate-ready message.
                                 HandleTunnelEvent( TunnelOperation.RetrieveCert, true, "rs_certisready" );

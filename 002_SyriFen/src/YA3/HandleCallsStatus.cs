@@ -1,0 +1,20 @@
+namespace SyriFen.YA3
+{
+	/// <summary>
+	/// The device and audio choices shown on the HandleCalls property sheet: the saved state and
+	/// the state being edited are each held in one of these.
+	/// </summary>
+	internal class HandleCallsStatus
+	{
+		/// <summary>Index of the phone in the device combo (0 = first entry).</summary>
+		public int device;
+		/// <summary>Display names of the chosen audio devices.</summary>
+		public string microphone;
+		public string speaker;
+		public string alert;
+		/// <summary>Whether the device chooser prompts at start.</summary>
+		public bool promptme;
+		/// <summary>Whether the client starts offline.</summary>
+		public bool workoffline;
+	}
+}
