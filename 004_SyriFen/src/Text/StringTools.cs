@@ -803,5 +803,121 @@ namespace SyriFen.Text
 
 			return false;
 		}
+
+		/// <summary>
+		/// Shortest number of digits by which a number written without its country or area code
+		/// still matches the full number: a local number.
+		/// </summary>
+		private const int MinimumMatchDigits = 7;
+
+		/// <summary>
+		/// The number to dial out of a phone string: the part before any "^" account code, with
+		/// only its digits and dial characters kept.
+		/// </summary>
+		public static string ParseTargetNumber(string n)
+		{
+			if (n == null)
+			{
+				return string.Empty;
+			}
+
+			string number, accountCode;
+			ParseNumberKeepPunct(out number, out accountCode, n);
+			return ExtractNumber(number);
+		}
+
+		/// <summary>
+		/// True when two external numbers reach the same phone: their target digits are equal, or
+		/// one is the other without its leading country or area code (at least a local number's
+		/// worth of digits must agree).
+		/// </summary>
+		public static bool PhoneNumbersMatch(string number1, string number2)
+		{
+			string digits1 = ExtractDigit(ParseTargetNumber(number1));
+			string digits2 = ExtractDigit(ParseTargetNumber(number2));
+
+			if (digits1.Length == 0 || digits2.Length == 0)
+			{
+				return false;
+			}
+			if (digits1 == digits2)
+			{
+				return true;
+			}
+
+			string shorter = (digits1.Length < digits2.Length) ? digits1 : digits2;
+			string longer = (digits1.Length < digits2.Length) ? digits2 : digits1;
+			return shorter.Length >= MinimumMatchDigits && longer.EndsWith(shorter);
+		}
+
+		/// <summary>
+		/// Writes a person's name in the given order: "First Middle Last", or "Last, First Middle".
+		/// The name may come in either form, so formatting a formatted name again gives the same
+		/// text.
+		/// </summary>
+		public static string FormatDisplayName(string name, SyriFen.Search.NameDisplayFormat format)
+		{
+			if (name == null || name.Trim().Length == 0)
+			{
+				return NotNull(name);
+			}
+
+			ArrayList names = ParseNameToFirstMiddleLast(name);
+			string first = (string)names[0];
+			string middle = (string)names[1];
+			string last = (string)names[2];
+			string firstMiddle = CompressBlanks(first + " " + middle);
+
+			if (format == SyriFen.Search.NameDisplayFormat.LastFirstMiddle && last.Length > 0 && firstMiddle.Length > 0)
+			{
+				return last + ", " + firstMiddle;
+			}
+			return CompressBlanks(firstMiddle + " " + last);
+		}
+
+		/// <summary>
+		/// True for a TCP/UDP port number, 1 to 65535, written in decimal digits.
+		/// </summary>
+		public static bool IsValidPort(string port)
+		{
+			if (port == null)
+			{
+				return false;
+			}
+
+			port = port.Trim();
+			if (port.Length == 0 || port.Length > 5 || ExtractDigit(port) != port)
+			{
+				return false;
+			}
+
+			int value = int.Parse(port);
+			return value > 0 && value <= 65535;
+		}
+
+		/// <summary>
+		/// True when the name is written in Chinese characters: every character other than blanks
+		/// is a CJK ideograph.
+		/// </summary>
+		public static bool IsChineseName(string name)
+		{
+			if (name == null || name.Trim().Length == 0)
+			{
+				return false;
+			}
+
+			foreach (char c in name)
+			{
+				if (char.IsWhiteSpace(c))
+				{
+					continue;
+				}
+				if (!((c >= '\u4E00' && c <= '\u9FFF') || (c >= '\u3400' && c <= '\u4DBF') || (c >= '\uF900' && c <= '\uFAFF')))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
 	}
 }

@@ -1,5 +1,3 @@
-using System.Reflection;
-using System.Resources;
 using System.Windows.Forms;
 using SyriFen.Library;
 
@@ -15,7 +13,7 @@ namespace SyriFen.Controls
 		public ModalMessageBoxForm(string text)
 			: base(string.Empty, string.Empty, text, string.Empty, string.Empty, string.Empty, 1)
 		{
-			SetRightButton(LocalizationHelper.LoadString("ok", new ResourceManager("SyriFen.Controls.Messages", Assembly.GetExecutingAssembly())), DialogResult.OK);
+			SetRightButton(LocalizationHelper.LoadString("ok", ResourceHelper.GetResourceManager()), DialogResult.OK);
 			AcceptButton = RightButton;
 			CancelButton = RightButton;
 			ShowInTaskbar = true;
