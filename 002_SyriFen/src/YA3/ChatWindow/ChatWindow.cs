@@ -12,6 +12,8 @@ using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Controls.Services;
 using SyriFen.Framework;
+using SyriFen.Audio;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;
 using SyriFen.Presence.WiredRedService;
@@ -1088,7 +1090,7 @@ namespace SyriFen.YA3.ChatWindow
                     firstname,
                     lastname
                     );
-                iContact.ContactType = ContactType.Unknown;
+                iContact.ContactType = ContactType.Unspecified;
                 iContact.MiddleName = middlename;
                 }
             return iContact;

@@ -16,6 +16,7 @@ using SyriFen.YA3.IPC;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.YA3.MailslotClient
 {
@@ -290,7 +291,7 @@ namespace SyriFen.YA3.MailslotClient
         {
             // Checks run in order (licence, offline, line busy), and the first failure shows its
             // error and stops.
-            if ( !App.FeatureTable[FeatureID.DIAL_FROM_THIRD_PARTY].Enabled)
+            if ( !App.FeatureTable[(int)YAFeature.DialFromExternal].Enabled)
             {
                 ErrorMessages.ShowLicenseError(featurename);
                 return;
@@ -328,7 +329,7 @@ namespace SyriFen.YA3.MailslotClient
                 if (theResult == null || theResult.Length == 0)
                 {
                     IContact theNewContact = new Contact(nameTokens[0], nameTokens[1]);
-                    theNewContact.ContactType = ContactType.NAME_ONLY;
+                    theNewContact.ContactType = ContactType.Personal;
 
                     // args[0] is IContact, Action add the contact 
                     actionListService.ExecuteAction("AddContactWithInitInfo", this, theNewContact);
