@@ -6,7 +6,7 @@ namespace SyriFen.BootStrapper
 	/// Names a bootable that must be started before the one it marks.
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Class, Inherited=true, AllowMultiple=true)]
-	public sealed class PrerequisiteAttribute : Attribute
+	public class PrerequisiteAttribute : Attribute
 	{
 		private readonly string prerequisite;
 
