@@ -102,7 +102,7 @@ namespace SyriFen.YA3.Services {
 
                 // FirstLast gives "First Middle Last"; a space goes in only between non-empty
                 // parts, so first "Ann" and last "Lee" give "Ann Lee".
-                if (appsettings.DefaultNameFormat == NameDisplayFormat.FirstLast) {
+                if (appsettings.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast) {
                     first = contact.FirstName;
                     middle = contact.MiddleName;
                     last = contact.LastName;
