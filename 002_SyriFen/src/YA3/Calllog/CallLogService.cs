@@ -840,7 +840,7 @@ namespace SyriFen.YA3.Calllog {
 						{
 							callInProgress[lineId].Number = callData.Parties[0].RedirectingNumber ;
 							name = callData.Parties[0].RedirectingName  ;
-							var p = new Party(callData.Parties[0].RedirectingNumber , string.Empty,string.Empty, string.Empty, LineStatus.NA)  ;
+							var p = new Party(callData.Parties[0].RedirectingNumber , string.Empty,string.Empty, string.Empty, LineStatus.Unknown)  ;
 							ResolveParty(lineId, p);
 						}
 						else

@@ -145,7 +145,7 @@ namespace SyriFen.YA3.Services
 						this.answerFocusList.Remove(call);
 						call.StatusChanged -= new StatusChangeEventHandler(this.HidActionService_OnAll);
 						break;
-					case LineStatus.Alerting_Incoming:
+					case LineStatus.Offering:
 						// Removing before inserting keeps a call that alerts more than once from
 						// appearing twice.
 						this.answerFocusList.Remove(call);
@@ -193,7 +193,7 @@ namespace SyriFen.YA3.Services
 			// Finds the first entry still alerting and answerable, because the list may hold calls
 			// whose state has moved on.
 			foreach (ICall call in this.answerFocusList)
-				if (call != null && call.CallData.Status == LineStatus.Alerting_Incoming && call.CanAnswer)
+				if (call != null && call.CallData.Status == LineStatus.Offering && call.CanAnswer)
 				{
 					call.Answer();
 					return true;
@@ -221,20 +221,16 @@ namespace SyriFen.YA3.Services
 
 			switch (call.CallData.Status)
 			{
-				case LineStatus.In_Progress:
-				case LineStatus.Dialing:
 				case LineStatus.Ringback:
-				case LineStatus.Hold_Dialing:
-				case LineStatus.Hold_Ringback:
-				case LineStatus.In_Queue:
-				case LineStatus.Conference:
+				case LineStatus.Dialtone:
+				case LineStatus.Conferenced:
 					if (call.CanHangup)
 					{
 						call.Hangup();
 						return true;
 					}
 					break;
-				case LineStatus.Held:
+				case LineStatus.ConversationHold:
 					if (skipHold)
 						return false;
 					if (call.CanUnhold)
@@ -243,10 +239,9 @@ namespace SyriFen.YA3.Services
 						return true;
 					}
 					break;
-				// Busy, DND and Reorder are hung up without checking CanHangup.
+				// Busy and DND are hung up without checking CanHangup.
 				case LineStatus.Busy:
-				case LineStatus.DND:
-				case LineStatus.Reorder:
+				case LineStatus.DoNotDisturb:
 					call.Hangup();
 					return true;
 			}
@@ -268,7 +263,7 @@ namespace SyriFen.YA3.Services
 			if (call == null)
 				return;
 
-			if (call.CallData.Status != LineStatus.Held)
+			if (call.CallData.Status != LineStatus.ConversationHold)
 			{
 				if (call.CanHold)
 					call.Hold();
@@ -323,9 +318,9 @@ namespace SyriFen.YA3.Services
 			{
 				if (call != null)
 				{
-					if (call.CallData.Status == LineStatus.In_Progress ||
-						call.CallData.Status == LineStatus.Conference ||
-						call.CallData.Status == LineStatus.Dialing)
+					if (call.CallData.Status == LineStatus.Ringback ||
+						call.CallData.Status == LineStatus.Conferenced ||
+						call.CallData.Status == LineStatus.Dialtone)
 					{
 						this.player.PlayTone(this.dtmfTable[action][1]);
 						call.GenerateDigits(this.dtmfTable[action][0], 0);

@@ -368,7 +368,7 @@ namespace SyriFen.YA3.TrayIcon
 			// Message-waiting events come from deviceForVoiceMail, which may differ from device.
 			// The computer device is used when it is the default. The hard phone is used when the
 			// switch reports its extension available. Otherwise device is used.
-			if (appSettingsService.DefaultDevice == SipType.Computer)
+			if (appSettingsService.DefaultDevice == DeviceType.SoftPhone)
 				{
 					this.deviceForVoiceMail = this.device;
 					// if default phone is computer, we don't have MitaiTelephony available	
@@ -398,28 +398,28 @@ namespace SyriFen.YA3.TrayIcon
 			// so outranks every other line. The instances are shared between lines, so the mutable
 			// UseFeatureStatus has to be reset before each use.
 			lineStates = new [] {
-			                 	new LineState(LineStatus.LineOffHook, "yaoutofservice", 200, GetIconFromResource("icon_tray_offline.ico")),
+			                 	new LineState(LineStatus.OutOfService, "yaoutofservice", 200, GetIconFromResource("icon_tray_offline.ico")),
 								
 								// higher priority states
-			                 	new LineState(LineStatus.LineRinging, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
-			                 	new LineState(LineStatus.LineOffering, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
-								new LineState(LineStatus.LineExternalRinging, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
+			                 	new LineState(LineStatus.Ringing, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
+			                 	new LineState(LineStatus.Offering, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
+								new LineState(LineStatus.Ringback, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
 
-								new LineState(LineStatus.LineOnHold, "yaonhold", 80, GetIconFromResource("icon_tray_onhold.ico")),
-								new LineState(LineStatus.LineHeldBy, "yaheldby", 80, GetIconFromResource("icon_tray_onhold.ico")),
-								new LineState(LineStatus.LineFailed, "yafailed", 80, GetIconFromResource("icon_tray_onhold.ico")),
+								new LineState(LineStatus.ConversationHold, "yaonhold", 80, GetIconFromResource("icon_tray_onhold.ico")),
+								new LineState(LineStatus.HoldLine, "yaheldby", 80, GetIconFromResource("icon_tray_onhold.ico")),
+								new LineState(LineStatus.Failed, "yafailed", 80, GetIconFromResource("icon_tray_onhold.ico")),
 
 								// lower priority states
-								new LineState(LineStatus.LineConferenceState, "yaconferenced", 60, GetIconFromResource("icon_tray_talking.ico")),
-								new LineState(LineStatus.LineConnectState, "yatalking", 60, GetIconFromResource("icon_tray_talking.ico")),
-								new LineState(LineStatus.LineConnected, "yaconnected", 60, GetIconFromResource("icon_tray_talking.ico")),
+								new LineState(LineStatus.Conferenced, "yaconferenced", 60, GetIconFromResource("icon_tray_talking.ico")),
+								new LineState(LineStatus.Connected, "yatalking", 60, GetIconFromResource("icon_tray_talking.ico")),
+								new LineState(LineStatus.Connected, "yaconnected", 60, GetIconFromResource("icon_tray_talking.ico")),
 
-								new LineState(LineStatus.LineDialTone, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
-								new LineState(LineStatus.LineExternalDialing, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
+								new LineState(LineStatus.Dialtone, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
+								new LineState(LineStatus.Dialtone, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
 
-			                 	new LineState(LineStatus.LineInUseExternal, "yainuse", 30, GetIconFromResource("icon_inuse.ico")),
-			                 	new LineState(LineStatus.LineIdle, "yaidle", 20, GetIconFromResource("icon_tray_idle.ico")),
-			                 	new LineState(LineStatus.LineApplicationFailed, "yafailed", 20, GetIconFromResource("icon_tray_idle.ico"))
+			                 	new LineState(LineStatus.Busy, "yainuse", 30, GetIconFromResource("icon_inuse.ico")),
+			                 	new LineState(LineStatus.Idle, "yaidle", 20, GetIconFromResource("icon_tray_idle.ico")),
+			                 	new LineState(LineStatus.Failed, "yafailed", 20, GetIconFromResource("icon_tray_idle.ico"))
 							};
 
 			// These FeatureStates provide only display names for menu text. Their icons are not
@@ -489,7 +489,7 @@ namespace SyriFen.YA3.TrayIcon
 				LineState newLineState;
 				if (lines[i].Call == null)
 				{
-					newLineState = this.GetLineState(LineStatus.LineIdle);
+					newLineState = this.GetLineState(LineStatus.Idle);
 				}
 				else
 				{
@@ -522,7 +522,7 @@ namespace SyriFen.YA3.TrayIcon
 				{
 					// Failed lines show their status detail, such as busy or invalid number,
 					// instead of the generic failed text.
-					if (lines[i].Call != null && (lines[i].Call.CallData.Status == LineStatus.LineFailed || lines[i].Call.CallData.Status == LineStatus.LineApplicationFailed))
+					if (lines[i].Call != null && (lines[i].Call.CallData.Status == LineStatus.Failed || lines[i].Call.CallData.Status == LineStatus.Failed))
 					{
 						tipText = LocalizationHelper.LoadString("line", resourceManager) + " " + (i + 1) + " " + LocalizationHelper.LoadString(this.StatusDetailToString(lines[i].Call.CallData.StatusDetail), resourceManager);
 					}
@@ -609,11 +609,11 @@ namespace SyriFen.YA3.TrayIcon
 					// elsewhere. It has priority 30, so it ranks above idle on the icon.
 					if (lines[i].State == MitaiLineState.Comp)
 					{
-						this.lineStatus[i] = LineStatus.LineInUseExternal;
+						this.lineStatus[i] = LineStatus.Busy;
 					}
 					else
 					{
-						this.lineStatus[i] = LineStatus.LineIdle;
+						this.lineStatus[i] = LineStatus.Idle;
 					}
 					this.lineStatusDetail[i] = LineStatusDetail.None;
 				}
@@ -687,9 +687,9 @@ namespace SyriFen.YA3.TrayIcon
 			// These combinations count as idle. They are idle with no detail, idle with ringback
 			// ready, or connected with no detail. In these cases the icon may show message
 			// waiting, forwarding or DND instead of the line state.
-			return ((status == LineStatus.LineIdle && statusDetail == LineStatusDetail.None) ||
-				(status == LineStatus.LineIdle && statusDetail == LineStatusDetail.DialToneRingbackReady) ||
-				(status == LineStatus.LineConnected && statusDetail == LineStatusDetail.None));
+			return ((status == LineStatus.Idle && statusDetail == LineStatusDetail.None) ||
+				(status == LineStatus.Idle && statusDetail == LineStatusDetail.DialToneRingbackReady) ||
+				(status == LineStatus.Connected && statusDetail == LineStatusDetail.None));
 		}
 
 		private void UpdateIcon()
@@ -706,7 +706,7 @@ namespace SyriFen.YA3.TrayIcon
 
 			int wP = 0;
 			LineState wPLineState = null;
-			LineStatus wPStatus = LineStatus.LineIdle;
+			LineStatus wPStatus = LineStatus.Idle;
 			LineStatusDetail wPStatusDetail = LineStatusDetail.None;
 
 			//Gets the highest priority status from all the lines
@@ -724,7 +724,7 @@ namespace SyriFen.YA3.TrayIcon
 				}
                 else if (newLineState.Priority == wP)
                 {
-                    if(status == LineStatus.LineFailed || status == LineStatus.LineApplicationFailed)
+                    if(status == LineStatus.Failed || status == LineStatus.Failed)
                     {
                         if (this.lineStatusDetail[i] != LineStatusDetail.None)
                         {
@@ -775,11 +775,11 @@ namespace SyriFen.YA3.TrayIcon
 				{
                     // A failed line with a detail shows the dial tone icon. The text is the detail
                     // string rather than "yafailed".
-                    if (wPStatus == LineStatus.LineFailed || wPStatus == LineStatus.LineApplicationFailed)
+                    if (wPStatus == LineStatus.Failed || wPStatus == LineStatus.Failed)
                     {
                         if (wPStatusDetail != LineStatusDetail.None)
                         {
-                            this.notifyIcon.Icon = new Icon(GetLineState(LineStatus.LineDialTone).Icon, 16, 16);
+                            this.notifyIcon.Icon = new Icon(GetLineState(LineStatus.Dialtone).Icon, 16, 16);
                             this.notifyIcon.Text = LocalizationHelper.LoadString(this.StatusDetailToString(wPStatusDetail), this.resourceManager);
                             return;
                         }
@@ -1029,9 +1029,9 @@ namespace SyriFen.YA3.TrayIcon
 						LineMenuItem lineMenuItem = this.lineMenuItems[lineNumber];
 						ICall call = line.Call;
 
-						LineStatus status = LineStatus.LineIdle;
+						LineStatus status = LineStatus.Idle;
 						if (line.State == MitaiLineState.Comp)
-							status = LineStatus.LineInUseExternal;
+							status = LineStatus.Busy;
 						else if (call != null && call.CallData != null)
 							status = call.CallData.Status;
 						LineState newLineState = GetLineState(status);
@@ -1052,7 +1052,7 @@ namespace SyriFen.YA3.TrayIcon
 						{
 							lineMenuItem.Text = LocalizationHelper.LoadString("line", this.resourceManager) + " " + (lineMenuItem.LineIndex + 1) + " " + LocalizationHelper.LoadString(dominantFeatureState.DisplayName, this.resourceManager);
 						}
-						else if (newLineState.Status == LineStatus.LineFailed || newLineState.Status == LineStatus.LineApplicationFailed)
+						else if (newLineState.Status == LineStatus.Failed || newLineState.Status == LineStatus.Failed)
 						{
 							lineMenuItem.Text = LocalizationHelper.LoadString("line", this.resourceManager) + " " + (lineMenuItem.LineIndex + 1) + " " + LocalizationHelper.LoadString(this.StatusDetailToString(lineStatusDetail[lineNumber]), this.resourceManager);
 						}
@@ -1097,9 +1097,9 @@ namespace SyriFen.YA3.TrayIcon
 						LineMenuItem lineMenuItem = this.lineMenuItems[lineNumber];
 						ICall call = line.Call;
 
-						LineStatus status = LineStatus.LineIdle;
+						LineStatus status = LineStatus.Idle;
 						if (line.State == MitaiLineState.Comp)
-							status = LineStatus.LineInUseExternal;
+							status = LineStatus.Busy;
 						else if (call != null && call.CallData != null)
 							status = call.CallData.Status;
 						LineState newLineState = GetLineState(status);
@@ -1120,7 +1120,7 @@ namespace SyriFen.YA3.TrayIcon
 						{
 							lineMenuItem.Text = LocalizationHelper.LoadString("line", this.resourceManager) + " " + (lineMenuItem.LineIndex + 1) + " " + LocalizationHelper.LoadString(dominantFeatureState.DisplayName, this.resourceManager);
 						}
-						else if (newLineState.Status == LineStatus.LineFailed || newLineState.Status == LineStatus.LineApplicationFailed)
+						else if (newLineState.Status == LineStatus.Failed || newLineState.Status == LineStatus.Failed)
 						{
 							lineMenuItem.Text = LocalizationHelper.LoadString("line", this.resourceManager) + " " + (lineMenuItem.LineIndex + 1) + " " + LocalizationHelper.LoadString(this.StatusDetailToString(lineStatusDetail[lineNumber]), this.resourceManager);
 						}
@@ -1191,7 +1191,7 @@ namespace SyriFen.YA3.TrayIcon
 					{
 						tipText = LocalizationHelper.LoadString("line", this.resourceManager) + " " + (lineMenuItem.LineIndex + 1) + " " + LocalizationHelper.LoadString(dominantFeatureState.DisplayName, this.resourceManager);
 					}
-					else if (newLineState.Status == LineStatus.LineFailed || newLineState.Status == LineStatus.LineApplicationFailed)
+					else if (newLineState.Status == LineStatus.Failed || newLineState.Status == LineStatus.Failed)
 					{
 						tipText = LocalizationHelper.LoadString("line", this.resourceManager) + " " + (lineMenuItem.LineIndex + 1) + " " + LocalizationHelper.LoadString(this.StatusDetailToString(e.StatusDetail), this.resourceManager);
 					}
@@ -1203,20 +1203,20 @@ namespace SyriFen.YA3.TrayIcon
 					lineMenuItem.Text = tipText;
 
 					// Update Contextual menu
-					if (newLineState.Status != LineStatus.LineInUseExternal)
+					if (newLineState.Status != LineStatus.Busy)
 					{
 						ICall call = (ICall)sender;
 
 						// Idle and off-hook statuses disable the item. Otherwise hang up is
 						// enabled when the call can hang up or unhold.
-						if (!IsIdleStatus(newLineState.Status, e.StatusDetail) && newLineState.Status != LineStatus.LineOffHook)
+						if (!IsIdleStatus(newLineState.Status, e.StatusDetail) && newLineState.Status != LineStatus.OutOfService)
 						{
 							lineMenuItem.Enabled = true;
 							lineMenuItem.MenuItems[1].Enabled = (call.CanHangup || call.CanUnhold); // ShowCommunicationWindow (hangup), hangup, callmeback
 							lineMenuItem.MenuItems[2].Visible = false;
 							// && binds tighter than ||. Call me back shows for ringing, or for a
 							// failed busy call, and in both cases only when the call allows it.
-							if ((e.Status == LineStatus.LineRinging || e.Status == LineStatus.LineFailed && e.StatusDetail == LineStatusDetail.DialedNumberBusy) && call.CanSetCallMeBack)
+							if ((e.Status == LineStatus.Ringing || e.Status == LineStatus.Failed && e.StatusDetail == LineStatusDetail.DialedNumberBusy) && call.CanSetCallMeBack)
 							{
 								lineMenuItem.MenuItems[2].Visible = true;
 							}
@@ -1228,7 +1228,7 @@ namespace SyriFen.YA3.TrayIcon
 
 						// An idle call has ended, so this handler detaches to stop further events
 						// from it.
-						if (call.CallData.Status == LineStatus.LineIdle)
+						if (call.CallData.Status == LineStatus.Idle)
 						{
 							call.StatusChanged -= OnLineStatusChange;
 						}

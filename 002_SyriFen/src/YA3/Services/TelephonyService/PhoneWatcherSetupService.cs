@@ -45,7 +45,7 @@ namespace SyriFen.YA3.Services.TelephonyService
              // Only one phone is watched: the soft phone when the default device is YADirect, the
              // desk phone for any other setting.
              if ( appSettingsService.DefaultDevice == 
-                 AppSettingsService.PhoneDevices.YADirect
+                 SyriFen.Telephony.DeviceType.SoftPhone
                  )
              {
                  phoneWatcher.AddPhoneToWatch(
