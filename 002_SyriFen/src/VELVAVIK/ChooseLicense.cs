@@ -150,7 +150,7 @@ namespace SyriFen.VELVAVIK
 			this.buttonControl2.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonControl2.Image = null;
 			resources.ApplyResources(this.buttonControl2, "buttonControl2");
-			this.buttonControl2.Look = SyriFen.Controls.ButtonLookStyle.Mac;
+			this.buttonControl2.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonControl2.Name = "buttonControl2";
 			this.buttonControl2.Click += new System.EventHandler(this.buttonControl2_Click);
 			// 
@@ -169,7 +169,7 @@ namespace SyriFen.VELVAVIK
 			this.buttonControl1.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonControl1.Image = null;
 			resources.ApplyResources(this.buttonControl1, "buttonControl1");
-			this.buttonControl1.Look = SyriFen.Controls.ButtonLookStyle.Windows;
+			this.buttonControl1.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonControl1.Name = "buttonControl1";
 			this.buttonControl1.Click += new System.EventHandler(this.buttonControl1_Click);
 			// 

@@ -361,7 +361,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			this.listController.SelectedRowsChanged += new EventHandler(this.OnInfoListItemSelected);
 			
 			this.listController.DisableViewUpdates();
-			this.listController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.Single;
+			this.listController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
 			this.listController.TopRow = 0;
 			this.listController.AddView(this.listView);
 		} // KMWindow::InitializeInfoList
@@ -1553,7 +1553,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			resources.ApplyResources(this.buttonNewFile, "buttonNewFile");
 			this.buttonNewFile.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(239)))), ((int)(((byte)(235)))), ((int)(((byte)(222)))));
 			this.buttonNewFile.DialogResult = System.Windows.Forms.DialogResult.None;
-			this.buttonNewFile.Look = SyriFen.Controls.ButtonLookStyle.Modern;
+			this.buttonNewFile.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonNewFile.Image = null;
 			this.buttonNewFile.Name = "buttonNewFile";
 			this.buttonNewFile.Click += new System.EventHandler(this.OnNewAssociation);
@@ -1563,7 +1563,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			resources.ApplyResources(this.buttonDelete, "buttonDelete");
 			this.buttonDelete.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(239)))), ((int)(((byte)(235)))), ((int)(((byte)(222)))));
 			this.buttonDelete.DialogResult = System.Windows.Forms.DialogResult.None;
-			this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Modern;
+			this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonDelete.Image = null;
 			this.buttonDelete.Name = "buttonDelete";
 			this.buttonDelete.Click += new System.EventHandler(this.OnDelete);
@@ -1573,7 +1573,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			resources.ApplyResources(this.buttonOpen, "buttonOpen");
 			this.buttonOpen.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(239)))), ((int)(((byte)(235)))), ((int)(((byte)(222)))));
 			this.buttonOpen.DialogResult = System.Windows.Forms.DialogResult.None;
-			this.buttonOpen.Look = SyriFen.Controls.ButtonLookStyle.Modern;
+			this.buttonOpen.Look = SyriFen.Controls.ButtonLookStyle.Flat;
 			this.buttonOpen.Image = null;
 			this.buttonOpen.Name = "buttonOpen";
 			this.buttonOpen.Click += new System.EventHandler(this.OnOpen);
@@ -1671,7 +1671,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			this.cancelButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.cancelButton.Image = null;
 			resources.ApplyResources(this.cancelButton, "cancelButton");
-			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+			this.cancelButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.cancelButton.Name = "cancelButton";
 			this.cancelButton.Click += new System.EventHandler(this.CancelButtonClickHandler);
 			// 
@@ -1681,7 +1681,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 			this.okButton.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.okButton.Image = null;
 			resources.ApplyResources(this.okButton, "okButton");
-			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Standard;
+			this.okButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.okButton.Name = "okButton";
 			this.okButton.Click += new System.EventHandler(this.OKButtonClickHandler);
 			// 

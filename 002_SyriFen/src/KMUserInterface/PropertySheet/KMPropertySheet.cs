@@ -243,7 +243,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.buttonNewFilePath.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonNewFilePath, "buttonNewFilePath");
             this.buttonNewFilePath.Image = null;
-            this.buttonNewFilePath.Look = SyriFen.Controls.ButtonLookStyle.TransparentFlatAction;
+            this.buttonNewFilePath.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonNewFilePath.Name = "buttonNewFilePath";
             this.buttonNewFilePath.Click += new System.EventHandler(this.OnNewFilePath);
             //
@@ -253,7 +253,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.buttonNewOutlookFolder.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonNewOutlookFolder, "buttonNewOutlookFolder");
             this.buttonNewOutlookFolder.Image = null;
-            this.buttonNewOutlookFolder.Look = SyriFen.Controls.ButtonLookStyle.TransparentFlatAction;
+            this.buttonNewOutlookFolder.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonNewOutlookFolder.Name = "buttonNewOutlookFolder";
             this.buttonNewOutlookFolder.Click += new System.EventHandler(this.OnNewOutlookFolder);
             //
@@ -263,7 +263,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.buttonDelete.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonDelete, "buttonDelete");
             this.buttonDelete.Image = null;
-            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.TransparentFlatAction;
+            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonDelete.Name = "buttonDelete";
             this.buttonDelete.Click += new System.EventHandler(this.OnDelete);
             //
@@ -278,7 +278,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.buttonChange.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonChange, "buttonChange");
             this.buttonChange.Image = null;
-            this.buttonChange.Look = SyriFen.Controls.ButtonLookStyle.TransparentFlatAction;
+            this.buttonChange.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonChange.Name = "buttonChange";
             this.buttonChange.Click += new System.EventHandler(this.OnChange);
             //
@@ -288,7 +288,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.buttonIndexOn.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonIndexOn, "buttonIndexOn");
             this.buttonIndexOn.Image = null;
-            this.buttonIndexOn.Look = SyriFen.Controls.ButtonLookStyle.TransparentFlatAction;
+            this.buttonIndexOn.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonIndexOn.Name = "buttonIndexOn";
             this.buttonIndexOn.Click += new System.EventHandler(this.OnIndexOn);
             //
@@ -298,7 +298,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.buttonIndexNow.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonIndexNow, "buttonIndexNow");
             this.buttonIndexNow.Image = null;
-            this.buttonIndexNow.Look = SyriFen.Controls.ButtonLookStyle.TransparentFlatAction;
+            this.buttonIndexNow.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonIndexNow.Name = "buttonIndexNow";
             this.buttonIndexNow.Click += new System.EventHandler(this.OnIndexNow);
             //

@@ -151,7 +151,7 @@ namespace SyriFen.VELVAVIK.ChatWindow
 			this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.None;
 			this.buttonClose.Image = null;
 			resources.ApplyResources(this.buttonClose, "buttonClose");
-			this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Mac;
+			this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonClose.Name = "buttonClose";
 			this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
 			// 

@@ -1619,7 +1619,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonClose.Image = null;
             resources.ApplyResources(this.buttonClose, "buttonClose");
-            this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Close;
+            this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonClose.Name = "buttonClose";
             // 
             // dialogBackgroundControl
@@ -1704,7 +1704,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonNotesCancel.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonNotesCancel, "buttonNotesCancel");
             this.buttonNotesCancel.Image = null;
-            this.buttonNotesCancel.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonNotesCancel.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonNotesCancel.Name = "buttonNotesCancel";
             // 
             // buttonNotesSave
@@ -1713,7 +1713,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonNotesSave.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonNotesSave, "buttonNotesSave");
             this.buttonNotesSave.Image = null;
-            this.buttonNotesSave.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonNotesSave.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonNotesSave.Name = "buttonNotesSave";
             // 
             // dialogInnerPanel5
@@ -1845,7 +1845,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonPlay.BackColor = System.Drawing.Color.FromArgb(((byte)(239)), ((byte)(235)), ((byte)(222)));
             this.buttonPlay.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonPlay.Image = null;
-            this.buttonPlay.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonPlay.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonPlay.Name = "buttonPlay";
             // 
             // dialogInnerPanel4
@@ -1863,7 +1863,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonDelete.BackColor = System.Drawing.Color.FromArgb(((byte)(239)), ((byte)(235)), ((byte)(222)));
             this.buttonDelete.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonDelete.Image = null;
-            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonDelete.Name = "buttonDelete";
             // 
             // buttonDial
@@ -1872,7 +1872,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonDial.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonDial, "buttonDial");
             this.buttonDial.Image = null;
-            this.buttonDial.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonDial.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonDial.Name = "buttonDial";
             // 
             // dialogInnerPanel3
@@ -1985,7 +1985,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonClear.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonClear, "buttonClear");
             this.buttonClear.Image = null;
-            this.buttonClear.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonClear.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonClear.Name = "buttonClear";
             // 
             // textBoxName

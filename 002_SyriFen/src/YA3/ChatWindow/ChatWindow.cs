@@ -248,7 +248,7 @@ namespace SyriFen.YA3.ChatWindow
             this.transcriptPanel.InitializeContextMenu( this );
             this.textEntryTextBox.InitializeContextMenu( this );
 
-            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Surface1 ? (Color)SyriFen.Controls.Library.AppColors.Surface.Text.Color : (Color)SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
+            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ? (Color)SyriFen.Controls.Library.AppColors.Surface.Text.Color : (Color)SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
             verticalSplitter1.SetUpperControl(participantsGrabPanel, 350, 84);
             verticalSplitter1.SetLowerControl(this.dialogBackgroundControl1, 1000, minChatTextHeight);
             verticalSplitter1.MouseUp += new MouseEventHandler(verticalSplitter1_MouseUp);
@@ -445,7 +445,7 @@ namespace SyriFen.YA3.ChatWindow
             this.participantsListView.RowType = typeof(ParticipantRowItem);
             this.participantsListController = new ArrayListViewController();
             this.participantsListController.DisableViewUpdates();
-            this.participantsListController.SelectionMode = SelectionMode.One;
+            this.participantsListController.SelectionMode = SelectionMode.SingleSelection;
             this.participantsListController.TopRow = 0;
             this.participantsListController.AddView(participantsListView);
 
@@ -547,7 +547,7 @@ namespace SyriFen.YA3.ChatWindow
             this.sendButton.BackColor = System.Drawing.Color.Transparent;
             this.sendButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.sendButton.Image = null;
-            this.sendButton.Look = SyriFen.Controls.ButtonLookStyle.PopOut;
+            this.sendButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.sendButton.Name = "sendButton";
             this.sendButton.Click += new System.EventHandler(this.OnSendClick);
             // 
@@ -652,7 +652,7 @@ namespace SyriFen.YA3.ChatWindow
             this.quitButton.BackColor = System.Drawing.Color.Transparent;
             this.quitButton.DialogResult = System.Windows.Forms.DialogResult.None;
             this.quitButton.Image = null;
-            this.quitButton.Look = SyriFen.Controls.ButtonLookStyle.PopOut;
+            this.quitButton.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.quitButton.Name = "quitButton";
             this.quitButton.Click += new System.EventHandler(this.OnQuitClick);
             // 
@@ -692,7 +692,7 @@ namespace SyriFen.YA3.ChatWindow
         {
             if (disposed) return;
 
-            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.Surface1 ? (Color)SyriFen.Controls.Library.AppColors.Surface.Text.Color : (Color)SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
+            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ? (Color)SyriFen.Controls.Library.AppColors.Surface.Text.Color : (Color)SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
             this.textEntryTextBox.BackColor = SyriFen.Controls.Library.AppColors.FlatArea.Basis.Color;
             this.transcriptPanel.UpdateColorScheme();
             this.Refresh();
@@ -1141,7 +1141,7 @@ namespace SyriFen.YA3.ChatWindow
         {
             IPresenceContact imc = null;
             if ( contact != null ) 
-                imc = contact.GetDefaultMessenger( PresenceProvider.MsnIm );
+                imc = contact.GetDefaultMessenger( PresenceProvider.MSN );
 
             if ( null != imc ) 
                 {

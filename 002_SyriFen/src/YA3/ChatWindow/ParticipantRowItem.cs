@@ -302,7 +302,7 @@ namespace SyriFen.YA3.ChatWindow
 				IContact contact = data.Contact;
 
 				data.MsnMessengerContact = MsnMessengerService.MatchMessengerContact(contact, PresenceProvider.MSN);
-				data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(contact, PresenceProvider.RTC);
+				data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(contact, PresenceProvider.LCS);
 
 				if (data.MsnMessengerContact != null || data.LcsMessengerContact != null)
 				{
@@ -823,7 +823,7 @@ namespace SyriFen.YA3.ChatWindow
 					UpdateMsnMessengerImage();
 				}
 			}
-			else if (args.contact.PresenceProvider == PresenceProvider.RTC)
+			else if (args.contact.PresenceProvider == PresenceProvider.LCS)
 			{
 				if (data.LcsMessengerContact == null)
 				{
@@ -959,7 +959,7 @@ namespace SyriFen.YA3.ChatWindow
 					}
 					break;
 
-				case PresenceProvider.RTC:
+				case PresenceProvider.LCS:
 				{
 					if (data.LcsMessengerContact == null)
 					{
@@ -968,7 +968,7 @@ namespace SyriFen.YA3.ChatWindow
 					
 					if (data.LcsMessengerContact.LoginName == args.contact.LoginName)
 					{
-						data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(data.Contact, PresenceProvider.RTC);
+						data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(data.Contact, PresenceProvider.LCS);
 
 						matched = true;
 
