@@ -225,7 +225,7 @@ namespace SyriFen.KMUserInterface.PropertySheet
 			this.buttonCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
 			this.buttonCancel.Image = null;
 			resources.ApplyResources(this.buttonCancel, "buttonCancel");
-			this.buttonCancel.Look = SyriFen.Controls.ButtonLookStyle.cplLook2003;
+			this.buttonCancel.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonCancel.Name = "buttonCancel";
 			this.buttonCancel.Click += new System.EventHandler(this.OnClose);
 			// 
@@ -235,7 +235,7 @@ namespace SyriFen.KMUserInterface.PropertySheet
 			this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.buttonOK.Image = null;
 			resources.ApplyResources(this.buttonOK, "buttonOK");
-			this.buttonOK.Look = SyriFen.Controls.ButtonLookStyle.cplLook2003;
+			this.buttonOK.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
 			this.buttonOK.Name = "buttonOK";
 			this.buttonOK.Click += new System.EventHandler(this.OnUpdate);
 			// 

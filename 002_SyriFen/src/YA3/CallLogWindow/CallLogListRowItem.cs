@@ -58,10 +58,10 @@ namespace SyriFen.YA3.CallLogWindow
 
 			// build the display strings
 			this.displaystrings = new Hashtable();
-			this.displaystrings.Add(Calllog.CallType.INCOMING, LocalizationHelper.LoadString("received", resources));
-			this.displaystrings.Add(Calllog.CallType.MISSED, LocalizationHelper.LoadString("missed", resources));
-			this.displaystrings.Add(Calllog.CallType.OUTGOING, LocalizationHelper.LoadString("dialed", resources));
-			this.displaystrings.Add(Calllog.CallType.ALL, LocalizationHelper.LoadString("all", resources));
+			this.displaystrings.Add(Calllog.CallType.Incoming, LocalizationHelper.LoadString("received", resources));
+			this.displaystrings.Add(Calllog.CallType.Missed, LocalizationHelper.LoadString("missed", resources));
+			this.displaystrings.Add(Calllog.CallType.Outgoing, LocalizationHelper.LoadString("dialed", resources));
+			this.displaystrings.Add(Calllog.CallType.Unspecified, LocalizationHelper.LoadString("all", resources));
 
 			// start off showing the colors
 			base.OnStockPaintObjectsChanged();

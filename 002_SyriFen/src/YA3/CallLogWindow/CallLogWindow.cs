@@ -122,7 +122,7 @@ namespace SyriFen.YA3.CallLogWindow
 				filter.DPExtension = null;
 				filter.SPExtension = null;
 
-				if(filter.Type == CallType.RECEIVED || filter.Type == CallType.ALL)
+				if(filter.Type == CallType.Incoming || filter.Type == CallType.Unspecified)
 				{
 					if(appSettings.DisplayOnlyMainExtensionsMissedCalls)
 					{
@@ -342,7 +342,7 @@ namespace SyriFen.YA3.CallLogWindow
 			filter.SortOrder	= settings.sortorder;
 			filter.Type			= settings.type;
 
-			if(filter.Type == CallType.RECEIVED || filter.Type == CallType.ALL)
+			if(filter.Type == CallType.Incoming || filter.Type == CallType.Unspecified)
 			{
 				if(appSettings.DisplayOnlyMainExtensionsMissedCalls)
 				{
@@ -382,7 +382,7 @@ namespace SyriFen.YA3.CallLogWindow
 			{
 				settings = new CallLogWindowSettings();
 				settings.ascending = false;
-				settings.type = CallType.ALL;
+				settings.type = CallType.Unspecified;
 				settings.callername = "*";
 				settings.location = new Point(50, 50);
 				settings.sortorder = new SortOrder[4];
@@ -708,23 +708,23 @@ namespace SyriFen.YA3.CallLogWindow
 		{
 			if(index == 0)
 			{
-				return CallType.ALL;
+				return CallType.Unspecified;
 			}
 			else if(index == 1)
 			{
-				return CallType.DIALED;
+				return CallType.Outgoing;
 			}
 			else if(index == 2)
 			{
-				return CallType.MISSED;
+				return CallType.Missed;
 			}
 			else if(index == 3)
 			{
-				return CallType.RECEIVED;
+				return CallType.Incoming;
 			}
 			else
 			{
-				return CallType.ALL;
+				return CallType.Unspecified;
 			}
 		}
 
@@ -733,19 +733,19 @@ namespace SyriFen.YA3.CallLogWindow
 		/// </summary>
 		static int CallTypeToIndex(CallType callType)
 		{
-			if(callType == CallType.ALL)
+			if(callType == CallType.Unspecified)
 			{
 				return 0;
 			}
-			else if(callType == CallType.DIALED)
+			else if(callType == CallType.Outgoing)
 			{
 				return 1;
 			}
-			else if(callType == CallType.MISSED)
+			else if(callType == CallType.Missed)
 			{
 				return 2;
 			}
-			else if(callType == CallType.RECEIVED)
+			else if(callType == CallType.Incoming)
 			{
 				return 3;
 			}
@@ -1432,7 +1432,7 @@ namespace SyriFen.YA3.CallLogWindow
 			{
 				displayMainExtensionsMissedCalls = appSettings.DisplayOnlyMainExtensionsMissedCalls;
 
-				if(filter.Type == CallType.RECEIVED || filter.Type == CallType.ALL)
+				if(filter.Type == CallType.Incoming || filter.Type == CallType.Unspecified)
 				{
 					if(appSettings.DisplayOnlyMainExtensionsMissedCalls)
 					{

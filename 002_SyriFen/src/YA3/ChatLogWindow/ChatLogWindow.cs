@@ -258,7 +258,7 @@ namespace SyriFen.YA3.ChatLogWindow
       this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.None;
       this.buttonClose.Image = null;
       resources.ApplyResources(this.buttonClose, "buttonClose");
-      this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.PinkE70DC1;
+      this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
       this.buttonClose.Name = "buttonClose";
       this.buttonClose.Click += new System.EventHandler(this.buttonClose_Click);
       // 
@@ -275,7 +275,7 @@ namespace SyriFen.YA3.ChatLogWindow
       this.buttonClearHistory.DialogResult = System.Windows.Forms.DialogResult.None;
       this.buttonClearHistory.Image = null;
       resources.ApplyResources(this.buttonClearHistory, "buttonClearHistory");
-      this.buttonClearHistory.Look = SyriFen.Controls.ButtonLookStyle.PinkE70DC1;
+      this.buttonClearHistory.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
       this.buttonClearHistory.Name = "buttonClearHistory";
       this.buttonClearHistory.Click += new System.EventHandler(this.buttonClearHistory_Click);
       // 

@@ -445,7 +445,7 @@ namespace SyriFen.YA3.ChatWindow
 			// a new Font each time. Non-person contacts are shown underlined.
 			if(contactLabel.Text != data.Label)
 			{
-				if (data.Contact.ContactType != ContactType.Person)
+				if (data.Contact.ContactType != ContactType.Unspecified)
 				{
 					contactLabel.Font = new Font(contactLabel.Font, contactLabel.Font.Style | FontStyle.Underline);
 				}
@@ -725,11 +725,11 @@ namespace SyriFen.YA3.ChatWindow
 
 			//Assign the new data
 			data = row as ParticipantRowData;
-			// Presence handlers are added only while the local status is neither NotOnCall nor
-			// OnLync. In those two states the row keeps the status it last drew and gets no
+			// Presence handlers are added only while the local status is neither offline nor
+			// nostatus. In those two states the row keeps the status it last drew and gets no
 			// further presence pushes.
-			if(MyWiredRedService.LocalStatus != PresenceStatus.NotOnCall &&
-				MyWiredRedService.LocalStatus != PresenceStatus.OnLync)
+			if(MyWiredRedService.LocalStatus != PresenceStatus.offline &&
+				MyWiredRedService.LocalStatus != PresenceStatus.nostatus)
 			{
 				//If this contact is a registered presence contact, 
 				//Subscribe to ContactStatusChanged events so that you only process 
