@@ -22,6 +22,7 @@ using SyriFen.Library.Advisory;
 using SyriFen.KMCore;
 using SyriFen.KMData;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Search.Engine;
 using SyriFen.Search.KMSearch;
 using SyriFen.YA3;

@@ -16,6 +16,7 @@ using SyriFen.Application;
 using SyriFen.Framework;
 using App = SyriFen.Framework.App;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.KMCore;
 using SyriFen.YA3;
 

@@ -16,6 +16,7 @@ using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
 using App = SyriFen.Framework.App;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Telephony;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.Services.DialService;

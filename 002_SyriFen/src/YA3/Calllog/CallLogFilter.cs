@@ -1,6 +1,7 @@
 using System;
 using SyriFen.Library;
 using SyriFen.Database;
+using SyriFen.Text;
 using System.Text.RegularExpressions;
 using System.Collections;
 

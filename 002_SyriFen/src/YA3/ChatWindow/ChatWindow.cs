@@ -15,6 +15,7 @@ using SyriFen.Framework;
 using SyriFen.Audio;
 using App = SyriFen.Framework.App;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Library.Advisory;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Search;
