@@ -16,6 +16,7 @@ using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
 using App = SyriFen.Framework.App;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Telephony;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.Services.DialService;
@@ -122,7 +123,7 @@ namespace SyriFen.YA3.CallLogWindow
 				filter.DPExtension = null;
 				filter.SPExtension = null;
 
-				if(filter.Type == CallType.RECEIVED || filter.Type == CallType.ALL)
+				if(filter.Type == CallType.Incoming || filter.Type == CallType.Unspecified)
 				{
 					if(appSettings.DisplayOnlyMainExtensionsMissedCalls)
 					{
@@ -342,7 +343,7 @@ namespace SyriFen.YA3.CallLogWindow
 			filter.SortOrder	= settings.sortorder;
 			filter.Type			= settings.type;
 
-			if(filter.Type == CallType.RECEIVED || filter.Type == CallType.ALL)
+			if(filter.Type == CallType.Incoming || filter.Type == CallType.Unspecified)
 			{
 				if(appSettings.DisplayOnlyMainExtensionsMissedCalls)
 				{
@@ -382,7 +383,7 @@ namespace SyriFen.YA3.CallLogWindow
 			{
 				settings = new CallLogWindowSettings();
 				settings.ascending = false;
-				settings.type = CallType.ALL;
+				settings.type = CallType.Unspecified;
 				settings.callername = "*";
 				settings.location = new Point(50, 50);
 				settings.sortorder = new SortOrder[4];
@@ -708,23 +709,23 @@ namespace SyriFen.YA3.CallLogWindow
 		{
 			if(index == 0)
 			{
-				return CallType.ALL;
+				return CallType.Unspecified;
 			}
 			else if(index == 1)
 			{
-				return CallType.DIALED;
+				return CallType.Outgoing;
 			}
 			else if(index == 2)
 			{
-				return CallType.MISSED;
+				return CallType.Missed;
 			}
 			else if(index == 3)
 			{
-				return CallType.RECEIVED;
+				return CallType.Incoming;
 			}
 			else
 			{
-				return CallType.ALL;
+				return CallType.Unspecified;
 			}
 		}
 
@@ -733,19 +734,19 @@ namespace SyriFen.YA3.CallLogWindow
 		/// </summary>
 		static int CallTypeToIndex(CallType callType)
 		{
-			if(callType == CallType.ALL)
+			if(callType == CallType.Unspecified)
 			{
 				return 0;
 			}
-			else if(callType == CallType.DIALED)
+			else if(callType == CallType.Outgoing)
 			{
 				return 1;
 			}
-			else if(callType == CallType.MISSED)
+			else if(callType == CallType.Missed)
 			{
 				return 2;
 			}
-			else if(callType == CallType.RECEIVED)
+			else if(callType == CallType.Incoming)
 			{
 				return 3;
 			}
@@ -1432,7 +1433,7 @@ namespace SyriFen.YA3.CallLogWindow
 			{
 				displayMainExtensionsMissedCalls = appSettings.DisplayOnlyMainExtensionsMissedCalls;
 
-				if(filter.Type == CallType.RECEIVED || filter.Type == CallType.ALL)
+				if(filter.Type == CallType.Incoming || filter.Type == CallType.Unspecified)
 				{
 					if(appSettings.DisplayOnlyMainExtensionsMissedCalls)
 					{
@@ -1619,7 +1620,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonClose.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonClose.Image = null;
             resources.ApplyResources(this.buttonClose, "buttonClose");
-            this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Close;
+            this.buttonClose.Look = SyriFen.Controls.ButtonLookStyle.Flat;
             this.buttonClose.Name = "buttonClose";
             // 
             // dialogBackgroundControl
@@ -1704,7 +1705,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonNotesCancel.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonNotesCancel, "buttonNotesCancel");
             this.buttonNotesCancel.Image = null;
-            this.buttonNotesCancel.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonNotesCancel.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonNotesCancel.Name = "buttonNotesCancel";
             // 
             // buttonNotesSave
@@ -1713,7 +1714,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonNotesSave.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonNotesSave, "buttonNotesSave");
             this.buttonNotesSave.Image = null;
-            this.buttonNotesSave.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonNotesSave.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonNotesSave.Name = "buttonNotesSave";
             // 
             // dialogInnerPanel5
@@ -1845,7 +1846,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonPlay.BackColor = System.Drawing.Color.FromArgb(((byte)(239)), ((byte)(235)), ((byte)(222)));
             this.buttonPlay.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonPlay.Image = null;
-            this.buttonPlay.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonPlay.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonPlay.Name = "buttonPlay";
             // 
             // dialogInnerPanel4
@@ -1863,7 +1864,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonDelete.BackColor = System.Drawing.Color.FromArgb(((byte)(239)), ((byte)(235)), ((byte)(222)));
             this.buttonDelete.DialogResult = System.Windows.Forms.DialogResult.None;
             this.buttonDelete.Image = null;
-            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonDelete.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonDelete.Name = "buttonDelete";
             // 
             // buttonDial
@@ -1872,7 +1873,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonDial.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonDial, "buttonDial");
             this.buttonDial.Image = null;
-            this.buttonDial.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonDial.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonDial.Name = "buttonDial";
             // 
             // dialogInnerPanel3
@@ -1985,7 +1986,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.buttonClear.DialogResult = System.Windows.Forms.DialogResult.None;
             resources.ApplyResources(this.buttonClear, "buttonClear");
             this.buttonClear.Image = null;
-            this.buttonClear.Look = SyriFen.Controls.ButtonLookStyle.Normal;
+            this.buttonClear.Look = SyriFen.Controls.ButtonLookStyle.Metallic;
             this.buttonClear.Name = "buttonClear";
             // 
             // textBoxName
