@@ -174,7 +174,7 @@ namespace SyriFen.YA3
                 // Trancate the message if necessary
                 if (activeMessage != null && activeMessage.Length > MaxMessageLength)
                 {
-                    activeMessage = StringTools.LeftStr(activeMessage, MaxMessageLength);
+                    activeMessage = StringTools.LeftString(activeMessage, MaxMessageLength);
                 }
 
                 // Set the active advisory
@@ -370,7 +370,7 @@ namespace SyriFen.YA3
                 {
                     // Trancate advisory message if necessary
                     // if the messages is too long.
-                    advisoryMessages.Add(StringTools.LeftStr(holder.AdvisoryMessages[cnt], MaxMessageLength));
+                    advisoryMessages.Add(StringTools.LeftString(holder.AdvisoryMessages[cnt], MaxMessageLength));
                 }
                 else
                 {
@@ -388,7 +388,7 @@ namespace SyriFen.YA3
                 if (activeMessage.Length > MaxMessageLength)
                 {
                     // Trancate advisory message if necessary
-                    activeMessage = StringTools.LeftStr(activeMessage, MaxMessageLength);
+                    activeMessage = StringTools.LeftString(activeMessage, MaxMessageLength);
                 }
                 
                 // Compared after truncation, so a 200-character active message that matches its

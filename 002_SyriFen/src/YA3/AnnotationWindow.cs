@@ -1,4 +1,5 @@
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
 using SyriFen.Telephony;
 using SyriFen.YA3;
 using SyriFen.Framework;

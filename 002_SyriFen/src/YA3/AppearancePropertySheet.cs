@@ -12,6 +12,8 @@ using IDialogHolderClient = SyriFen.Framework.IDialogHolderClient;
 using DialogHolder = SyriFen.Framework.DialogHolder;
 using PropertySheetChangedEventHandler = SyriFen.Framework.PropertySheetChangedEventHandler;
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
+using PropertySheetChangedEventArgs = SyriFen.Framework.PropertySheetChangedEventArgs;
 using SyriFen.YA3.ConfigurationWindow;
 using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
@@ -147,15 +149,15 @@ namespace SyriFen.YA3
             // styleComboBoxControl
             // 
             this.styleComboBoxControl.Border = true;
-            this.styleComboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.styleComboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.styleComboBoxControl.DropDownStyle = ComboBoxStyle.DropDownList;
             this.styleComboBoxControl.DropDownWidth = 145;
-            this.styleComboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.ListItemReversed;
+            this.styleComboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.styleComboBoxControl, "styleComboBoxControl");
             this.styleComboBoxControl.MaxTextLength = 32767;
             this.styleComboBoxControl.Name = "styleComboBoxControl";
             this.styleComboBoxControl.SelectionStart = 0;
-            this.styleComboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Normal;
+            this.styleComboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.styleComboBoxControl.TextAlignment = StringAlignment.Center;
             this.styleComboBoxControl.SelectedIndexChanged += new EventHandler(this.OnSelectedStyleChanged);
             // label2
@@ -200,15 +202,15 @@ namespace SyriFen.YA3
             // 
             this.languageCombo.BackColor = Color.FromArgb(248, 175, 135);
             this.languageCombo.Border = true;
-            this.languageCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.languageCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.languageCombo.DropDownStyle = ComboBoxStyle.DropDownList;
             this.languageCombo.DropDownWidth = 145;
-            this.languageCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.ListItemReversed;
+            this.languageCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.languageCombo, "languageCombo");
             this.languageCombo.MaxTextLength = 32767;
             this.languageCombo.Name = "languageCombo";
             this.languageCombo.SelectionStart = 0;
-            this.languageCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Normal;
+            this.languageCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.languageCombo.TextAlignment = StringAlignment.Center;
             this.languageCombo.SelectionChangeCommitted += new EventHandler(this.OnLanguageComboSelectedIndexChanged);
             // 

@@ -489,15 +489,15 @@ namespace SyriFen.YA3
 			// destinationComboBox
 			// 
 			this.destinationComboBox.Border = true;
-			this.destinationComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Text;
+			this.destinationComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.destinationComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
 			this.destinationComboBox.DropDownWidth = 104;
-			this.destinationComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Neutral;
+			this.destinationComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.destinationComboBox, "destinationComboBox");
 			this.destinationComboBox.MaxTextLength = 32767;
 			this.destinationComboBox.Name = "destinationComboBox";
 			this.destinationComboBox.SelectionStart = 0;
-			this.destinationComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Office;
+			this.destinationComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.destinationComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
 			this.destinationComboBox.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnDestinationComboBoxLastItemSelected);
 			this.destinationComboBox.Leave += new EventHandler(OnDestinationBoxFocusLeave);
@@ -580,18 +580,18 @@ namespace SyriFen.YA3
 			// conditionComboBox
 			// 
 			this.conditionComboBox.Border = true;
-			this.conditionComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Text;
+			this.conditionComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.conditionComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.conditionComboBox.DropDownWidth = 112;
 			this.conditionComboBox.Items.AddRange(new object[] {
 																   resources.GetString("conditionComboBox.Items"),
 																   resources.GetString("conditionComboBox.Items1")});
-			this.conditionComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Neutral;
+			this.conditionComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.conditionComboBox, "conditionComboBox");
 			this.conditionComboBox.MaxTextLength = 32767;
 			this.conditionComboBox.Name = "conditionComboBox";
 			this.conditionComboBox.SelectionStart = 0;
-			this.conditionComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Office;
+			this.conditionComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.conditionComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
 			// 
 			// conditionRadioButton

@@ -305,18 +305,18 @@ namespace SyriFen.YA3
 			this.cbPhone.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
 			this.cbPhone.Border = true;
 			this.cbPhone.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.cbPhone.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.CenterText;
+			this.cbPhone.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
 			this.cbPhone.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.cbPhone.DropDownWidth = 208;
 			this.cbPhone.Items.AddRange(new object[] {
             resources.GetString("cbPhone.Items"),
             resources.GetString("cbPhone.Items1")});
-			this.cbPhone.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Basis;
+			this.cbPhone.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.cbPhone, "cbPhone");
 			this.cbPhone.MaxTextLength = 32767;
 			this.cbPhone.Name = "cbPhone";
 			this.cbPhone.SelectionStart = 0;
-			this.cbPhone.Style = SyriFen.Controls.ComboBoxControlStyle.FlatGray;
+			this.cbPhone.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.cbPhone.TextAlignment = System.Drawing.StringAlignment.Center;
 			// 
 			// label1

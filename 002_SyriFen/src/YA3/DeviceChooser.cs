@@ -5,6 +5,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
 using SyriFen.BootStrapper;
 using SyriFen.Controls;
 using SyriFen.Framework;

@@ -178,7 +178,7 @@ namespace SyriFen.YA3
                                 // The login name is resolved against the provider that matches the
                                 // favourite kind. If no presence contact is found, the click does
                                 // nothing.
-                                IPresenceContact c = msnMsgService.GetContactByPresenceInfo (favValue, (this.favType == FavoriteType.InstantMessengerMSN)?PresenceProvider.MSN:PresenceProvider.BCS );
+                                IPresenceContact c = msnMsgService.GetContactByPresenceInfo (favValue, (this.favType == FavoriteType.InstantMessengerMSN)?PresenceProvider.MSN:PresenceProvider.LCS );
                                 if (c != null)
                                 {
                                         // this.favValue contacts the person's login ID.  Before the person can be chatted
@@ -439,7 +439,7 @@ namespace SyriFen.YA3
                         {
                                 // LCS favourites are looked up under the BCS presence provider,
                                 // the same mapping the click handler uses.
-                                PresenceProvider p = (favType == FavoriteType.InstantMessengerMSN ? PresenceProvider.MSN : PresenceProvider.BCS);
+                                PresenceProvider p = (favType == FavoriteType.InstantMessengerMSN ? PresenceProvider.MSN : PresenceProvider.LCS);
                                 IMSNMessengerService msnMsgService = (IMSNMessengerService)ServiceRegistry.Lookup (typeof (MSNMessengerService).FullName);
                                 // The item starts disabled and is enabled only when the provider
                                 // is online and the login resolves to a presence contact. Items of

@@ -172,7 +172,7 @@ namespace SyriFen.YA3
                 IMSNMessengerService msnMessenger = (IMSNMessengerService)ServiceRegistry.Lookup(typeof(MSNMessengerService).FullName);
 				// MSN favourites look up MessengerService, and everything else looks up LCS.
 				// Nothing happens when no contact is found.
-				IPresenceContact messengerContact = msnMessenger.GetContactByPresenceInfo(this.value, this.FavoriteType == FavoriteType.InstantMessengerMSN ? PresenceProvider.MessengerService : PresenceProvider.LCS);				
+				IPresenceContact messengerContact = msnMessenger.GetContactByPresenceInfo(this.value, this.FavoriteType == FavoriteType.InstantMessengerMSN ? PresenceProvider.MSN : PresenceProvider.LCS);				
 				if (null != messengerContact)
 				{
 					service.ExecuteAction("ChatMessengerContact", this, new object[] { messengerContact });
@@ -230,11 +230,11 @@ namespace SyriFen.YA3
 							{
 								// MSN favourites match only MessengerService presences. LCS
 								// favourites match every other provider.
-								if (this.type == FavoriteType.InstantMessengerMSN && presences[i].PresenceProvider != PresenceProvider.MessengerService)
+								if (this.type == FavoriteType.InstantMessengerMSN && presences[i].PresenceProvider != PresenceProvider.MSN)
 								{
 									continue;
 								}
-								else if (this.type == FavoriteType.InstantMessengerLCS && presences[i].PresenceProvider == PresenceProvider.MessengerService)
+								else if (this.type == FavoriteType.InstantMessengerLCS && presences[i].PresenceProvider == PresenceProvider.MSN)
 								{
 									continue;
 								}

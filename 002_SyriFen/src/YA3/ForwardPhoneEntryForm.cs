@@ -7,6 +7,7 @@ namespace SyriFen.YA3
 	
 	using SyriFen.Controls;
 	using SyriFen.Library;
+	using SyriFen.Text;
 
 	// class ForwardPhoneEntryForm.  This class displays a form on top of
 	// the toolbar that is used to get information from the user.
@@ -129,7 +130,7 @@ namespace SyriFen.YA3
 		{
 			// The OK button stays disabled until the text passes StringTools.IsValidPhone. This is
 			// checked again on every input change, before the base handling runs.
-			this.okButton.Enabled = StringTools.IsValidPhone(this.InputText);
+			this.okButton.Enabled = PhoneParser.IsValidPhone(this.InputText);
 			base.InputChanged ();
 		}
 		#endregion +++

@@ -604,15 +604,15 @@ namespace SyriFen.YA3
             // 
             this.usbCombo.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
             this.usbCombo.Border = true;
-            this.usbCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.usbCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.usbCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.usbCombo.DropDownWidth = 188;
-            this.usbCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Basis;
+            this.usbCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.usbCombo, "usbCombo");
             this.usbCombo.MaxTextLength = 32767;
             this.usbCombo.Name = "usbCombo";
             this.usbCombo.SelectionStart = 0;
-            this.usbCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Default;
+            this.usbCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.usbCombo.TextAlignment = System.Drawing.StringAlignment.Center;
             this.usbCombo.SelectionChangeCommitted += new System.EventHandler(this.OnUSBDeviceSelectionChange);
             // 
@@ -625,15 +625,15 @@ namespace SyriFen.YA3
             // 
             this.alertCombo.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
             this.alertCombo.Border = true;
-            this.alertCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.alertCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.alertCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.alertCombo.DropDownWidth = 188;
-            this.alertCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Basis;
+            this.alertCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.alertCombo, "alertCombo");
             this.alertCombo.MaxTextLength = 32767;
             this.alertCombo.Name = "alertCombo";
             this.alertCombo.SelectionStart = 0;
-            this.alertCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Default;
+            this.alertCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.alertCombo.TextAlignment = System.Drawing.StringAlignment.Center;
             this.alertCombo.SelectionChangeCommitted += new System.EventHandler(this.OnAlertDeviceSelectedChanged);
             // 
@@ -660,15 +660,15 @@ namespace SyriFen.YA3
             // 
             this.speakerCombo.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
             this.speakerCombo.Border = true;
-            this.speakerCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.speakerCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.speakerCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.speakerCombo.DropDownWidth = 188;
-            this.speakerCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Basis;
+            this.speakerCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.speakerCombo, "speakerCombo");
             this.speakerCombo.MaxTextLength = 32767;
             this.speakerCombo.Name = "speakerCombo";
             this.speakerCombo.SelectionStart = 0;
-            this.speakerCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Default;
+            this.speakerCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.speakerCombo.TextAlignment = System.Drawing.StringAlignment.Center;
             this.speakerCombo.SelectionChangeCommitted += new System.EventHandler(this.OnSpeakerDeviceSelectedChanged);
             // 
@@ -676,15 +676,15 @@ namespace SyriFen.YA3
             // 
             this.microphoneCombo.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
             this.microphoneCombo.Border = true;
-            this.microphoneCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.microphoneCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.microphoneCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.microphoneCombo.DropDownWidth = 188;
-            this.microphoneCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Basis;
+            this.microphoneCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.microphoneCombo, "microphoneCombo");
             this.microphoneCombo.MaxTextLength = 32767;
             this.microphoneCombo.Name = "microphoneCombo";
             this.microphoneCombo.SelectionStart = 0;
-            this.microphoneCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Default;
+            this.microphoneCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.microphoneCombo.TextAlignment = System.Drawing.StringAlignment.Center;
             this.microphoneCombo.SelectionChangeCommitted += new System.EventHandler(this.OnMicDeviceSelectedChanged);
             // 
@@ -702,18 +702,18 @@ namespace SyriFen.YA3
             // 
             this.deviceCombo.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
             this.deviceCombo.Border = true;
-            this.deviceCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.deviceCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.deviceCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.deviceCombo.DropDownWidth = 188;
             this.deviceCombo.Items.AddRange(new object[] {
             resources.GetString("deviceCombo.Items"),
             resources.GetString("deviceCombo.Items1")});
-            this.deviceCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Basis;
+            this.deviceCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.deviceCombo, "deviceCombo");
             this.deviceCombo.MaxTextLength = 32767;
             this.deviceCombo.Name = "deviceCombo";
             this.deviceCombo.SelectionStart = 0;
-            this.deviceCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Default;
+            this.deviceCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.deviceCombo.TextAlignment = System.Drawing.StringAlignment.Center;
             this.deviceCombo.SelectionChangeCommitted += new System.EventHandler(this.OnPhoneDeviceSelectedChanged);
             // 

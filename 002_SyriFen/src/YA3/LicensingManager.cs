@@ -7,6 +7,8 @@ namespace SyriFen.YA3
     using System.Windows.Forms ;
 
     using SyriFen.Application;
+    using App = SyriFen.Framework.App;
+    using FeatureTable = SyriFen.Framework.FeatureTable;
     using SyriFen.BootStrapper ;
 	using SyriFen.Controls ;
 	using SyriFen.Framework ;

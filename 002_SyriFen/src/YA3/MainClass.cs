@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
 using SyriFen.BootStrapper;
 using SyriFen.Branding;
 using SyriFen.Controls;

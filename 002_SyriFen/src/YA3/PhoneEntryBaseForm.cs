@@ -185,15 +185,15 @@ namespace SyriFen.YA3
             this.inputComboBox.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(248)))), ((int)(((byte)(175)))), ((int)(((byte)(135)))));
             this.inputComboBox.Border = true;
             this.inputComboBox.DialHandler = null;
-            this.inputComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.MultiLineText;
+            this.inputComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.inputComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.inputComboBox.DropDownWidth = 197;
-            this.inputComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.FullImage;
+            this.inputComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Metallic;
             resources.ApplyResources(this.inputComboBox, "inputComboBox");
             this.inputComboBox.MaxTextLength = 32767;
             this.inputComboBox.Name = "inputComboBox";
             this.inputComboBox.SelectionStart = 0;
-            this.inputComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Glossy;
+            this.inputComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Metallic;
             this.inputComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
             this.inputComboBox.TextChanged += new System.EventHandler(this.OnInputTextBoxTextChanged);
             this.inputComboBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnInputTextBoxKeyDownEventHandler);

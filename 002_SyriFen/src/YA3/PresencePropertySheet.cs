@@ -5,6 +5,10 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Collections.Generic;
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
+using Environment = System.Environment;
+using IPropertySheetManager = SyriFen.Framework.IPropertySheetManager;
+using PropertySheetChangedEventArgs = SyriFen.Framework.PropertySheetChangedEventArgs;
 using SyriFen.Framework;
 using IPropertySheet = SyriFen.Framework.IPropertySheet;
 using IDialogHolderClient = SyriFen.Framework.IDialogHolderClient;
@@ -14,6 +18,7 @@ using static SyriFen.Framework.App;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3
 {

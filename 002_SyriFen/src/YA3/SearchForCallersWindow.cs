@@ -9,6 +9,7 @@ using SyriFen.Controls.ListViewControl;
 using SyriFen.Contacts;
 using SyriFen.Framework;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.YA3.Services;
 using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 

@@ -6,6 +6,8 @@ using System.Text.RegularExpressions;
 using System.Runtime.InteropServices;
 
 using SyriFen.Library;
+
+using SyriFen.Text;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Framework;
@@ -562,7 +564,7 @@ namespace SyriFen.YA3
                 theDialogHolder.Dialog = MessageHelper.ShowMessage("erroruppercase", "erroruppercase", "rs_twinvaliddn", string.Empty, rm);
 				return false;
 			}
-			if (!StringTools.IsValideIP(modifiedSettings.GatewayIP))
+			if (!AddressValidator.IsValidIP(modifiedSettings.GatewayIP))
 			{
 				this.twGatewayIPTextBox.Focus();
 				theDialogHolder.Dialog = MessageHelper.ShowMessage("erroruppercase", "erroruppercase", "rs_twinvalidip", string.Empty, rm);

@@ -40,6 +40,7 @@ namespace SyriFen.YA3
 
 		readonly string[] tones;
 		readonly int[] delay;
+		readonly string[] prefixes = new string[] { "na", "aus", "br", "ger", "fr", "dut", "it", "lata", "zea", "por", "spn", "uk" };
 
 		Country currentCountry;
 
@@ -120,6 +121,15 @@ namespace SyriFen.YA3
 		public int GetRecordingDelay()
 		{
 			return this.delay[(int)this.currentCountry];
+		}
+
+		/// <summary>
+		/// File name of the given tone for the current country, "<country>_<tone>.wav" (for
+		/// example "uk_busytone.wav"); the caller prepends the tones folder.
+		/// </summary>
+		public string GetTone(ToneType tone)
+		{
+			return this.prefixes[(int)this.currentCountry] + "_" + tone.ToString().ToLower() + ".wav";
 		}
 	}
 }

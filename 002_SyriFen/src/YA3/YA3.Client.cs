@@ -13,6 +13,7 @@ using System.Windows.Forms;
 using SyriFen.Framework;
 using SyriFen.Library;
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
 using SyriFen.BootStrapper;
 using SyriFen.Branding;
 using SyriFen.Collaboration;

@@ -439,13 +439,13 @@ namespace SyriFen.YA3
             this.comboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.comboBoxControl.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.comboBoxControl.DropDownWidth = 184;
-            this.comboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Prevailing;
+            this.comboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             this.comboBoxControl.Location = new System.Drawing.Point(0, 0);
             this.comboBoxControl.MaxTextLength = 32767;
             this.comboBoxControl.Name = "comboBoxControl";
             this.comboBoxControl.SelectionStart = 0;
             this.comboBoxControl.Size = new System.Drawing.Size(184, 22);
-            this.comboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Filtered;
+            this.comboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.comboBoxControl.TabIndex = 0;
             this.comboBoxControl.TextAlignment = System.Drawing.StringAlignment.Near;
             this.comboBoxControl.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnComboBoxControlLastItemSelected);

@@ -85,7 +85,7 @@ namespace SyriFen.YA3.Services
 		void LoadDispatchTable()
 		{
 			this.dispatchTable = new Dictionary<HidButtonAction, HidButtonActionHandler>();
-			this.dispatchTable.Add(HidButtonAction.None, this.NoOpHandler);
+			this.dispatchTable.Add(HidButtonAction.Undefined, this.NoOpHandler);
 			this.dispatchTable.Add(HidButtonAction.Dial, this.DialHandler);
 			this.dispatchTable.Add(HidButtonAction.Answer, this.AnswerHandler);
 			this.dispatchTable.Add(HidButtonAction.Hangup, this.HangupHandler);
@@ -101,9 +101,9 @@ namespace SyriFen.YA3.Services
 			this.dispatchTable.Add(HidButtonAction.DTMF_7, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.DTMF_8, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.DTMF_9, this.DTMFHandler);
-			this.dispatchTable.Add(HidButtonAction.DTMF_Asterisk, this.DTMFHandler);
+			this.dispatchTable.Add(HidButtonAction.DTMF_STAR, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.DTMF_0, this.DTMFHandler);
-			this.dispatchTable.Add(HidButtonAction.DTMF_Pound, this.DTMFHandler);
+			this.dispatchTable.Add(HidButtonAction.DTMF_POUND, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.Mute_Unmute, this.Mute_UnmuteHandler);
 			this.dispatchTable.Add(HidButtonAction.Answer_Hangup, this.Answer_HangupHandler);
 		}
@@ -125,8 +125,8 @@ namespace SyriFen.YA3.Services
 			this.dtmfTable.Add(HidButtonAction.DTMF_7, new string[] {"7", "7"});
 			this.dtmfTable.Add(HidButtonAction.DTMF_8, new string[] {"8", "8"});
 			this.dtmfTable.Add(HidButtonAction.DTMF_9, new string[] {"9", "9"});
-			this.dtmfTable.Add(HidButtonAction.DTMF_Asterisk, new string[] {"*", "10"});
-			this.dtmfTable.Add(HidButtonAction.DTMF_Pound, new string[] {"#", "11"});
+			this.dtmfTable.Add(HidButtonAction.DTMF_STAR, new string[] {"*", "10"});
+			this.dtmfTable.Add(HidButtonAction.DTMF_POUND, new string[] {"#", "11"});
 		}
 
 		/// <summary>
@@ -595,10 +595,10 @@ namespace SyriFen.YA3.Services
 					AppSettingsService appSettings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
 					this.bUserCanConfigure = appSettings.UserCanConfigureUSBDevices;
 
-					if (appSettings.DefaultDevice == DeviceType.Elderix_Softphone)
+					if (appSettings.DefaultDevice == DeviceType.SoftPhone)
 					{
 						this.bUseSoftphone = true;
-						ITelephonyService telSrv = (ITelephonyService)App.ServiceRegistry.Lookup(typeof(TelephonyService).FullName);
+						ITelephonyService telSrv = (ITelephonyService)App.ServiceRegistry.Lookup(typeof(SyriFen.Telephony.TelephonyService).FullName);
 
 						ISwitch tswitch = telSrv.GetSwitch(appSettings.SwitchIP);
 						this.device = tswitch.GetDevice(appSettings.DefaultExtension);

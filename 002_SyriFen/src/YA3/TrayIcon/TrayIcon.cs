@@ -752,7 +752,7 @@ namespace SyriFen.YA3.TrayIcon
 					else if (App.FeatureTable[(int)YAFeature.CallForwarding].Enabled &&
 						this.callForwardingProfileService != null &&
 						this.callForwardingProfileService.ActiveProfile != null &&
-						this.callForwardingProfileService.ActiveProfile.LineForwardInfo.State == LineForwardState.ForwardedAlways)
+						this.callForwardingProfileService.ActiveProfile.LineForwardInfo.State == LineForwardState.Unconditional)
 					{
 						this.notifyIcon.Icon = new Icon(GetIconFromResource("icon_tray_forwardalways.ico"), 16, 16);
 						this.notifyIcon.Text = LocalizationHelper.LoadString("alwaysforwarding", this.resourceManager);
