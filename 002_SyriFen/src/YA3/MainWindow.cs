@@ -1346,7 +1346,7 @@ namespace SyriFen.YA3
                 // args[0] is read both as a string and as an IPhone. At most one of these is
                 // non-null, and number falls back to the empty string.
                 string number = args[ 0 ] as string ?? String.Empty;
-                IPhone phone = args[ 0 ] as IPhone;
+                SyriFen.Contacts.IPhone phone = args[ 0 ] as SyriFen.Contacts.IPhone;
                 IDialHandler dialHandler = args[ 1 ] as IDialHandler;
                 bool addToList = (bool)args[ 2 ];
 
