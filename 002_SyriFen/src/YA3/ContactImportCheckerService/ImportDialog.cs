@@ -273,15 +273,15 @@ namespace SyriFen.YA3.ContactImportCheckerService
 			// comboBoxControl1
 			// 
 			this.comboBoxControl1.Border = true;
-			this.comboBoxControl1.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.HalfHalf;
+			this.comboBoxControl1.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.comboBoxControl1.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.comboBoxControl1.DropDownWidth = 160;
-			this.comboBoxControl1.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.EntireSquare;
+			this.comboBoxControl1.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.comboBoxControl1, "comboBoxControl1");
 			this.comboBoxControl1.MaxTextLength = 32767;
 			this.comboBoxControl1.Name = "comboBoxControl1";
 			this.comboBoxControl1.SelectionStart = 0;
-			this.comboBoxControl1.Style = SyriFen.Controls.ComboBoxControlStyle.DropDown;
+			this.comboBoxControl1.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.comboBoxControl1.TextAlignment = StringAlignment.Near;
 
 			// 

@@ -250,7 +250,7 @@ namespace SyriFen.YA3.ContactResolver
             this.listContainer.Name = "listContainer";
             this.listContainer.RowHeight = 19;
             this.listContainer.SelectedIndex = -1;
-            this.listContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multiple;
+            this.listContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multi;
             // 
             // noContactsLabel
             // 
@@ -391,7 +391,7 @@ namespace SyriFen.YA3.ContactResolver
                 // Only OK returns a contact; Cancel and the sidebar close always report null.
                 if (button == this.okButton)
                 {
-                    SyriFen.Controls.ListContainer.SelectionCollection selectedIndices = this.listContainer.SelectedIndices;
+                    int[] selectedIndices = this.listContainer.SelectedIndices;
                     int selectedIndex = this.listContainer.SelectedIndex;
                     // Guards an empty list or no selection (-1), returning null instead of
                     // throwing.

@@ -20,7 +20,7 @@ namespace SyriFen.YA3.ContactResolver
 	[Prerequisite("SyriFen.Contacts.ContactsService")]
 	[Prerequisite("SyriFen.YA3.AppSettingsService")]
     [Prerequisite("SyriFen.Presence.WiredRedService.WiredRedClientService")]
-    [Prerequisite("SyriFen.YA3.QuickConference")]
+    [Prerequisite("SyriFen.YA3.QuickConference.QCSettingsService")]
     [Prerequisite("SyriFen.MSN.MSNMessengerService")]
 	public class ContactResolverService : StandardService, SyriFen.BootStrapper.IBootable
 	{
@@ -65,7 +65,7 @@ namespace SyriFen.YA3.ContactResolver
 			}
 			else
 			{
-				return "*" + StringTools.RightStr(number, 6).Replace("*", "\\*");
+				return "*" + StringTools.RightString(number, 6).Replace("*", "\\*");
 			}
 
 		}
@@ -212,7 +212,7 @@ namespace SyriFen.YA3.ContactResolver
 					}
 					else
 					{
-						SetContactsInResult(req, entryCached, Contacts.ContactType.NonNHPIMContact);
+						SetContactsInResult(req, entryCached, Contacts.ContactType.PIM);
 						req.ResolvingInProgress = false;
 					}
 
@@ -310,11 +310,11 @@ namespace SyriFen.YA3.ContactResolver
 
 							if(resultsContacts.Length == 0)
 							{
-								SetContactsInResult(req, new Contacts.IContact[0], Contacts.ContactType.NotMatching);
+								SetContactsInResult(req, new Contacts.IContact[0], Contacts.ContactType.Unspecified);
 							}
 							else
 							{
-								SetContactsInResult(req, resultsContacts, Contacts.ContactType.NonNHPIMContact);
+								SetContactsInResult(req, resultsContacts, Contacts.ContactType.PIM);
 							}
 						}
 
@@ -447,7 +447,7 @@ namespace SyriFen.YA3.ContactResolver
 
 			if (req.Result.Contacts.Length > 0)
 			{
-				if (req.Result.ContactType == Contacts.ContactType.NonNHPIMContact || req.Result.ContactType == Contacts.ContactType.AmbiguousContacts || req.Result.ContactType == Contacts.ContactType.NHPIMContact)
+				if (req.Result.ContactType == Contacts.ContactType.PIM || req.Result.ContactType == Contacts.ContactType.Unspecified || req.Result.ContactType == Contacts.ContactType.Personal)
 				{
 					SyriFen.Contacts.IPresenceContact contact = messengerService.MatchMessengerContact(req.Result.SelectedContact, SyriFen.Contacts.PresenceProvider.MSN);
 
@@ -456,8 +456,8 @@ namespace SyriFen.YA3.ContactResolver
 						req.Result.SetMessengerContact(contact);
 					}
 
-					// Yahoo is checked after MSN, so a Yahoo match replaces an MSN one.
-					contact = messengerService.MatchMessengerContact(req.Result.SelectedContact, SyriFen.Contacts.PresenceProvider.YAHOO);
+					// LCS is checked after MSN, so an LCS match replaces an MSN one.
+					contact = messengerService.MatchMessengerContact(req.Result.SelectedContact, SyriFen.Contacts.PresenceProvider.LCS);
 
 					if (contact != null)
 					{
@@ -481,15 +481,15 @@ namespace SyriFen.YA3.ContactResolver
 
 			if (req.Result.Contacts.Length > 0)
 			{
-				if (req.Result.ContactType == Contacts.ContactType.NHPIMContact)
+				if (req.Result.ContactType == Contacts.ContactType.Personal)
 				{
 					Services.ContactDisplaySettingsService cds = (Services.ContactDisplaySettingsService)App.ServiceRegistry.Lookup(typeof(Services.ContactDisplaySettingsService).FullName);
 
 					// The contact's default WiredRed login is tried first; otherwise the first
 					// WiredRed messenger entry that the service knows is used.
-					if (req.Result.SelectedContact.GetDefaultMessenger(SyriFen.Contacts.PresenceProvider.WIREDRED) != null)
+					if (req.Result.SelectedContact.GetDefaultMessenger(SyriFen.Contacts.PresenceProvider.WiredRed) != null)
 					{
-						SyriFen.Presence.WiredRedService.IWiredRedContact wiredRedContact = wiredRedService.GetContactByLoginName(req.Result.SelectedContact.GetDefaultMessenger(SyriFen.Contacts.PresenceProvider.WIREDRED).LoginName) as SyriFen.Presence.WiredRedService.IWiredRedContact;
+						SyriFen.Presence.WiredRedService.IWiredRedContact wiredRedContact = wiredRedService.GetContactByLoginName(req.Result.SelectedContact.GetDefaultMessenger(SyriFen.Contacts.PresenceProvider.WiredRed).LoginName) as SyriFen.Presence.WiredRedService.IWiredRedContact;
 
 						if (wiredRedContact != null)
 						{
@@ -503,7 +503,7 @@ namespace SyriFen.YA3.ContactResolver
 
 					foreach(Contacts.IPresenceContact contact in req.Result.SelectedContact.Messengers)
 					{
-						if (contact.PresenceProvider == SyriFen.Contacts.PresenceProvider.WIREDRED)
+						if (contact.PresenceProvider == SyriFen.Contacts.PresenceProvider.WiredRed)
 						{
 							SyriFen.Presence.WiredRedService.IWiredRedContact wiredRedContact = wiredRedService.GetContactByLoginName(contact.LoginName) as SyriFen.Presence.WiredRedService.IWiredRedContact;
 							if (wiredRedContact != null)
@@ -540,7 +540,7 @@ namespace SyriFen.YA3.ContactResolver
 			}
 			else
 			{
-				SetContactsInResult(req, contacts, Contacts.ContactType.AmbiguousContacts);
+				SetContactsInResult(req, contacts, Contacts.ContactType.Unspecified);
 			}
 		}
 
@@ -579,7 +579,7 @@ namespace SyriFen.YA3.ContactResolver
 		/// </summary>
 		private void OnPimServicePIMChanged(object sender, Contacts.PIMChangedEventArgs args)
 		{
-			if (args.Operation == Contacts.Operation.ContactUpdated)
+			if (args.Operation == Contacts.Operation.UpdateContact)
 			{
 				Contacts.IContact[] updatedContacts = pimService.GetContactsByIdsFromMem(args.IDs);
 

@@ -8,6 +8,7 @@ using SyriFen.Contacts;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Framework;
 using SyriFen.Library;
+using SyriFen.YA3.Services;
 
 namespace SyriFen.YA3.ContactResolver
 {
@@ -502,7 +503,7 @@ namespace SyriFen.YA3.ContactResolver
 
 			// Multiple matches and corporate, external or other contacts are underlined as well as
 			// bold.
-			bool fontChanges = MultipleMatches || ContactType == ContactType.Corporate || ContactType == ContactType.External || contactType == ContactType.Other;
+			bool fontChanges = MultipleMatches || ContactType == ContactType.Corporate || ContactType == ContactType.PIM || contactType == ContactType.Global;
 
 			// Backslash is the escape character of this markup, so it is doubled before markers
 			// are added.

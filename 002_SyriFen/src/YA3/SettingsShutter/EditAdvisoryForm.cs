@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using SyriFen;
 using SyriFen.Controls;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.Services;
 using SyriFen.Application;

@@ -9,6 +9,7 @@ using SyriFen.Controls.ListViewControl;
 using SyriFen.Library;
 using SyriFen.Controls.Library;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Application;
 
 
@@ -90,17 +91,17 @@ namespace SyriFen.YA3.SettingsShutter
 			// 
 			this.comboBoxControl.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(248)), ((System.Byte)(175)), ((System.Byte)(135)));
 			this.comboBoxControl.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.comboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.StandardComboBox;
+			this.comboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.comboBoxControl.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.comboBoxControl.DropDownWidth = 100;
 			this.comboBoxControl.FixedWidth = false;
-			this.comboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.SlightlyIndentedBackground;
+			this.comboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.comboBoxControl.Location = new System.Drawing.Point(160, 0);
 			this.comboBoxControl.MaxTextLength = 32767;
 			this.comboBoxControl.Name = "comboBoxControl";
 			this.comboBoxControl.SelectionStart = 0;
 			this.comboBoxControl.Size = new System.Drawing.Size(100, 19);
-			this.comboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.White;
+			this.comboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.comboBoxControl.TabIndex = 2;
 			this.comboBoxControl.Tag = "";
 			this.comboBoxControl.TextAlignment = System.Drawing.StringAlignment.Far;

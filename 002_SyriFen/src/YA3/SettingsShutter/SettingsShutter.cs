@@ -15,6 +15,7 @@ namespace SyriFen.YA3.SettingsShutter
 
 	using SyriFen.Application;
 	using SyriFen.Framework;
+	using App = SyriFen.Framework.App;
 	using SyriFen.Library;
 	using SyriFen.Controls;
 	using SyriFen.Controls.Library;
@@ -23,6 +24,7 @@ namespace SyriFen.YA3.SettingsShutter
 	using SyriFen.Contacts;
 	using SyriFen.Telephony;
 	using SyriFen.Presence;
+	using WiredRedService = SyriFen.Presence.WiredRedService;
 	using SyriFen.YA3.Acceleration;
 
 	public class SettingsShutter : ShutterWindow
@@ -144,10 +146,10 @@ namespace SyriFen.YA3.SettingsShutter
 			LoadAdvisoryMessages();
 
 			presenceStatuses = new List<PresenceStatus>(4);
-			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.Online, LocalizationHelper.LoadString("messengeronline", rm)));
-			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.OnlineAway, LocalizationHelper.LoadString("messengeraway", rm)));
-			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.OnlineBusy, LocalizationHelper.LoadString("messengerbusy", rm)));
-			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.Invisible, LocalizationHelper.LoadString("messengerappearoffline", rm)));
+			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.online, LocalizationHelper.LoadString("messengeronline", rm)));
+			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.away, LocalizationHelper.LoadString("messengeraway", rm)));
+			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.busy, LocalizationHelper.LoadString("messengerbusy", rm)));
+			presenceStatuses.Add(new PresenceStatus(SyriFen.Contacts.PresenceStatus.appearoffline, LocalizationHelper.LoadString("messengerappearoffline", rm)));
 
 
 			// Online is the fallback when there is no local contact or its status is not one of
@@ -783,7 +785,7 @@ namespace SyriFen.YA3.SettingsShutter
 					// This line runs even when status is null, so a selection that is not a
 					// PresenceStatus would throw here. Invisible is the only status that shows the
 					// row icon as off.
-					sld.IconOn = status.Status != SyriFen.Contacts.PresenceStatus.Invisible;
+					sld.IconOn = status.Status != SyriFen.Contacts.PresenceStatus.appearoffline;
 
 					// Update the now status
 					IPresenceContact contact = wiredRedService.GetLocalContact();
@@ -1084,9 +1086,9 @@ namespace SyriFen.YA3.SettingsShutter
 
 			// Only Online changes to away when idle. Busy and Invisible are left alone, so idling
 			// never overrides a status the user chose.
-			if (wiredRedService.GetLocalContact() != null && wiredRedService.GetLocalContact().PresenceStatus == SyriFen.Contacts.PresenceStatus.Online)
+			if (wiredRedService.GetLocalContact() != null && wiredRedService.GetLocalContact().PresenceStatus == SyriFen.Contacts.PresenceStatus.online)
 			{
-				wiredRedService.SetStatus(SyriFen.Contacts.PresenceStatus.OnlineAway);
+				wiredRedService.SetStatus(SyriFen.Contacts.PresenceStatus.away);
 			}
 		}
 
@@ -1099,9 +1101,9 @@ namespace SyriFen.YA3.SettingsShutter
 
 			// Only OnlineAway returns to Online, so an away status the user set by hand is also
 			// cleared when activity resumes.
-			if (wiredRedService.GetLocalContact() != null && wiredRedService.GetLocalContact().PresenceStatus == SyriFen.Contacts.PresenceStatus.OnlineAway)
+			if (wiredRedService.GetLocalContact() != null && wiredRedService.GetLocalContact().PresenceStatus == SyriFen.Contacts.PresenceStatus.away)
 			{
-				wiredRedService.SetStatus(SyriFen.Contacts.PresenceStatus.Online);
+				wiredRedService.SetStatus(SyriFen.Contacts.PresenceStatus.online);
 			}
 		}
 
@@ -1440,7 +1442,7 @@ namespace SyriFen.YA3.SettingsShutter
 
 					if (this.activeProfile != null && this.activeProfile.LineForwardInfo != null)
 					{
-						if (this.activeProfile.LineForwardInfo.State != SyriFen.Telephony.LineForwardState.Disabled)
+						if (this.activeProfile.LineForwardInfo.State != SyriFen.Telephony.LineForwardState.Off)
 						{
 							return true;
 						}

@@ -81,7 +81,7 @@ namespace SyriFen.YA3.Shutters.ACD {
             settings = ((AppSettingsService)(SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName)));
             if ((((this.device != null) 
                         && this.m_LoggedIn) 
-                        && (settings.DefaultDevice == SyriFen.Telephony.DeviceType.Line))) {
+                        && (settings.DefaultDevice == SyriFen.Telephony.DeviceType.DeskPhone))) {
                 SyriFen.Application.Log.LogInfo("ACDShutterController", "Logging out on shutdown");
                 this.acdAgent.ACDLogout();
             }
@@ -664,7 +664,7 @@ namespace SyriFen.YA3.Shutters.ACD {
             // flash to logged-out. The flag is cleared on every call, so only one event is
             // skipped.
             if ((this.m_ChangingAgents == false)) {
-                this.m_LoggedIn = ((args as SyriFen.Telephony.FeatureEnabledStatusChangedEventArgs).FeatureEnabledStatus == SyriFen.Telephony.FeatureEnableStatus.Enabled);
+                this.m_LoggedIn = (args.FeatureStatus == SyriFen.Telephony.FeatureEnableStatus.Enabled);
                 this.m_MyWindow.IsLoggedIn = this.m_LoggedIn;
                 if (this.m_LoggedIn) {
                     string login;
@@ -696,7 +696,7 @@ namespace SyriFen.YA3.Shutters.ACD {
                 return;
             }
             this.languageService.SetCurrentLanguageOnThread(System.Threading.Thread.CurrentThread);
-            this.m_Busy = ((args as SyriFen.Telephony.FeatureEnabledStatusChangedEventArgs).FeatureEnabledStatus == SyriFen.Telephony.FeatureEnableStatus.Enabled);
+            this.m_Busy = (args.FeatureStatus == SyriFen.Telephony.FeatureEnableStatus.Enabled);
             this.m_MyWindow.Busy = this.m_Busy;
             this.m_PendingBusy = false;
             if (this.m_Busy) {
@@ -997,13 +997,13 @@ namespace SyriFen.YA3.Shutters.ACD {
             internal void OnDeviceACDAgentLoginStatusChanged(object sender, SyriFen.Telephony.FeatureEnabledStatusChangedEventArgs e) {
                 // Login status arrives as FeatureEnabledStatusChangedEventArgs; it is rewrapped as
                 // StatusChangeEventArgs carrying only the enabled status, so it can pass through
-                // the same queue as the line events. The controller reads the status back by
-                // casting to FeatureEnabledStatusChangedEventArgs.
-                this.InvokeStatusChangeHandler(new SyriFen.Telephony.StatusChangeEventHandler(this.controller.OnDeviceACDAgentLoginStatusChanged), sender, new SyriFen.Telephony.StatusChangeEventArgs(0, SyriFen.Telephony.LineStatus.OnHook, null, false, e.FeatureEnabledStatus));
+                // the same queue as the line events. The controller reads the status back from
+                // its FeatureStatus.
+                this.InvokeStatusChangeHandler(new SyriFen.Telephony.StatusChangeEventHandler(this.controller.OnDeviceACDAgentLoginStatusChanged), sender, new SyriFen.Telephony.StatusChangeEventArgs(0, SyriFen.Telephony.LineStatus.Idle, null, false, e.FeatureEnabledStatus));
             }
             
             internal void OnDeviceACDAgentMakeBusyStatusChanged(object sender, SyriFen.Telephony.FeatureEnabledStatusChangedEventArgs e) {
-                this.InvokeStatusChangeHandler(new SyriFen.Telephony.StatusChangeEventHandler(this.controller.OnDeviceACDAgentMakeBusyStatusChanged), sender, new SyriFen.Telephony.StatusChangeEventArgs(0, SyriFen.Telephony.LineStatus.OnHook, null, false, e.FeatureEnabledStatus));
+                this.InvokeStatusChangeHandler(new SyriFen.Telephony.StatusChangeEventHandler(this.controller.OnDeviceACDAgentMakeBusyStatusChanged), sender, new SyriFen.Telephony.StatusChangeEventArgs(0, SyriFen.Telephony.LineStatus.Idle, null, false, e.FeatureEnabledStatus));
             }
             
             internal void OnLineHeldby(object sender, SyriFen.Telephony.StatusChangeEventArgs args) {

@@ -18,6 +18,7 @@ using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.Services;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Telephony;
@@ -284,7 +285,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			this.staticListContainer1.Name = "staticListContainer1";
 			this.staticListContainer1.RowHeight = 19;
 			this.staticListContainer1.SelectedIndex = -1;
-			this.staticListContainer1.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multiple;
+			this.staticListContainer1.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multi;
 			// 
 			// panel1
 			// 
@@ -494,7 +495,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 		{
 			// Without a surface style, the top icons use the same flat-control colouring as the
 			// list.
-			if (AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.None)
+			if (AppearanceService.Instance.SurfaceStyle == SyriFen.Controls.SurfaceStyle.SilverMetal)
 			{
 				return flatControlStatusIcons[key];
 			}
@@ -874,7 +875,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			{
 				// Only a result with several matches, or one that matched an agent, workgroup or
 				// personal contact, counts as a contact the user can open.
-				if (prj.Result.MultipleMatches || prj.Result.ContactType == ContactType.Agent || prj.Result.ContactType == ContactType.WorkGroup || prj.Result.ContactType == ContactType.Personal)
+				if (prj.Result.MultipleMatches || prj.Result.ContactType == ContactType.Corporate || prj.Result.ContactType == ContactType.Global || prj.Result.ContactType == ContactType.Personal)
 				{
 					return true;
 				}
@@ -956,7 +957,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			    }
 			    else
 			    {
-			        needToEdit = dialservice.PrepareToDial(dragContact, (IPhone) phones[0], out dialHandler);
+			        needToEdit = dialservice.PrepareToDial(dragContact, (SyriFen.Contacts.IPhone) phones[0], out dialHandler);
 			    }
 			    
                 if (needToEdit)
@@ -1074,9 +1075,9 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 
 		private void OnContactsServicePIMChanged(object sender, SyriFen.Contacts.PIMChangedEventArgs args)
 		{
-			if (args.Operation == SyriFen.Contacts.Operation.Delete ||
-				args.Operation == SyriFen.Contacts.Operation.Modify ||
-				args.Operation == SyriFen.Contacts.Operation.Add)
+			if (args.Operation == SyriFen.Contacts.Operation.DestroyContact ||
+				args.Operation == SyriFen.Contacts.Operation.UpdateContact ||
+				args.Operation == SyriFen.Contacts.Operation.CreateContact)
 			{
                 foreach (Line line in this.lines)
                 {    
@@ -1096,7 +1097,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
                         {
                             if (job.Result.SelectedContact != null)
                             {
-                                if (args.Operation == SyriFen.Contacts.Operation.Modify)
+                                if (args.Operation == SyriFen.Contacts.Operation.UpdateContact)
                                 {
                                     // On a Modify, only a change to the contact already shown for
                                     // this line forces a new lookup. Other modified IDs leave the
@@ -1111,7 +1112,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
                                     }
                                 }
                             }
-                            else if (args.Operation == SyriFen.Contacts.Operation.Add || args.Operation == SyriFen.Contacts.Operation.Modify)
+                            else if (args.Operation == SyriFen.Contacts.Operation.CreateContact || args.Operation == SyriFen.Contacts.Operation.UpdateContact)
                             {
                                 resolve = true;
                             }
@@ -1371,7 +1372,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			cm.Completed -= new EventHandler(OnConferenceMakerComplete);
 		}
 
-		private void OnContactNumberChooserDialogClosed(object sender, IContact contact, IPhone phone)
+		private void OnContactNumberChooserDialogClosed(object sender, IContact contact, SyriFen.Contacts.IPhone phone)
 		{
 			ContactNumberChooserDialog senderAsDialog = sender as ContactNumberChooserDialog;
 			if (senderAsDialog == null)

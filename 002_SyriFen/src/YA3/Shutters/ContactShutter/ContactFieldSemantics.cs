@@ -12,7 +12,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
 
         public ContactFieldSemantics (ContactSemantics semantics, ContactType contactType) {
             isPersonal = contactType == ContactType.Personal;
-            isImported = contactType == ContactType.Imported;
+            isImported = contactType == ContactType.PIM;
             // Synchronization only counts for imported contacts; a synchronized personal contact
             // stays editable.
             isSynchronized = semantics.IsSynchronized && isImported;

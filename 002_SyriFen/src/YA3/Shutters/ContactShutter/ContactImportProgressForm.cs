@@ -229,9 +229,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
 
         private void SetStatus (ImportStatus status) {
             if (!IsHandleCreated) {
-                // Only a Found stage with more than 10 items creates the window, e.g. Max 11 shows
+                // Only an Importing stage with more than 10 items creates the window, e.g. Max 11 shows
                 // it and Max 10 does not. Until then every other stage is dropped.
-                if (status.Stage == ImportStage.Found && status.Max > 10) {
+                if (status.Stage == ImportStage.Importing && status.Max > 10) {
                     InitializeComponent ();
                     Show ();
                 } else {
@@ -240,17 +240,17 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
             }
 
             switch (status.Stage) {
-            case ImportStage.Found:
+            case ImportStage.Importing:
                 Info.Text = FoundString + " " + status.Text;
                 Progress.Maximum = status.Max;
                 Progress.Value = status.Pos;
                 break;
-            case ImportStage.Save:
+            case ImportStage.Saving:
                 Status.Text = SavingString;
                 // Cancelling is disabled once saving starts.
                 Cancel.Enabled = false;
                 break;
-            case ImportStage.Completed:
+            case ImportStage.Done:
                 // Dispose runs before the callback, so the callback sees the dialog already gone.
                 this.Dispose ();
                 if (Callback != null) {

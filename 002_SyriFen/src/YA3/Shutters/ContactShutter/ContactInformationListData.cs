@@ -44,7 +44,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
 			Type = type;
 			ContactType = contactType;
 			PIMType = pimType;
-            PresenceProvider = PresenceProvider.None;
+            PresenceProvider = PresenceProvider.Unknown;
             AccountCode = accountCode;
             Semantics = new ContactFieldSemantics( semantics, contactType );
         }
@@ -60,7 +60,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
 			Type = type;
 			ContactType = contactType;
 			PIMType = pimType;
-			PresenceProvider = PresenceProvider.None;
+			PresenceProvider = PresenceProvider.Unknown;
             // This overload has no account code and stores an empty string rather than null.
             AccountCode = "";
             Semantics = new ContactFieldSemantics( semantics, contactType );
@@ -68,7 +68,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
 
         /// <summary>
         /// Chains to the overload without an account code, so AccountCode is empty, then replaces
-        /// the default PresenceProvider.None.
+        /// the default PresenceProvider.Unknown.
         /// </summary>
         public ContactInformationListData (string description, string aValue, 
             bool isDefault, ContactInfoType type, ContactType contactType,

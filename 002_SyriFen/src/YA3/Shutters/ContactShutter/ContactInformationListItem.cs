@@ -155,15 +155,15 @@ namespace SyriFen.YA3.Shutters.ContactShutter
          // comboBoxControl1
          //
          comboBoxControl1.BackColor = Color.FromArgb( 248, 175, 135 );
-         comboBoxControl1.DisplayMode = ComboBoxControlDisplayMode.ImageAndText;
+         comboBoxControl1.DisplayMode = ComboBoxControlDisplayMode.Tall;
          comboBoxControl1.DropDownStyle = ComboBoxStyle.DropDownList;
          comboBoxControl1.DropDownWidth = 200;
-         comboBoxControl1.ItemStyle = ComboBoxItemBackgroundStyle.Flat;
+         comboBoxControl1.ItemStyle = ComboBoxItemBackgroundStyle.MultiColor;
          resources.ApplyResources( comboBoxControl1, "comboBoxControl1" );
          comboBoxControl1.MaxTextLength = 32767;
          comboBoxControl1.Name = "comboBoxControl1";
          comboBoxControl1.SelectionStart = 0;
-         comboBoxControl1.Style = ComboBoxControlStyle.Standard;
+         comboBoxControl1.Style = ComboBoxControlStyle.Flat;
          comboBoxControl1.TextAlignment = StringAlignment.Near;
          comboBoxControl1.LostFocus += new EventHandler( OnControlLostFocus );
          comboBoxControl1.GotFocus += new EventHandler( OnControlGotFocus );
@@ -290,7 +290,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
          comboBoxControlValues.AutoScrollMargin = new Size( 0, 0 );
          comboBoxControlValues.AutoScrollMinSize = new Size( 0, 0 );
          comboBoxControlValues.BackgroundImage = null;
-         comboBoxControlValues.DisplayMode = ComboBoxControlDisplayMode.TextOnly;
+         comboBoxControlValues.DisplayMode = ComboBoxControlDisplayMode.Tall;
          comboBoxControlValues.Dock = DockStyle.Fill;
          comboBoxControlValues.DropDownStyle = ComboBoxStyle.DropDownList;
          comboBoxControlValues.RightToLeft = RightToLeft.No;
@@ -299,14 +299,14 @@ namespace SyriFen.YA3.Shutters.ContactShutter
          comboBoxControlValues.Enabled = false;
          comboBoxControlValues.Font = null;
          comboBoxControlValues.ImeMode = ImeMode.Inherit;
-         comboBoxControlValues.ItemStyle = ComboBoxItemBackgroundStyle.Flat;
+         comboBoxControlValues.ItemStyle = ComboBoxItemBackgroundStyle.MultiColor;
          comboBoxControlValues.LastItem = string.Empty;
          comboBoxControlValues.Location = new Point( 0, 0 );
          comboBoxControlValues.MaxTextLength = 32767;
          comboBoxControlValues.Name = "comboBoxControlValues";
          comboBoxControlValues.SelectionStart = 0;
          comboBoxControlValues.Size = panel2.Size;
-         comboBoxControlValues.Style = ComboBoxControlStyle.Standard;
+         comboBoxControlValues.Style = ComboBoxControlStyle.Flat;
          comboBoxControlValues.TabIndex = 4;
          comboBoxControlValues.TabStop = false;
          comboBoxControlValues.TextAlignment = StringAlignment.Near;
@@ -345,7 +345,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
          // Only the communicator entry names a presence provider.
          // comboBoxControl1_SelectedIndexChanged compares both the kind and the provider, so this
          // value sets which entry counts as already chosen.
-         item = new ContactInformationComboBoxItem( LocalizationHelper.LoadString( "communicatorlogin", resourceManager ), infoTypeIcons[ContactInfoType.Communicator], ContactInfoType.Communicator, PresenceProvider.MicrosoftCommunicator );
+         item = new ContactInformationComboBoxItem( LocalizationHelper.LoadString( "communicatorlogin", resourceManager ), infoTypeIcons[ContactInfoType.Communicator], ContactInfoType.Communicator, PresenceProvider.LCS );
          items.Add( item );
 
          comboBoxControl1.Items.Clear();
@@ -884,7 +884,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             if(contactInformationRow.Type == ContactInfoType.Messenger)
             {
                valueEditLabel.MaxLength = 127;
-               if(contactInformationRow.PresenceProvider == PresenceProvider.PolestarXmpp)
+               if(contactInformationRow.PresenceProvider == PresenceProvider.SIP)
                {
                   favoriteCheckBox.Enabled = false;
                }

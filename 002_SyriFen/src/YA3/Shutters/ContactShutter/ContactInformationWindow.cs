@@ -126,7 +126,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			StoreService store = (StoreService)App.ServiceRegistry.Lookup(typeof(StoreService).FullName);
 			int count = 2;
 			for (string baseName = typeof(ContactInformationWindow).FullName; store[baseName + count] != null; count++)
-				store.Forget(baseName + count);
+				store.Remove(baseName + count);
 		}
 	
 
@@ -231,7 +231,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			ResourceManager m = ResourceHelper.GetResourceManager();
 			if (this.contact.ContactType == SyriFen.Contacts.ContactType.Corporate)
 				this.titleSuffix = LocalizationHelper.LoadString("corporatecontactinformation", m);
-			else if (this.contact.ContactType == SyriFen.Contacts.ContactType.Personal || this.contact.ContactType == SyriFen.Contacts.ContactType.Professional)
+			else if (this.contact.ContactType == SyriFen.Contacts.ContactType.Personal || this.contact.ContactType == SyriFen.Contacts.ContactType.PIM)
 				this.titleSuffix = LocalizationHelper.LoadString("personalcontactinformation", m);
 			else
 				this.titleSuffix = LocalizationHelper.LoadString("contactinformation", m);
@@ -640,15 +640,15 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 				// These entries are not shown. Their original objects are kept so PopulateContact
 				// can store them back unchanged.
-				if (pc.PresenceProvider == SyriFen.Contacts.PresenceProvider.WorkingRecords)
+				if (pc.PresenceProvider == SyriFen.Contacts.PresenceProvider.WiredRed)
 					data.originalWRContact = pc;
-				else if (pc.PresenceProvider == SyriFen.Contacts.PresenceProvider.Collab)
+				else if (pc.PresenceProvider == SyriFen.Contacts.PresenceProvider.Collaboration)
 					data.originalCollabContact = pc;
 
 				listRowsData.Add(data);
 
 				//we don't want to show some providers like WR
-				if ((pc.PresenceProvider != SyriFen.Contacts.PresenceProvider.WorkingRecords) && (pc.PresenceProvider != SyriFen.Contacts.PresenceProvider.Collab))
+				if ((pc.PresenceProvider != SyriFen.Contacts.PresenceProvider.WiredRed) && (pc.PresenceProvider != SyriFen.Contacts.PresenceProvider.Collaboration))
 					listRowsDataToDisplay.Add(data);
 			}
 
@@ -679,7 +679,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			for (int i = 0; i < listRowsData.Count; i ++)
 			{
 				data = listRowsData[i] as ContactInformationListData;
-				if (data.PresenceProvider != PresenceProvider.Collab && data.PresenceProvider != PresenceProvider.WorkingRecords)
+				if (data.PresenceProvider != PresenceProvider.Collaboration && data.PresenceProvider != PresenceProvider.WiredRed)
 				{
 
 					if ((data.ContactType == ContactType.Corporate && (data.Label.Length == 0 && data.Value.Length > 0 || data.AccountCode.Length > 0 && (data.Label.Length == 0 || data.Value.Length == 0)))
@@ -747,7 +747,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 			switch (presenceProvider)
 			{
-				case PresenceProvider.Communicator:
+				case PresenceProvider.LCS:
 					return ContactInfoType.Communicator;
 				default:
 					return ContactInfoType.Messenger;
@@ -785,7 +785,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				else
 				{
 					//corporate rows need a description, except for Collab rows
-					if (data.PresenceProvider != PresenceProvider.Collab && data.Label.Trim().Length == 0)
+					if (data.PresenceProvider != PresenceProvider.Collaboration && data.Label.Trim().Length == 0)
 						continue;
 				}
 
@@ -840,7 +840,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 						
 				if (data.Type == ContactInfoType.Messenger)
 				{
-					if (data.PresenceProvider == PresenceProvider.Messenger)
+					if (data.PresenceProvider == PresenceProvider.MSN)
 					{
 						IPresenceContact pc = new SyriFen.Contacts.PresenceContactBase(data.Label.Trim(), data.Value.Trim(), data.PresenceProvider);
 						pc.ContactType = data.ContactType;
@@ -854,7 +854,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 							defaultPresenceContactList[pc.PresenceProvider] = pc;
 						}
 					}
-					else if (data.PresenceProvider == PresenceProvider.WorkingRecords)
+					else if (data.PresenceProvider == PresenceProvider.WiredRed)
 					{
 						// Hidden providers are written back as their original objects, so their
 						// details survive the edit.
@@ -863,7 +863,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 						if (data.IsDefault)
 							defaultPresenceContactList[data.PresenceProvider] = data.originalWRContact;
 					}
-					else if (data.PresenceProvider == PresenceProvider.Collab)
+					else if (data.PresenceProvider == PresenceProvider.Collaboration)
 					{
 						presenceContactList.Add(data.originalCollabContact);
 

@@ -8,6 +8,7 @@ using SyriFen.Search;
 using SyriFen.Search.PIMSearch;
 using SyriFen.YA3.Services;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Application;
 using SyriFen.Library;
 using SyriFen.Controls;
@@ -90,8 +91,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			if( RootGroupPersonal == null )
 			{
 				IGroup group = new Group(Globals.PersonalContactsRootName);
-				group.GroupType = GroupType.Standard;
-				RootGroupPersonal = pimService.CreateGroup(group, null, OperationContext.None);
+				group.GroupType = GroupType.Personal;
+				RootGroupPersonal = pimService.CreateGroup(group, null, OperationContext.DontCare);
 			}
 
 			//Corporate contacts
@@ -116,7 +117,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					{
 						IGroup group = new Group(Globals.CorporateContactsRootName);
 						group.GroupType = GroupType.Corporate;
-						pimService.CreateGroup(group, null, OperationContext.None);
+						pimService.CreateGroup(group, null, OperationContext.DontCare);
 					}
 					break;
 				}
@@ -246,7 +247,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					}
 				}
 			
-				pimService.UpdateContact( contact, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+				pimService.UpdateContact( contact, OperationContext.DontCare );
 			}
 			else
 			{
@@ -287,7 +288,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				else
 				{
 					pimService.CreateContact(window.Contact, group,
-						OperationContext.User | OperationContext.Service | OperationContext.PIM);
+						OperationContext.DontCare);
 				}
 			}
 
@@ -304,7 +305,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		{
 			IGroup ng = new Group( group.Name );
 			ng.GroupType = destGroup.GroupType;
-			ng = pimService.CreateGroup( ng, destGroup, OperationContext.User | OperationContext.PIM );
+			ng = pimService.CreateGroup( ng, destGroup, OperationContext.DontCare );
 
 			IContactFilter filter = new ContactFilter();
 			// Filtering by a new Group built from the ID alone, so the match is by ID.
@@ -313,7 +314,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			IContact[] contactsInGroup = pimService.GetContacts( filter );
 			if( contactsInGroup != null && contactsInGroup.Length > 0 )
 			{
-				pimService.AddContactsToGroup( contactsInGroup, ng, OperationContext.User | OperationContext.PIM );
+				pimService.AddContactsToGroup( contactsInGroup, ng, OperationContext.DontCare );
 			}
 
 			IGroup[] groups = pimService.GetGroups( group );
@@ -331,7 +332,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 		protected virtual void MoveGroupToGroup( IGroup group, IGroup destGroup)
 		{
-			pimService.MoveGroup( group, destGroup, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+			pimService.MoveGroup( group, destGroup, OperationContext.DontCare );
 		}
 
 		protected virtual string GetNewGroupName()
@@ -366,13 +367,13 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		{
 			if( group != null )
 			{
-				pimService.UpdateGroup( group, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+				pimService.UpdateGroup( group, OperationContext.DontCare );
 			}
 		}
 
 		public virtual void DeleteGroup( IGroup group )
 		{
-			pimService.DestroyGroup( group, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+			pimService.DestroyGroup( group, OperationContext.DontCare );
 			// Destroying a group can leave contacts with no group; these are removed here.
 			pimService.DeleteContactsWithNoParents();
         }
@@ -429,15 +430,15 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		public virtual void AddGroup(IGroup parent)
 		{
 			IGroup group = new Group( GetNewGroupName() );
-			group.GroupType = GroupType.Standard;
+			group.GroupType = GroupType.Personal;
 
 			if( parent != null )
 			{
-				pimService.CreateGroup( group, parent, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+				pimService.CreateGroup( group, parent, OperationContext.DontCare );
 			}
 			else
 			{
-				pimService.CreateGroup( group, RootGroupPersonal, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+				pimService.CreateGroup( group, RootGroupPersonal, OperationContext.DontCare );
 			}
 		}
 
@@ -481,7 +482,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					viewType = ViewType.Corporate;
 				else if (this is SearchResultsViewController)
 				{
-					if (contact.ContactType == ContactType.ForeignCardDav)
+					if (contact.ContactType == ContactType.Roamable)
 						viewType = pimService.IsContactInPersonalGroup(contact) ? ViewType.Personal : ViewType.Corporate;
 					else
 						viewType = ViewType.Personal;
@@ -500,7 +501,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			}
 			else if (this is SearchResultsViewController)
 			{
-				if (window.SourceView == ViewType.Corporate && contact.ContactType == ContactType.ForeignCardDav && pimService.IsContactInPersonalGroup(contact))
+				if (window.SourceView == ViewType.Corporate && contact.ContactType == ContactType.Roamable && pimService.IsContactInPersonalGroup(contact))
 				{
 					window.SetContactAndViewType(contact, ViewType.Personal);
 					window.EditMode = true;
@@ -524,7 +525,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             foreach (IGroup group in groupsToContacts.Keys)
 			{
 				IContact[] contactsToRemove = (IContact[]) ((ArrayList)groupsToContacts[ group ]).ToArray(typeof(IContact));
-				pimService.RemoveContactsFromGroup( contactsToRemove, group, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+				pimService.RemoveContactsFromGroup( contactsToRemove, group, OperationContext.DontCare );
 			}
 				
 			// Removing contacts from a group only unlinks them; contacts left in no group are
@@ -534,7 +535,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
         public virtual void CopyContactsToGroup( IContact[] contacts, IGroup group )
         {
-            pimService.AddContactsToGroup( contacts, group, OperationContext.User | OperationContext.Service | OperationContext.PIM );
+            pimService.AddContactsToGroup( contacts, group, OperationContext.DontCare );
         }
 
         public virtual void MoveContactsToGroup( Hashtable groupsToContacts, IGroup destGroup )
@@ -542,7 +543,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             foreach (IGroup group in groupsToContacts.Keys)
             {
                 IContact[] contacts = (IContact[])((ArrayList)groupsToContacts[group]).ToArray(typeof(IContact));
-                pimService.MoveContacts(contacts, group, destGroup, OperationContext.User | OperationContext.Service | OperationContext.PIM);
+                pimService.MoveContacts(contacts, group, destGroup, OperationContext.DontCare);
             }
         }
 

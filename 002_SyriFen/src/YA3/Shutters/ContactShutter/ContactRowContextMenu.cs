@@ -361,7 +361,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             // not registered. It is still dereferenced here whenever CanMsnChatToThisContact is
             // true.
             if (contactItem.CanMsnChatToThisContact &&
-                msn.PresenceProviderIsOnline(PresenceProvider.Msn))
+                msn.PresenceProviderIsOnline(PresenceProvider.MSN))
             {
                 string resourceKey = "msnchat";
                 MenuFormMenuItem chatitemmenuitem = this.CreateMenuItem(resourceKey, new EventHandler(OnMsnItemClick));
@@ -379,7 +379,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
         {
             bool retval = false;
             if (contactItem.CanLcsChatToThisContact &&
-                msn.PresenceProviderIsOnline(PresenceProvider.Lcs))
+                msn.PresenceProviderIsOnline(PresenceProvider.LCS))
             {
                 string resourceKey = "officecommunicatorchat";
                 MenuFormMenuItem chatitemmenuitem = this.CreateMenuItem(resourceKey, new EventHandler(OnLcsItemClick));
@@ -528,14 +528,14 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                 {
                     // In search results, only personal or imported contacts can be deleted.
                     if (contactItem.pimContact.ContactType == ContactType.Personal ||
-                        contactItem.pimContact.ContactType == ContactType.Imported)
+                        contactItem.pimContact.ContactType == ContactType.PIM)
                     {
-                        this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.DeleteContacts].CloneMenu());
+                        this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.DeleteContacts].CloneMenu());
                         this.MenuItems.Add(itemPosition++, CommonPIM[0].CloneMenu());
                     }
                 }
 
-                MenuItem addToGroup = CommonPIM[(uint)PCLCommonMenu.AddToGroup].CloneMenu();
+                MenuItem addToGroup = CommonPIM[(int)PCLCommonMenu.AddToGroup].CloneMenu();
                 // For corporate contacts, Add To Group is relabelled as adding to personal
                 // contacts.
                 if (contactItem.pimContact.ContactType == ContactType.Corporate)
@@ -549,16 +549,16 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
             else if (viewType == ViewType.Personal)
             {
-                this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.RelatedGroups].CloneMenu());
-                this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.DeleteContacts].CloneMenu());
+                this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.RelatedGroups].CloneMenu());
+                this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.DeleteContacts].CloneMenu());
                 this.MenuItems.Add(itemPosition++, CommonPIM[0].CloneMenu());
 
-                this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.FilterAdd].CloneMenu());
+                this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.FilterAdd].CloneMenu());
 
                 if (numGroups > 0)
                 {
-                    this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.AddToGroup].CloneMenu());
-                    this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.RemoveFromGroup].CloneMenu());
+                    this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.AddToGroup].CloneMenu());
+                    this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.RemoveFromGroup].CloneMenu());
                 }
                 this.MenuItems.Add(itemPosition++, CommonPIM[0].CloneMenu());
             }
@@ -586,19 +586,19 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                     // offered subscribe plus refresh.
                     if (presenceService.AreSubscribed(new IContact[] { contactItem.pimContact }))
                     {
-                        this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceUnsubscribe].CloneMenu());
+                        this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceUnsubscribe].CloneMenu());
                     }
                     else
                     {
-                        this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceSubscribe].CloneMenu());
-                        this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceRefresh].CloneMenu());
+                        this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceSubscribe].CloneMenu());
+                        this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceRefresh].CloneMenu());
                     }
 
                     this.MenuItems.Add(itemPosition++, CommonPIM[0].CloneMenu());
                 }
             }
 
-            this.MenuItems.Add(itemPosition, CommonPIM[(uint)PCLCommonMenu.Properties].CloneMenu());
+            this.MenuItems.Add(itemPosition, CommonPIM[(int)PCLCommonMenu.Properties].CloneMenu());
         }
         
 		/// <summary>
@@ -680,7 +680,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			// separator.
 			if (anyItemAdded)
 			{
-				this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.Separator].CloneMenu());
+				this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.Separator].CloneMenu());
 
 				addedAnyCommands = true;
 			}
@@ -688,7 +688,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             // if this is corporate, then turn off some menu otions
 			if (viewType == ViewType.Corporate)
 			{
-				MenuItem addToGroup = CommonPIM[(uint)PCLCommonMenu.AddToGroup].CloneMenu();
+				MenuItem addToGroup = CommonPIM[(int)PCLCommonMenu.AddToGroup].CloneMenu();
 				addToGroup.Text = LocalizationHelper.LoadString("addtopersonalcontacts", resourceManager);
 				this.MenuItems.Add(itemPosition++, addToGroup);
 				addedAnyCommands = false;
@@ -696,16 +696,16 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
             else if (viewType == ViewType.Personal)
             {
-				MenuItem delete = CommonPIM[(uint)PCLCommonMenu.DeleteContacts].CloneMenu();
+				MenuItem delete = CommonPIM[(int)PCLCommonMenu.DeleteContacts].CloneMenu();
 				delete.Text = LocalizationHelper.LoadString("deletecontacts", resourceManager);
 				this.MenuItems.Add(itemPosition++, delete);
 				addedAnyCommands = false;
 			
 				if (numGroups > 0)
                 {
-                    this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.Separator].CloneMenu());
-                    this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.AddToGroup].CloneMenu());
-                    this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.RemoveFromGroup].CloneMenu());
+                    this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.Separator].CloneMenu());
+                    this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.AddToGroup].CloneMenu());
+                    this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.RemoveFromGroup].CloneMenu());
                     addedAnyCommands = false;
                 }
             }
@@ -718,25 +718,25 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				// already ends in the trailing separator.
 				if (!addedAnyCommands && itemPosition != 0)
 				{
-					this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.Separator].CloneMenu());
+					this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.Separator].CloneMenu());
 				}
 
 				if (allsubscribed)
                 {
-                    this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceUnsubscribe].CloneMenu());
+                    this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceUnsubscribe].CloneMenu());
                 }
 
 				else if (nonesubscribed)
                 {
-					this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceSubscribe].CloneMenu());
-					this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceRefresh].CloneMenu());
+					this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceSubscribe].CloneMenu());
+					this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceRefresh].CloneMenu());
                 }
 
 				else
 				{
-					this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceUnsubscribe].CloneMenu());
-					this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceSubscribe].CloneMenu());
-					this.MenuItems.Add(itemPosition++, CommonPIM[(uint)PCLCommonMenu.PresenceRefresh].CloneMenu());
+					this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceUnsubscribe].CloneMenu());
+					this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceSubscribe].CloneMenu());
+					this.MenuItems.Add(itemPosition++, CommonPIM[(int)PCLCommonMenu.PresenceRefresh].CloneMenu());
 				}
 
 				addedAnyCommands = false;

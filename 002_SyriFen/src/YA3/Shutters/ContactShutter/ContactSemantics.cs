@@ -27,7 +27,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		public ContactSemantics(ContactType contactType, string foreignKey)
 		{
 			this.isPersonal = (contactType == ContactType.Personal);
-			this.isImported = (contactType == ContactType.Imported);
+			this.isImported = (contactType == ContactType.PIM);
 			// Only an imported contact with a non-empty foreign key counts as synchronized. A null
 			// key would throw here.
 			this.isSynchronized = this.isImported ? 

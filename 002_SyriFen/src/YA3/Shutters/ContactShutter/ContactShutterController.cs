@@ -5,6 +5,7 @@ using SyriFen.BootStrapper;
 using SyriFen.Contacts;
 using static SyriFen.Framework.App;
 using SyriFen.Framework;
+using SyriFen.Controls;
 using SyriFen.Library;
 using SyriFen.MSN;
 using SyriFen.Presence;
@@ -132,8 +133,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		private void OnAdvisoryMessageService_Changed(object sender, AdvisoryMessageChangedEventArgs args)
 		{
 			// Don't change the status message if the user is away or appearing offline.
-			if (wrs.LocalStatus == PresenceStatus.Away
-				|| wrs.LocalStatus == PresenceStatus.Appearoffline)
+			if (wrs.LocalStatus == PresenceStatus.away
+				|| wrs.LocalStatus == PresenceStatus.appearoffline)
 			{
 				return;
 			}
@@ -164,7 +165,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				// A failed connection leaves the status untouched.
 				if (succeeded)
 				{
-					wrs.SetStatus(PresenceStatus.Online);
+					wrs.SetStatus(PresenceStatus.online);
 					// GetActiveMessage is called twice, so the value set may differ from the one
 					// tested if it changes in between.
 					if (advisoryMessageService.GetActiveMessage() != null)
@@ -172,8 +173,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 					// Checked after SetStatus, so this reads whatever LocalStatus holds once the
 					// Online request has been made.
-					if (wrs.LocalStatus != PresenceStatus.Away
-						&& wrs.LocalStatus != PresenceStatus.Appearoffline)
+					if (wrs.LocalStatus != PresenceStatus.away
+						&& wrs.LocalStatus != PresenceStatus.appearoffline)
 					{
 						// Now that we are really signed in, ask for all the statuses again.
 						myPresenceService.RequestStatusForSubscriptions();

@@ -56,9 +56,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					// instead of use the AddressBookItem's Permanent member variable.
 					// Even though Permanent is ignored in places, set it anyway.
 					if (abItem.Permanent)
-						contact.ContactType = ((ContactType) PIMContactType.Permanent);
+						contact.ContactType = ContactType.PIM;
 					else
-						contact.ContactType = ((ContactType) PIMContactType.Temporary);
+						contact.ContactType = ContactType.Global;
 
 					contact.PIMType = abItem.PIMType;
 

@@ -227,10 +227,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			{
 				switch(presenceProvider)
 				{
-					case PresenceProvider.Msn:
+					case PresenceProvider.MSN:
 						((ContactTreeContactItem)this.data).CanMsnChatToThisContact = true;
 						break;
-					case PresenceProvider.Lcs:
+					case PresenceProvider.LCS:
 						((ContactTreeContactItem)this.data).CanLcsChatToThisContact = true;
 						break;
 				}
@@ -243,10 +243,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				{
 					switch(presenceProvider)
 					{
-						case PresenceProvider.Msn:
+						case PresenceProvider.MSN:
 							item.CanMsnChatToThisContact = false;
 							break;
-						case PresenceProvider.Lcs:
+						case PresenceProvider.LCS:
 							item.CanLcsChatToThisContact = false;
 							break;
 					}
@@ -338,7 +338,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                             
                             // An invalid or missing default phone clears the display with an empty
                             // string instead of keeping the previous number.
-                            if (contact.DefaultPhone != null && StringTools.IsValidPhone(contact.DefaultPhone.Number))
+                            if (contact.DefaultPhone != null && PhoneParser.IsValidPhone(contact.DefaultPhone.Number))
 							{
 								ActionList.ExecuteActionOnMyThread("SetQuickConnectDisplay", contact, new object[]{contact.DefaultPhone, null, false});
 							}

@@ -78,7 +78,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		private readonly PictureBox lcsIconBox;
 		private readonly PictureBox telephonyPresenceIconBox;
 		private readonly PictureBox computerPresenceIconBox;
-		private SyriFen.Contacts.PresenceStatus currentstatus = SyriFen.Contacts.PresenceStatus.Offline;
+		private SyriFen.Contacts.PresenceStatus currentstatus = SyriFen.Contacts.PresenceStatus.offline;
 		bool online = true;
 
 		#endregion
@@ -750,7 +750,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				SyriFen.Contacts.IContact IPIMcontact = data.GetContact();
 
 				if (IPIMcontact.DefaultPhone != null &&
-					StringTools.IsValidPhone(IPIMcontact.DefaultPhone.Number))
+					PhoneParser.IsValidPhone(IPIMcontact.DefaultPhone.Number))
 				{
 					quickConnectcontact = IPIMcontact;
 				}
@@ -895,7 +895,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 						ToolTips.SetToolTip(this.iconPictureBox, LocalizationHelper.LoadString("tooltipclicktoopenincorporatecontacts", ResourceHelper.GetResourceManager()));
 					}
 					else if (contact.ContactType == ContactType.Personal ||
-						contact.ContactType == ContactType.ExternalPersonal)
+						contact.ContactType == ContactType.PIM)
 					{
 						this.iconPictureBox.Image = AppColors.FlatControl.ReplaceColor(PersonalImage);
 						ToolTips.SetToolTip(this.iconPictureBox, LocalizationHelper.LoadString("tooltipclicktoopeninpersonalcontacts", ResourceHelper.GetResourceManager()));
@@ -1137,7 +1137,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 						this.myController.ContactShutter.GoToFirstInstance(contact, ViewType.Corporate);
 					}
 					else if (contact.ContactType == ContactType.Personal ||
-						contact.ContactType == ContactType.ExternalPersonal)
+						contact.ContactType == ContactType.PIM)
 					{
 						this.myController.ContactShutter.GoToFirstInstance(contact, ViewType.Personal);
 					}
@@ -1929,6 +1929,24 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		private delegate void UpdateViewDelegate();
 
 		/// <summary>
+		/// Started on its own thread by the presence menu items; the view is redrawn on the
+		/// row's UI thread.
+		/// </summary>
+		private void UpdateView()
+		{
+			if (this.InvokeRequired)
+			{
+				this.BeginInvoke(new UpdateViewDelegate(UpdateView));
+				return;
+			}
+
+			if (this.myController != null)
+			{
+				this.myController.UpdateView();
+			}
+		}
+
+		/// <summary>
 		/// Every row subscribes this to the static AppColors.Changed event. It refreshes colours,
 		/// the row icon and the WiredRed icons so that recoloured images follow the new palette.
 		/// </summary>
@@ -2001,7 +2019,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				if (pc.PresenceStatus != currentstatus)
 				{
 					currentstatus = pc.PresenceStatus;
-					if (currentstatus == SyriFen.Contacts.PresenceStatus.Online && this.Online != null)
+					if (currentstatus == SyriFen.Contacts.PresenceStatus.online && this.Online != null)
 					{
 						this.Online(this, EventArgs.Empty);
 					}

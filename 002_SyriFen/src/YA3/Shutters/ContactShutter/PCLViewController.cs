@@ -11,6 +11,7 @@ using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Controls.ListViewControl;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.PIM;
@@ -209,7 +210,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             // compare info in B to A
             foreach (IPhone phone in contactB.Phones)
             {
-                if ((!checkOnlyPIMData) || (phone.ContactType == ContactType.PersonalContact))
+                if ((!checkOnlyPIMData) || (phone.ContactType == ContactType.Personal))
                 {
                     if (!monikersA.Contains(phone))
                     {
@@ -219,7 +220,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             }
             foreach (IEmail email in contactB.Emails)
             {
-                if ((!checkOnlyPIMData) || (email.ContactType == ContactType.PersonalContact))
+                if ((!checkOnlyPIMData) || (email.ContactType == ContactType.Personal))
                 {
                     if (!emailsA.Contains(email.Email))
                     {
@@ -229,7 +230,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             }
             foreach (IPresenceContact messenger in contactB.Messengers)
             {
-                if ((!checkOnlyPIMData) || (messenger.ContactType == ContactType.PersonalContact))
+                if ((!checkOnlyPIMData) || (messenger.ContactType == ContactType.Personal))
                 {
                     if (!messengersA.Contains(messenger.LoginName))
                     {
@@ -372,11 +373,11 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             pimService = (ContactsService)App.ServiceRegistry.Lookup(typeof(ContactsService).FullName);
 
             // check for dups
-            if (contact.ContactType == ContactType.PersonalContact)
+            if (contact.ContactType == ContactType.Personal)
             {
                 IContactFilter checkForDupsParams = new ContactFilter();
                 checkForDupsParams.Contact = new Contact();
-                checkForDupsParams.Contact.ContactType = ContactType.PersonalContact;
+                checkForDupsParams.Contact.ContactType = ContactType.Personal;
                 checkForDupsParams.Contact.ForeignKey = contact.ForeignKey;
 
                 IContact[] matchingContacts = pimService.GetContacts(checkForDupsParams);
@@ -402,7 +403,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             }
             else
             {
-                contact.ContactType = ContactType.BusinessContact;
+                contact.ContactType = ContactType.Personal;
 
                 IContactFilter checkForDupsParams = new ContactFilter();
                 checkForDupsParams.Contact = contact;
@@ -503,7 +504,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
                 // create a contact
                 IContact newContact = new Contact();
-                newContact.ContactType = ContactType.BusinessContact;
+                newContact.ContactType = ContactType.Personal;
                 string name = entry.Name;
                 newContact.LastName = name;
 
@@ -516,7 +517,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                 // create a list of one phone
                 Phone[] newPhonesList = new Phone[1];
                 newPhonesList[0] = new Phone(locationType, number);
-                newPhonesList[0].ContactType = ContactType.BusinessContact;
+                newPhonesList[0].ContactType = ContactType.Personal;
                 if (accountCode.Length > 0)
                 {
                     newPhonesList[0].AccountCodes = new IAccountCode[] { new AccountCode(accountCode) };

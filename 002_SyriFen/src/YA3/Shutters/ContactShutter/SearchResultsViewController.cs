@@ -11,6 +11,7 @@ using SyriFen.Contacts;
 using SyriFen.Controls;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.ListViewControl;
+using NameDisplayFormat = SyriFen.Search.NameDisplayFormat;
 
 namespace SyriFen.YA3.Shutters.ContactShutter
 {
@@ -168,7 +169,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                         // if only numeric -> try search for contact by number
                         if (IsNumeric(phoneNumberPattern))
                         {
-                            ContactFilter phoneFilter = new ContactFilter();
+                            IContactFilter phoneFilter = new ContactFilter();
                             phoneFilter.Contact = new Contact();
                             // Only the last six digits are matched, with a leading wildcard:
                             // "0301234567" becomes "*234567". Shorter input is used as typed.
@@ -282,7 +283,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				string key = "";
                 // The key follows the display name format, so the list sorts the way names are
                 // shown.
-                if (appsettings.DefaultNameFormat == NameDisplayFormat.FirstLast)
+                if (appsettings.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast)
                     key = contact.FirstName + contact.MiddleName + contact.LastName + duplicates.ToString();
                 else
                     key = contact.LastName + contact.FirstName + contact.MiddleName + duplicates.ToString();
@@ -301,9 +302,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                         }
                     }
                     duplicates++;
-                    if (appsettings.DefaultNameFormat == NameDisplayFormat.FirstLast)
+                    if (appsettings.DefaultNameFormat == NameDisplayFormat.FirstMiddleLast)
                         key = contact.FirstName + contact.MiddleName + contact.LastName + duplicates.ToString();
-                    else if (appsettings.DefaultNameFormat == NameDisplayFormat.LastFirst)
+                    else if (appsettings.DefaultNameFormat == NameDisplayFormat.LastFirstMiddle)
                         key = contact.LastName + contact.FirstName + contact.MiddleName + duplicates.ToString();
                     else
                         key = "";

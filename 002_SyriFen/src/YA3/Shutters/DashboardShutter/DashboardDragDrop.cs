@@ -74,7 +74,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 				// Only the first number is checked as a phone or SIP address; the rest go to the
 				// chooser as they are.
 				if (numbers.Count > 0 && ((IPhone)numbers[0]).Number.Length > 0 &&
-				    (StringTools.IsValidPhone(((IPhone)numbers[0]).Number) ||
+				    (PhoneParser.IsValidPhone(((IPhone)numbers[0]).Number) ||
 				     StringTools.IsValidSIPAddress(((IPhone)numbers[0]).Number)))
 				{
 					IContact contact = DragTools.ContactFromDragEventArgs(e);
@@ -119,7 +119,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 	
 						string description = string.Empty;
 						
-						if (StringTools.IsValidPhone(firstS) ||
+						if (PhoneParser.IsValidPhone(firstS) ||
 						    StringTools.IsValidSIPAddress(firstS))
 						{
 							DashboardItem item = new DashboardItem(description, "DialNumber", firstS);

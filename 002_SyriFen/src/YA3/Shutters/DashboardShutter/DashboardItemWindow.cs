@@ -284,15 +284,15 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			// actionComboBoxControl
 			// 
 			this.actionComboBoxControl.AcceptKeyboardInput = true;
-			this.actionComboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.TextBox;
+			this.actionComboBoxControl.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.actionComboBoxControl.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.actionComboBoxControl.DropDownWidth = 208;
-			this.actionComboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.DropDownList;
+			this.actionComboBoxControl.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			resources.ApplyResources(this.actionComboBoxControl, "actionComboBoxControl");
 			this.actionComboBoxControl.MaxTextLength = 32767;
 			this.actionComboBoxControl.Name = "actionComboBoxControl";
 			this.actionComboBoxControl.SelectionStart = 0;
-			this.actionComboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Default;
+			this.actionComboBoxControl.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.actionComboBoxControl.TextAlignment = System.Drawing.StringAlignment.Near;
 			this.actionComboBoxControl.SelectedIndexChanged += new System.EventHandler(this.OnActionSelectedIndexChanged);
 			// 
@@ -430,7 +430,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 					{
 						case TargetType.PhoneNumber:
 							// A SIP address passes even when the phone-number check fails.
-							if ((target.Length > 0 && StringTools.IsValidPhone(target)) || StringTools.IsValidSIPAddress(target))
+							if ((target.Length > 0 && PhoneParser.IsValidPhone(target)) || StringTools.IsValidSIPAddress(target))
 								return true;
 							errorProvider.SetError(targetTextBoxControl, LocalizationHelper.LoadString("entervalidphone", rm));
 							return false;

@@ -21,7 +21,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 				get { return displayedCallListType; }
 				set { SetDisplayList(value); }
 			}
-			private SyriFen.YA3.Calllog.CallType displayedCallListType = SyriFen.YA3.Calllog.CallType.Unknown;
+			private SyriFen.YA3.Calllog.CallType displayedCallListType = SyriFen.YA3.Calllog.CallType.Unspecified;
 
 			// call type and call list mapping
 			private readonly System.Collections.Hashtable lists = new System.Collections.Hashtable();
@@ -38,11 +38,11 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 			{
 				// register call types to call lists
 
-				this.lists[SyriFen.YA3.Calllog.CallType.MissedCall]  = new HistoryList();
-				this.lists[SyriFen.YA3.Calllog.CallType.IncomingCall] = new HistoryList();
-				this.lists[SyriFen.YA3.Calllog.CallType.OutgoingCall] = new HistoryList();
+				this.lists[SyriFen.YA3.Calllog.CallType.Missed]  = new HistoryList();
+				this.lists[SyriFen.YA3.Calllog.CallType.Incoming] = new HistoryList();
+				this.lists[SyriFen.YA3.Calllog.CallType.Outgoing] = new HistoryList();
 
-				this.appSettings = (SyriFen.Framework.App.AppSettingsService) SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
+				this.appSettings = (AppSettingsService) SyriFen.Framework.App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
 
 				this.displayMainExtensionsMissedCalls   = this.appSettings.DisplayOnlyMainExtensionsMissedCalls;
 
@@ -80,7 +80,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 
 						// since the lists already contain all the calls,
 						// we only need to redo the missed calls filter
-						this.InitializeCalls(SyriFen.YA3.Calllog.CallType.MissedCall);
+						this.InitializeCalls(SyriFen.YA3.Calllog.CallType.Missed);
 						this.UpdateView();
 					}
 				}
@@ -114,7 +114,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 				filter.Ascending = false;
 			
 				// if this is the missed calls from main extension, add the filter
-				if (type == SyriFen.YA3.Calllog.CallType.MissedCall && this.appSettings.DisplayOnlyMainExtensionsMissedCalls)
+				if (type == SyriFen.YA3.Calllog.CallType.Missed && this.appSettings.DisplayOnlyMainExtensionsMissedCalls)
 				{
 					// An empty extension setting is left off the filter, so with both extensions
 					// empty the missed list is limited by type only.
@@ -250,7 +250,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 						// Only a single newly added incoming call is selected; the display briefly
 						// switches to the incoming list so the row can be found, then switches
 						// back.
-						if (call != null && call.Type == SyriFen.YA3.Calllog.CallType.IncomingCall && args.ids.Length == 1 && args.status == SyriFen.YA3.Calllog.ChangeStatus.Added )	
+						if (call != null && call.Type == SyriFen.YA3.Calllog.CallType.Incoming && args.ids.Length == 1 && args.status == SyriFen.YA3.Calllog.Status.Add )	
 						{
 							// put in focus
 							IRowData row = null;

@@ -99,7 +99,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             this.AttachToList();
 
             // The list builds its rows from this row type, so it must be set before AddView.
-            this.listView.RowType = new HistoryListRowItem().GetType();
+            this.listView.RowType = new ListViewControl.HistoryListRowItem().GetType();
             this.controller.DisableViewUpdates();
             this.controller.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
             this.controller.TopRow = 0;
