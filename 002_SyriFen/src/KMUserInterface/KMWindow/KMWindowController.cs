@@ -46,7 +46,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 
 		public void Initialize() {
 			// With the feature disabled, nothing is started or registered.
-			if (!App.FeatureTable[FeatureTable.KnowledgeManagement].Enabled) return;
+			if (!App.FeatureTable[(int)SyriFen.YA3.YAFeature.KnowledgeManagement].Enabled) return;
 
 			KMIndex kmindex;
 
@@ -70,7 +70,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 		}
 
 		public void Shutdown() {
-			if (!App.FeatureTable[FeatureTable.KnowledgeManagement].Enabled) return;
+			if (!App.FeatureTable[(int)SyriFen.YA3.YAFeature.KnowledgeManagement].Enabled) return;
 
 			KMIndex kmindex;
 
@@ -124,7 +124,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 		private string ContactKey(IContact contact) {
 			SyriFen.Search.PIMSearch.PIMContact pimc=contact as SyriFen.Search.PIMSearch.PIMContact;
 			if (pimc!=null) return pimc.PimID;
-			if (contact.ContactType==ContactType.Imported) return contact.ForeignKey;
+			if (contact.ContactType==ContactType.PIM) return contact.ForeignKey;
 			return Convert.ToString(contact.ID, 10);
 		}
 
