@@ -138,7 +138,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 				if (folderBrowserForm==null) {
 					folderBrowserForm=new FolderBrowserForm(treeInfo);
 					folderBrowserForm.Closed+=new EventHandler(OnFormClosed);
-					DialogActivator.Activate(Form.ActiveForm, folderBrowserForm, false);
+					DialogActivator.Activate(Form.ActiveForm, folderBrowserForm);
 				}
 			} else {
 				ErrorInfo denial=ErrorHandling.GetErrorForErrorCode(ErrorCode.NoApplicationsInstalled, String.Empty);
@@ -180,7 +180,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 
 		void ShowConfigurationWindow() {
 			Form form=manager.Owner;
-			DialogActivator.Activate(form, pimConfigurationWindow, false);
+			DialogActivator.Activate(form, pimConfigurationWindow);
 		}
 
 		void PIMChooserCombo_SelectionChangeCommitted(object sender, EventArgs e) {
@@ -200,7 +200,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 
 			if (pimConfigurationWindow!=null) {
 				Form form=manager.Owner;
-				DialogActivator.Activate(form, pimConfigurationWindow, false);
+				DialogActivator.Activate(form, pimConfigurationWindow);
 			}
 		}
 

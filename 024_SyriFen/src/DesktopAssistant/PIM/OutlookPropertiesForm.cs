@@ -209,15 +209,15 @@ namespace SyriFen.DesktopAssistant.PIM
             // profileCombo
             // 
             this.profileCombo.Border = true;
-            this.profileCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Standard;
+            this.profileCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.profileCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.profileCombo.DropDownWidth = 232;
             resources.ApplyResources(this.profileCombo, "profileCombo");
-            this.profileCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.DropDownList;
+            this.profileCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             this.profileCombo.MaxTextLength = 32767;
             this.profileCombo.Name = "profileCombo";
             this.profileCombo.SelectionStart = 0;
-            this.profileCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Standard;
+            this.profileCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.profileCombo.TextAlignment = System.Drawing.StringAlignment.Near;
             // 
             // titlebarControl

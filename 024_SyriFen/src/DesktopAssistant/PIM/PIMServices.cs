@@ -37,7 +37,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 		/// Gets the store service.
 		/// </summary>
 		internal static StoreService GetStore(){
-			return (StoreService)App.ServiceRegistry.Lookup("SyriFen.Framework.StoreService");
+			return (StoreService)SyriFen.Framework.App.ServiceRegistry.Lookup("SyriFen.Framework.StoreService");
 		}
 		/// <summary>
 		/// Gets the sources from store.

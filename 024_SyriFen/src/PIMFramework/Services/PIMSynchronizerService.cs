@@ -63,9 +63,9 @@ namespace SyriFen.PIMFramework.Services
 
         public static OutlookPIM.IAddressBookItem SyncContact(SyriFen.Contacts.IContact contact)
         {
-            // Only indexed contacts that carry a foreign key have a source item to read from, so
+            // Only PIM contacts that carry a foreign key have a source item to read from, so
             // anything else yields null without opening a view.
-            if (contact.ContactType != ContactType.Indexed)
+            if (contact.ContactType != ContactType.PIM)
                 return null;
 
             if (contact.ForeignKey.Length < 1)
@@ -192,7 +192,7 @@ namespace SyriFen.PIMFramework.Services
 		            // The clone is taken before syncing, so an existing contact is written back
 		            // only if syncing changed it. An ID of -1 marks a contact that still has to be
 		            // created.
-		            SyriFen.Contacts.IContact copy = (SyriFen.Contacts.IContact) target.Clone();
+		            SyriFen.Contacts.IContact copy = (SyriFen.Contacts.IContact)((ICloneable)target).Clone();
 		            SyncContact(target, item);
 
 		            if (target.ID != -1)
@@ -465,9 +465,9 @@ namespace SyriFen.PIMFramework.Services
 
             switch (args.Operation)
             {
-                case Operation.Add:
+                case Operation.CreateContact:
                 {
-                    // Only newly added indexed contacts with a foreign key that still resolves get
+                    // Only newly created PIM contacts with a foreign key that still resolves get
                     // a monitor. A failed lookup is logged and skips just that contact.
                     using (OutlookPIM.PIMView view = new OutlookPIM.PIMView())
                     {
@@ -476,7 +476,7 @@ namespace SyriFen.PIMFramework.Services
                             if (!started)
                                 return;
 
-                            if (contact.ContactType == ContactType.Indexed && contact.ForeignKey.Length > 0)
+                            if (contact.ContactType == ContactType.PIM && contact.ForeignKey.Length > 0)
                             {
                                 try
                                 {
@@ -493,20 +493,20 @@ namespace SyriFen.PIMFramework.Services
                     }
                     break;
                 }
-                case Operation.ConvertType:
+                case Operation.UpdateContact:
                     foreach (SyriFen.Contacts.IContact contact in contactsService.GetContactsByIdsFromMem(args.IDs))
                     {
                         if (!started)
                             return;
 
-                        // A contact converted away from indexed no longer follows its source, so
+                        // A contact whose type changed away from PIM no longer follows its source, so
                         // its monitor is dropped.
-                        if (contact.ContactType != ContactType.Indexed)
+                        if (contact.ContactType != ContactType.PIM)
                             this.RemoveMonitor(contact.ID);
                     }
                     break;
 
-                case Operation.Delete:
+                case Operation.DestroyContact:
                 {
                     foreach (int id in args.IDs)
                     {
@@ -528,21 +528,21 @@ namespace SyriFen.PIMFramework.Services
             // the contact is destroyed.
             if (source.Exists && !source.Deleted)
             {
-                SyriFen.Contacts.IContact alternative = (SyriFen.Contacts.IContact)target.Clone();
+                SyriFen.Contacts.IContact alternative = (SyriFen.Contacts.IContact)((ICloneable)target).Clone();
                 SyncContact(target, source);
                 if (!alternative.Equals(target))
-                    this.contactsService.UpdateContact(target, SyriFen.Contacts.OperationContext.PIMService);
+                    this.contactsService.UpdateContact(target, SyriFen.Contacts.OperationContext.DontCare);
             }
             else
             {
                 if (IsContactEdited(target))
                 {
                     MakeContactPersonal(target);
-                    this.contactsService.UpdateContact(target, SyriFen.Contacts.OperationContext.PIMService);
+                    this.contactsService.UpdateContact(target, SyriFen.Contacts.OperationContext.DontCare);
                 }
                 else
                 {
-                    this.contactsService.DestroyContact(target, SyriFen.Contacts.OperationContext.PIMService);
+                    this.contactsService.DestroyContact(target, SyriFen.Contacts.OperationContext.DontCare);
                 }
             }
         }
@@ -574,7 +574,7 @@ namespace SyriFen.PIMFramework.Services
         }
 
         /// <summary>
-        /// Full pass over every indexed contact. Changes are collected first and written in batches
+        /// Full pass over every PIM contact. Changes are collected first and written in batches
         /// afterwards.
         /// </summary>
         private void Update(Library.InterruptableMethodInvoker invoker)
@@ -582,7 +582,7 @@ namespace SyriFen.PIMFramework.Services
             Log.LogInfo(LogContext, "Starting PIM synchronization");
 
             SyriFen.Contacts.IContactFilter filter = new SyriFen.Contacts.ContactFilter();
-            filter.Contact.ContactType = ContactType.Indexed;
+            filter.Contact.ContactType = ContactType.PIM;
             ArrayList upd = new ArrayList(1000);
             ArrayList del = new ArrayList(1000);
 
@@ -613,7 +613,7 @@ namespace SyriFen.PIMFramework.Services
                             OutlookPIM.IAddressBookItem source2 = view.GetObject(target.ForeignKey) as OutlookPIM.IAddressBookItem;
                             if (source2 != null && source2.Exists && !source2.Deleted)
                             {
-                                SyriFen.Contacts.IContact copy = (SyriFen.Contacts.IContact)target.Clone();
+                                SyriFen.Contacts.IContact copy = (SyriFen.Contacts.IContact)((ICloneable)target).Clone();
                                 SyncContact(target, source2);
                                 if (!copy.Equals(target))
                                     upd.Add(target);
