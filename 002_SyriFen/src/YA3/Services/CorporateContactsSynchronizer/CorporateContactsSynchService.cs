@@ -4,6 +4,7 @@ using System.Resources;
 
 using SyriFen.BootStrapper;
 using SyriFen.Framework;
+using App = SyriFen.Framework.App;
 using SyriFen.Contacts;
 using SyriFen.CorporateDirectory;
 using SyriFen.Library;
@@ -155,7 +156,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
         if ( corporateRootGroup == null )
         {
           corporateRootGroup = new Group( -1, Globals.CorporateContactsRootName );
-          contactsService.CreateGroup( corporateRootGroup, rootNode, OperationContext.Local );
+          contactsService.CreateGroup( corporateRootGroup, rootNode, OperationContext.DontCare );
           // A freshly created group is empty, so the full directory must be fetched.
           lastUpdateTime = DateTime.MinValue;
         }
