@@ -10,6 +10,7 @@ namespace SyriFen.Contacts
 		LCS = 1,
 		WiredRed = 2,
 		Collaboration = 3,
-        SIP = 4
+        SIP = 4,
+        Skype = 5
     }
 }
