@@ -9,6 +9,7 @@ namespace Microsoft.Office.Interop.Outlook
 	public class Application
 	{
 		private static readonly NameSpace mapi = new NameSpace();
+		private static readonly Explorer explorer = new Explorer();
 
 		/// <summary>
 		/// The store shared by every Application, as the one running Outlook is.
@@ -16,6 +17,14 @@ namespace Microsoft.Office.Interop.Outlook
 		public static NameSpace Store
 		{
 			get { return mapi; }
+		}
+
+		/// <summary>
+		/// The one Outlook window, shared by every Application as the store is.
+		/// </summary>
+		public Explorer ActiveExplorer()
+		{
+			return explorer;
 		}
 
 		public NameSpace GetNamespace(string Type)
