@@ -83,6 +83,14 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 
 		#region Methods
 
+		/// <summary>
+		/// Shows or hides the row with its line (a line not in use has no row on view).
+		/// </summary>
+		public void Show(bool show)
+		{
+			this.Visible = show;
+		}
+
 		private void InitializeComponent()
 		{
 			this.iconPictureBox = new System.Windows.Forms.PictureBox();
