@@ -34,6 +34,36 @@ namespace SyriFen.Contacts
 		/// <summary>
 		/// Global contact type.
 		/// </summary>
-		Global = 5
+		Global = 5,
+
+		/// <summary>
+		/// A person contact; KM search takes all its phones, e-mails and IM logins.
+		/// </summary>
+		Person = 6,
+
+		/// <summary>
+		/// A home phone, e-mail or IM login.
+		/// </summary>
+		Home = 7,
+
+		/// <summary>
+		/// A business phone, e-mail or IM login.
+		/// </summary>
+		Business = 8,
+
+		/// <summary>
+		/// A phone, e-mail or IM login that is neither home nor business.
+		/// </summary>
+		Other = 9,
+
+		/// <summary>
+		/// A phone, e-mail or IM login with a user-defined label.
+		/// </summary>
+		Custom = 10,
+
+		/// <summary>
+		/// A Yahoo contact; its ForeignKey identifies it.
+		/// </summary>
+		Yahoo = 11
 	}
 }

@@ -11,6 +11,7 @@ namespace SyriFen.Contacts
 		WiredRed = 2,
 		Collaboration = 3,
         SIP = 4,
-        Skype = 5
+        Skype = 5,
+        AIM = 6
     }
 }
