@@ -1,0 +1,54 @@
+using System.Collections;
+using System.Threading;
+using SyriFen.Research.MiTaiClassLib;
+using Xunit;
+
+namespace YA.Tests
+{
+	public class PhoneSystemTests
+	{
+		[Fact]
+		public void ACallBetweenTwoMonitoredExtensionsIsReportedToBoth()
+		{
+			ArrayList events = new ArrayList();
+			AutoResetEvent arrived = new AutoResetEvent(false);
+			MiTai pbx = new MiTai();
+			pbx.SetEventCallback(delegate(object sender, MiTaiEvent e) { lock (events) events.Add(e); arrived.Set(); });
+
+			Assert.Equal(0, pbx.OpenPBX2("10.18.0.1", null));
+			try
+			{
+				uint caller = 0, callee = 0;
+				Assert.Equal(0, pbx.AddMonitorA("1001", ref caller));
+				Assert.Equal(0, pbx.AddMonitorA("1002", ref callee));
+
+				Assert.Equal(0, pbx.MakeCall((int)caller, "1002"));
+				MiTaiEvent2 ringing = WaitFor(events, arrived, callee, MiTaiEvent.EvtTypeCallControlCallDelivered);
+				Assert.Equal("1001", ringing.CallingDevice2.DN);
+				Assert.Equal("1002", ringing.CalledDevice2.DN);
+				Assert.NotNull(WaitFor(events, arrived, caller, MiTaiEvent.EvtTypeCallControlCallOriginated));
+
+				Assert.Equal(0, pbx.AnswerCall((int)callee));
+				MiTaiEvent2 answered = WaitFor(events, arrived, caller, MiTaiEvent.EvtTypeCallControlCallEstablished);
+				Assert.Equal(ringing.EventCallID, answered.EventCallID);
+			}
+			finally
+			{
+				pbx.ClosePBX();
+			}
+		}
+
+		private static MiTaiEvent2 WaitFor(ArrayList events, AutoResetEvent arrived, uint monitor, int type)
+		{
+			do
+			{
+				lock (events)
+					foreach (MiTaiEvent2 e in events)
+						if (e.MonitorHandle == monitor && e.EventType == type)
+							return e;
+			}
+			while (arrived.WaitOne(10000));
+			return null;
+		}
+	}
+}
