@@ -14,7 +14,9 @@ namespace SyriFen.Controls
 	/// </summary>
 	public class EllipsisLabel : Label
 	{
-		private readonly StringFormat format;
+		// Made before the base constructor runs: Mono's Label sets TextAlign there, which calls
+		// OnTextAlignChanged and so setStringAlignment.
+		private readonly StringFormat format = new StringFormat();
 		private Rectangle drawRegion;
 		private bool disposed;
 		private Brush brush;
@@ -25,7 +27,6 @@ namespace SyriFen.Controls
 		private bool foreColorExplicitlySet = false;
 
 		public EllipsisLabel() {
-			this.format = new StringFormat();
 			this.format.FormatFlags = StringFormatFlags.NoWrap;
 			this.format.Trimming = StringTrimming.EllipsisCharacter;
 			// The width and height here are still the defaults from construction; OnSizeChanged
