@@ -446,15 +446,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.AvailCombo, "AvailCombo");
 			this.AvailCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.AvailCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.AvailCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.AvailCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.AvailCombo.DropDownWidth = 100;
 			this.AvailCombo.FixedWidth = false;
-			this.AvailCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.AvailCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.AvailCombo.MaxTextLength = 256;
 			this.AvailCombo.Name = "AvailCombo";
 			this.AvailCombo.SelectionStart = 0;
-			this.AvailCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.AvailCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.AvailCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.AvailCombo.OnMakeBusyEvent += new SyriFen.YA3.ACD.AvailabilityCombo.MakeBusyEvent(this.AvailCombo_OnMakeBusyEvent);
 			this.AvailCombo.OnCancelTimerEvent += new SyriFen.YA3.ACD.AvailabilityCombo.CancelTimerEvent(this.AvailCombo_OnCancelTimerEvent);
@@ -504,15 +504,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.AgentCombo, "AgentCombo");
 			this.AgentCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.AgentCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.AgentCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.AgentCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.AgentCombo.DropDownWidth = 100;
 			this.AgentCombo.FixedWidth = false;
-			this.AgentCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.AgentCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.AgentCombo.MaxTextLength = 32767;
 			this.AgentCombo.Name = "AgentCombo";
 			this.AgentCombo.SelectionStart = 0;
-			this.AgentCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.AgentCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.AgentCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.AgentCombo.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.AgentCombo_LastItemSelected);
 			this.AgentCombo.SelectedIndexChanged += new System.EventHandler(this.OnAgentComboSelectedIndexChanged);
@@ -521,15 +521,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.CallReasonCombo, "CallReasonCombo");
 			this.CallReasonCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.CallReasonCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.CallReasonCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.CallReasonCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.CallReasonCombo.DropDownWidth = 100;
 			this.CallReasonCombo.FixedWidth = false;
-			this.CallReasonCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.CallReasonCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.CallReasonCombo.MaxTextLength = 32767;
 			this.CallReasonCombo.Name = "CallReasonCombo";
 			this.CallReasonCombo.SelectionStart = 0;
-			this.CallReasonCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.CallReasonCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.CallReasonCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.CallReasonCombo.SelectedIndexChanged += new System.EventHandler(this.OnCallReasonComboSelectedIndexChanged);
 			// 
@@ -537,15 +537,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.SupervisorCombo, "SupervisorCombo");
 			this.SupervisorCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.SupervisorCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.SupervisorCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.SupervisorCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.SupervisorCombo.DropDownWidth = 100;
 			this.SupervisorCombo.FixedWidth = false;
-			this.SupervisorCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.SupervisorCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.SupervisorCombo.MaxTextLength = 32767;
 			this.SupervisorCombo.Name = "SupervisorCombo";
 			this.SupervisorCombo.SelectionStart = 0;
-			this.SupervisorCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.SupervisorCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.SupervisorCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.SupervisorCombo.SelectedIndexChanged += new System.EventHandler(this.OnSupervisorComboSelectedIndexChanged);
 			// 

@@ -18,6 +18,7 @@ using SyriFen.Presence.WiredRedService;
 using SyriFen.YA3.Services;
 using ActionListService = SyriFen.Framework.ActionListService;
 using SyriFen.YA3;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.YA3.CommunicationWindow
 {
@@ -172,7 +173,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			// knowledgeManagementIconBox stays null when the feature is off, so any code that
 			// touches it must check the same feature flag first.
-			if(App.FeatureTable[Feature.KnowledgeManagement].Enabled)
+			if(App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
 			{
 				knowledgeManagementIconBox = expandablePanelOfIcons1.AddIcon();
 				knowledgeManagementIconBox.DoubleClick	+= new EventHandler(OnKnowledgeManagementIconBoxDoubleClick);
@@ -491,8 +492,8 @@ namespace SyriFen.YA3.CommunicationWindow
 				{
 					// Both providers are matched against the same selected contact; either match
 					// can be null independently.
-					msnContact	= MsnMessengerService.MatchMessengerContact(rowData.ResolvedContact.SelectedContact, PresenceProvider.Msn);
-					lcsContact	= MsnMessengerService.MatchMessengerContact(rowData.ResolvedContact.SelectedContact, PresenceProvider.Lcs);
+					msnContact	= MsnMessengerService.MatchMessengerContact(rowData.ResolvedContact.SelectedContact, PresenceProvider.MSN);
+					lcsContact	= MsnMessengerService.MatchMessengerContact(rowData.ResolvedContact.SelectedContact, PresenceProvider.LCS);
 
 					rowData.ResolvedContact.SetMessengerContacts(msnContact, lcsContact);
 				}
@@ -585,7 +586,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 		private void UpdateKnowledgeManagement()
 		{
-			if(!App.FeatureTable[SyriFen.Framework.Feature.KnowledgeManagement].Enabled)
+			if(!App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
 			{
 				return;
 			}				
@@ -671,7 +672,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			// The same shared event carries both providers, so each branch updates only its own
 			// icon.
-			if(args.contact.PresenceProvider == PresenceProvider.Msn)
+			if(args.contact.PresenceProvider == PresenceProvider.MSN)
 			{
 				if(null == this.msnContact)
 				{
@@ -683,7 +684,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					UpdateMsnMessengerIcon();
 				}
 			}
-			else if(args.contact.PresenceProvider == PresenceProvider.Lcs)
+			else if(args.contact.PresenceProvider == PresenceProvider.LCS)
 			{
 				if(null == lcsContact)
 				{
@@ -700,7 +701,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 		private void OnMsnPresenceIconBoxDoubleClick(object sender, EventArgs e)
 		{
-			if(this.msnContact != null && this.msnContact.PresenceProvider == PresenceProvider.Msn)
+			if(this.msnContact != null && this.msnContact.PresenceProvider == PresenceProvider.MSN)
 			{
 				MyActionListSvc.ExecuteAction("ChatMessengerContact", this, new object[]{this.msnContact});
 			}
@@ -708,7 +709,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 		private void OnLcsPresenceIconBoxDoubleClick(object sender, EventArgs e)
 		{
-			if(this.lcsContact != null && this.lcsContact.PresenceProvider == PresenceProvider.Lcs)
+			if(this.lcsContact != null && this.lcsContact.PresenceProvider == PresenceProvider.LCS)
 			{
 				MyActionListSvc.ExecuteAction("ChatMessengerContact", this, new object[]{this.lcsContact});
 			}
@@ -774,7 +775,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					contact.FirstName	= name[0] as string;
 					contact.MiddleName	= name[1] as string;
 					contact.LastName	= name[2] as string;
-					contact.ContactType	= ContactType.Manual;
+					contact.ContactType	= ContactType.Personal;
 					contact.PIMType		= PIMType.Outlook;
 				}
 
@@ -796,13 +797,13 @@ namespace SyriFen.YA3.CommunicationWindow
 			else
 			{
 				// the contact has existed in the contact manager
-				if(ContactType.ContactCard == contact.ContactType)
+				if(ContactType.PIM == contact.ContactType)
 				{
 					IContactFilter			filter;
 					IContact[]				subContacts;
 
 					filter					= new ContactFilter();
-					filter.Contact.ContactType	= ContactType.ContactCard;
+					filter.Contact.ContactType	= ContactType.PIM;
 					filter.Contact.PIMType		= contact.PIMType;
 					filter.Contact.ForeignKey	= contact.ForeignKey;
 					// Exactly one match means the stored contact should be used in place of the
@@ -833,7 +834,7 @@ namespace SyriFen.YA3.CommunicationWindow
 				
 				if(!exist)
 				{
-					contactService.AddContactToGroup(contact, group, OperationContext.UpdateGroup);
+					contactService.AddContactToGroup(contact, group, OperationContext.DontCare);
 				}
 			}			
 		}
@@ -871,7 +872,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			switch(args.contact.PresenceProvider)
 			{
-				case PresenceProvider.Msn:
+				case PresenceProvider.MSN:
 
 					if(null == this.msnContact)
 					{
@@ -884,7 +885,7 @@ namespace SyriFen.YA3.CommunicationWindow
 						CommRowData msnRowData = (CommRowData)this.rowData.Data;
 						if(msnRowData != null && (msnRowData.ResolvedContact != null && msnRowData.ResolvedContact.SelectedContact != null))
 						{
-							msnContact	= MsnMessengerService.MatchMessengerContact(msnRowData.ResolvedContact.SelectedContact, PresenceProvider.Msn);
+							msnContact	= MsnMessengerService.MatchMessengerContact(msnRowData.ResolvedContact.SelectedContact, PresenceProvider.MSN);
 
 							msnRowData.ResolvedContact.SetMessengerContacts(msnContact, lcsContact);
 						}
@@ -900,7 +901,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 					break;
 
-				case PresenceProvider.Lcs:
+				case PresenceProvider.LCS:
 					
 					if(null == lcsContact)
 					{
@@ -912,7 +913,7 @@ namespace SyriFen.YA3.CommunicationWindow
 						CommRowData lcsRowData = (CommRowData)this.rowData.Data;
 						if(lcsRowData != null && (lcsRowData.ResolvedContact != null && lcsRowData.ResolvedContact.SelectedContact != null))
 						{
-							lcsContact	= MsnMessengerService.MatchMessengerContact(lcsRowData.ResolvedContact.SelectedContact, PresenceProvider.Lcs);
+							lcsContact	= MsnMessengerService.MatchMessengerContact(lcsRowData.ResolvedContact.SelectedContact, PresenceProvider.LCS);
 
 							lcsRowData.ResolvedContact.SetMessengerContacts(msnContact, lcsContact);
 						}

@@ -279,15 +279,15 @@ namespace SyriFen.YA3.ConfigurationWindow
             // cfNoAnswerExComboBox
             // 
             this.cfNoAnswerExComboBox.Border = true;
-            this.cfNoAnswerExComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Classic;
+            this.cfNoAnswerExComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.cfNoAnswerExComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.cfNoAnswerExComboBox.DropDownWidth = 104;
-            this.cfNoAnswerExComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.BackgroundColor;
+            this.cfNoAnswerExComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources( this.cfNoAnswerExComboBox, "cfNoAnswerExComboBox" );
             this.cfNoAnswerExComboBox.MaxTextLength = 32767;
             this.cfNoAnswerExComboBox.Name = "cfNoAnswerExComboBox";
             this.cfNoAnswerExComboBox.SelectionStart = 0;
-            this.cfNoAnswerExComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.DropDown;
+            this.cfNoAnswerExComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.cfNoAnswerExComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
             this.cfNoAnswerExComboBox.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnDestinationComboBoxLastItemSelected);
             this.cfNoAnswerExComboBox.Leave += new System.EventHandler(this.OnDestinationBoxFocusLeave);
@@ -315,15 +315,15 @@ namespace SyriFen.YA3.ConfigurationWindow
             // cfWhenBusyInComboBox
             // 
             this.cfWhenBusyInComboBox.Border = true;
-            this.cfWhenBusyInComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Classic;
+            this.cfWhenBusyInComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.cfWhenBusyInComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.cfWhenBusyInComboBox.DropDownWidth = 104;
-            this.cfWhenBusyInComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.BackgroundColor;
+            this.cfWhenBusyInComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources( this.cfWhenBusyInComboBox, "cfWhenBusyInComboBox" );
             this.cfWhenBusyInComboBox.MaxTextLength = 32767;
             this.cfWhenBusyInComboBox.Name = "cfWhenBusyInComboBox";
             this.cfWhenBusyInComboBox.SelectionStart = 0;
-            this.cfWhenBusyInComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.DropDown;
+            this.cfWhenBusyInComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.cfWhenBusyInComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
             this.cfWhenBusyInComboBox.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnDestinationComboBoxLastItemSelected);
             this.cfWhenBusyInComboBox.Leave += new System.EventHandler(this.OnDestinationBoxFocusLeave);
@@ -378,15 +378,15 @@ namespace SyriFen.YA3.ConfigurationWindow
             // cfWhenBusyExComboBox
             // 
             this.cfWhenBusyExComboBox.Border = true;
-            this.cfWhenBusyExComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Classic;
+            this.cfWhenBusyExComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.cfWhenBusyExComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.cfWhenBusyExComboBox.DropDownWidth = 104;
-            this.cfWhenBusyExComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.BackgroundColor;
+            this.cfWhenBusyExComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources( this.cfWhenBusyExComboBox, "cfWhenBusyExComboBox" );
             this.cfWhenBusyExComboBox.MaxTextLength = 32767;
             this.cfWhenBusyExComboBox.Name = "cfWhenBusyExComboBox";
             this.cfWhenBusyExComboBox.SelectionStart = 0;
-            this.cfWhenBusyExComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.DropDown;
+            this.cfWhenBusyExComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.cfWhenBusyExComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
             this.cfWhenBusyExComboBox.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnDestinationComboBoxLastItemSelected);
             this.cfWhenBusyExComboBox.Leave += new System.EventHandler(this.OnDestinationBoxFocusLeave);
@@ -404,15 +404,15 @@ namespace SyriFen.YA3.ConfigurationWindow
             // cfNoAnswerInComboBox
             // 
             this.cfNoAnswerInComboBox.Border = true;
-            this.cfNoAnswerInComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Classic;
+            this.cfNoAnswerInComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.cfNoAnswerInComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.cfNoAnswerInComboBox.DropDownWidth = 104;
-            this.cfNoAnswerInComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.BackgroundColor;
+            this.cfNoAnswerInComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources( this.cfNoAnswerInComboBox, "cfNoAnswerInComboBox" );
             this.cfNoAnswerInComboBox.MaxTextLength = 32767;
             this.cfNoAnswerInComboBox.Name = "cfNoAnswerInComboBox";
             this.cfNoAnswerInComboBox.SelectionStart = 0;
-            this.cfNoAnswerInComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.DropDown;
+            this.cfNoAnswerInComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.cfNoAnswerInComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
             this.cfNoAnswerInComboBox.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnDestinationComboBoxLastItemSelected);
             this.cfNoAnswerInComboBox.Leave += new System.EventHandler(this.OnDestinationBoxFocusLeave);
@@ -440,15 +440,15 @@ namespace SyriFen.YA3.ConfigurationWindow
             // afAlwaysForwardComboBox
             // 
             this.afAlwaysForwardComboBox.Border = true;
-            this.afAlwaysForwardComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Classic;
+            this.afAlwaysForwardComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
             this.afAlwaysForwardComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.afAlwaysForwardComboBox.DropDownWidth = 104;
-            this.afAlwaysForwardComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.BackgroundColor;
+            this.afAlwaysForwardComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources( this.afAlwaysForwardComboBox, "afAlwaysForwardComboBox" );
             this.afAlwaysForwardComboBox.MaxTextLength = 32767;
             this.afAlwaysForwardComboBox.Name = "afAlwaysForwardComboBox";
             this.afAlwaysForwardComboBox.SelectionStart = 0;
-            this.afAlwaysForwardComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.DropDown;
+            this.afAlwaysForwardComboBox.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.afAlwaysForwardComboBox.TextAlignment = System.Drawing.StringAlignment.Near;
             this.afAlwaysForwardComboBox.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.OnDestinationComboBoxLastItemSelected);
             this.afAlwaysForwardComboBox.SelectedIndexChanged += new System.EventHandler(this.OnProfileInfoChanged);

@@ -175,15 +175,15 @@ namespace SyriFen.YA3.ConfigurationWindow
             // 
             // ringtonesDropDownList
             // 
-            this.ringtonesDropDownList.DisplayMode = ComboBoxControlDisplayMode.Mild;
+            this.ringtonesDropDownList.DisplayMode = ComboBoxControlDisplayMode.Short;
             this.ringtonesDropDownList.DropDownStyle = ComboBoxStyle.DropDownList;
             this.ringtonesDropDownList.DropDownWidth = 134;
-            this.ringtonesDropDownList.ItemStyle = ComboBoxItemBackgroundStyle.AppColors;
+            this.ringtonesDropDownList.ItemStyle = ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.ringtonesDropDownList, "ringtonesDropDownList");
             this.ringtonesDropDownList.MaxTextLength = 32767;
             this.ringtonesDropDownList.Name = "ringtonesDropDownList";
             this.ringtonesDropDownList.SelectionStart = 0;
-            this.ringtonesDropDownList.Style = ComboBoxControlStyle.Normal;
+            this.ringtonesDropDownList.Style = ComboBoxControlStyle.Flat;
             this.ringtonesDropDownList.TextAlignment = StringAlignment.Near;
             this.ringtonesDropDownList.LastItemSelected += new ComboBoxControl.LastItemSelectedHandler(this.OnRingtonesDropDownListLastItemSelected);
             this.ringtonesDropDownList.SelectedIndexChanged += new EventHandler(this.OnRingtoneSelectedIndexChanged);

@@ -411,7 +411,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 			if ((FastBootManager.BootActionType.Complete == args.BootAction) 
                 && (FastBootManager.BootPhaseType.ServicePowerup == args.BootPhase)
                 && (typeof(AppSettingsService).FullName==args.BootableID) 
-                && App.FeatureTable[(int)ProductFeatureId.CallForwardProfiles].Available
+                && App.FeatureTable[(int)YAFeature.CallForwarding].Available
 				) 
 			{
 				actionListService.RegisterAction("ShowCallForwardProfilesPropertySheet",
@@ -488,7 +488,7 @@ namespace SyriFen.YA3.ConfigurationWindow
                         GetSheetName("callnotification")));
                     this.Add(new HandleCallsPropertySheet(
                         GetSheetName("handlecallsusing")));
-                    if (App.FeatureTable[(int)ProductFeatureId.Presence].Available)
+                    if (App.FeatureTable[(int)YAFeature.Presence].Available)
                     {
 						this.Add(new PresencePropertySheet(
                             GetSheetName("presenceandavailability")));
@@ -502,17 +502,17 @@ namespace SyriFen.YA3.ConfigurationWindow
                         GetSheetName("teleworker")));
                     // Some sheets depend on a feature being Available, others on it being Enabled;
                     // the two flags are checked separately.
-                    if (App.FeatureTable[(int)ProductFeatureId.WebWindow].Enabled)
+                    if (App.FeatureTable[(int)YAFeature.WebWindow].Enabled)
                     {
                         this.Add(new WebWindowPropertySheet(
                                 GetSheetName("webwindow")));
                     }
-                    if (App.FeatureTable[(int)ProductFeatureId.CallForwardProfiles].Available) 
+                    if (App.FeatureTable[(int)YAFeature.CallForwarding].Available) 
                     {
                         this.Add(new CallForwardProfilesPropertySheet(
                                 GetSheetName("callforwardprofiles")));
                     }
-					if (App.FeatureTable[(int)ProductFeatureId.KnowledgeManagement].Enabled)
+					if (App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled)
 					{
 						this.Add(new SyriFen.KMUserInterface.PropertySheet.KMPropertySheet(
                                 GetSheetName("knowledgemanagement")));

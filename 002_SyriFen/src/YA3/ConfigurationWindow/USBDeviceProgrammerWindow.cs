@@ -84,8 +84,8 @@ namespace SyriFen.YA3.ConfigurationWindow
         {
             InitializeComponent();
 
-            DefaultLabel = Library.LocalizationHelper.LoadString("button_description", ResourceHelper.GetResourceManager());
-            UnprogrammedLabel = "<" + Library.LocalizationHelper.LoadString("rs_none", ResourceHelper.GetResourceManager()) + ">";
+            DefaultLabel = SyriFen.Library.LocalizationHelper.LoadString("button_description", ResourceHelper.GetResourceManager());
+            UnprogrammedLabel = "<" + SyriFen.Library.LocalizationHelper.LoadString("rs_none", ResourceHelper.GetResourceManager()) + ">";
             msgForm = null;
             this.showWarningMessage = showWarningMessage;
             SetStyle(ControlStyles.DoubleBuffer, true);
@@ -113,14 +113,14 @@ namespace SyriFen.YA3.ConfigurationWindow
             this.itemTested = null;
             if (!Configurable)
             {
-                this.labelHeader.Text = Library.LocalizationHelper.LoadString("viewing_usb_button_associations", ResourceHelper.GetResourceManager());
+                this.labelHeader.Text = SyriFen.Library.LocalizationHelper.LoadString("viewing_usb_button_associations", ResourceHelper.GetResourceManager());
                 // In view-only mode the OK button is hidden. The button strip is moved right by
                 // the gap between Cancel and OK, and narrowed by the same amount, so Cancel, now
                 // labelled Close, stays in the same place.
                 this.Height -= 32;
                 AcceptButton = this.btnCancel;
                 int ofs = this.btnCancel.Left - this.btnOK.Left;
-                this.btnCancel.Text = Library.LocalizationHelper.LoadString("close", ResourceHelper.GetResourceManager());
+                this.btnCancel.Text = SyriFen.Library.LocalizationHelper.LoadString("close", ResourceHelper.GetResourceManager());
                 this.controlBackground1.SuspendLayout();
                 btnOK.Visible = false;
                 this.controlBackground1.Width -= ofs;
@@ -161,116 +161,116 @@ namespace SyriFen.YA3.ConfigurationWindow
         private void InitButtonDictionary()
         {
             buttonDictionary = new Dictionary<HidButtonAction, HidActionButton>();
-            buttonDictionary.Add(HidButtonAction.CallControlAnswer, btnAnswer);
-            btnAnswer.Tag = HidButtonAction.CallControlAnswer;
-            buttonDictionary.Add(HidButtonAction.CallControlDial, btnDial);
-            btnDial.Tag = HidButtonAction.CallControlDial;
-            buttonDictionary.Add(HidButtonAction.CallControlHangup, btnHangUp);
-            btnHangUp.Tag = HidButtonAction.CallControlHangup;
-            buttonDictionary.Add(HidButtonAction.CallControlHoldUnhold, btnHoldUnhold);
-            btnHoldUnhold.Tag = HidButtonAction.CallControlHoldUnhold;
-            buttonDictionary.Add(HidButtonAction.PhoneVolumeUp, btnVolumeUp);
-            btnVolumeUp.Tag = HidButtonAction.PhoneVolumeUp;
-            buttonDictionary.Add(HidButtonAction.PhoneVolumeDown, btnVolumeDown);
-            btnVolumeDown.Tag = HidButtonAction.PhoneVolumeDown;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_1, btnDTMF_1);
-            btnDTMF_1.Tag = HidButtonAction.PhoneDTMF_1;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_2, btnDTMF_2);
-            btnDTMF_2.Tag = HidButtonAction.PhoneDTMF_2;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_3, btnDTMF_3);
-            btnDTMF_3.Tag = HidButtonAction.PhoneDTMF_3;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_4, btnDTMF_4);
-            btnDTMF_4.Tag = HidButtonAction.PhoneDTMF_4;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_5, btnDTMF_5);
-            btnDTMF_5.Tag = HidButtonAction.PhoneDTMF_5;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_6, btnDTMF_6);
-            btnDTMF_6.Tag = HidButtonAction.PhoneDTMF_6;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_7, btnDTMF_7);
-            btnDTMF_7.Tag = HidButtonAction.PhoneDTMF_7;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_8, btnDTMF_8);
-            btnDTMF_8.Tag = HidButtonAction.PhoneDTMF_8;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_9, btnDTMF_9);
-            btnDTMF_9.Tag = HidButtonAction.PhoneDTMF_9;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_STAR, btnDTMF_STAR);
-            btnDTMF_STAR.Tag = HidButtonAction.PhoneDTMF_STAR;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_0, btnDTMF_0);
-            btnDTMF_0.Tag = HidButtonAction.PhoneDTMF_0;
-            buttonDictionary.Add(HidButtonAction.PhoneDTMF_POUND, btnDTMF_POUND);
-            btnDTMF_POUND.Tag = HidButtonAction.PhoneDTMF_POUND;
-            buttonDictionary.Add(HidButtonAction.CallControlAnswerHangup, btnAnswerHangup);
-            btnAnswerHangup.Tag = HidButtonAction.CallControlAnswerHangup;
-            buttonDictionary.Add(HidButtonAction.PhoneMuteUnmute, btnMuteUnmute);
-            btnMuteUnmute.Tag = HidButtonAction.PhoneMuteUnmute;
+            buttonDictionary.Add(HidButtonAction.Answer, btnAnswer);
+            btnAnswer.Tag = HidButtonAction.Answer;
+            buttonDictionary.Add(HidButtonAction.Dial, btnDial);
+            btnDial.Tag = HidButtonAction.Dial;
+            buttonDictionary.Add(HidButtonAction.Hangup, btnHangUp);
+            btnHangUp.Tag = HidButtonAction.Hangup;
+            buttonDictionary.Add(HidButtonAction.Hold_RetrieveHeld, btnHoldUnhold);
+            btnHoldUnhold.Tag = HidButtonAction.Hold_RetrieveHeld;
+            buttonDictionary.Add(HidButtonAction.VolumeUp, btnVolumeUp);
+            btnVolumeUp.Tag = HidButtonAction.VolumeUp;
+            buttonDictionary.Add(HidButtonAction.VolumeDown, btnVolumeDown);
+            btnVolumeDown.Tag = HidButtonAction.VolumeDown;
+            buttonDictionary.Add(HidButtonAction.DTMF_1, btnDTMF_1);
+            btnDTMF_1.Tag = HidButtonAction.DTMF_1;
+            buttonDictionary.Add(HidButtonAction.DTMF_2, btnDTMF_2);
+            btnDTMF_2.Tag = HidButtonAction.DTMF_2;
+            buttonDictionary.Add(HidButtonAction.DTMF_3, btnDTMF_3);
+            btnDTMF_3.Tag = HidButtonAction.DTMF_3;
+            buttonDictionary.Add(HidButtonAction.DTMF_4, btnDTMF_4);
+            btnDTMF_4.Tag = HidButtonAction.DTMF_4;
+            buttonDictionary.Add(HidButtonAction.DTMF_5, btnDTMF_5);
+            btnDTMF_5.Tag = HidButtonAction.DTMF_5;
+            buttonDictionary.Add(HidButtonAction.DTMF_6, btnDTMF_6);
+            btnDTMF_6.Tag = HidButtonAction.DTMF_6;
+            buttonDictionary.Add(HidButtonAction.DTMF_7, btnDTMF_7);
+            btnDTMF_7.Tag = HidButtonAction.DTMF_7;
+            buttonDictionary.Add(HidButtonAction.DTMF_8, btnDTMF_8);
+            btnDTMF_8.Tag = HidButtonAction.DTMF_8;
+            buttonDictionary.Add(HidButtonAction.DTMF_9, btnDTMF_9);
+            btnDTMF_9.Tag = HidButtonAction.DTMF_9;
+            buttonDictionary.Add(HidButtonAction.DTMF_STAR, btnDTMF_STAR);
+            btnDTMF_STAR.Tag = HidButtonAction.DTMF_STAR;
+            buttonDictionary.Add(HidButtonAction.DTMF_0, btnDTMF_0);
+            btnDTMF_0.Tag = HidButtonAction.DTMF_0;
+            buttonDictionary.Add(HidButtonAction.DTMF_POUND, btnDTMF_POUND);
+            btnDTMF_POUND.Tag = HidButtonAction.DTMF_POUND;
+            buttonDictionary.Add(HidButtonAction.Answer_Hangup, btnAnswerHangup);
+            btnAnswerHangup.Tag = HidButtonAction.Answer_Hangup;
+            buttonDictionary.Add(HidButtonAction.Mute_Unmute, btnMuteUnmute);
+            btnMuteUnmute.Tag = HidButtonAction.Mute_Unmute;
         }
 
         private void InitTextBoxDictionary()
         {
             textBoxDictionary = new Dictionary<HidButtonAction, TextBox>();
-            textBoxDictionary.Add(HidButtonAction.CallControlAnswer, txtAnswer);
-            txtAnswer.Tag = HidButtonAction.CallControlAnswer;
-            textBoxDictionary.Add(HidButtonAction.CallControlDial, txtDial);
-            txtDial.Tag = HidButtonAction.CallControlDial;
-            textBoxDictionary.Add(HidButtonAction.CallControlHangup, txtHangUp);
-            txtHangUp.Tag = HidButtonAction.CallControlHangup;
-            textBoxDictionary.Add(HidButtonAction.CallControlHoldUnhold, txtHoldUnhold);
-            txtHoldUnhold.Tag = HidButtonAction.CallControlHoldUnhold;
-            textBoxDictionary.Add(HidButtonAction.PhoneVolumeUp, txtVolumeUp);
-            txtVolumeUp.Tag = HidButtonAction.PhoneVolumeUp;
-            textBoxDictionary.Add(HidButtonAction.PhoneVolumeDown, txtVolumeDown);
-            txtVolumeDown.Tag = HidButtonAction.PhoneVolumeDown;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_1, txtDTMF_1);
-            txtDTMF_1.Tag = HidButtonAction.PhoneDTMF_1;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_2, txtDTMF_2);
-            txtDTMF_2.Tag = HidButtonAction.PhoneDTMF_2;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_3, txtDTMF_3);
-            txtDTMF_3.Tag = HidButtonAction.PhoneDTMF_3;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_4, txtDTMF_4);
-            txtDTMF_4.Tag = HidButtonAction.PhoneDTMF_4;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_5, txtDTMF_5);
-            txtDTMF_5.Tag = HidButtonAction.PhoneDTMF_5;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_6, txtDTMF_6);
-            txtDTMF_6.Tag = HidButtonAction.PhoneDTMF_6;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_7, txtDTMF_7);
-            txtDTMF_7.Tag = HidButtonAction.PhoneDTMF_7;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_8, txtDTMF_8);
-            txtDTMF_8.Tag = HidButtonAction.PhoneDTMF_8;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_9, txtDTMF_9);
-            txtDTMF_9.Tag = HidButtonAction.PhoneDTMF_9;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_STAR, txtDTMF_STAR);
-            txtDTMF_STAR.Tag = HidButtonAction.PhoneDTMF_STAR;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_0, txtDTMF_0);
-            txtDTMF_0.Tag = HidButtonAction.PhoneDTMF_0;
-            textBoxDictionary.Add(HidButtonAction.PhoneDTMF_POUND, txtDTMF_POUND);
-            txtDTMF_POUND.Tag = HidButtonAction.PhoneDTMF_POUND;
-            textBoxDictionary.Add(HidButtonAction.CallControlAnswerHangup, txtAnswerHangup);
-            txtAnswerHangup.Tag = HidButtonAction.CallControlAnswerHangup;
-            textBoxDictionary.Add(HidButtonAction.PhoneMuteUnmute, txtMuteUnmute);
-            txtMuteUnmute.Tag = HidButtonAction.PhoneMuteUnmute;
+            textBoxDictionary.Add(HidButtonAction.Answer, txtAnswer);
+            txtAnswer.Tag = HidButtonAction.Answer;
+            textBoxDictionary.Add(HidButtonAction.Dial, txtDial);
+            txtDial.Tag = HidButtonAction.Dial;
+            textBoxDictionary.Add(HidButtonAction.Hangup, txtHangUp);
+            txtHangUp.Tag = HidButtonAction.Hangup;
+            textBoxDictionary.Add(HidButtonAction.Hold_RetrieveHeld, txtHoldUnhold);
+            txtHoldUnhold.Tag = HidButtonAction.Hold_RetrieveHeld;
+            textBoxDictionary.Add(HidButtonAction.VolumeUp, txtVolumeUp);
+            txtVolumeUp.Tag = HidButtonAction.VolumeUp;
+            textBoxDictionary.Add(HidButtonAction.VolumeDown, txtVolumeDown);
+            txtVolumeDown.Tag = HidButtonAction.VolumeDown;
+            textBoxDictionary.Add(HidButtonAction.DTMF_1, txtDTMF_1);
+            txtDTMF_1.Tag = HidButtonAction.DTMF_1;
+            textBoxDictionary.Add(HidButtonAction.DTMF_2, txtDTMF_2);
+            txtDTMF_2.Tag = HidButtonAction.DTMF_2;
+            textBoxDictionary.Add(HidButtonAction.DTMF_3, txtDTMF_3);
+            txtDTMF_3.Tag = HidButtonAction.DTMF_3;
+            textBoxDictionary.Add(HidButtonAction.DTMF_4, txtDTMF_4);
+            txtDTMF_4.Tag = HidButtonAction.DTMF_4;
+            textBoxDictionary.Add(HidButtonAction.DTMF_5, txtDTMF_5);
+            txtDTMF_5.Tag = HidButtonAction.DTMF_5;
+            textBoxDictionary.Add(HidButtonAction.DTMF_6, txtDTMF_6);
+            txtDTMF_6.Tag = HidButtonAction.DTMF_6;
+            textBoxDictionary.Add(HidButtonAction.DTMF_7, txtDTMF_7);
+            txtDTMF_7.Tag = HidButtonAction.DTMF_7;
+            textBoxDictionary.Add(HidButtonAction.DTMF_8, txtDTMF_8);
+            txtDTMF_8.Tag = HidButtonAction.DTMF_8;
+            textBoxDictionary.Add(HidButtonAction.DTMF_9, txtDTMF_9);
+            txtDTMF_9.Tag = HidButtonAction.DTMF_9;
+            textBoxDictionary.Add(HidButtonAction.DTMF_STAR, txtDTMF_STAR);
+            txtDTMF_STAR.Tag = HidButtonAction.DTMF_STAR;
+            textBoxDictionary.Add(HidButtonAction.DTMF_0, txtDTMF_0);
+            txtDTMF_0.Tag = HidButtonAction.DTMF_0;
+            textBoxDictionary.Add(HidButtonAction.DTMF_POUND, txtDTMF_POUND);
+            txtDTMF_POUND.Tag = HidButtonAction.DTMF_POUND;
+            textBoxDictionary.Add(HidButtonAction.Answer_Hangup, txtAnswerHangup);
+            txtAnswerHangup.Tag = HidButtonAction.Answer_Hangup;
+            textBoxDictionary.Add(HidButtonAction.Mute_Unmute, txtMuteUnmute);
+            txtMuteUnmute.Tag = HidButtonAction.Mute_Unmute;
         }
 
         private void InitNameDictionary()
         {
             nameDictionary = new Dictionary<HidButtonAction, string>();
-            nameDictionary.Add(HidButtonAction.CallControlAnswer, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.CallControlDial, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.CallControlHangup, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.CallControlHoldUnhold, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.PhoneVolumeUp, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.PhoneVolumeDown, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_1, "1");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_2, "2");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_3, "3");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_4, "4");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_5, "5");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_6, "6");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_7, "7");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_8, "8");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_9, "9");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_STAR, "*");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_0, "0");
-            nameDictionary.Add(HidButtonAction.PhoneDTMF_POUND, "#");
-            nameDictionary.Add(HidButtonAction.CallControlAnswerHangup, DefaultLabel);
-            nameDictionary.Add(HidButtonAction.PhoneMuteUnmute, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.Answer, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.Dial, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.Hangup, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.Hold_RetrieveHeld, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.VolumeUp, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.VolumeDown, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.DTMF_1, "1");
+            nameDictionary.Add(HidButtonAction.DTMF_2, "2");
+            nameDictionary.Add(HidButtonAction.DTMF_3, "3");
+            nameDictionary.Add(HidButtonAction.DTMF_4, "4");
+            nameDictionary.Add(HidButtonAction.DTMF_5, "5");
+            nameDictionary.Add(HidButtonAction.DTMF_6, "6");
+            nameDictionary.Add(HidButtonAction.DTMF_7, "7");
+            nameDictionary.Add(HidButtonAction.DTMF_8, "8");
+            nameDictionary.Add(HidButtonAction.DTMF_9, "9");
+            nameDictionary.Add(HidButtonAction.DTMF_STAR, "*");
+            nameDictionary.Add(HidButtonAction.DTMF_0, "0");
+            nameDictionary.Add(HidButtonAction.DTMF_POUND, "#");
+            nameDictionary.Add(HidButtonAction.Answer_Hangup, DefaultLabel);
+            nameDictionary.Add(HidButtonAction.Mute_Unmute, DefaultLabel);
         }
 
         private void LoadList()
@@ -321,7 +321,7 @@ namespace SyriFen.YA3.ConfigurationWindow
             if (!this.hidDevice.Connected)
             {
                 StopDevice();
-                this.labelMessage.Text = Library.LocalizationHelper.LoadString("usb_device_not_working_as_expected", ResourceHelper.GetResourceManager());
+                this.labelMessage.Text = SyriFen.Library.LocalizationHelper.LoadString("usb_device_not_working_as_expected", ResourceHelper.GetResourceManager());
             }
         }
 
@@ -345,7 +345,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 
         private void StartProgramming()
         {
-            this.labelMessage.Text = Library.LocalizationHelper.LoadString("press_a_button_now", ResourceHelper.GetResourceManager());
+            this.labelMessage.Text = SyriFen.Library.LocalizationHelper.LoadString("press_a_button_now", ResourceHelper.GetResourceManager());
             this.itemProgrammed.DisplayMode = HidActionButtonDisplayMode.Red;
             this.timer1.Interval = ProgrammingPeriod;
             this.timer1.Enabled = true;
@@ -495,7 +495,7 @@ namespace SyriFen.YA3.ConfigurationWindow
                 // An empty path, not null, marks "not connected". A later reconnection then counts
                 // as a path change and restarts the device.
                 this.devicePath = string.Empty;
-                this.labelMessage.Text = Library.LocalizationHelper.LoadString("connect_usb_device", ResourceHelper.GetResourceManager());
+                this.labelMessage.Text = SyriFen.Library.LocalizationHelper.LoadString("connect_usb_device", ResourceHelper.GetResourceManager());
             }
         }
 
@@ -587,7 +587,7 @@ namespace SyriFen.YA3.ConfigurationWindow
                 {
                     if (this.itemProgrammed.DisplayMode == HidActionButtonDisplayMode.Standard)
                     {
-                        this.labelMessage.Text = Library.LocalizationHelper.LoadString("press_a_button_now", ResourceHelper.GetResourceManager());
+                        this.labelMessage.Text = SyriFen.Library.LocalizationHelper.LoadString("press_a_button_now", ResourceHelper.GetResourceManager());
                         this.itemProgrammed.DisplayMode = HidActionButtonDisplayMode.Red;
                     }
                     else

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using SyriFen.Controls;
 using SyriFen.Framework;
 using SyriFen.Library;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.ConfigurationWindow
 {

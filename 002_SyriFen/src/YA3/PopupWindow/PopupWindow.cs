@@ -46,7 +46,7 @@ namespace SyriFen.YA3.PopupWindow
 
 			SyriFen.Controls.Library.AppColors.Changed += new MethodInvoker(this.OnStockPaintObjectsChanged);
 
-			Library.Advisory.AudibleAlerts.Monitor(this);
+			SyriFen.Library.Advisory.AudibleAlerts.Monitor(this);
 		}
 
 		/// <summary>
@@ -217,7 +217,7 @@ namespace SyriFen.YA3.PopupWindow
 			{
 				// Raises the window over others while leaving focus where it was, to match
 				// ShowWithoutActivation.
-				Library.Win32Utility.BringToFrontWithoutFocus(this.Handle);				
+				SyriFen.Library.Win32Utility.BringToFrontWithoutFocus(this.Handle);				
 			}
 		}		
 		#endregion

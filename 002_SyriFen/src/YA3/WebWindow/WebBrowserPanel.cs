@@ -601,13 +601,13 @@ namespace SyriFen.YA3.WebWindow
 			// backMenuItem
 			// 
 			this.backMenuItem.Index = 0;
-			this.backMenuItem.Text = Library.LocalizationHelper.LoadString("rs_back", ResourceHelper.GetResourceManager());
+			this.backMenuItem.Text = SyriFen.Library.LocalizationHelper.LoadString("rs_back", ResourceHelper.GetResourceManager());
 			this.backMenuItem.Click += new System.EventHandler(this.backMenuItem_Click);
 			// 
 			// forwardMenuItem
 			// 
 			this.forwardMenuItem.Index = 1;
-			this.forwardMenuItem.Text = Library.LocalizationHelper.LoadString("forward", ResourceHelper.GetResourceManager());
+			this.forwardMenuItem.Text = SyriFen.Library.LocalizationHelper.LoadString("forward", ResourceHelper.GetResourceManager());
 			this.forwardMenuItem.Click += new System.EventHandler(this.forwardMenuItem_Click);
 			// 
 			// menuItem1
@@ -618,7 +618,7 @@ namespace SyriFen.YA3.WebWindow
 			// bulletinsMenu
 			// 
 			this.bulletinsMenu.Index = 3;
-			this.bulletinsMenu.Text = Library.LocalizationHelper.LoadString("rs_history", ResourceHelper.GetResourceManager());
+			this.bulletinsMenu.Text = SyriFen.Library.LocalizationHelper.LoadString("rs_history", ResourceHelper.GetResourceManager());
 			string s;
 			UrlMenuItem item;
 			foreach (string url in linksVisited)
