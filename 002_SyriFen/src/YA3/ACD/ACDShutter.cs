@@ -10,6 +10,7 @@ using SyriFen.Framework;
 using SyriFen.Controls.Services;
 using SyriFen.Controls.Library;
 using SyriFen.Controls;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.ACD
 {
@@ -760,7 +761,7 @@ namespace SyriFen.YA3.ACD
 			MakeBusyEventArgs MBEA = new MakeBusyEventArgs( 0, false );
 			if ( MadeBusy != null )
 			{
-				Events.FireAsync(MadeBusy,this,MBEA);
+				SyriFen.Library.Events.FireAsync(MadeBusy,this,MBEA);
 			}
 
 		}
@@ -777,7 +778,7 @@ namespace SyriFen.YA3.ACD
 				MakeBusyEventArgs MBEA = new MakeBusyEventArgs( args.Reason, true );
 				if ( MadeBusy != null )
 				{
-					Events.FireAsync(MadeBusy,this,MBEA);
+					SyriFen.Library.Events.FireAsync(MadeBusy,this,MBEA);
 				}
 			}
 			else
@@ -795,7 +796,7 @@ namespace SyriFen.YA3.ACD
 
 			if ( TimerCancelled != null )
 			{
-				Events.FireAsync( TimerCancelled, this );
+				SyriFen.Library.Events.FireAsync( TimerCancelled, this );
 			}
 		}
 
@@ -904,7 +905,7 @@ namespace SyriFen.YA3.ACD
 					AccountCodeEventArgs ACEA = new AccountCodeEventArgs( reason.Code );
 					if ( AccountCodeSet != null )
 					{
-						Events.FireAsync(AccountCodeSet,this,ACEA);
+						SyriFen.Library.Events.FireAsync(AccountCodeSet,this,ACEA);
 					}
 				}
 			}
@@ -923,7 +924,7 @@ namespace SyriFen.YA3.ACD
 					{
 						if ( SupervisorAdded != null )
 						{
-							Events.FireAsync(SupervisorAdded,this);
+							SyriFen.Library.Events.FireAsync(SupervisorAdded,this);
 						}
 					}
 					else
@@ -931,7 +932,7 @@ namespace SyriFen.YA3.ACD
 						GetHelpEventArgs GHEA = new GetHelpEventArgs( sp.Number );
 						if ( GotHelp != null )
 						{
-							Events.FireAsync(GotHelp,this,GHEA);
+							SyriFen.Library.Events.FireAsync(GotHelp,this,GHEA);
 						}
 					}
 				}
@@ -959,7 +960,7 @@ namespace SyriFen.YA3.ACD
 
 				if ( AgentAdded != null )
 				{
-					Events.FireAsync(AgentAdded,this,AEA);
+					SyriFen.Library.Events.FireAsync(AgentAdded,this,AEA);
 				}
 			}
 		}
@@ -978,7 +979,7 @@ namespace SyriFen.YA3.ACD
 					LoginEventArgs LEA = new LoginEventArgs( "0", false );
 					if ( LoggedIn != null )
 					{
-						Events.FireAsync(LoggedIn,this,LEA);
+						SyriFen.Library.Events.FireAsync(LoggedIn,this,LEA);
 					}
 				}
 				else if ( ( sp != null ) && ( sp.Label != GetString( "additem" ) ) )
@@ -986,7 +987,7 @@ namespace SyriFen.YA3.ACD
 					LoginEventArgs LEA = new LoginEventArgs( sp.Number, true );
 					if ( LoggedIn != null )
 					{
-						Events.FireAsync(LoggedIn,this,LEA);
+						SyriFen.Library.Events.FireAsync(LoggedIn,this,LEA);
 					}
 				}
 			}

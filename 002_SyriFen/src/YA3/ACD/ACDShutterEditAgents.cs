@@ -105,7 +105,7 @@ namespace SyriFen.YA3.ACD{
 			
 			// Overrides the MultiSelect value set in InitializeComponent, so it has to come after
 			// that call.
-			staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.ExtendedSelect;
+			staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multi;
 		
 			buttonAdd.Enabled = true;
 			buttonDelete.Enabled = false;
@@ -352,7 +352,7 @@ namespace SyriFen.YA3.ACD{
 			this.staticListContainer.Name = "staticListContainer";
 			this.staticListContainer.RowHeight = 18;
 			this.staticListContainer.SelectedIndex = -1;
-			this.staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.MultiSelect;
+			this.staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multi;
 			this.staticListContainer.SelectedIndexChanged += new System.EventHandler(this.OnListSelectedIndexChanged);
 			resources.ApplyResources(this.labelAgents, "labelAgents");
 			this.labelAgents.Name = "labelAgents";

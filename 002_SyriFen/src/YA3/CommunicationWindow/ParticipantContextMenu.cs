@@ -125,13 +125,13 @@ namespace SyriFen.YA3.CommunicationWindow {
 					if (theResult.Contacts.Length > 0 && AddEmailItem(this, pos, theResult.SelectedContact)) hadItem = true;
 					MSNMessengerService messengerService = ParticipantRow.MsnMessengerService as MSNMessengerService;
 					if (messengerService != null) {
-						if (messengerService.PresenceProviderIsOnline(PresenceProvider.Msn) && result.MsnMessengerContact != null) {
+						if (messengerService.PresenceProviderIsOnline(PresenceProvider.MSN) && result.MsnMessengerContact != null) {
 							hadItem = true;
 							mi = new MenuFormMenuItem(LocalizationHelper.LoadString("msnchat", ResourceHelper.GetResourceManager()));
 							MenuItems.Add(mi);
 							mi.Click += new EventHandler(OnMsnChatMenuItemClick);
 							}
-						if (messengerService.PresenceProviderIsOnline(PresenceProvider.Lcs) && result.LcsMessengerContact != null) {
+						if (messengerService.PresenceProviderIsOnline(PresenceProvider.LCS) && result.LcsMessengerContact != null) {
 							hadItem = true;
 							mi = new MenuFormMenuItem(LocalizationHelper.LoadString("officecommunicatorchat", ResourceHelper.GetResourceManager()));
 							MenuItems.Add(mi);
@@ -169,7 +169,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 					// Offers add or copy for a person, external or static selection, and also when
 					// there are no contacts at all, in which case SelectedContact may be null and
 					// ContactExisted then returns false, giving the add text.
-					if ((result.Contacts.Length >= 1 && result.SelectedContact != null && (result.SelectedContact.ContactType == ContactType.Person || result.SelectedContact.ContactType == ContactType.External || result.SelectedContact.ContactType == ContactType.Static)) || result.Contacts.Length == 0) {
+					if ((result.Contacts.Length >= 1 && result.SelectedContact != null && (result.SelectedContact.ContactType == ContactType.Unspecified || result.SelectedContact.ContactType == ContactType.PIM || result.SelectedContact.ContactType == ContactType.Personal)) || result.Contacts.Length == 0) {
 						if (hadItem) {
 							// A separator is added only when something already precedes it, so the
 							// menu never starts with one.
@@ -210,7 +210,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 		private static bool ContactExisted (IContact contact) {
 			if (contact == null) return false;
 			ContactsService service = (ContactsService) App.ServiceRegistry.Lookup(typeof(ContactsService).FullName);
-			if (contact.ContactType == ContactType.Static) return service.ContactExists(contact.ID);
+			if (contact.ContactType == ContactType.Personal) return service.ContactExists(contact.ID);
 			// An empty foreign key means the contact cannot be matched by filter, so only
 			// membership in the personal group counts.
 			if (contact.ForeignKey.Length == 0) return service.IsContactInPersonalGroup(contact);
@@ -223,7 +223,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 
 		private void OnMsnChatMenuItemClick(object sender, EventArgs e) {
 			if (result.MsnMessengerContact != null) {
-				if (result.MsnMessengerContact.PresenceProvider == PresenceProvider.Msn) {
+				if (result.MsnMessengerContact.PresenceProvider == PresenceProvider.MSN) {
 					ActionListService actionListSvc = (ActionListService)App.ServiceRegistry.Lookup(typeof(ActionListService).FullName);
 					actionListSvc.ExecuteAction("ChatMessengerContact", this, new object[] {result.MsnMessengerContact});
 					}
@@ -232,7 +232,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 
 		private void OnLcsChatMenuItemClick(object sender, EventArgs e) {
 			if (result.LcsMessengerContact != null) {
-				if (result.LcsMessengerContact.PresenceProvider == PresenceProvider.Lcs) {
+				if (result.LcsMessengerContact.PresenceProvider == PresenceProvider.LCS) {
 					ActionListService actionListSvc = (ActionListService)App.ServiceRegistry.Lookup(typeof(ActionListService).FullName);
 					actionListSvc.ExecuteAction("ChatMessengerContact", this, new object[] {result.LcsMessengerContact});
 					}

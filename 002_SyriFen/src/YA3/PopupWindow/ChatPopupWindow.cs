@@ -12,6 +12,7 @@ using SyriFen.Framework;
 using SyriFen.Audio;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;
+using SyriFen.Text;
 
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
@@ -156,13 +157,13 @@ namespace SyriFen.YA3.PopupWindow
             
 				string formattedstring = @"\b";
 
-				if (contact.ContactType != ContactType.Person)
+				if (contact.ContactType != ContactType.Unspecified)
 				{
 					formattedstring += @"\u";
 				}
 				formattedstring += temp;
 
-				if (contact.ContactType != ContactType.Person)
+				if (contact.ContactType != ContactType.Unspecified)
 				{
 					formattedstring += @"\u";
 				}
@@ -315,7 +316,7 @@ namespace SyriFen.YA3.PopupWindow
 				// A new id is drawn on every call, so repeated clicks on the same unknown
 				// initiator each produce a different contact.
 				contact = new Contact(IDMaker.GetNextId(), fname, lname);
-				contact.ContactType = ContactType.Person;
+				contact.ContactType = ContactType.Unspecified;
 				contact.MiddleName = mname;
 			}
 
@@ -488,7 +489,7 @@ namespace SyriFen.YA3.PopupWindow
 
 			// Person contacts open the chat like a dialog click; any other type opens the contact
 			// editor.
-			if (contact.ContactType == ContactType.Person)
+			if (contact.ContactType == ContactType.Unspecified)
 			{
 				// Identical to OnDialogClick
 				if (textDisplayed)
@@ -523,7 +524,7 @@ namespace SyriFen.YA3.PopupWindow
 		{
 			Close();
 			// Ends the message loop of the thread that runs this popup after closing it.
-			Application.ExitThread();
+			System.Windows.Forms.Application.ExitThread();
 		}
 
 		private void FlashChatWindow()

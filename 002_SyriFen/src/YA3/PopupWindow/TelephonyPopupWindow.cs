@@ -626,7 +626,7 @@ namespace SyriFen.YA3.PopupWindow
 					return;
 				}
 
-				if (args.contact.PresenceProvider == PresenceProvider.MSNMessenger) 
+				if (args.contact.PresenceProvider == PresenceProvider.MSN) 
 				{
 
 					if (null == this.msnMessengerContact)
@@ -640,7 +640,7 @@ namespace SyriFen.YA3.PopupWindow
 						UpdateMsnPresenceIcon();
 					}
 				}
-				else if(args.contact.PresenceProvider == PresenceProvider.OCS2005) 
+				else if(args.contact.PresenceProvider == PresenceProvider.LCS) 
 				{
 					if (null == this.lcsMessengerContact)
 					{
@@ -972,8 +972,8 @@ namespace SyriFen.YA3.PopupWindow
 
 			if (null != this.resolvedContact.SelectedContact) 
 			{
-				this.msnMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.MSNMessenger);
-				this.lcsMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.OCS2005);
+				this.msnMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.MSN);
+				this.lcsMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.LCS);
 			} 
 			else 
 			{
@@ -1196,7 +1196,7 @@ namespace SyriFen.YA3.PopupWindow
 			bool bRemoved = false;
 			switch(args.contact.PresenceProvider)
 			{
-				case PresenceProvider.MSNMessenger:
+				case PresenceProvider.MSN:
 					if (null == this.msnMessengerContact) 
 					{
 						return;
@@ -1206,12 +1206,12 @@ namespace SyriFen.YA3.PopupWindow
 					{
 						// After a removal, the contact is matched again, because another messenger
 						// entry for the same contact may still exist.
-						this.msnMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.MSNMessenger);
+						this.msnMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.MSN);
 						bRemoved = true;
 						UpdateMsnPresenceIcon();
 					}
 					break;
-				case PresenceProvider.OCS2005:
+				case PresenceProvider.LCS:
 					if (null == this.lcsMessengerContact) 
 					{
 						return;
@@ -1219,7 +1219,7 @@ namespace SyriFen.YA3.PopupWindow
 									
 					if (this.lcsMessengerContact.LoginName == args.contact.LoginName)
 					{
-						this.lcsMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.OCS2005);
+						this.lcsMessengerContact = this.msnService.MatchMessengerContact(this.resolvedContact.SelectedContact, PresenceProvider.LCS);
 						bRemoved = true;
 						UpdateLcsPresenceIcon();
 					}

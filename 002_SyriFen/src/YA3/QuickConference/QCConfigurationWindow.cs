@@ -81,7 +81,7 @@ namespace SyriFen.YA3.QuickConference
 			
 			// The feature must be both present in the table and enabled; the Contains check keeps
 			// the indexer from being reached for an absent feature.
-			this.qcLicensed = App.FeatureTable.Features.Contains( FeatureId.QuickConferencing ) && App.FeatureTable[FeatureId.QuickConferencing].Enabled;
+			this.qcLicensed = App.FeatureTable.Features.Contains( (int)YAFeature.QCIntegration ) && App.FeatureTable[(int)YAFeature.QCIntegration].Enabled;
 
 			// The color handler is removed again in Dispose; the offline and controller handlers
 			// are not removed there.
