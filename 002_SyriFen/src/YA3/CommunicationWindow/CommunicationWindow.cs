@@ -18,6 +18,7 @@ using SyriFen.Telephony;
 using SyriFen.Framework;
 using SyriFen.Search.Engine;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Collaboration;
 using SyriFen.ElderixSoftphone;
 using SyriFen.Application;
@@ -29,6 +30,7 @@ using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.Acceleration;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.QuickConference;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.YA3.CommunicationWindow
 {
@@ -245,7 +247,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			this.HasVolumeControls = this.appSettingsSvc.DefaultDevice == SyriFen.Telephony.DeviceType.SoftPhone;
 			// The collaboration panel is kept if any of these features is on, although
 			// UpdateCollabSection only enables its button for the two collaboration features.
-			this.HasCollabControls = App.FeatureTable[(int)FeatureType.CollaborationTalk].Enabled || App.FeatureTable[(int)FeatureType.CollaborationMeet].Enabled || App.FeatureTable[(int)FeatureType.DialToneDetection].Enabled;
+			this.HasCollabControls = App.FeatureTable[(int)YAFeature.Collab].Enabled || App.FeatureTable[(int)YAFeature.Video].Enabled || App.FeatureTable[(int)FeatureType.DialToneDetection].Enabled;
 			this.collabGrabPanel.DisplayName = LocalizationHelper.LoadString("commWindow_CollabSectionTitle", resourceManager);
 
 			if (HasVolumeControls)
@@ -1796,7 +1798,7 @@ namespace SyriFen.YA3.CommunicationWindow
 				{
 					string num = this.transConfNumber;
 					this.transConfNumber = string.Empty;
-					if(!StringTools.IsValidPhone(num))
+					if(!PhoneParser.IsValidPhone(num))
 						return;
 					actionListService.ExecuteAction("SetQuickConnectDisplay", this, new object[] { num, null, false });
 				}
@@ -2449,7 +2451,7 @@ namespace SyriFen.YA3.CommunicationWindow
 				if (call.CanMakeConsultationCall)
 				{
 					string edit;
-					SyriFen.YA3.Services.DialService.IDialHandler handler;
+					SyriFen.YA3.IDialHandler handler;
 					if (dialservice.PrepareToDial(contact, phone, out handler))
 					{
 						edit = dialservice.ShowEditPhoneDialog(handler.EditedNumber);
@@ -2517,7 +2519,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			for(int i = 0; i < args.IDs.Length; ++i)
 			{
 				int id = args.IDs[i];
-				if(args.Operation == Operation.Updated)
+				if(args.Operation == SyriFen.Contacts.Operation.UpdateContact)
 				{
 					for(int j = 0; j < listViewController.RowData.Count; ++j)
 					{
@@ -2620,7 +2622,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					}
 					else
 					{
-						result = dialservice.PrepareToDial(dragContact, (IPhone)numbers[0], out handler);
+						result = dialservice.PrepareToDial(dragContact, (SyriFen.Contacts.IPhone)numbers[0], out handler);
 					}
 
 					if (result)
@@ -2670,7 +2672,7 @@ namespace SyriFen.YA3.CommunicationWindow
 		{
 			IContactFilter filter = new ContactFilter();
 			filter.Contact.ContactType = ContactType.Corporate;
-			filter.Contact.Phones = new IPhone[]{new Phone("", number)};
+			filter.Contact.Phones = new SyriFen.Contacts.IPhone[]{new Phone("", number)};
 
 			IContact[] contacts = contactService.GetContacts(filter);
 
@@ -2823,7 +2825,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			if(call.CallData == null)
 				return;
 
-			if (!App.FeatureTable[(int)FeatureType.CollaborationTalk].Enabled && !App.FeatureTable[(int)FeatureType.CollaborationMeet].Enabled)
+			if (!App.FeatureTable[(int)YAFeature.Collab].Enabled && !App.FeatureTable[(int)YAFeature.Video].Enabled)
 			{
 				collabKey1.Enabled = false;
 				return;

@@ -10,6 +10,7 @@ using SyriFen.Library;
 using SyriFen.ElderixSoftphone;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
+using App = SyriFen.Framework.App;
 
 
 namespace SyriFen.YA3.CommunicationWindow

@@ -107,7 +107,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 						// the chat item and the collaboration item.
 						isSubscribed = presenceService.AreSubscribed(new IContact[] {contact});
 						}
-					if (App.FeatureTable[FeatureKey.WiredRedClient].Enabled && result.WiredRedContact != null) {
+					if (App.FeatureTable[(int)YAFeature.Chat].Enabled && result.WiredRedContact != null) {
 						if (result.WiredRedContact.IsOnline && result.WiredRedContact.ChatEnabled) {
 							if (isSubscribed) {
 								hadItem = true;
@@ -139,14 +139,14 @@ namespace SyriFen.YA3.CommunicationWindow {
 							}
 						}
 
-					if (App.FeatureTable[FeatureKey.CollaborationClient].Enabled || App.FeatureTable[FeatureKey.CollaborationClientVideo].Enabled) {
+					if (App.FeatureTable[(int)YAFeature.Collab].Enabled || App.FeatureTable[(int)YAFeature.Video].Enabled) {
 						if (!result.MultipleMatches) {
 							if (result.SelectedContact != null) {
 								if (isSubscribed && result.WiredRedContact != null && result.WiredRedContact.IsOnline && CollaborationTools.GetCollaborationContact(result.SelectedContact) != null) {
 									string startCollabString;
 									// When both collaboration features are enabled, the
 									// collaboration text takes precedence over the video text.
-									if (App.FeatureTable[FeatureKey.CollaborationClient].Enabled)
+									if (App.FeatureTable[(int)YAFeature.Collab].Enabled)
 										startCollabString = LocalizationHelper.LoadString("startCollaboration", ResourceHelper.GetResourceManager());
 									else startCollabString = LocalizationHelper.LoadString("startVideo", ResourceHelper.GetResourceManager());
 									MenuFormMenuItem startCollabMenuItem = new MenuFormMenuItem(startCollabString);
@@ -158,7 +158,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 							}
 						}
 
-					if (App.FeatureTable[FeatureKey.KnowledgeManagement].Enabled && result.SelectedContact != null)
+					if (App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled && result.SelectedContact != null)
 						if (ContactExisted (theResult.SelectedContact)) {
 							mi = new MenuFormMenuItem (LocalizationHelper.LoadString ("knowledgemanagement", ResourceHelper.GetResourceManager ()));
 							MenuItems.Add (mi);

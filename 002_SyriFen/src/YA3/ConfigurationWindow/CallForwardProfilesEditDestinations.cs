@@ -8,6 +8,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
 	using SyriFen.Controls.Library;
 	using SyriFen.Framework;
 	using SyriFen.Library;
+	using SyriFen.Text;
 
     /// <summary>
     /// Dialog for editing the call forward destinations.
@@ -624,7 +625,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             this.staticListContainer.RightToLeft = ((System.Windows.Forms.RightToLeft)(resources.GetObject("staticListContainer.RightToLeft")));
             this.staticListContainer.RowHeight = 18;
             this.staticListContainer.SelectedIndex = -1;
-            this.staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Cell;
+            this.staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Single;
             this.staticListContainer.Size = ((System.Drawing.Size)(resources.GetObject("staticListContainer.Size")));
             this.staticListContainer.TabIndex = ((int)(resources.GetObject("staticListContainer.TabIndex")));
             this.staticListContainer.Visible = ((bool)(resources.GetObject("staticListContainer.Visible")));
@@ -802,7 +803,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             if (phone.Length < 1) {
                 return;
             }
-            if (!StringTools.IsValidPhone(phone)) {
+            if (!PhoneParser.IsValidPhone(phone)) {
                 displayInvalidNumberMessage();
                 return;
             }
@@ -846,7 +847,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             if (phone.Length < 1) {
                 return;
             }
-            if (!StringTools.IsValidPhone(phone)) {
+            if (!PhoneParser.IsValidPhone(phone)) {
                 displayInvalidNumberMessage();
                 return;
             }

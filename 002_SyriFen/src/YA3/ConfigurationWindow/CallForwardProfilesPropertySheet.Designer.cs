@@ -1484,14 +1484,14 @@ namespace SyriFen.YA3.ConfigurationWindow
 				return;
 			}
 			Destination newDestination;
-			if (text.Length > 0 && !SyriFen.Text.StringTools.IsValidPhone(text) && callForwardProfilesService.DefaultDestination != null)
+			if (text.Length > 0 && !SyriFen.Text.PhoneParser.IsValidPhone(text) && callForwardProfilesService.DefaultDestination != null)
 			{
 				newDestination = callForwardProfilesService.DefaultDestination;
                 SyriFen.Controls.MessageHelper.ShowModalMessage("warningeditprofiles", "warninguppercase", "invaliddestination#defaultdestinationusedinstead%%" + text + "%%" + newDestination.Name, string.Empty, ResourceHelper.GetResourceManager() );
 				cb.SelectedItem = newDestination;
 				cb.Text = cb.SelectedItem.ToString();
 			}
-			else if (text.Length > 0 && !SyriFen.Text.StringTools.IsValidPhone(text))
+			else if (text.Length > 0 && !SyriFen.Text.PhoneParser.IsValidPhone(text))
 			{
                 SyriFen.Controls.MessageHelper.ShowModalMessage("warningeditprofiles", "warninguppercase", "invaliddestination%%" + text, string.Empty, ResourceHelper.GetResourceManager() );
 				cb.Text = "";

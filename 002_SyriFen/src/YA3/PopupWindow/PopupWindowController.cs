@@ -7,11 +7,13 @@ using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using System.Threading;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Framework;
 using SyriFen.Application;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 using SyriFen.Telephony;
+using App = SyriFen.Framework.App;
 
 namespace SyriFen.YA3.PopupWindow
 {
