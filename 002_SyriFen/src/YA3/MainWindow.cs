@@ -8,6 +8,7 @@ using System.Resources;
 using System.Threading;
 using System.Windows.Forms;
 using SyriFen.Application;
+using App = SyriFen.Framework.App;
 using SyriFen.Branding;
 using SyriFen.Collaboration;
 using SyriFen.Contacts;
@@ -16,6 +17,7 @@ using SyriFen.Controls.Library;
 using SyriFen.Controls.Services;
 using SyriFen.Framework;
 using SyriFen.Library;
+using SyriFen.Text;
 using SyriFen.Library.Advisory;
 using SyriFen.MSN;
 using SyriFen.PIMSearch;
@@ -344,10 +346,10 @@ namespace SyriFen.YA3
             this.quickConnectComboBox.BackColor = System.Drawing.Color.FromArgb( 241, 241, 241 );
             this.quickConnectComboBox.Border = true;
             this.quickConnectComboBox.DialHandler = null;
-            this.quickConnectComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Normal;
+            this.quickConnectComboBox.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.quickConnectComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDown;
             this.quickConnectComboBox.DropDownWidth = 184;
-            this.quickConnectComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Alternating;
+            this.quickConnectComboBox.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             this.quickConnectComboBox.MaxTextLength = 32767;
             this.quickConnectComboBox.Name = "quickConnectComboBox";
             this.quickConnectComboBox.SelectionStart = 0;
@@ -1344,7 +1346,7 @@ namespace SyriFen.YA3
                 // args[0] is read both as a string and as an IPhone. At most one of these is
                 // non-null, and number falls back to the empty string.
                 string number = args[ 0 ] as string ?? String.Empty;
-                IPhone phone = args[ 0 ] as IPhone;
+                SyriFen.Contacts.IPhone phone = args[ 0 ] as SyriFen.Contacts.IPhone;
                 IDialHandler dialHandler = args[ 1 ] as IDialHandler;
                 bool addToList = (bool)args[ 2 ];
 

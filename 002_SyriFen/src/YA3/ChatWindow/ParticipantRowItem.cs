@@ -302,7 +302,7 @@ namespace SyriFen.YA3.ChatWindow
 				IContact contact = data.Contact;
 
 				data.MsnMessengerContact = MsnMessengerService.MatchMessengerContact(contact, PresenceProvider.MSN);
-				data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(contact, PresenceProvider.RTC);
+				data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(contact, PresenceProvider.LCS);
 
 				if (data.MsnMessengerContact != null || data.LcsMessengerContact != null)
 				{
@@ -445,7 +445,7 @@ namespace SyriFen.YA3.ChatWindow
 			// a new Font each time. Non-person contacts are shown underlined.
 			if(contactLabel.Text != data.Label)
 			{
-				if (data.Contact.ContactType != ContactType.Person)
+				if (data.Contact.ContactType != ContactType.Unspecified)
 				{
 					contactLabel.Font = new Font(contactLabel.Font, contactLabel.Font.Style | FontStyle.Underline);
 				}
@@ -725,11 +725,11 @@ namespace SyriFen.YA3.ChatWindow
 
 			//Assign the new data
 			data = row as ParticipantRowData;
-			// Presence handlers are added only while the local status is neither NotOnCall nor
-			// OnLync. In those two states the row keeps the status it last drew and gets no
+			// Presence handlers are added only while the local status is neither offline nor
+			// nostatus. In those two states the row keeps the status it last drew and gets no
 			// further presence pushes.
-			if(MyWiredRedService.LocalStatus != PresenceStatus.NotOnCall &&
-				MyWiredRedService.LocalStatus != PresenceStatus.OnLync)
+			if(MyWiredRedService.LocalStatus != PresenceStatus.offline &&
+				MyWiredRedService.LocalStatus != PresenceStatus.nostatus)
 			{
 				//If this contact is a registered presence contact, 
 				//Subscribe to ContactStatusChanged events so that you only process 
@@ -823,7 +823,7 @@ namespace SyriFen.YA3.ChatWindow
 					UpdateMsnMessengerImage();
 				}
 			}
-			else if (args.contact.PresenceProvider == PresenceProvider.RTC)
+			else if (args.contact.PresenceProvider == PresenceProvider.LCS)
 			{
 				if (data.LcsMessengerContact == null)
 				{
@@ -959,7 +959,7 @@ namespace SyriFen.YA3.ChatWindow
 					}
 					break;
 
-				case PresenceProvider.RTC:
+				case PresenceProvider.LCS:
 				{
 					if (data.LcsMessengerContact == null)
 					{
@@ -968,7 +968,7 @@ namespace SyriFen.YA3.ChatWindow
 					
 					if (data.LcsMessengerContact.LoginName == args.contact.LoginName)
 					{
-						data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(data.Contact, PresenceProvider.RTC);
+						data.LcsMessengerContact = MsnMessengerService.MatchMessengerContact(data.Contact, PresenceProvider.LCS);
 
 						matched = true;
 

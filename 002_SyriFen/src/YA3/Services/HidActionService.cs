@@ -85,7 +85,7 @@ namespace SyriFen.YA3.Services
 		void LoadDispatchTable()
 		{
 			this.dispatchTable = new Dictionary<HidButtonAction, HidButtonActionHandler>();
-			this.dispatchTable.Add(HidButtonAction.None, this.NoOpHandler);
+			this.dispatchTable.Add(HidButtonAction.Undefined, this.NoOpHandler);
 			this.dispatchTable.Add(HidButtonAction.Dial, this.DialHandler);
 			this.dispatchTable.Add(HidButtonAction.Answer, this.AnswerHandler);
 			this.dispatchTable.Add(HidButtonAction.Hangup, this.HangupHandler);
@@ -101,9 +101,9 @@ namespace SyriFen.YA3.Services
 			this.dispatchTable.Add(HidButtonAction.DTMF_7, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.DTMF_8, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.DTMF_9, this.DTMFHandler);
-			this.dispatchTable.Add(HidButtonAction.DTMF_Asterisk, this.DTMFHandler);
+			this.dispatchTable.Add(HidButtonAction.DTMF_STAR, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.DTMF_0, this.DTMFHandler);
-			this.dispatchTable.Add(HidButtonAction.DTMF_Pound, this.DTMFHandler);
+			this.dispatchTable.Add(HidButtonAction.DTMF_POUND, this.DTMFHandler);
 			this.dispatchTable.Add(HidButtonAction.Mute_Unmute, this.Mute_UnmuteHandler);
 			this.dispatchTable.Add(HidButtonAction.Answer_Hangup, this.Answer_HangupHandler);
 		}
@@ -125,8 +125,8 @@ namespace SyriFen.YA3.Services
 			this.dtmfTable.Add(HidButtonAction.DTMF_7, new string[] {"7", "7"});
 			this.dtmfTable.Add(HidButtonAction.DTMF_8, new string[] {"8", "8"});
 			this.dtmfTable.Add(HidButtonAction.DTMF_9, new string[] {"9", "9"});
-			this.dtmfTable.Add(HidButtonAction.DTMF_Asterisk, new string[] {"*", "10"});
-			this.dtmfTable.Add(HidButtonAction.DTMF_Pound, new string[] {"#", "11"});
+			this.dtmfTable.Add(HidButtonAction.DTMF_STAR, new string[] {"*", "10"});
+			this.dtmfTable.Add(HidButtonAction.DTMF_POUND, new string[] {"#", "11"});
 		}
 
 		/// <summary>
@@ -145,7 +145,7 @@ namespace SyriFen.YA3.Services
 						this.answerFocusList.Remove(call);
 						call.StatusChanged -= new StatusChangeEventHandler(this.HidActionService_OnAll);
 						break;
-					case LineStatus.Alerting_Incoming:
+					case LineStatus.Offering:
 						// Removing before inserting keeps a call that alerts more than once from
 						// appearing twice.
 						this.answerFocusList.Remove(call);
@@ -193,7 +193,7 @@ namespace SyriFen.YA3.Services
 			// Finds the first entry still alerting and answerable, because the list may hold calls
 			// whose state has moved on.
 			foreach (ICall call in this.answerFocusList)
-				if (call != null && call.CallData.Status == LineStatus.Alerting_Incoming && call.CanAnswer)
+				if (call != null && call.CallData.Status == LineStatus.Offering && call.CanAnswer)
 				{
 					call.Answer();
 					return true;
@@ -221,20 +221,16 @@ namespace SyriFen.YA3.Services
 
 			switch (call.CallData.Status)
 			{
-				case LineStatus.In_Progress:
-				case LineStatus.Dialing:
 				case LineStatus.Ringback:
-				case LineStatus.Hold_Dialing:
-				case LineStatus.Hold_Ringback:
-				case LineStatus.In_Queue:
-				case LineStatus.Conference:
+				case LineStatus.Dialtone:
+				case LineStatus.Conferenced:
 					if (call.CanHangup)
 					{
 						call.Hangup();
 						return true;
 					}
 					break;
-				case LineStatus.Held:
+				case LineStatus.ConversationHold:
 					if (skipHold)
 						return false;
 					if (call.CanUnhold)
@@ -243,10 +239,9 @@ namespace SyriFen.YA3.Services
 						return true;
 					}
 					break;
-				// Busy, DND and Reorder are hung up without checking CanHangup.
+				// Busy and DND are hung up without checking CanHangup.
 				case LineStatus.Busy:
-				case LineStatus.DND:
-				case LineStatus.Reorder:
+				case LineStatus.DoNotDisturb:
 					call.Hangup();
 					return true;
 			}
@@ -268,7 +263,7 @@ namespace SyriFen.YA3.Services
 			if (call == null)
 				return;
 
-			if (call.CallData.Status != LineStatus.Held)
+			if (call.CallData.Status != LineStatus.ConversationHold)
 			{
 				if (call.CanHold)
 					call.Hold();
@@ -323,9 +318,9 @@ namespace SyriFen.YA3.Services
 			{
 				if (call != null)
 				{
-					if (call.CallData.Status == LineStatus.In_Progress ||
-						call.CallData.Status == LineStatus.Conference ||
-						call.CallData.Status == LineStatus.Dialing)
+					if (call.CallData.Status == LineStatus.Ringback ||
+						call.CallData.Status == LineStatus.Conferenced ||
+						call.CallData.Status == LineStatus.Dialtone)
 					{
 						this.player.PlayTone(this.dtmfTable[action][1]);
 						call.GenerateDigits(this.dtmfTable[action][0], 0);
@@ -600,10 +595,10 @@ namespace SyriFen.YA3.Services
 					AppSettingsService appSettings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
 					this.bUserCanConfigure = appSettings.UserCanConfigureUSBDevices;
 
-					if (appSettings.DefaultDevice == DeviceType.Elderix_Softphone)
+					if (appSettings.DefaultDevice == DeviceType.SoftPhone)
 					{
 						this.bUseSoftphone = true;
-						ITelephonyService telSrv = (ITelephonyService)App.ServiceRegistry.Lookup(typeof(TelephonyService).FullName);
+						ITelephonyService telSrv = (ITelephonyService)App.ServiceRegistry.Lookup(typeof(SyriFen.Telephony.TelephonyService).FullName);
 
 						ISwitch tswitch = telSrv.GetSwitch(appSettings.SwitchIP);
 						this.device = tswitch.GetDevice(appSettings.DefaultExtension);
