@@ -169,7 +169,7 @@ namespace SyriFen.YA3.CommunicationWindow {
 					// Offers add or copy for a person, external or static selection, and also when
 					// there are no contacts at all, in which case SelectedContact may be null and
 					// ContactExisted then returns false, giving the add text.
-					if ((result.Contacts.Length >= 1 && result.SelectedContact != null && (result.SelectedContact.ContactType == ContactType.Unspecified || result.SelectedContact.ContactType == ContactType.PIM || result.SelectedContact.ContactType == ContactType.Personal)) || result.Contacts.Length == 0) {
+					if ((result.Contacts.Length >= 1 && result.SelectedContact != null && (result.SelectedContact.ContactType == ContactType.Person || result.SelectedContact.ContactType == ContactType.PIM || result.SelectedContact.ContactType == ContactType.Personal)) || result.Contacts.Length == 0) {
 						if (hadItem) {
 							// A separator is added only when something already precedes it, so the
 							// menu never starts with one.

@@ -157,13 +157,13 @@ namespace SyriFen.YA3.PopupWindow
             
 				string formattedstring = @"\b";
 
-				if (contact.ContactType != ContactType.Unspecified)
+				if (contact.ContactType != ContactType.Person)
 				{
 					formattedstring += @"\u";
 				}
 				formattedstring += temp;
 
-				if (contact.ContactType != ContactType.Unspecified)
+				if (contact.ContactType != ContactType.Person)
 				{
 					formattedstring += @"\u";
 				}
@@ -316,7 +316,7 @@ namespace SyriFen.YA3.PopupWindow
 				// A new id is drawn on every call, so repeated clicks on the same unknown
 				// initiator each produce a different contact.
 				contact = new Contact(IDMaker.GetNextId(), fname, lname);
-				contact.ContactType = ContactType.Unspecified;
+				contact.ContactType = ContactType.Person;
 				contact.MiddleName = mname;
 			}
 
@@ -489,7 +489,7 @@ namespace SyriFen.YA3.PopupWindow
 
 			// Person contacts open the chat like a dialog click; any other type opens the contact
 			// editor.
-			if (contact.ContactType == ContactType.Unspecified)
+			if (contact.ContactType == ContactType.Person)
 			{
 				// Identical to OnDialogClick
 				if (textDisplayed)
