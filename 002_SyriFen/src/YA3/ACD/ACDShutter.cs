@@ -10,6 +10,7 @@ using SyriFen.Framework;
 using SyriFen.Controls.Services;
 using SyriFen.Controls.Library;
 using SyriFen.Controls;
+using SyriFen.Text;
 
 namespace SyriFen.YA3.ACD
 {
@@ -446,15 +447,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.AvailCombo, "AvailCombo");
 			this.AvailCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.AvailCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.AvailCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.AvailCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.AvailCombo.DropDownWidth = 100;
 			this.AvailCombo.FixedWidth = false;
-			this.AvailCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.AvailCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.AvailCombo.MaxTextLength = 256;
 			this.AvailCombo.Name = "AvailCombo";
 			this.AvailCombo.SelectionStart = 0;
-			this.AvailCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.AvailCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.AvailCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.AvailCombo.OnMakeBusyEvent += new SyriFen.YA3.ACD.AvailabilityCombo.MakeBusyEvent(this.AvailCombo_OnMakeBusyEvent);
 			this.AvailCombo.OnCancelTimerEvent += new SyriFen.YA3.ACD.AvailabilityCombo.CancelTimerEvent(this.AvailCombo_OnCancelTimerEvent);
@@ -504,15 +505,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.AgentCombo, "AgentCombo");
 			this.AgentCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.AgentCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.AgentCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.AgentCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.AgentCombo.DropDownWidth = 100;
 			this.AgentCombo.FixedWidth = false;
-			this.AgentCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.AgentCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.AgentCombo.MaxTextLength = 32767;
 			this.AgentCombo.Name = "AgentCombo";
 			this.AgentCombo.SelectionStart = 0;
-			this.AgentCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.AgentCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.AgentCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.AgentCombo.LastItemSelected += new SyriFen.Controls.ComboBoxControl.LastItemSelectedHandler(this.AgentCombo_LastItemSelected);
 			this.AgentCombo.SelectedIndexChanged += new System.EventHandler(this.OnAgentComboSelectedIndexChanged);
@@ -521,15 +522,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.CallReasonCombo, "CallReasonCombo");
 			this.CallReasonCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.CallReasonCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.CallReasonCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.CallReasonCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.CallReasonCombo.DropDownWidth = 100;
 			this.CallReasonCombo.FixedWidth = false;
-			this.CallReasonCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.CallReasonCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.CallReasonCombo.MaxTextLength = 32767;
 			this.CallReasonCombo.Name = "CallReasonCombo";
 			this.CallReasonCombo.SelectionStart = 0;
-			this.CallReasonCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.CallReasonCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.CallReasonCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.CallReasonCombo.SelectedIndexChanged += new System.EventHandler(this.OnCallReasonComboSelectedIndexChanged);
 			// 
@@ -537,15 +538,15 @@ namespace SyriFen.YA3.ACD
 			// 
 			resources.ApplyResources(this.SupervisorCombo, "SupervisorCombo");
 			this.SupervisorCombo.Cursor = System.Windows.Forms.Cursors.Hand;
-			this.SupervisorCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+			this.SupervisorCombo.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Tall;
 			this.SupervisorCombo.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
 			this.SupervisorCombo.DropDownWidth = 100;
 			this.SupervisorCombo.FixedWidth = false;
-			this.SupervisorCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Flat;
+			this.SupervisorCombo.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
 			this.SupervisorCombo.MaxTextLength = 32767;
 			this.SupervisorCombo.Name = "SupervisorCombo";
 			this.SupervisorCombo.SelectionStart = 0;
-			this.SupervisorCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Dropdown;
+			this.SupervisorCombo.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
 			this.SupervisorCombo.TextAlignment = System.Drawing.StringAlignment.Far;
 			this.SupervisorCombo.SelectedIndexChanged += new System.EventHandler(this.OnSupervisorComboSelectedIndexChanged);
 			// 
@@ -760,7 +761,7 @@ namespace SyriFen.YA3.ACD
 			MakeBusyEventArgs MBEA = new MakeBusyEventArgs( 0, false );
 			if ( MadeBusy != null )
 			{
-				Events.FireAsync(MadeBusy,this,MBEA);
+				SyriFen.Library.Events.FireAsync(MadeBusy,this,MBEA);
 			}
 
 		}
@@ -777,7 +778,7 @@ namespace SyriFen.YA3.ACD
 				MakeBusyEventArgs MBEA = new MakeBusyEventArgs( args.Reason, true );
 				if ( MadeBusy != null )
 				{
-					Events.FireAsync(MadeBusy,this,MBEA);
+					SyriFen.Library.Events.FireAsync(MadeBusy,this,MBEA);
 				}
 			}
 			else
@@ -795,7 +796,7 @@ namespace SyriFen.YA3.ACD
 
 			if ( TimerCancelled != null )
 			{
-				Events.FireAsync( TimerCancelled, this );
+				SyriFen.Library.Events.FireAsync( TimerCancelled, this );
 			}
 		}
 
@@ -904,7 +905,7 @@ namespace SyriFen.YA3.ACD
 					AccountCodeEventArgs ACEA = new AccountCodeEventArgs( reason.Code );
 					if ( AccountCodeSet != null )
 					{
-						Events.FireAsync(AccountCodeSet,this,ACEA);
+						SyriFen.Library.Events.FireAsync(AccountCodeSet,this,ACEA);
 					}
 				}
 			}
@@ -923,7 +924,7 @@ namespace SyriFen.YA3.ACD
 					{
 						if ( SupervisorAdded != null )
 						{
-							Events.FireAsync(SupervisorAdded,this);
+							SyriFen.Library.Events.FireAsync(SupervisorAdded,this);
 						}
 					}
 					else
@@ -931,7 +932,7 @@ namespace SyriFen.YA3.ACD
 						GetHelpEventArgs GHEA = new GetHelpEventArgs( sp.Number );
 						if ( GotHelp != null )
 						{
-							Events.FireAsync(GotHelp,this,GHEA);
+							SyriFen.Library.Events.FireAsync(GotHelp,this,GHEA);
 						}
 					}
 				}
@@ -959,7 +960,7 @@ namespace SyriFen.YA3.ACD
 
 				if ( AgentAdded != null )
 				{
-					Events.FireAsync(AgentAdded,this,AEA);
+					SyriFen.Library.Events.FireAsync(AgentAdded,this,AEA);
 				}
 			}
 		}
@@ -978,7 +979,7 @@ namespace SyriFen.YA3.ACD
 					LoginEventArgs LEA = new LoginEventArgs( "0", false );
 					if ( LoggedIn != null )
 					{
-						Events.FireAsync(LoggedIn,this,LEA);
+						SyriFen.Library.Events.FireAsync(LoggedIn,this,LEA);
 					}
 				}
 				else if ( ( sp != null ) && ( sp.Label != GetString( "additem" ) ) )
@@ -986,7 +987,7 @@ namespace SyriFen.YA3.ACD
 					LoginEventArgs LEA = new LoginEventArgs( sp.Number, true );
 					if ( LoggedIn != null )
 					{
-						Events.FireAsync(LoggedIn,this,LEA);
+						SyriFen.Library.Events.FireAsync(LoggedIn,this,LEA);
 					}
 				}
 			}

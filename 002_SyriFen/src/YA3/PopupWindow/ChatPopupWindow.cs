@@ -12,6 +12,7 @@ using SyriFen.Framework;
 using SyriFen.Audio;
 using SyriFen.Library;
 using SyriFen.Library.Advisory;
+using SyriFen.Text;
 
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
@@ -523,7 +524,7 @@ namespace SyriFen.YA3.PopupWindow
 		{
 			Close();
 			// Ends the message loop of the thread that runs this popup after closing it.
-			Application.ExitThread();
+			System.Windows.Forms.Application.ExitThread();
 		}
 
 		private void FlashChatWindow()
