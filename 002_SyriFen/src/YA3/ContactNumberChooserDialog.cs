@@ -57,9 +57,9 @@ namespace SyriFen.YA3
 
 			InitializeComponent();
 			this.Icon = SyriFen.Framework.App.AppIcon;
-			// Overrides the MultiSimple mode set in InitializeComponent, so only one row can be
+			// Overrides the Multi mode set in InitializeComponent, so only one row can be
 			// picked.
-			this.staticListContainer1.SelectionMode = StaticListContainer.RowSelection.Single;
+			this.staticListContainer1.SelectionMode = ListContainer.RowSelection.Single;
 
 			// Unsubscribed in Dispose; a fresh delegate for the same instance method compares
 			// equal, so the removal matches.
@@ -185,7 +185,7 @@ namespace SyriFen.YA3
 			this.staticListContainer1.Name = "staticListContainer1";
 			this.staticListContainer1.RowHeight = 19;
 			this.staticListContainer1.SelectedIndex = -1;
-			this.staticListContainer1.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.MultiSimple;
+			this.staticListContainer1.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Multi;
 			// 
 			// titlebarControl1
 			// 

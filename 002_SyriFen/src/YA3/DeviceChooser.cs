@@ -13,6 +13,7 @@ using SyriFen.Library;
 using SyriFen.Licensing;
 using SyriFen.ElderixSoftphone;
 using SyriFen.Telephony;
+using SyriFen.Library.Advisory;
 
 namespace SyriFen.YA3
 {

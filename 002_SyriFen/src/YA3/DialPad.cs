@@ -759,9 +759,9 @@ namespace SyriFen.YA3
                 //  not played if the object has been diposed.
                 if (!this.disposed)
                 {
-                    // With TAPI as the default device, tones are played on the TAPI sound device.
+                    // With the softphone as the default device, tones are played on its phone sound device.
                     // Any other setting uses the normal sound output.
-                    if (appSettingsSvc.DefaultDevice == DeviceType.TAPI)
+                    if (appSettingsSvc.DefaultDevice == DeviceType.SoftPhone)
                     {
                         sound.WavePlaySound(SoundDevice.Phone, url, false);
                     }

@@ -1164,7 +1164,7 @@ namespace SyriFen.YA3
 				hidActionService.Enabled = true;
 			}
 
-			Events.FireAsync(new DisposeDeviceProgrammerWindowDelegate(DisposeDeviceProgrammerWindow), window);
+			SyriFen.Library.Events.FireAsync(new DisposeDeviceProgrammerWindowDelegate(DisposeDeviceProgrammerWindow), window);
 		}
 
 		private delegate void DisposeDeviceProgrammerWindowDelegate(USBDeviceProgrammerWindow dlg);

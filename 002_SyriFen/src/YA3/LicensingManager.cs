@@ -199,7 +199,7 @@ namespace SyriFen.YA3
 				throw new Exception ("Could not find offline service.");
 
 			// Fake the offline object that is calling this
-			offlineService.SetOffline (new LicensingManager (), true, false, OfflineReasons.MissingConfigurationOptions);
+			offlineService.SetOffline (new LicensingManager (), true, false, (int)OfflineReason.MissingConfigurationOptions);
 			
 			// Make sure the app settings reflect the fake network environment.
 			appSettings.SupressDeviceSelectionWindow = true ;

@@ -528,7 +528,7 @@ namespace SyriFen.YA3
                 // Adds the system-menu and minimize-box styles so the borderless window still gets
                 // a taskbar system menu and can minimize. The maximize style is removed below.
                 cp.Style |=  0xA0000; // WS_SYSMENU | WS_MINIMIZEBOX
-                cp.Style &= ~ (int)WindowStyle.MaximizeBox;
+                cp.Style &= ~0x10000; // WS_MAXIMIZEBOX
                 return cp;
             }
         }
@@ -889,7 +889,7 @@ namespace SyriFen.YA3
         /// </summary>
         private void OnCollabSettingsWindowClosed( CollabSettingsWindow.StartTypeEnum action, CollaborationSettings collabSettings )
         {
-            if ( CollabSettingsWindow.StartTypeEnum.Abort != action )
+            if ( CollabSettingsWindow.StartTypeEnum.Cancel != action )
             {
                 collabSettings.Owner = this.appSettingsService.CollabUserName;
 
@@ -1162,7 +1162,7 @@ namespace SyriFen.YA3
           
             // if all calls are disconnected so that on thw next phone call the dialpad
             // warning has to be on again.
-            if ( !YAApplication.Phone.HasCallsInProgress )
+            if ( YAApplication.Phone.GetActiveCalls().Length == 0 )
             {
                 this.displayDPWarning = false;
             }
@@ -1390,7 +1390,7 @@ namespace SyriFen.YA3
                         // conferencing string
                         dialService.PrepareToDial( number, out dialHandler );
                     }
-                    else if ( phone != null && phone.ContactType != ContactType.Directory )
+                    else if ( phone != null && phone.ContactType != ContactType.Corporate )
                     {
                         // this is a canonical phone edited by the user in the contact location
                         dialService.PrepareToDial( initiator as IContact, phone, out dialHandler );

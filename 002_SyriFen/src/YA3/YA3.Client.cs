@@ -621,7 +621,7 @@ namespace SyriFen.YA3
             settings.IsVideoEnabled = video;
             // Video requests use the capture view. Otherwise video is disabled both by the flag
             // and by the type.
-            settings.VideoType = video ? Collaboration.VideoType.VideoCaptureView : Collaboration.VideoType.None;
+            settings.VideoType = video ? Collaboration.VideoType.AlwaysOnEveryone : Collaboration.VideoType.None;
             ais.ExecuteAction("StartCollaboration",
                               null,
                               settings,

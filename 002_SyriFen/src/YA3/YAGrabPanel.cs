@@ -534,7 +534,7 @@ namespace SyriFen.YA3 {
 
 			// The style is read on every paint, so a change of appearance style takes effect on
 			// the next repaint.
-			if (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.FlatSquare) {
+			if (AppearanceService.Instance.SurfaceStyle == SurfaceStyle.SilverMetal) {
 				PaintBackgroundSquareStyle(pevent);
 			} else {
 				PaintBackgroundCurveStyle(pevent);

@@ -306,7 +306,7 @@ namespace SyriFen.YA3.Services
             {
                 if (errorDialog == null || errorDialog.IsDisposed)
                 {
-                    ErrorInfo errorInfo = ErrorHandling.GetErrorForErrorCode(ErrorCode.IRP_ACTION_NOT_CONFIGURED, "");
+                    ErrorInfo errorInfo = ErrorHandling.GetErrorForErrorCode(ErrorCode.NoApplicationsInstalled, "");
                     errorInfo.HelpString = "ImportPIM.html";
                     errorDialog = errorInfo.ShowForm();
                 }
