@@ -10,5 +10,7 @@ namespace SyriFen.Framework
 		void Detach(IAttachable a);
 
 		void Refresh();
+
+		bool NeedsRefresh { get; }
 	}
 }

@@ -51,5 +51,14 @@ namespace SyriFen.Library
 			form.TopMost = topMost;
 			form.Activate();
 		}
+
+		/// <summary>
+		/// Shows the dialog modally and brings it above the other windows once it is shown.
+		/// </summary>
+		public static DialogResult ForceActivateModal(Form dialog)
+		{
+			dialog.Shown += delegate { ForceActivate(dialog); };
+			return dialog.ShowDialog();
+		}
 	}
 }
