@@ -23,7 +23,7 @@ namespace SyriFen.YA
 
             // Uses the parent of the roaming data directory, where the versioned folders sit side
             // by side.
-            dest = dest.Substring(0, dest.LastIndexOf(@"\"));
+            dest = dest.Substring(0, dest.LastIndexOf(Path.DirectorySeparatorChar));
 
             if (File.Exists(dest + @"\YA\ya.cfg"))
                 return 0;
