@@ -86,7 +86,7 @@ namespace SyriFen.Application
 						userDataDirectory = System.Windows.Forms.Application.UserAppDataPath;
 
 						// Ok, remove the lowest directory entry above userdatapath
-						userDataDirectory = userDataDirectory.Substring(0, userDataDirectory.LastIndexOf("\\"));
+						userDataDirectory = userDataDirectory.Substring(0, userDataDirectory.LastIndexOf(Path.DirectorySeparatorChar));
 
 						// On "non-windows nt" environments, need to search for current logged on domain
 						if (System.Environment.OSVersion.Platform != PlatformID.Win32NT) 
