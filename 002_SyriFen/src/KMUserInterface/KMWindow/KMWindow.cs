@@ -20,7 +20,7 @@ using SyriFen.Audio;
 using App = SyriFen.Framework.App;
 using SyriFen.Library.Advisory;
 using SyriFen.KMCore;
-using SyriFen.KMData;
+
 using SyriFen.Library;
 using SyriFen.Text;
 using SyriFen.Search.Engine;
