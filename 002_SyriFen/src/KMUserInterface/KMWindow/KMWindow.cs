@@ -833,11 +833,11 @@ namespace SyriFen.KMUserInterface.KMWindow
 
 				if (idx > 0 && idx == this.listController.RowCount - 1)
 				{	// We're removing the last row, so select the previous one in the list
-					this.listController.GetRowAt(idx - 1, out next_row_data);
+					this.listController.GetRowAt(idx - 1, ref next_row_data);
 				}
 				else if (this.listController.RowCount > 1)
 				{	// Select the next item in the list
-					this.listController.GetRowAt(idx + 1, out next_row_data);
+					this.listController.GetRowAt(idx + 1, ref next_row_data);
 				}
 
 				// Remove the item from the row data collection
@@ -857,7 +857,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 
 		private void OnNewAssociation(object sender, System.EventArgs e)
 		{
-			this.openFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+			this.openFileDialog1.InitialDirectory = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             this.openFileDialog1.Multiselect = false;
 			StringBuilder sb = new StringBuilder();
 			ResourceManager rm = YA3.ResourceHelper.GetResourceManager();
@@ -991,21 +991,21 @@ namespace SyriFen.KMUserInterface.KMWindow
 		{
 			if ( this.disposed ) return;
 
-			if ( results.CompletionCode == SearchCompletionCode.Aborted ) return;
+			if ( results.CompletionCode == SearchCompletionCode.Abort ) return;
 			// A result whose job ID no longer matches, for example from a search replaced or
 			// cancelled earlier, is dropped. Clearing searchId afterwards keeps OnClosing from
 			// cancelling a search that has already finished.
 			if ( results.SearchJobID != this.searchId ) return;
 			if ( results.SearchJobID == this.searchId ) this.searchId = null;
 
-			if (results.CompletionCode == SearchCompletionCode.Succeeded)
+			if (results.CompletionCode == SearchCompletionCode.OK)
 			{	// Update search results with asscoiations to display?
 				foreach(object item in (object[])results.Items)
 				{
 					this.associationList.Add(item as Association);
 				}
 			}
-			else if (results.CompletionCode == SearchCompletionCode.Failed)
+			else if (results.CompletionCode == SearchCompletionCode.Error)
 			{	// Something went wrong, log will show details.
 				
 				this.ShowMessageBox("errorretrievingsearchresults", results.Exception.Message);
@@ -1175,9 +1175,9 @@ namespace SyriFen.KMUserInterface.KMWindow
 		
 		private void contactsService_PIMChanged(object sender, PIMChangedEventArgs args)
 		{
-			// Only received changes for this window's own contact refresh the name and search
+			// Only updates to this window's own contact refresh the name and search
 			// criteria.
-			if ( args.Operation == Operation.Receive && this.contact != null )
+			if ( args.Operation == SyriFen.Contacts.Operation.UpdateContact && this.contact != null )
 			{
 				foreach ( int cid in args.IDs )
 				{				

@@ -183,19 +183,19 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             //
             this.comboBoxIndexes.BackColor = System.Drawing.Color.FromArgb(232, 235, 240);
             this.comboBoxIndexes.Border = true;
-            this.comboBoxIndexes.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.ItemPickerWithReadonlyEdit;
+            this.comboBoxIndexes.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.comboBoxIndexes.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboBoxIndexes.DropDownWidth = 112;
             this.comboBoxIndexes.Items.AddRange(new object[] {
             resources.GetString("comboBoxIndexes.Items"),
             resources.GetString("comboBoxIndexes.Items1"),
             resources.GetString("comboBoxIndexes.Items2")});
-            this.comboBoxIndexes.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Stock;
+            this.comboBoxIndexes.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.comboBoxIndexes, "comboBoxIndexes");
             this.comboBoxIndexes.MaxTextLength = 32767;
             this.comboBoxIndexes.Name = "comboBoxIndexes";
             this.comboBoxIndexes.SelectionStart = 0;
-            this.comboBoxIndexes.Style = SyriFen.Controls.ComboBoxControlStyle.Clear;
+            this.comboBoxIndexes.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.comboBoxIndexes.TextAlignment = System.Drawing.StringAlignment.Near;
             this.comboBoxIndexes.SelectedIndexChanged += new System.EventHandler(this.OnIndexChoice);
             //
@@ -220,7 +220,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             this.staticListContainer.Name = "staticListContainer";
             this.staticListContainer.RowHeight = 18;
             this.staticListContainer.SelectedIndex = -1;
-            this.staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.SingleSelect;
+            this.staticListContainer.SelectionMode = SyriFen.Controls.ListContainer.RowSelection.Single;
             this.staticListContainer.TabStop = false;
             this.staticListContainer.SelectedIndexChanged += new System.EventHandler(this.OnListContainerSelectedIndexChanged);
             //
@@ -352,7 +352,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             }
 
             disposed = false;
-            staticListContainer.SelectionMode = ListContainer.RowSelection.MultiExtendedSelect;
+            staticListContainer.SelectionMode = ListContainer.RowSelection.Multi;
             OnStockPaintObjectsChanged();
 
             outlookInstalled = OutlookDataSource.IsInstalled();
@@ -678,7 +678,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             }
             // The dialog is closed asynchronously after its callback returns rather than from
             // inside that callback. The close is sent to the dialog's UI thread when needed.
-            Events.FireAsync(new DisposeIndexCriteriaDialogDelegate(DisposeIndexCriteriaDialog), dlg);
+            SyriFen.Library.Events.FireAsync(new DisposeIndexCriteriaDialogDelegate(DisposeIndexCriteriaDialog), dlg);
         }
 
         private static void DisposeIndexCriteriaDialog(KMPropertySheetIndexCriteria dlg) {
@@ -772,7 +772,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
                     FireChanged();
                 }
             }
-            Events.FireAsync(new DisposeOutlookFolderBrowserDelegate(DisposeOutlookFolderBrowser), dlg);
+            SyriFen.Library.Events.FireAsync(new DisposeOutlookFolderBrowserDelegate(DisposeOutlookFolderBrowser), dlg);
         }
 
         private void OnOutlookFolderBrowserResult_New(DialogResult result) {
@@ -804,7 +804,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
                     FireChanged();
                 }
             }
-            Events.FireAsync(new DisposeOutlookFolderBrowserDelegate(DisposeOutlookFolderBrowser), dlg);
+            SyriFen.Library.Events.FireAsync(new DisposeOutlookFolderBrowserDelegate(DisposeOutlookFolderBrowser), dlg);
         }
 
         private void GetOutlookFolder(string root_folder, ProcessOutlookFolderBrowserResult call_back) {
@@ -836,7 +836,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
                 bool selected = false;
                 safeFolderBrowser1.DirectoryPath = root_folder;
                 for (; ; ) {
-                    IPropertySheetManager propertySheetManager = (IPropertySheetManager)App.PropertySheetManagerRegistry.Lookup("ConfigurationWindowPropertySheetManager");
+                    SyriFen.Framework.IPropertySheetManager propertySheetManager = (SyriFen.Framework.IPropertySheetManager)App.PropertySheetManagerRegistry.Lookup("ConfigurationWindowPropertySheetManager");
                     DialogResult dlgResult = safeFolderBrowser1.ShowDialog(propertySheetManager.Owner);
                     if (dlgResult != DialogResult.OK) {
                         break;
@@ -883,7 +883,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
                 return;
             }
 
-            string personalShellFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            string personalShellFolderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
 
             string new_folder = null;
             if (GetFilePath(personalShellFolderPath, ref new_folder)) {
@@ -963,7 +963,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
         }
 
         private void FireChanged() {
-            PropertySheetChangedEventArgs args = new PropertySheetChangedEventArgs();
+            SyriFen.Framework.PropertySheetChangedEventArgs args = new SyriFen.Framework.PropertySheetChangedEventArgs();
 
             if (m_onChanged != null) {
                 m_onChanged(this, args);
@@ -992,13 +992,13 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             setKMSourceControlsState();
             labelIndexing.Visible = false;
             IndexingCompletionCode completionCode = args.CompletionCode;
-            if (completionCode == IndexingCompletionCode.Exception) {
+            if (completionCode == IndexingCompletionCode.Error) {
                 // an error occurred
                 if (args.Exception != null) {
                     Log.LogError("KMPropertySheet", "Indexing failed", args.Exception);
                     MessageHelper.ShowMessage("kmnotification", "kmnotification", "kmindexingerror", args.Exception.Message, YA3.ResourceHelper.GetResourceManager());
                 }
-            } else if (completionCode == IndexingCompletionCode.Cancelled) {
+            } else if (completionCode == IndexingCompletionCode.Abort) {
                 Log.LogInfo("KMPropertySheet", "Indexing cancelled");
             } else {
                 Log.LogInfo("KMPropertySheet", "Indexing finished");

@@ -148,7 +148,7 @@ namespace SyriFen.KMUserInterface.PropertySheet
 				n.ImageIndex = 1;
 				n.SelectedImageIndex = 1;
 			}
-			else if (f.FolderType == FolderType.Contact)
+			else if (f.FolderType == FolderType.AddressBook)
 			{
 				n.ImageIndex = 2;
 				n.SelectedImageIndex = 2;
@@ -221,7 +221,7 @@ namespace SyriFen.KMUserInterface.PropertySheet
 			PIMView view = PIMTools.AttachView(this);
 			try
 			{
-				IFolder root = view.GetObject("pim://outlook/", WellKnownObject.PublicFolders) as IFolder;
+				IFolder root = view.GetObject("pim://outlook/", WellKnownObject.RootFolder) as IFolder;
 				TreeNode root_node = InitNode(root);
 				treeView1.Nodes.Add(root_node);
 				root_node.Expand();

@@ -201,7 +201,7 @@ namespace SyriFen.YA3.ChatWindow
             appearanceService.Change += new AppearanceService.AppearanceChanged(OnAppearanceChanged);
             offlineService.Change += new OfflineService.OfflineChanged(offlineService_Change);
             contactService.PIMChanged += new PIMChangedEventHandler( contactService_PIMChanged );
-            appSettingsService.Changed += new SyriFen.YA3.Services.AppSettingsService.AppSettingsChangedEventHandler(appSettingsService_Change);
+            appSettingsService.Changed += new SyriFen.YA3.AppSettingsService.AppSettingsChangedEventHandler(appSettingsService_Change);
 
             // Get an IWrContact for the local user
             WiredRedContactForMyself = MyWiredRedService.GetLocalContact() as IWiredRedContact;
@@ -277,7 +277,7 @@ namespace SyriFen.YA3.ChatWindow
                 appearanceService.Change -= new AppearanceService.AppearanceChanged(OnAppearanceChanged);
                 offlineService.Change -= new OfflineService.OfflineChanged(offlineService_Change);
                 contactService.PIMChanged -= new PIMChangedEventHandler( contactService_PIMChanged );
-                appSettingsService.Changed -= new SyriFen.YA3.Services.AppSettingsService.AppSettingsChangedEventHandler(appSettingsService_Change);
+                appSettingsService.Changed -= new SyriFen.YA3.AppSettingsService.AppSettingsChangedEventHandler(appSettingsService_Change);
 
                 if ( participantsListController != null )
                     {
@@ -446,7 +446,7 @@ namespace SyriFen.YA3.ChatWindow
             this.participantsListView.RowType = typeof(ParticipantRowItem);
             this.participantsListController = new ArrayListViewController();
             this.participantsListController.DisableViewUpdates();
-            this.participantsListController.SelectionMode = SelectionMode.SingleSelection;
+            this.participantsListController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.SingleSelection;
             this.participantsListController.TopRow = 0;
             this.participantsListController.AddView(participantsListView);
 
@@ -485,7 +485,7 @@ namespace SyriFen.YA3.ChatWindow
             this.dialogBackgroundControl1 = new SyriFen.Controls.DialogBackgroundControl();
             this.transcriptPanel = new SyriFen.Controls.ScrollingRichTextPanelControl();
             this.textEntryTextBox = new SyriFen.Controls.ScrollingRichTextBoxControl();
-            this.participantsGrabPanel = new SyriFen.YA3.ChatWindow.YAGrabPanel();
+            this.participantsGrabPanel = new SyriFen.YA3.YAGrabPanel();
             this.verticalSplitter1 = new SyriFen.Controls.VerticalSplitter();
             this.participantsListView = new SyriFen.Controls.ListViewControl.ListViewContainer();
             this.noParticipantsLabel = new SyriFen.Controls.FlatLabel();
@@ -706,7 +706,7 @@ namespace SyriFen.YA3.ChatWindow
 
         protected virtual void HandlePimChange(object sender, PIMChangedEventArgs args)
         {
-            if (args.Operation == SyriFen.Contacts.Operation.Deleted)
+            if (args.Operation == SyriFen.Contacts.Operation.DestroyContact)
             {
                 bool refresh = false;
                 for (int i = 0; i < args.IDs.Length; i++)
@@ -815,7 +815,7 @@ namespace SyriFen.YA3.ChatWindow
                     }
                 catch{}
                 if (contact != null
-                    && contact.ContactType == ContactType.PeerUser 
+                    && contact.ContactType == ContactType.Corporate 
                     && !IsContactInChatSession(contact)
                     && chatSession.CanAddParticipant())
                     {
@@ -842,7 +842,7 @@ namespace SyriFen.YA3.ChatWindow
                 {
                 IContact contact = DragTools.ContactFromDragEventArgs(e);
                 if (contact != null
-                    && contact.ContactType == ContactType.PeerUser 
+                    && contact.ContactType == ContactType.Corporate 
                     && !IsContactInChatSession(contact))
                     {
                     if (chatSession.Participants.Length == 0)

@@ -337,7 +337,7 @@ namespace SyriFen.YA3.ChatWindow
 				{
 					window.Show();
 					// Pumps pending messages so the window is painted before it is activated.
-					Application.DoEvents();
+					System.Windows.Forms.Application.DoEvents();
 				}
 
 				//activate the form if it isn't a file transfer and we aren't receiving one.

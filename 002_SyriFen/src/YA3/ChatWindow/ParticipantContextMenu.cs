@@ -71,14 +71,14 @@ namespace SyriFen.YA3.ChatWindow
 			kmAdded = instance.AddKmItem(menu, itemNumber, participantData);
 
 			//if the contact is nonexistent then we cannot edit contact information.
-			if (participantData.Contact.ContactType != ContactType.NONEXISTENT)
+			if (participantData.Contact.ContactType != ContactType.Unspecified)
 			{
 				//add a horizontal bar separator if needed
 				if(itemAdded || emailAdded || msnAdded || lcsAdded || kmAdded)
 					menu.MenuItems.Add(new SyriFen.Controls.MenuFormMenuItem("-"));
 
 				//create the edit dialog menu item
-				SyriFen.Controls.MenuFormMenuItem contactinfoMenuItem = new SyriFen.Controls.MenuFormMenuItem(Library.LocalizationHelper.LoadString("contactinformation",ResourceHelper.GetResourceManager()));
+				SyriFen.Controls.MenuFormMenuItem contactinfoMenuItem = new SyriFen.Controls.MenuFormMenuItem(SyriFen.Library.LocalizationHelper.LoadString("contactinformation",ResourceHelper.GetResourceManager()));
 				// The handler is bound to the shared instance; the clicked row is recovered from
 				// the menu's source control rather than stored.
 				contactinfoMenuItem.Click += new EventHandler(instance.OnEditContact);
@@ -265,7 +265,7 @@ namespace SyriFen.YA3.ChatWindow
 			bool added = false;
 			if (participant.Contact != null)
 			{
-				SyriFen.Controls.MenuFormMenuItem kmMenuItem = new SyriFen.Controls.MenuFormMenuItem(Library.LocalizationHelper.LoadString("knowledgemanagement",ResourceHelper.GetResourceManager()));
+				SyriFen.Controls.MenuFormMenuItem kmMenuItem = new SyriFen.Controls.MenuFormMenuItem(SyriFen.Library.LocalizationHelper.LoadString("knowledgemanagement",ResourceHelper.GetResourceManager()));
 				kmMenuItem.Click +=new EventHandler(kmItem_Click);
 				menu.MenuItems.Add(position, kmMenuItem);
 				added = true;

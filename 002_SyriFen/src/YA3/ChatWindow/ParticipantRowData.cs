@@ -110,7 +110,7 @@ namespace SyriFen.YA3.ChatWindow
 				}
 				else
 				{
-					label = "<"+Library.LocalizationHelper.LoadString("unknownuppercase",ResourceHelper.GetResourceManager())+">";
+					label = "<"+SyriFen.Library.LocalizationHelper.LoadString("unknownuppercase",ResourceHelper.GetResourceManager())+">";
 				}
 				return label;
 			}

@@ -559,7 +559,7 @@ namespace SyriFen.YA3.ChatWindow
 			{
 				// The icon is shown only when the row's data has a contact, which is what the
 				// double-click handler passes on.
-				knowledgeManagementIconBox.Image = Library.Images.getImage(GetType().Assembly, "SyriFen.YA3.Resources.km_icon.ico");
+				knowledgeManagementIconBox.Image = SyriFen.Library.Images.getImage(GetType().Assembly, "SyriFen.YA3.Resources.km_icon.ico");
 				ToolTips.SetToolTip(knowledgeManagementIconBox, SyriFen.Library.LocalizationHelper.LoadString("knowledgemanagement",ResourceHelper.GetResourceManager()));
 			}
 			else
