@@ -16,5 +16,6 @@ namespace SyriFen.Telephony
         Origin Origin { get; }
         double Duration { get; }
         string OriginalDestination { get; }
+        string AgentGroup { get; }
     }
 }

@@ -7,7 +7,7 @@ namespace SyriFen.Telephony
     public enum LineStatusDetail
     {
         None,
-        NONE,
+        NONE = None,
         IncomingExternal,
         NormalClearing,
         CASetup,
@@ -28,6 +28,8 @@ namespace SyriFen.Telephony
         AG_ACC_UPDATE,
         CALL_HAO,
         DISCONNECT_THIS,
-        RETRANSFER_ABORTED
+        RETRANSFER_ABORTED,
+        StatLnedAcdTermIntrcom,
+        StatLnedAcdTermAgentHelp
     }
 }

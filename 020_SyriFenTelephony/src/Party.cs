@@ -58,5 +58,31 @@ namespace SyriFen.Telephony
             get { return status; }
             set { status = value; }
         }
+
+        /// <summary>
+        /// A copy that later changes to this party do not reach.
+        /// </summary>
+        public Party Clone()
+        {
+            return new Party(number, name, redirectingNumber, redirectingName, status);
+        }
+
+        /// <summary>
+        /// Two parties are equal when their numbers and names, and the number and name they were
+        /// redirected from, are equal; the status is not compared.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            Party other = obj as Party;
+            if (other == null)
+                return false;
+            return number == other.number && name == other.name &&
+                redirectingNumber == other.redirectingNumber && redirectingName == other.redirectingName;
+        }
+
+        public override int GetHashCode()
+        {
+            return (number ?? string.Empty).GetHashCode() ^ (name ?? string.Empty).GetHashCode();
+        }
     }
 }

@@ -1008,10 +1008,10 @@ namespace SyriFen.YA3.ConfigurationWindow {
         private void OnTextChanged(object sender, System.EventArgs e) {
             string phone = textBoxNumber.Text;
             // Input longer than the limit is cut only when it has no comma. Text with a comma may
-            // run past MaxPhoneNumberLength.
-            if ( (phone.Length > StringTools.MaxPhoneNumberLength) &&
+            // run past the limit.
+            if ( (phone.Length > SyriFen.Contacts.Limits.PhoneNumber) &&
 					(phone.IndexOf(',') == -1) ) {
-                textBoxNumber.Text = phone.Substring(0, StringTools.MaxPhoneNumberLength);
+                textBoxNumber.Text = phone.Substring(0, SyriFen.Contacts.Limits.PhoneNumber);
                 // Setting Text moves the caret to the start, so it is put back at the end to let
                 // typing continue.
                 textBoxNumber.Select(textBoxNumber.Text.Length, 0);

@@ -701,7 +701,7 @@ namespace SyriFen.YA3.PopupWindow
                             if (
                                     this.activeDevice.AutoAnswer
                                                 &&
-                                    e.StatusDetail != LineStatusDetail.OriginatingCallback
+                                    e.StatusDetail != LineStatusDetail.CALL_CONSULTED
                                                 &&
                                     ((ICall)sender).Extension == ((Phone<MitaiLine>)this.activeDevice).Extension)
                             {
@@ -739,7 +739,7 @@ namespace SyriFen.YA3.PopupWindow
 
                                 // Do-not-disturb suppresses the popup, except for offering
                                 // callbacks.
-                                if (this.activeDevice.DND && e.StatusDetail != LineStatusDetail.OfferingCallback)
+                                if (this.activeDevice.DND && e.StatusDetail != LineStatusDetail.CALL_CONSULTED)
                                 {
                                     return;
                                 }
@@ -778,12 +778,12 @@ namespace SyriFen.YA3.PopupWindow
                             this.telephonyPopupWindow.IsCallback = false;
                             this.telephonyPopupWindow.ACDGroupName = String.Empty;
                             //# Dialed Outgoing Callback is shown as a telephony popup window.
-                            if (e.StatusDetail == LineStatusDetail.OriginatingCallback || e.StatusDetail == LineStatusDetail.OfferingCallback)
+                            if (e.StatusDetail == LineStatusDetail.CALL_CONSULTED)
                             {
                                 this.telephonyPopupWindow.IsCallback = true;
                             }
 
-                            if ((e.StatusDetail == LineStatusDetail.OfferingACD) &&
+                            if ((e.StatusDetail == LineStatusDetail.AGENT_FORCED_AVAILABLE) &&
                                 (e.Status == LineStatus.Offering))
                             {
                                 this.telephonyPopupWindow.ACDGroupName = StringTools.NotNull(e.CallData.AgentGroup);

@@ -409,7 +409,7 @@ namespace SyriFen.YA3.PopupWindow
 				// Need to setup call me back layout
 				if ( bIsCallback )
 				{
-					if (this.call.CallData.StatusDetail == LineStatusDetail.CallTransferPending && this.call.Line.LineNumber == 0) 
+					if (this.call.CallData.StatusDetail == LineStatusDetail.CALL_CONSULTED && this.call.Line.LineNumber == 0) 
 					{
 						SetCallMeBackLayout();
 					} 
@@ -738,7 +738,7 @@ namespace SyriFen.YA3.PopupWindow
 				{
 					this.OnCancelButtonClick();
 					this.call.Answer();
-					if (this.call.CallData.StatusDetail != LineStatusDetail.CallTransferPending)
+					if (this.call.CallData.StatusDetail != LineStatusDetail.CALL_CONSULTED)
 					{
 						this.call.Hold();
 					}
@@ -905,7 +905,7 @@ namespace SyriFen.YA3.PopupWindow
 				// localized prefix. Otherwise the prefix stays empty.
 				this.nameLabel.Text = string.Empty;
 				string callbackText = string.Empty;
-				if (this.IsCallback && this.call.CallData.StatusDetail == LineStatusDetail.CallbackPending) 
+				if (this.IsCallback && this.call.CallData.StatusDetail == LineStatusDetail.CALL_CONSULTED) 
 				{
 					callbackText = LocalizationHelper.LoadString("callbackcontact%%", ResourceHelper.GetResourceManager());
 					this.nameLabel.Text = callbackText + this.resolvedContact.RichDisplayName;

@@ -432,20 +432,13 @@ namespace SyriFen.YA3.TrayIcon
 			                       };
 
 			// Populate the status detail strings
-			this.statusStrings[LineStatusDetail.LineWaiting] = "yawaiting";
-			this.statusStrings[LineStatusDetail.DialedCallRejected] = "yarejected";
-			this.statusStrings[LineStatusDetail.DialedInvalidNumber] = "yainvalidnumber";
-			this.statusStrings[LineStatusDetail.DialedNumberBlocked] = "yablocked";
-			this.statusStrings[LineStatusDetail.DialedNumberBusy] = "yabusy";
-			this.statusStrings[LineStatusDetail.DialedNumberCancelled] = "yacancelled";
-			this.statusStrings[LineStatusDetail.DialedNumberDoNotDisturb] = "yadonotdisturb";
-			this.statusStrings[LineStatusDetail.DialedNumberForwarded] = "yaforwarded";
-			this.statusStrings[LineStatusDetail.DialedNumberNoAnswer] = "yanoanswer";
-			this.statusStrings[LineStatusDetail.DialedNumberNoDialTone] = "yanodialtone";
-			this.statusStrings[LineStatusDetail.DialedNumberTimeOut] = "yatimeout";
-            this.statusStrings[LineStatusDetail.VNADialPendingOutCall] = "";
-            this.statusStrings[LineStatusDetail.VVDialPendingOutCall] = "";
-            this.statusStrings[LineStatusDetail.FailedTransfer] = "";
+			this.statusStrings[LineStatusDetail.INVALID_ADDRESS] = "yainvalidnumber";
+			this.statusStrings[LineStatusDetail.NETWORK_CONGESTION] = "yablocked";
+			this.statusStrings[LineStatusDetail.BUSY] = "yabusy";
+			this.statusStrings[LineStatusDetail.RING_TIMEOUT] = "yacancelled";
+			this.statusStrings[LineStatusDetail.NO_ANSWER] = "yanoanswer";
+			this.statusStrings[LineStatusDetail.BAD_TRUNK] = "yanodialtone";
+            this.statusStrings[LineStatusDetail.RETRANSFER_ABORTED] = "";
 		}
 
 		/// <summary>
@@ -684,11 +677,10 @@ namespace SyriFen.YA3.TrayIcon
 		/// <returns>True if the status is one of the refused status, false otherwise</returns>
 		private static bool IsIdleStatus(LineStatus status, LineStatusDetail statusDetail)
 		{
-			// These combinations count as idle. They are idle with no detail, idle with ringback
-			// ready, or connected with no detail. In these cases the icon may show message
+			// These combinations count as idle. They are idle with no detail, or connected with no
+			// detail. In these cases the icon may show message
 			// waiting, forwarding or DND instead of the line state.
 			return ((status == LineStatus.Idle && statusDetail == LineStatusDetail.None) ||
-				(status == LineStatus.Idle && statusDetail == LineStatusDetail.DialToneRingbackReady) ||
 				(status == LineStatus.Connected && statusDetail == LineStatusDetail.None));
 		}
 
@@ -1216,7 +1208,7 @@ namespace SyriFen.YA3.TrayIcon
 							lineMenuItem.MenuItems[2].Visible = false;
 							// && binds tighter than ||. Call me back shows for ringing, or for a
 							// failed busy call, and in both cases only when the call allows it.
-							if ((e.Status == LineStatus.Ringing || e.Status == LineStatus.Failed && e.StatusDetail == LineStatusDetail.DialedNumberBusy) && call.CanSetCallMeBack)
+							if ((e.Status == LineStatus.Ringing || e.Status == LineStatus.Failed && e.StatusDetail == LineStatusDetail.BUSY) && call.CanSetCallMeBack)
 							{
 								lineMenuItem.MenuItems[2].Visible = true;
 							}

@@ -483,7 +483,7 @@ namespace SyriFen.YA3.Shutters.ACD {
             this.languageService.SetCurrentLanguageOnThread(System.Threading.Thread.CurrentThread);
             SyriFen.Telephony.LineStatusDetail sd;
             sd = args.StatusDetail;
-            if ((sd == SyriFen.Telephony.LineStatusDetail.StatLnedAcdTermDisa)) {
+            if ((sd == SyriFen.Telephony.LineStatusDetail.AGENT_FORCED_AVAILABLE)) {
                 this.m_OfferedACD = true;
                 SyriFen.Telephony.Party party = args.CallData.Parties[0];
                 string name = party.RedirectingName;
