@@ -1269,7 +1269,7 @@ namespace SyriFen.YA3.CallLogWindow
 
 			try
 			{
-				string soundrecpath = Environment.SystemDirectory + "\\sndrec32.exe";
+				string soundrecpath = System.Environment.SystemDirectory + "\\sndrec32.exe";
 				if(File.Exists(soundrecpath))
 				{
 					System.Diagnostics.Process.Start
@@ -2008,7 +2008,7 @@ namespace SyriFen.YA3.CallLogWindow
             this.comboBoxCallType.BackColor = System.Drawing.Color.FromArgb(((byte)(248)), ((byte)(175)), ((byte)(135)));
             this.comboBoxCallType.Border = true;
             this.comboBoxCallType.Cursor = System.Windows.Forms.Cursors.Hand;
-            this.comboBoxCallType.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Flat;
+            this.comboBoxCallType.DisplayMode = SyriFen.Controls.ComboBoxControlDisplayMode.Short;
             this.comboBoxCallType.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboBoxCallType.DropDownWidth = 130;
             this.comboBoxCallType.Items.AddRange(new object[] {
@@ -2016,12 +2016,12 @@ namespace SyriFen.YA3.CallLogWindow
             resources.GetString("comboBoxCallType.Items1"),
             resources.GetString("comboBoxCallType.Items2"),
             resources.GetString("comboBoxCallType.Items3")});
-            this.comboBoxCallType.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.Background;
+            this.comboBoxCallType.ItemStyle = SyriFen.Controls.ComboBoxItemBackgroundStyle.MultiColor;
             resources.ApplyResources(this.comboBoxCallType, "comboBoxCallType");
             this.comboBoxCallType.MaxTextLength = 32767;
             this.comboBoxCallType.Name = "comboBoxCallType";
             this.comboBoxCallType.SelectionStart = 0;
-            this.comboBoxCallType.Style = SyriFen.Controls.ComboBoxControlStyle.StandardControl;
+            this.comboBoxCallType.Style = SyriFen.Controls.ComboBoxControlStyle.Flat;
             this.comboBoxCallType.TextAlignment = System.Drawing.StringAlignment.Near;
             // 
             // labelType

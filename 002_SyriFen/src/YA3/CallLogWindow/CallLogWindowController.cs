@@ -149,9 +149,9 @@ namespace SyriFen.YA3.CallLogWindow
             CallType  calltype;
             lock (this)
             {
-                // CallType.All never resets the filter. A window filtered earlier to one call type
+                // CallType.Unspecified (all types) never resets the filter. A window filtered earlier to one call type
                 // stays filtered when it is shown again with no argument.
-                calltype = CallType.All;
+                calltype = CallType.Unspecified;
                 if (arg != null)
                 {
                     calltype = arg.CallType;
@@ -160,7 +160,7 @@ namespace SyriFen.YA3.CallLogWindow
                 if (calllogwindow == null)
                 {
                     calllogwindow = CallLogWindow.Instance;
-                    if (calltype != CallType.All)
+                    if (calltype != CallType.Unspecified)
                     {
                         calllogwindow.FilterBy = calltype;
                     }
@@ -173,7 +173,7 @@ namespace SyriFen.YA3.CallLogWindow
                         calllogwindow.Show();
 
                     }
-                    if (calltype != CallType.All)
+                    if (calltype != CallType.Unspecified)
                     {
                         calllogwindow.FilterBy = calltype;
                     }

@@ -96,18 +96,18 @@ namespace SyriFen.YA3.Calllog {
 			try {
 				// Create calllog table if it doesn't exist
 				FieldInfo[] calllogTable = new FieldInfo[] {
-															   new FieldInfo(2048,		"annotation",		FieldInfo.DataType.String		,false	,false		,true	,true	,false)
-															   ,new FieldInfo(-1,		"calldate",			FieldInfo.DataType.DateTime		,false	,true		,false	,false	,false)
-															   ,new FieldInfo(40,		"callid",			FieldInfo.DataType.String		,true	,true		,false	,false	,false)
-															   ,new FieldInfo(-1,		"calltype",			FieldInfo.DataType.Int 			,false	,false		,true	,true	,false)
-															   ,new FieldInfo(128,		"callername",		FieldInfo.DataType.String 		,false	,true		,true	,true	,false)
-															   ,new FieldInfo(25,		"dialablenumber",	FieldInfo.DataType.String 		,false	,true		,true	,true	,false)
-															   ,new FieldInfo(-1,		"duration",			FieldInfo.DataType.Int 			,false	,false		,true	,true	,false)
-															   ,new FieldInfo(25,		"phonenumber",		FieldInfo.DataType.String 		,false	,false		,true	,true	,false)
-															   ,new FieldInfo(255,		"recording",		FieldInfo.DataType.String 		,false	,false		,true	,true	,false)
-															   ,new FieldInfo(-1,		"recordinglength",	FieldInfo.DataType.Int 			,false	,false		,true	,true	,false)
-															   ,new FieldInfo(-1,		"stopwatch",		FieldInfo.DataType.Int			,false	,false		,true	,true	,false)
-															   ,new FieldInfo(25,		"extension",		FieldInfo.DataType.String		,false	,false		,true	,true	,false)	
+															   new FieldInfo(2048,		"annotation",		FieldInfo.DataType.VARCHAR		,false	,false		,true	,true	,false)
+															   ,new FieldInfo(-1,		"calldate",			FieldInfo.DataType.DATETIME		,false	,true		,false	,false	,false)
+															   ,new FieldInfo(40,		"callid",			FieldInfo.DataType.VARCHAR		,true	,true		,false	,false	,false)
+															   ,new FieldInfo(-1,		"calltype",			FieldInfo.DataType.INTEGER 			,false	,false		,true	,true	,false)
+															   ,new FieldInfo(128,		"callername",		FieldInfo.DataType.VARCHAR 		,false	,true		,true	,true	,false)
+															   ,new FieldInfo(25,		"dialablenumber",	FieldInfo.DataType.VARCHAR 		,false	,true		,true	,true	,false)
+															   ,new FieldInfo(-1,		"duration",			FieldInfo.DataType.INTEGER 			,false	,false		,true	,true	,false)
+															   ,new FieldInfo(25,		"phonenumber",		FieldInfo.DataType.VARCHAR 		,false	,false		,true	,true	,false)
+															   ,new FieldInfo(255,		"recording",		FieldInfo.DataType.VARCHAR 		,false	,false		,true	,true	,false)
+															   ,new FieldInfo(-1,		"recordinglength",	FieldInfo.DataType.INTEGER 			,false	,false		,true	,true	,false)
+															   ,new FieldInfo(-1,		"stopwatch",		FieldInfo.DataType.INTEGER			,false	,false		,true	,true	,false)
+															   ,new FieldInfo(25,		"extension",		FieldInfo.DataType.VARCHAR		,false	,false		,true	,true	,false)	
 														   };
 
 				string dir = Path.GetDirectoryName(settings.Path);
@@ -116,7 +116,7 @@ namespace SyriFen.YA3.Calllog {
 				// it.
 				if(!DbTools.ContainsTable(dir,fileName,tableName)) {
 					CreationResult result = DbTools.CreateTable(dir,fileName,tableName,calllogTable);
-					if(result.Result == CreationResultEnum.AlreadyExists)
+					if(result.Result == CreationResultEnum.OneExisting)
 						return;
 				} else {
 					DbTools.UpdateTable(dir,fileName,tableName,calllogTable);
@@ -499,10 +499,10 @@ namespace SyriFen.YA3.Calllog {
 		}
 		
 		private void FireChange(Status status,string ids) {
-			Library.Events.FireAsync(ct,this,new ChangeEventArgs(status,new string[] {ids})); 
+			SyriFen.Library.Events.FireAsync(ct,this,new ChangeEventArgs(status,new string[] {ids})); 
 		}
 		private void FireChange(Status status,string[] ids) {
-			Library.Events.FireAsync(ct,this,new ChangeEventArgs(status,ids)); 
+			SyriFen.Library.Events.FireAsync(ct,this,new ChangeEventArgs(status,ids)); 
 		}
 		
 		[MethodImpl(MethodImplOptions.Synchronized)]
@@ -602,12 +602,13 @@ namespace SyriFen.YA3.Calllog {
 						callInProgress[lineId].Connected = true;
 						callInProgress[lineId].Date = callData.TimeOfCall;	
 
-						var entry = new CallLogEntry2();
+						ICallLogEntry2 entry = new CallLogEntry2();
 						entry.Id = callData.CallID;							
 						entry.Date = callData.TimeOfCall;
 						entry.Name=callInProgress[lineId].Name;
 
-						if(callData.Origin == Origin.Local) {
+						// The telephony layer marks a call the user originated with Origin.Park.
+						if(callData.Origin == Origin.Park) {
 							entry.Type = CallType.Outgoing;
 							entry.Number = callInProgress[lineId].Number;							
 							callInProgress[lineId].Extension = call.Extension;
@@ -667,7 +668,8 @@ namespace SyriFen.YA3.Calllog {
 			var call = (ICall) sender;
 			var lineId=GetLineID(call.Line);
 			try {								
-				if( args.StatusDetail==LineStatusDetail.Back && args.CallData.Origin==Origin.Remote ) {
+				// Detail and origin still at their defaults: the line went back to ready without a call.
+				if( args.StatusDetail==LineStatusDetail.None && args.CallData.Origin==Origin.Unknown ) {
 					// Phone returned to 'Ready' state after handling a message
 					// Clear the call in progress arrays
 					callInProgress[lineId].CallId=string.Empty;
@@ -690,7 +692,7 @@ namespace SyriFen.YA3.Calllog {
 									view = Get(filter);
 									ICallLogEntry2[] entries = view.GetWindow(0,(int) view.GetLength());
 
-									var entry = new CallLogEntry2();
+									ICallLogEntry2 entry = new CallLogEntry2();
 									entry.Id = callInProgress[lineId].CallId;	
 									entry.Name = callInProgress[lineId].Name;
 									entry.Number = callInProgress[lineId].Number;
@@ -743,7 +745,7 @@ namespace SyriFen.YA3.Calllog {
 											++cnt;
 									}
 									if(cnt==1 && !callInProgress[lineId].Ignore) {
-										var entry = new CallLogEntry2();
+										ICallLogEntry2 entry = new CallLogEntry2();
 										entry.Id = callInProgress[lineId].CallId;										
 										entry.Name = callInProgress[lineId].Name;
 										entry.Number = callInProgress[lineId].Number;
@@ -816,7 +818,7 @@ namespace SyriFen.YA3.Calllog {
 
 						// Ignore is set on every offering, so a ringback-ignore state blocks both
 						// the add on connect and the update on disconnect.
-						callInProgress[lineId].Ignore = callData.StatusDetail == LineStatusDetail.Incoming_Ringback_Ignore; 
+						callInProgress[lineId].Ignore = callData.StatusDetail == LineStatusDetail.IncomingExternal; 
 					}
 				}
 			} catch(Exception exc) {				
@@ -864,7 +866,7 @@ namespace SyriFen.YA3.Calllog {
 						callInProgress[lineId].Name = name;
 					}
 
-					callInProgress[lineId].Ignore = callData.StatusDetail == LineStatusDetail.Incoming_Ringback_Ignore; 
+					callInProgress[lineId].Ignore = callData.StatusDetail == LineStatusDetail.IncomingExternal; 
 				}
 			} catch(Exception exc){				
 				Log.LogError("CallLogService","Ringback",exc);				
@@ -894,7 +896,7 @@ namespace SyriFen.YA3.Calllog {
 				return;
 
 			if(!keepRecording) {
-				string path = Library.Win32Utility.RoamableUserDataDirectory+"\\Recorded Calls\\";
+				string path = SyriFen.Library.Win32Utility.RoamableUserDataDirectory+"\\Recorded Calls\\";
 
 				foreach(string id in ids) {
 
@@ -934,7 +936,7 @@ namespace SyriFen.YA3.Calllog {
 						time = (DateTime) storeServ[type+ClientUpdateTime];
 					} else if(storeServ[type]!=null) {
 						time = (DateTime) storeServ[type];
-						storeServ.Forget(type);
+						storeServ.Remove(type);
 					}
 					if(entry[0].Date.Add(entry[0].Duration) > time)
 						time = entry[0].Date.Add(entry[0].Duration);
@@ -1097,7 +1099,8 @@ namespace SyriFen.YA3.Calllog {
 				for(int i=0; lines!=null && i < lines.Length; i++) {
 					if(lines[i].Call != null) {
 						ICallData callData = lines[i].Call.CallData;
-						if(callData != null && callData.Status == SyriFen.Telephony.Status.ACTIVE && callData.Parties.Length > 0) {
+						// The telephony layer reports a two-party call in talk state as LineStatus.Idle.
+						if(callData != null && callData.Status == LineStatus.Idle && callData.Parties.Length > 0) {
 							Update(i,callData);				
 							callInProgress[GetLineID(lines[i])].Connected = false;
 						}
@@ -1126,7 +1129,7 @@ namespace SyriFen.YA3.Calllog {
 					view = Get(filter);
 					ICallLogEntry2[] entries = view.GetWindow(0,(int) view.GetLength());
 				
-					var entry = new CallLogEntry2();
+					ICallLogEntry2 entry = new CallLogEntry2();
 					entry.Id = callInProgress[line].CallId;	
 					entry.Name = callInProgress[line].Name;
 					entry.Number = callInProgress[line].Number;
@@ -1235,7 +1238,7 @@ namespace SyriFen.YA3.Calllog {
 					time = (DateTime) storeServ[type+ClientUpdateTime];
 				} else if(storeServ[type]!=null) {
 					time = (DateTime) storeServ[type];
-					storeServ.Forget(type);
+					storeServ.Remove(type);
 				}
 				ICallLogEntry2[] entry = GetLastEntry();
 				DateTime mostRecent=DateTime.MinValue;
@@ -1302,7 +1305,7 @@ namespace SyriFen.YA3.Calllog {
 				}
 				// The saved calls are used once and then forgotten, so a later sync cannot apply
 				// them again.
-				storeServ.Forget(type+LastCallInProgress);
+				storeServ.Remove(type+LastCallInProgress);
 			}
 
 			for(int i=0; i < callInProgress.Length; i++) {
@@ -1344,7 +1347,8 @@ namespace SyriFen.YA3.Calllog {
 				var l = (MitaiLine) lines[i];	
 				if(l.Call != null) {
 					var callData = l.Call.CallData;
-					if(callData != null && callData.Status == SyriFen.Telephony.Status.ACTIVE && callData.Parties.Length > 0) {						
+					// The telephony layer reports a two-party call in talk state as LineStatus.Idle.
+					if(callData != null && callData.Status == LineStatus.Idle && callData.Parties.Length > 0) {						
 						var c = new StatusChangeEventArgs(i , callData.Status ,callData, false);
 						OnConnected(l.Call,c);						
 					}

@@ -61,7 +61,7 @@ namespace SyriFen.YA3.Services.TelephonyService
              //add the CallHandlers
              phoneWatcher.CallHandlers.Add(new DialService.DialService());
              phoneWatcher.CallHandlers.Add(new TelephonyObserver());
-             phoneWatcher.CallHandlers.Add(new CallLogService());
+             phoneWatcher.CallHandlers.Add(new Calllog.CallLogService());
              phoneWatcher.CallHandlers.Add(
                  new CommunicationWindowController() );
              phoneWatcher.CallHandlers.Add(
@@ -142,7 +142,7 @@ namespace SyriFen.YA3.Services.TelephonyService
                     handlers.Add((int)EnumServiceType.DialService, myHandler);
                 if (myHandler is HidActionService)
                     handlers.Add((int)EnumServiceType.HidActionService, myHandler);
-                if (myHandler is CallLogService)
+                if (myHandler is Calllog.CallLogService)
                     handlers.Add((int)EnumServiceType.CallLogService, myHandler);
 
             }
@@ -171,8 +171,8 @@ namespace SyriFen.YA3.Services.TelephonyService
                     ((DialService.DialService)tmpHandler).Shutdown();
                 if (tmpHandler is HidActionService)
                     ((HidActionService)tmpHandler).Shutdown();
-                if (tmpHandler is CallLogService)
-                    ((CallLogService)tmpHandler).Shutdown();
+                if (tmpHandler is Calllog.CallLogService)
+                    ((Calllog.CallLogService)tmpHandler).Shutdown();
             }
         }
 
