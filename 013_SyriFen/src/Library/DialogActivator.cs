@@ -1,3 +1,5 @@
+using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace SyriFen.Library
@@ -37,6 +39,25 @@ namespace SyriFen.Library
 				dialog.Owner = owner;
 			}
 			Activate(dialog);
+		}
+
+		/// <summary>
+		/// Makes the dialog a window of the owner and activates it; when centerOnOwner is set, a
+		/// dialog not yet on screen opens centred over the owner, inside the owner's screen.
+		/// </summary>
+		public static void Activate(Form owner, Form dialog, bool centerOnOwner)
+		{
+			if (centerOnOwner && owner != null && !dialog.Visible)
+			{
+				Rectangle area = Screen.FromControl(owner).WorkingArea;
+				int x = owner.Left + (owner.Width - dialog.Width) / 2;
+				int y = owner.Top + (owner.Height - dialog.Height) / 2;
+				x = Math.Max(area.Left, Math.Min(x, area.Right - dialog.Width));
+				y = Math.Max(area.Top, Math.Min(y, area.Bottom - dialog.Height));
+				dialog.StartPosition = FormStartPosition.Manual;
+				dialog.Location = new Point(x, y);
+			}
+			Activate(owner, dialog);
 		}
 
 		/// <summary>

@@ -24,6 +24,7 @@ using SyriFen.Presence.WiredRedService;
 using SyriFen.Telephony;
 using SyriFen.Telephony.Management;
 using SyriFen.YA3.Calllog;
+using ConferenceMaker = SyriFen.YA3.CommunicationWindow.ConferenceMaker;
 using SyriFen.YA3.ContactResolver;
 using SyriFen.YA3.Library;
 using SyriFen.YA3.Services;

@@ -75,7 +75,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 				// chooser as they are.
 				if (numbers.Count > 0 && ((IPhone)numbers[0]).Number.Length > 0 &&
 				    (PhoneParser.IsValidPhone(((IPhone)numbers[0]).Number) ||
-				     StringTools.IsValidSIPAddress(((IPhone)numbers[0]).Number)))
+				     AddressValidator.IsValidSipAddress(((IPhone)numbers[0]).Number)))
 				{
 					IContact contact = DragTools.ContactFromDragEventArgs(e);
 					
@@ -120,7 +120,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 						string description = string.Empty;
 						
 						if (PhoneParser.IsValidPhone(firstS) ||
-						    StringTools.IsValidSIPAddress(firstS))
+						    AddressValidator.IsValidSipAddress(firstS))
 						{
 							DashboardItem item = new DashboardItem(description, "DialNumber", firstS);
 							

@@ -430,7 +430,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 					{
 						case TargetType.PhoneNumber:
 							// A SIP address passes even when the phone-number check fails.
-							if ((target.Length > 0 && PhoneParser.IsValidPhone(target)) || StringTools.IsValidSIPAddress(target))
+							if ((target.Length > 0 && PhoneParser.IsValidPhone(target)) || AddressValidator.IsValidSipAddress(target))
 								return true;
 							errorProvider.SetError(targetTextBoxControl, LocalizationHelper.LoadString("entervalidphone", rm));
 							return false;
