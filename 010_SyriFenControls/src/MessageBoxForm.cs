@@ -270,6 +270,9 @@ namespace SyriFen.Controls
 				this.SetFormDimensions(false);
 				this.richTextBoxMessage.Height = p.Y;
 			}
+			// The caret goes back to the start, so the box opens unscrolled: scrolling a text box
+			// while the splash thread runs its own window hangs Mono's X11 driver.
+			richTextBoxMessage.Select(0, 0);
 
 			AppColors.Changed += new MethodInvoker(StockPaintObjects_Changed);
 			AudibleAlerts.Monitor(this);

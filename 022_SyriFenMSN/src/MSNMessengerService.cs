@@ -25,7 +25,7 @@ namespace SyriFen.MSN
     #region MSNMessengerService
     [Bootable(BootableType.Service)]
     [Prerequisite("SyriFen.YA3.Services.ShowMessageService")]
-    public class MSNMessengerService : StandardService, IMSNMessengerService
+    public class MSNMessengerService : StandardService, IBootable, IMSNMessengerService
 	{
         #region Singleton Pattern
         private static MSNMessengerService singletonInstance;

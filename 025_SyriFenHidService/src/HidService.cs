@@ -318,8 +318,8 @@ namespace SyriFen.HidService
         {
             string path = Assembly.GetExecutingAssembly().Location;
             // This is the folder of the executing assembly, found by cutting at the last
-            // backslash.
-            return path.Substring(0, path.LastIndexOf('\\'));
+            // directory separator.
+            return path.Substring(0, path.LastIndexOf(Path.DirectorySeparatorChar));
         }
 
         private void RegisterUsbPlugin(Assembly assembly)

@@ -73,7 +73,9 @@ namespace SyriFen.YA3
 		#region Properties
 		public override Color BackColor
 		{
-			get { return comboBoxControl.BackColor; }
+			// The setter gives both the same colour. Reading the inner box's colour instead looped
+			// forever while none was set, since that box asks its parent, this control, in turn.
+			get { return base.BackColor; }
 			set
 			{
 				base.BackColor = value;
