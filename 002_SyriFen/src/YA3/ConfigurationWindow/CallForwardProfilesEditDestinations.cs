@@ -5,6 +5,8 @@ namespace SyriFen.YA3.ConfigurationWindow {
     using System.Runtime.Remoting.Messaging;
     
     using SyriFen.Controls;
+    
+    using ResourceHelper = SyriFen.YA3.ResourceHelper; // 010 has an internal ResourceHelper of its own
 	using SyriFen.Controls.Library;
 	using SyriFen.Framework;
 	using SyriFen.Library;

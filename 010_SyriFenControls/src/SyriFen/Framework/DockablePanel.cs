@@ -68,6 +68,20 @@ namespace SyriFen.Framework
 			get { return Height; }
 		}
 
+		/// <summary>
+		/// The size limits the docking manager fits the panel to are those of the form it floats in
+		/// (the shutter windows set them on themselves); a panel without a form gives its own.
+		/// </summary>
+		Size IDockable.MinimumSize
+		{
+			get { return originalOwnerForm != null ? originalOwnerForm.MinimumSize : MinimumSize; }
+		}
+
+		Size IDockable.MaximumSize
+		{
+			get { return originalOwnerForm != null ? originalOwnerForm.MaximumSize : MaximumSize; }
+		}
+
 		public Point HotPoint
 		{
 			get { return hotPoint; }

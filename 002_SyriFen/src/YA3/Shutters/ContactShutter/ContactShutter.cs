@@ -77,10 +77,12 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			this.toolTip.SetToolTip(this.searchTextBox, LocalizationHelper.LoadString("searchallcontacts", resourceManager));
 
 			// The controllers look up the contacts services in their constructors, so the
-			// shutter can only be built once those have started.
+			// shutter can only be built once those have started. The search controller comes
+			// first: it builds no tree, and its constructor finds the shared personal and corporate
+			// root groups that the other two build their trees from before their own bodies run.
+			searchController = new SearchResultsViewController();
 			personalController = new PCLViewController();
 			corporateController = new CorporateListViewController();
-			searchController = new SearchResultsViewController();
 
 			personalController.ContactShutter = this;
 			corporateController.ContactShutter = this;
