@@ -37,5 +37,30 @@ namespace YA.Tests
 					Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void GroupsAreListedByName()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			try
+			{
+				DbTools.CreateDatabase(folder, "contacts.mdb");
+				DbSettings settings = new DbSettings();
+				settings.Path = Path.Combine(folder, "contacts.mdb");
+				ContactManager manager = new ContactManager(settings);
+
+				manager.CreateGroup(new Group("Suppliers"), null);
+				manager.CreateGroup(new Group("Family"), null);
+
+				IGroup[] groups = manager.GetGroups(null);
+
+				Assert.Equal(new[] { "Family", "Suppliers" }, Array.ConvertAll(groups, g => g.Name));
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			}
+		}
 	}
 }

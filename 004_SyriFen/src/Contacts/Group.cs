@@ -6,7 +6,7 @@ namespace SyriFen.Contacts
 	/// A group of contacts. A new group carries InvalidID until the ContactManager stores it.
 	/// </summary>
 	[Serializable]
-	public class Group:IGroup, ICloneable
+	public class Group:IGroup, ICloneable, IComparable
 	{
 		private int id = Constants.InvalidID;
 		private string name = "";
@@ -24,6 +24,14 @@ namespace SyriFen.Contacts
 			((IGroup) this).Name = name;
 			this.groupType = groupType;
 			this.accountId = accountId;
+		}
+
+		/// <summary>
+		/// Groups sort by name (ContactManager.GetGroups lists them so).
+		/// </summary>
+		public int CompareTo(object other)
+		{
+			return string.Compare(this.name, ((IGroup) other).Name, StringComparison.CurrentCulture);
 		}
 
 		public string Name
