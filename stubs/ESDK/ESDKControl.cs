@@ -18,7 +18,7 @@ namespace Stubs.ESDK
 {
 	public class ESDKControl : RealProxy, IRemotingTypeInfo
 	{
-		private static readonly Regex valueCall = new Regex("^(Set|Get|Exist)(Message|Status|Command|Chat|Channel)(String|Integer|Boolean|DateTime|OleVariant|Prop)?(UID)?$");
+		private static readonly Regex valueCall = new Regex("^(Set|Get)(Message|Status)(String|Integer|Boolean|DateTime)(UID)?$");
 		private readonly Type controlInterface;
 		private readonly Hashtable properties = new Hashtable();
 		private readonly Hashtable values = new Hashtable();
@@ -47,8 +47,7 @@ namespace Stubs.ESDK
 
 		public bool CanCastTo(Type type, object o)
 		{
-			return type.IsAssignableFrom(this.controlInterface) || type == typeof(IConnectionPointContainer)
-				|| type.Namespace == "ESDK" && type.IsInterface && !type.Name.StartsWith("IESDKXEvents");
+			return type.IsAssignableFrom(this.controlInterface) || type == typeof(IConnectionPointContainer);
 		}
 
 		public override IMessage Invoke(IMessage message)
@@ -65,12 +64,12 @@ namespace Stubs.ESDK
 				this.properties[name.Substring(4)] = args[0];
 			else if (name.StartsWith("Create") && ((MethodInfo)call.MethodBase).ReturnType == typeof(string))
 				result = Guid.NewGuid().ToString("B").ToUpper();
-			else if (name.StartsWith("Clear"))
-				this.Clear(Regex.Match(name, "^Clear(Message|Status|Command|Chat|Channel)").Groups[1].Value, args.Length > 0 ? args[0] as string : null);
+			else if (name == "ClearMessage")
+				this.ClearMessage((string)args[0]);
 			else
 			{
 				Match match = valueCall.Match(name);
-				if (match.Success && match.Groups[3].Success)
+				if (match.Success)
 				{
 					// Own status has no UID argument: it is kept under the control's UID.
 					bool ownStatus = match.Groups[2].Value == "Status" && !match.Groups[4].Success && match.Groups[1].Value == "Set";
@@ -79,13 +78,9 @@ namespace Stubs.ESDK
 					string slot = match.Groups[2].Value + "\n" + key + "\n" + prop;
 					if (match.Groups[1].Value == "Set")
 						this.values[slot] = args[args.Length - 1];
-					else if (match.Groups[1].Value == "Exist")
-						result = this.values.ContainsKey(slot);
 					else
 						result = this.values[slot];
 				}
-				else if (name == "CreateStatus" || name == "CreateMessageMID")
-					result = true;
 			}
 			Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
 			if (result == null && returnType == typeof(string))
@@ -95,10 +90,10 @@ namespace Stubs.ESDK
 			return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
 		}
 
-		private void Clear(string area, string key)
+		private void ClearMessage(string messageId)
 		{
 			foreach (string slot in new ArrayList(this.values.Keys))
-				if (slot.StartsWith(area + "\n") && (key == null || slot.Contains("\n" + key + "\n")))
+				if (slot.StartsWith("Message\n" + messageId + "\n"))
 					this.values.Remove(slot);
 		}
 

@@ -2,13 +2,12 @@
  * Stand-in for the Windows system libraries (user32, kernel32, hid, setupapi) that the client calls through
  * DllImport. There is no Windows here: Mono's <dllmap> in YA.exe.config (App.config) sends those
  * calls to this library, built as out/libYAWin32.so by Win32.targets. Each function answers the way
- * Windows answers when the thing asked for is not there: no other program's window is found, a
- * message to no window is not delivered, no mailslot opens, no USB (HID) device is plugged in.
- * Only the functions the client's start and windows reach are here.
+ * Windows answers when the thing asked for is not there: no other program's window is found, no
+ * mailslot opens, no USB (HID) device is plugged in. Only the functions the client's start reaches
+ * are here, and the working-set request of the PIM index runs.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
-#include <time.h>
 #include <unistd.h>
 #include <sys/syscall.h>
 
@@ -18,9 +17,6 @@ typedef void *HANDLE;
 
 /* user32: windows of other programs */
 HANDLE FindWindow(const void *className, const void *windowName) { return 0; }
-HANDLE FindWindowEx(HANDLE parent, HANDLE childAfter, const void *className, const void *windowName) { return 0; }
-intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam) { return 0; }
-BOOL PostMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam) { return 0; }
 int32_t GetSystemMetrics(int32_t index) { return 0; }
 /* Every window here belongs to this process and to the thread asking. */
 uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)
@@ -31,29 +27,13 @@ uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)
 }
 /* No hook into the system's message handling is installed. */
 HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t threadId) { return 0; }
-BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
 
 /* kernel32: the process */
-HANDLE GetCurrentProcess(void) { return (HANDLE)(intptr_t)-1; }
-uint32_t GetCurrentProcessId(void) { return (uint32_t)getpid(); }
-uint32_t GetCurrentThreadId(void) { return (uint32_t)syscall(SYS_gettid); }
-uint32_t GetLastError(void) { return 0; }
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
 
-BOOL QueryPerformanceFrequency(int64_t *frequency) { *frequency = 1000000000; return 1; }
-BOOL QueryPerformanceCounter(int64_t *count)
-{
-	struct timespec now;
-	clock_gettime(CLOCK_MONOTONIC, &now);
-	*count = (int64_t)now.tv_sec * 1000000000 + now.tv_nsec;
-	return 1;
-}
-
-/* kernel32: mailslots, the client's channel to the dialler and the plug-ins */
+/* kernel32: mailslots, the client's channel to the dialler and the plug-ins; none opens */
 HANDLE CreateMailslot(const void *name, uint32_t maxMessageSize, uint32_t readTimeout, void *security) { return INVALID_HANDLE_VALUE; }
-HANDLE CreateFile(const void *name, uint32_t access, uint32_t share, void *security, uint32_t disposition, uint32_t flags, HANDLE templateFile) { return INVALID_HANDLE_VALUE; }
-BOOL CloseHandle(HANDLE handle) { return 1; }
 
 /* hid and setupapi: the USB handsets; none is plugged in. */
 typedef struct { uint32_t data1; uint16_t data2, data3; uint8_t data4[8]; } GUID;
