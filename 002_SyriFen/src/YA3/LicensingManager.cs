@@ -236,6 +236,9 @@ namespace SyriFen.YA3
 
 			// Make sure the app settings reflect the true network environment.
 			appSettings.SupressDeviceSelectionWindow = false ;
+
+			// The account of the login, where the presence service finds its server.
+			((StoreService) App.ServiceRegistry.Lookup (typeof (StoreService).FullName))["YALoginServiceProxy::YAAccountInfo"] = userSettings;
 			
 			// Determine the features for the version
 			SetIsLite(license.Features);

@@ -24,8 +24,8 @@ namespace SyriFen.Application
 		{
 			get
 			{
-				// Return the windows user name
-				if (System.Environment.OSVersion.Platform == PlatformID.Win32NT) 
+				// Return the windows user name (Mono reports the logged-on user the same way on Unix)
+				if (System.Environment.OSVersion.Platform == PlatformID.Win32NT || System.Environment.OSVersion.Platform == PlatformID.Unix) 
 				{
 					WindowsIdentity logonUser = WindowsIdentity.GetCurrent();
 					
@@ -89,7 +89,8 @@ namespace SyriFen.Application
 						userDataDirectory = userDataDirectory.Substring(0, userDataDirectory.LastIndexOf(Path.DirectorySeparatorChar));
 
 						// On "non-windows nt" environments, need to search for current logged on domain
-						if (System.Environment.OSVersion.Platform != PlatformID.Win32NT) 
+						// (a Unix user's folder is already the user's own, as on NT)
+						if (System.Environment.OSVersion.Platform != PlatformID.Win32NT && System.Environment.OSVersion.Platform != PlatformID.Unix) 
 						{
 							// On a platform other than NT, CurrentUserFullName can be empty, which
 							// leaves the path unchanged.

@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using SyriFen.BootStrapper;
+using SyriFen.Collaboration;
+using SyriFen.Contacts;
+using SyriFen.Framework;
+using SyriFen.HidService;
+using SyriFen.Licensing;
+using SyriFen.PolicyBasedForwarding;
+using SyriFen.Presence.WiredRedService;
+using SyriFen.YA3;
+using SyriFen.YA3.ACD;
+using SyriFen.YA3.Calllog;
+using SyriFen.YA3.Services;
+using SyriFen.YA3.Services.CorporateContactsSynchronizer;
+using Xunit;
+
+namespace YA.Tests
+{
+	/// <summary>
+	/// The YA server stand-in on a free port of this machine, fed from its own data file, and the
+	/// client's services it needs booted (as the boot manager does) with the server in YASettings.
+	/// </summary>
+	public class YAServerFixture
+	{
+		public readonly string Url;
+
+		public YAServerFixture()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			string data = Path.Combine(folder, "YAServer.data");
+			File.WriteAllLines(data, new[] {
+				"device|2341|Example Audio|4097|Example Headset|256|Answer_Hangup=Hook Switch:11:32;Mute_Unmute=Phone Mute:11:47",
+				"contact|ada|Ada|Lovelace|Example Corp|5551001|ada@example.com|OU=Engineering,OU=Head Office",
+				"call|" + UserInfo.CurrentUserFullName + "|2026-12-01 09:15:00|125|Incoming|5551001|Ada Lovelace|2001|server-call-1",
+				"call|somebody-else|2026-12-01 10:40:00|0|Missed|5551003|Grace Hopper|2001|server-call-2",
+				"busyreason|1|Lunch",
+				"callreason|1|Support",
+			});
+
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			Stubs.YALoginServer.Program.Publish(port, data);
+			Url = "tcp://127.0.0.1:" + port + "/";
+
+			NameValueCollection settings = new NameValueCollection();
+			settings["YAAccountInfo_ServerIP"] = "127.0.0.1";
+			settings["YAAccountInfo_ServerPort"] = port.ToString();
+			MainClass.YASettings = settings;
+
+			StoreService.StoreLocation = Path.Combine(folder, "store.dat");
+			foreach (IBootable service in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance,
+				LanguageService.Instance, ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance })
+				service.Initialize();
+		}
+	}
+
+	public class YAServerTests : IClassFixture<YAServerFixture>
+	{
+		private readonly YAServerFixture server;
+
+		public YAServerTests(YAServerFixture server)
+		{
+			this.server = server;
+		}
+
+		[Fact]
+		public void TheUSBDeviceLayoutsOfTheServerReachTheHidActionService()
+		{
+			ManualResetEvent changed = new ManualResetEvent(false);
+			HidActionService service = HidActionService.Instance;
+			service.AvailableUSBDevicesChanged += delegate { changed.Set(); };
+			service.Initialize();
+			try
+			{
+				Assert.True(changed.WaitOne(10000));
+				HidButtonsDictionary buttons = service.GetDefaultConfiguration(new HidDeviceInformation(2341, "Example Audio", 4097, "Example Headset", 256));
+				Assert.Equal("Hook Switch", buttons[HidButtonAction.Answer_Hangup].Name);
+				Assert.Equal(47, buttons[HidButtonAction.Mute_Unmute].HidUsageId);
+			}
+			finally
+			{
+				service.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void APolicySetSentByTheClientComesBackOnTheNextUpdate()
+		{
+			IBootable profiles = CallForwardProfilesService.Instance;
+			profiles.Initialize();
+			ForwardProfile profile = new ForwardProfile();
+			profile.Name = "Screening";
+			profile.PoliciesActive = true;
+			SyriFen.YA3.Policy policy = new SyriFen.YA3.Policy();
+			policy.Name = "Family";
+			policy.Destination = new Destination("Mobile", "5559999");
+			policy.Callers.Add(new Caller { PhoneNumber = "5551001" });
+			profile.Policies.Add(policy);
+			CallForwardProfilesService.Instance.SetActiveProfile(profile);
+
+			IBootable update = CallForwardPolicyUpdateService.Instance;
+			update.Initialize();
+			try
+			{
+				IPolicyBasedForwardingUpdateService service = (IPolicyBasedForwardingUpdateService)Activator.GetObject(
+					typeof(IPolicyBasedForwardingUpdateService), server.Url + "YAServer/PolicyBasedForwardingUpdateService");
+				AppSettingsService appSettings = AppSettingsService.Instance;
+				PolicySet kept = new PolicySet();
+				for (int i = 0; i < 100 && kept.Count == 0; i++, Thread.Sleep(100))
+				{
+					kept = new PolicySet();
+					service.UpdatePolicy(appSettings.SwitchIP, appSettings.DefaultExtension, ref kept, appSettings.UserID);
+				}
+
+				SyriFen.PolicyBasedForwarding.Policy sent = Assert.IsType<SyriFen.PolicyBasedForwarding.Policy>(Assert.Single(kept));
+				Assert.Equal("Family", sent.Name);
+				Assert.Equal("5559999", sent.Destination);
+				Assert.Equal(new object[] { "5551001" }, sent.CallerIds.ToArray());
+			}
+			finally
+			{
+				update.Shutdown();
+				profiles.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void TheCallLogSynchronizerGetsTheServersEntriesForTheLoggedUser()
+		{
+			Type synchronizer = typeof(HidActionService).Assembly.GetType("SyriFen.YA3.Services.CallLogService.CallLogSynchronizer");
+			ICallLogEntry2[] entries = (ICallLogEntry2[])synchronizer.GetMethod("Synchronize", BindingFlags.Public | BindingFlags.Static)
+				.Invoke(null, new object[] { string.Empty, DateTime.MinValue });
+
+			ICallLogEntry2 entry = Assert.Single(entries);
+			Assert.Equal("server-call-1", entry.Id);
+			Assert.Equal("5551001", entry.Number);
+			Assert.Equal(TimeSpan.FromSeconds(125), entry.Duration);
+		}
+
+		[Fact]
+		public void TheCorporateDirectoryOfTheServerIsAddedToTheContacts()
+		{
+			ManualResetEvent finished = new ManualResetEvent(false);
+			CorporateContactsSynchService service = CorporateContactsSynchService.Instance;
+			service.SynchronizingFinished += delegate { finished.Set(); };
+			((IBootable)service).Initialize();
+			try
+			{
+				Assert.True(finished.WaitOne(10000));
+				IContactFilter filter = new ContactFilter();
+				filter.Contact.Phones = new IPhone[] { new Phone("", "5551001") };
+				IContact contact = Assert.Single(ContactsService.Instance.GetContacts(filter));
+				Assert.Equal("Lovelace", contact.LastName);
+				Assert.Equal(ContactType.Corporate, contact.Phones[0].ContactType);
+			}
+			finally
+			{
+				((IBootable)service).Shutdown();
+			}
+		}
+
+		[Fact]
+		public void ACollaborationCreatedByTheClientIsListedAndDeleted()
+		{
+			WiredRedClientService.Instance.Initialize();
+			IBootable proxyService = CollaborationServiceProxy.Instance;
+			proxyService.Initialize();
+			try
+			{
+				CollaborationServiceProxy proxy = CollaborationServiceProxy.Instance;
+				CollaborationSettings settings = new CollaborationSettings();
+				settings.Topic = "Plans";
+				settings.Owner = "ada";
+				IContact guest = new Contact("Charles", "Babbage");
+				guest.Messengers = new IPresenceContact[] { new PresenceContactBase("Collaboration", "charles", PresenceProvider.Collaboration) };
+
+				string hostURL;
+				string[] guestURLs;
+				proxy.CreateCollaboration(settings, new[] { guest }, out hostURL, out guestURLs);
+				Assert.Contains("sid=ada", hostURL);
+				Assert.Contains("sid=charles", Assert.Single(guestURLs));
+
+				CollaborationSettings listed = Assert.Single(proxy.GetCollaborations("ada"));
+				Assert.Equal("Plans", listed.Topic);
+				proxy.DeleteCollaboration(listed.DN);
+				Assert.Empty(proxy.GetCollaborations("ada"));
+			}
+			finally
+			{
+				proxyService.Shutdown();
+				WiredRedClientService.Instance.Shutdown();
+			}
+		}
+
+		[Fact]
+		public void TheACDProxyGetsTheSettingsTheServerHolds()
+		{
+			IACDSettings2 settings = ACDServiceProxy.GetSettings();
+
+			Assert.Equal("No Reason", settings.BusyReasons[0].Label);
+			Assert.Equal("Lunch", settings.BusyReasons[1].Label);
+			Assert.Equal("Support", Assert.Single(settings.CallReasons).Label);
+		}
+	}
+}
