@@ -39,7 +39,7 @@ namespace YA.Tests
 			File.WriteAllLines(data, new[] {
 				"device|2341|Example Audio|4097|Example Headset|256|Answer_Hangup=Hook Switch:11:32;Mute_Unmute=Phone Mute:11:47",
 				"contact|ada|Ada|Lovelace|Example Corp|5551001|ada@example.com|OU=Engineering,OU=Head Office",
-				"call|" + UserInfo.CurrentUserFullName + "|2026-12-01 09:15:00|125|Incoming|5551001|Ada Lovelace|2001|server-call-1",
+				"call|" + System.Environment.UserName + "|2026-12-01 09:15:00|125|Incoming|5551001|Ada Lovelace|2001|server-call-1",
 				"call|somebody-else|2026-12-01 10:40:00|0|Missed|5551003|Grace Hopper|2001|server-call-2",
 				"busyreason|1|Lunch",
 				"callreason|1|Support",
@@ -71,6 +71,13 @@ namespace YA.Tests
 		public YAServerTests(YAServerFixture server)
 		{
 			this.server = server;
+		}
+
+		[Fact]
+		public void TheLoginIsStillRefused()
+		{
+			Exception refused = Assert.ThrowsAny<Exception>(() => YALoginServiceProxy.Login(new YAClientID(UserInfo.CurrentUserFullName)));
+			Assert.Contains("No license is held for user " + UserInfo.CurrentUserFullName, refused.Message);
 		}
 
 		[Fact]
