@@ -25,7 +25,6 @@ namespace Stubs.YALoginServer
 				if ((string)data.CallUsers[i] == userId && entry.Date > lastCallDate)
 					entries.Add(entry);
 			}
-			Console.WriteLine(entries.Count + " call log entries for " + userId);
 			return (ICallLogEntry2[])entries.ToArray(typeof(ICallLogEntry2));
 		}
 
