@@ -1,4 +1,5 @@
 using System;
+using System.Security.Principal;
 
 namespace SyriFen.Licensing
 {
@@ -12,12 +13,19 @@ namespace SyriFen.Licensing
 		}
 
 		/// <summary>
-		/// The logged-on user, as the application names it (DOMAIN\user); a user that is not
-		/// authenticated throws.
+		/// The logged-on user with domain (DOMAIN\user); a user that is not authenticated throws.
 		/// </summary>
 		public static string CurrentUserFullName
 		{
-			get { return SyriFen.Application.Environment.CurrentUserFullName; }
+			get
+			{
+				WindowsIdentity logonUser = WindowsIdentity.GetCurrent();
+
+				if (!logonUser.IsAuthenticated)
+					throw new System.Security.SecurityException("The user " + logonUser.Name + " is not authenticated.");
+
+				return logonUser.Name;
+			}
 		}
 	}
 }
