@@ -1111,6 +1111,7 @@ namespace SyriFen.YA3
 				this.ReadInEditLabelText(true);
 				this.SaveAdvisoryMessagesToService();
 				appSettingsService.ReceivedFilesDirectory = this.textBoxDirectory.Text;
+				SyriFen.Presence.WiredRedService.ChatSession.ReceivedFilesDir = this.textBoxDirectory.Text;
 				// idleEnabled is taken from the check box again in case it changed without passing
 				// through the CheckedChanged handler.
 				this.idleEnabled = checkBoxUseIdle.Checked;

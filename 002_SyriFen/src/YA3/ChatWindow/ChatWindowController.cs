@@ -49,6 +49,7 @@ namespace SyriFen.YA3.ChatWindow
 			{
 				contactsService = App.ServiceRegistry.Lookup(typeof(ContactsService).FullName) as ContactsService;
 				if (contactsService == null) throw new ApplicationException("Could not find ContactsService.");
+				ChatSession.ReceivedFilesDir = ((AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName)).ReceivedFilesDirectory;
 				started = true;
 			}
 			else
@@ -111,6 +112,7 @@ namespace SyriFen.YA3.ChatWindow
 			{
 				contactsService = App.ServiceRegistry.Lookup(typeof(ContactsService).FullName) as ContactsService;
 				if (contactsService == null) throw new ApplicationException("Could not find ContactsService.");
+				ChatSession.ReceivedFilesDir = ((AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName)).ReceivedFilesDirectory;
 
 				//Get the action list and register the actions
 				actionListService = App.ServiceRegistry.Lookup(typeof(ActionListService).FullName) as ActionListService;

@@ -1,0 +1,137 @@
+using System;
+using System.Collections;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using SyriFen.Contacts;
+using SyriFen.Presence;
+using SyriFen.Presence.WiredRedService;
+using Xunit;
+
+namespace YA.Tests
+{
+	/// <summary>
+	/// Two clients, each the client's own WiredRedService in an application domain of its own (the
+	/// service is a singleton), logged on to the presence server stand-in on a free port.
+	/// </summary>
+	public class PresenceTests : IDisposable
+	{
+		private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		private readonly ArrayList domains = new ArrayList();
+
+		public PresenceTests()
+		{
+			this.listener.Start();
+			Thread server = new Thread(new Stubs.PresenceServer.PresenceServer(this.listener).Run);
+			server.IsBackground = true;
+			server.Start();
+		}
+
+		public void Dispose()
+		{
+			this.listener.Stop();
+			foreach (AppDomain domain in this.domains)
+				AppDomain.Unload(domain);
+		}
+
+		[Fact]
+		public void AStatusChangeReachesTheOtherClient()
+		{
+			PresenceClient alice = this.LogOn("{A1}", "Alice");
+			PresenceClient bob = this.LogOn("{B1}", "Bob");
+			Assert.True(alice.WaitFor("{B1} online"));
+
+			bob.SetStatus(PresenceStatus.busy, "Out to lunch");
+
+			Assert.True(alice.WaitFor("{B1} busy Out to lunch"));
+		}
+
+		[Fact]
+		public void AChatMessageReachesTheOtherClient()
+		{
+			PresenceClient alice = this.LogOn("{A2}", "Alice");
+			PresenceClient bob = this.LogOn("{B2}", "Bob");
+			Assert.True(alice.WaitFor("{B2} online"));
+
+			alice.Chat("{B2}", "Hello Bob");
+
+			Assert.True(bob.WaitFor("{A2} says Hello Bob"));
+		}
+
+		private PresenceClient LogOn(string uid, string name)
+		{
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			AppDomain domain = AppDomain.CreateDomain(uid, null, setup);
+			this.domains.Add(domain);
+			PresenceClient client = (PresenceClient)domain.CreateInstanceAndUnwrap(typeof(PresenceClient).Assembly.FullName, typeof(PresenceClient).FullName);
+			Assert.True(client.LogOn(uid, name, ((IPEndPoint)this.listener.LocalEndpoint).Port));
+			return client;
+		}
+	}
+
+	/// <summary>One client: the service, as the chat feature and the presence service use it, noting what it hears.</summary>
+	public class PresenceClient : MarshalByRefObject
+	{
+		private readonly WiredRedService wrs = WiredRedService.Instance;
+		private readonly ArrayList heard = new ArrayList();
+		private readonly ManualResetEvent connected = new ManualResetEvent(false);
+		private IChatSession session;
+
+		public bool LogOn(string uid, string name, int port)
+		{
+			this.wrs.Initialize();
+			this.wrs.ConnectComplete += delegate { this.connected.Set(); };
+			this.wrs.ContactAdded += this.OnStatus;
+			this.wrs.ContactStatusChanged += this.OnStatus;
+			this.wrs.ChatSessionStarted += delegate(object sender, IChatSession session)
+			{
+				this.session = session;
+				session.Text += delegate(IChatSession s, ChatTextEventArgs e) { this.Heard(e.Sender.UID + " says " + e.Text); };
+			};
+			if (!this.wrs.Login(uid, "127.0.0.1", port, name) || !this.connected.WaitOne(10000))
+				return false;
+			this.wrs.ChatFeatureEnabled = true;
+			return this.wrs.RequestStatusForAll();
+		}
+
+		public void SetStatus(PresenceStatus status, string message)
+		{
+			this.wrs.SetStatus(status);
+			this.wrs.SetStatusMessage(message);
+		}
+
+		public void Chat(string uid, string text)
+		{
+			this.wrs.CreateChatSession(new IWiredRedContact[] { this.wrs.GetContactByUID(uid) });
+			for (int i = 0; this.session == null && i < 1000; i++)
+				Thread.Sleep(10);
+			this.session.SendText(text);
+		}
+
+		public bool WaitFor(string what)
+		{
+			for (int i = 0; i < 1000; i++)
+			{
+				lock (this.heard)
+					if (this.heard.Contains(what))
+						return true;
+				Thread.Sleep(10);
+			}
+			return false;
+		}
+
+		private void OnStatus(object sender, StatusChangeEventArgs e)
+		{
+			IWiredRedContact contact = (IWiredRedContact)e.contact;
+			this.Heard((contact.UID + " " + contact.PresenceStatus + " " + contact.StatusMessage).Trim());
+		}
+
+		private void Heard(string what)
+		{
+			lock (this.heard)
+				this.heard.Add(what);
+		}
+	}
+}
