@@ -12,7 +12,7 @@ namespace SyriFen.MSN
 	/// </summary>
 	internal class LCSClass: IMessengerClass, IDisposable
 	{
-		CommunicatorAPI.MessengerClass messenger;
+		CommunicatorAPI.Messenger messenger;
 		CommunicatorAPI.IMessengerServices messengerServices;
 
 		/// <summary>

@@ -11,7 +11,7 @@ namespace SyriFen.MSN
 	/// </summary>
 	internal class LiveMessengerClass: IMessengerClass, IDisposable
 	{
-		MSNMessenger.MessengerClass messenger;
+		MSNMessenger.Messenger messenger;
 		MSNMessenger.IMessengerServices messengerServices;
 
 		public LiveMessengerClass()

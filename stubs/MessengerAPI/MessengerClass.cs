@@ -1,8 +1,14 @@
 // Stand-in for MessengerAPI.MessengerClass (Windows Messenger automation). Windows Messenger cannot
 // run here; the messenger holds its services and contact list as plain objects a test or the host
-// fills, answers the calls from them and raises the events when they change.
+// fills, answers the calls from them and raises the events when they change. It starts with what the
+// messengers data file (Messengers.txt beside the program) gives for its library (MessengerAPI here;
+// CommunicatorAPI and MSNMessenger for the messengers of stubs/Messengers), one tab-separated line each:
+//   library  service  service-id  service-name  my-signin-name  my-friendly-name  status
+//   library  contact  service-id  signin-name  friendly-name  status
+// with status a MISTATUS name without its MISTATUS_ prefix (ONLINE, BUSY, AWAY, OFFLINE, ...).
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace MessengerAPI
 {
@@ -29,6 +35,39 @@ namespace MessengerAPI
 		public event DMessengerEvents_OnContactListAddEventHandler OnContactListAdd;
 		public event DMessengerEvents_OnContactListRemoveEventHandler OnContactListRemove;
 		public event DMessengerEvents_OnContactFriendlyNameChangeEventHandler OnContactFriendlyNameChange;
+
+		public MessengerClass()
+			: this("MessengerAPI")
+		{
+		}
+
+		public MessengerClass(string library)
+		{
+			string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Messengers.txt");
+			if (!File.Exists(file))
+				return;
+			Dictionary<string, string> serviceNames = new Dictionary<string, string>();
+			foreach (string line in File.ReadAllLines(file))
+			{
+				string[] f = line.Split('\t');
+				if (f[0] != library || f.Length < 6)
+					continue;
+				MISTATUS status = (MISTATUS)Enum.Parse(typeof(MISTATUS), "MISTATUS_" + f[f.Length - 1].Trim(), true);
+				if (f[1] == "service" && f.Length >= 7)
+				{
+					IMessengerService service = new IMessengerService(f[2], f[3], f[4], f[5]);
+					service.MyStatus = myStatus = status;
+					serviceNames[f[2]] = f[3];
+					services.Add(service);
+				}
+				else if (f[1] == "contact")
+				{
+					IMessengerContact contact = new IMessengerContact(f[3], f[4], f[2], serviceNames.ContainsKey(f[2]) ? serviceNames[f[2]] : f[2]);
+					contact.Status = status;
+					AddContact(contact);
+				}
+			}
+		}
 
 		public object MyContacts
 		{
