@@ -58,6 +58,18 @@ namespace YA.Tests
 			Assert.True(bob.WaitFor("{A2} says Hello Bob"));
 		}
 
+		[Fact]
+		public void AClientThatLeavesIsSeenOffline()
+		{
+			PresenceClient alice = this.LogOn("{A3}", "Alice");
+			PresenceClient bob = this.LogOn("{B3}", "Bob");
+			Assert.True(bob.WaitFor("{A3} online"));
+
+			alice.LogOff();
+
+			Assert.True(bob.WaitFor("{A3} offline"));
+		}
+
 		private PresenceClient LogOn(string uid, string name)
 		{
 			AppDomainSetup setup = new AppDomainSetup();
@@ -94,6 +106,11 @@ namespace YA.Tests
 				return false;
 			this.wrs.ChatFeatureEnabled = true;
 			return this.wrs.RequestStatusForAll();
+		}
+
+		public void LogOff()
+		{
+			this.wrs.Disconnect();
 		}
 
 		public void SetStatus(PresenceStatus status, string message)
