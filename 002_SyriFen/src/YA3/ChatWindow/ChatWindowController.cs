@@ -50,6 +50,10 @@ namespace SyriFen.YA3.ChatWindow
 				contactsService = App.ServiceRegistry.Lookup(typeof(ContactsService).FullName) as ContactsService;
 				if (contactsService == null) throw new ApplicationException("Could not find ContactsService.");
 				ChatSession.ReceivedFilesDir = ((AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName)).ReceivedFilesDirectory;
+				// The boot manager calls Powerup only, so the actions are registered here too.
+				actionListService = App.ServiceRegistry.Lookup(typeof(ActionListService).FullName) as ActionListService;
+				actionListService.RegisterAction("ShowChatWindow",new ActionListService.ActionHandler(ShowChatWindowActionHandler));
+				actionListService.RegisterAction("FlashChatWindow",new ActionListService.ActionHandler(FlashChatWindowActionHandler));
 				started = true;
 			}
 			else
