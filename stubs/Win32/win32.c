@@ -32,9 +32,6 @@ HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t th
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
 
-/* kernel32: mailslots, the client's channel to the dialler and the plug-ins; none opens */
-HANDLE CreateMailslot(const void *name, uint32_t maxMessageSize, uint32_t readTimeout, void *security) { return INVALID_HANDLE_VALUE; }
-
 /* hid and setupapi: the USB handsets; none is plugged in. */
 typedef struct { uint32_t data1; uint16_t data2, data3; uint8_t data4[8]; } GUID;
 void HidD_GetHidGuid(GUID *hidGuid)
