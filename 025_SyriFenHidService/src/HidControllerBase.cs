@@ -199,11 +199,14 @@ namespace SyriFen.HidService
                             throw new HidException("Error opening async handle");
                         }
 
-                        // Open a Filestream for Async
-                        asyncStream = new FileStream(new SafeFileHandle(asyncHandle, false),
+                        // Open a Filestream for Async. Mono wraps only handles it opened itself, so
+                        // there the stream opens the device path.
+                        asyncStream = System.Environment.OSVersion.Platform != PlatformID.Unix
+                            ? new FileStream(new SafeFileHandle(asyncHandle, false),
                             FileAccess.ReadWrite,
                             DEFAULT_STREAM_BUFFER_SIZE,
-                            true);
+                            true)
+                            : new FileStream(devicePath, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, DEFAULT_STREAM_BUFFER_SIZE, true);
                     }
 
                     // Get Manufacturer, and Product Strings

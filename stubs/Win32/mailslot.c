@@ -50,7 +50,7 @@ static HANDLE fail(int error)
 	return INVALID_HANDLE_VALUE;
 }
 
-static HANDLE open_file(int fd, BOOL (*read)(struct file *, void *, uint32_t, uint32_t *),
+HANDLE open_file(int fd, BOOL (*read)(struct file *, void *, uint32_t, uint32_t *),
 	BOOL (*write)(struct file *, const void *, uint32_t, uint32_t *), uint32_t timeout)
 {
 	struct file *file = calloc(1, sizeof *file);
@@ -179,11 +179,13 @@ BOOL GetMailslotInfo(HANDLE handle, uint32_t *maxMessageSize, uint32_t *nextSize
 }
 
 /* kernel32 files: CreateFile opens what the path names, by its prefix; any other path is not found. */
+HANDLE hid_open(const char *path);
 static const struct {
 	const char *prefix;
 	HANDLE (*open)(const char *path);
 } devices[] = {
 	{ "\\\\.\\mailslot\\", mailslot_open },
+	{ "/", hid_open },
 };
 
 HANDLE CreateFile(const char *path, uint32_t access, uint32_t share, void *security, uint32_t disposition, uint32_t attributes, HANDLE template)
