@@ -70,7 +70,7 @@ namespace TelephonyProxy
 				{
 					object data = m.GetLParam(typeof(FormX.COPYDATASTRUCT));
 					object msgid = NewLateBinding.LateGet(data, null, "dwData", new object[0], null, null, null);
-					b = new byte[(Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null)) + 1)];
+					b = new byte[Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null))];
 					System.Runtime.InteropServices.Marshal.Copy((IntPtr)NewLateBinding.LateGet(data, null, "lpData", new object[0], null, null, null), b, 0,Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null)));
 					parent.fire(Conversions.ToInteger(msgid), ref b);
 				}

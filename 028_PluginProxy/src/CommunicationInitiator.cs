@@ -120,10 +120,8 @@ namespace PluginProxy
 		[DispId(5)]
 		public bool IsYARunning()
 		{
-			// The name is matched without the ".exe" extension, and processes of any session
-			// count.
-			Process[] processes = Process.GetProcessesByName("YA");
-			return processes.Length > 0;
+			// The client runs while its receiving window is there, whatever its process is named.
+			return !WMCOPYDATA.FormX.FindWindow(null, DESTINATION).Equals(IntPtr.Zero);
 		}
 	}
 
@@ -284,7 +282,7 @@ namespace PluginProxy
 		{
 			Application.ExitThread();
 		}
-		private class FormX : NativeWindow
+		internal class FormX : NativeWindow
 		{
 			const int WCOPYDATA = 0x004A;
 			public const int WM_CLOSE = 0x0010;

@@ -16,7 +16,6 @@ typedef void *HANDLE;
 #define INVALID_HANDLE_VALUE ((HANDLE)(intptr_t)-1)
 
 /* user32: windows of other programs */
-HANDLE FindWindow(const void *className, const void *windowName) { return 0; }
 int32_t GetSystemMetrics(int32_t index) { return 0; }
 /* Every window here belongs to this process and to the thread asking. */
 uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)

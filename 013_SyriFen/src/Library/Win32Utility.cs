@@ -36,18 +36,19 @@ namespace SyriFen.Library
 		#region Structures
 
 		/// <summary>
-		/// The Win32 COPYDATASTRUCT sent with WM_COPYDATA.
+		/// The Win32 COPYDATASTRUCT sent with WM_COPYDATA, laid out as every receiver of the project
+		/// reads it (a 32-bit dwData).
 		/// </summary>
 		[StructLayout(LayoutKind.Sequential)]
 		public struct COPYDATASTRUCT
 		{
-			public IntPtr dwData;
+			public int dwData;
 			public int cbData;
 			public IntPtr lpData;
 
 			public COPYDATASTRUCT(int data, int size, IntPtr buffer)
 			{
-				dwData = new IntPtr(data);
+				dwData = data;
 				cbData = size;
 				lpData = buffer;
 			}

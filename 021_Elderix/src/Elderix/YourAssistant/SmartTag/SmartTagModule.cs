@@ -179,8 +179,10 @@ namespace Elderix.YourAssistant.SmartTag
 				MessageBox.Show(rm.GetString("tagwarningyaremoved"), rm.GetString("warning")); 
 				return;
 			}
+			// A word that stands for a known person is sent as the full name it was recognised for.
+			string name;
 			// A false result is reported as the assistant not running.
-			if(!MailslotClientTool.SendCommand(MailslotClientTool.Command.Dial, e.Text))
+			if(!MailslotClientTool.SendCommand(MailslotClientTool.Command.Dial, Tools.names.TryGetValue(e.Text, out name) ? name : e.Text))
 				MessageBox.Show(rm.GetString("tagwarningyanotrunning"), rm.GetString("warning")); 
 		}
 		#endregion

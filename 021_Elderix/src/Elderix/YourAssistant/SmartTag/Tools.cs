@@ -66,7 +66,7 @@ namespace Elderix.YourAssistant.SmartTag
         /// A value is not always a two-word name ("Wanda", "Pia"), and such values will not match
         /// the full name pattern.
         /// </summary>
-        private static readonly Dictionary<string, string> names = new Dictionary<string,string>{
+        internal static readonly Dictionary<string, string> names = new Dictionary<string,string>{
                                                                     {"Adam","Adam Fairbrook"},
                                                                     {"Adams","Adam Fairbrook"},
                                                                     {"Brian","Brian Holloway"},

@@ -1,0 +1,222 @@
+/*
+ * Stand-in for the user32 calls that carry WM_COPYDATA from one program to another: FindWindow,
+ * FindWindowEx and SendMessage. The windows here are Mono's Windows Forms windows on X11. A top-level
+ * window (a child of the root, or of a window manager's frame) is found by its title and answered
+ * with Mono's handle for it, its client window (the child of the X window that bears the title).
+ * SendMessage hands the message to that window's thread as Mono's own PostMessage does between its
+ * threads: an X ClientMessage of the type _SWF_PostMessageAtom carrying (window, message, wParam,
+ * lParam), which Mono's X11 driver delivers to the window's WndProc. The COPYDATASTRUCT and its bytes
+ * are first copied into shared memory that each process loading this library maps at one address
+ * (below 2 GB: a ClientMessage carries 32 bits), so lParam points at them in the receiver too.
+ * The message is posted and SendMessage answers 0 at once; the copy stays until later messages reuse
+ * its room. No other message is carried, and a search by a Windows class name finds nothing.
+ */
+#define _GNU_SOURCE
+#include <fcntl.h>
+#include <pthread.h>
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <sys/mman.h>
+#include <unistd.h>
+#include <xcb/xcb.h>
+
+typedef void *HANDLE;
+#define WM_COPYDATA 0x004A
+
+/* As every caller declares it: dwData and cbData of 32 bits, then the pointer. */
+typedef struct {
+	int32_t dwData;
+	int32_t cbData;
+	const void *lpData;
+} COPYDATASTRUCT;
+
+#define SHARED_ADDRESS ((void *)0x5a000000)
+#define SHARED_SIZE (16 << 20)
+#define SHARED_ROOM (SHARED_SIZE - 64)
+
+/* One area per user and X display; "next" counts the bytes ever taken, so the room wraps. */
+static struct shared {
+	uint64_t next;
+	char pad[56];
+	char room[SHARED_ROOM];
+} *shared;
+
+__attribute__((constructor)) static void map_shared(void)
+{
+	const char *display = getenv("DISPLAY");
+	char name[128];
+	if (!display || snprintf(name, sizeof name, "/YAWin32-%u-copydata-%s", (unsigned)getuid(), display) >= (int)sizeof name)
+		return;
+	int fd = shm_open(name, O_RDWR | O_CREAT | O_CLOEXEC, 0600);
+	if (fd < 0)
+		return;
+	if (ftruncate(fd, SHARED_SIZE) == 0) {
+		void *area = mmap(SHARED_ADDRESS, SHARED_SIZE, PROT_READ | PROT_WRITE, MAP_SHARED | MAP_FIXED_NOREPLACE, fd, 0);
+		if (area == SHARED_ADDRESS)
+			shared = area;
+		else if (area != MAP_FAILED)
+			munmap(area, SHARED_SIZE);
+	}
+	close(fd);
+}
+
+static COPYDATASTRUCT *shared_copy(const COPYDATASTRUCT *data)
+{
+	size_t size = (sizeof *data + (size_t)data->cbData + 15) & ~(size_t)15;
+	if (!shared || data->cbData < 0 || size > SHARED_ROOM)
+		return NULL;
+	uint64_t start;
+	do
+		start = __atomic_fetch_add(&shared->next, size, __ATOMIC_RELAXED) % SHARED_ROOM;
+	while (start + size > SHARED_ROOM);
+	COPYDATASTRUCT *copy = (COPYDATASTRUCT *)(shared->room + start);
+	copy->dwData = data->dwData;
+	copy->cbData = data->cbData;
+	copy->lpData = copy + 1;
+	if (data->cbData > 0)
+		memcpy(copy + 1, data->lpData, (size_t)data->cbData);
+	return copy;
+}
+
+static xcb_connection_t *connection;
+static xcb_window_t root;
+static xcb_atom_t post_atom;
+static pthread_once_t connected = PTHREAD_ONCE_INIT;
+
+static void connect_display(void)
+{
+	int screen;
+	xcb_connection_t *c = xcb_connect(NULL, &screen);
+	if (xcb_connection_has_error(c)) {
+		xcb_disconnect(c);
+		return;
+	}
+	xcb_screen_iterator_t screens = xcb_setup_roots_iterator(xcb_get_setup(c));
+	for (; screen > 0; screen--)
+		xcb_screen_next(&screens);
+	root = screens.data->root;
+	xcb_intern_atom_reply_t *atom = xcb_intern_atom_reply(c, xcb_intern_atom(c, 0, 20, "_SWF_PostMessageAtom"), NULL);
+	if (!atom) {
+		xcb_disconnect(c);
+		return;
+	}
+	post_atom = atom->atom;
+	free(atom);
+	connection = c;
+}
+
+/* The children of each window, in stacking order; a window that is gone has none. */
+static xcb_window_t *children(const xcb_window_t *windows, int count, int *total)
+{
+	xcb_query_tree_cookie_t *cookies = malloc(sizeof *cookies * (count ? count : 1));
+	xcb_window_t *all = NULL;
+	*total = 0;
+	for (int i = 0; i < count; i++)
+		cookies[i] = xcb_query_tree(connection, windows[i]);
+	for (int i = 0; i < count; i++) {
+		xcb_query_tree_reply_t *tree = xcb_query_tree_reply(connection, cookies[i], NULL);
+		int n = tree ? xcb_query_tree_children_length(tree) : 0;
+		all = realloc(all, sizeof *all * (*total + n + 1));
+		if (n)
+			memcpy(all + *total, xcb_query_tree_children(tree), sizeof *all * n);
+		*total += n;
+		free(tree);
+	}
+	free(cookies);
+	return all;
+}
+
+/* Each window's title (WM_NAME) is compared with title: 1 it is, 0 it is not, -1 it has none. */
+static int *titled(const xcb_window_t *windows, int count, const char *title)
+{
+	xcb_get_property_cookie_t *cookies = malloc(sizeof *cookies * (count ? count : 1));
+	int *is = malloc(sizeof *is * (count ? count : 1));
+	for (int i = 0; i < count; i++)
+		cookies[i] = xcb_get_property(connection, 0, windows[i], XCB_ATOM_WM_NAME, XCB_GET_PROPERTY_TYPE_ANY, 0, 1024);
+	for (int i = 0; i < count; i++) {
+		xcb_get_property_reply_t *name = xcb_get_property_reply(connection, cookies[i], NULL);
+		if (!name || name->type == XCB_NONE)
+			is[i] = -1;
+		else
+			is[i] = xcb_get_property_value_length(name) == (int)strlen(title) &&
+				memcmp(xcb_get_property_value(name), title, strlen(title)) == 0;
+		free(name);
+	}
+	free(cookies);
+	return is;
+}
+
+/* Mono's handle of the next top-level window titled title after the one whose handle is after (0: the first). */
+static HANDLE find_window(const char *title, HANDLE after)
+{
+	pthread_once(&connected, connect_display);
+	if (!connection)
+		return 0;
+	int count, framed = 0, inner, total = 0;
+	xcb_window_t *tops = children(&root, 1, &count);
+	int *is = titled(tops, count, title);
+	/* The untitled children of the root are a window manager's frames: their children are top-level. */
+	xcb_window_t *frames = malloc(sizeof *frames * (count + 1));
+	for (int i = 0; i < count; i++)
+		if (is[i] < 0)
+			frames[framed++] = tops[i];
+	xcb_window_t *inside = children(frames, framed, &inner);
+	int *inside_is = titled(inside, inner, title);
+	xcb_window_t *found = malloc(sizeof *found * (count + inner + 1));
+	for (int i = 0; i < count; i++)
+		if (is[i] > 0)
+			found[total++] = tops[i];
+	for (int i = 0; i < inner; i++)
+		if (inside_is[i] > 0)
+			found[total++] = inside[i];
+	HANDLE handle = 0;
+	int passed = after == 0;
+	for (int i = 0; i < total && !handle; i++) {
+		int n;
+		xcb_window_t *client = children(&found[i], 1, &n);
+		HANDLE mine = (HANDLE)(uintptr_t)(n ? client[0] : found[i]);
+		free(client);
+		if (passed)
+			handle = mine;
+		else if (mine == after)
+			passed = 1;
+	}
+	free(tops), free(is), free(frames), free(inside), free(inside_is), free(found);
+	return handle;
+}
+
+HANDLE FindWindowEx(HANDLE parent, HANDLE childAfter, const char *className, const char *windowName)
+{
+	if (parent || className || !windowName)
+		return 0;
+	return find_window(windowName, childAfter);
+}
+
+HANDLE FindWindow(const char *className, const char *windowName)
+{
+	return FindWindowEx(0, 0, className, windowName);
+}
+
+intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam)
+{
+	pthread_once(&connected, connect_display);
+	if (message != WM_COPYDATA || !lParam || !connection)
+		return 0;
+	COPYDATASTRUCT *copy = shared_copy((const COPYDATASTRUCT *)lParam);
+	if (!copy)
+		return 0;
+	xcb_client_message_event_t event;
+	memset(&event, 0, sizeof event);
+	event.response_type = XCB_CLIENT_MESSAGE;
+	event.format = 32;
+	event.window = (xcb_window_t)(uintptr_t)window;
+	event.type = post_atom;
+	event.data.data32[0] = (uint32_t)(uintptr_t)window;
+	event.data.data32[1] = message;
+	event.data.data32[2] = (uint32_t)wParam;
+	event.data.data32[3] = (uint32_t)(uintptr_t)copy;
+	free(xcb_request_check(connection, xcb_send_event_checked(connection, 0, event.window, XCB_EVENT_MASK_NO_EVENT, (const char *)&event)));
+	return 0;
+}
