@@ -9,7 +9,9 @@
  * are first copied into shared memory that each process loading this library maps at one address
  * (below 2 GB: a ClientMessage carries 32 bits), so lParam points at them in the receiver too.
  * The message is posted and SendMessage answers 0 at once; the copy stays until later messages reuse
- * its room. No other message is carried, and a search by a Windows class name finds nothing.
+ * its room. It goes only to a process that maps that memory (it has called this library): the X
+ * server's X-Resource extension names the process that owns the window. No other message is
+ * carried, and a search by a Windows class name finds nothing.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -20,7 +22,9 @@
 #include <string.h>
 #include <sys/mman.h>
 #include <unistd.h>
+#include <sys/uio.h>
 #include <xcb/xcb.h>
+#include <xcb/xcbext.h>
 
 typedef void *HANDLE;
 #define WM_COPYDATA 0x004A
@@ -187,6 +191,33 @@ static HANDLE find_window(const char *title, HANDLE after)
 	return handle;
 }
 
+/* Whether the process owning the window maps the shared area, so lParam points at the copy there too. */
+static int receiver_maps_shared(xcb_window_t window)
+{
+	static xcb_extension_t resource = { "X-Resource", 0 };
+	static const xcb_protocol_request_t query_client_ids = { 2, &resource, 4, 0 };
+	struct { uint8_t major, minor; uint16_t length; uint32_t count, client, mask; } request = { 0, 0, 0, 1, window, 2 /* the client's process id */ };
+	struct iovec parts[4] = { { 0, 0 }, { 0, 0 }, { &request, sizeof request }, { 0, 0 } };
+	const xcb_query_extension_reply_t *present = xcb_get_extension_data(connection, &resource);
+	if (!present || !present->present)
+		return 0;
+	xcb_generic_error_t *error = NULL;
+	uint32_t *reply = xcb_wait_for_reply(connection, xcb_send_request(connection, XCB_REQUEST_CHECKED, parts + 2, &query_client_ids), &error);
+	free(error);
+	/* reply: 8 words of header (word 2: how many ids), then client, mask, byte length, process id */
+	int pid = reply && reply[2] > 0 && reply[10] == 4 ? (int)reply[11] : 0;
+	free(reply);
+	char path[32], line[256];
+	snprintf(path, sizeof path, "/proc/%d/maps", pid);
+	FILE *maps = pid ? fopen(path, "r") : NULL;
+	int found = 0;
+	while (maps && !found && fgets(line, sizeof line, maps))
+		found = strtoul(line, NULL, 16) == (uintptr_t)SHARED_ADDRESS && strstr(line, "/YAWin32-");
+	if (maps)
+		fclose(maps);
+	return found;
+}
+
 HANDLE FindWindowEx(HANDLE parent, HANDLE childAfter, const char *className, const char *windowName)
 {
 	if (parent || className || !windowName)
@@ -202,7 +233,7 @@ HANDLE FindWindow(const char *className, const char *windowName)
 intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam)
 {
 	pthread_once(&connected, connect_display);
-	if (message != WM_COPYDATA || !lParam || !connection)
+	if (message != WM_COPYDATA || !lParam || !connection || !receiver_maps_shared((xcb_window_t)(uintptr_t)window))
 		return 0;
 	COPYDATASTRUCT *copy = shared_copy((const COPYDATASTRUCT *)lParam);
 	if (!copy)
