@@ -36,7 +36,8 @@ typedef void *HANDLE;
 #define MAILSLOT_NO_MESSAGE ((uint32_t)-1)
 #define MAILSLOT_WAIT_FOREVER ((uint32_t)-1)
 
-/* What a handle of CreateFile or CreateMailslot is: ReadFile and WriteFile call the functions of its kind. */
+/* What a handle of CreateFile or CreateMailslot is (CloseHandle takes no other kind): ReadFile and WriteFile
+   call the functions of its kind. */
 struct file {
 	BOOL (*read)(struct file *file, void *buffer, uint32_t size, uint32_t *read);
 	BOOL (*write)(struct file *file, const void *buffer, uint32_t size, uint32_t *written);
