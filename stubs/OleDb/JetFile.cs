@@ -3,13 +3,27 @@
 using System;
 using System.Collections;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using Mono.Data.Sqlite;
 
 namespace Stubs.OleDb
 {
 	internal static class JetFile
 	{
+		/// <summary>
+		/// The text form Mono.Data.Sqlite stores a DateTime in, which #date# literals compare with.
+		/// </summary>
+		private const string DateFormat = "yyyy-MM-dd HH:mm:ss.FFFFFFF";
+
+		static JetFile()
+		{
+			SqliteFunction.RegisterFunction(typeof(JetLike));
+			SqliteFunction.RegisterFunction(typeof(JetDatePart));
+		}
+
 		/// <summary>
 		/// The database file an OLE DB connection string names; backslashes in it are folder separators.
 		/// </summary>
@@ -93,20 +107,77 @@ namespace Stubs.OleDb
 		}
 
 		/// <summary>
-		/// Jet DDL that SQLite spells otherwise: "DROP INDEX name ON table".
+		/// Jet SQL that SQLite spells or answers otherwise: "text" and #date# literals, @name
+		/// parameters (bound by position), qualified columns in UPDATE ... SET,
+		/// index names (Jet's are per table, SQLite's per file), "DROP INDEX name ON table", and
+		/// text columns that compare and sort without regard to case.
 		/// </summary>
 		public static string Translate(string sql)
 		{
 			if (sql == null)
 				return sql;
-			string trimmed = sql.Trim();
-			if (trimmed.StartsWith("DROP INDEX", StringComparison.OrdinalIgnoreCase))
+			Match update = Regex.Match(sql, @"^\s*UPDATE\s+(\w+)\s", RegexOptions.IgnoreCase);
+			string updated = update.Success ? update.Groups[1].Value : null;
+			StringBuilder jet = new StringBuilder(sql.Length + 16);
+			for (int i = 0; i < sql.Length; i++)
 			{
-				int on = trimmed.IndexOf(" ON ", StringComparison.OrdinalIgnoreCase);
-				if (on > 0)
-					return trimmed.Substring(0, on);
+				char c = sql[i];
+				int start = i;
+				if (c == '\'' || c == '"' || c == '[' || c == '#')
+				{
+					i = EndOf(sql, start);
+					string quoted = sql.Substring(start, i - start + 1);
+					DateTime date;
+					if (c == '"')
+						jet.Append("'").Append(quoted.Substring(1, quoted.Length - 2).Replace("\"\"", "\"").Replace("'", "''")).Append("'");
+					else if (c != '#')
+						jet.Append(quoted);
+					else if (DateTime.TryParse(quoted.Trim('#'), CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+						jet.Append("'").Append(date.ToString(DateFormat, CultureInfo.InvariantCulture)).Append("'");
+					else
+						throw new OleDbException("Syntax error in date in query expression '" + quoted + "'.");
+				}
+				else if (char.IsLetter(c) || c == '_' || c == '@')
+				{
+					while (i + 1 < sql.Length && (char.IsLetterOrDigit(sql[i + 1]) || sql[i + 1] == '_'))
+						i++;
+					string word = sql.Substring(start, i - start + 1);
+					if (c == '@')
+						jet.Append('?');
+					else if (updated != null && i + 1 < sql.Length && sql[i + 1] == '.' && string.Equals(word, updated, StringComparison.OrdinalIgnoreCase))
+						i++;
+					else
+						jet.Append(word);
+				}
+				else
+					jet.Append(c);
 			}
-			return sql;
+			string translated = jet.ToString();
+			if (Regex.IsMatch(translated, @"^\s*(CREATE|ALTER)\s+TABLE\s", RegexOptions.IgnoreCase))
+				return Regex.Replace(translated, @"(([(,]|\bADD|\bCOLUMN)\s*\w+\s+)(N?VARCHAR|N?CHAR|TEXT|MEMO)\b(\s*\(\s*\d+\s*\))?", "$0 COLLATE NOCASE", RegexOptions.IgnoreCase);
+			translated = Regex.Replace(translated, @"^\s*(CREATE\s+(UNIQUE\s+)?INDEX)\s+(\w+)\s+ON\s+(\w+)", "$1 [$4.$3] ON $4", RegexOptions.IgnoreCase);
+			return Regex.Replace(translated, @"^\s*(DROP\s+INDEX)\s+(\w+)\s+ON\s+(\w+)\s*$", "$1 [$3.$2]", RegexOptions.IgnoreCase);
+		}
+
+		/// <summary>
+		/// The index of the character that closes the quoted text, bracketed name or #date#
+		/// starting at start; a doubled quote inside quoted text stands for the quote.
+		/// </summary>
+		private static int EndOf(string sql, int start)
+		{
+			char close = sql[start] == '[' ? ']' : sql[start];
+			bool doubles = close == '\'' || close == '"';
+			int i = start + 1;
+			for (; i < sql.Length; i++)
+			{
+				if (sql[i] != close)
+					continue;
+				if (doubles && i + 1 < sql.Length && sql[i + 1] == close)
+					i++;
+				else
+					break;
+			}
+			return Math.Min(i, sql.Length - 1);
 		}
 	}
 }

@@ -35,5 +35,26 @@ namespace YA.Tests
 					Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void TwoTablesEachGetTheIndexOfTheirOwnColumnOfOneName()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			try
+			{
+				DbTools.CreateDatabase(folder, "test.mdb");
+				FieldInfo[] fields = {
+					new FieldInfo(-1, "Id", FieldInfo.DataType.INTEGER, true, true, false, true, true),
+					new FieldInfo(-1, "ContactId", FieldInfo.DataType.INTEGER, false, true, false, true, false) };
+
+				Assert.Equal(CreationResultEnum.NewOneCreated, DbTools.CreateTable(folder, "test.mdb", "PHONES", fields).Result);
+				Assert.Equal(CreationResultEnum.NewOneCreated, DbTools.CreateTable(folder, "test.mdb", "EMAILS", fields).Result);
+			}
+			finally
+			{
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			}
+		}
 	}
 }
