@@ -17,7 +17,9 @@ namespace SyriFen.Framework
 		private readonly ArrayList managers = new ArrayList( 1 );
 		private Form originalOwnerForm;
 		private string helpString;
-		private bool docked;
+		// The program's layout has its panels docked in the main window: a panel asks to dock in
+		// the first manager it is added to until a saved state says otherwise.
+		private bool docked = true;
 		private string dockedInName;
 		private bool shown = true;
 		private bool dragging;
@@ -116,6 +118,8 @@ namespace SyriFen.Framework
 		{
 			docked = true;
 			dockedInName = manager.Name;
+			// Docked, the panel keeps its height while the dock area grows for the next one.
+			Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
 			// The manager moves the panel into its dock area; the floating form goes away.
 			if ( originalOwnerForm != null )
 			{
@@ -127,6 +131,7 @@ namespace SyriFen.Framework
 		{
 			docked = false;
 			dockedInName = null;
+			Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 			if ( originalOwnerForm != null )
 			{
 				// Back into the floating form, at its top left corner.
@@ -217,6 +222,21 @@ namespace SyriFen.Framework
 		#endregion
 
 		#region Control Code
+
+		/// <summary>
+		/// Mono's Visible setter calls SetVisibleCore only when the control's own flag changes, and
+		/// a panel in a hidden form keeps its flag true: Show and Hide go to SetVisibleCore
+		/// themselves, so the panel docks or its form shows.
+		/// </summary>
+		public new void Show()
+		{
+			SetVisibleCore( true );
+		}
+
+		public new void Hide()
+		{
+			SetVisibleCore( false );
+		}
 
 		protected override void SetVisibleCore( bool value )
 		{

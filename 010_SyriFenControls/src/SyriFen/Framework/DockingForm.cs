@@ -317,8 +317,9 @@ namespace SyriFen.Framework
 		
 		private void DoDocking( IDockable aDockable, bool resort )
 		{
-			// The panel is sized to the dock width before being added. Sorting by Y lets the drop
-			// position decide the order.
+			// The panel is sized to the dock width before being added, once the window has laid out
+			// its dock area. Sorting by Y lets the drop position decide the order.
+			PerformLayout();
 			aDockable.Content.Width = dockPanel.Width;
 			aDockable.PrepareToDockIn( this );
 			preparedForDocking = false;
