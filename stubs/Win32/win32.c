@@ -27,6 +27,7 @@ uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)
 }
 /* No hook into the system's message handling is installed. */
 HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t threadId) { return 0; }
+BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
 
 /* kernel32: the process */
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
