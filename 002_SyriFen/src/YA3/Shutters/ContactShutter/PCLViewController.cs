@@ -319,8 +319,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             base.CopyContactsToGroup(contacts, destPimGroup);
 
             // Update is posted to the UI thread because this method can be called from the
-            // drag-drop worker thread.
-            ContactShutter.BeginInvoke(
+            // drag-drop worker thread. It goes through the panel, which has a window wherever it
+            // shows; the shutter's own form has none while the panel is docked.
+            ContactShutter.DockablePanel.BeginInvoke(
                 (MethodInvoker) delegate
                                     {
                                         Update();
