@@ -510,6 +510,8 @@ namespace SyriFen.Framework
 			{
 				// keep it the same size
 				MaximumSize = new Size( MaximumSize.Width, Height + verticalDiff );
+				// Mono does not shrink a form to a lower maximum by itself.
+				Height = MaximumSize.Height;
 				MinimumSize = new Size( MinimumSize.Width, Height );
 			}
 		}
