@@ -317,8 +317,9 @@ namespace SyriFen.Framework
 		
 		private void DoDocking( IDockable aDockable, bool resort )
 		{
-			// The panel is sized to the dock width before being added. Sorting by Y lets the drop
-			// position decide the order.
+			// The panel is sized to the dock width before being added, once the window has laid out
+			// its dock area. Sorting by Y lets the drop position decide the order.
+			PerformLayout();
 			aDockable.Content.Width = dockPanel.Width;
 			aDockable.PrepareToDockIn( this );
 			preparedForDocking = false;
@@ -509,6 +510,8 @@ namespace SyriFen.Framework
 			{
 				// keep it the same size
 				MaximumSize = new Size( MaximumSize.Width, Height + verticalDiff );
+				// Mono does not shrink a form to a lower maximum by itself.
+				Height = MaximumSize.Height;
 				MinimumSize = new Size( MinimumSize.Width, Height );
 			}
 		}
