@@ -122,7 +122,7 @@ namespace SyriFen.YA3.SettingsShutter
 				this.MaximumSize = new Size(500, 152);  // This needs resizing if another row becomes available
 				this.dockablePanel.Height = this.Height - 4;
 				listViewContainer1.Height = 86;  // This needs resizing if another row becomes available
-				Text = rm.GetString("yaGrabPanel1.DisplayName") + " - " + LocalizationHelper.LoadString("productname", ResourceHelper.GetResourceManager()).Trim();
+				Text = yaGrabPanel1.DisplayName + " - " + LocalizationHelper.LoadString("productname", ResourceHelper.GetResourceManager()).Trim();
 
 				LoadState();
 

@@ -83,7 +83,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 				this.MaximumSize = new System.Drawing.Size(500, 436);
 				this.DockablePanel.Height = Height - 4;
 				this.staticListContainer1.Height = 65;
-				this.Text = resourceManager.GetString("yaGrabPanel1.DisplayName") + " - " +
+				this.Text = yaGrabPanel1.DisplayName + " - " +
 					LocalizationHelper.LoadString("productname", ResourceHelper.GetResourceManager()).Trim();
 			}
 

@@ -76,7 +76,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
                 this.MaximumSize = new System.Drawing.Size(500, 471);
                 this.dockablePanel.Height = this.Height - 4;
                 this.panel1.Height = this.Height - 48;
-                this.Text = this.resourceManager.GetString( "yaGrabPanel1.DisplayName" ) + " - " + SyriFen.Library.LocalizationHelper.LoadString( "productname", YA3.ResourceHelper.GetResourceManager() ).Trim();
+                this.Text = this.yaGrabPanel1.DisplayName + " - " + SyriFen.Library.LocalizationHelper.LoadString( "productname", YA3.ResourceHelper.GetResourceManager() ).Trim();
             }
             this.missedLabel.Font = SyriFen.Controls.Library.AppFonts.BoldTextFont;
             this.incomingLabel.Font = SyriFen.Controls.Library.AppFonts.BoldTextFont;
