@@ -1,0 +1,57 @@
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+using SyriFen.YA3.ConfigurationWindow;
+using Xunit;
+
+namespace YA.Tests
+{
+	public class LayoutTests
+	{
+		[Fact]
+		public void ConfigurationWindowShowsOkApplyCancelAtTheBottomRightAndTheSheetBesideItsList()
+		{
+			using (ConfigurationWindow window = new ConfigurationWindow(new ConfigurationWindowController(), new ArrayList()))
+			{
+				LayOut(window);
+				Size client = window.ClientSize;
+				Rectangle ok = BoundsIn(window, "okButton");
+				Rectangle apply = BoundsIn(window, "applyButton");
+				Rectangle cancel = BoundsIn(window, "cancelButton");
+				Rectangle list = BoundsIn(window, "configurationWindowList1");
+				Rectangle sheet = BoundsIn(window, "propertySheetPanel");
+
+				foreach (Rectangle button in new Rectangle[] { ok, apply, cancel })
+				{
+					Assert.True(button.Width >= 75 && button.Height >= 23, "button " + button);
+					Assert.True(button.Top > client.Height / 2 && button.Bottom <= client.Height, "button " + button);
+				}
+				Assert.True(ok.Right <= apply.Left && apply.Right <= cancel.Left && cancel.Right <= client.Width);
+				Assert.True(list.Right <= sheet.Left && sheet.Right <= client.Width && sheet.Bottom <= ok.Top);
+				Assert.True(list.Height > 200 && sheet.Width > 300 && sheet.Height > 300, "list " + list + " sheet " + sheet);
+			}
+		}
+
+		/// <summary>Docks and anchors take effect as when the window is shown.</summary>
+		static void LayOut(Control control)
+		{
+			control.PerformLayout();
+			foreach (Control child in control.Controls)
+			{
+				LayOut(child);
+			}
+		}
+
+		/// <summary>Bounds of the named control in the window's client coordinates.</summary>
+		static Rectangle BoundsIn(Form window, string name)
+		{
+			Control control = window.Controls.Find(name, true)[0];
+			Rectangle bounds = control.Bounds;
+			for (Control parent = control.Parent; parent != window; parent = parent.Parent)
+			{
+				bounds.Offset(parent.Location);
+			}
+			return bounds;
+		}
+	}
+}
