@@ -6,6 +6,7 @@ namespace SyriFen.Telephony
     /// <summary>
     /// Call forwarding of a device: its state and the target of each forward.
     /// </summary>
+    [Serializable]
     public class LineForwardInfo
     {
         private LineForwardState state;

@@ -27,10 +27,14 @@ uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)
 }
 /* No hook into the system's message handling is installed. */
 HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t threadId) { return 0; }
+/* So there is none to remove: Windows refuses the null hook handle. */
+BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
 
 /* kernel32: the process */
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
+/* No other program has shared memory of that name open. */
+HANDLE OpenFileMapping(uint32_t access, BOOL inherit, const void *name) { return 0; }
 
 /* kernel32: mailslots, the client's channel to the dialler and the plug-ins; none opens */
 HANDLE CreateMailslot(const void *name, uint32_t maxMessageSize, uint32_t readTimeout, void *security) { return INVALID_HANDLE_VALUE; }

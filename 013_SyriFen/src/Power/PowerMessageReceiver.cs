@@ -32,11 +32,15 @@ namespace SyriFen.Power
 			}
 		}
 
+		/// <summary>
+		/// Lets the window go. Mono's X11 driver cannot destroy a window that belongs to no control
+		/// (it takes every window it destroys for a control's), so the window ends with the process.
+		/// </summary>
 		public void Close()
 		{
 			if (Handle != IntPtr.Zero)
 			{
-				DestroyHandle();
+				ReleaseHandle();
 			}
 		}
 
