@@ -108,8 +108,10 @@ namespace SyriFen.Search.KMSearch
 			info.AddValue("IndexOnMSNID", this.IndexOnMSNID);
 			info.AddValue("fileSystemIndexPath", this.fileSystemIndexPath);
 			info.AddValue("outlookIndexPath", this.outlookIndexPath);
-			info.AddValue("fileSystemLastIndexingDate", this.fileSystemLastIndexingDate);
-			info.AddValue("outlookLastIndexingDate", this.outlookLastIndexingDate);
+			// The dates are written as round-trip text: Mono's SOAP reader cannot read a DateTime
+			// value back, and GetValue turns the text into the DateTime again.
+			info.AddValue("fileSystemLastIndexingDate", this.fileSystemLastIndexingDate.ToString("o"));
+			info.AddValue("outlookLastIndexingDate", this.outlookLastIndexingDate.ToString("o"));
 		}
 
 		/// <summary>

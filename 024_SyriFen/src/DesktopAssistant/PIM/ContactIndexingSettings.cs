@@ -91,7 +91,9 @@ namespace SyriFen.DesktopAssistant.PIM
             // These four names must match the ones read by the deserializing constructor, or
             // settings saved earlier can no longer be read.
             info.AddValue("interval", interval);
-            info.AddValue("time", time);
+            // Written as round-trip text: Mono's SOAP reader cannot read a DateTime value back,
+            // and GetValue turns the text into the DateTime again.
+            info.AddValue("time", time.ToString("o"));
             info.AddValue("locations", locations);
             info.AddValue("treeInfo", treeInfo);
         }
