@@ -1,22 +1,24 @@
-using System.Threading;
+using System;
+using System.IO;
 
 namespace SyriFen.Library
 {
 	/// <summary>
-	/// Lets one copy of a program run at a time: the first copy holds a named mutex until
-	/// Shutdown; a later copy finds it held.
+	/// Lets one copy of a program run at a time: the first copy holds a lock on a file of the
+	/// given name in the user's application data until Shutdown; a later copy finds it held.
+	/// (Mono does not share a named mutex between processes; a file lock is shared.)
 	/// </summary>
 	public sealed class SingletonApp
 	{
 		private static string name = "SingletonApp";
-		private static Mutex mutex;
+		private static FileStream lockFile;
 
 		private SingletonApp()
 		{
 		}
 
 		/// <summary>
-		/// The name of the mutex; set before IsAppStarted.
+		/// The name of the lock; set before IsAppStarted.
 		/// </summary>
 		public static string Name
 		{
@@ -25,24 +27,29 @@ namespace SyriFen.Library
 		}
 
 		/// <summary>
-		/// True when another copy already runs; otherwise this copy takes the mutex.
+		/// True when another copy already runs; otherwise this copy takes the lock.
 		/// </summary>
 		public static bool IsAppStarted()
 		{
 			lock (typeof(SingletonApp))
 			{
-				if (mutex != null)
+				if (lockFile != null)
 				{
 					return false;
 				}
-				bool createdNew;
-				Mutex m = new Mutex(true, name, out createdNew);
-				if (!createdNew)
+				string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+				Directory.CreateDirectory(folder);
+				FileStream file = new FileStream(Path.Combine(folder, name + ".lock"), FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+				try
 				{
-					m.Close();
+					file.Lock(0, 1);
+				}
+				catch (IOException)
+				{
+					file.Close();
 					return true;
 				}
-				mutex = m;
+				lockFile = file;
 				return false;
 			}
 		}
@@ -51,11 +58,11 @@ namespace SyriFen.Library
 		{
 			lock (typeof(SingletonApp))
 			{
-				if (mutex != null)
+				if (lockFile != null)
 				{
-					mutex.ReleaseMutex();
-					mutex.Close();
-					mutex = null;
+					lockFile.Unlock(0, 1);
+					lockFile.Close();
+					lockFile = null;
 				}
 			}
 		}
