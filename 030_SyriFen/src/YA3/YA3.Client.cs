@@ -18,6 +18,7 @@ using static SyriFen.Framework.App;
 using SyriFen.Library;
 using SyriFen.Licensing;
 using SyriFen.Database;
+using SyriFen.ErrorReporting;
 using SyriFen.YA.YA32UpgradeType;
 using SyriFen.YA3;
 using SyriFen.YA3.Licensing;
@@ -593,6 +594,12 @@ namespace SyriFen.YA3
             Thread.CurrentThread.Name = "MainThread";
 
             SingletonApp.Name = "YASingletonRunner";
+
+            // Error boxes and unhandled exceptions send their report to the server the settings name.
+            ErrorDetector.ServerUri = new Uri(Settings["ErrorReportServerUri"]);
+            ErrorDetector.ApplicationInfoBuilder = new ApplicationInfoBuilder();
+            ErrorDetector.PromptUser = true;
+            ErrorDetector.On = true;
 
             if (!MainClass.AlreadyStarted())
             {
