@@ -1264,6 +1264,10 @@ namespace SyriFen.YA3
 
             MainClass.Exit();
             Log.LogInfo("Your Assistant", "Shut Down Complete");
+
+            // Under Mono, the Application.Exit in MainClass.Exit ends only this thread's message
+            // loop, not the one the program's main thread runs, which would keep the process alive.
+            System.Environment.Exit(0);
         }
 
         #endregion
