@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Reflection;
+using SyriFen.DesktopAssistant.PIM;
+using SyriFen.Library;
+using SyriFen.Search.KMSearch;
+using SyriFen.Telephony;
+using SyriFen.YA;
+using SyriFen.YA3;
+using Xunit;
+
+namespace YA.Tests
+{
+	public class SettingsTests
+	{
+		[Fact]
+		public void StoreReadsBackTheSettingsItSaved()
+		{
+			string file = Path.GetTempFileName();
+			try
+			{
+				ContactIndexingSettings indexing = new ContactIndexingSettings();
+				indexing.Interval = new TimeSpan(7, 0, 0, 0);
+				indexing.Time = DateTime.MinValue.Date.AddHours(22.5);
+				KMIndexSettings search = new KMIndexSettings();
+				search.IndexOnMSNID = !search.IndexOnMSNID;
+				ForwardProfile profile = new ForwardProfile();
+				profile.Name = "Away";
+				profile.LineForwardInfo = new LineForwardInfo(LineForwardState.Unconditional);
+
+				Store saved = new Store(file);
+				saved.Load();
+				saved["ContactIndexingSettings"] = indexing;
+				saved["SyriFen.KMCore.KMService"] = search;
+				saved["Profile"] = profile;
+				saved.Save();
+
+				Store loaded = new Store(file);
+				loaded.Load();
+				ContactIndexingSettings indexingBack = (ContactIndexingSettings)loaded["ContactIndexingSettings"];
+				Assert.Equal(indexing.Interval, indexingBack.Interval);
+				Assert.Equal(indexing.Time, indexingBack.Time);
+				Assert.Equal(search, loaded["SyriFen.KMCore.KMService"]);
+				Assert.Equal(profile, loaded["Profile"]);
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void UpgradeMovesAnOlderFolderToTheClientsDataFolder()
+		{
+			string config = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+			try
+			{
+				string root = Path.GetDirectoryName(Win32Utility.RoamableUserDataDirectory);
+				Directory.CreateDirectory(Path.Combine(root, "YA4.1"));
+				Store older = new Store(Path.Combine(Path.Combine(root, "YA4.1"), "ya.cfg"));
+				older.Load();
+				older["ContactShutterSettings:ActiveView"] = "Corporate";
+				older.Save();
+
+				UpdateSettings.Update();
+
+				// The folder the client reads is named by YA.exe's product, as Application.ProductName
+				// gives it when YA.exe runs.
+				string product = typeof(MainYA).Assembly.GetCustomAttribute<AssemblyProductAttribute>().Product;
+				Store taken = new Store(Path.Combine(Path.Combine(root, product), "ya.cfg"));
+				taken.Load();
+				Assert.Equal("Corporate", taken["ContactShutterSettings:ActiveView"]);
+				Assert.False(Directory.Exists(Path.Combine(root, "YA4.1")));
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+				Directory.Delete(config, true);
+			}
+		}
+	}
+}
