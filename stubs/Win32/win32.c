@@ -2,9 +2,10 @@
  * Stand-in for the Windows system libraries (user32, kernel32) that the client calls through
  * DllImport. There is no Windows here: Mono's <dllmap> in YA.exe.config (App.config) sends those
  * calls to this library, built as out/libYAWin32.so by Win32.targets. Each function answers the way
- * Windows answers when the thing asked for is not there: no other program's window is found, no
- * mailslot opens. Only the functions the client's start reaches
- * are here, and the working-set request of the PIM index runs.
+ * Windows answers when the thing asked for is not there (no hook, no shared memory of another
+ * program). Only the functions the client's start and Exit reach are here, and the working-set request
+ * of the PIM index runs; mailslot.c, window.c and hid.c hold the mailslots, the windows of other
+ * programs and the USB handset.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
@@ -26,8 +27,11 @@ uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)
 }
 /* No hook into the system's message handling is installed. */
 HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t threadId) { return 0; }
+/* So there is none to remove: Windows refuses the null hook handle. */
 BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
 
 /* kernel32: the process */
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
+/* No other program has shared memory of that name open. */
+HANDLE OpenFileMapping(uint32_t access, BOOL inherit, const void *name) { return 0; }

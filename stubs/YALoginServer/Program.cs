@@ -2,7 +2,7 @@
 // service (RefusingLoginService, YAServer/YALoginService) and the services the client calls beside it,
 // which hand out what the data file holds (port from the first argument, else 2114, the client's
 // YAAccountInfo_ServerPort; data file from the second, else YAServer.data beside the program) until
-// it is stopped.
+// it is stopped; ErrorReportReceiver takes the error reports on the next port.
 using System;
 using System.Collections;
 using System.IO;
@@ -19,6 +19,7 @@ namespace Stubs.YALoginServer
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 2114;
 			Publish(port, args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "YAServer.data"));
+			ErrorReportReceiver.Start(port + 1);
 			Console.WriteLine("YA server stand-in listening on port " + port + "; every login is refused.");
 			Thread.Sleep(Timeout.Infinite);
 		}
