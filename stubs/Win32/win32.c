@@ -11,6 +11,7 @@
 #include <stdint.h>
 #include <unistd.h>
 #include <sys/syscall.h>
+#include <time.h>
 
 typedef int32_t BOOL;
 typedef void *HANDLE;
@@ -29,9 +30,24 @@ uint32_t GetWindowThreadProcessId(HANDLE window, uint32_t *processId)
 HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t threadId) { return 0; }
 /* So there is none to remove: Windows refuses the null hook handle. */
 BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
+/* Mono's windows are top-level X windows already: a window given no parent stays where it is. */
+HANDLE SetParent(HANDLE child, HANDLE parent) { return 0; }
 
 /* kernel32: the process */
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
 /* No other program has shared memory of that name open. */
 HANDLE OpenFileMapping(uint32_t access, BOOL inherit, const void *name) { return 0; }
+/* The high-resolution counter is the monotonic clock, counted in nanoseconds. */
+BOOL QueryPerformanceFrequency(int64_t *frequency)
+{
+	*frequency = 1000000000;
+	return 1;
+}
+BOOL QueryPerformanceCounter(int64_t *count)
+{
+	struct timespec now;
+	clock_gettime(CLOCK_MONOTONIC, &now);
+	*count = (int64_t)now.tv_sec * 1000000000 + now.tv_nsec;
+	return 1;
+}
