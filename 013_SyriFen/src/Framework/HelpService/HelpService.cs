@@ -67,7 +67,11 @@ namespace SyriFen.Framework.HelpService
 			}
 			try
 			{
-				Process.Start( page );
+				// Mono opens no document by itself: on Unix the desktop's opener shows the page.
+				if ( System.Environment.OSVersion.Platform == PlatformID.Unix )
+					Process.Start( "xdg-open", "\"" + page + "\"" );
+				else
+					Process.Start( page );
 			}
 			catch ( Exception e )
 			{
