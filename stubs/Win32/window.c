@@ -11,7 +11,8 @@
  * The message is posted and SendMessage answers 0 at once; the copy stays until later messages reuse
  * its room. It goes only to a process that maps that memory (it has called this library): the X
  * server's X-Resource extension names the process that owns the window. No other message is
- * carried, and a search by a Windows class name finds nothing.
+ * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
+ * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -250,4 +251,82 @@ intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t
 	event.data.data32[3] = (uint32_t)(uintptr_t)copy;
 	free(xcb_request_check(connection, xcb_send_event_checked(connection, 0, event.window, XCB_EVENT_MASK_NO_EVENT, (const char *)&event)));
 	return 0;
+}
+
+/*
+ * Showing, raising and keeping on top. Mono's handle is a client window; the top-level X window that the
+ * window manager knows is its parent, Mono's whole window.
+ */
+static xcb_window_t whole_window(HANDLE window)
+{
+	xcb_query_tree_reply_t *tree = xcb_query_tree_reply(connection, xcb_query_tree(connection, (xcb_window_t)(uintptr_t)window), NULL);
+	xcb_window_t whole = tree ? tree->parent : 0;
+	free(tree);
+	return whole;
+}
+
+static xcb_atom_t atom(const char *name)
+{
+	xcb_intern_atom_reply_t *reply = xcb_intern_atom_reply(connection, xcb_intern_atom(connection, 0, strlen(name), name), NULL);
+	xcb_atom_t found = reply ? reply->atom : 0;
+	free(reply);
+	return found;
+}
+
+/* A request to the window manager about a top-level window, as the EWMH has it. */
+static void tell_window_manager(xcb_window_t window, const char *type, uint32_t data0, uint32_t data1)
+{
+	xcb_client_message_event_t event;
+	memset(&event, 0, sizeof event);
+	event.response_type = XCB_CLIENT_MESSAGE;
+	event.format = 32;
+	event.window = window;
+	event.type = atom(type);
+	event.data.data32[0] = data0;
+	event.data.data32[1] = data1;
+	xcb_send_event(connection, 0, root, XCB_EVENT_MASK_SUBSTRUCTURE_REDIRECT | XCB_EVENT_MASK_SUBSTRUCTURE_NOTIFY, (const char *)&event);
+}
+
+/* SW_HIDE (0) unmaps the window; every other command shows it. */
+int32_t ShowWindow(HANDLE window, int32_t command)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection ? whole_window(window) : 0;
+	if (!whole)
+		return 0;
+	if (command == 0)
+		xcb_unmap_window(connection, whole);
+	else {
+		xcb_map_window(connection, (xcb_window_t)(uintptr_t)window);
+		xcb_map_window(connection, whole);
+	}
+	xcb_flush(connection);
+	return 1;
+}
+
+/* The window is raised and activated (_NET_ACTIVE_WINDOW, from an application). */
+int32_t SetForegroundWindow(HANDLE window)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection ? whole_window(window) : 0;
+	if (!whole)
+		return 0;
+	uint32_t above = XCB_STACK_MODE_ABOVE;
+	xcb_configure_window(connection, whole, XCB_CONFIG_WINDOW_STACK_MODE, &above);
+	tell_window_manager(whole, "_NET_ACTIVE_WINDOW", 1, XCB_CURRENT_TIME);
+	xcb_flush(connection);
+	return 1;
+}
+
+/* Only the callers' use: HWND_TOPMOST (-1) and HWND_NOTOPMOST (-2) keep the window above the others
+   or let it go (_NET_WM_STATE_ABOVE); place and size stay. */
+int32_t SetWindowPos(HANDLE window, intptr_t after, int32_t x, int32_t y, int32_t cx, int32_t cy, uint32_t flags)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection ? whole_window(window) : 0;
+	if (!whole || (after != -1 && after != -2))
+		return 0;
+	tell_window_manager(whole, "_NET_WM_STATE", after == -1 ? 1 : 0, atom("_NET_WM_STATE_ABOVE"));
+	xcb_flush(connection);
+	return 1;
 }
