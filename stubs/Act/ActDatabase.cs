@@ -1,6 +1,10 @@
 // Stand-in for the ACT! SDK: an ACT! database (not an SDK class): the contacts, companies, activities and users a test or the host fills; ActFramework.LogOn opens it by file name.
+// A database not published that way is read from its file, a plain data file: "[user NAME]" with Password=, and each
+// "[contact]" a contact whose lines are its fields by real name (TBL_CONTACT.FIRSTNAME=..., TBL_CONTACT.BUSINESS_PHONE=...).
+// Lines starting with '#' are comments.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Act.Framework.Activities;
 using Act.Framework.Companies;
 using Act.Framework.Contacts;
@@ -43,12 +47,59 @@ namespace Act.Framework
 			lock (databases)
 			{
 				ActDatabase database;
-				if (fileName == null || !databases.TryGetValue(fileName, out database))
+				if (fileName == null)
 					return null;
+				if (!databases.TryGetValue(fileName, out database))
+				{
+					if (!File.Exists(fileName))
+						return null;
+					database = Load(fileName);
+					databases[fileName] = database;
+				}
 				if (!string.IsNullOrEmpty(hostName) && !string.Equals(hostName, database.HostName, StringComparison.OrdinalIgnoreCase))
 					return null;
 				return database;
 			}
+		}
+
+		private static ActDatabase Load(string fileName)
+		{
+			ActDatabase database = new ActDatabase(fileName, null);
+			string user = null;
+			Contact contact = null;
+			foreach (string raw in File.ReadAllLines(fileName))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				if (line.StartsWith("[") && line.EndsWith("]"))
+				{
+					string section = line.Substring(1, line.Length - 2).Trim();
+					user = null;
+					contact = null;
+					if (section.StartsWith("user ", StringComparison.OrdinalIgnoreCase))
+					{
+						user = section.Substring(5).Trim();
+						database.Users[user] = string.Empty;
+					}
+					else if (section.Equals("contact", StringComparison.OrdinalIgnoreCase))
+					{
+						contact = new Contact();
+						database.Contacts.Add(contact);
+					}
+					continue;
+				}
+				int split = line.IndexOf('=');
+				if (split < 0)
+					continue;
+				string name = line.Substring(0, split).Trim();
+				string value = line.Substring(split + 1).Trim();
+				if (contact != null)
+					contact.Fields[name] = value;
+				else if (user != null && name.Equals("Password", StringComparison.OrdinalIgnoreCase))
+					database.Users[user] = value;
+			}
+			return database;
 		}
 	}
 }

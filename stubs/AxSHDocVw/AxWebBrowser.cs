@@ -1,5 +1,9 @@
-// Stand-in for AxSHDocVw.AxWebBrowser (the Windows Forms wrapper of the Internet Explorer browser control). It hosts the SHDocVw.WebBrowser stand-in, which does the browsing. Mono's AxHost cannot create an ActiveX window, so the control creates no window of its own.
+// Stand-in for AxSHDocVw.AxWebBrowser (the Windows Forms wrapper of the Internet Explorer browser control). It hosts the SHDocVw.WebBrowser stand-in, which does the browsing, and shows the text of each page it loads in a read-only text box.
+// Mono's AxHost cannot host an ActiveX control: the members of it that Mono leaves unimplemented and that a shown, focused
+// or typed-into control reaches (handle created, focus lost, mnemonics, input characters, message preprocessing) are
+// answered here as a plain control answers them.
 using System;
+using System.Text;
 using System.Windows.Forms;
 
 namespace AxSHDocVw
@@ -9,16 +13,41 @@ namespace AxSHDocVw
 	public class AxWebBrowser : AxHost
 	{
 		private readonly SHDocVw.WebBrowser ocx = new SHDocVw.WebBrowser();
+		private readonly TextBox page = new TextBox();
 
 		public event DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
 
 		public AxWebBrowser() : base("8856f961-340a-11d0-a96b-00c04fd705a2")
 		{
 			ocx.DocumentComplete += new SHDocVw.DWebBrowserEvents2_DocumentCompleteEventHandler(OnDocumentComplete);
+			page.Multiline = true;
+			page.ReadOnly = true;
+			page.ScrollBars = ScrollBars.Vertical;
+			page.Dock = DockStyle.Fill;
+			Controls.Add(page);
 		}
 
-		protected override void CreateHandle()
+		protected override void OnHandleCreated(EventArgs e)
 		{
+		}
+
+		protected override void OnLostFocus(EventArgs e)
+		{
+		}
+
+		protected override bool ProcessMnemonic(char charCode)
+		{
+			return false;
+		}
+
+		protected override bool IsInputChar(char charCode)
+		{
+			return false;
+		}
+
+		public override bool PreProcessMessage(ref Message msg)
+		{
+			return false;
 		}
 
 		public string LocationURL
@@ -63,9 +92,30 @@ namespace AxSHDocVw
 
 		private void OnDocumentComplete(object pDisp, ref object URL)
 		{
+			StringBuilder text = new StringBuilder();
+			AppendText(((mshtml.IHTMLDocument2)ocx.Document).body as mshtml.IHTMLDOMNode, text);
+			page.Text = text.ToString().Trim();
 			DWebBrowserEvents2_DocumentCompleteEventHandler handler = DocumentComplete;
 			if (handler != null)
 				handler(this, new DWebBrowserEvents2_DocumentCompleteEvent(pDisp, URL));
+		}
+
+		/// <summary>
+		/// The text of the node's text nodes, one line per text run.
+		/// </summary>
+		private static void AppendText(mshtml.IHTMLDOMNode node, StringBuilder text)
+		{
+			if (node == null)
+				return;
+			if (node.nodeName == "#text")
+			{
+				string run = ((node.nodeValue as string) ?? string.Empty).Trim();
+				if (run.Length > 0)
+					text.Append(System.Net.WebUtility.HtmlDecode(run)).Append(Environment.NewLine);
+				return;
+			}
+			foreach (mshtml.IHTMLDOMNode child in (mshtml.IHTMLDOMChildrenCollection)node.childNodes)
+				AppendText(child, text);
 		}
 	}
 }

@@ -1,6 +1,11 @@
 // Stand-in for Domino.NotesSession (the Lotus Notes/Domino COM classes, Interop.Domino). Every session sees the same local data directory (LocalDatabases) and notes.ini (Environment), as sessions of one Notes client do.
+// What this Notes client holds is read once from the data file DataFile (~/.config/Lotus/Notes/names.txt under Mono):
+// "[session]" sets UserName, Password and Version; "[notes.ini]" lines are notes.ini variables; "[database FILE]" starts
+// a database (Title=..., PrivateAddressBook=1 or PublicAddressBook=1); each "[document VIEW]" after it is a document of
+// that database shown in the view VIEW, its lines "Item=value" its items. Lines starting with '#' are comments.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace Domino
@@ -24,7 +29,64 @@ namespace Domino
 		public static string Password;
 		public static string Version = "Release 8.5";
 
+		public static readonly string DataFile = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "Lotus", "Notes", "names.txt");
+
 		private bool initialized;
+
+		static NotesSession()
+		{
+			if (!File.Exists(DataFile))
+				return;
+			string section = string.Empty;
+			NotesDatabase database = null;
+			NotesDocument document = null;
+			foreach (string raw in File.ReadAllLines(DataFile))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				if (line.StartsWith("[") && line.EndsWith("]"))
+				{
+					section = line.Substring(1, line.Length - 2).Trim();
+					document = null;
+					if (section.StartsWith("database ", StringComparison.OrdinalIgnoreCase))
+					{
+						string file = section.Substring(9).Trim();
+						database = new NotesDatabase(string.Empty, file, file);
+						LocalDatabases.Add(database);
+					}
+					else if (section.StartsWith("document ", StringComparison.OrdinalIgnoreCase) && database != null)
+					{
+						string viewName = section.Substring(9).Trim();
+						NotesView view = database.GetView(viewName) ?? database.CreateView(viewName);
+						document = database.CreateDocument();
+						view.Documents.Add(document);
+					}
+					continue;
+				}
+				int split = line.IndexOf('=');
+				if (split < 0)
+					continue;
+				string name = line.Substring(0, split).Trim();
+				string value = line.Substring(split + 1).Trim();
+				if (document != null)
+					document.ReplaceItemValue(name, value);
+				else if (section.StartsWith("database ", StringComparison.OrdinalIgnoreCase))
+				{
+					if (name.Equals("Title", StringComparison.OrdinalIgnoreCase)) database.Title = value;
+					else if (name.Equals("PrivateAddressBook", StringComparison.OrdinalIgnoreCase)) database.IsPrivateAddressBook = value == "1";
+					else if (name.Equals("PublicAddressBook", StringComparison.OrdinalIgnoreCase)) database.IsPublicAddressBook = value == "1";
+				}
+				else if (section.Equals("notes.ini", StringComparison.OrdinalIgnoreCase))
+					Environment[name] = value;
+				else if (section.Equals("session", StringComparison.OrdinalIgnoreCase))
+				{
+					if (name.Equals("UserName", StringComparison.OrdinalIgnoreCase)) UserName = value;
+					else if (name.Equals("Password", StringComparison.OrdinalIgnoreCase)) Password = value;
+					else if (name.Equals("Version", StringComparison.OrdinalIgnoreCase)) Version = value;
+				}
+			}
+		}
 
 		public string NotesVersion
 		{

@@ -145,6 +145,8 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			// Make rounded rect paths
 			if (!e.ToolStrip.IsDropDown)
 			{
+				// A tool strip that never called Initialize (Mono's does not) gets it on first paint.
+				if (dashedWindowInnerBorderGrayPen == null) Initialize(e.ToolStrip);
 				// The path is inset 2 px, with a width and height 5 px smaller than the strip, so
 				// the outline stays inside the client area.
 				Gfx.ReplacePath(ref m_curve, Gfx.MakeRoundRectPath(
