@@ -310,16 +310,16 @@ namespace SyriFen.PIM.LotusNotes
 
          static readonly Encoding encoding = System.Text.Encoding.UTF8;
 
-         [DllImport("KERNEL32.DLL",EntryPoint="CreateFile")]
+         [DllImport("KERNEL32.DLL",EntryPoint="CreateFile",SetLastError=true)]
          static extern IntPtr CreateFile( string name, FileAccess access, FileShare shareing, IntPtr secattr, FileMode mode, int attr, IntPtr template); 
 
-         [DllImport("KERNEL32.DLL",EntryPoint="CreateMailslot")] 
+         [DllImport("KERNEL32.DLL",EntryPoint="CreateMailslot",SetLastError=true)] 
          static extern IntPtr CreateMailslot( string name, uint size, int timeout, IntPtr secattr);
 
          [DllImport("KERNEL32.DLL",EntryPoint="ReadFile")]
          static extern bool ReadFile( IntPtr handle, byte[] buf, int len, ref int wlen,IntPtr overlapped );
 
-         [DllImport("KERNEL32.DLL",EntryPoint="ReadFile")]
+         [DllImport("KERNEL32.DLL",EntryPoint="ReadFile",SetLastError=true)]
          static extern bool ReadFile( IntPtr handle, byte[] buf, int len, IntPtr wlen, IntPtr overlapped );
 
          [DllImport("KERNEL32.DLL",EntryPoint="WriteFile")]
@@ -331,8 +331,8 @@ namespace SyriFen.PIM.LotusNotes
          [DllImport("KERNEL32.DLL",EntryPoint="CloseHandle")]
          static extern bool CloseHandle( IntPtr handle );
 
-         [DllImport("KERNEL32.DLL",EntryPoint="GetLastError")]
-         static extern int GetLastError();
+         // The error the last call above left (they set it), as the runtime keeps it for this thread.
+         static int GetLastError() { return Marshal.GetLastWin32Error(); }
 
          const string KernelDLL = "KERNEL32.DLL";
       }

@@ -1,0 +1,97 @@
+using System;
+using System.Collections;
+using System.IO;
+using Domino;
+using SyriFen.Contacts;
+using SyriFen.Database;
+using SyriFen.DesktopAssistant.PIM;
+using SyriFen.Framework;
+using SyriFen.PIM;
+using SyriFen.YA3;
+using SyriFen.YA3.ContactImportCheckerService;
+using SyriFen.YA3.Shutters.ContactShutter;
+using Xunit;
+
+namespace YA.Tests
+{
+	public class ImportTests
+	{
+		// The Notes client of the Domino stand-in, installed.
+		private class NotesClient : SyriFen.PIM.LotusNotes.INotesSessionProvider
+		{
+			public NotesSession Session { get { return new NotesSessionClass(); } }
+			public bool IsInstalled { get { return true; } }
+		}
+
+		// Imports every contact of the source's folders into the personal contacts, as the contact
+		// importer does: the folders are walked by ContactIterator, the address-book items turned
+		// into contacts and handed to the import checker; returns the contacts found by the number.
+		private static IContact[] ImportAndFind(IPIMSource source, string number)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			try
+			{
+				DbTools.CreateDatabase(folder, "contacts.mdb");
+				DbSettings settings = new DbSettings();
+				settings.Path = Path.Combine(folder, "contacts.mdb");
+				ContactsService contacts = ContactsService.Instance;
+				contacts.SetDatabase(settings);
+				if (!App.ServiceRegistry.IsRegistered(typeof(ContactsService).FullName))
+					App.ServiceRegistry.Add(typeof(ContactsService).FullName, contacts);
+				Group personal = new Group(Globals.PersonalContactsRootName);
+				personal.GroupType = GroupType.Personal;
+				IGroup group = contacts.CreateGroup(personal, null, OperationContext.DontCare);
+
+				source.Open();
+				ContactIterator iterator = new ContactIterator();
+				iterator.AddTask((IFolder)source.GetObject(WellKnownObject.RootFolder), true);
+				ArrayList items = new ArrayList();
+				for (object item = iterator.Dequeue(); item != null; item = iterator.Dequeue())
+				{
+					if (item is IAddressBookItem)
+						items.Add(item);
+				}
+				iterator.Dispose();
+				ContactImportChecker.Instance.ProcessImports(ContactShutterUtilities.ConvertAddressBookItemsToContacts(items), group, false);
+
+				Assert.Single(contacts.GetContactsInGroup(group));
+				IContactFilter filter = new ContactFilter();
+				filter.Contact.Phones = new IPhone[] { new Phone("", number) };
+				return contacts.GetContacts(filter);
+			}
+			finally
+			{
+				source.Close();
+				if (Directory.Exists(folder))
+					Directory.Delete(folder, true);
+			}
+		}
+
+		[Fact]
+		public void APersonOfTheNotesAddressBookIsImportedAndFoundByNumber()
+		{
+			NotesSession.Version = "Release 7.0.3";
+			NotesDatabase book = new NotesDatabase(string.Empty, "names.nsf", "Personal Address Book");
+			book.IsPrivateAddressBook = true;
+			NotesDocument person = book.CreateDocument();
+			person.ReplaceItemValue("FirstName", "Nora");
+			person.ReplaceItemValue("LastName", "Notesworth");
+			person.ReplaceItemValue("PhoneLabel_1", "Business");
+			person.ReplaceItemValue("OfficePhoneNumber", "5552001");
+			book.CreateView("Contacts").Documents.Add(person);
+			lock (NotesSession.LocalDatabases)
+				NotesSession.LocalDatabases.Add(book);
+			try
+			{
+				IContact[] found = ImportAndFind(SyriFen.PIM.LotusNotes.TestFacility.CreateSource(new NotesClient()), "5552001");
+
+				Assert.Equal("Notesworth", Assert.Single(found).LastName);
+			}
+			finally
+			{
+				lock (NotesSession.LocalDatabases)
+					NotesSession.LocalDatabases.Remove(book);
+			}
+		}
+	}
+}
