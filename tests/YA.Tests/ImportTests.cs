@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using Act.Framework;
 using Domino;
 using SyriFen.Contacts;
 using SyriFen.Database;
@@ -92,6 +93,32 @@ namespace YA.Tests
 				lock (NotesSession.LocalDatabases)
 					NotesSession.LocalDatabases.Remove(book);
 			}
+		}
+
+		[Fact]
+		public void AContactOfTheConfiguredActDatabaseIsImportedAndFoundByNumber()
+		{
+			ActDatabase database = new ActDatabase("Contacts.pad", null);
+			database.Users["Chris"] = "secret";
+			Act.Framework.Contacts.Contact contact = new Act.Framework.Contacts.Contact();
+			contact.FirstName = "Arthur";
+			contact.LastName = "Actman";
+			contact.Fields["TBL_CONTACT.BUSINESS_PHONE"] = "5553001";
+			database.Contacts.Add(contact);
+			ActDatabase.Publish(database);
+			IPIMSource source = PIMSources.Act;
+			// ACT! counts as installed when its install folder (registry) holds its program; the
+			// test stands in for that check as the Notes test facility does.
+			source.GetType().GetProperty("IsInstalled").SetValue(source, true, null);
+			PIMConfig config = new PIMConfig();
+			config["FileName"].Data = "Contacts.pad";
+			config["UserName"].Data = "Chris";
+			config["Password"].Data = "secret";
+			source.Configuration = config;
+
+			IContact[] found = ImportAndFind(source, "5553001");
+
+			Assert.Equal("Actman", Assert.Single(found).LastName);
 		}
 	}
 }

@@ -69,6 +69,44 @@ namespace SyriFen.PIM.Act
 			}
 		}
 
+		/// <summary>
+		/// The database the ACT! configuration panel sets (FileName, UserName, Password); setting it
+		/// replaces the databases with that one, and only while the source is closed.
+		/// </summary>
+		public override PIMConfig Configuration
+		{
+			get
+			{
+				lock (sync)
+				{
+					PIMConfig config = new PIMConfig();
+					foreach (Database db in databases)
+					{
+						config["FileName"].Data = db.FileName;
+						config["UserName"].Data = db.UserName;
+						config["Password"].Data = db.Password;
+						config["Password"].Encrypt = true;
+					}
+					return config;
+				}
+			}
+			set
+			{
+				lock (sync)
+				{
+					if (rootFolder != null)
+						throw new GeneralFailureException("Configuration cannot be applied while open.");
+					if (value == null)
+						throw new ArgumentNullException("value");
+
+					databases.Clear();
+					string fileName = value["FileName"].Data as string;
+					if (!string.IsNullOrEmpty(fileName))
+						AddDatabase(System.IO.Path.GetFileNameWithoutExtension(fileName), fileName, value["UserName"].Data as string, value["Password"].Data as string);
+				}
+			}
+		}
+
 		#region IActPIMSource
 
 		/// <summary>
