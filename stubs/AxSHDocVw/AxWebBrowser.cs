@@ -1,7 +1,7 @@
-// Stand-in for AxSHDocVw.AxWebBrowser (the Windows Forms wrapper of the Internet Explorer browser control). It hosts the SHDocVw.WebBrowser stand-in, which does the browsing, and shows the text of each page it loads in a read-only text box.
-// Mono's AxHost cannot host an ActiveX control: the members of it that Mono leaves unimplemented and that a shown, focused
-// or typed-into control reaches (handle created, focus lost, mnemonics, input characters, message preprocessing) are
-// answered here as a plain control answers them.
+// Stand-in for AxSHDocVw.AxWebBrowser (the Windows Forms wrapper of the Internet Explorer browser control). It hosts the SHDocVw.WebBrowser stand-in, which does the browsing, and shows the text of each page it loads.
+// Mono's AxHost can create no window (its CreateHandle throws), so the control creates none and shows the page in a
+// read-only text box that it keeps over itself in its parent; ProcessMnemonic, which Mono's AxHost leaves
+// unimplemented and a parent's key handling reaches, answers as a control without mnemonics does.
 using System;
 using System.Text;
 using System.Windows.Forms;
@@ -23,15 +23,9 @@ namespace AxSHDocVw
 			page.Multiline = true;
 			page.ReadOnly = true;
 			page.ScrollBars = ScrollBars.Vertical;
-			page.Dock = DockStyle.Fill;
-			Controls.Add(page);
 		}
 
-		protected override void OnHandleCreated(EventArgs e)
-		{
-		}
-
-		protected override void OnLostFocus(EventArgs e)
+		protected override void CreateHandle()
 		{
 		}
 
@@ -40,14 +34,26 @@ namespace AxSHDocVw
 			return false;
 		}
 
-		protected override bool IsInputChar(char charCode)
+		protected override void OnParentChanged(EventArgs e)
 		{
-			return false;
+			base.OnParentChanged(e);
+			if (Parent != null)
+			{
+				Parent.Controls.Add(page);
+				page.BringToFront();
+			}
 		}
 
-		public override bool PreProcessMessage(ref Message msg)
+		protected override void OnResize(EventArgs e)
 		{
-			return false;
+			base.OnResize(e);
+			page.Bounds = Bounds;
+		}
+
+		protected override void OnMove(EventArgs e)
+		{
+			base.OnMove(e);
+			page.Bounds = Bounds;
 		}
 
 		public string LocationURL
