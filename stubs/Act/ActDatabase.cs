@@ -84,7 +84,9 @@ namespace Act.Framework
 					}
 					else if (section.Equals("contact", StringComparison.OrdinalIgnoreCase))
 					{
-						contact = new Contact();
+						// Its ID is the hash of the file and its place there, the same on every read.
+						using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+							contact = new Contact(new Guid(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(fileName + "/" + database.Contacts.Count))));
 						database.Contacts.Add(contact);
 					}
 					continue;

@@ -34,7 +34,7 @@ namespace Domino
 
 		public string Title { get; set; }
 
-		public string ReplicaID { get; private set; }
+		public string ReplicaID { get; internal set; }
 
 		public bool IsOpen
 		{

@@ -15,7 +15,7 @@ namespace Domino
 			UniversalID = Guid.NewGuid().ToString("N").ToUpperInvariant();
 		}
 
-		public string UniversalID { get; private set; }
+		public string UniversalID { get; internal set; }
 
 		public string NotesURL
 		{

@@ -2,7 +2,8 @@
 // What this Notes client holds is read once from the data file DataFile (~/.config/Lotus/Notes/names.txt under Mono):
 // "[session]" sets UserName, Password and Version; "[notes.ini]" lines are notes.ini variables; "[database FILE]" starts
 // a database (Title=..., PrivateAddressBook=1 or PublicAddressBook=1); each "[document VIEW]" after it is a document of
-// that database shown in the view VIEW, its lines "Item=value" its items. Lines starting with '#' are comments.
+// that database shown in the view VIEW, its lines "Item=value" its items. Databases and documents keep their IDs from run to
+// run (a hash of the file and the document's place), so the client's links to them hold. Lines starting with '#' are comments.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -53,6 +54,7 @@ namespace Domino
 					{
 						string file = section.Substring(9).Trim();
 						database = new NotesDatabase(string.Empty, file, file);
+						database.ReplicaID = StableID(file).Substring(0, 16);
 						LocalDatabases.Add(database);
 					}
 					else if (section.StartsWith("document ", StringComparison.OrdinalIgnoreCase) && database != null)
@@ -60,6 +62,7 @@ namespace Domino
 						string viewName = section.Substring(9).Trim();
 						NotesView view = database.GetView(viewName) ?? database.CreateView(viewName);
 						document = database.CreateDocument();
+						document.UniversalID = StableID(database.FilePath + "/" + database.Documents.Count);
 						view.Documents.Add(document);
 					}
 					continue;
@@ -86,6 +89,15 @@ namespace Domino
 					else if (name.Equals("Version", StringComparison.OrdinalIgnoreCase)) Version = value;
 				}
 			}
+		}
+
+		/// <summary>
+		/// The ID a database or document of the data file keeps from run to run: the hash of its place.
+		/// </summary>
+		private static string StableID(string place)
+		{
+			using (System.Security.Cryptography.MD5 md5 = System.Security.Cryptography.MD5.Create())
+				return BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(place))).Replace("-", string.Empty);
 		}
 
 		public string NotesVersion

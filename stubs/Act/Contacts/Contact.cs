@@ -5,6 +5,14 @@ namespace Act.Framework.Contacts
 {
 	public class Contact : MutableEntity
 	{
+		public Contact()
+		{
+		}
+
+		internal Contact(System.Guid id) : base(id)
+		{
+		}
+
 		public string FirstName
 		{
 			get { return Fields["TBL_CONTACT.FIRSTNAME"] as string; }

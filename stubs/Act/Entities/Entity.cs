@@ -10,6 +10,14 @@ namespace Act.Framework.Entities
 			ID = Guid.NewGuid();
 		}
 
+		/// <summary>
+		/// A record read back from a database file keeps its ID.
+		/// </summary>
+		protected Entity(Guid id)
+		{
+			ID = id;
+		}
+
 		public Guid ID { get; protected set; }
 	}
 }

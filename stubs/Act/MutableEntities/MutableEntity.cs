@@ -9,6 +9,14 @@ namespace Act.Framework.MutableEntities
 	{
 		private readonly FieldCollection fields = new FieldCollection();
 
+		protected MutableEntity()
+		{
+		}
+
+		protected MutableEntity(Guid id) : base(id)
+		{
+		}
+
 		public FieldCollection Fields
 		{
 			get { return fields; }
