@@ -8,7 +8,7 @@ namespace SyriFen.HidService
     /// The button mapping of each configured device.
     /// </summary>
     [Serializable]
-    public class HidDeviceConfigurationsDictionary : Dictionary<IHidDeviceInformation, HidButtonsDictionary>
+    public class HidDeviceConfigurationsDictionary : SyriFen.Library.StoredDictionary<IHidDeviceInformation, HidButtonsDictionary>
     {
         public HidDeviceConfigurationsDictionary()
         {

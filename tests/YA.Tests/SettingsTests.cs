@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Reflection;
 using SyriFen.DesktopAssistant.PIM;
+using SyriFen.HidService;
 using SyriFen.Library;
 using SyriFen.Search.KMSearch;
 using SyriFen.Telephony;
@@ -27,12 +28,18 @@ namespace YA.Tests
 				ForwardProfile profile = new ForwardProfile();
 				profile.Name = "Away";
 				profile.LineForwardInfo = new LineForwardInfo(LineForwardState.Unconditional);
+				// A handset's button layout: a dictionary whose keys and values are objects.
+				HidButtonsDictionary buttons = new HidButtonsDictionary();
+				buttons[HidButtonAction.Answer_Hangup] = new HidButtonControl("Hook Switch", 11, 32);
+				HidDeviceConfigurationsDictionary handsets = new HidDeviceConfigurationsDictionary();
+				handsets[new HidDeviceInformation(2341, "Example Audio", 4097, "Example Headset", 256)] = buttons;
 
 				Store saved = new Store(file);
 				saved.Load();
 				saved["ContactIndexingSettings"] = indexing;
 				saved["SyriFen.KMCore.KMService"] = search;
 				saved["Profile"] = profile;
+				saved["Handsets"] = handsets;
 				saved.Save();
 
 				Store loaded = new Store(file);
@@ -42,6 +49,7 @@ namespace YA.Tests
 				Assert.Equal(indexing.Time, indexingBack.Time);
 				Assert.Equal(search, loaded["SyriFen.KMCore.KMService"]);
 				Assert.Equal(profile, loaded["Profile"]);
+				Assert.Equal(handsets, loaded["Handsets"]);
 			}
 			finally
 			{

@@ -8,7 +8,7 @@ namespace SyriFen.HidService
     /// Maps each action to one button; the same button may be bound to several actions.
     /// </summary>
     [Serializable]
-    public class HidButtonsDictionary : Dictionary<HidButtonAction, IHidButtonControl>, ICloneable
+    public class HidButtonsDictionary : SyriFen.Library.StoredDictionary<HidButtonAction, IHidButtonControl>, ICloneable
     {
         /// <summary>
         /// Initializes a new instance of the <see cref="HidButtonsDictionary"/> class that is empty, has the default initial capacity, 

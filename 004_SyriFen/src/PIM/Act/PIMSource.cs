@@ -96,11 +96,9 @@ namespace SyriFen.PIM.Act
 				{
 					if (rootFolder != null)
 						throw new GeneralFailureException("Configuration cannot be applied while open.");
-					if (value == null)
-						throw new ArgumentNullException("value");
-
 					databases.Clear();
-					string fileName = value["FileName"].Data as string;
+					// A view saved with no configuration (no database yet) restores none.
+					string fileName = value == null ? null : value["FileName"].Data as string;
 					if (!string.IsNullOrEmpty(fileName))
 						AddDatabase(System.IO.Path.GetFileNameWithoutExtension(fileName), fileName, value["UserName"].Data as string, value["Password"].Data as string);
 				}
