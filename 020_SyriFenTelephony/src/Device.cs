@@ -59,13 +59,14 @@ namespace SyriFen.Telephony
 
         /// <summary>
         /// Demo devices never talk to the switch: state getters return false and setters do
-        /// nothing.
+        /// nothing. Nor does a device of a switch configured without a telephony server (no
+        /// MiTAI), as when the YA server could not be reached.
         /// </summary>
         private bool IsDemo
         {
             get
             {
-                return this.model == PhoneModel.Demo;
+                return this.model == PhoneModel.Demo || this.Mitai == null;
             }
         }
 
