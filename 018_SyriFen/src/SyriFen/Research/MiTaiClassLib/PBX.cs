@@ -548,6 +548,14 @@ namespace SyriFen.Research.MiTaiClassLib
 		{
 			m_thisDeviceNumber = "";
 		}
+		protected MiTaiEvent2( SerializationInfo pInfo, StreamingContext context )
+		{
+			MemberInfo[] mi = FormatterServices.GetSerializableMembers( GetType(), context );
+			for ( int i = 0; i < mi.Length; i++ ) {
+				FieldInfo pf = mi[i] as FieldInfo;
+				pf.SetValue( this, pInfo.GetValue( mi[i].Name, pf.FieldType ) );
+			}
+		}
 		public string ThisDeviceNumber {
 			set {m_thisDeviceNumber = value;}
 			get {return m_thisDeviceNumber;}

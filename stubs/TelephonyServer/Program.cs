@@ -1,0 +1,39 @@
+// Stand-in for the telephony server: registers the gtcp channel on the port of the first argument
+// (else 2116, the client's TelephonyServerPort) and publishes, at the URIs the client fetches,
+// the remoted phone-system object (TelephonyService/MiTAIdotNETRemoted), its configurator
+// (TelephonyService/IMiTaiProxyConfigurator) and the event source the client subscribes to
+// (SyriFen.DistributedEventService/IDistributedEventSource), until it is stopped.
+using System;
+using System.Collections;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Threading;
+using Belikov.GenuineChannels.GenuineTcp;
+
+namespace Stubs.TelephonyServer
+{
+	public static class Program
+	{
+		public static void Main(string[] args)
+		{
+			int port = args.Length > 0 ? int.Parse(args[0]) : 2116;
+			Start(port);
+			Console.WriteLine("Telephony server stand-in listening on port " + port + ".");
+			Thread.Sleep(Timeout.Infinite);
+		}
+
+		public static MiTAIdotNETRemoted Start(int port)
+		{
+			Hashtable properties = new Hashtable();
+			properties["name"] = "TelephonyServer";
+			properties["port"] = port;
+			ChannelServices.RegisterChannel(new GenuineTcpChannel(properties, null, null), false);
+			DistributedEventSource events = new DistributedEventSource();
+			MiTAIdotNETRemoted remoted = new MiTAIdotNETRemoted(events);
+			RemotingServices.Marshal(remoted, "TelephonyService/MiTAIdotNETRemoted");
+			RemotingServices.Marshal(new MiTaiProxyConfigurator(remoted, events), "TelephonyService/IMiTaiProxyConfigurator");
+			RemotingServices.Marshal(events, "SyriFen.DistributedEventService/IDistributedEventSource");
+			return remoted;
+		}
+	}
+}
