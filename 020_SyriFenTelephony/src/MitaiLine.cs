@@ -438,6 +438,13 @@ namespace SyriFen.Telephony
                         case MitaiEventType.OpenOk:
                         case MitaiEventType.OpenFailed:
                             break;
+                        // Feature changes of the feature monitor are the device's and the ACD
+                        // agent's (their listeners share this monitor), not a call's.
+                        case MitaiEventType.Device:
+                        case MitaiEventType.DeviceFNUpdate:
+                        case (MitaiEventType)EventType.StatusChanged:
+                        case (MitaiEventType)EventType.WorkTimerExpired:
+                            break;
                         #endregion
 
                         default:

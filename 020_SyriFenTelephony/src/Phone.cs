@@ -87,6 +87,8 @@ namespace SyriFen.Telephony
                 throw new InvalidOperationException("The line has a call in progress.");
             }
             ICall call = line.CreateCall();
+            // An outgoing call is handed on as a new call of the phone, like one that rings.
+            OnRinging(new PhoneRingingEventArgs(call));
             return call.Dial(number) ? call : null;
         }
 

@@ -9,7 +9,7 @@
 //
 // Tags the callers use: 2048 PBX handle, 2042 monitor, 2029 directory number, 2030 account code,
 // 2023 call id, 2047 digits, 2015 do not disturb, 2004 auto answer, 2003 make busy, 2114 make busy
-// reason, 2005 work timer, 2031 ACD agent login, 2086..2090 set forwarding, 2092..2096 read
+// reason, 2016 message waiting, 2005 work timer, 2031 ACD agent login, 2086..2090 set forwarding, 2092..2096 read
 // forwarding; text tables 2012 errors, 2017 causes, 2018 states.
 // Tags of the open, monitor and query calls: 2001 PBX address, 2002 local adapter address,
 // 2006 event callback, 2007 trace, 2008 prime number of a key line, 2009 trunk, 2010 group member,
@@ -30,17 +30,20 @@ public static unsafe class Module1
 	private const int ErrBadArgument = 1279;
 	private const int ErrBadNumber = 1291;
 
-	private const int EvCleared = 3001, EvConferenced = 3002, EvDelivered = 3003, EvDiverted = 3004,
-		EvEstablished = 3005, EvFailed = 3006, EvHeld = 3007, EvOriginated = 3008, EvRetrieved = 3011,
-		EvTransferred = 3012, EvDeviceDropped = 3013, EvMonitorSet = 3016, EvWorkTimerExpired = 3018,
-		EvAccountCodeSet = 3022, EvFeature = 3027, EvAcdAgent = 3028, EvForward = 3029;
+	private const int EvCleared = 3001, EvConferenced = 3002, EvDelivered = 3003,
+		EvEstablished = 3005, EvFailed = 3006, EvHeld = 3007, EvOriginated = 3008, EvReceived = 3010,
+		EvRetrieved = 3011, EvTransferred = 3012, EvDeviceDropped = 3013, EvMonitorSet = 3016,
+		EvWorkTimerExpired = 3018, EvAccountCodeSet = 3022, EvRemotePartyUpdate = 3025, EvFeature = 3027,
+		EvAcdAgent = 3028, EvForward = 3029;
+	// the holding device is told it holds, the other parties that they are held; a retrieve likewise
+	private const ushort CauseHoldsCall = 133, CauseHeldByOther = 513, CauseRetrievesCall = 229, CauseUnheldByOther = 507;
 	private const int StDelivered = 1, StEstablished = 2, StFailed = 4, StHeld = 5, StIdle = 6,
 		StOriginated = 7, StReceived = 10, StFeatureOff = 12, StFeatureOn = 13;
 
 	private class Device
 	{
 		public string DN;
-		public bool Dnd, AutoAnswer, MessageWaiting, MakeBusy;
+		public bool Dnd, AutoAnswer, MessageWaiting, MakeBusy, AcdGroup;
 		public int MakeBusyReason;
 		public string AcdAgent = "";
 		public Hashtable Forward = new Hashtable();	// set tag 2086..2090 -> destination
@@ -57,7 +60,7 @@ public static unsafe class Module1
 	private class Call
 	{
 		public uint ID;
-		public string Calling = "", Called = "", OriginalDest = "", Digits = "", AccountCode = "";
+		public string Calling = "", Called = "", OriginalDest = "", Digits = "", AccountCode = "", AcdGroup = "";
 		public ArrayList Connections = new ArrayList();
 	}
 
@@ -200,9 +203,14 @@ public static unsafe class Module1
 		return AddMonitor(pbx, Text(dn), hMon);
 	}
 
+	/// <summary>A number monitored as an ACD group rings its agents from then on.</summary>
 	public static int SXMonitorDevice(int t1, uint* pbx, int t2, sbyte* dn, int t3, int acdGroup, int t4, uint* hMon, int end)
 	{
-		return AddMonitor(pbx, Text(dn), hMon);
+		int ret = AddMonitor(pbx, Text(dn), hMon);
+		if (ret == Ok)
+			lock (sync)
+				((Mon)monitors[(int)*hMon]).Device.AcdGroup = acdGroup != 0;
+		return ret;
 	}
 
 	public static int SXMonitorDevice(int t1, uint* pbx, int t2, sbyte* keylineDN, int t3, sbyte* primeDN, int t4, uint* hMon, int end)
@@ -358,6 +366,19 @@ public static unsafe class Module1
 	/// </summary>
 	private static void Deliver(Switch sw, Call call, Connection from, Device to)
 	{
+		if (to.AcdGroup)
+		{
+			// an ACD group rings a logged-in agent who is free and not made busy; with none, it is busy
+			Device agent = null;
+			foreach (Device d in sw.Devices.Values)
+				if (agent == null && d.AcdAgent.Length > 0 && !d.MakeBusy && !d.Dnd && FindConnection(sw, d, -1) == null)
+					agent = d;
+			if (agent != null)
+			{
+				call.OriginalDest = call.AcdGroup = to.DN;
+				to = agent;
+			}
+		}
 		bool busy = to == from.Device || FindConnection(sw, to, -1) != null;
 		string forward = (string)to.Forward[2090];
 		if (forward == null && busy)
@@ -498,7 +519,9 @@ public static unsafe class Module1
 	private static void Hold(Switch sw, Connection c, ushort cause)
 	{
 		c.State = StHeld;
-		Notify(sw, CallOf(sw, c), EvHeld, cause, null);
+		Call call = CallOf(sw, c);
+		foreach (Connection x in call.Connections)
+			NotifyDevice(sw, call, x, EvHeld, x == c ? CauseHoldsCall : CauseHeldByOther, null);
 	}
 
 	public static int SXRetrieveCall(int t1, int hMon, int end)
@@ -517,7 +540,9 @@ public static unsafe class Module1
 	private static void Retrieve(Switch sw, Connection c, ushort cause)
 	{
 		c.State = StEstablished;
-		Notify(sw, CallOf(sw, c), EvRetrieved, cause, null);
+		Call call = CallOf(sw, c);
+		foreach (Connection x in call.Connections)
+			NotifyDevice(sw, call, x, EvRetrieved, x == c ? CauseRetrievesCall : CauseUnheldByOther, null);
 	}
 
 	public static int SXConsultationCall(int t1, int hMon, int t2, sbyte* dest, int end)
@@ -560,9 +585,16 @@ public static unsafe class Module1
 			SXEvent template = new SXEvent();
 			template.TransferringDevice = held.Device.DN;
 			held.State = active.State = StIdle;
-			NotifyDevice(sw, consult, active, EvCleared, 97, template);
-			NotifyDevice(sw, target, held, EvCleared, 97, template);
-			Notify(sw, target, EvTransferred, 97, template);
+			// the transferring device leaves; the held parties are put through to (or hear the ringing
+			// of) the consulted parties, who are told who they now talk to
+			NotifyDevice(sw, target, held, EvTransferred, 97, template);
+			foreach (Connection x in target.Connections)
+			{
+				if (consult.Connections.Contains(x))
+					NotifyDevice(sw, target, x, EvRemotePartyUpdate, 97, template);
+				else
+					NotifyDevice(sw, target, x, x.State == StDelivered ? EvDelivered : EvEstablished, 97, template);
+			}
 			Freed(sw, held.Device);
 			return Ok;
 		}
@@ -670,7 +702,7 @@ public static unsafe class Module1
 				return ErrBadNumber;
 			Call call = CallOf(sw, c);
 			c.State = StIdle;
-			NotifyDevice(sw, call, c, EvDiverted, 52, null);
+			NotifyDevice(sw, call, c, EvCleared, 52, null);
 			call.Connections.Remove(c);
 			call.OriginalDest = c.Device.DN;
 			Deliver(sw, call, (Connection)call.Connections[0], to);
@@ -831,6 +863,7 @@ public static unsafe class Module1
 			{
 				case 2015: d.Dnd = on != 0; eventFeature = 1001; break;
 				case 2004: d.AutoAnswer = on != 0; eventFeature = 1000; break;
+				case 2016: d.MessageWaiting = on != 0; eventFeature = 1002; break;
 				case 2003: d.MakeBusy = on != 0; eventFeature = 1004; break;
 				case 2114: d.MakeBusyReason = int.Parse(value); return Ok;
 				case 2031: d.AcdAgent = on != 0 ? value : ""; eventFeature = 1100; type = EvAcdAgent; break;
@@ -851,13 +884,28 @@ public static unsafe class Module1
 			}
 			foreach (Mon m in d.Monitors)
 			{
-				if (type != EvAcdAgent && type != EvWorkTimerExpired && feature != 2003 && !m.Features)
+				if (!m.Features)
 					continue;
 				SXEvent ev = NewEvent(m, type, on != 0 ? StFeatureOn : StFeatureOff, 0);
 				ev.Feature = eventFeature;
 				Post(m, ev);
 			}
 			return Ok;
+		}
+	}
+
+	/// <summary>
+	/// The phone system's voice mail: a message left for the number (on) or its last message heard
+	/// (off) turns its message waiting on or off, as tag 2016 does.
+	/// </summary>
+	public static int SXDepositMessage(string pbxAddress, string dn, bool on)
+	{
+		lock (sync)
+		{
+			foreach (DictionaryEntry entry in pbxSwitch)
+				if (entry.Value == switches[pbxAddress])
+					return Alter((uint*)((IntPtr)entry.Key).ToPointer(), 0, dn, 2016, on ? 1 : 0, null);
+			return ErrNoPbx;
 		}
 	}
 
@@ -1053,6 +1101,9 @@ public static unsafe class Module1
 		foreach (Connection x in call.Connections)
 			if (x != c && connected.Length == 0)
 				connected = x.Device.DN;
+		// the caller is told the call was delivered, the rung device that it received one
+		if (type == EvDelivered && c.State == StReceived)
+			type = EvReceived;
 		foreach (Mon m in c.Device.Monitors)
 		{
 			SXEvent ev = NewEvent(m, type, c.State, cause);
@@ -1062,6 +1113,7 @@ public static unsafe class Module1
 			ev.ConnectedDevice = connected;
 			ev.OtherDevice = connected;
 			ev.OriginalDestDevice = call.OriginalDest;
+			ev.AcdGroupDevice = call.AcdGroup;
 			ev.DialledDigits = c.Device.DN == call.Calling ? call.Digits : "";
 			ev.Parties = parties;
 			ev.FeaturesAllowed = c.State == StIdle ? 0 : Allowed(sw, c);

@@ -21,5 +21,6 @@ public class SXEvent
 	public string TransferringDevice = "";
 	public string DroppedDevice = "";
 	public string DialledDigits = "";
+	public string AcdGroupDevice = "";
 	public string[] Parties = new string[0];
 }

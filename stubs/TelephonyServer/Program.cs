@@ -2,7 +2,8 @@
 // (else 2116, the client's TelephonyServerPort) and publishes, at the URIs the client fetches,
 // the remoted phone-system object (TelephonyService/MiTAIdotNETRemoted), its configurator
 // (TelephonyService/IMiTaiProxyConfigurator) and the event source the client subscribes to
-// (SyriFen.DistributedEventService/IDistributedEventSource), until it is stopped.
+// (SyriFen.DistributedEventService/IDistributedEventSource), until it is stopped. Standard input
+// stands in for the voice mail that leaves messages (see Main).
 using System;
 using System.Collections;
 using System.Runtime.Remoting;
@@ -19,6 +20,15 @@ namespace Stubs.TelephonyServer
 			int port = args.Length > 0 ? int.Parse(args[0]) : 2116;
 			Start(port);
 			Console.WriteLine("Telephony server stand-in listening on port " + port + ".");
+			// The phone system's voice mail, from standard input: "message <switch> <number> on|off"
+			// leaves a message for the number or marks its messages heard.
+			string line;
+			while ((line = Console.ReadLine()) != null)
+			{
+				string[] words = line.Split(' ');
+				if (words.Length == 4 && words[0] == "message")
+					Console.WriteLine(Module1.SXDepositMessage(words[1], words[2], words[3] == "on"));
+			}
 			Thread.Sleep(Timeout.Infinite);
 		}
 

@@ -23,7 +23,7 @@ namespace YA.Tests
 				Assert.Equal(0, pbx.AddMonitorA("1002", ref callee));
 
 				Assert.Equal(0, pbx.MakeCall((int)caller, "1002"));
-				MiTaiEvent2 ringing = WaitFor(events, arrived, callee, MiTaiEvent.EvtTypeCallControlCallDelivered);
+				MiTaiEvent2 ringing = WaitFor(events, arrived, callee, MiTaiEvent.EvtTypeCallControlCallReceived);
 				Assert.Equal("1001", ringing.CallingDevice2.DN);
 				Assert.Equal("1002", ringing.CalledDevice2.DN);
 				Assert.NotNull(WaitFor(events, arrived, caller, MiTaiEvent.EvtTypeCallControlCallOriginated));

@@ -432,6 +432,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			mte.OriginalDestDevice2 = ToDeviceInfo2(ev.OriginalDestDevice);
 			mte.TransferringDevice2 = ToDeviceInfo2(ev.TransferringDevice);
 			mte.DroppedDevice2 = ToDeviceInfo2(ev.DroppedDevice);
+			mte.ACDAgentGroup = ToDeviceInfo2(ev.AcdGroupDevice).ToDeviceInfo();
 			ArrayList parties = new ArrayList();
 			foreach (string dn in ev.Parties)
 				parties.Add(ToDeviceInfo2(dn));

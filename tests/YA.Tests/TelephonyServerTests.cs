@@ -1,0 +1,128 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Remoting.Channels;
+using System.Threading;
+using Belikov.GenuineChannels.GenuineTcp;
+using SyriFen.Telephony;
+using Xunit;
+
+namespace YA.Tests
+{
+	/// <summary>
+	/// The client's telephony classes (020) against TelephonyServer.exe, begun where the client goes
+	/// after its licence check: the switch and the desk phones a licensed account would have.
+	/// </summary>
+	public class TelephonyServerTests : IDisposable
+	{
+		private const string SwitchIP = "10.29.0.1";
+		private static bool channelRegistered;
+		private readonly Process server;
+		private readonly TelephonyService service;
+		private readonly ISwitch phoneSystem;
+
+		public TelephonyServerTests()
+		{
+			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+			free.Start();
+			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			free.Stop();
+			server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelephonyServer.exe") + "\" " + port)
+			{
+				UseShellExecute = false,
+				RedirectStandardOutput = true
+			});
+			server.StandardOutput.ReadLine();
+			if (!channelRegistered)
+			{
+				Hashtable properties = new Hashtable();
+				properties["name"] = "TelephonyServerTests";
+				ChannelServices.RegisterChannel(new GenuineTcpChannel(properties, null, null), false);
+				channelRegistered = true;
+			}
+			service = new TelephonyService("127.0.0.1", port.ToString());
+			service.Initialize();
+			service.ConfigureSwitch(SwitchIP, false);
+			phoneSystem = service.GetSwitch(SwitchIP);
+			phoneSystem.ConfigureDevices(new TelephonyDeviceParameters[] { DeskPhone("1001"), DeskPhone("1002"), DeskPhone("1003") });
+		}
+
+		public void Dispose()
+		{
+			service.Shutdown();
+			server.Kill();
+			server.WaitForExit();
+		}
+
+		private static TelephonyDeviceParameters DeskPhone(string extension)
+		{
+			return new TelephonyDeviceParameters(extension, PhoneModel.IP830, "", 4, "", "", DeviceType.DeskPhone, "", "");
+		}
+
+		private MitaiLine Line(string extension)
+		{
+			return ((Device)phoneSystem.GetDevice(extension)).GetLines()[0];
+		}
+
+		private static void WaitFor(Func<bool> condition, string what)
+		{
+			DateTime until = DateTime.Now.AddSeconds(10);
+			while (!condition())
+			{
+				Assert.True(DateTime.Now < until, "Timed out waiting for " + what);
+				Thread.Sleep(50);
+			}
+		}
+
+		private static LineStatus StatusOf(MitaiLine line)
+		{
+			ICall call = line.Call;
+			return call == null ? LineStatus.Unknown : call.CallData.Status;
+		}
+
+		/// <summary>1001 calls 1002, which rings with 1001 as the caller and answers; 1001 hangs up.</summary>
+		private ICall Connect(out MitaiLine called)
+		{
+			ICall call;
+			Assert.True(phoneSystem.GetDevice("1001").Dial("1002", out call));
+			MitaiLine line = called = Line("1002");
+			WaitFor(() => StatusOf(line) == LineStatus.Offering && line.Call.CallData.Parties.Length == 1, "1002 to ring");
+			Assert.Equal("1001", line.Call.CallData.Parties[0].Number);
+			line.Call.Answer();
+			// A two-party call in talk reads Idle in 020 (it raises Connected).
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Idle && StatusOf(line) == LineStatus.Idle, "the call to be connected");
+			return call;
+		}
+
+		[Fact]
+		public void ACallIsPlacedRungAnsweredAndCleared()
+		{
+			MitaiLine called;
+			ICall call = Connect(out called);
+			Assert.Equal("1002", call.CallData.Parties[0].Number);
+
+			call.Hangup();
+			WaitFor(() => Line("1001").Call == null && called.Call == null, "the call to be cleared");
+		}
+
+		[Fact]
+		public void TheHolderShowsHoldingAndTheOtherSideRemoteHolding()
+		{
+			MitaiLine called;
+			ICall call = Connect(out called);
+
+			call.Hold();
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.ConversationHold && StatusOf(called) == LineStatus.Conferenced, "the hold");
+
+			call.Unhold();
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Idle && StatusOf(called) == LineStatus.Idle, "the retrieve");
+			Assert.Equal("1001", called.Call.CallData.Parties[0].Number);
+
+			called.Call.Hangup();
+			WaitFor(() => Line("1001").Call == null && called.Call == null, "the call to be cleared");
+		}
+	}
+}
