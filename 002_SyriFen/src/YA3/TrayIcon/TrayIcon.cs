@@ -404,20 +404,24 @@ namespace SyriFen.YA3.TrayIcon
 			                 	new LineState(LineStatus.Ringing, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
 			                 	new LineState(LineStatus.Offering, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
 								new LineState(LineStatus.Ringback, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
+								new LineState(LineStatus.TransConfRingback, "yaringing", 100, GetIconFromResource("icon_tray_ringing.ico")),
 
 								new LineState(LineStatus.ConversationHold, "yaonhold", 80, GetIconFromResource("icon_tray_onhold.ico")),
 								new LineState(LineStatus.HoldLine, "yaheldby", 80, GetIconFromResource("icon_tray_onhold.ico")),
 								new LineState(LineStatus.Failed, "yafailed", 80, GetIconFromResource("icon_tray_onhold.ico")),
+								new LineState(LineStatus.TransConfFailed, "yafailed", 80, GetIconFromResource("icon_tray_onhold.ico")),
 
 								// lower priority states
 								new LineState(LineStatus.Conferenced, "yaconferenced", 60, GetIconFromResource("icon_tray_talking.ico")),
 								new LineState(LineStatus.Connected, "yatalking", 60, GetIconFromResource("icon_tray_talking.ico")),
-								new LineState(LineStatus.Connected, "yaconnected", 60, GetIconFromResource("icon_tray_talking.ico")),
+								new LineState(LineStatus.TransConfIdle, "yaconnected", 60, GetIconFromResource("icon_tray_talking.ico")),
 
 								new LineState(LineStatus.Dialtone, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
-								new LineState(LineStatus.Dialtone, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
+								new LineState(LineStatus.TransConfDialtone, "yadialtone", 40, GetIconFromResource("icon_tray_offhook.ico")),
 
 			                 	new LineState(LineStatus.Busy, "yainuse", 30, GetIconFromResource("icon_inuse.ico")),
+			                 	new LineState(LineStatus.Unknown, "yainuse", 30, GetIconFromResource("icon_inuse.ico")),
+			                 	new LineState(LineStatus.Disconnected, "yaidle", 20, GetIconFromResource("icon_tray_idle.ico")),
 			                 	new LineState(LineStatus.Idle, "yaidle", 20, GetIconFromResource("icon_tray_idle.ico")),
 			                 	new LineState(LineStatus.Failed, "yafailed", 20, GetIconFromResource("icon_tray_idle.ico"))
 							};
