@@ -366,10 +366,10 @@ public static unsafe class Module1
 	/// </summary>
 	private static void Deliver(Switch sw, Call call, Connection from, Device to)
 	{
+		Device agent = null;
 		if (to.AcdGroup)
 		{
 			// an ACD group rings a logged-in agent who is free and not made busy; with none, it is busy
-			Device agent = null;
 			foreach (Device d in sw.Devices.Values)
 				if (agent == null && d.AcdAgent.Length > 0 && !d.MakeBusy && !d.Dnd && FindConnection(sw, d, -1) == null)
 					agent = d;
@@ -379,7 +379,7 @@ public static unsafe class Module1
 				to = agent;
 			}
 		}
-		bool busy = to == from.Device || FindConnection(sw, to, -1) != null;
+		bool busy = (to.AcdGroup && agent == null) || to == from.Device || FindConnection(sw, to, -1) != null;
 		string forward = (string)to.Forward[2090];
 		if (forward == null && busy)
 			forward = (string)to.Forward[2089];
@@ -556,7 +556,8 @@ public static unsafe class Module1
 			if (GetDevice(sw, Text(dest)) == null)
 				return ErrBadNumber;
 			Hold(sw, c, 133);
-			return MakeCall(hMon, Text(dest), "", 150);
+			// the consultation call is originated while the first call is parked (cause 518)
+			return MakeCall(hMon, Text(dest), "", 518);
 		}
 	}
 
@@ -616,7 +617,8 @@ public static unsafe class Module1
 				target.Connections.Add(x);
 			sw.Calls.Remove(consult);
 			held.State = StEstablished;
-			Notify(sw, target, EvConferenced, 500, null);
+			// every party, the held ones too, is retrieved into the conference (cause 437)
+			Notify(sw, target, EvConferenced, 437, null);
 			return Ok;
 		}
 	}

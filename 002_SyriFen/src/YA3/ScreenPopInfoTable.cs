@@ -19,11 +19,17 @@ namespace SyriFen.YA3
 		}
 
 		/// <summary>
-		/// Gets the entry of an extension (null when there is none), or sets it.
+		/// Gets the entry of an extension (a line with no settings yet gets the default ones), or
+		/// sets it.
 		/// </summary>
 		public ScreenPopInfo this[string extension]
 		{
-			get { return (ScreenPopInfo)base[extension]; }
+			get
+			{
+				if (!base.ContainsKey(extension))
+					base[extension] = new ScreenPopInfo(extension);
+				return (ScreenPopInfo)base[extension];
+			}
 			set { base[extension] = value; }
 		}
 
