@@ -161,7 +161,7 @@ namespace SyriFen.Telephony
 
         public ICallData CallData
         {
-            get { return new MitaiCallData(this.activeCall); }
+            get { return this.activeCall.Published(); }
         }
 
         public bool CanTransfer

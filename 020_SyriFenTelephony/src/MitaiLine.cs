@@ -230,7 +230,7 @@ namespace SyriFen.Telephony
             get
             {
                 lock (this)
-                    return Call != null ? new MitaiCallData(((MitaiCall)Call).ActiveCall) : null;
+                    return Call != null ? ((MitaiCall)Call).ActiveCall.Published() : null;
             }
         }
 

@@ -41,7 +41,7 @@ namespace SyriFen.Telephony
                 }
             }
 
-            return new StatusChangeEventArgs(line, status, callData, isWorkTimerActive, featureStatus);
+            return new StatusChangeEventArgs(line, MitaiCallData.Published(status), callData == null ? null : callData.Published(), isWorkTimerActive, featureStatus);
         }
 	}
 }

@@ -92,8 +92,7 @@ namespace YA.Tests
 			WaitFor(() => StatusOf(line) == LineStatus.Offering && line.Call.CallData.Parties.Length == 1, "1002 to ring");
 			Assert.Equal("1001", line.Call.CallData.Parties[0].Number);
 			line.Call.Answer();
-			// A two-party call in talk reads Idle in 020 (it raises Connected).
-			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Idle && StatusOf(line) == LineStatus.Idle, "the call to be connected");
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Connected && StatusOf(line) == LineStatus.Connected, "the call to be connected");
 			return call;
 		}
 
@@ -115,10 +114,10 @@ namespace YA.Tests
 			ICall call = Connect(out called);
 
 			call.Hold();
-			WaitFor(() => StatusOf(Line("1001")) == LineStatus.ConversationHold && StatusOf(called) == LineStatus.Conferenced, "the hold");
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.ConversationHold && StatusOf(called) == LineStatus.HoldLine, "the hold");
 
 			call.Unhold();
-			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Idle && StatusOf(called) == LineStatus.Idle, "the retrieve");
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Connected && StatusOf(called) == LineStatus.Connected, "the retrieve");
 			Assert.Equal("1001", called.Call.CallData.Parties[0].Number);
 
 			called.Call.Hangup();

@@ -1099,8 +1099,7 @@ namespace SyriFen.YA3.Calllog {
 				for(int i=0; lines!=null && i < lines.Length; i++) {
 					if(lines[i].Call != null) {
 						ICallData callData = lines[i].Call.CallData;
-						// The telephony layer reports a two-party call in talk state as LineStatus.Idle.
-						if(callData != null && callData.Status == LineStatus.Idle && callData.Parties.Length > 0) {
+						if(callData != null && callData.Status == LineStatus.Connected && callData.Parties.Length > 0) {
 							Update(i,callData);				
 							callInProgress[GetLineID(lines[i])].Connected = false;
 						}
@@ -1347,8 +1346,7 @@ namespace SyriFen.YA3.Calllog {
 				var l = (MitaiLine) lines[i];	
 				if(l.Call != null) {
 					var callData = l.Call.CallData;
-					// The telephony layer reports a two-party call in talk state as LineStatus.Idle.
-					if(callData != null && callData.Status == LineStatus.Idle && callData.Parties.Length > 0) {						
+					if(callData != null && callData.Status == LineStatus.Connected && callData.Parties.Length > 0) {						
 						var c = new StatusChangeEventArgs(i , callData.Status ,callData, false);
 						OnConnected(l.Call,c);						
 					}
