@@ -2,8 +2,10 @@
 // global functions of Module1 (SX*): a small switch in this process. Every directory number made
 // of digits is a single-line voice set. The switch places, rings, answers, holds, transfers,
 // conferences and clears calls between those sets, keeps their features (do not disturb, auto
-// answer, forwarding, ACD agent state), and reports each change as an SXEvent to the callback given
-// to SXInitialize, on its own thread, for every monitor open on a device the change touches.
+// answer, forwarding, ACD agent state, message waiting from its voice mail), routes calls to an ACD
+// group to a free logged-in agent, and reports each change as an SXEvent to the callback given to
+// SXInitialize, on its own thread, for every monitor open on a device the change touches (feature
+// changes only to the monitors asked for features), each party told its own view of the call.
 // Arguments come as tag/value lists ending in 0, as the callers write them; strings are ANSI
 // (sbyte*). Strings it hands back belong to the library and stay valid for the process.
 //
