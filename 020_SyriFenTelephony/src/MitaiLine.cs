@@ -230,7 +230,7 @@ namespace SyriFen.Telephony
             get
             {
                 lock (this)
-                    return Call != null ? new MitaiCallData(((MitaiCall)Call).ActiveCall) : null;
+                    return Call != null ? ((MitaiCall)Call).ActiveCall.Published() : null;
             }
         }
 
@@ -437,6 +437,13 @@ namespace SyriFen.Telephony
                         case MitaiEventType.CallInformation:
                         case MitaiEventType.OpenOk:
                         case MitaiEventType.OpenFailed:
+                            break;
+                        // Feature changes of the feature monitor are the device's and the ACD
+                        // agent's (their listeners share this monitor), not a call's.
+                        case MitaiEventType.Device:
+                        case MitaiEventType.DeviceFNUpdate:
+                        case (MitaiEventType)EventType.StatusChanged:
+                        case (MitaiEventType)EventType.WorkTimerExpired:
                             break;
                         #endregion
 
