@@ -12,7 +12,8 @@
  * its room. It goes only to a process that maps that memory (it has called this library): the X
  * server's X-Resource extension names the process that owns the window. No other message is
  * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
- * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager.
+ * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
+ * SystemParametersInfo gives the work area.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -328,5 +329,26 @@ int32_t SetWindowPos(HANDLE window, intptr_t after, int32_t x, int32_t y, int32_
 		return 0;
 	tell_window_manager(whole, "_NET_WM_STATE", after == -1 ? 1 : 0, atom("_NET_WM_STATE_ABOVE"));
 	xcb_flush(connection);
+	return 1;
+}
+
+/* SPI_GETWORKAREA (0x30): the screen less the panels, as the window manager gives it (_NET_WORKAREA), else
+   the whole screen. No other setting is answered. */
+int32_t SystemParametersInfo(uint32_t action, uint32_t param, void *value, uint32_t winIni)
+{
+	pthread_once(&connected, connect_display);
+	if (action != 0x30 || !connection)
+		return 0;
+	int32_t *rect = value;
+	xcb_get_property_reply_t *area = xcb_get_property_reply(connection, xcb_get_property(connection, 0, root, atom("_NET_WORKAREA"), XCB_ATOM_CARDINAL, 0, 4), NULL);
+	if (area && xcb_get_property_value_length(area) >= 16) {
+		uint32_t *box = xcb_get_property_value(area);
+		rect[0] = box[0], rect[1] = box[1], rect[2] = box[0] + box[2], rect[3] = box[1] + box[3];
+	} else {
+		xcb_get_geometry_reply_t *screen = xcb_get_geometry_reply(connection, xcb_get_geometry(connection, root), NULL);
+		rect[0] = rect[1] = 0, rect[2] = screen ? screen->width : 0, rect[3] = screen ? screen->height : 0;
+		free(screen);
+	}
+	free(area);
 	return 1;
 }
