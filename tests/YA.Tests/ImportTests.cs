@@ -120,5 +120,30 @@ namespace YA.Tests
 
 			Assert.Equal("Actman", Assert.Single(found).LastName);
 		}
+
+		[Fact]
+		public void AContactOfTheOutlookContactsFolderIsImportedAndFoundByNumber()
+		{
+			// Outlook's MAPI provider (MAPI32.DLL, whose stand-in is in libYAWin32.so) reads what the
+			// store holds from Outlook's data file at logon, under XDG_CONFIG_HOME as Mono's
+			// ApplicationData is.
+			string config = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			string oldConfig = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+			Directory.CreateDirectory(Path.Combine(config, "Microsoft", "Outlook"));
+			File.WriteAllText(Path.Combine(config, "Microsoft", "Outlook", "outlook.txt"),
+				"[contact]\nFirstName=Olive\nLastName=Outlander\nBusinessTelephoneNumber=5554001\n");
+			Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+			try
+			{
+				IContact[] found = ImportAndFind(SyriFen.PIM.OutlookEx.TestFacility.CreateSource(MAPISharp.MAPI.Create()), "5554001");
+
+				Assert.Equal("Outlander", Assert.Single(found).LastName);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfig);
+				Directory.Delete(config, true);
+			}
+		}
 	}
 }
