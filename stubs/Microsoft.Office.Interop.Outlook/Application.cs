@@ -4,7 +4,8 @@
 // (~/.config/Microsoft/Outlook/outlook.txt under Mono): each "[appointment]" is a calendar item with
 // the lines Subject=, Start=, End= (dates or times of today, as DateTime.Parse reads them in the
 // invariant culture) and BusyStatus= (olFree, olTentative, olBusy, olOutOfOffice); "[profile]" lines
-// Name= are the MAPI profiles. Lines starting with '#' are comments.
+// Name= are the MAPI profiles. Lines starting with '#' are comments. The "[contact]" sections are the
+// contacts of the MAPI store, which the stand-in of Outlook's MAPI provider (stubs/Win32/mapi.c) reads.
 using System;
 using System.Globalization;
 using System.IO;
