@@ -258,7 +258,8 @@ namespace SyriFen.PIM.Act
 
 		/// <summary>
 		/// Message 0 carries "&lt;contacts update='True|False'&gt;&lt;contact&gt;...&lt;/contacts&gt;" in
-		/// ASCII; message 1 (the plug-in's view changed) carries nothing to act on.
+		/// ASCII; message 1 (the plug-in's view changed) carries nothing to act on. The items go out as
+		/// an IAddressBookItem[], which the contact import takes.
 		/// </summary>
 		private void OnPluginMessage(int messageID, byte[] data)
 		{
@@ -284,7 +285,7 @@ namespace SyriFen.PIM.Act
 					handler = actUpdateContacts;
 				}
 				if (handler != null)
-					Events.RaiseAsync(handler, new ActContactsEventArgs(isUpdate, items));
+					Events.RaiseAsync(handler, new ActContactsEventArgs(isUpdate, items.ToArray(typeof(IAddressBookItem))));
 			}
 			catch (XmlException e)
 			{
