@@ -458,7 +458,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			this.searchTextBox.Anchor = System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Left | System.Windows.Forms.AnchorStyles.Right;
 			this.searchTextBox.Location = new System.Drawing.Point(226, 0);
 			this.searchTextBox.Name = "searchTextBox";
-			this.searchTextBox.Size = new System.Drawing.Size(94, 20);
+			this.searchTextBox.Size = new System.Drawing.Size(82, 20);
 			this.searchTextBox.TabIndex = 2;
 			this.searchTextBox.TextChanged += new System.EventHandler(this.OnSearchTextChanged);
 			this.searchTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnSearchKeyDown);
@@ -477,7 +477,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				view.Location = new System.Drawing.Point(0, 24);
 				view.RowHeight = 19;
 				view.ScrollingEnabled = true;
-				view.Size = new System.Drawing.Size(320, 176);
+				view.Size = new System.Drawing.Size(308, 59);
 			}
 			this.personalListView.Name = "personalListView";
 			this.personalListView.TabIndex = 3;
@@ -497,13 +497,13 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			this.panel1.Controls.Add(this.personalListView);
 			this.panel1.Controls.Add(this.corporateListView);
 			this.panel1.Controls.Add(this.searchListView);
-			this.panel1.Location = new System.Drawing.Point(24, 40);
+			this.panel1.Location = new System.Drawing.Point(14, 38);
 			this.panel1.Name = "panel1";
-			this.panel1.Size = new System.Drawing.Size(320, 200);
+			this.panel1.Size = new System.Drawing.Size(308, 83);
 			// 
 			// ContactShutter
 			// 
-			this.ClientSize = new System.Drawing.Size(360, 260);
+			this.ClientSize = new System.Drawing.Size(360, 134);
 			this.MinimumSize = new System.Drawing.Size(240, 120);
 			this.Name = "ContactShutter";
 			this.yaGrabPanel1.ResumeLayout(false);
