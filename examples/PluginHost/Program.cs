@@ -2,7 +2,8 @@
 // a web page, any COM client, Office, ACT!), in a few lines each, so the plug-in can be run against
 // the running client. Each plug-in then reaches the client through its own code.
 //   PluginHost dialbho PAGE.html             the browser loads the page and the helper rewrites it
-//   PluginHost telephonyproxy NUMBER         a web page calls Commander.Dial and listens for events
+//   PluginHost telephonyproxy NUMBER         a web page calls Commander.Dial and GetLastEvent and
+//                                            listens for events
 //   PluginHost pluginproxy dial|web|video|custom|running [NUMBER-OR-ADDRESS]
 //   PluginHost smarttag "SENTENCE"           Word hands the sentence to the recognizer and runs the
 //                                            action on each term it marked
@@ -57,7 +58,8 @@ namespace PluginHost
 			return html + "</" + element.tagName.ToLowerInvariant() + ">";
 		}
 
-		// A web page: scripts the Commander and prints the events its Listener raises for a while.
+		// A web page: scripts the Commander (a dial, then the last call event) and prints the events its
+		// Listener raises for a while.
 		static int TelephonyProxy(string number)
 		{
 			TelephonyProxy.Listener listener = new TelephonyProxy.Listener();
@@ -65,7 +67,9 @@ namespace PluginHost
 			listener.Offering += (name, n) => Console.WriteLine("Offering " + name + " " + n);
 			listener.Connect += (name, n) => Console.WriteLine("Connect " + name + " " + n);
 			listener.Disconnect += () => Console.WriteLine("Disconnect");
-			new TelephonyProxy.Commander().Dial(number);
+			TelephonyProxy.Commander commander = new TelephonyProxy.Commander();
+			commander.Dial(number);
+			commander.GetLastEvent();
 			Thread.Sleep(5000);
 			Environment.Exit(0);
 			return 0;
