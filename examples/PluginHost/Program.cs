@@ -7,6 +7,10 @@
 //   PluginHost pluginproxy dial|web|video|custom|running [NUMBER-OR-ADDRESS]
 //   PluginHost smarttag "SENTENCE"           Word hands the sentence to the recognizer and runs the
 //                                            action on each term it marked
+//   PluginHost act DATABASE USER PASSWORD NUMBER
+//                                            ACT! loads the plug-in and logs on; its export shows the
+//                                            contacts to send, then the first contact's business phone
+//                                            is changed to NUMBER, which the plug-in sends as an edit
 using System;
 using System.IO;
 using System.Threading;
@@ -28,8 +32,10 @@ namespace PluginHost
 					return PluginProxy(args[1], args.Length > 2 ? args[2] : "");
 				case "smarttag":
 					return SmartTag(args[1]);
+				case "act":
+					return Act(args[1], args[2], args[3], args[4]);
 				default:
-					Console.Error.WriteLine("usage: PluginHost dialbho PAGE | telephonyproxy NUMBER | pluginproxy dial|web|video|custom|running [NUMBER-OR-ADDRESS] | smarttag SENTENCE");
+					Console.Error.WriteLine("usage: PluginHost dialbho PAGE | telephonyproxy NUMBER | pluginproxy dial|web|video|custom|running [NUMBER-OR-ADDRESS] | smarttag SENTENCE | act DATABASE USER PASSWORD NUMBER");
 					return 2;
 			}
 		}
@@ -110,6 +116,24 @@ namespace PluginHost
 			Document word = new Document();
 			word.Text = sentence;
 			new Elderix.YourAssistant.SmartTag.SmartTagRecognizerImpl().Recognize(sentence, 1033, word);
+			return 0;
+		}
+
+		// ACT!: the plug-in is loaded and the user logs on; the export command's picker lists the
+		// contacts (check some and press OK to send them), then an edit of the first contact's field
+		// reaches the plug-in as ACT! raises it.
+		static int Act(string database, string user, string password, string number)
+		{
+			Act.UI.ActApplication app = new Act.UI.ActApplication();
+			new EvnoLia.Plugin().OnLoad(app);
+			app.LogOn(database, user, password);
+			app.ExecuteCommand("act-ui://com.act/application/menu/tools/export");
+			Act.Framework.Contacts.Contact contact = app.ActFramework.Contacts.GetContacts(null)[0];
+			app.SetCurrentContact(contact);
+			contact.Fields["TBL_CONTACT.BUSINESS_PHONE"] = number;
+			Console.WriteLine("Changed the business phone of " + contact.FullName + " to " + number);
+			Thread.Sleep(3000);
+			Environment.Exit(0);
 			return 0;
 		}
 	}
