@@ -32,6 +32,9 @@ namespace YA.Tests
 				HidButtonsDictionary buttons = new HidButtonsDictionary();
 				buttons[HidButtonAction.Answer_Hangup] = new HidButtonControl("Hook Switch", 11, 32);
 				HidDeviceConfigurationsDictionary handsets = new HidDeviceConfigurationsDictionary();
+				// The name order the Appearance sheet keeps in the application settings.
+				object appSettings = Activator.CreateInstance(typeof(AppSettingsService).GetNestedType("Settings", BindingFlags.NonPublic), true);
+				appSettings.GetType().GetField("DefaultNameFormat").SetValue(appSettings, SyriFen.Search.NameDisplayFormat.LastFirstMiddle);
 				handsets[new HidDeviceInformation(2341, "Example Audio", 4097, "Example Headset", 256)] = buttons;
 
 				Store saved = new Store(file);
@@ -40,6 +43,7 @@ namespace YA.Tests
 				saved["SyriFen.KMCore.KMService"] = search;
 				saved["Profile"] = profile;
 				saved["Handsets"] = handsets;
+				saved["SyriFen.YA3.AppSettingsService"] = appSettings;
 				saved.Save();
 
 				Store loaded = new Store(file);
@@ -50,6 +54,8 @@ namespace YA.Tests
 				Assert.Equal(search, loaded["SyriFen.KMCore.KMService"]);
 				Assert.Equal(profile, loaded["Profile"]);
 				Assert.Equal(handsets, loaded["Handsets"]);
+				object appSettingsBack = loaded["SyriFen.YA3.AppSettingsService"];
+				Assert.Equal(SyriFen.Search.NameDisplayFormat.LastFirstMiddle, appSettingsBack.GetType().GetField("DefaultNameFormat").GetValue(appSettingsBack));
 			}
 			finally
 			{

@@ -105,8 +105,7 @@ namespace SyriFen.YA3
 					// Enum entries also swallow InvalidCastException, so a stored value of another
 					// type keeps the default device.
 					DefaultDevice =
-						(DeviceType)info.GetValue("DefaultDevice",
-						typeof(DeviceType));
+						(DeviceType)info.GetInt32("DefaultDevice");
 				}
 				catch (SerializationException){}
 				catch (System.InvalidCastException){}
@@ -114,8 +113,7 @@ namespace SyriFen.YA3
 				try
 				{
 					DefaultNameFormat =
-						(NameDisplayFormat)info.GetValue("DefaultNameFormat",
-						typeof(NameDisplayFormat));
+						(NameDisplayFormat)info.GetInt32("DefaultNameFormat");
 				}
 				catch (SerializationException){}
 
@@ -161,7 +159,7 @@ namespace SyriFen.YA3
 				try
 				{
 					PhoneModel =
-						(PhoneModel)info.GetValue("PhoneModel", typeof(PhoneModel));
+						(PhoneModel)info.GetInt32("PhoneModel");
 				}
 				catch (SerializationException){}
 				catch (System.InvalidCastException){}
@@ -346,7 +344,7 @@ namespace SyriFen.YA3
 
 				try
 				{
-					telephonySource = (TelephonySource)info.GetValue("telephonySource",typeof(TelephonySource));
+					telephonySource = (TelephonySource)info.GetInt32("telephonySource");
 				}
 				catch (SerializationException) {}
 
@@ -420,10 +418,10 @@ namespace SyriFen.YA3
 				info.AddValue("collab_serverPort", collab_serverPort);
 				info.AddValue("collab_isAdministrator", collab_isAdministrator);
 				info.AddValue("Country", Country);
-				info.AddValue("DefaultDevice", DefaultDevice,
-					typeof(DeviceType));
-				info.AddValue("DefaultNameFormat", DefaultNameFormat,
-					typeof(NameDisplayFormat));
+				// The enumerations are written as their numbers: Mono's SOAP reader hands an
+				// enumeration member of an ISerializable object back as its default value.
+				info.AddValue("DefaultDevice", (int)DefaultDevice);
+				info.AddValue("DefaultNameFormat", (int)DefaultNameFormat);
 				info.AddValue("DiallingPrefix", DiallingPrefix);
 				info.AddValue("dpExtension", dpExtension);
 				info.AddValue("FirstRun", FirstRun);
@@ -434,8 +432,7 @@ namespace SyriFen.YA3
 				info.AddValue("Language", Language);
 				info.AddValue("minutesToIdle", minutesToIdle);
 				info.AddValue("onDemandPresenceEnabled", onDemandPresenceEnabled);
-				info.AddValue("PhoneModel", PhoneModel,
-					typeof(PhoneModel));
+				info.AddValue("PhoneModel", (int)PhoneModel);
 				info.AddValue("PopupChatWindow", PopupChatWindow);
 				info.AddValue("DisplayOnlyMainExtensionsMissedCalls", DisplayOnlyMainExtensionsMissedCalls);
 				info.AddValue("Pro", Pro);
@@ -453,7 +450,7 @@ namespace SyriFen.YA3
 					SupressDeviceSelectionWindow );
 				info.AddValue("switchIP", switchIP);
 				// The enum is added without an explicit type, unlike DefaultDevice and PhoneModel.
-				info.AddValue("telephonySource", telephonySource);
+				info.AddValue("telephonySource", (int)telephonySource);
 				info.AddValue("userID", userID);
 				info.AddValue("Version", Version);
 				info.AddValue("webAlwaysOn", webAlwaysOn);
