@@ -123,5 +123,25 @@ namespace YA.Tests
 			called.Call.Hangup();
 			WaitFor(() => Line("1001").Call == null && called.Call == null, "the call to be cleared");
 		}
+
+		/// <summary>1001's agent logs in as 2001 and makes busy; the switch's agent events come back as its state.</summary>
+		[Fact]
+		public void AnAgentLogsInAndMakesBusy()
+		{
+			WaitFor(() => ((Device)phoneSystem.GetDevice("1001")).GetLines().Length > 0, "1001's line");
+			IActiveCallDistributionAgent agent = phoneSystem.GetDevice("1001").AcdAgent;
+			FeatureEnableStatus login = FeatureEnableStatus.None, busy = FeatureEnableStatus.None;
+			agent.ACDAgentLoginStatusChanged += delegate(object sender, FeatureEnabledStatusChangedEventArgs e) { login = e.FeatureEnabledStatus; };
+			agent.ACDAgentMakeBusyStatusChanged += delegate(object sender, FeatureEnabledStatusChangedEventArgs e) { busy = e.FeatureEnabledStatus; };
+
+			Assert.True(agent.ACDLogin("2001"));
+			WaitFor(() => login == FeatureEnableStatus.Enabled, "the agent to be logged in");
+			Assert.Equal("2001", agent.GetACDLogin());
+
+			agent.ACDMakeBusy(1);
+			WaitFor(() => busy == FeatureEnableStatus.Enabled, "the agent to be busy");
+			agent.ACDCancelBusy();
+			WaitFor(() => busy != FeatureEnableStatus.Enabled, "the agent to be ready");
+		}
 	}
 }
