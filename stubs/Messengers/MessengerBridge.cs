@@ -9,27 +9,19 @@
 // classes' Marshal.ReleaseComObject calls come to ReleaseComObject.
 using System;
 using System.Collections;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Runtime.Remoting;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
 using MessengerAPI;
 
 namespace Stubs.Messengers
 {
-	public class MessengerBridge : RealProxy, IRemotingTypeInfo
+	public class MessengerBridge : ComBridge
 	{
 		private static readonly Hashtable programs = new Hashtable();
-		private readonly Type clientInterface;
-		private readonly object target;
-		private readonly Hashtable handlers = new Hashtable();
 
 		private MessengerBridge(Type clientInterface, object target)
-			: base(clientInterface)
+			: base(clientInterface, target)
 		{
-			this.clientInterface = clientInterface;
-			this.target = target;
 		}
 
 		/// <summary>The messenger of the coclass interface's library (CommunicatorAPI or MSNMessenger).</summary>
@@ -58,63 +50,11 @@ namespace Stubs.Messengers
 			return Marshal.IsComObject(o) ? Marshal.ReleaseComObject(o) : 0;
 		}
 
-		public string TypeName
-		{
-			get { return this.clientInterface.FullName; }
-			set { }
-		}
-
-		public bool CanCastTo(Type type, object o)
-		{
-			return type.IsAssignableFrom(this.clientInterface);
-		}
-
-		public override IMessage Invoke(IMessage message)
-		{
-			IMethodCallMessage call = (IMethodCallMessage)message;
-			string name = call.MethodName;
-			Type returnType = ((MethodInfo)call.MethodBase).ReturnType;
-			object result = null;
-			if (name.StartsWith("add_") || name.StartsWith("remove_"))
-			{
-				string ev = name.Substring(name.IndexOf('_') + 1);
-				lock (this.handlers)
-					this.handlers[ev] = name.StartsWith("add_") ? Delegate.Combine((Delegate)this.handlers[ev], (Delegate)call.Args[0]) : Delegate.Remove((Delegate)this.handlers[ev], (Delegate)call.Args[0]);
-			}
-			else
-			{
-				PropertyInfo property = this.target.GetType().GetProperty(name.Substring(name.IndexOf('_') + 1));
-				MethodInfo method = property != null && (name.StartsWith("get_") || name.StartsWith("set_")) ? (name.StartsWith("get_") ? property.GetGetMethod() : property.GetSetMethod()) : this.target.GetType().GetMethod(name);
-				if (method == null)
-					throw new NotSupportedException("The messenger stand-in has no " + name + ".");
-				ParameterInfo[] parameters = method.GetParameters();
-				object[] args = new object[parameters.Length];
-				for (int i = 0; i < args.Length; i++)
-					args[i] = Convert(call.Args[i], parameters[i].ParameterType, this.clientInterface);
-				result = Convert(method.Invoke(this.target, args), returnType, this.clientInterface);
-			}
-			return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-		}
-
-		/// <summary>Calls the client's handlers of the event with the arguments in the library's types.</summary>
-		private void Raise(string ev, params object[] args)
-		{
-			Delegate handler;
-			lock (this.handlers)
-				handler = (Delegate)this.handlers[ev];
-			if (handler == null)
-				return;
-			ParameterInfo[] parameters = handler.Method.GetParameters();
-			for (int i = 0; i < args.Length; i++)
-				args[i] = Convert(args[i], parameters[i].ParameterType, this.clientInterface);
-			handler.DynamicInvoke(args);
-		}
-
 		/// <summary>
 		/// A value in the type the other side expects: enums by number, the messenger's objects as
 		/// the library's interface of the same name (and back), enumerators item by item.
 		/// </summary>
-		private static object Convert(object value, Type type, Type clientInterface)
+		protected override object Convert(object value, Type type)
 		{
 			if (value == null)
 				return null;
@@ -126,12 +66,12 @@ namespace Stubs.Messengers
 			{
 				ArrayList items = new ArrayList();
 				for (IEnumerator e = (IEnumerator)value; e.MoveNext(); )
-					items.Add(Convert(e.Current, typeof(object), clientInterface));
+					items.Add(this.Convert(e.Current, typeof(object)));
 				return items.GetEnumerator();
 			}
 			if (value.GetType().Namespace == "MessengerAPI")
 			{
-				Type library = clientInterface.Assembly.GetType(clientInterface.Namespace + "." + value.GetType().Name, true);
+				Type library = this.clientInterface.Assembly.GetType(this.clientInterface.Namespace + "." + value.GetType().Name, true);
 				return new MessengerBridge(library, value).GetTransparentProxy();
 			}
 			return value;

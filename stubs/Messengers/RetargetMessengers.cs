@@ -2,7 +2,8 @@
 // COM class X of Communicator or Live Messenger by a call of Stubs.Messengers.MessengerBridge.Create
 // with X's coclass interface (the interface whose CoClass attribute names X), cast to that interface,
 // and the Marshal.ReleaseComObject calls of the messenger classes (namespace SyriFen.MSN) by
-// MessengerBridge.ReleaseComObject.
+// MessengerBridge.ReleaseComObject. Another stand-in of COM classes names its own Classes, Bridge and
+// ReleaseNamespaces (see stubs/WAVEAndSoftphoneLib/WaveRetarget.targets).
 using System.IO;
 using System.Linq;
 using Microsoft.Build.Framework;
@@ -12,7 +13,15 @@ using Mono.Cecil.Cil;
 
 public class RetargetMessengers : Task
 {
-	private static readonly string[] classes = { "CommunicatorAPI.MessengerClass", "CommunicatorAPI.MessengerNativeClass", "MSNMessenger.MessengerClass" };
+	private string[] classes = { "CommunicatorAPI.MessengerClass", "CommunicatorAPI.MessengerNativeClass", "MSNMessenger.MessengerClass" };
+	private string bridgeName = "Stubs.Messengers.MessengerBridge";
+	private string[] releaseNamespaces = { "SyriFen.MSN" };
+
+	public string[] Classes { get { return classes; } set { classes = value; } }
+
+	public string Bridge { get { return bridgeName; } set { bridgeName = value; } }
+
+	public string[] ReleaseNamespaces { get { return releaseNamespaces; } set { releaseNamespaces = value; } }
 
 	[Required]
 	public string Assembly { get; set; }
@@ -35,7 +44,7 @@ public class RetargetMessengers : Task
 			if (coclassInterfaces.Count == 0)
 				return true;
 			AssemblyDefinition stubs = resolver.Resolve(module.AssemblyReferences.First(a => a.Name == "Stubs"));
-			TypeDefinition bridge = stubs.MainModule.GetType("Stubs.Messengers.MessengerBridge");
+			TypeDefinition bridge = stubs.MainModule.GetType(bridgeName);
 			MethodReference create = module.ImportReference(bridge.Methods.First(m => m.Name == "Create"));
 			MethodReference release = module.ImportReference(bridge.Methods.First(m => m.Name == "ReleaseComObject"));
 			foreach (MethodDefinition method in module.Types.SelectMany(t => new[] { t }.Concat(t.NestedTypes)).SelectMany(t => t.Methods).Where(m => m.HasBody))
@@ -45,7 +54,7 @@ public class RetargetMessengers : Task
 				{
 					MethodReference target = instruction.Operand as MethodReference;
 					TypeDefinition coclassInterface;
-					if (instruction.OpCode == OpCodes.Call && target != null && target.FullName == "System.Int32 System.Runtime.InteropServices.Marshal::ReleaseComObject(System.Object)" && method.DeclaringType.Namespace == "SyriFen.MSN")
+					if (instruction.OpCode == OpCodes.Call && target != null && target.FullName == "System.Int32 System.Runtime.InteropServices.Marshal::ReleaseComObject(System.Object)" && releaseNamespaces.Contains((method.DeclaringType.DeclaringType ?? method.DeclaringType).Namespace))
 					{
 						instruction.Operand = release;
 						replaced++;
@@ -64,7 +73,7 @@ public class RetargetMessengers : Task
 				return true;
 			module.Write(Assembly);
 		}
-		Log.LogMessage(MessageImportance.Normal, "Pointed {0} creations of Communicator and Live Messenger classes in {1} at Stubs.dll", replaced, Assembly);
+		Log.LogMessage(MessageImportance.Normal, "Pointed {0} creations and releases of {1} in {2} at {3}", replaced, string.Join(", ", classes), Assembly, bridgeName);
 		return true;
 	}
 }

@@ -3,7 +3,8 @@
 // of digits is a single-line voice set. The switch places, rings, answers, holds, transfers,
 // conferences and clears calls between those sets, keeps their features (do not disturb, auto
 // answer, forwarding, ACD agent state, message waiting from its voice mail), routes calls to an ACD
-// group to a free logged-in agent, and reports each change as an SXEvent to the callback given to
+// group to a free logged-in agent, lets a set (the softphone) register as its number, go off hook
+// and on hook and tells it when its voice path opens and closes, and reports each change as an SXEvent to the callback given to
 // SXInitialize, on its own thread, for every monitor open on a device the change touches (feature
 // changes only to the monitors asked for features), each party told its own view of the call.
 // Arguments come as tag/value lists ending in 0, as the callers write them; strings are ANSI
@@ -51,6 +52,8 @@ public static unsafe class Module1
 		public Hashtable Forward = new Hashtable();	// set tag 2086..2090 -> destination
 		public ArrayList Monitors = new ArrayList();
 		public ArrayList Waiting = new ArrayList();	// {call, connection} camped on, {null, device} waiting for a call back
+		public Action<string> Set;	// the registered set, told "MEDIA OPEN" / "MEDIA CLOSE"
+		public bool MediaOpen;
 	}
 
 	private class Connection
@@ -913,6 +916,57 @@ public static unsafe class Module1
 		}
 	}
 
+	/// <summary>
+	/// A set registers as its number (a null set deregisters it); from then on it is told when the
+	/// number's voice path opens (it talks on a call) and closes.
+	/// </summary>
+	public static int SXRegisterSet(string pbxAddress, string dn, Action<string> set)
+	{
+		lock (sync)
+		{
+			Switch sw;
+			Device d = NumberAt(pbxAddress, dn, out sw);
+			if (d == null)
+				return sw == null ? ErrNoPbx : ErrBadNumber;
+			d.Set = set;
+			d.MediaOpen = false;
+			return Ok;
+		}
+	}
+
+	/// <summary>The set goes off hook (answers the call ringing it) or on hook (leaves its call).</summary>
+	public static int SXSetHook(string pbxAddress, string dn, bool offHook)
+	{
+		lock (sync)
+		{
+			Switch sw;
+			Device d = NumberAt(pbxAddress, dn, out sw);
+			Connection c = d == null ? null : offHook ? FindConnection(sw, d, StReceived) : ActiveConnection(sw, d);
+			if (c == null)
+				return ErrBadArgument;
+			if (offHook)
+				Answer(sw, CallOf(sw, c), d);
+			else
+				Drop(sw, CallOf(sw, c), c);
+			return Ok;
+		}
+	}
+
+	/// <summary>Digits the set keys on its call, as SXOutpulseDigits.</summary>
+	public static int SXSetDigits(string pbxAddress, string dn, string digits)
+	{
+		lock (sync)
+		{
+			Switch sw;
+			Device d = NumberAt(pbxAddress, dn, out sw);
+			Connection c = d == null ? null : FindConnection(sw, d, StEstablished);
+			if (c == null)
+				return ErrBadArgument;
+			CallOf(sw, c).Digits += digits;
+			return Ok;
+		}
+	}
+
 	public static int SXQueryDeviceFeature(int t1, uint* pbx, int t2, int hMon, int feature, int* value, int end)
 	{
 		return Query(pbx, hMon, null, feature, value, null);
@@ -1128,6 +1182,23 @@ public static unsafe class Module1
 			}
 			Post(m, ev);
 		}
+		Media(sw, c.Device);
+	}
+
+	private static Device NumberAt(string pbxAddress, string dn, out Switch sw)
+	{
+		sw = switches[pbxAddress] as Switch;
+		return sw == null ? null : GetDevice(sw, dn);
+	}
+
+	/// <summary>Tells the device's registered set when its voice path opens or closes.</summary>
+	private static void Media(Switch sw, Device d)
+	{
+		bool open = FindConnection(sw, d, StEstablished) != null;
+		if (d.Set == null || open == d.MediaOpen)
+			return;
+		d.MediaOpen = open;
+		d.Set(open ? "MEDIA OPEN" : "MEDIA CLOSE");
 	}
 
 	private static SXEvent NewEvent(Mon m, int type, int state, ushort cause)

@@ -2,8 +2,9 @@
 // (else 2116, the client's TelephonyServerPort) and publishes, at the URIs the client fetches,
 // the remoted phone-system object (TelephonyService/MiTAIdotNETRemoted), its configurator
 // (TelephonyService/IMiTaiProxyConfigurator) and the event source the client subscribes to
-// (SyriFen.DistributedEventService/IDistributedEventSource), until it is stopped. Standard input
-// stands in for the voice mail that leaves messages (see Main).
+// (SyriFen.DistributedEventService/IDistributedEventSource), until it is stopped; beside it the
+// phone system's set port (SetServer) on the second argument (else 2117), where the softphone registers.
+// Standard input stands in for the voice mail that leaves messages (see Main).
 using System;
 using System.Collections;
 using System.Runtime.Remoting;
@@ -19,6 +20,7 @@ namespace Stubs.TelephonyServer
 		{
 			int port = args.Length > 0 ? int.Parse(args[0]) : 2116;
 			Start(port);
+			SetServer.Start(args.Length > 1 ? int.Parse(args[1]) : Stubs.WAVEAndSoftphoneLib.Softphone.SetPort);
 			Console.WriteLine("Telephony server stand-in listening on port " + port + ".");
 			// The phone system's voice mail, from standard input: "message <switch> <number> on|off"
 			// leaves a message for the number or marks its messages heard.

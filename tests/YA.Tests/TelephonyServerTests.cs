@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
 using Belikov.GenuineChannels.GenuineTcp;
+using SyriFen.ElderixSoftphone;
 using SyriFen.Telephony;
 using Xunit;
 
@@ -142,6 +143,40 @@ namespace YA.Tests
 			WaitFor(() => busy == FeatureEnableStatus.Enabled, "the agent to be busy");
 			agent.ACDCancelBusy();
 			WaitFor(() => busy != FeatureEnableStatus.Enabled, "the agent to be ready");
+		}
+
+		/// <summary>
+		/// The softphone (001's sound and 020's SoftPhone, on the sound and softphone stand-in) registers
+		/// as 1004 with the phone system; a call from 1005 rings it, is answered, opens its voice path and
+		/// is recorded.
+		/// </summary>
+		[Fact]
+		public void TheSoftphoneRegistersAndTakesARecordedCall()
+		{
+			service.ConfigureSwitch("127.0.0.1", false);
+			ISwitch local = service.GetSwitch("127.0.0.1");
+			local.ConfigureDevices(new TelephonyDeviceParameters[] { new TelephonyDeviceParameters("1004", PhoneModel.TAPIServer, "", 4, "", "", DeviceType.SoftPhone, "", ""), DeskPhone("1005") });
+			SoundFactory.Configure(false);
+			service.ConfigureMiAudio(new TspParams("127.0.0.1", "", "1004", "", "pc", "user", "127.0.0.1"));
+			ISoftPhone softphone = local.SoftPhone;
+			ManualResetEvent talking = new ManualResetEvent(false);
+			softphone.MediaRxOpen += delegate { talking.Set(); };
+			WaitFor(() => softphone.SoftphoneStatus == SoftphoneStatus.Connected, "the softphone to register");
+
+			ICall call;
+			Assert.True(local.GetDevice("1005").Dial("1004", out call));
+			MitaiLine line = ((Device)local.GetDevice("1004")).GetLines()[0];
+			WaitFor(() => StatusOf(line) == LineStatus.Offering, "1004 to ring");
+			line.Call.Answer();
+			Assert.True(talking.WaitOne(10000), "the voice path to open");
+
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+			SoundFactory.SoundInstance.StartRecording(file);
+			Thread.Sleep(250);
+			SoundFactory.SoundInstance.StopRecording(file);
+			Assert.True(new FileInfo(file).Length > 44 + 2 * 8000 / 10);
+			call.Hangup();
+			WaitFor(() => line.Call == null, "the call to be cleared");
 		}
 	}
 }
