@@ -2322,7 +2322,23 @@ namespace SyriFen.Telephony
             {
               MitaiOperationInvoker.EventRaiser.RaiseEvent(handler, this, e);
             }
-            MitaiOperationInvoker.EventRaiser.RaiseEvent(this.StatusChanged, this, e);
+            if (this.LineStatus != LineStatus.Disconnected)
+            {
+                MitaiOperationInvoker.EventRaiser.RaiseEvent(this.StatusChanged, this, e);
+                return;
+            }
+            // An ended call leaves its line idle, the last status it raises (published as Idle), on
+            // which the client's handlers let the call go and show the idle line's features again;
+            // both are raised in turn, so that the idle line comes after the disconnection.
+            this.LineStatus = LineStatus.IdleLine;
+            var idle = StatusChangeEventArgsFactory.MakeStatusChangeEventArgs(
+                this.lineNumber, this.LineStatus, this.ActiveCall, (0 != this.LastEvent.IsWorkTimerActive));
+            StatusChangeEventHandler changed = this.StatusChanged;
+            MitaiOperationInvoker.EventRaiser.RaiseEvent(new EventHandler(delegate
+            {
+                global::SyriFen.Utilities.Events.Raise(changed, this, e);
+                global::SyriFen.Utilities.Events.Raise(changed, this, idle);
+            }), this, EventArgs.Empty);
         }
 
         /// <summary>

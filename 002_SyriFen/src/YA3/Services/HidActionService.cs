@@ -223,6 +223,7 @@ namespace SyriFen.YA3.Services
 			{
 				case LineStatus.Ringback:
 				case LineStatus.Dialtone:
+				case LineStatus.Connected:
 				case LineStatus.Conferenced:
 					if (call.CanHangup)
 					{
