@@ -164,7 +164,8 @@ namespace SyriFen.YA3
 
                 foreach (Telephony.ICall call in ((Telephony.IPhone)this.activeDevice).GetActiveCalls())
                 {
-                    if (call.CallData.Status == Telephony.LineStatus.Ringback ||
+                    if (call.CallData.Status == Telephony.LineStatus.Connected ||
+                         call.CallData.Status == Telephony.LineStatus.Ringback ||
                          call.CallData.Status == Telephony.LineStatus.ConversationHold)
                     {
                         callFound = true;
@@ -804,7 +805,8 @@ namespace SyriFen.YA3
                         Telephony.ICall[] lines = ((Telephony.IPhone)this.activeDevice).GetActiveCalls();
                         foreach (Telephony.ICall line in lines)
                         {
-                            if ((line.CallData.Status == Telephony.LineStatus.Ringback) ||
+                            if ((line.CallData.Status == Telephony.LineStatus.Connected) ||
+                                (line.CallData.Status == Telephony.LineStatus.Ringback) ||
                                 (line.CallData.Status == Telephony.LineStatus.ConversationHold))
                             {
                                 // A desk phone call qualifies only if a consultation call can be
