@@ -1,9 +1,12 @@
 using System;
 using System.Collections;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using SyriFen.BootStrapper;
 using SyriFen.Contacts;
+using SyriFen.Framework;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
 using Xunit;
@@ -70,16 +73,66 @@ namespace YA.Tests
 			Assert.True(bob.WaitFor("{A3} offline"));
 		}
 
-		private PresenceClient LogOn(string uid, string name)
+		[Fact]
+		public void TheYAServersPresenceAgentLogsOnUnderTheUIDOfItsStore()
+		{
+			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			Directory.CreateDirectory(folder);
+			string configuration = Path.Combine(folder, "YAServer.config");
+			File.WriteAllText(configuration, File.ReadAllText(AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).Replace("<configuration>",
+				"<configuration><configSections><section name=\"YAServerSettings\" type=\"System.Configuration.NameValueSectionHandler, System\" /></configSections>"
+				+ "<YAServerSettings><add key=\"WiredRedServer_IP\" value=\"127.0.0.1\" /><add key=\"WiredRedServer_Port\" value=\"" + this.Port + "\" /></YAServerSettings>"));
+			TextWriter console = Console.Out;
+			StringWriter output = new StringWriter();
+			Console.SetOut(output);
+			try
+			{
+				PresenceAgent agent = (PresenceAgent)this.Domain("YAServer", configuration).CreateInstanceAndUnwrap(typeof(PresenceAgent).Assembly.FullName, typeof(PresenceAgent).FullName);
+				string uid = agent.Boot(Path.Combine(folder, "store.dat"));
+
+				Assert.Contains("Logon of WiredRed Server Service (" + uid + ")", output.ToString());
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+		}
+
+		private int Port
+		{
+			get { return ((IPEndPoint)this.listener.LocalEndpoint).Port; }
+		}
+
+		private AppDomain Domain(string name, string configurationFile)
 		{
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-			AppDomain domain = AppDomain.CreateDomain(uid, null, setup);
+			setup.ConfigurationFile = configurationFile;
+			AppDomain domain = AppDomain.CreateDomain(name, null, setup);
 			this.domains.Add(domain);
+			return domain;
+		}
+
+		private PresenceClient LogOn(string uid, string name)
+		{
+			AppDomain domain = this.Domain(uid, AppDomain.CurrentDomain.SetupInformation.ConfigurationFile);
 			PresenceClient client = (PresenceClient)domain.CreateInstanceAndUnwrap(typeof(PresenceClient).Assembly.FullName, typeof(PresenceClient).FullName);
-			Assert.True(client.LogOn(uid, name, ((IPEndPoint)this.listener.LocalEndpoint).Port));
+			Assert.True(client.LogOn(uid, name, this.Port));
 			return client;
+		}
+	}
+
+	/// <summary>The YA server's presence agent, booted as the YA server does: its store, then the service.</summary>
+	public class PresenceAgent : MarshalByRefObject
+	{
+		public string Boot(string store)
+		{
+			StoreService.StoreLocation = store;
+			((IBootable)StoreService.Instance).Initialize();
+			WiredRedServerService.Instance.Initialize();
+			for (int i = 0; i < 1000 && !WiredRedServerService.Instance.WiredRedService.Connected; i++)
+				Thread.Sleep(10);
+			return (string)StoreService.Instance["PresenceServiceUID"];
 		}
 	}
 
