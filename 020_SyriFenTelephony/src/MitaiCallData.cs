@@ -24,7 +24,8 @@ namespace SyriFen.Telephony
 		/// The call as the client reads it. The call keeps MiTAI's names for its states: a two-party
 		/// call in talk is Idle (raised as Connected), a conference is Connected (raised as
 		/// Conferenced), a call the other side holds is Conferenced (raised as RemoteHolding) and the
-		/// line an ended call leaves is IdleLine (raised as Idle); the copy handed out, and its parties, name them as they are raised.
+		/// line an ended call leaves is IdleLine (raised as Idle); the copy handed out, and its
+		/// parties, name them as they are raised.
 		/// </summary>
 		internal MitaiCallData Published()
 		{
