@@ -1,9 +1,12 @@
 // Stand-in for the distributed event service of the telephony server (006's IDistributedEventSource):
 // keeps the subscribed sinks by event name and hands each signalled event to the sinks of its name.
-// A client that subscribes again under the same sink name replaces its old sink, and a sink that
-// can no longer be reached is dropped.
+// A client process that subscribes again under the same sink name replaces its old sink (processes of
+// one user, such as the client and the YA server, each keep theirs), and a sink that can no longer be
+// reached is dropped.
 using System;
 using System.Collections;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
 using SyriFen.DistributedEventService;
 
 namespace Stubs.TelephonyServer
@@ -62,7 +65,7 @@ namespace Stubs.TelephonyServer
 
 		public void Subscribe(string eventName, IDistributedEventSink eventSink)
 		{
-			string name = eventSink.Name ?? "";
+			string name = Key(eventSink);
 			lock (sinks)
 			{
 				Hashtable named = sinks[eventName] as Hashtable;
@@ -74,13 +77,24 @@ namespace Stubs.TelephonyServer
 
 		public void UnSubscribe(string eventName, IDistributedEventSink eventSink)
 		{
-			string name = eventSink.Name ?? "";
+			string name = Key(eventSink);
 			lock (sinks)
 			{
 				Hashtable named = sinks[eventName] as Hashtable;
 				if (named != null)
 					named.Remove(name);
 			}
+		}
+
+		/// <summary>The sink's name and the address of the process it lives in.</summary>
+		private static string Key(IDistributedEventSink eventSink)
+		{
+			string process = "";
+			if (RemotingServices.IsTransparentProxy(eventSink))
+				foreach (object data in RemotingServices.GetObjRefForProxy((MarshalByRefObject)eventSink).ChannelInfo.ChannelData)
+					if (data is ChannelDataStore && process.Length == 0)
+						process = string.Join(" ", ((ChannelDataStore)data).ChannelUris);
+			return (eventSink.Name ?? "") + " " + process;
 		}
 
 		public override object InitializeLifetimeService()

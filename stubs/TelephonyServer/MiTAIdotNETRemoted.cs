@@ -17,7 +17,7 @@ namespace Stubs.TelephonyServer
 		private readonly DistributedEventSource events;
 		private readonly string token = Guid.NewGuid().ToString();
 		private readonly Hashtable pbxs = new Hashtable();			// address -> MiTai
-		private readonly Hashtable lineMonitors = new Hashtable();	// address + "/" + DN -> line monitor
+		private readonly Hashtable lineMonitors = new Hashtable();	// line monitor -> address + "/" + DN, one each time a client asks for the lines
 		private readonly Hashtable monitorSet = new Hashtable();		// monitor -> its MonitorSet event
 
 		public MiTAIdotNETRemoted(DistributedEventSource events)
@@ -86,15 +86,6 @@ namespace Stubs.TelephonyServer
 			MiTai pbx = OpenPbx(pbxIP);
 			if (pbx == null)
 				return 1225;
-			string key = pbxIP + "/" + DN;
-			lock (lineMonitors)
-			{
-				if (lineMonitors.ContainsKey(key))
-				{
-					pbx.StopMonitor((int)lineMonitors[key]);
-					lineMonitors.Remove(key);
-				}
-			}
 			uint hMon = 0;
 			int ret = pbx.AddMonitorA(DN, ref hMon);
 			if (ret == 0)
@@ -102,7 +93,7 @@ namespace Stubs.TelephonyServer
 			if (ret != 0)
 				return ret;
 			lock (lineMonitors)
-				lineMonitors[key] = (int)hMon;
+				lineMonitors[(int)hMon] = pbxIP + "/" + DN;
 			LineCreateParams line = new LineCreateParams();
 			line.LINE_DN = DN;
 			line.LINE_SWITCHIP = pbxIP;
@@ -137,7 +128,7 @@ namespace Stubs.TelephonyServer
 				}
 				bool line;
 				lock (lineMonitors)
-					line = lineMonitors.ContainsValue((int)e.MonitorHandle);
+					line = lineMonitors.ContainsKey((int)e.MonitorHandle);
 				string name = line
 					? Globals.Events.GetStatusChangedEventNameLite(pbxIP, e.ThisDeviceNumber)
 					: Globals.Events.GetStatusChangedEventName2(pbxIP, e.ThisDeviceNumber);
