@@ -134,11 +134,24 @@ namespace SyriFen.YA3
 
         public event PropertyChangedEventHandler PropertyChanged;
 
+        /// <summary>
+        /// Raised with PropertyChanged: a control bound to ElapsedTime or Enabled is updated by the
+        /// source's &lt;Property&gt;Changed event, the only one Mono's binding listens for.
+        /// </summary>
+        public event EventHandler ElapsedTimeChanged;
+        public event EventHandler EnabledChanged;
+
         private void OnPropertyChanged(PropertyChangedEventArgs e)
         {
             if (PropertyChanged != null)
             {
                 PropertyChanged(this, e);
+            }
+
+            EventHandler changed = (e.PropertyName == "ElapsedTime") ? ElapsedTimeChanged : EnabledChanged;
+            if (changed != null)
+            {
+                changed(this, EventArgs.Empty);
             }
         }
 

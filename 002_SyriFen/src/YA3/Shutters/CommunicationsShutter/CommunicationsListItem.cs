@@ -33,7 +33,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 
 		private System.Windows.Forms.PictureBox iconPictureBox;
 		private SyriFen.Controls.EllipsisLabel lineLabel;
-		private SyriFen.Controls.EllipsisLabel partyLabel;
+		private SyriFen.Controls.RichLabelControl partyLabel;
 
 		#endregion
 
@@ -60,10 +60,18 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 			set { lineLabel.Text = value; }
 		}
 
+		/// <summary>
+		/// The party in rich text (\b marks bold); the label paints itself, so a new text is
+		/// painted again.
+		/// </summary>
 		public string Party
 		{
 			get { return partyLabel.Text; }
-			set { partyLabel.Text = value; }
+			set
+			{
+				partyLabel.Text = value;
+				partyLabel.Invalidate();
+			}
 		}
 
 		public bool IsDialingLine
@@ -95,7 +103,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 		{
 			this.iconPictureBox = new System.Windows.Forms.PictureBox();
 			this.lineLabel = new SyriFen.Controls.EllipsisLabel();
-			this.partyLabel = new SyriFen.Controls.EllipsisLabel();
+			this.partyLabel = new SyriFen.Controls.RichLabelControl();
 			this.SuspendLayout();
 			// 
 			// iconPictureBox
