@@ -123,5 +123,24 @@ namespace YA.Tests
 			called.Call.Hangup();
 			WaitFor(() => Line("1001").Call == null && called.Call == null, "the call to be cleared");
 		}
+
+		/// <summary>1001 consults 1003 while 1002 waits and transfers: 1002 and 1003 talk, 1001 is free.</summary>
+		[Fact]
+		public void AConsultationTransferLeavesTheOtherTwoTalking()
+		{
+			MitaiLine called;
+			ICall call = Connect(out called);
+			MitaiLine consulted = Line("1003");
+
+			Assert.True(call.TransConfInit("1003"));
+			WaitFor(() => StatusOf(called) == LineStatus.HoldLine && StatusOf(consulted) == LineStatus.Offering, "1002 to wait and 1003 to ring");
+			consulted.Call.Answer();
+			WaitFor(() => StatusOf(consulted) == LineStatus.Connected, "the consultation");
+
+			call.CompleteTransfer();
+			WaitFor(() => Line("1001").Call == null && StatusOf(called) == LineStatus.Connected && StatusOf(consulted) == LineStatus.Connected, "the transfer");
+			Assert.Equal("1003", called.Call.CallData.Parties[0].Number);
+			Assert.Equal("1002", consulted.Call.CallData.Parties[0].Number);
+		}
 	}
 }
