@@ -59,7 +59,11 @@ public class ShutterToolStripRenderer : ToolStripRenderer {
 
     protected override void OnRenderItemImage(ToolStripItemImageRenderEventArgs e) {
       // The image is put back before each render so the item shows the latest recolored version.
-      // An item never passed to InitializeItem throws KeyNotFoundException.
+      // Mono's ToolStrip, unlike .NET's, does not pass the items it already holds to
+      // InitializeItem when the renderer is set, so an item is initialized at its first render.
+      if(!coloredImages.ContainsKey(e.Item)) {
+        InitializeItem(e.Item);
+      }
       e.Item.Image = coloredImages[e.Item];
       base.OnRenderItemImage(e);
     }

@@ -16,7 +16,7 @@ namespace SyriFen.Text
 		private static readonly Regex emailRegex = new Regex(
 			"^" + UserPattern + "@" + DomainPattern + @"\.[A-Za-z]{2,}$");
 		private static readonly Regex sipRegex = new Regex(
-			@"^(sips?:)?" + UserPattern + "(@" + DomainPattern + @")?(:\d{1,5})?$", RegexOptions.IgnoreCase);
+			@"^(sips?:)?" + UserPattern + "@" + DomainPattern + @"(:\d{1,5})?$", RegexOptions.IgnoreCase);
 		private static readonly Regex ipv4Regex = new Regex(
 			@"^(25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)(\.(25[0-5]|2[0-4]\d|1\d\d|[1-9]?\d)){3}$");
 		private static readonly Regex domainRegex = new Regex(
@@ -35,7 +35,7 @@ namespace SyriFen.Text
 		}
 
 		/// <summary>
-		/// An optional "sip:" or "sips:" scheme, a user, and an optional "@host" and ":port".
+		/// An optional "sip:" or "sips:" scheme, a user, "@host" and an optional ":port".
 		/// </summary>
 		public static bool IsValidSipAddress(string address)
 		{

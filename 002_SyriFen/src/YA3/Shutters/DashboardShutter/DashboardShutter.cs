@@ -176,7 +176,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			// addItemButton
 			// 
 			resources.ApplyResources(this.addItemButton, "addItemButton");
-			this.addItemButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.addItemButton.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
 			this.addItemButton.Margin = new System.Windows.Forms.Padding(0);
 			this.addItemButton.Name = "addItemButton";
 			this.addItemButton.Click += new System.EventHandler(this.OnAddItemButtonClick);
@@ -184,14 +184,14 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			// toolStripButton1
 			// 
 			resources.ApplyResources(this.toolStripButton1, "toolStripButton1");
-			this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
 			this.toolStripButton1.Margin = new System.Windows.Forms.Padding(0);
 			this.toolStripButton1.Name = "toolStripButton1";
 			this.toolStripButton1.Click += new System.EventHandler(this.OnAddGroupButtonClick);
 			// 
 			// toolStripDropDownButton1
 			// 
-			this.toolStripDropDownButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.toolStripDropDownButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.ImageAndText;
 			this.toolStripDropDownButton1.DropDown = this.layoutContextMenuStrip;
 			resources.ApplyResources(this.toolStripDropDownButton1, "toolStripDropDownButton1");
 			this.toolStripDropDownButton1.Margin = new System.Windows.Forms.Padding(0);
