@@ -34,6 +34,8 @@ BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
 HANDLE SetParent(HANDLE child, HANDLE parent) { return 0; }
 
 /* kernel32: the process */
+/* The process id is this process's own. */
+uint32_t GetCurrentProcessId(void) { return (uint32_t)getpid(); }
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
 /* No other program has shared memory of that name open. */

@@ -13,7 +13,7 @@
  * server's X-Resource extension names the process that owns the window. No other message is
  * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
  * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
- * SystemParametersInfo gives the work area.
+ * SystemParametersInfo gives the work area; GetAsyncKeyState reads the Ctrl key from the X keymap.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -351,4 +351,33 @@ int32_t SystemParametersInfo(uint32_t action, uint32_t param, void *value, uint3
 	}
 	free(area);
 	return 1;
+}
+
+/* user32: whether the Ctrl key (VK_CONTROL, the one key the client asks about) is down now, as the X
+ * server's keymap says; a key down answers with the high bit set, as Windows does. */
+int16_t GetAsyncKeyState(int32_t key)
+{
+	if (key != 0x11)
+		return 0;
+	pthread_once(&connected, connect_display);
+	if (!connection)
+		return 0;
+	const xcb_setup_t *setup = xcb_get_setup(connection);
+	int count = setup->max_keycode - setup->min_keycode + 1;
+	xcb_get_keyboard_mapping_reply_t *mapping = xcb_get_keyboard_mapping_reply(connection,
+		xcb_get_keyboard_mapping(connection, setup->min_keycode, count), NULL);
+	xcb_query_keymap_reply_t *keymap = xcb_query_keymap_reply(connection, xcb_query_keymap(connection), NULL);
+	int16_t state = 0;
+	if (mapping && keymap) {
+		xcb_keysym_t *syms = xcb_get_keyboard_mapping_keysyms(mapping);
+		for (int i = 0; i < count * mapping->keysyms_per_keycode; i++) {
+			int code = setup->min_keycode + i / mapping->keysyms_per_keycode;
+			/* Control_L and Control_R */
+			if ((syms[i] == 0xffe3 || syms[i] == 0xffe4) && (keymap->keys[code / 8] & (1 << (code % 8))))
+				state = (int16_t)0x8000;
+		}
+	}
+	free(mapping);
+	free(keymap);
+	return state;
 }
