@@ -116,8 +116,11 @@ namespace SyriFen.Search.KMSearch
 				psi.FileName = d.Path;
 				psi.UseShellExecute = true;
 				psi.ErrorDialog = true;
-
-				System.Diagnostics.Process.Start(psi);
+				// Mono opens no document by itself: on Unix the desktop's opener shows the file.
+				if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+					System.Diagnostics.Process.Start("xdg-open", "\"" + d.Path + "\"");
+				else
+					System.Diagnostics.Process.Start(psi);
 			}
 			catch (System.Exception e)
 			{
