@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
 using Belikov.GenuineChannels.GenuineTcp;
+using SyriFen.ElderixSoftphone;
 using SyriFen.Telephony;
 using Xunit;
 
@@ -122,6 +123,60 @@ namespace YA.Tests
 
 			called.Call.Hangup();
 			WaitFor(() => Line("1001").Call == null && called.Call == null, "the call to be cleared");
+		}
+
+		/// <summary>1001's agent logs in as 2001 and makes busy; the switch's agent events come back as its state.</summary>
+		[Fact]
+		public void AnAgentLogsInAndMakesBusy()
+		{
+			WaitFor(() => ((Device)phoneSystem.GetDevice("1001")).GetLines().Length > 0, "1001's line");
+			IActiveCallDistributionAgent agent = phoneSystem.GetDevice("1001").AcdAgent;
+			FeatureEnableStatus login = FeatureEnableStatus.None, busy = FeatureEnableStatus.None;
+			agent.ACDAgentLoginStatusChanged += delegate(object sender, FeatureEnabledStatusChangedEventArgs e) { login = e.FeatureEnabledStatus; };
+			agent.ACDAgentMakeBusyStatusChanged += delegate(object sender, FeatureEnabledStatusChangedEventArgs e) { busy = e.FeatureEnabledStatus; };
+
+			Assert.True(agent.ACDLogin("2001"));
+			WaitFor(() => login == FeatureEnableStatus.Enabled, "the agent to be logged in");
+			Assert.Equal("2001", agent.GetACDLogin());
+
+			agent.ACDMakeBusy(1);
+			WaitFor(() => busy == FeatureEnableStatus.Enabled, "the agent to be busy");
+			agent.ACDCancelBusy();
+			WaitFor(() => busy != FeatureEnableStatus.Enabled, "the agent to be ready");
+		}
+
+		/// <summary>
+		/// The softphone (001's sound and 020's SoftPhone, on the sound and softphone stand-in) registers
+		/// as 1004 with the phone system; a call from 1005 rings it, is answered, opens its voice path and
+		/// is recorded.
+		/// </summary>
+		[Fact]
+		public void TheSoftphoneRegistersAndTakesARecordedCall()
+		{
+			service.ConfigureSwitch("127.0.0.1", false);
+			ISwitch local = service.GetSwitch("127.0.0.1");
+			local.ConfigureDevices(new TelephonyDeviceParameters[] { new TelephonyDeviceParameters("1004", PhoneModel.TAPIServer, "", 4, "", "", DeviceType.SoftPhone, "", ""), DeskPhone("1005") });
+			SoundFactory.Configure(false);
+			service.ConfigureMiAudio(new TspParams("127.0.0.1", "", "1004", "", "pc", "user", "127.0.0.1"));
+			ISoftPhone softphone = local.SoftPhone;
+			ManualResetEvent talking = new ManualResetEvent(false);
+			softphone.MediaRxOpen += delegate { talking.Set(); };
+			WaitFor(() => softphone.SoftphoneStatus == SoftphoneStatus.Connected, "the softphone to register");
+
+			ICall call;
+			Assert.True(local.GetDevice("1005").Dial("1004", out call));
+			MitaiLine line = ((Device)local.GetDevice("1004")).GetLines()[0];
+			WaitFor(() => StatusOf(line) == LineStatus.Offering, "1004 to ring");
+			line.Call.Answer();
+			Assert.True(talking.WaitOne(10000), "the voice path to open");
+
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+			SoundFactory.SoundInstance.StartRecording(file);
+			Thread.Sleep(250);
+			SoundFactory.SoundInstance.StopRecording(file);
+			Assert.True(new FileInfo(file).Length > 44 + 2 * 8000 / 10);
+			call.Hangup();
+			WaitFor(() => line.Call == null, "the call to be cleared");
 		}
 
 		/// <summary>1001 consults 1003 while 1002 waits and transfers: 1002 and 1003 talk, 1001 is free.</summary>
