@@ -62,6 +62,12 @@ HANDLE open_file(int fd, BOOL (*read)(struct file *, void *, uint32_t, uint32_t 
 	return file;
 }
 
+/* The descriptor of a handle of open_file (sharedmem.c maps and signals through it). */
+int file_fd(HANDLE handle)
+{
+	return ((struct file *)handle)->fd;
+}
+
 static int is_file(HANDLE handle)
 {
 	return handle != NULL && handle != INVALID_HANDLE_VALUE;

@@ -2,10 +2,10 @@
  * Stand-in for the Windows system libraries (user32, kernel32) that the client calls through
  * DllImport. There is no Windows here: Mono's <dllmap> in YA.exe.config (App.config) sends those
  * calls to this library, built as out/libYAWin32.so by Win32.targets. Each function answers the way
- * Windows answers when the thing asked for is not there (no hook, no shared memory of another
- * program). Only the functions the client's start and Exit reach are here, and the working-set request
- * of the PIM index runs; mailslot.c, window.c and hid.c hold the mailslots, the windows of other
- * programs and the USB handset.
+ * Windows answers when the thing asked for is not there (no hook). Only the functions the client's
+ * start and Exit reach are here, and the working-set request of the PIM index runs; mailslot.c,
+ * window.c, hid.c and sharedmem.c hold the mailslots, the windows of other programs, the USB handset
+ * and the shared memory between programs.
  */
 #define _GNU_SOURCE
 #include <stdint.h>
@@ -38,8 +38,6 @@ HANDLE SetParent(HANDLE child, HANDLE parent) { return 0; }
 uint32_t GetCurrentProcessId(void) { return (uint32_t)getpid(); }
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
 BOOL SetProcessWorkingSetSize(HANDLE process, intptr_t minimum, intptr_t maximum) { return 1; }
-/* No other program has shared memory of that name open. */
-HANDLE OpenFileMapping(uint32_t access, BOOL inherit, const void *name) { return 0; }
 /* The high-resolution counter is the monotonic clock, counted in nanoseconds. */
 BOOL QueryPerformanceFrequency(int64_t *frequency)
 {

@@ -84,6 +84,26 @@ namespace YA.Tests
 		}
 
 		[Fact]
+		public void AnotherProgramsRequestThroughSharedMemoryReachesTheServersQueue()
+		{
+			string name = "YA.Tests";
+			SharedMem server = new SharedMem(name, 1024);
+			server.InitializeServer();
+			try
+			{
+				// The telephony service provider's side, as NHTSP's requests come: length, then the number.
+				Run("csharp", "-r:./YA.exe -e 'var m = new SyriFen.Library.SharedMem(\"" + name + "\", 1024); m.InitializeClient(); m.SendToServer(new byte[] { 7, 0, 0, 0, 53, 53, 53, 49, 50, 51, 52 });'", null);
+
+				Assert.Equal(1, server.ReceiveQueue.Count);
+				Assert.Equal("5551234", Encoding.ASCII.GetString((byte[])server.ReceiveQueue.Dequeue(), 4, 7));
+			}
+			finally
+			{
+				server.Shutdown();
+			}
+		}
+
+		[Fact]
 		public void APluginsDialReachesTheClientsReceivingWindow()
 		{
 			WMCOPYDATA channel = new WMCOPYDATA("8629f55f-a454-443d-b4aa-b9e61dc31a8f");

@@ -117,8 +117,10 @@ namespace SyriFen.Telephony
 
 				string extracted = StringTools.ExtractNumber(StringTools.NotNull(orig));
 
-				ISwitch sw = m_telephonyService.GetSwitch(string.Empty);
-				IDevice device = sw.GetDevice(string.Empty);
+				// The user's own phone on the user's switch, as the client's other dialling takes it.
+				SyriFen.YA3.AppSettingsService settings = SyriFen.YA3.AppSettingsService.Instance;
+				ISwitch sw = m_telephonyService.GetSwitch(settings.SwitchIP);
+				IDevice device = sw.GetDevice(settings.DefaultExtension);
 
 				Log.LogInfo("NHTSPService", "Dialling " + extracted);
 				ICall call;
