@@ -91,6 +91,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 			// The menus are initialised on this form, so it owns their drawing.
 			PCLContextMenus.SetParentShutter(this);
+			// A click on the personal list outside its rows (all of it while the list is empty)
+			// offers a new contact or group.
+			personalListView.ContextMenu = PCLContextMenus.GetPCLPanelContextMenu();
 
 			AttachView(personalController, personalListView, SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection);
 			AttachView(corporateController, corporateListView, SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection);
