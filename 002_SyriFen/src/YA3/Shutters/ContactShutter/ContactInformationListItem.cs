@@ -936,11 +936,15 @@ namespace SyriFen.YA3.Shutters.ContactShutter
       }
 
       /// <summary>
-      /// Repaints the whole form after a drop-down closes, so the area it covered is redrawn.
+      /// Repaints the whole form after a drop-down closes, so the area it covered is redrawn. The
+      /// close is noticed at the combo's next message, which can come once the row has left its
+      /// form (the list dropping the row, the window closing); there is nothing to repaint then.
       /// </summary>
       void OnDropDownHiding( object sender, EventArgs e )
       {
-         ParentForm.Refresh();
+         Form form = ParentForm;
+         if( form != null )
+            form.Refresh();
       }
 
       void OnEditableLabelLostFocus( object sender, EventArgs e )
