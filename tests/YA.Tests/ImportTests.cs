@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using Act.Framework;
 using Domino;
 using SyriFen.Contacts;
@@ -8,6 +9,7 @@ using SyriFen.Database;
 using SyriFen.DesktopAssistant.PIM;
 using SyriFen.Framework;
 using SyriFen.PIM;
+using SyriFen.PIMFramework.Services;
 using SyriFen.YA3;
 using SyriFen.YA3.ContactImportCheckerService;
 using SyriFen.YA3.Shutters.ContactShutter;
@@ -26,8 +28,9 @@ namespace YA.Tests
 
 		// Imports every contact of the source's folders into the personal contacts, as the contact
 		// importer does: the folders are walked by ContactIterator, the address-book items turned
-		// into contacts and handed to the import checker; returns the contacts found by the number.
-		private static IContact[] ImportAndFind(IPIMSource source, string number)
+		// into contacts and handed to the import checker; with synchronise the next start's PIM
+		// synchronisation runs over what was stored; returns the contacts found by the number.
+		private static IContact[] ImportAndFind(IPIMSource source, string number, bool synchronise = false)
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 			try
@@ -54,6 +57,17 @@ namespace YA.Tests
 				}
 				iterator.Dispose();
 				ContactImportChecker.Instance.ProcessImports(ContactShutterUtilities.ConvertAddressBookItemsToContacts(items), group, false);
+				if (synchronise)
+				{
+					// The next start's PIM synchronisation: the pass the service starts is run to its
+					// end on this thread (the invoker hands it over from the service's own thread).
+					if (PIMViewSource.Find(source.Name) == null)
+						new PIMViewSource(source).Add();
+					PIMSynchronizerService sync = PIMSynchronizerService.Instance;
+					sync.Initialize();
+					typeof(PIMSynchronizerService).GetMethod("StartUpdate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sync, null);
+					sync.Shutdown();
+				}
 
 				Assert.Single(contacts.GetContactsInGroup(group));
 				IContactFilter filter = new ContactFilter();
@@ -96,7 +110,7 @@ namespace YA.Tests
 		}
 
 		[Fact]
-		public void AContactOfTheConfiguredActDatabaseIsImportedAndFoundByNumber()
+		public void AContactOfTheConfiguredActDatabaseIsImportedKeptByTheStartUpSynchronisationAndFoundByNumberOnce()
 		{
 			ActDatabase database = new ActDatabase("Contacts.pad", null);
 			database.Users["Chris"] = "secret";
@@ -116,9 +130,10 @@ namespace YA.Tests
 			config["Password"].Data = "secret";
 			source.Configuration = config;
 
-			IContact[] found = ImportAndFind(source, "5553001");
+			IContact[] found = ImportAndFind(source, "5553001", true);
 
 			Assert.Equal("Actman", Assert.Single(found).LastName);
+			Assert.Equal("5553001", Assert.Single(found[0].Phones).Number);
 		}
 
 		[Fact]

@@ -33,6 +33,7 @@ namespace SyriFen.PIM.Act
 			LastName = lname ?? string.Empty;
 			CompanyName = company;
 			ID = PIMID.BuildID("act", id);
+			PIMType = PIMType.Act;
 			Emails = emails;
 			Phones = phones;
 			Messengers = messengers;
@@ -51,6 +52,7 @@ namespace SyriFen.PIM.Act
 			IPhone busfax = null;
 			IPhone cell = null;
 			IPhone tollfree = null;
+			PIMType = PIMType.Act;
 	
 			foreach(XmlNode child in node.ChildNodes)
 			{

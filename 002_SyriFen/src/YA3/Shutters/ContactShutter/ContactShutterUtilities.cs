@@ -94,6 +94,15 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					contact.DefaultPhone = abItem.DefaultPhone;
 					contact.Messengers = abItem.Messengers;
 
+					// The details come from the PIM as the contact does, so the PIM synchronisation
+					// updates them in place instead of keeping them as the user's own beside its copies.
+					foreach (IPhone phone in contact.Phones)
+						phone.ContactType = contact.ContactType;
+					foreach (IEmail email in contact.Emails)
+						email.ContactType = contact.ContactType;
+					foreach (IPresenceContact messenger in contact.Messengers)
+						messenger.ContactType = contact.ContactType;
+
 					arrayList.Add(contact);
 				}
 			}
