@@ -26,19 +26,6 @@ namespace SyriFen.DesktopAssistant.PIM {
 			//
 			InitializeComponent();
 
-			// The image list's pictures are blank placeholders: its check marks (in CheckState's
-			// order: none, partial, full) are drawn as the system draws a check box, on the list's
-			// transparent colour.
-			imageList1.Images.Clear();
-			foreach (ButtonState state in new ButtonState[] { ButtonState.Normal, ButtonState.Checked | ButtonState.Inactive, ButtonState.Checked }) {
-				Bitmap mark=new Bitmap(imageList1.ImageSize.Width, imageList1.ImageSize.Height);
-				using (Graphics g=Graphics.FromImage(mark)) {
-					g.Clear(imageList1.TransparentColor);
-					ControlPaint.DrawCheckBox(g, 1, 1, mark.Width-3, mark.Height-3, state|ButtonState.Flat);
-				}
-				imageList1.Images.Add(mark);
-			}
-
 			// stock colors
 			treeView.BackColor=AppColors.FlatArea.Basis.Color;
 			treeView.ForeColor=AppColors.FlatControl.Text.Color;
@@ -394,6 +381,18 @@ namespace SyriFen.DesktopAssistant.PIM {
 		}
 
 		protected override void OnLoad(EventArgs e) {
+			// The image list's pictures (this form's and a derived form's) are blank placeholders:
+			// its check marks (in CheckState's order: none, partial, full) are drawn as the system
+			// draws a check box, on the list's transparent colour.
+			imageList1.Images.Clear();
+			foreach (ButtonState state in new ButtonState[] { ButtonState.Normal, ButtonState.Checked | ButtonState.Inactive, ButtonState.Checked }) {
+				Bitmap mark=new Bitmap(imageList1.ImageSize.Width, imageList1.ImageSize.Height);
+				using (Graphics g=Graphics.FromImage(mark)) {
+					g.Clear(imageList1.TransparentColor);
+					ControlPaint.DrawCheckBox(g, 1, 1, mark.Width-3, mark.Height-3, state|ButtonState.Flat);
+				}
+				imageList1.Images.Add(mark);
+			}
 			treeView.LineColor=Color.Black;
 			Populate(null);
 			base.OnLoad(e);
