@@ -1,7 +1,8 @@
 // Stand-in for the ACT! SDK: an ACT! database (not an SDK class): the contacts, companies, activities and users a test or the host fills; ActFramework.LogOn opens it by file name.
 // A database not published that way is read from its file, a plain data file: "[user NAME]" with Password=, and each
 // "[contact]" a contact whose lines are its fields by real name (TBL_CONTACT.FIRSTNAME=..., TBL_CONTACT.BUSINESS_PHONE=...).
-// Lines starting with '#' are comments.
+// Lines starting with '#' are comments. A contact's field set in one session is written to its line of the file, and
+// every session on the file reads the contacts again once the file has changed, as ACT! keeps what is saved.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +36,11 @@ namespace Act.Framework
 		public string HostName { get; private set; }
 
 		/// <summary>
+		/// The write time of the file when it was last read or written; null for a published database.
+		/// </summary>
+		private DateTime? fileTime;
+
+		/// <summary>
 		/// Makes the database available to LogOn under its file name.
 		/// </summary>
 		public static void Publish(ActDatabase database)
@@ -56,15 +62,65 @@ namespace Act.Framework
 					database = Load(fileName);
 					databases[fileName] = database;
 				}
+				database.Refresh();
 				if (!string.IsNullOrEmpty(hostName) && !string.Equals(hostName, database.HostName, StringComparison.OrdinalIgnoreCase))
 					return null;
 				return database;
 			}
 		}
 
+		/// <summary>
+		/// Reads the contacts of the file again when another session has written it since.
+		/// </summary>
+		internal void Refresh()
+		{
+			if (fileTime == null || !File.Exists(FileName) || File.GetLastWriteTimeUtc(FileName) == fileTime.Value)
+				return;
+			ActDatabase read = Load(FileName);
+			lock (Contacts)
+			{
+				Contacts.Clear();
+				Contacts.AddRange(read.Contacts);
+			}
+			fileTime = read.fileTime;
+		}
+
+		/// <summary>
+		/// Writes the field of the file's contact at that place: its line is replaced, or added
+		/// under the contact's section.
+		/// </summary>
+		private void Save(int place, string name, object value)
+		{
+			List<string> lines = new List<string>(File.ReadAllLines(FileName));
+			int contacts = 0, current = -1, at = lines.Count;
+			for (int i = 0; i < lines.Count; i++)
+			{
+				string line = lines[i].Trim();
+				if (line.StartsWith("[") && line.EndsWith("]"))
+				{
+					if (current == place)
+					{
+						at = i;
+						break;
+					}
+					current = line.Substring(1, line.Length - 2).Trim().Equals("contact", StringComparison.OrdinalIgnoreCase) ? contacts++ : -1;
+				}
+				else if (current == place && line.Split('=')[0].Trim().Equals(name, StringComparison.OrdinalIgnoreCase))
+				{
+					lines.RemoveAt(i);
+					at = i;
+					break;
+				}
+			}
+			lines.Insert(at, name + "=" + value);
+			File.WriteAllLines(FileName, lines.ToArray());
+			fileTime = File.GetLastWriteTimeUtc(FileName);
+		}
+
 		private static ActDatabase Load(string fileName)
 		{
 			ActDatabase database = new ActDatabase(fileName, null);
+			database.fileTime = File.GetLastWriteTimeUtc(fileName);
 			string user = null;
 			Contact contact = null;
 			foreach (string raw in File.ReadAllLines(fileName))
@@ -100,6 +156,12 @@ namespace Act.Framework
 					contact.Fields[name] = value;
 				else if (user != null && name.Equals("Password", StringComparison.OrdinalIgnoreCase))
 					database.Users[user] = value;
+			}
+			for (int i = 0; i < database.Contacts.Count; i++)
+			{
+				Contact saved = database.Contacts[i];
+				int place = i;
+				saved.Fields.FieldChanged += delegate(string name) { database.Save(place, name, saved.Fields[name]); };
 			}
 			return database;
 		}

@@ -40,6 +40,7 @@ namespace Act.Framework
 			{
 				if (database == null)
 					throw new InvalidOperationException("The framework is not logged on to a database.");
+				database.Refresh();
 				return database;
 			}
 		}
