@@ -81,13 +81,14 @@ namespace SyriFen.Controls.ListViewControl
 
     /// <summary>
     /// ExpandOrCollapse toggles, so this relies on each listed branch still being expanded when it
-    /// runs, as it is straight after Populate. Branches with ID -1 are never matched.
+    /// runs, as it is straight after Populate. Branches with ID -1 are never matched. The
+    /// branches are counted first, so numberOfBranches tells the tree just built.
     /// </summary>
     private void CollapseBranches(){
+      ArrayList branchList = this.GetAllBranchesInTree();
       if( this.collapsedBranchIds == null )
         return;
 
-      ArrayList branchList = this.GetAllBranchesInTree();
       foreach(ListViewTreeBranch branch in branchList){
         if( branch.ID != -1 && this.collapsedBranchIds.Contains(branch.ID) ){
           branch.ExpandOrCollapse();
