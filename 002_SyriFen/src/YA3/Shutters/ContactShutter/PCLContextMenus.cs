@@ -233,7 +233,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					// When the root has sub-groups, their clone opens a second column next to the
 					// root group item.
 					item.Break = true;
-					instance.copyToGroupItem.MenuItems.Add(item);
+					AddSubGroups(instance.copyToGroupItem, item);
 				}
 
 				instance.moveToGroupItem.MenuItems.Add(root.GroupMenuItem.CloneMenu());
@@ -241,7 +241,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				{
 					MenuItem item = root.SubItemArrowItem.CloneMenu();
 					item.Break = true;
-					instance.moveToGroupItem.MenuItems.Add(item);
+					AddSubGroups(instance.moveToGroupItem, item);
 				}
 
 				// Handlers are attached after cloning; CloneMenu copies the items' existing
@@ -249,6 +249,24 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				instance.SubscribeToCopyToItems(instance.copyToGroupItem);
 				instance.SubscribeToMoveToItems(instance.moveToGroupItem);
 			}
+		}
+
+		/// <summary>
+		/// Adds the sub-groups' item. Mono draws neither an owner-drawn item past a column break
+		/// nor its empty text, so there the sub-groups follow the root group item themselves.
+		/// </summary>
+		private static void AddSubGroups(Menu menu, MenuItem subGroups)
+		{
+			if(Type.GetType("Mono.Runtime") == null)
+			{
+				menu.MenuItems.Add(subGroups);
+				return;
+			}
+
+			MenuItem[] items = new MenuItem[subGroups.MenuItems.Count];
+			subGroups.MenuItems.CopyTo(items, 0);
+			subGroups.MenuItems.Clear();
+			menu.MenuItems.AddRange(items);
 		}
 
 		/// <summary>
