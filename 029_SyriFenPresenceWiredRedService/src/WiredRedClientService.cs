@@ -304,7 +304,8 @@ namespace SyriFen.Presence.WiredRedService
 		private void OnOfflineServiceChanged()
 		{
 			this.online = !offlineService.GetOffline();
-			if (!online) return;
+			// Before ConnectWiredRed has given the user there is no one to log in yet.
+			if (!online || UID == null) return;
 
 			//If our connection is down, reconnect.
 			this.ReconnectWiredRed();
