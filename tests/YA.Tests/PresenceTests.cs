@@ -2,7 +2,15 @@ using System;
 using System.Collections;
 using System.Net;
 using System.Net.Sockets;
+using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
+using SyriFen.BootStrapper;
+using SyriFen.Controls.Services;
+using SyriFen.Framework;
+using SyriFen.YA3;
+using SyriFen.YA3.Services;
+using SyriFen.YA3.Services.CorporateContactsSynchronizer;
 using SyriFen.Contacts;
 using SyriFen.Presence;
 using SyriFen.Presence.WiredRedService;
@@ -68,6 +76,19 @@ namespace YA.Tests
 			alice.LogOff();
 
 			Assert.True(bob.WaitFor("{A3} offline"));
+		}
+
+		[Fact]
+		public void AChatTheUserStartsOpensItsWindow()
+		{
+			PresenceClient bob = this.LogOn("{B4}", "Bob");
+			AppDomain domain = AppDomain.CreateDomain("{A4}", null, AppDomain.CurrentDomain.SetupInformation);
+			this.domains.Add(domain);
+			ChatUser alice = (ChatUser)domain.CreateInstanceAndUnwrap(typeof(ChatUser).Assembly.FullName, typeof(ChatUser).FullName);
+			Assert.True(alice.LogOn("{A4}", "Alice", ((IPEndPoint)this.listener.LocalEndpoint).Port));
+			Assert.True(alice.WaitFor("{B4} online"));
+
+			Assert.Equal("{B4}", alice.StartChat("{B4}"));
 		}
 
 		private PresenceClient LogOn(string uid, string name)
@@ -149,6 +170,33 @@ namespace YA.Tests
 		{
 			lock (this.heard)
 				this.heard.Add(what);
+		}
+	}
+
+	/// <summary>A user of the client: its services and chat window controller booted as the boot manager does.</summary>
+	public class ChatUser : PresenceClient
+	{
+		public new bool LogOn(string uid, string name, int port)
+		{
+			SyriFen.Branding.AppBrand.Initialize("YA.brf");
+			StoreService.StoreLocation = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
+			foreach (IBootable service in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
+				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, AppearanceService.Instance, WiredRedClientService.Instance, AdvisoryMessageService.Instance,
+				CorporateContactsSynchService.Instance, DiagnosticsUpdateService.Instance, PresenceService.Instance, SyriFen.MSN.MSNMessengerService.Instance, ContactDisplaySettingsService.Instance })
+				service.Initialize();
+			new SyriFen.YA3.ChatWindow.ChatWindowController().Powerup(null);
+			return base.LogOn(uid, name, port);
+		}
+
+		/// <summary>Starts a chat as the contact menu does and gives the participant of the chat window that opens.</summary>
+		public string StartChat(string uid)
+		{
+			WiredRedService.Instance.CreateChatSession(new IWiredRedContact[] { WiredRedService.Instance.GetContactByUID(uid) });
+			for (int i = 0; i < 1000; i++, Thread.Sleep(10))
+				foreach (Form form in (Form[])App.MainUIThread.Execute(new Func<Form[]>(() => Application.OpenForms.Cast<Form>().ToArray())))
+					if (form is SyriFen.YA3.ChatWindow.ChatWindow)
+						return ((SyriFen.YA3.ChatWindow.ChatWindow)form).Session.Participants[0].UID;
+			return null;
 		}
 	}
 }

@@ -54,6 +54,9 @@ namespace SyriFen.YA3.ChatWindow
 				actionListService = App.ServiceRegistry.Lookup(typeof(ActionListService).FullName) as ActionListService;
 				actionListService.RegisterAction("ShowChatWindow",new ActionListService.ActionHandler(ShowChatWindowActionHandler));
 				actionListService.RegisterAction("FlashChatWindow",new ActionListService.ActionHandler(FlashChatWindowActionHandler));
+				// Each session started, by the user or another, gets its window before its first
+				// message is handled.
+				((WiredRedClientService)App.ServiceRegistry.Lookup(typeof(WiredRedClientService).FullName)).WiredRedService.ChatSessionStarted += new ChatSessionHandler(OnChatSessionStarted);
 				started = true;
 			}
 			else
@@ -142,6 +145,7 @@ namespace SyriFen.YA3.ChatWindow
 				//Unregister the action
 				actionListService.UnregisterAction("ShowChatWindow");
 				actionListService.UnregisterAction("FlashChatWindow");
+				((WiredRedClientService)App.ServiceRegistry.Lookup(typeof(WiredRedClientService).FullName)).WiredRedService.ChatSessionStarted -= new ChatSessionHandler(OnChatSessionStarted);
 
 				//End any chat sessions and close all chat windows
 				//Create a copy of the values stored in the hashsheet so that we can modify the hasetable within the loop
@@ -216,6 +220,11 @@ namespace SyriFen.YA3.ChatWindow
 
 			// Records the flashing state on the window so it can react to it.
 			window.Flashing = true;
+		}
+
+		private void OnChatSessionStarted(object sender, IChatSession session)
+		{
+			App.MainUIThread.Execute(new ActionListService.ActionHandler(ShowChatWindowActionHandler), this, new object[] {session});
 		}
 
 		private void ShowChatWindowActionHandler(object initiator, params object[] args)
