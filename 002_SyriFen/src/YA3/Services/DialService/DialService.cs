@@ -344,8 +344,10 @@ namespace SyriFen.YA3.Services.DialService
 			}
 			sb.Append(suffixraw);
 
-			string newNumber = SyriFen.Text.StringTools.ExtractNumber(sb.ToString());
-			if (SyriFen.Text.PhoneParser.IsValidPhone(newNumber))
+			// The pauses stay in the number: the call dials the access number and sends the rest as
+			// tones after them.
+			string newNumber = sb.ToString();
+			if (SyriFen.Text.PhoneParser.IsValidPhone(SyriFen.Text.StringTools.ExtractNumber(accessnumber)))
 			{
 				lock (lockingObjects)
 				{
