@@ -1,6 +1,7 @@
 // Stand-in for MessengerAPI.MessengerClass (Windows Messenger automation). Windows Messenger cannot
 // run here; the messenger holds its services and contact list as plain objects a test or the host
-// fills, answers the calls from them and raises the events when they change. It starts with what the
+// fills, answers the calls from them and raises the events when they change; InstantMessage opens the
+// conversation window (ConversationWindow.cs). It starts with what the
 // messengers data file (Messengers.txt beside the program) gives for its library (MessengerAPI here;
 // CommunicatorAPI and MSNMessenger for the messengers of stubs/Messengers), one tab-separated line each:
 //   library  service  service-id  service-name  my-signin-name  my-friendly-name  status
@@ -118,6 +119,12 @@ namespace MessengerAPI
 		public void InstantMessage(object vContact)
 		{
 			lock (MessagedContacts) MessagedContacts.Add(vContact);
+			IMessengerContact contact = (IMessengerContact)vContact;
+			string me = "Me";
+			foreach (IMessengerService service in services)
+				if (service.ServiceId == contact.ServiceId)
+					me = service.MyFriendlyName;
+			new ConversationWindow(me, contact).Show();
 		}
 
 		public void AddService(IMessengerService service)

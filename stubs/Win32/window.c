@@ -13,7 +13,8 @@
  * server's X-Resource extension names the process that owns the window. No other message is
  * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
  * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
- * SystemParametersInfo gives the work area.
+ * SystemParametersInfo gives the work area. EnumWindows, GetClassName (WM_CLASS) and IsWindowVisible
+ * read the top-level windows.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -134,7 +135,7 @@ static xcb_window_t *children(const xcb_window_t *windows, int count, int *total
 	return all;
 }
 
-/* Each window's title (WM_NAME) is compared with title: 1 it is, 0 it is not, -1 it has none. */
+/* Each window's title (WM_NAME) is compared with title (NULL: any title): 1 it is, 0 it is not, -1 it has none. */
 static int *titled(const xcb_window_t *windows, int count, const char *title)
 {
 	xcb_get_property_cookie_t *cookies = malloc(sizeof *cookies * (count ? count : 1));
@@ -146,21 +147,20 @@ static int *titled(const xcb_window_t *windows, int count, const char *title)
 		if (!name || name->type == XCB_NONE)
 			is[i] = -1;
 		else
-			is[i] = xcb_get_property_value_length(name) == (int)strlen(title) &&
-				memcmp(xcb_get_property_value(name), title, strlen(title)) == 0;
+			is[i] = !title || (xcb_get_property_value_length(name) == (int)strlen(title) &&
+				memcmp(xcb_get_property_value(name), title, strlen(title)) == 0);
 		free(name);
 	}
 	free(cookies);
 	return is;
 }
 
-/* Mono's handle of the next top-level window titled title after the one whose handle is after (0: the first). */
-static HANDLE find_window(const char *title, HANDLE after)
+/* The top-level windows titled title (NULL: any title), in stacking order; Mono's handle for each is
+   its client window, the first child. */
+static HANDLE *top_levels(const char *title, int *total)
 {
-	pthread_once(&connected, connect_display);
-	if (!connection)
-		return 0;
-	int count, framed = 0, inner, total = 0;
+	int count, framed = 0, inner;
+	*total = 0;
 	xcb_window_t *tops = children(&root, 1, &count);
 	int *is = titled(tops, count, title);
 	/* The untitled children of the root are a window manager's frames: their children are top-level. */
@@ -173,23 +173,37 @@ static HANDLE find_window(const char *title, HANDLE after)
 	xcb_window_t *found = malloc(sizeof *found * (count + inner + 1));
 	for (int i = 0; i < count; i++)
 		if (is[i] > 0)
-			found[total++] = tops[i];
+			found[(*total)++] = tops[i];
 	for (int i = 0; i < inner; i++)
 		if (inside_is[i] > 0)
-			found[total++] = inside[i];
-	HANDLE handle = 0;
-	int passed = after == 0;
-	for (int i = 0; i < total && !handle; i++) {
+			found[(*total)++] = inside[i];
+	HANDLE *handles = malloc(sizeof *handles * (*total + 1));
+	for (int i = 0; i < *total; i++) {
 		int n;
 		xcb_window_t *client = children(&found[i], 1, &n);
-		HANDLE mine = (HANDLE)(uintptr_t)(n ? client[0] : found[i]);
+		handles[i] = (HANDLE)(uintptr_t)(n ? client[0] : found[i]);
 		free(client);
-		if (passed)
-			handle = mine;
-		else if (mine == after)
-			passed = 1;
 	}
 	free(tops), free(is), free(frames), free(inside), free(inside_is), free(found);
+	return handles;
+}
+
+/* Mono's handle of the next top-level window titled title after the one whose handle is after (0: the first). */
+static HANDLE find_window(const char *title, HANDLE after)
+{
+	pthread_once(&connected, connect_display);
+	if (!connection)
+		return 0;
+	int total;
+	HANDLE *found = top_levels(title, &total), handle = 0;
+	int passed = after == 0;
+	for (int i = 0; i < total && !handle; i++) {
+		if (passed)
+			handle = found[i];
+		else if (found[i] == after)
+			passed = 1;
+	}
+	free(found);
 	return handle;
 }
 
@@ -351,4 +365,55 @@ int32_t SystemParametersInfo(uint32_t action, uint32_t param, void *value, uint3
 	}
 	free(area);
 	return 1;
+}
+
+/* EnumWindows: each top-level window (as FindWindow finds them, of any title) is handed to the
+   callback by Mono's handle, until it answers 0. */
+int32_t EnumWindows(int32_t (*callback)(HANDLE, intptr_t), intptr_t lParam)
+{
+	pthread_once(&connected, connect_display);
+	if (!connection)
+		return 0;
+	int total;
+	HANDLE *found = top_levels(NULL, &total);
+	for (int i = 0; i < total && callback(found[i], lParam); i++)
+		;
+	free(found);
+	return 1;
+}
+
+/* The class an X client gave its top-level window (the second string of WM_CLASS); Mono gives none, so
+   its windows answer an empty name. */
+int32_t GetClassName(HANDLE window, char *className, int32_t maxCount)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection ? whole_window(window) : 0;
+	int length = 0;
+	if (maxCount <= 0)
+		return 0;
+	xcb_get_property_reply_t *wmClass = whole ? xcb_get_property_reply(connection, xcb_get_property(connection, 0, whole, XCB_ATOM_WM_CLASS, XCB_ATOM_STRING, 0, 256), NULL) : NULL;
+	if (wmClass && xcb_get_property_value_length(wmClass) > 0) {
+		const char *names = xcb_get_property_value(wmClass);
+		int size = xcb_get_property_value_length(wmClass), first = strnlen(names, size) + 1;
+		if (first < size) {
+			length = strnlen(names + first, size - first);
+			if (length > maxCount - 1)
+				length = maxCount - 1;
+			memcpy(className, names + first, length);
+		}
+	}
+	free(wmClass);
+	className[length] = 0;
+	return length;
+}
+
+/* Whether the window's top-level X window is mapped and viewable. */
+int32_t IsWindowVisible(HANDLE window)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection ? whole_window(window) : 0;
+	xcb_get_window_attributes_reply_t *attributes = whole ? xcb_get_window_attributes_reply(connection, xcb_get_window_attributes(connection, whole), NULL) : NULL;
+	int viewable = attributes && attributes->map_state == XCB_MAP_STATE_VIEWABLE;
+	free(attributes);
+	return viewable;
 }
