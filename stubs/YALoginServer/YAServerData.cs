@@ -2,7 +2,7 @@
 // corporate directory contacts, call log entries, ACD settings) is read at start from one plain data
 // file, one item a line, fields separated by '|'; blank lines and lines starting with '#' are skipped:
 //   device|vendorId|vendorName|productId|productName|version|Action=button:usagePage:usageId;...
-//   contact|presenceLogin|firstName|lastName|company|phone|email|groupDN
+//   contact|presenceLogin|firstName|lastName|company|phone|email|groupDN[|collaborationLogin]
 //   call|user|date|durationSeconds|Incoming/Outgoing/Missed|number|name|extension|callId
 //   busyreason|code|label      callreason|code|label      acdgroup|groupDN|switchIP|first-last
 using System;
@@ -53,7 +53,9 @@ namespace Stubs.YALoginServer
 						IContact contact = new Contact(-1, f[2], f[3], "", "", f[4]);
 						contact.Phones = new IPhone[] { new Phone("Work", f[5]) };
 						contact.Emails = new IEmail[] { new Email("Work", f[6]) };
-						contact.Messengers = new IPresenceContact[] { new PresenceContactBase("WiredRed", f[1], PresenceProvider.WiredRed) };
+						contact.Messengers = f.Length > 8 && f[8].Length > 0
+							? new IPresenceContact[] { new PresenceContactBase("WiredRed", f[1], PresenceProvider.WiredRed), new PresenceContactBase("Collaboration", f[8], PresenceProvider.Collaboration) }
+							: new IPresenceContact[] { new PresenceContactBase("WiredRed", f[1], PresenceProvider.WiredRed) };
 						Memberships.Add(new ContactMembership(contact, new string[] { f[7] }));
 						break;
 					case "call":

@@ -404,7 +404,8 @@ namespace SyriFen.Collaboration
 		public void OpenURL(string url)
 		{
 			Process browserProcess = new Process();
-			browserProcess.StartInfo.FileName = "iexplore.exe";
+			// Mono has no Internet Explorer: on Unix the desktop's opener shows the page, as Help's pages.
+			browserProcess.StartInfo.FileName = System.Environment.OSVersion.Platform == PlatformID.Unix ? "xdg-open" : "iexplore.exe";
 
 			string newURL = url;
 			try
