@@ -14,7 +14,7 @@
  * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
  * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
  * SystemParametersInfo gives the work area. EnumWindows, GetClassName (WM_CLASS) and IsWindowVisible
- * read the top-level windows.
+ * read the top-level windows; FlashWindowEx asks for the user's attention.
  */
 #define _GNU_SOURCE
 #include <fcntl.h>
@@ -416,4 +416,20 @@ int32_t IsWindowVisible(HANDLE window)
 	int viewable = attributes && attributes->map_state == XCB_MAP_STATE_VIEWABLE;
 	free(attributes);
 	return viewable;
+}
+
+/* FLASHWINFO as the callers lay it out (five 32-bit fields, the window's handle among them): the window
+   asks the window manager for the user's attention (_NET_WM_STATE_DEMANDS_ATTENTION), which it keeps
+   until the window is activated; FLASHW_STOP (0) takes the request back. */
+typedef struct { uint32_t cbSize, hWnd, dwFlags, uCount, dwTimeout; } FLASHWINFO;
+
+int32_t FlashWindowEx(const FLASHWINFO *info)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection ? whole_window((HANDLE)(uintptr_t)info->hWnd) : 0;
+	if (!whole)
+		return 0;
+	tell_window_manager(whole, "_NET_WM_STATE", info->dwFlags ? 1 : 0, atom("_NET_WM_STATE_DEMANDS_ATTENTION"));
+	xcb_flush(connection);
+	return 1;
 }
