@@ -60,7 +60,7 @@ namespace SyriFen.YA3.PopupWindow
 				return;
 			try
 			{
-				System.Diagnostics.Process.Start(sessionURL);
+				SyriFen.Collaboration.CollaborationServiceProxy.Instance.OpenURL(sessionURL);
 			}
 			catch (Exception ex)
 			{
