@@ -147,12 +147,19 @@ namespace SyriFen.Controls
                     // stays out of the taskbar.
                     parameters.ExStyle |= (WS_EX_TOPMOST | WS_EX_TOOLWINDOW);
                     parameters.Parent = IntPtr.Zero;
+                    // Mono keeps a child window with no parent inside its hidden parking window,
+                    // where SetParent cannot reach it: there it is made the top-level popup that
+                    // SetParent makes of it on Windows.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                        parameters.Style = (parameters.Style & ~WS_CHILD) | WS_POPUP;
                     return parameters;
                 }
             }
 
             private const int WS_EX_TOOLWINDOW = 0x00000080;
             private const int WS_EX_TOPMOST = 0x00000008;
+            private const int WS_CHILD = 0x40000000;
+            private const int WS_POPUP = unchecked((int)0x80000000);
 
             private Size Measure(int screenWidth)
             {
@@ -236,7 +243,11 @@ namespace SyriFen.Controls
                     if (Location.X + Size.Width > leftBoundary + width)
                         Location = new Point(leftBoundary + width - Size.Width, Location.Y);
 
-                    Win32Utility.ShowWindow(Handle, 1); // SW_SHOWNORMAL
+                    // Mono shows a window only through its own Visible, which Hide then clears.
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                        Visible = true;
+                    else
+                        Win32Utility.ShowWindow(Handle, 1); // SW_SHOWNORMAL
                 }
             }
         }
