@@ -11,6 +11,7 @@
 #include <stdint.h>
 #include <unistd.h>
 #include <sys/syscall.h>
+#include <sys/vfs.h>
 #include <time.h>
 
 typedef int32_t BOOL;
@@ -32,6 +33,18 @@ HANDLE SetWindowsHookEx(int32_t hookType, void *hook, HANDLE module, uint32_t th
 BOOL UnhookWindowsHookEx(HANDLE hook) { return 0; }
 /* Mono's windows are top-level X windows already: a window given no parent stays where it is. */
 HANDLE SetParent(HANDLE child, HANDLE parent) { return 0; }
+
+/* kernel32: the kind of a drive, here a mount point: DRIVE_NO_ROOT_DIR (1) where there is none,
+   DRIVE_REMOTE (4) for a network file system (NFS, SMB, CIFS), else DRIVE_FIXED (3). */
+uint32_t GetDriveType(const char *rootPathName)
+{
+	struct statfs fs;
+	if (!rootPathName || statfs(rootPathName, &fs) != 0)
+		return 1;
+	if (fs.f_type == 0x6969 || fs.f_type == 0x517B || (uint32_t)fs.f_type == 0xFF534D42u)
+		return 4;
+	return 3;
+}
 
 /* kernel32: the process */
 /* The working set is the kernel's business on Linux: the request succeeds and changes nothing. */
