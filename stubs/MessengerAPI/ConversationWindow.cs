@@ -9,7 +9,7 @@ namespace MessengerAPI
 {
 	public class ConversationWindow : Form
 	{
-		private readonly TextBox conversation = new TextBox();
+		private readonly ListBox conversation = new ListBox();
 		private readonly TextBox entry = new TextBox();
 		private readonly string me;
 
@@ -18,28 +18,20 @@ namespace MessengerAPI
 			this.me = me;
 			Text = contact.FriendlyName + " - Conversation";
 			ClientSize = new Size(360, 260);
-			conversation.Multiline = true;
-			conversation.ReadOnly = true;
-			conversation.ScrollBars = ScrollBars.Vertical;
+			conversation.IntegralHeight = false;
 			conversation.Dock = DockStyle.Fill;
 			entry.Dock = DockStyle.Bottom;
 			entry.KeyDown += OnEntryKeyDown;
 			Controls.Add(conversation);
 			Controls.Add(entry);
-			conversation.AppendText("Conversation with " + contact.FriendlyName + " <" + contact.SigninName + ">" + Environment.NewLine);
-		}
-
-		/// <summary>Everything the conversation shows.</summary>
-		public string Transcript
-		{
-			get { return conversation.Text; }
+			conversation.Items.Add("Conversation with " + contact.FriendlyName + " <" + contact.SigninName + ">");
 		}
 
 		private void OnEntryKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode != Keys.Enter || entry.Text.Length == 0)
 				return;
-			conversation.AppendText(me + ": " + entry.Text + Environment.NewLine);
+			conversation.Items.Add(me + ": " + entry.Text);
 			entry.Clear();
 			e.SuppressKeyPress = true;
 		}
