@@ -205,6 +205,9 @@ namespace SyriFen.Controls
 			this.SetMessageAreaDimensions(title, strText, details);
 
 			this.SetFormDimensions(false);
+			// Mono's text box wraps its text at the width it had when its handle was made, until a
+			// resize after that, so the handle is made before the message area is sized.
+			IntPtr messageHandle = this.richTextBoxMessage.Handle;
 			this.richTextBoxMessage.Location = new Point(this.LeftOffset, this.TopOffset);
 			this.richTextBoxMessage.Height = this.messageBoxHeight;
 			this.richTextBoxMessage.Width = this.messageBoxWidth;

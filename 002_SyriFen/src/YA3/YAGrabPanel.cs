@@ -523,6 +523,15 @@ namespace SyriFen.YA3 {
 			(diagonalGradientBrush as LinearGradientBrush).Blend = DiagonalGradientBlend;
 		}
 
+		/// <summary>
+		/// The form's font scaling moves the buttons on the caption, so the caption moves with
+		/// them and stays beside the grab button.
+		/// </summary>
+		protected override void ScaleCore(float dx, float dy) {
+			base.ScaleCore(dx, dy);
+			displayNameDrawRegion.X = (int)Math.Round(displayNameDrawRegion.X * dx);
+		}
+
 		protected override void OnPaintBackground(PaintEventArgs pevent) {
 			if (disposed) return;
 			if (!constructed) return;
