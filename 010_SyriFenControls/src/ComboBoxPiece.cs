@@ -165,6 +165,9 @@ namespace SyriFen.Controls
 			this.stringFormat = new StringFormat(StringFormat.GenericTypographic);
 			this.stringFormat.Trimming = StringTrimming.EllipsisCharacter;
 			this.stringFormat.FormatFlags |= StringFormatFlags.NoWrap;
+			// The text is drawn in the hidden text box's bounds, which are as tall as the font; a
+			// line that comes out a little taller is drawn all the same, not dropped.
+			this.stringFormat.FormatFlags &= ~StringFormatFlags.LineLimit;
 		}
 
 		public int MaxLength
