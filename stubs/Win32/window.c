@@ -10,8 +10,9 @@
  * (below 2 GB: a ClientMessage carries 32 bits), so lParam points at them in the receiver too.
  * The message is posted and SendMessage answers 0 at once; the copy stays until later messages reuse
  * its room. It goes only to a process that maps that memory (it has called this library): the X
- * server's X-Resource extension names the process that owns the window. No other message is
- * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
+ * server's X-Resource extension names the process that owns the window. WM_SHOWWINDOW goes the same
+ * way with its own wParam and lParam; no other message is carried, and a search by a Windows class
+ * name finds nothing. ShowWindow, SetForegroundWindow and
  * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
  * SystemParametersInfo gives the work area.
  */
@@ -30,6 +31,7 @@
 
 typedef void *HANDLE;
 #define WM_COPYDATA 0x004A
+#define WM_SHOWWINDOW 0x0018
 
 /* As every caller declares it: dwData and cbData of 32 bits, then the pointer. */
 typedef struct {
@@ -235,10 +237,12 @@ HANDLE FindWindow(const char *className, const char *windowName)
 intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam)
 {
 	pthread_once(&connected, connect_display);
-	if (message != WM_COPYDATA || !lParam || !connection || !receiver_maps_shared((xcb_window_t)(uintptr_t)window))
+	if ((message != WM_COPYDATA || !lParam) && message != WM_SHOWWINDOW)
 		return 0;
-	COPYDATASTRUCT *copy = shared_copy((const COPYDATASTRUCT *)lParam);
-	if (!copy)
+	if (!connection || !receiver_maps_shared((xcb_window_t)(uintptr_t)window))
+		return 0;
+	intptr_t posted = lParam;
+	if (message == WM_COPYDATA && !(posted = (intptr_t)shared_copy((const COPYDATASTRUCT *)lParam)))
 		return 0;
 	xcb_client_message_event_t event;
 	memset(&event, 0, sizeof event);
@@ -249,7 +253,7 @@ intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t
 	event.data.data32[0] = (uint32_t)(uintptr_t)window;
 	event.data.data32[1] = message;
 	event.data.data32[2] = (uint32_t)wParam;
-	event.data.data32[3] = (uint32_t)(uintptr_t)copy;
+	event.data.data32[3] = (uint32_t)posted;
 	free(xcb_request_check(connection, xcb_send_event_checked(connection, 0, event.window, XCB_EVENT_MASK_NO_EVENT, (const char *)&event)));
 	return 0;
 }
