@@ -293,12 +293,14 @@ namespace SyriFen.Controls
 
 			// WH_CALLWNDPROC sees each message sent to a window of this thread before that
 			// window's procedure does. This lets menu popups be caught at WM_CREATE. A zero module
-			// handle together with a thread id makes the hook local to that thread.
+			// handle together with a thread id makes the hook local to that thread. The form's
+			// windows are made on this thread; its handle is not made here, as a form whose handle
+			// is made before its constructor ends is made again and then shown under Mono.
 			this.hookHandle = SetWindowsHookEx(
 				4,		// WH_CALLWNDPROC
 				this.hookProc,
 				IntPtr.Zero, 
-				Win32.GetWindowThreadProcessId(this.Handle, 0));
+				AppDomain.GetCurrentThreadId());
 		}
 
 

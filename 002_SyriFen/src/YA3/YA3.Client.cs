@@ -206,11 +206,13 @@ namespace SyriFen.YA3
         }        
         /// <summary>
         /// Moves the form off-screen instead of hiding it, remembering the old position so
-        /// RestoreSplash can put it back. Calling this twice would overwrite the saved point with
-        /// the off-screen one.
+        /// RestoreSplash can put it back. A second call keeps the point saved by the first.
         /// </summary>
         public void HideSplash()
         {
+            if (hidden)
+                return;
+
             centerPoint = new Point(this.Location.X, this.Location.Y);
             this.Location = new Point(-10000, -10000);
             this.hidden = true;

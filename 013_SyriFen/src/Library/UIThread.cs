@@ -186,6 +186,7 @@ namespace SyriFen.Library
 			// OnThreadException.
 			System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnThreadException);
 			System.Windows.Forms.Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
+			System.Windows.Forms.Application.AddMessageFilter(new HelpKeyFilter());
 
 			form = UIEventHandler.CreateSyncObject();
 
