@@ -49,8 +49,10 @@ namespace SyriFen.YA
         {
             try
             {
-                string newVer = @"\YA";
-                string oldVer = @"\YA" + oldVersion;
+                // Built with this system's separator, so the paths replaced in ya.cfg below are
+                // written as the store holds them.
+                string newVer = Path.DirectorySeparatorChar + "YA";
+                string oldVer = Path.DirectorySeparatorChar + "YA" + oldVersion;
 
                 string source = root + oldVer;
                 string dest = root + newVer;
