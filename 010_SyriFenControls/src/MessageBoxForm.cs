@@ -881,8 +881,9 @@ namespace SyriFen.Controls
 			int cbSendErrorWidth = 0;
 			if (this.cbSendError.Text.Length > 0)
 			{
+				// The text follows the box, 20 pixels with its gap.
 				int xw = (int)g.MeasureString(this.cbSendError.Text, this.cbSendError.Font).Width;
-				cbSendErrorWidth = xw - 20;
+				cbSendErrorWidth = xw + 20;
 			}
 
 			// 9 pixels between adjacent buttons, so three buttons add 18. Max keeps the value at
