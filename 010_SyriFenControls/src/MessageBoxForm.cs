@@ -205,6 +205,9 @@ namespace SyriFen.Controls
 			this.SetMessageAreaDimensions(title, strText, details);
 
 			this.SetFormDimensions(false);
+			// Mono's text box wraps its text at the width it had when its handle was made, until a
+			// resize after that, so the handle is made before the message area is sized.
+			IntPtr messageHandle = this.richTextBoxMessage.Handle;
 			this.richTextBoxMessage.Location = new Point(this.LeftOffset, this.TopOffset);
 			this.richTextBoxMessage.Height = this.messageBoxHeight;
 			this.richTextBoxMessage.Width = this.messageBoxWidth;
@@ -878,8 +881,9 @@ namespace SyriFen.Controls
 			int cbSendErrorWidth = 0;
 			if (this.cbSendError.Text.Length > 0)
 			{
+				// The text follows the box, 20 pixels with its gap.
 				int xw = (int)g.MeasureString(this.cbSendError.Text, this.cbSendError.Font).Width;
-				cbSendErrorWidth = xw - 20;
+				cbSendErrorWidth = xw + 20;
 			}
 
 			// 9 pixels between adjacent buttons, so three buttons add 18. Max keeps the value at
@@ -916,6 +920,18 @@ namespace SyriFen.Controls
 			}
 			this.DialogResult = result;
 			this.Close();
+		}
+
+		/// <summary>
+		/// Under a window manager the form reaches the screen after Show returns, behind the window
+		/// that has focus, so the raise of the Show methods is done again once it is shown.
+		/// </summary>
+		protected override void OnShown(EventArgs e)
+		{
+			this.TopMost = true;
+			this.Activate();
+			this.TopMost = false;
+			base.OnShown(e);
 		}
 
 		protected override void OnActivated(EventArgs e)
