@@ -15,7 +15,7 @@ namespace YA.Tests
 			MiTai pbx = new MiTai();
 			pbx.SetEventCallback(delegate(object sender, MiTaiEvent e) { lock (events) events.Add(e); arrived.Set(); });
 
-			Assert.Equal(0, pbx.OpenPBX2("10.18.0.1", null));
+			Assert.Equal(0, pbx.OpenPBX2("127.0.0.1", null));
 			try
 			{
 				uint caller = 0, callee = 0;

@@ -19,7 +19,7 @@ namespace YA.Tests
 	/// </summary>
 	public class TelephonyServerTests : IDisposable
 	{
-		private const string SwitchIP = "10.29.0.1";
+		private const string SwitchIP = "127.0.0.1";
 		private static bool channelRegistered;
 		private readonly Process server;
 		private readonly TelephonyService service;
