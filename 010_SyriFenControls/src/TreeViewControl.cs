@@ -21,7 +21,11 @@ namespace SyriFen.Controls
 
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
+			// A click expands or collapses inside an update, so Mono repaints the tree instead of
+			// scrolling its window, which waits for an X event another thread's message loop takes.
+			BeginUpdate();
 			base.OnMouseDown(e);
+			EndUpdate();
 			if (e.Button != MouseButtons.Left)
 				return;
 

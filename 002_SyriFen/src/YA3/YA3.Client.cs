@@ -449,7 +449,8 @@ namespace SyriFen.YA3
             }
 
             var tc = new TelephonyCommands();
-            tc.Dial(number);
+            // Runs on the main UI thread, as the mailslot's dial does: dialling shows windows.
+            App.MainUIThread.Execute(new MethodInvoker(delegate { tc.Dial(number); }));
             return 0;
         }
 

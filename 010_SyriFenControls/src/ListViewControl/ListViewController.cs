@@ -103,6 +103,9 @@ namespace SyriFen.Controls.ListViewControl
 		}
 		private void ApplicationIdleHandler(object sender, EventArgs e)
 		{
+			// Mono raises Idle on every thread's message loop; the view is updated only on its own.
+			if (view != null && view.Control.InvokeRequired)
+				return;
 			// Update Current TopRow with scrollbar pos.
 			if (this.TopRow == scrollPos)
 				return;

@@ -275,7 +275,8 @@ namespace SyriFen.Controls.ListViewControl
     /// </summary>
     private void ApplicationIdleHandler(object sender, EventArgs e)
     {
-      if(keyData == Keys.None)
+      // Mono raises Idle on every thread's message loop; keys are acted on only on the view's own.
+      if(keyData == Keys.None || (view != null && view.Control.InvokeRequired))
       {
         return;
       }

@@ -213,6 +213,17 @@ namespace SyriFen.Controls.SafeFolderBrowser {
 
 
         public DialogResult ShowDialog ( IWin32Window owner ) {
+            // Mono has no shell (Shell32.DLL) to browse with; its own folder dialog picks the folder.
+            if ( Type.GetType( "Mono.Runtime" ) != null ) {
+                using ( var dialog = new FolderBrowserDialog() ) {
+                    dialog.Description = this.descriptionText;
+                    dialog.SelectedPath = this.directoryPath;
+                    if ( dialog.ShowDialog( owner ) != DialogResult.OK )
+                        return DialogResult.Cancel;
+                    this.directoryPath = dialog.SelectedPath;
+                    return DialogResult.OK;
+                }
+            }
             IntPtr root;
             // With no owner, the active window becomes the parent so the dialog stays modal to it.
             IntPtr ownerHandle = owner == null ? Win32Utility.GetActiveWindow() : owner.Handle;

@@ -293,6 +293,7 @@ namespace SyriFen.YA3.CallLogWindow
 			buttonDial.Enabled = false;
 			buttonDelete.Enabled = false;
 			buttonClear.Enabled = false;
+			buttonPlay.Enabled = false;
 		}
 		
 		
@@ -323,6 +324,7 @@ namespace SyriFen.YA3.CallLogWindow
 		{
 			viewController = new CallLogListViewController();
 			viewController.Filter = filter;
+			viewController.SelectionMode = SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection;
 			viewController.SelectedRowsChanged += new EventHandler(SelectedIndexChangedHandler);
 			viewController.DataChanged += new EventHandler(DataChangedHandler);
 			listViewContainer1.RowAdded += new ListViewRowEventHandler(ListRowAddedHandler);

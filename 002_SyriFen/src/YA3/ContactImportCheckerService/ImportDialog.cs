@@ -561,14 +561,14 @@ namespace SyriFen.YA3.ContactImportCheckerService
 		}
 
 		/// <summary>
-		/// Disposing runs Dispose(true), which closes the detail windows and raises
-		/// OperationComplete before the form is closed.
+		/// Closing ends the modal loop first, so the windows it disabled are enabled again; Dispose(true)
+		/// then closes the detail windows and raises OperationComplete.
 		/// </summary>
 		private void ReleaseResourcesAndClose()
 		{
-			base.Dispose();
-
 			this.Close();
+
+			base.Dispose();
 		}
 	}
 }

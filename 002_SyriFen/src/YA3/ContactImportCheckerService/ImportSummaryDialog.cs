@@ -292,10 +292,10 @@ namespace SyriFen.YA3.ContactImportCheckerService
 
         private void OnButtonClick(object sender, EventArgs e)
         {
-            // Dispose runs before Close, so OperationComplete fires here and the handlers are
-            // released before the window closes.
-            Dispose();
+            // Close ends the modal loop first; Dispose then raises OperationComplete and releases the
+            // handlers. Disposed first, Mono's modal loop left the windows it disabled disabled.
             Close();
+            Dispose();
         }
 
         protected virtual void OnCloseButtonClick()

@@ -268,6 +268,7 @@ namespace SyriFen.YA3.TrayIcon
 					lineStates[i].Dispose();
 				}
 				notifyIcon.Icon = null;
+				notifyIcon.Dispose();
 			}
 
 			base.Dispose(disposing);

@@ -409,7 +409,11 @@ namespace SyriFen.DesktopAssistant.PIM {
 				node.NotPopulated=false;
 				node.Nodes.Clear();
 				node.Nodes.AddRange(nodes);
+				// Expanded inside an update, Mono's tree repaints instead of scrolling the window,
+				// which waits for an X event that another thread's message loop takes.
+				treeView.BeginUpdate();
 				node.Expand();
+				treeView.EndUpdate();
 				CascadeValidate(node);
 			} else {
 				treeView.Nodes.Clear();
