@@ -117,6 +117,7 @@ namespace SyriFen.MSN
 
         private Thread comThread;
         internal static ISynchronizeInvoke synchronizingObject;
+        private readonly ApplicationContext comThreadContext = new ApplicationContext();
         private ManualResetEvent ready;
 
         public void Initialize()
@@ -155,6 +156,10 @@ namespace SyriFen.MSN
         {
             CleanUpMSN();
             CleanUpLCS();
+            // With the hidden form as its loop's main form, Mono posts the quit to this thread's loop
+            // and not to the window of the thread that opened the display, which left Shutdown
+            // waiting its five seconds.
+            comThreadContext.MainForm = (Form)synchronizingObject;
             System.Windows.Forms.Application.ExitThread();
         }
 
@@ -212,7 +217,7 @@ namespace SyriFen.MSN
 
                 // Runs a message loop with no main form, so the loop ends only when ShutdownImpl
                 // calls ExitThread on this thread.
-                System.Windows.Forms.Application.Run();
+                System.Windows.Forms.Application.Run(comThreadContext);
             }
             catch (ThreadAbortException)
             {
