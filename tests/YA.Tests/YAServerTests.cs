@@ -19,6 +19,8 @@ using SyriFen.YA3.ACD;
 using SyriFen.YA3.Calllog;
 using SyriFen.YA3.Services;
 using SyriFen.YA3.Services.CorporateContactsSynchronizer;
+using SyriFen.YA3.CallLogWindow;
+using SyriFen.YA3.Services.DialService;
 using Xunit;
 
 namespace YA.Tests
@@ -217,6 +219,32 @@ namespace YA.Tests
 			Assert.Equal("No Reason", settings.BusyReasons[0].Label);
 			Assert.Equal("Lunch", settings.BusyReasons[1].Label);
 			Assert.Equal("Support", Assert.Single(settings.CallReasons).Label);
+		}
+
+		[Fact]
+		public void AClickOnACallLogRowSelectsItAndShowsItsNotes()
+		{
+			// The phone system as the client configures it with no telephony server: a demo switch.
+			AppSettingsService settings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
+			SyriFen.Telephony.TelephonyService telephony = new SyriFen.Telephony.TelephonyService("127.0.0.1", "1");
+			telephony.ConfigureSwitch(settings.SwitchIP, true);
+			App.ServiceRegistry.Add(typeof(SyriFen.Telephony.TelephonyService).FullName, telephony);
+			CallLogService calls = new CallLogService();
+			new DialService();
+			ICallLogEntry2 entry = new CallLogEntry2("call-1", DateTime.Now, "5553001", "5553001", "Ada Lovelace", CallType.Outgoing, 125);
+			entry.Annotation = "Call with Ada about the order";
+			calls.Add(entry);
+
+			CallLogWindow window = CallLogWindow.Instance;
+			System.Windows.Forms.Control list = window.Controls.Find("listViewContainer1", true)[0];
+			Assert.NotEqual(IntPtr.Zero, list.Handle);
+			// A left click on the first row, as Windows Forms hands it to the list.
+			MethodInfo mouseDown = typeof(System.Windows.Forms.Control).GetMethod("OnMouseDown", BindingFlags.NonPublic | BindingFlags.Instance);
+			mouseDown.Invoke(list, new object[] { new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, 20, 5, 0) });
+
+			Assert.StartsWith("(1/", window.Controls.Find("labelResultsCounter", true)[0].Text);
+			Assert.Equal(entry.Annotation, window.Controls.Find("textBoxNotes", true)[0].Text);
+			window.Dispose();
 		}
 	}
 }
