@@ -230,7 +230,7 @@ namespace YA.Tests
 			telephony.ConfigureSwitch(settings.SwitchIP, true);
 			App.ServiceRegistry.Add(typeof(SyriFen.Telephony.TelephonyService).FullName, telephony);
 			CallLogService calls = new CallLogService();
-			new DialService();
+			DialService dial = new DialService();
 			ICallLogEntry2 entry = new CallLogEntry2("call-1", DateTime.Now, "5553001", "5553001", "Ada Lovelace", CallType.Outgoing, 125);
 			entry.Annotation = "Call with Ada about the order";
 			calls.Add(entry);
@@ -245,6 +245,10 @@ namespace YA.Tests
 			Assert.StartsWith("(1/", window.Controls.Find("labelResultsCounter", true)[0].Text);
 			Assert.Equal(entry.Annotation, window.Controls.Find("textBoxNotes", true)[0].Text);
 			window.Dispose();
+			calls.RemoveRange(new ICallLogEntry2[] { entry }, false);
+			calls.Shutdown();
+			dial.Shutdown();
+			App.ServiceRegistry.Remove(typeof(SyriFen.Telephony.TelephonyService).FullName);
 		}
 	}
 }
