@@ -528,14 +528,6 @@ namespace SyriFen.YA3.Services.DialService
 
 		public string ShowEditPhoneDialog(string inputPhoneNumber)
 		{
-			// A dial request from another program arrives on the thread of its receiving window or
-			// mailslot; the dialog is shown on the main UI thread, whose fonts the controls paint with.
-			System.ComponentModel.ISynchronizeInvoke ui = SyriFen.Framework.App.MainUIThread.SynchronizingObject;
-			if (ui.InvokeRequired)
-			{
-				return (string)ui.Invoke(new Func<string, string>(ShowEditPhoneDialog), new object[] { inputPhoneNumber });
-			}
-
 			PhoneEntryForm dlg = new PhoneEntryForm();
 
 			dlg.InputText = inputPhoneNumber;
