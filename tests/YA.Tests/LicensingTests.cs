@@ -1,5 +1,8 @@
 using System.IO;
+using System.Reflection;
+using SyriFen.Framework;
 using SyriFen.Licensing;
+using SyriFen.YA3;
 using SyriFen.YA3.Licensing;
 using Xunit;
 
@@ -27,6 +30,22 @@ namespace YA.Tests
 		public void TheDefaultClientLicenseLoadsAsADemonstration()
 		{
 			Assert.Equal(LicenseLoader.Result.Demonstration, SaveAndLoad(YALicenseFactory.CreateDefaultYAClientLicense()));
+		}
+
+		[Fact]
+		public void ALicensedKnowledgeManagementIsTurnedOn()
+		{
+			FeatureTable.Entry before = App.FeatureTable[(int)YAFeature.KnowledgeManagement];
+			try
+			{
+				typeof(LicensingManager).GetMethod("EnableLicensedFeatures", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] {
+					new IFeature[] { new Feature((int)YAFeature.KnowledgeManagement, "KM", "Knowledge management", true, 1) }, AppSettingsService.Instance });
+				Assert.True(App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled);
+			}
+			finally
+			{
+				App.FeatureTable[(int)YAFeature.KnowledgeManagement] = before;
+			}
 		}
 
 		[Fact]

@@ -12,8 +12,8 @@ namespace SyriFen.YA3.KnowledgeManagement
 {
 	/// <summary>
 	/// Call handler that opens the knowledge window of the caller when a call comes in, if the
-	/// knowledge popup is switched on in the knowledge management settings. The caller is looked up
-	/// through the contact resolver; only a single matching contact is shown.
+	/// knowledge popup is switched on in the knowledge management settings and for the line. The
+	/// caller is looked up through the contact resolver; only a single matching contact is shown.
 	/// </summary>
 	public class KMPopupModule : ICallHandler
 	{
@@ -59,7 +59,9 @@ namespace SyriFen.YA3.KnowledgeManagement
 				// One lookup per call, however often it is offered.
 				call.Offering -= new StatusChangeEventHandler(OnOffering);
 
-				if (!PopupEnabled || args.CallData == null || args.CallData.Parties.Length == 0)
+				// The line's KM choice on the Call notification page, offered while the popup is on.
+				if (!PopupEnabled || !AppSettingsService.Instance.ScreenPopInfoTable[call.Extension].KnowledgeManagementPopup
+					|| args.CallData == null || args.CallData.Parties.Length == 0)
 				{
 					return;
 				}

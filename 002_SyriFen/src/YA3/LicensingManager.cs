@@ -512,6 +512,12 @@ namespace SyriFen.YA3
 
 						break ;
 
+					case (int)YAFeature.KnowledgeManagement:
+						App.FeatureTable[(int)YAFeature.KnowledgeManagement] =
+							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
+
+						break ;
+
 					case (int)YAFeature.CallRecording:
 						App.FeatureTable[(int)YAFeature.CallRecording] =
 							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
