@@ -1280,6 +1280,11 @@ namespace SyriFen.YA3.CallLogWindow
 						"/play /close \"" + entry.Recording + "\""
 					);
 				}
+				else if(System.Environment.OSVersion.Platform == PlatformID.Unix)
+				{
+					// Mono opens no document by itself: the desktop's opener plays it, as Help's pages open.
+					System.Diagnostics.Process.Start("xdg-open", "\"" + entry.Recording + "\"");
+				}
 				else
 				{
 					System.Diagnostics.Process.Start
