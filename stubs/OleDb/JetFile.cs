@@ -160,6 +160,47 @@ namespace Stubs.OleDb
 		}
 
 		/// <summary>
+		/// Jet's "ALTER TABLE t ALTER COLUMN c type", which SQLite lacks (an older database's columns
+		/// are widened so): the table is made anew with the column declared so, keeping its rows and
+		/// indexes. False when the SQL is no such statement.
+		/// </summary>
+		public static bool AlterColumn(SqliteConnection connection, string sql)
+		{
+			Match alter = Regex.Match(Translate(sql), @"^\s*ALTER\s+TABLE\s+(\w+)\s+ALTER\s+COLUMN\s+(\w+)\s+(.*?)\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+			if (!alter.Success)
+				return false;
+			string table = alter.Groups[1].Value;
+			ArrayList schema = new ArrayList();
+			using (SqliteCommand read = new SqliteCommand("SELECT sql FROM sqlite_master WHERE tbl_name = ? AND sql IS NOT NULL ORDER BY type = 'index'", connection))
+			{
+				read.Parameters.Add(new SqliteParameter { Value = table });
+				using (SqliteDataReader reader = read.ExecuteReader())
+					while (reader.Read())
+						schema.Add(reader.GetString(0));
+			}
+			if (schema.Count == 0)
+				throw new OleDbException("The Microsoft Jet database engine cannot find the input table or query '" + table + "'.");
+			schema[0] = Regex.Replace((string)schema[0], @"([(,]\s*)" + alter.Groups[2].Value + @"\s(\([^)]*\)|[^,()])*", "${1}" + alter.Groups[2].Value + " " + alter.Groups[3].Value, RegexOptions.IgnoreCase);
+			using (SqliteTransaction transaction = connection.BeginTransaction())
+			{
+				Run(connection, "ALTER TABLE [" + table + "] RENAME TO [" + table + "$old]");
+				Run(connection, (string)schema[0]);
+				Run(connection, "INSERT INTO [" + table + "] SELECT * FROM [" + table + "$old]");
+				Run(connection, "DROP TABLE [" + table + "$old]");
+				for (int i = 1; i < schema.Count; i++)
+					Run(connection, (string)schema[i]);
+				transaction.Commit();
+			}
+			return true;
+		}
+
+		private static void Run(SqliteConnection connection, string sql)
+		{
+			using (SqliteCommand command = new SqliteCommand(sql, connection))
+				command.ExecuteNonQuery();
+		}
+
+		/// <summary>
 		/// The index of the character that closes the quoted text, bracketed name or #date#
 		/// starting at start; a doubled quote inside quoted text stands for the quote.
 		/// </summary>

@@ -107,6 +107,8 @@ namespace Stubs.OleDb
 			{
 				try
 				{
+					if (JetFile.AlterColumn(connection.Inner, commandText))
+						return 0;
 					return command.ExecuteNonQuery();
 				}
 				catch (SqliteException e)

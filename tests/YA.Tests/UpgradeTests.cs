@@ -21,6 +21,7 @@ namespace YA.Tests
 				DbTools.CreateDatabase(old, "ya.mdb");
 				DbSettings settings = new DbSettings();
 				settings.Path = Path.Combine(old, "ya.mdb");
+				// An older version's table: ContactManager's own column sizes, narrower than the client's.
 				new ContactManager(settings).CreateContact(new Contact("Ada", "Lovelace"));
 				Store store = new Store(Path.Combine(old, "ya.cfg"));
 				store.Load();
@@ -33,7 +34,11 @@ namespace YA.Tests
 				upgraded.Load();
 				DbSettings moved = (DbSettings)upgraded["SyriFen.Framework.DatabaseStoreService"];
 				Assert.Equal(Path.Combine(root, "YA", "ya.mdb"), moved.Path);
-				IContact[] contacts = new ContactManager(moved).GetContacts(new ContactFilter());
+				// Read as the client's contacts service reads it at start, which widens the older
+				// table's columns to its own.
+				ContactsService service = ContactsService.Instance;
+				service.SetDatabase(moved);
+				IContact[] contacts = service.GetContacts(new ContactFilter());
 				Assert.Single(contacts);
 				Assert.Equal("Lovelace", contacts[0].LastName);
 			}
