@@ -29,14 +29,23 @@ namespace Stubs.YALoginServer
 			{
 				HttpListenerContext context = listener.GetContext();
 				string file = Path.Combine(folder, "report-" + DateTime.Now.ToString("yyyyMMdd-HHmmss-fff") + ".txt");
-				using (FileStream output = File.Create(file))
+				try
 				{
-					context.Request.InputStream.CopyTo(output);
+					using (FileStream output = File.Create(file))
+					{
+						context.Request.InputStream.CopyTo(output);
+					}
+					Console.WriteLine("Error report kept in " + file);
+					byte[] reply = Encoding.UTF8.GetBytes("Report received.");
+					context.Response.OutputStream.Write(reply, 0, reply.Length);
+					context.Response.Close();
 				}
-				Console.WriteLine("Error report kept in " + file);
-				byte[] reply = Encoding.UTF8.GetBytes("Report received.");
-				context.Response.OutputStream.Write(reply, 0, reply.Length);
-				context.Response.Close();
+				catch (Exception e) when (e is IOException || e is HttpListenerException)
+				{
+					// A sender gone before the answer (a client ended while it posted) loses only its
+					// own report; the exception, unhandled on this thread, ended the whole server.
+					Console.WriteLine("Error report " + file + " broken off: " + e.Message);
+				}
 			}
 		}
 	}
