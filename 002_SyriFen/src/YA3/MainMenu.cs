@@ -84,16 +84,6 @@ namespace SyriFen.YA3
 		    {
 		        var qcSettingsService = (QCSettingsService) SyriFen.Framework.App.ServiceRegistry.Lookup(typeof (QCSettingsService).FullName);
 		        showQCmenu = qcSettingsService.Count > 0;
-		        if (showQCmenu)
-		        {
-		            // The handler is attached only when the settings service already has entries
-		            // at start-up. If the QC menu stays hidden here, later settings changes never
-		            // rebuild it.
-		            qcSettingsService.QCSettingsChanged += args =>
-		                                                       {
-		                                                           PopulateQCJoinMenu();
-		                                                       };
-		        }
 		    }
 
 			this.InitializeCollabMenu();
@@ -232,6 +222,8 @@ namespace SyriFen.YA3
                     if (qcLicensed)
                     {
                         PopulateQCJoinMenu();
+                        // The join submenu follows the saved conferences as they are added, changed or deleted.
+                        QCSettingsService.Instance.QCSettingsChanged += args => PopulateQCJoinMenu();
                     }
                     configureQCMenuItem.Click += (sender, e) => this.actionListService.ExecuteAction("ShowQCConfigWindow", this);
                 }

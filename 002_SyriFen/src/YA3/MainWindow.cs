@@ -1888,7 +1888,8 @@ namespace SyriFen.YA3
         private void SetOfflineStatus()
         {
             bool collabFlag = App.FeatureTable[ (int)YAFeature.Collab ].Enabled;
-            bool qcFlag = App.FeatureTable[ (int)YAFeature.QCIntegration ].Enabled;
+            // The three conference items are in the Collab menu only with collaboration or video (MainMenuStrip.InitializeCollabMenu).
+            bool videoFlag = App.FeatureTable[ (int)YAFeature.Video ].Enabled;
             bool offlinestate = offlineService.GetOffline();
 
             // File menu item 0 is enabled only in the logged-out-from-switch state.
@@ -1919,7 +1920,7 @@ namespace SyriFen.YA3
                 ToolTips.SetToolTip( this.dialPadButton, offlinediapadtip );
 
                 // Collab
-                if ( collabFlag || qcFlag )
+                if ( collabFlag || videoFlag )
                 {
                     mainMenu.collabMenuItem.DropDownItems[ 0 ].Enabled = false;
                     mainMenu.collabMenuItem.DropDownItems[ 1 ].Enabled = false;
@@ -1937,7 +1938,7 @@ namespace SyriFen.YA3
                 ToolTips.SetToolTip( this.dialPadButton, opendialpadtip );
 
                 // Collab
-                if ( collabFlag || qcFlag )
+                if ( collabFlag || videoFlag )
                 {
                     mainMenu.collabMenuItem.DropDownItems[ 0 ].Enabled = true;
                     mainMenu.collabMenuItem.DropDownItems[ 1 ].Enabled = true;
