@@ -9,6 +9,11 @@ namespace SyriFen.Controls {
   #region MenuStripRenderer
   public class MenuStripRenderer : ToolStripRenderer {
 
+    // Under Mono a drop-down lays its items out again to its own width once an item's width changes, and
+    // paints them again: an item widened while it is painted never settles, the drop-down paints without
+    // end and a submenu never opens. There the items keep the drop-down's width.
+    private static readonly bool widenItems = System.Type.GetType("Mono.Runtime") == null;
+
     private Color menuBackgroundColor;
     private int menuBorderSize;
 
@@ -166,7 +171,8 @@ namespace SyriFen.Controls {
         }
         else {
           // drop down item: shaded, sunken highlight
-          item.Width = e.ToolStrip.Width - 1;
+          if (widenItems)
+            item.Width = e.ToolStrip.Width - 1;
           int leftMargin = 3;
           // Inset 3 pixels at the left, 2 at the right and 1 at the top; e.g. a 100x18 item gives
           // (3,1,95,17).
@@ -220,7 +226,8 @@ namespace SyriFen.Controls {
       if (e.Item.OwnerItem != null) {
         // Uses the same width as the background, so the text rectangle spans the full drop-down.
         // It is also raised by 1 pixel.
-        e.Item.Width = e.ToolStrip.Width - 1;
+        if (widenItems)
+          e.Item.Width = e.ToolStrip.Width - 1;
         e.TextRectangle = new Rectangle(e.TextRectangle.Left, e.TextRectangle.Top - 1, e.ToolStrip.Width - 1, e.TextRectangle.Height);
       }
 
