@@ -352,8 +352,11 @@ namespace SyriFen.YA3.Services.DialService
 				lock (lockingObjects)
 				{
 					SyriFen.Telephony.MitaiCall outCall = (SyriFen.Telephony.MitaiCall)((SyriFen.Telephony.Phone<SyriFen.Telephony.MitaiLine>)activedevice).Dial(newNumber);
-					// Throws if Dial returns null; unlike the other paths, the result is not
-					// checked.
+					// A call the phone system refused (logged by the telephony service) is left, as on the other paths.
+					if (outCall == null)
+					{
+						return;
+					}
 					outCall.QCOriented = true;
 					if (meeting.JoinAsModerator)
 					{
