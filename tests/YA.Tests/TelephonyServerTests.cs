@@ -197,5 +197,22 @@ namespace YA.Tests
 			Assert.Equal("1003", called.Call.CallData.Parties[0].Number);
 			Assert.Equal("1002", consulted.Call.CallData.Parties[0].Number);
 		}
+
+		/// <summary>A quick conference's dial string: the access number is called, the rest sent as tones once it answers.</summary>
+		[Fact]
+		public void AQuickConferenceDialsTheAccessNumberAndSendsTheRestAsTones()
+		{
+			string tones = "";
+			bool complete = false;
+			ICall call;
+			Assert.True(phoneSystem.GetDevice("1001").Dial("1003,,445577#", out call));
+			call.OutpulsingDigits += (sender, e) => { tones += e.Digits; complete |= e.CurrentState == OutpulseState.Complete; };
+			MitaiLine bridge = Line("1003");
+			WaitFor(() => StatusOf(bridge) == LineStatus.Offering, "the access number to ring");
+			Assert.Equal("", tones);
+			bridge.Call.Answer();
+			WaitFor(() => complete, "the tones");
+			Assert.Equal("445577#", tones);
+		}
 	}
 }
