@@ -1,6 +1,6 @@
 /*
  * Stand-in for the user32 calls that carry WM_COPYDATA from one program to another: FindWindow,
- * FindWindowEx and SendMessage. The windows here are Mono's Windows Forms windows on X11. A top-level
+ * FindWindowEx, SendMessage and PostMessage. The windows here are Mono's Windows Forms windows on X11. A top-level
  * window (a child of the root, or of a window manager's frame) is found by its title and answered
  * with Mono's handle for it, its client window (the child of the X window that bears the title).
  * SendMessage hands the message to that window's thread as Mono's own PostMessage does between its
@@ -10,8 +10,9 @@
  * (below 2 GB: a ClientMessage carries 32 bits), so lParam points at them in the receiver too.
  * The message is posted and SendMessage answers 0 at once; the copy stays until later messages reuse
  * its room. It goes only to a process that maps that memory (it has called this library): the X
- * server's X-Resource extension names the process that owns the window. No other message is
- * carried, and a search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
+ * server's X-Resource extension names the process that owns the window. SendMessage carries no other
+ * message; PostMessage posts any message whose parameters are values the same way (a window's own
+ * WM_CLOSE). A search by a Windows class name finds nothing. ShowWindow, SetForegroundWindow and
  * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
  * SystemParametersInfo gives the work area; GetAsyncKeyState reads the Ctrl key from the X keymap.
  */
@@ -232,14 +233,9 @@ HANDLE FindWindow(const char *className, const char *windowName)
 	return FindWindowEx(0, 0, className, windowName);
 }
 
-intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam)
+/* The message goes to the window's thread as Mono's own PostMessage sends it between threads. */
+static void post(HANDLE window, uint32_t message, uintptr_t wParam, uintptr_t lParam)
 {
-	pthread_once(&connected, connect_display);
-	if (message != WM_COPYDATA || !lParam || !connection || !receiver_maps_shared((xcb_window_t)(uintptr_t)window))
-		return 0;
-	COPYDATASTRUCT *copy = shared_copy((const COPYDATASTRUCT *)lParam);
-	if (!copy)
-		return 0;
 	xcb_client_message_event_t event;
 	memset(&event, 0, sizeof event);
 	event.response_type = XCB_CLIENT_MESSAGE;
@@ -249,9 +245,29 @@ intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t
 	event.data.data32[0] = (uint32_t)(uintptr_t)window;
 	event.data.data32[1] = message;
 	event.data.data32[2] = (uint32_t)wParam;
-	event.data.data32[3] = (uint32_t)(uintptr_t)copy;
+	event.data.data32[3] = (uint32_t)lParam;
 	free(xcb_request_check(connection, xcb_send_event_checked(connection, 0, event.window, XCB_EVENT_MASK_NO_EVENT, (const char *)&event)));
+}
+
+intptr_t SendMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam)
+{
+	pthread_once(&connected, connect_display);
+	if (message != WM_COPYDATA || !lParam || !connection || !receiver_maps_shared((xcb_window_t)(uintptr_t)window))
+		return 0;
+	COPYDATASTRUCT *copy = shared_copy((const COPYDATASTRUCT *)lParam);
+	if (copy)
+		post(window, message, wParam, (uintptr_t)copy);
 	return 0;
+}
+
+/* A message whose wParam and lParam are values (WM_CLOSE to a window of the caller's, say), not pointers. */
+int32_t PostMessage(HANDLE window, uint32_t message, uintptr_t wParam, intptr_t lParam)
+{
+	pthread_once(&connected, connect_display);
+	if (!connection || !window)
+		return 0;
+	post(window, message, wParam, (uintptr_t)lParam);
+	return 1;
 }
 
 /*

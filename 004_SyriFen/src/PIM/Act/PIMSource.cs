@@ -369,7 +369,16 @@ namespace SyriFen.PIM.Act
 				}
 				if (m.Msg == WM_CLOSE)
 				{
-					DestroyHandle();
+					// Mono's X11 driver takes every window it destroys for a control's, so there the
+					// handle is let go first and its window then destroyed by the driver.
+					if (Type.GetType("Mono.Runtime") == null)
+						DestroyHandle();
+					else
+					{
+						IntPtr handle = Handle;
+						ReleaseHandle();
+						typeof(NativeWindow).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("DestroyWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { handle });
+					}
 					System.Windows.Forms.Application.ExitThread();
 					return;
 				}
