@@ -300,6 +300,7 @@ namespace SyriFen.PIM.Act
 		{
 			private const int WM_COPYDATA = 0x004A;
 			private const int WM_CLOSE = 0x0010;
+			private const int WM_QUIT = 0x0012;
 
 			private readonly PIMSource source;
 			private readonly AutoResetEvent created = new AutoResetEvent(false);
@@ -369,17 +370,25 @@ namespace SyriFen.PIM.Act
 				}
 				if (m.Msg == WM_CLOSE)
 				{
-					// Mono's X11 driver takes every window it destroys for a control's, so there the
-					// handle is let go first and its window then destroyed by the driver.
 					if (Type.GetType("Mono.Runtime") == null)
+					{
 						DestroyHandle();
+						System.Windows.Forms.Application.ExitThread();
+					}
 					else
 					{
+						// Mono's X11 driver takes every window it destroys for a control's, and its
+						// ExitThread quits the loop of the thread that made its first window: there a
+						// WM_QUIT to this window ends this loop, and the handle is let go before the
+						// driver destroys the window.
 						IntPtr handle = Handle;
+						Type driver = typeof(NativeWindow).Assembly.GetType("System.Windows.Forms.XplatUI");
+						Type msg = typeof(NativeWindow).Assembly.GetType("System.Windows.Forms.Msg");
+						System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+						driver.GetMethod("PostMessage", flags, null, new Type[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null).Invoke(null, new object[] { handle, Enum.ToObject(msg, WM_QUIT), IntPtr.Zero, IntPtr.Zero });
 						ReleaseHandle();
-						typeof(NativeWindow).Assembly.GetType("System.Windows.Forms.XplatUI").GetMethod("DestroyWindow", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { handle });
+						driver.GetMethod("DestroyWindow", flags).Invoke(null, new object[] { handle });
 					}
-					System.Windows.Forms.Application.ExitThread();
 					return;
 				}
 				base.WndProc(ref m);
