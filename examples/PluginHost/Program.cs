@@ -120,14 +120,17 @@ namespace PluginHost
 		}
 
 		// ACT!: the plug-in is loaded and the user logs on; the export command's picker lists the
-		// contacts (check some and press OK to send them), then an edit of the first contact's field
-		// reaches the plug-in as ACT! raises it.
+		// contacts (check some and press OK to send them), then, after Enter, an edit of the first
+		// contact's field reaches the plug-in as ACT! raises it.
 		static int Act(string database, string user, string password, string number)
 		{
 			Act.UI.ActApplication app = new Act.UI.ActApplication();
 			new EvnoLia.Plugin().OnLoad(app);
 			app.LogOn(database, user, password);
 			app.ExecuteCommand("act-ui://com.act/application/menu/tools/export");
+			// The user edits in ACT! once the client has imported the export (its "Import summary").
+			Console.WriteLine("Press Enter to change the first contact's business phone");
+			Console.ReadLine();
 			Act.Framework.Contacts.Contact contact = app.ActFramework.Contacts.GetContacts(null)[0];
 			app.SetCurrentContact(contact);
 			contact.Fields["TBL_CONTACT.BUSINESS_PHONE"] = number;
