@@ -149,9 +149,10 @@ namespace SyriFen.Controls
                     parameters.Parent = IntPtr.Zero;
                     // Mono keeps a child window with no parent inside its hidden parking window,
                     // where SetParent cannot reach it: there it is made the top-level popup that
-                    // SetParent makes of it on Windows.
+                    // SetParent makes of it on Windows, not shown until Show, as the parked
+                    // window is not seen on Windows.
                     if (Environment.OSVersion.Platform == PlatformID.Unix)
-                        parameters.Style = (parameters.Style & ~WS_CHILD) | WS_POPUP;
+                        parameters.Style = (parameters.Style & ~(WS_CHILD | WS_VISIBLE)) | WS_POPUP;
                     return parameters;
                 }
             }
@@ -159,6 +160,7 @@ namespace SyriFen.Controls
             private const int WS_EX_TOOLWINDOW = 0x00000080;
             private const int WS_EX_TOPMOST = 0x00000008;
             private const int WS_CHILD = 0x40000000;
+            private const int WS_VISIBLE = 0x10000000;
             private const int WS_POPUP = unchecked((int)0x80000000);
 
             private Size Measure(int screenWidth)

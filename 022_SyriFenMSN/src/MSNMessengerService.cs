@@ -198,13 +198,13 @@ namespace SyriFen.MSN
                 Form form = new Form();
                 form.FormBorderStyle = FormBorderStyle.None;
                 form.ShowInTaskbar = false;
-                // The form is placed off screen at 1x1, then shown and hidden once so its window
-                // handle exists; Invoke and BeginInvoke need that handle to marshal calls onto
-                // this thread.
+                // The form's window handle is made without showing the form; Invoke and
+                // BeginInvoke need that handle to marshal calls onto this thread. (Shown and
+                // hidden again, it stayed on the screen under a window manager, which mapped it
+                // after the hide.)
                 form.Location = new Point(-1000, -1000);
                 form.Size = new Size(1, 1);
-                form.Show();
-                form.Hide();
+                IntPtr formHandle = form.Handle;
 
                 synchronizingObject = form;
 
