@@ -591,11 +591,12 @@ namespace SyriFen.Controls
 
         /// <summary>
         /// The finish event fires even if the box then stays open. An empty text with
-        /// AutoHideEmptyEdit off keeps edit mode active.
+        /// AutoHideEmptyEdit off keeps edit mode active. A box that is not shown is not being
+        /// edited: Mono's form validates every hidden box as it closes.
         /// </summary>
         private void OnTextBoxValidated(object sender, EventArgs e)
         {
-            if (this.disposed)
+            if (this.disposed || !this.textBox.Visible)
             {
                 return;
             }
