@@ -164,7 +164,10 @@ namespace SyriFen.Controls
 		{
 			this.stringFormat = new StringFormat(StringFormat.GenericTypographic);
 			this.stringFormat.Trimming = StringTrimming.EllipsisCharacter;
+			// Without LineLimit the line is drawn even where the font's line is taller than the text
+			// box it is drawn in (Mono's stand-in for Tahoma is), rather than left out whole.
 			this.stringFormat.FormatFlags |= StringFormatFlags.NoWrap;
+			this.stringFormat.FormatFlags &= ~StringFormatFlags.LineLimit;
 		}
 
 		public int MaxLength
