@@ -570,8 +570,10 @@ namespace SyriFen.YA3 {
 				g.DrawLine(AppColors.Surface.Highlight.ThinPen, 0, 2, panelWidth, 2);
 			}
 
-			// Reset before the edge lines, which use control coordinates.
-			g.ResetTransform();
+			// Back to control coordinates for the edge lines. The translation is undone rather than
+			// reset, so a transform the caller set stays (Mono paints a transparent child's
+			// background through its parent with one, so a reset drew this caption into the child).
+			g.TranslateTransform(-8, -25);
 
 			tempPen = AppColors.Surface.Highlight.ThinPen;
 			g.DrawLine(tempPen, 1, 0, 1, drawHeight);
