@@ -164,9 +164,9 @@ namespace SyriFen.Controls
 		{
 			this.stringFormat = new StringFormat(StringFormat.GenericTypographic);
 			this.stringFormat.Trimming = StringTrimming.EllipsisCharacter;
+			// Without LineLimit the line is drawn even where the font's line is taller than the text
+			// box it is drawn in (Mono's stand-in for Tahoma is), rather than left out whole.
 			this.stringFormat.FormatFlags |= StringFormatFlags.NoWrap;
-			// The text is drawn in the hidden text box's bounds, which are as tall as the font; a
-			// line that comes out a little taller is drawn all the same, not dropped.
 			this.stringFormat.FormatFlags &= ~StringFormatFlags.LineLimit;
 		}
 
