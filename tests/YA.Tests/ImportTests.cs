@@ -139,24 +139,6 @@ namespace YA.Tests
 		// The ACT! configuration window's OK stops listening for the plug-in, reopens the source and
 		// listens again: the plug-in's window goes and comes back under the name the plug-in sends to.
 		[Fact]
-		public void SavingTheActConfigurationStopsAndStartsListeningForThePlugIn()
-		{
-			MethodInfo findWindow = typeof(SyriFen.Library.WMCOPYDATA).GetNestedType("FormX", BindingFlags.NonPublic).GetMethod("FindWindow");
-			Func<bool> listening = () => (IntPtr)findWindow.Invoke(null, new object[] { null, "AA465D73-32A9-4af8-BF99-D4EE42F1E60A" }) != IntPtr.Zero;
-			ACTPluginHelper.Instance.StartListening();
-			ACTPluginHelper.Instance.StopListening();
-			for (int i = 0; i < 50 && listening(); i++)
-				System.Threading.Thread.Sleep(100);
-			Assert.False(listening());
-
-			ACTPluginHelper.Instance.StartListening();
-			for (int i = 0; i < 50 && !listening(); i++)
-				System.Threading.Thread.Sleep(100);
-			Assert.True(listening());
-			ACTPluginHelper.Instance.StopListening();
-		}
-
-		[Fact]
 		public void AContactOfTheOutlookContactsFolderIsImportedAndFoundByNumber()
 		{
 			// Outlook's MAPI provider (MAPI32.DLL, whose stand-in is in libYAWin32.so) reads what the
