@@ -73,12 +73,6 @@ namespace SyriFen.Telephony
         /// <returns></returns>
         protected override ICall CreateCallCore()
 		{
-			// Any state other than Registered is set to OutOfService before the call is created.
-			if (State != MitaiLineState.Registered)
-            {
-                State = MitaiLineState.OutOfService;
-            }
-
 			//
 			// If we don't have a soft phone, get it from the parent switch
 			//
@@ -92,6 +86,13 @@ namespace SyriFen.Telephony
 					throw new ApplicationException("Softphone not initialized yet");
 				}
 			}
+
+			// The line is registered while its softphone is registered (Connected) with the switch;
+			// otherwise it is set to OutOfService before the call is created.
+			if (softPhone.SoftphoneStatus != SoftphoneStatus.Connected)
+            {
+                State = MitaiLineState.OutOfService;
+            }
 
 			return new SoftPhoneMitaiCall(LineNumber, Mitai, Monitor, Extension, this, Device, tdp, softPhone, this.sound);
 		}

@@ -155,8 +155,8 @@ namespace YA.Tests
 		{
 			service.ConfigureSwitch("127.0.0.1", false);
 			ISwitch local = service.GetSwitch("127.0.0.1");
-			local.ConfigureDevices(new TelephonyDeviceParameters[] { new TelephonyDeviceParameters("1004", PhoneModel.TAPIServer, "", 4, "", "", DeviceType.SoftPhone, "", ""), DeskPhone("1005") });
 			SoundFactory.Configure(false);
+			local.ConfigureDevices(new TelephonyDeviceParameters[] { new TelephonyDeviceParameters("1004", PhoneModel.Model480, "", 4, "", "", DeviceType.SoftPhone, "", ""), DeskPhone("1005") });
 			service.ConfigureMiAudio(new TspParams("127.0.0.1", "", "1004", "", "pc", "user", "127.0.0.1"));
 			ISoftPhone softphone = local.SoftPhone;
 			ManualResetEvent talking = new ManualResetEvent(false);
@@ -169,6 +169,7 @@ namespace YA.Tests
 			WaitFor(() => StatusOf(line) == LineStatus.Offering, "1004 to ring");
 			line.Call.Answer();
 			Assert.True(talking.WaitOne(10000), "the voice path to open");
+			WaitFor(() => SoundFactory.SoundInstance.VoicePathStarted, "the voice path to start");
 
 			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
 			SoundFactory.SoundInstance.StartRecording(file);

@@ -77,7 +77,7 @@ namespace SyriFen.YA3
 
 			// Local vairables for configure step below (because they may change due to offline operation).
 			PhoneModel DPdeviceModel = settings.PhoneModel;
-			PhoneModel SPdeviceModel = PhoneModel.TAPIServer;
+			PhoneModel SPdeviceModel = PhoneModel.Model480;
 
 			bool offline = offlineService.GetOffline();
 			if(offline)
