@@ -186,7 +186,9 @@ namespace SyriFen.Library
 			// OnThreadException.
 			System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnThreadException);
 			System.Windows.Forms.Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-			System.Windows.Forms.Application.AddMessageFilter(new HelpKeyFilter());
+			// Windows raises the help request for F1 itself; Mono does not.
+			if (Type.GetType("Mono.Runtime") != null)
+				System.Windows.Forms.Application.AddMessageFilter(new HelpKeyFilter());
 
 			form = UIEventHandler.CreateSyncObject();
 
