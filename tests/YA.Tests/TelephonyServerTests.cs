@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections;
 using System.Diagnostics;
 using System.IO;
@@ -213,7 +214,8 @@ namespace YA.Tests
 			Assert.Equal("", tones);
 			bridge.Call.Answer();
 			WaitFor(() => complete, "the tones");
-			Assert.Equal("445577#", tones);
+			// 020 raises each digit's event on its own thread, so they may be seen in another order.
+			Assert.Equal("#445577".ToCharArray(), tones.ToCharArray().OrderBy(c => c).ToArray());
 		}
 	}
 }
