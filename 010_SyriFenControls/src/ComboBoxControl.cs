@@ -21,6 +21,11 @@ namespace SyriFen.Controls {
         /// </summary>
         private bool onLastItemSelecting;
         /// <summary>
+        /// Mono raises a mouse pick's SelectedIndexChanged before its SelectionChangeCommitted,
+        /// Windows after it.
+        /// </summary>
+        private static readonly bool pickChangesBeforeCommit = Type.GetType("Mono.Runtime") != null;
+        /// <summary>
         /// Cached selection from before the user picked the special last entry. The last entry is
         /// never stored here, so it can always be restored from this.
         /// </summary>
@@ -594,7 +599,9 @@ namespace SyriFen.Controls {
                     comboBox.SelectedItem = selectedItem;
                 }
             }
-            else {
+            // Under Mono a pick of the special last entry is neither recorded nor passed on: the
+            // SelectionChangeCommitted that follows snaps it back.
+            else if (!pickChangesBeforeCommit || comboBox.SelectedItem == null || !filteredItems.IsLastItem(comboBox.SelectedIndex)) {
                 selectedIndex = comboBox.SelectedIndex;
                 selectedItem = comboBox.SelectedItem;
                 // Text is copied only on a real change, so the text part's TextChanged does not
@@ -774,15 +781,15 @@ namespace SyriFen.Controls {
             }
             else if (e.KeyCode == Keys.Return) {
                 e.Handled = true;
-                // Return closes an open list, reverts to the last recorded selection, and raises
-                // SelectionChangeCommitted when that changed the list's index.
+                // Return closes an open list, reverts to the last recorded selection (the one the
+                // arrow keys moved to) and commits it, as a mouse pick does.
                 if (DroppedDown) {
                     DroppedDown = !DroppedDown;
                     if (comboBox.SelectedIndex != selectedIndex) {
                         comboBox.SelectedIndex = selectedIndex;
-                        if (SelectionChangeCommitted != null) {
-                            SelectionChangeCommitted(this, EventArgs.Empty);
-                        }
+                    }
+                    if (SelectionChangeCommitted != null) {
+                        SelectionChangeCommitted(this, EventArgs.Empty);
                     }
                 }
             }
