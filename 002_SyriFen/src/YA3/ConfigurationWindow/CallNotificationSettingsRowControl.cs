@@ -342,6 +342,8 @@ namespace SyriFen.YA3.ConfigurationWindow
             // Rows without an extension are skipped by tab navigation.
             this.TabStop = this.lineLabel.Text.Length > 0;
             this.kmCheckBox.Visible = CallNotificationSettingsRowControl.kmVisible;
+            // The KM column may have come or gone since the row was laid out.
+            this.DrawLayout();
             this.kmCheckBox.Enabled = CallNotificationSettingsRowControl.globalKmPopup;
 
             if (CallNotificationSettingsRowControl.globalKmPopup)
