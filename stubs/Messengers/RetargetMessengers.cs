@@ -62,10 +62,11 @@ public class RetargetMessengers : Task
 					}
 					if (instruction.OpCode != OpCodes.Newobj || target == null || !coclassInterfaces.TryGetValue(target.DeclaringType.FullName, out coclassInterface))
 						continue;
-					instruction.OpCode = OpCodes.Call;
-					instruction.Operand = create;
-					il.InsertBefore(instruction, il.Create(OpCodes.Ldtoken, coclassInterface));
+					// The newobj itself becomes the ldtoken, so a branch or handler that starts at it starts the new sequence.
+					instruction.OpCode = OpCodes.Ldtoken;
+					instruction.Operand = coclassInterface;
 					il.InsertAfter(instruction, il.Create(OpCodes.Castclass, coclassInterface));
+					il.InsertAfter(instruction, il.Create(OpCodes.Call, create));
 					replaced++;
 				}
 			}

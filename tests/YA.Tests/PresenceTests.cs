@@ -117,6 +117,23 @@ namespace YA.Tests
 			}
 		}
 
+		[Fact]
+		public void ACallSetsTheSignedInCommunicatorOnThePhone()
+		{
+			string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Messengers.txt");
+			File.WriteAllText(file, "CommunicatorAPI\tservice\t{83D4679F-B6D7-11D2-BF36-00C04FB90A03}\tSIP Communications Service\tann@example.com\tAnn Lee\tONLINE\n");
+			try
+			{
+				CommunicatorUser ann = (CommunicatorUser)this.Domain("Ann", AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).CreateInstanceAndUnwrap(typeof(CommunicatorUser).Assembly.FullName, typeof(CommunicatorUser).FullName);
+
+				Assert.True(ann.SetOnThePhone());
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
 		private int Port
 		{
 			get { return ((IPEndPoint)this.listener.LocalEndpoint).Port; }
@@ -165,6 +182,23 @@ namespace YA.Tests
 					if (form is SyriFen.YA3.ChatWindow.ChatWindow)
 						return ((SyriFen.YA3.ChatWindow.ChatWindow)form).Session.Participants[0].UID;
 			return null;
+		}
+	}
+
+	/// <summary>A user signed in to Communicator: the client's messenger service, set on the phone as a connected call does.</summary>
+	public class CommunicatorUser : MarshalByRefObject
+	{
+		public bool SetOnThePhone()
+		{
+			IMSNMessengerService messenger = SyriFen.MSN.MSNMessengerService.Instance;
+			ManualResetEvent ready = new ManualResetEvent(false), busy = new ManualResetEvent(false);
+			messenger.ContactsReady += delegate { ready.Set(); };
+			messenger.MyStatusChanged += delegate(object sender, StatusChangeEventArgs e) { if (e.contact.PresenceStatus == PresenceStatus.busy) busy.Set(); };
+			SyriFen.MSN.MSNMessengerService.Instance.Initialize();
+			messenger.SetEnabled(false, true);
+			Assert.True(ready.WaitOne(10000));
+			messenger.SetLcsOnThePhoneStatus(true);
+			return busy.WaitOne(10000);
 		}
 	}
 
