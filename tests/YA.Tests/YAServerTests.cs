@@ -221,6 +221,21 @@ namespace YA.Tests
 			Assert.Equal("Support", Assert.Single(settings.CallReasons).Label);
 		}
 
+		/// <summary>Joining a quick conference while no line is free (here the demo switch's phone, which has none) dials nothing and throws nothing.</summary>
+		[Fact]
+		public void AQuickConferenceIsNotJoinedWhileNoLineIsFree()
+		{
+			AppSettingsService settings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
+			SyriFen.Telephony.TelephonyService telephony = new SyriFen.Telephony.TelephonyService("127.0.0.1", "1");
+			telephony.ConfigureSwitch(settings.SwitchIP, true);
+			App.ServiceRegistry.Add(typeof(SyriFen.Telephony.TelephonyService).FullName, telephony);
+			DialService dial = new DialService();
+
+			Assert.Null(Record.Exception(() => dial.Dial(new SyriFen.YA3.QuickConference.QCMeeting { AccessNumber = "5551234", BridgeNumber = "445577" })));
+			dial.Shutdown();
+			App.ServiceRegistry.Remove(typeof(SyriFen.Telephony.TelephonyService).FullName);
+		}
+
 		[Fact]
 		public void AClickOnACallLogRowSelectsItAndShowsItsNotes()
 		{

@@ -347,7 +347,7 @@ namespace SyriFen.YA3.Services.DialService
 			// The pauses stay in the number: the call dials the access number and sends the rest as
 			// tones after them.
 			string newNumber = sb.ToString();
-			if (SyriFen.Text.PhoneParser.IsValidPhone(SyriFen.Text.StringTools.ExtractNumber(accessnumber)))
+			if (SyriFen.Text.PhoneParser.IsValidPhone(SyriFen.Text.StringTools.ExtractNumber(accessnumber)) && activedevice.CanDial)
 			{
 				lock (lockingObjects)
 				{
