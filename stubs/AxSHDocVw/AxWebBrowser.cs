@@ -24,6 +24,7 @@ namespace AxSHDocVw
 		private static readonly Guid DocHostUIHandler = new Guid("bd3f23c0-d43e-11cf-893b-00aa00bdce1a");
 		private readonly Panel page = new Panel();
 		private readonly LinkLabel text = new LinkLabel();
+		private static readonly FieldInfo focusedLink = typeof(LinkLabel).GetField("focused_index", BindingFlags.NonPublic | BindingFlags.Instance);
 
 		public event DWebBrowserEvents2_DocumentCompleteEventHandler DocumentComplete;
 
@@ -119,6 +120,10 @@ namespace AxSHDocVw
 			StringBuilder content = new StringBuilder();
 			List<LinkLabel.Link> links = new List<LinkLabel.Link>();
 			AppendText(((mshtml.IHTMLDocument2)ocx.Document).body as mshtml.IHTMLDOMNode, content, links);
+			// Mono's LinkLabel keeps the index of its focused link when its links are replaced and reads the new
+			// links with it (losing the focus after a page with fewer links threw), so the new page has none focused.
+			if (focusedLink != null)
+				focusedLink.SetValue(text, -1);
 			text.Text = content.ToString();
 			text.Links.Clear();
 			foreach (LinkLabel.Link link in links)
