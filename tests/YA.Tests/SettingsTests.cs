@@ -8,6 +8,7 @@ using SyriFen.Search.KMSearch;
 using SyriFen.Telephony;
 using SyriFen.YA;
 using SyriFen.YA3;
+using SyriFen.YA3.Services.CorporateContactsSynchronizer;
 using Xunit;
 
 namespace YA.Tests
@@ -36,6 +37,8 @@ namespace YA.Tests
 				object appSettings = Activator.CreateInstance(typeof(AppSettingsService).GetNestedType("Settings", BindingFlags.NonPublic), true);
 				appSettings.GetType().GetField("DefaultNameFormat").SetValue(appSettings, SyriFen.Search.NameDisplayFormat.LastFirstMiddle);
 				handsets[new HidDeviceInformation(2341, "Example Audio", 4097, "Example Headset", 256)] = buttons;
+				// The corporate directory's last update, kept as a DateTime.
+				DateTime directoryUpdated = DateTime.Now;
 
 				Store saved = new Store(file);
 				saved.Load();
@@ -44,6 +47,7 @@ namespace YA.Tests
 				saved["Profile"] = profile;
 				saved["Handsets"] = handsets;
 				saved["SyriFen.YA3.AppSettingsService"] = appSettings;
+				saved[typeof(CorporateContactsSynchService).FullName] = directoryUpdated;
 				saved.Save();
 
 				Store loaded = new Store(file);
@@ -56,6 +60,7 @@ namespace YA.Tests
 				Assert.Equal(handsets, loaded["Handsets"]);
 				object appSettingsBack = loaded["SyriFen.YA3.AppSettingsService"];
 				Assert.Equal(SyriFen.Search.NameDisplayFormat.LastFirstMiddle, appSettingsBack.GetType().GetField("DefaultNameFormat").GetValue(appSettingsBack));
+				Assert.Equal(directoryUpdated, loaded[typeof(CorporateContactsSynchService).FullName]);
 			}
 			finally
 			{

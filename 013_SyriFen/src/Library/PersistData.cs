@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Soap;
@@ -14,6 +15,22 @@ namespace SyriFen.Library
 	{
 		private PersistData()
 		{
+		}
+
+		/// <summary>
+		/// Mono's SOAP reader reads a DateTime value, then completes it as an ISerializable object
+		/// with no data and throws; this keeps the value it read.
+		/// </summary>
+		private sealed class DateTimeSurrogate : ISerializationSurrogate
+		{
+			public void GetObjectData(object obj, SerializationInfo info, StreamingContext context)
+			{
+			}
+
+			public object SetObjectData(object obj, SerializationInfo info, StreamingContext context, ISurrogateSelector selector)
+			{
+				return obj;
+			}
 		}
 
 		/// <summary>
@@ -49,6 +66,12 @@ namespace SyriFen.Library
 					if (binder != null)
 					{
 						formatter.Binder = binder;
+					}
+					if (Type.GetType("Mono.Runtime") != null)
+					{
+						SurrogateSelector selector = new SurrogateSelector();
+						selector.AddSurrogate(typeof(DateTime), formatter.Context, new DateTimeSurrogate());
+						formatter.SurrogateSelector = selector;
 					}
 					return formatter.Deserialize(stream);
 				}
