@@ -207,7 +207,7 @@ namespace SyriFen.Framework {
 
 		private RingtoneService()
 		{
-			associatedRingtones = new Dictionary<string, Ringtone>();
+			associatedRingtones = new StoredDictionary<string, Ringtone>();
 		}
 
 		public static RingtoneService Instance
