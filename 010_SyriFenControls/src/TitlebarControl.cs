@@ -227,6 +227,16 @@ namespace SyriFen.Controls
 			base.OnResize(e);
 		}
 
+		protected override void OnLayout(LayoutEventArgs e)
+		{
+			// A form's autoscaling resizes this control before it scales the children, so the
+			// label placed by OnResize was scaled a second time and its right-aligned title ran
+			// past the right edge ("Enter a" of "Enter a number to dial"); it is placed again here.
+			textLabel.Width = Width - titlebarLogo.Width - titlebarLogo.Left - Distance;
+			textLabel.Left = titlebarLogo.Width + Distance;
+			base.OnLayout(e);
+		}
+
 		protected override void OnRightToLeftChanged(EventArgs e)
 		{
 			// With right-to-left layout the label text aligns to the left, and otherwise to the
