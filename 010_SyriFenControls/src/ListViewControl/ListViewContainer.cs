@@ -250,8 +250,9 @@ namespace SyriFen.Controls.ListViewControl
 		}
 
 		/// <summary>
-		/// True makes a drag of a selected row carry the DragData of every selected row, as an
-		/// ArrayList.
+		/// True where a drop may act on every selected row. The drag carries the pressed row's
+		/// DragData all the same, as the drop targets read it; those that take several rows (the
+		/// contact lists) read the controller's selection.
 		/// </summary>
 		public bool AllowMultiItemDragDrop
 		{
@@ -606,17 +607,7 @@ namespace SyriFen.Controls.ListViewControl
 		{
 			if (row == null)
 				return null;
-			if (!allowMultiItemDragDrop || !row.IsSelected)
-				return row.DragData;
-
-			ArrayList data = new ArrayList();
-			foreach (string id in controller.GetSelected())
-			{
-				IRowData selected = null;
-				if (controller.GetRowFromId(id, ref selected) && selected != null && selected.DragData != null)
-					data.Add(selected.DragData);
-			}
-			return data;
+			return row.DragData;
 		}
 
 		#endregion
