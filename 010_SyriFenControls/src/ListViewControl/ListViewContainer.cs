@@ -412,7 +412,8 @@ namespace SyriFen.Controls.ListViewControl
 
 		/// <summary>
 		/// Presses, releases and moves on a row, or on any control inside it, reach this control
-		/// as its own mouse events.
+		/// as its own mouse events; drags over a row that takes drops reach it as its own drag
+		/// events, so its controller finds the row under the pointer with GetRow.
 		/// </summary>
 		private void HookMouse(Control control, bool hook)
 		{
@@ -421,12 +422,20 @@ namespace SyriFen.Controls.ListViewControl
 				control.MouseDown += new MouseEventHandler(OnRowMouseDown);
 				control.MouseUp += new MouseEventHandler(OnRowMouseUp);
 				control.MouseMove += new MouseEventHandler(OnRowMouseMove);
+				control.DragEnter += new DragEventHandler(OnRowDragEnter);
+				control.DragOver += new DragEventHandler(OnRowDragOver);
+				control.DragDrop += new DragEventHandler(OnRowDragDrop);
+				control.DragLeave += new EventHandler(OnRowDragLeave);
 			}
 			else
 			{
 				control.MouseDown -= new MouseEventHandler(OnRowMouseDown);
 				control.MouseUp -= new MouseEventHandler(OnRowMouseUp);
 				control.MouseMove -= new MouseEventHandler(OnRowMouseMove);
+				control.DragEnter -= new DragEventHandler(OnRowDragEnter);
+				control.DragOver -= new DragEventHandler(OnRowDragOver);
+				control.DragDrop -= new DragEventHandler(OnRowDragDrop);
+				control.DragLeave -= new EventHandler(OnRowDragLeave);
 			}
 			foreach (Control child in control.Controls)
 				HookMouse(child, hook);
@@ -451,6 +460,26 @@ namespace SyriFen.Controls.ListViewControl
 		private void OnRowMouseMove(object sender, MouseEventArgs e)
 		{
 			OnMouseMove(ToClient(sender, e));
+		}
+
+		private void OnRowDragEnter(object sender, DragEventArgs e)
+		{
+			OnDragEnter(e);
+		}
+
+		private void OnRowDragOver(object sender, DragEventArgs e)
+		{
+			OnDragOver(e);
+		}
+
+		private void OnRowDragDrop(object sender, DragEventArgs e)
+		{
+			OnDragDrop(e);
+		}
+
+		private void OnRowDragLeave(object sender, EventArgs e)
+		{
+			OnDragLeave(e);
 		}
 
 		#endregion

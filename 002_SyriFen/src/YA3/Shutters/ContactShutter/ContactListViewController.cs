@@ -613,6 +613,18 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 		#region IDropListener Members
 
+		/// <summary>
+		/// Drags over the list, on a row or below the rows, reach the handlers below with the row
+		/// under the pointer (null below the last row).
+		/// </summary>
+		public override void AddView(IListView aView)
+		{
+			base.AddView(aView);
+			aView.Control.DragEnter += new DragEventHandler(OnViewDragEnter);
+			aView.Control.DragDrop += new DragEventHandler(OnViewDragDrop);
+			aView.Control.DragLeave += new EventHandler(OnViewDragLeave);
+		}
+
 		public virtual bool HandleDragEnter(DragEventArgs e, PCLRowData theRowData)
 		{
 			bool dropEventHandled = false;
@@ -672,6 +684,27 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			// The service can raise this off the UI thread, so Update is marshalled to the main UI
 			// thread.
 			App.MainUIThread.Execute( new MethodInvoker( Update ) );
+		}
+
+		private PCLRowData RowAt(DragEventArgs e)
+		{
+			System.Drawing.Point point = View.Control.PointToClient(new System.Drawing.Point(e.X, e.Y));
+			return View.GetRow(point.X, point.Y) as PCLRowData;
+		}
+
+		private void OnViewDragEnter(object sender, DragEventArgs e)
+		{
+			HandleDragEnter(e, RowAt(e));
+		}
+
+		private void OnViewDragDrop(object sender, DragEventArgs e)
+		{
+			HandleDragDrop(e, RowAt(e));
+		}
+
+		private void OnViewDragLeave(object sender, EventArgs e)
+		{
+			HandleDragLeave();
 		}
 		#endregion
 	}
