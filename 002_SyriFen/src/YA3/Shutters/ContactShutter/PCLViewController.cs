@@ -803,8 +803,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                     }                
                 }
 
-                // Bit 8 of KeyState is the Ctrl key, which turns a move into a copy.
-                if ( (e.KeyState & 8) == 8 ) 
+                // Bit 8 of KeyState is the Ctrl key, which turns a move into a copy. Mono's X11
+                // drop target leaves KeyState 0, so there the Ctrl key held is read instead.
+                if ( (e.KeyState & 8) == 8 || (Type.GetType("Mono.Runtime") != null && (Control.ModifierKeys & Keys.Control) == Keys.Control) ) 
                 {
                     // if control key is pressed
                     e.Effect = DragDropEffects.Copy;
