@@ -202,7 +202,10 @@ namespace SyriFen.YA3.Services {
 				secondHalf = secondHalf.Replace("?", "%3F");
 				mailto = firstHalf + secondHalf;
 
-				Process resultingProcess = Process.Start("mailto:" + mailto);
+				// Mono opens no mailto: link by itself: on Unix the desktop's opener hands it to the
+				// mail client.
+				Process resultingProcess = System.Environment.OSVersion.Platform == PlatformID.Unix ?
+					Process.Start("xdg-open", "\"mailto:" + mailto + "\"") : Process.Start("mailto:" + mailto);
 
 				if(resultingProcess != null)
 					resultingProcess.WaitForInputIdle(1000);
