@@ -1,7 +1,15 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using SyriFen.BootStrapper;
 using SyriFen.Contacts;
+using SyriFen.Controls.ListViewControl;
 using SyriFen.Database;
+using SyriFen.Framework;
+using SyriFen.YA3;
+using SyriFen.YA3.Services;
+using SyriFen.YA3.Shutters.ContactShutter;
 using Xunit;
 
 namespace YA.Tests
@@ -117,6 +125,85 @@ namespace YA.Tests
 				if (Directory.Exists(folder))
 					Directory.Delete(folder, true);
 			}
+		}
+
+		[Fact]
+		public void AContactDraggedOntoAGroupOfTheContactPanelIsMovedThere()
+		{
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			// The contact panel's services are singletons, so the client gets a domain of its own.
+			AppDomain domain = AppDomain.CreateDomain("ContactPanel", null, setup);
+			try
+			{
+				ContactPanel panel = (ContactPanel)domain.CreateInstanceAndUnwrap(typeof(ContactPanel).Assembly.FullName, typeof(ContactPanel).FullName);
+				Assert.Equal("Family", panel.DragContactOntoGroup("Lovelace", "Family"));
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+	}
+
+	/// <summary>The contact panel of a client, its services booted as the boot manager does.</summary>
+	public class ContactPanel : MarshalByRefObject
+	{
+		/// <summary>
+		/// Drags the personal contact over the group's row and drops it there, as the mouse does, and
+		/// gives the names of the groups (the personal root, the group) the contact is then in.
+		/// </summary>
+		public string DragContactOntoGroup(string lastName, string groupName)
+		{
+			SyriFen.Branding.AppBrand.Initialize("YA.brf");
+			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "store.dat");
+			foreach (IBootable service in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
+				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, SyriFen.Controls.Services.AppearanceService.Instance,
+				SyriFen.Presence.WiredRedService.WiredRedClientService.Instance, AdvisoryMessageService.Instance, SyriFen.YA3.Services.CorporateContactsSynchronizer.CorporateContactsSynchService.Instance,
+				DiagnosticsUpdateService.Instance, PresenceService.Instance, SyriFen.MSN.MSNMessengerService.Instance, ContactDisplaySettingsService.Instance })
+				service.Initialize();
+			// Working offline, as in demonstration mode: the panel does not wait for the corporate directory.
+			OfflineService.Instance.SetOffline(this, true, false);
+			ContactsService contacts = ContactsService.Instance;
+			Group personal = new Group(Globals.PersonalContactsRootName);
+			personal.GroupType = GroupType.Personal;
+			IGroup root = contacts.CreateGroup(personal, null, OperationContext.DontCare);
+			IGroup group = contacts.CreateGroup(new Group(groupName), root);
+			IContact contact = new Contact("Ada", lastName);
+			contacts.CreateContact(contact, root);
+
+			App.MainUIThread.Execute(new MethodInvoker(delegate
+			{
+				ContactShutter shutter = new ContactShutter();
+				shutter.Init();
+				shutter.Show();
+				ListViewContainer view = (ListViewContainer)shutter.Controls.Find("personalListView", true)[0];
+				IRowData contactRow = null, groupRow = null;
+				for (int i = 0; i < view.Controller.RowCount; i++)
+				{
+					IRowData row = null;
+					view.Controller.GetRowAt(i, ref row);
+					if (row.Label == groupName)
+						groupRow = row;
+					else
+						contactRow = row;
+				}
+				view.Controller.Select(contactRow);
+				Control target = view.GetRowControl(groupRow).Control;
+				System.Drawing.Point point = target.PointToScreen(new System.Drawing.Point(5, 5));
+				DragEventArgs e = new DragEventArgs(new DataObject(contactRow.DragData), 0, point.X, point.Y, DragDropEffects.Copy | DragDropEffects.Move, DragDropEffects.None);
+				foreach (string handler in new string[] { "OnDragEnter", "OnDragOver", "OnDragDrop" })
+					typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { e });
+			}));
+			// The controller moves the contact on a thread of its own.
+			for (int i = 0; i < 100 && Array.IndexOf(contacts.GetGroupIdsForContact(contact), root.ID) >= 0; i++)
+				System.Threading.Thread.Sleep(100);
+			string groups = string.Empty;
+			foreach (IGroup held in new IGroup[] { root, group })
+				if (Array.IndexOf(contacts.GetGroupIdsForContact(contact), held.ID) >= 0)
+					groups += held.Name;
+			return groups;
 		}
 	}
 }
