@@ -338,6 +338,9 @@ namespace SyriFen.Presence.WiredRedService
 
 			Log.LogWarning("YAClient", "Disconnected from the presence server. Retrying connection every 5 minutes");	
 			
+			// A refused logon of the login thread disconnects too; that thread retries by itself.
+			if ((wrcThread != null) && wrcThread.IsAlive) return;
+
 			this.ReconnectWiredRed();
 		}
 

@@ -117,6 +117,28 @@ namespace YA.Tests
 			}
 		}
 
+		[Fact]
+		public void RefusedPresenceLogonsAreRetriedByOneLoginThread()
+		{
+			TcpListener refusing = new TcpListener(IPAddress.Loopback, 0);
+			refusing.Start();
+			try
+			{
+				LoginUser user = (LoginUser)this.Domain("refused", AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).CreateInstanceAndUnwrap(typeof(LoginUser).Assembly.FullName, typeof(LoginUser).FullName);
+				user.Connect(((IPEndPoint)refusing.LocalEndpoint).Port);
+				int logons = 0;
+				for (DateTime end = DateTime.Now.AddSeconds(12); DateTime.Now < end; Thread.Sleep(50))
+					for (; refusing.Pending(); logons++)
+						refusing.AcceptTcpClient().Close();
+
+				Assert.InRange(logons, 1, 2);
+			}
+			finally
+			{
+				refusing.Stop();
+			}
+		}
+
 		private int Port
 		{
 			get { return ((IPEndPoint)this.listener.LocalEndpoint).Port; }
@@ -165,6 +187,19 @@ namespace YA.Tests
 					if (form is SyriFen.YA3.ChatWindow.ChatWindow)
 						return ((SyriFen.YA3.ChatWindow.ChatWindow)form).Session.Participants[0].UID;
 			return null;
+		}
+	}
+
+	/// <summary>A user whose presence logon the client service starts, as the presence service does at boot.</summary>
+	public class LoginUser : MarshalByRefObject
+	{
+		public void Connect(int port)
+		{
+			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			foreach (IBootable service in new IBootable[] { StoreService.Instance, OfflineService.Instance, WiredRedClientService.Instance })
+				service.Initialize();
+			WiredRedClientService.Instance.SetServer("127.0.0.1", port.ToString());
+			WiredRedClientService.Instance.ConnectWiredRed("", "1001", "", "Ann", "", "Lee");
 		}
 	}
 
