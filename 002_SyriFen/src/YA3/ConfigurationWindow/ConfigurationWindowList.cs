@@ -49,8 +49,10 @@ namespace SyriFen.YA3.ConfigurationWindow
 			this.GotFocus += new EventHandler(OnFocusChanged);
 			this.LostFocus += new EventHandler(OnFocusChanged);
 			theToolTip.ShowAlways = true;
-            // A zero delay shows the tooltip for a truncated name at once when hovering.
-            theToolTip.AutomaticDelay = 0;
+            // A zero delay shows the tooltip for a truncated name at once when hovering. Mono's timer
+            // takes no zero interval (its tooltip threw as it popped up) and its Show needs no delay.
+            if (Type.GetType("Mono.Runtime") == null)
+                theToolTip.AutomaticDelay = 0;
 		}
 
 		/// <summary> 
