@@ -156,6 +156,9 @@ namespace SyriFen.MSN
         {
             CleanUpMSN();
             CleanUpLCS();
+            // Under Mono this runs on the main UI thread, whose loop goes on.
+            if (Thread.CurrentThread != comThread)
+                return;
             // With the hidden form as its loop's main form, Mono posts the quit to this thread's loop
             // and not to the window of the thread that opened the display, which left Shutdown
             // waiting its five seconds.
@@ -194,6 +197,16 @@ namespace SyriFen.MSN
         {
             try
             {
+                // Mono's X11 driver lets each thread's message loop take the X events of every
+                // window, so a loop here handled the main thread's Expose events (racing its paint)
+                // and took the event its scrolls wait for. Under Mono the messenger works on the
+                // main UI thread and this thread ends.
+                if (Type.GetType("Mono.Runtime") != null)
+                {
+                    synchronizingObject = MainUIThread.SynchronizingObject;
+                    ready.Set();
+                    return;
+                }
                 // We need to create a window (and keep it responsive)
                 // for Com messages to be received on this thread.
                 // After creating this window, we no longer call 

@@ -475,6 +475,10 @@ namespace SyriFen.YA3
                 // is then never entered.
                 if (!bootingCanceled)
                 {
+                    // Mono's X11 driver lets each thread's message loop take the X events of every
+                    // window; this thread has no window, and Exit ends the process there (MainWindow).
+                    if (Type.GetType("Mono.Runtime") != null)
+                        Thread.Sleep(Timeout.Infinite);
                     System.Windows.Forms.Application.Run();
                 }
             }

@@ -232,6 +232,15 @@ namespace SyriFen.Library
 				throw new IPCException("A window with the name "+m_name+" already exists.");
 			}
 
+			// Mono's X11 driver lets each thread's message loop take the X events of every window
+			// (racing another thread's paint, taking the event its scrolls wait for), so under Mono
+			// the window is made on the main UI thread, whose loop serves it.
+			if (Type.GetType("Mono.Runtime") != null)
+			{
+				SyriFen.Framework.App.MainUIThread.Execute(new ThreadStart(this.windowThread));
+				return true;
+			}
+
 			Thread t = new Thread(new ThreadStart(this.windowThread));
 			// STA thread, because the window and its message pump run on this thread.
 			t.SetApartmentState(ApartmentState.STA);
@@ -262,7 +271,8 @@ namespace SyriFen.Library
 			m_windowCreatedSignal.Set();
 
 			// start msg pump
-			System.Windows.Forms.Application.Run();
+			if (Type.GetType("Mono.Runtime") == null)
+				System.Windows.Forms.Application.Run();
 		}
 
 		/// <summary>Send message</summary>
