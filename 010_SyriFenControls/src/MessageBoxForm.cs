@@ -922,18 +922,6 @@ namespace SyriFen.Controls
 			this.Close();
 		}
 
-		/// <summary>
-		/// Under a window manager the form reaches the screen after Show returns, behind the window
-		/// that has focus, so the raise of the Show methods is done again once it is shown.
-		/// </summary>
-		protected override void OnShown(EventArgs e)
-		{
-			this.TopMost = true;
-			this.Activate();
-			this.TopMost = false;
-			base.OnShown(e);
-		}
-
 		protected override void OnActivated(EventArgs e)
 		{
 			if (this.disposed)

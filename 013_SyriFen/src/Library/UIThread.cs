@@ -186,9 +186,13 @@ namespace SyriFen.Library
 			// OnThreadException.
 			System.Windows.Forms.Application.ThreadException += new ThreadExceptionEventHandler(OnThreadException);
 			System.Windows.Forms.Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
-			// Windows raises the help request for F1 itself; Mono does not.
+			// Windows raises the help request for F1 itself and keeps the active window in front;
+			// under Mono neither is so.
 			if (Type.GetType("Mono.Runtime") != null)
+			{
 				System.Windows.Forms.Application.AddMessageFilter(new HelpKeyFilter());
+				System.Windows.Forms.Application.AddMessageFilter(new ActiveWindowFilter());
+			}
 
 			form = UIEventHandler.CreateSyncObject();
 
