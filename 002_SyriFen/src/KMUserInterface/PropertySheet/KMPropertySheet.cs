@@ -831,6 +831,10 @@ namespace SyriFen.KMUserInterface.PropertySheet {
             // ShowingDialog reports the page as busy, so other buttons only reactivate it.
             theDialogHolder.Dialog.Location = new Point(Screen.PrimaryScreen.Bounds.Width - theDialogHolder.Dialog.Width - 2, Screen.PrimaryScreen.Bounds.Height);
             theDialogHolder.Dialog.ShowInTaskbar = false;
+            // A window manager brings the form onto the screen (a 110-pixel-wide line at the right
+            // edge under Mono); there it is shown minimized, so it stays unmapped.
+            if (Type.GetType("Mono.Runtime") != null)
+                theDialogHolder.Dialog.WindowState = FormWindowState.Minimized;
             theDialogHolder.Dialog.Show();
             try {
                 bool selected = false;
