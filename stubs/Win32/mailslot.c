@@ -232,7 +232,12 @@ BOOL CloseHandle(HANDLE handle)
 		return 0;
 	}
 	close(((struct file *)handle)->fd);
-	free(handle);
+	/* An event or mapping (no read or write) is kept, marked closed, for a wait on it that is still
+	   running (sharedmem.c): the wait then fails, as it does on Windows. */
+	if (((struct file *)handle)->read || ((struct file *)handle)->write)
+		free(handle);
+	else
+		((struct file *)handle)->fd = -1;
 	errno = 0;
 	return 1;
 }

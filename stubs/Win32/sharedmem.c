@@ -211,8 +211,9 @@ uint32_t WaitForSingleObject(HANDLE event, uint32_t milliseconds)
 		struct pollfd signalled = { file_fd(event), POLLIN, 0 };
 		clock_gettime(CLOCK_MONOTONIC, &now);
 		long left = (end.tv_sec - now.tv_sec) * 1000 + (end.tv_nsec - now.tv_nsec) / 1000000;
-		int polled = poll(&signalled, 1, milliseconds == INFINITE ? -1 : left > 0 ? (int)left : 0);
-		if (polled < 0 && errno != EINTR) {
+		/* An endless wait looks every quarter second whether CloseHandle has closed the event. */
+		int polled = signalled.fd < 0 ? -1 : poll(&signalled, 1, milliseconds == INFINITE ? 250 : left > 0 ? (int)left : 0);
+		if (polled < 0 && (signalled.fd < 0 || errno != EINTR)) {
 			errno = ERROR_INVALID_HANDLE;
 			return WAIT_FAILED;
 		}
@@ -220,7 +221,7 @@ uint32_t WaitForSingleObject(HANDLE event, uint32_t milliseconds)
 			errno = 0;
 			return WAIT_OBJECT_0;
 		}
-		if (polled == 0)
+		if (polled == 0 && milliseconds != INFINITE)
 			return WAIT_TIMEOUT;
 	}
 }
