@@ -273,7 +273,12 @@ namespace SyriFen.YA3.ConfigurationWindow
 						// and the ToolTip needs to be displayed with the full text.
 						if (theGraphics.MeasureString((String)items[i], AppFonts.TextFont).Width > (this.Width - 20))
 						{
-							this.theToolTip.Show(items[i].ToString(), this);
+							// Mono shows it at the pointer, where it took the click meant for the item;
+							// it goes below the pointer, as on Windows.
+							if (Type.GetType("Mono.Runtime") != null)
+								this.theToolTip.Show(items[i].ToString(), this, e.X, e.Y + SystemInformation.CursorSize.Height);
+							else
+								this.theToolTip.Show(items[i].ToString(), this);
 							// See above for why this is here.
 							this.theToolTip.Tag = items[i];
 						}
