@@ -167,6 +167,8 @@ namespace SyriFen.YA3
             // The height is capped at 99 until OnLoad and the mainMenu_SizeChanged and
             // LayoutWebWindow handlers pin it to the gradient panel height.
             MaximumSize = new Size(Width, 99);
+            // Mono does not shrink a form to a lower maximum by itself (a restored height).
+            Height = Math.Min(Height, 99);
 
             quickConnectComboBox.DropDownWidth = quickConnectComboBox.Width;
 
