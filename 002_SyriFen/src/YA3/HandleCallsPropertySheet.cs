@@ -102,9 +102,6 @@ namespace SyriFen.YA3
 		/// </summary>
 		public void SaveChanges()
 		{
-			// This shares one HandleCallsStatus instance between defaultStatus and currentStatus,
-			// so later edits to currentStatus also show up in defaultStatus until
-			// PopulateComboBoxes runs CopyCurrentSettingsToDefault(false).
 			defaultStatus = currentStatus;
 
 			if(hardAvailable)

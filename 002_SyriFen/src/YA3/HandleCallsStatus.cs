@@ -4,7 +4,7 @@ namespace SyriFen.YA3
 	/// The device and audio choices shown on the HandleCalls property sheet: the saved state and
 	/// the state being edited are each held in one of these.
 	/// </summary>
-	internal class HandleCallsStatus
+	internal struct HandleCallsStatus
 	{
 		/// <summary>Index of the phone in the device combo (0 = first entry).</summary>
 		public int device;
