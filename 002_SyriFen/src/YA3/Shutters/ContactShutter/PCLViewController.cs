@@ -649,6 +649,14 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                 if ((theRowData != null) && (theRowData.Data is ContactTreeGroupItem) &&
                     (souceGroup.parent == (theRowData.Data as ContactTreeGroupItem)))
                     return true;
+
+                // A selected group dropped into one of its own subgroups (the dragged row, which
+                // DragEnter checked, may be another selected row) would be copied into itself
+                // without end, so nothing is done
+                ListViewTreeNode overNode = (theRowData == null) ? null : theRowData.Data as ListViewTreeNode;
+                ListViewTreeBranch overBranch = (overNode as ListViewTreeBranch) ?? ((overNode == null) ? null : overNode.parent);
+                if ((overBranch != null) && souceGroup.IsParentOf(overBranch))
+                    return true;
 			
                 // we're dragging a group
                 if ((e.Effect & DragDropEffects.Copy) == DragDropEffects.Copy)
