@@ -478,8 +478,8 @@ namespace SyriFen.YA3
 
 		/// <summary>
 		/// With allSettings false only the device and audio fields are copied to the saved state,
-		/// so the prompt and offline flags keep their saved values across a refresh. With true both
-		/// fields point at the same object.
+		/// so the prompt and offline flags keep their saved values across a refresh. With true the
+		/// whole state is copied.
 		/// </summary>
 		private void CopyCurrentSettingsToDefault(bool allSettings)
 		{
