@@ -225,10 +225,7 @@ namespace YA.Tests
 		[Fact]
 		public void AQuickConferenceIsNotJoinedWhileNoLineIsFree()
 		{
-			AppSettingsService settings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
-			SyriFen.Telephony.TelephonyService telephony = new SyriFen.Telephony.TelephonyService("127.0.0.1", "1");
-			telephony.ConfigureSwitch(settings.SwitchIP, true);
-			App.ServiceRegistry.Add(typeof(SyriFen.Telephony.TelephonyService).FullName, telephony);
+			AddDemoSwitch();
 			DialService dial = new DialService();
 
 			Assert.Null(Record.Exception(() => dial.Dial(new SyriFen.YA3.QuickConference.QCMeeting { AccessNumber = "5551234", BridgeNumber = "445577" })));
@@ -239,11 +236,7 @@ namespace YA.Tests
 		[Fact]
 		public void AClickOnACallLogRowSelectsItAndShowsItsNotes()
 		{
-			// The phone system as the client configures it with no telephony server: a demo switch.
-			AppSettingsService settings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
-			SyriFen.Telephony.TelephonyService telephony = new SyriFen.Telephony.TelephonyService("127.0.0.1", "1");
-			telephony.ConfigureSwitch(settings.SwitchIP, true);
-			App.ServiceRegistry.Add(typeof(SyriFen.Telephony.TelephonyService).FullName, telephony);
+			AddDemoSwitch();
 			CallLogService calls = new CallLogService();
 			DialService dial = new DialService();
 			ICallLogEntry2 entry = new CallLogEntry2("call-1", DateTime.Now, "5553001", "5553001", "Ada Lovelace", CallType.Outgoing, 125);
@@ -264,6 +257,15 @@ namespace YA.Tests
 			calls.Shutdown();
 			dial.Shutdown();
 			App.ServiceRegistry.Remove(typeof(SyriFen.Telephony.TelephonyService).FullName);
+		}
+
+		/// <summary>The phone system as the client configures it with no telephony server: a demo switch.</summary>
+		private static void AddDemoSwitch()
+		{
+			AppSettingsService settings = (AppSettingsService)App.ServiceRegistry.Lookup(typeof(AppSettingsService).FullName);
+			SyriFen.Telephony.TelephonyService telephony = new SyriFen.Telephony.TelephonyService("127.0.0.1", "1");
+			telephony.ConfigureSwitch(settings.SwitchIP, true);
+			App.ServiceRegistry.Add(typeof(SyriFen.Telephony.TelephonyService).FullName, telephony);
 		}
 	}
 }
