@@ -606,8 +606,12 @@ namespace SyriFen.Presence.WiredRedService
 		{
 			// The values are copied first so the map is not enumerated while events are raised.
 			// m_localContact must be non-null here.
-			IWiredRedContact[] contacts = new IWiredRedContact[this.m_mapUIDtoContact.Values.Count];
-			this.m_mapUIDtoContact.Values.CopyTo(contacts,0);
+			IWiredRedContact[] contacts;
+			lock(m_mapUIDtoContact)
+			{
+				contacts = new IWiredRedContact[this.m_mapUIDtoContact.Values.Count];
+				this.m_mapUIDtoContact.Values.CopyTo(contacts,0);
+			}
 
 			foreach(IWiredRedContact contact in contacts)
 			{
@@ -1064,7 +1068,10 @@ namespace SyriFen.Presence.WiredRedService
 
 			if (newContact)
 			{
-				m_mapUIDtoContact[UID] = contact;
+				// Under Mono the control's events come on its reader thread, not the UI thread, so
+				// the map is filled under the lock its readers take.
+				lock(m_mapUIDtoContact)
+					m_mapUIDtoContact[UID] = contact;
 
 				StatusChangeEventArgs statusEvent = new StatusChangeEventArgs();
 				statusEvent.contact = contact;
