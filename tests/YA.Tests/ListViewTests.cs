@@ -37,5 +37,25 @@ namespace YA.Tests
 			Assert.Equal(0, controller.TopRow);
 			controller.Dispose();
 		}
+
+		[Fact]
+		public void AListThatSetsNoSelectionModeSelectsTheClickedRow()
+		{
+			// As the quick conferences' list: the controller is given no SelectionMode.
+			ArrayListViewController controller = new ArrayListViewController();
+			for (int i = 0; i < 3; i++)
+				controller.RowData.Add(new BasicRowData());
+			ListViewContainer view = new ListViewContainer();
+			view.Size = new System.Drawing.Size(200, 100);
+			controller.AddView(view);
+			controller.UpdateView();
+
+			// A click on the second row (rows are 19 px high) reaches the list's mouse events.
+			typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 10, 25, 0) });
+
+			Assert.Same(controller.RowData[1], Assert.Single(controller.GetSelectedRows()));
+			controller.Dispose();
+		}
 	}
 }

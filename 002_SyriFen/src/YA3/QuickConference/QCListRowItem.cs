@@ -77,6 +77,16 @@ namespace SyriFen.YA3.QuickConference
 
 			base.OnPaint(e);
 		}
+
+		/// <summary>
+		/// A press on the row or its labels hands focus to the list, as RowControlBase's rows do,
+		/// so the arrow keys then reach the list's event monitor.
+		/// </summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			this.Parent.Focus();
+			base.OnMouseDown(e);
+		}
 		#endregion
 
 		#region InitializeComponent()
