@@ -33,18 +33,21 @@ namespace YA.Tests
 		}
 
 		[Fact]
-		public void ALicensedKnowledgeManagementIsTurnedOn()
+		public void LicensedFeaturesAreTurnedOn()
 		{
-			FeatureTable.Entry before = App.FeatureTable[(int)YAFeature.KnowledgeManagement];
+			// Knowledge management, the softphone and call forwarding (with its policies) as a licence names them.
+			YAFeature[] licensed = { YAFeature.KnowledgeManagement, YAFeature.Softphone, YAFeature.CallForwarding };
+			FeatureTable.Entry[] before = System.Array.ConvertAll(licensed, f => App.FeatureTable[(int)f]);
 			try
 			{
 				typeof(LicensingManager).GetMethod("EnableLicensedFeatures", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] {
-					new IFeature[] { new Feature((int)YAFeature.KnowledgeManagement, "KM", "Knowledge management", true, 1) }, AppSettingsService.Instance });
-				Assert.True(App.FeatureTable[(int)YAFeature.KnowledgeManagement].Enabled);
+					System.Array.ConvertAll(licensed, f => (IFeature)new Feature((int)f, f.ToString(), f.ToString(), true, 1)), AppSettingsService.Instance });
+				Assert.All(licensed, f => Assert.True(App.FeatureTable[(int)f].Enabled, f.ToString()));
 			}
 			finally
 			{
-				App.FeatureTable[(int)YAFeature.KnowledgeManagement] = before;
+				for (int i = 0; i < licensed.Length; i++)
+					App.FeatureTable[(int)licensed[i]] = before[i];
 			}
 		}
 

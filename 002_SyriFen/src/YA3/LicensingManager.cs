@@ -620,6 +620,20 @@ namespace SyriFen.YA3
 
 						break ;
 
+					case (int)YAFeature.Softphone:
+					case (int)YAFeature.MSN:
+					case (int)YAFeature.AutoAnswer:
+					case (int)YAFeature.DoNotDisturb:
+					case (int)YAFeature.CallForwarding:
+					case (int)YAFeature.Video:
+					case (int)YAFeature.Collab:
+					case (int)YAFeature.LCSPresence:
+					case (int)YAFeature.LaunchPad:
+						App.FeatureTable[feature.ID] =
+							new FeatureTable.Entry (feature.Seats > 0, feature.Enabled) ;
+
+						break ;
+
 					// Dialing is a known ID but changes nothing in the table. Only unknown IDs are
 					// logged as warnings.
 					case (int)YAFeature.DialFromExternal:
