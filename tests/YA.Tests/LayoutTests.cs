@@ -1,6 +1,9 @@
 using System.Collections;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
+using SyriFen.Controls;
+using SyriFen.Framework;
 using SyriFen.YA3.ConfigurationWindow;
 using Xunit;
 
@@ -30,6 +33,47 @@ namespace YA.Tests
 				Assert.True(list.Right <= sheet.Left && sheet.Right <= client.Width && sheet.Bottom <= ok.Top);
 				Assert.True(list.Height > 200 && sheet.Width > 300 && sheet.Height > 300, "list " + list + " sheet " + sheet);
 			}
+		}
+
+		/// <summary>
+		/// Cancel with changes asks once: a second Cancel brings back the box the first opened, a
+		/// window of Configuration (kept above it), and Discard closes Configuration and the box.
+		/// </summary>
+		[Fact]
+		public void ASecondCancelKeepsOneChangesBoxAboveConfigurationAndDiscardClosesBoth()
+		{
+			ConfigurationWindowController controller = new ConfigurationWindowController();
+			controller.Add(new ChangedSheet());
+			using (ConfigurationWindow window = new ConfigurationWindow(controller, new ArrayList()))
+			{
+				window.Show();
+				ButtonControl cancel = (ButtonControl)window.Controls.Find("cancelButton", true)[0];
+				cancel.PerformClick();
+				cancel.PerformClick();
+
+				MessageBoxForm[] boxes = Application.OpenForms.OfType<MessageBoxForm>().Where(box => box.Visible).ToArray();
+				Assert.Single(boxes);
+				Assert.Same(window, boxes[0].Owner);
+				boxes[0].RightButton.PerformClick();
+				Assert.False(window.Visible);
+				Assert.Empty(Application.OpenForms.OfType<MessageBoxForm>().Where(box => box.Visible));
+			}
+		}
+
+		/// <summary>A page with changes not yet saved.</summary>
+		class ChangedSheet : IPropertySheet
+		{
+			public void Initialize() { }
+			public void Load() { }
+			public void Save() { }
+			public bool Validate() { return true; }
+			public void Reset() { }
+			public bool QueryClose() { return true; }
+			public string Name { get { return "Changed"; } }
+			public string SortName { get { return Name; } }
+			public Panel Content { get { return null; } }
+			public bool Dirty { get { return true; } }
+			public event PropertySheetChangedEventHandler Changed { add { } remove { } }
 		}
 
 		/// <summary>Docks and anchors take effect as when the window is shown.</summary>

@@ -5,11 +5,19 @@ namespace SyriFen.Framework
 {
 	/// <summary>
 	/// Holds the dialog a settings window's page has open, so the window can bring it back to the
-	/// front while it is up; the dialog is let go when it closes.
+	/// front while it is up; the dialog is let go when it closes. The dialog becomes a window of the
+	/// settings window and so stays above it: a window manager need not make a shown dialog active,
+	/// and the settings window, still the active one, does not call it back when clicked or shown.
 	/// </summary>
 	public class DialogHolder
 	{
+		private readonly Form owner;
 		private Form dialog;
+
+		public DialogHolder(Form owner)
+		{
+			this.owner = owner;
+		}
 
 		public Form Dialog
 		{
@@ -23,6 +31,7 @@ namespace SyriFen.Framework
 				dialog = value;
 				if (dialog != null)
 				{
+					dialog.Owner = owner;
 					dialog.Closed += new EventHandler(OnDialogClosed);
 				}
 			}

@@ -68,7 +68,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 
 			InitializePropertySheets();
 
-			dialogHolder = new DialogHolder();
+			dialogHolder = new DialogHolder( this );
 
 			foreach( IPropertySheet propSheet in propSheets )
 			{
@@ -410,6 +410,14 @@ namespace SyriFen.YA3.ConfigurationWindow
 			if( !this.controller.Dirty )
 			{
 				this.Close();
+				return;
+			}
+
+			// A box still up (the warning of an earlier Cancel, or a page's) is brought back, as the
+			// holder keeps one box and OnClosing closes only that one.
+			if( dialogHolder.ShowingDialog )
+			{
+				dialogHolder.Activate();
 				return;
 			}
 
