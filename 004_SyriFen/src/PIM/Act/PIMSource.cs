@@ -294,13 +294,13 @@ namespace SyriFen.PIM.Act
 		}
 
 		/// <summary>
-		/// Hidden window, on its own thread, titled with the channel name the plug-in sends to.
+		/// Hidden window, on its own thread (under Mono on the main UI thread), titled with the channel
+		/// name the plug-in sends to.
 		/// </summary>
 		private class PluginChannel : NativeWindow
 		{
 			private const int WM_COPYDATA = 0x004A;
 			private const int WM_CLOSE = 0x0010;
-			private const int WM_QUIT = 0x0012;
 
 			private readonly PIMSource source;
 			private readonly AutoResetEvent created = new AutoResetEvent(false);
@@ -324,6 +324,14 @@ namespace SyriFen.PIM.Act
 
 			public void Start()
 			{
+				// Mono's X11 driver lets each thread's message loop take the X events of every window
+				// (racing another thread's paint, taking the event its scrolls wait for), so under Mono
+				// the window is made on the main UI thread, whose loop serves it.
+				if (Type.GetType("Mono.Runtime") != null)
+				{
+					SyriFen.Framework.App.MainUIThread.Execute(new ThreadStart(Run));
+					return;
+				}
 				thread = new Thread(new ThreadStart(Run));
 				thread.Name = "ACT! plug-in channel";
 				thread.IsBackground = true;
@@ -352,7 +360,8 @@ namespace SyriFen.PIM.Act
 					return;
 				}
 				created.Set();
-				System.Windows.Forms.Application.Run();
+				if (Type.GetType("Mono.Runtime") == null)
+					System.Windows.Forms.Application.Run();
 			}
 
 			protected override void WndProc(ref Message m)
@@ -377,15 +386,12 @@ namespace SyriFen.PIM.Act
 					}
 					else
 					{
-						// Mono's X11 driver takes every window it destroys for a control's, and its
-						// ExitThread quits the loop of the thread that made its first window: there a
-						// WM_QUIT to this window ends this loop, and the handle is let go before the
-						// driver destroys the window.
+						// Mono's X11 driver takes every window it destroys for a control's, so the
+						// handle is let go before the driver destroys the window; the main UI thread's
+						// loop, which served it, goes on.
 						IntPtr handle = Handle;
 						Type driver = typeof(NativeWindow).Assembly.GetType("System.Windows.Forms.XplatUI");
-						Type msg = typeof(NativeWindow).Assembly.GetType("System.Windows.Forms.Msg");
 						System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
-						driver.GetMethod("PostMessage", flags, null, new Type[] { typeof(IntPtr), msg, typeof(IntPtr), typeof(IntPtr) }, null).Invoke(null, new object[] { handle, Enum.ToObject(msg, WM_QUIT), IntPtr.Zero, IntPtr.Zero });
 						ReleaseHandle();
 						driver.GetMethod("DestroyWindow", flags).Invoke(null, new object[] { handle });
 					}
