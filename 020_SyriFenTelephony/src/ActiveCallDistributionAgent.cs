@@ -198,17 +198,12 @@ namespace SyriFen.Telephony
 						if (App.ServiceRegistry.IsRegistered(typeof(StoreService).FullName))
 						{
 							StoreService store = (StoreService)App.ServiceRegistry.Lookup(typeof(StoreService).FullName);
-							Hashtable previousPathNameTable = (Hashtable)store[ACDRemotePathNameTableKey];
+							Dictionary<string, string> previousPathNameTable = (Dictionary<string, string>)store[ACDRemotePathNameTableKey];
 							if (previousPathNameTable != null)
 							{
-								lastRemotePathNameTable = new Dictionary<string, string>();
-								// Iterates over a clone, so the stored table itself is never
-								// enumerated while it is being copied.
-								Hashtable tmp = (Hashtable)previousPathNameTable.Clone();
-								foreach (DictionaryEntry entry in tmp)
-								{
-									lastRemotePathNameTable.Add((string)entry.Key, (string)entry.Value);
-								}
+								// A copy, so the stored table itself is never changed by the event
+								// handler.
+								lastRemotePathNameTable = new Dictionary<string, string>(previousPathNameTable);
 							}
 						}
 						// Falls back to an empty table when there is no store or nothing saved, so

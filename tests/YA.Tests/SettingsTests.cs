@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using SyriFen.DesktopAssistant.PIM;
@@ -9,6 +10,7 @@ using SyriFen.Telephony;
 using SyriFen.YA;
 using SyriFen.YA3;
 using SyriFen.YA3.Services.CorporateContactsSynchronizer;
+using SyriFen.YA3.Services.DashboardService;
 using Xunit;
 
 namespace YA.Tests
@@ -39,6 +41,14 @@ namespace YA.Tests
 				handsets[new HidDeviceInformation(2341, "Example Audio", 4097, "Example Headset", 256)] = buttons;
 				// The corporate directory's last update, kept as a DateTime.
 				DateTime directoryUpdated = DateTime.Now;
+				// The dashboard groups, a dictionary whose values are objects, and a forward-by-caller
+				// policy, whose condition (an enum) is in its own data.
+				DashboardGroup group = new DashboardGroup("Quick dials", "Quick dials");
+				group.Items.Add(new DashboardItem("Bob", "DialNumber", "1003"));
+				Dictionary<string, DashboardGroup> groups = new Dictionary<string, DashboardGroup>();
+				groups[group.Id] = group;
+				Policy policy = new Policy();
+				policy.Condition = SyriFen.PolicyBasedForwarding.PolicyConditionEnum.IsOneOf;
 
 				Store saved = new Store(file);
 				saved.Load();
@@ -48,6 +58,8 @@ namespace YA.Tests
 				saved["Handsets"] = handsets;
 				saved["SyriFen.YA3.AppSettingsService"] = appSettings;
 				saved[typeof(CorporateContactsSynchService).FullName] = directoryUpdated;
+				saved[typeof(DashboardService).FullName + "::dashboardGroups"] = groups;
+				saved["Policy"] = policy;
 				saved.Save();
 
 				Store loaded = new Store(file);
@@ -61,6 +73,8 @@ namespace YA.Tests
 				object appSettingsBack = loaded["SyriFen.YA3.AppSettingsService"];
 				Assert.Equal(SyriFen.Search.NameDisplayFormat.LastFirstMiddle, appSettingsBack.GetType().GetField("DefaultNameFormat").GetValue(appSettingsBack));
 				Assert.Equal(directoryUpdated, loaded[typeof(CorporateContactsSynchService).FullName]);
+				Assert.Equal(group, ((Dictionary<string, DashboardGroup>)loaded[typeof(DashboardService).FullName + "::dashboardGroups"])[group.Id]);
+				Assert.Equal(policy, loaded["Policy"]);
 			}
 			finally
 			{
