@@ -18,7 +18,11 @@ namespace SyriFen.YA3.Services.DashboardService {
 				if (target.IndexOf("://") < 0 && !target.StartsWith("http:")) {
 					target = "http://" + target;
 				}
-				new Process { StartInfo = { FileName = target } }.Start();
+				// Mono opens no page by itself: on Unix the desktop's opener shows it.
+				if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+					Process.Start("xdg-open", "\"" + target + "\"");
+				else
+					new Process { StartInfo = { FileName = target } }.Start();
 			} catch (Win32Exception e) {
 				// Launch failures surface to callers as ApplicationException.
 				throw new ApplicationException("Could not open URL.", e);

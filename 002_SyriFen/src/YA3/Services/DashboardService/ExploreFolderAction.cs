@@ -19,8 +19,12 @@ namespace SyriFen.YA3.Services.DashboardService {
 				// A path that is not an existing directory is ignored, so nothing starts and no
 				// exception is raised.
 				if (Directory.Exists(parameter)) {
-					// Starting a folder path through the shell opens it in a file browser window.
-					new Process { StartInfo = { FileName = parameter } }.Start();
+					// Starting a folder path through the shell opens it in a file browser window;
+					// Mono opens no folder by itself: on Unix the desktop's opener shows it.
+					if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+						Process.Start("xdg-open", "\"" + parameter + "\"");
+					else
+						new Process { StartInfo = { FileName = parameter } }.Start();
 				}
 			} catch (Win32Exception e) {
 				// Launch failures surface to callers as ApplicationException.

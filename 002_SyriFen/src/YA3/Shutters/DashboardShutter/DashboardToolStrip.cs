@@ -548,6 +548,9 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 					}
 				}
 			}
+
+			// Mono's ToolStrip lays its items out again only when asked, so the new widths show at once.
+			PerformLayout();
 		}
 
 		private readonly ToolStripDropDownButton groupLabel;
