@@ -60,6 +60,42 @@ namespace YA.Tests
 			}
 		}
 
+		/// <summary>
+		/// The pointer passing over a title bar leaves its window where it is; a drag moves the
+		/// window by the distance dragged.
+		/// </summary>
+		[Fact]
+		public void ATitleBarMovesItsWindowOnlyWhileDragged()
+		{
+			using (Form form = new Form())
+			{
+				TitlebarControl titlebar = new TitlebarControl();
+				form.Controls.Add(titlebar);
+				form.StartPosition = FormStartPosition.Manual;
+				form.Location = new Point(100, 100);
+				form.Show();
+
+				Cursor.Position = new Point(150, 110);
+				Raise(titlebar, "OnMouseMove", MouseButtons.None);
+				Assert.Equal(new Point(100, 100), form.Location);
+
+				Raise(titlebar, "OnMouseDown", MouseButtons.Left);
+				Cursor.Position = new Point(160, 115);
+				Raise(titlebar, "OnMouseMove", MouseButtons.Left);
+				Raise(titlebar, "OnMouseUp", MouseButtons.Left);
+				Cursor.Position = new Point(200, 200);
+				Raise(titlebar, "OnMouseMove", MouseButtons.None);
+				Assert.Equal(new Point(110, 105), form.Location);
+			}
+		}
+
+		/// <summary>A mouse event on the control, as its window gets it from the pointer.</summary>
+		static void Raise(Control control, string handler, MouseButtons button)
+		{
+			typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.Invoke(control, new object[] { new MouseEventArgs(button, button == MouseButtons.None ? 0 : 1, 10, 10, 0) });
+		}
+
 		/// <summary>A page with changes not yet saved.</summary>
 		class ChangedSheet : IPropertySheet
 		{

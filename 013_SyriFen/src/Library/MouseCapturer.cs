@@ -5,9 +5,10 @@ using System.Windows.Forms;
 namespace SyriFen.Library
 {
 	/// <summary>
-	/// Follows the mouse over the controls it is subscribed to and reports each move with the
-	/// distance the pointer went on the screen since the last one, so a drag can move or resize
-	/// the form even while the control moves under the pointer.
+	/// Follows the mouse over the controls it is subscribed to and reports each move of a drag,
+	/// between a press and its release, with the distance the pointer went on the screen since the
+	/// last one, so a drag can move or resize the form even while the control moves under the
+	/// pointer.
 	/// </summary>
 	public class MouseCapturer
 	{
@@ -17,6 +18,7 @@ namespace SyriFen.Library
 		public event EventHandler DoubleCick;
 
 		private Point lastPosition;
+		private bool pressed;
 
 		public void subscribe(Control control)
 		{
@@ -35,6 +37,7 @@ namespace SyriFen.Library
 		private void OnMouseDown(object sender, MouseEventArgs args)
 		{
 			lastPosition = Control.MousePosition;
+			pressed = true;
 			if (args.Clicks == 2 && DoubleCick != null)
 			{
 				DoubleCick(sender, EventArgs.Empty);
@@ -48,6 +51,7 @@ namespace SyriFen.Library
 
 		private void OnMouseUp(object sender, MouseEventArgs args)
 		{
+			pressed = false;
 			if (MouseUp != null)
 			{
 				MouseUp(sender, args);
@@ -56,6 +60,8 @@ namespace SyriFen.Library
 
 		private void OnMouseMove(object sender, MouseEventArgs args)
 		{
+			if (!pressed || args.Button == MouseButtons.None)
+				return;
 			Point position = Control.MousePosition;
 			int dx = position.X - lastPosition.X;
 			int dy = position.Y - lastPosition.Y;
