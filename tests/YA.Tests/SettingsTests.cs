@@ -49,6 +49,17 @@ namespace YA.Tests
 				groups[group.Id] = group;
 				Policy policy = new Policy();
 				policy.Condition = SyriFen.PolicyBasedForwarding.PolicyConditionEnum.IsOneOf;
+				// The import tree, whose node and location refer to each other, the node indexed by the
+				// location's key.
+				ContactLocation location = new ContactLocation();
+				location.FolderPath = @"Personal Folders\Contacts";
+				location.Object = SyriFen.PIM.WellKnownObject.RootFolder;
+				NodeInfo node = new NodeInfo(location.Key);
+				node.Data = location;
+				location.Data = node;
+				TreeInfo tree = new TreeInfo();
+				tree.Nodes.Add(node);
+				tree.Cache.Add(node);
 
 				Store saved = new Store(file);
 				saved.Load();
@@ -60,6 +71,7 @@ namespace YA.Tests
 				saved[typeof(CorporateContactsSynchService).FullName] = directoryUpdated;
 				saved[typeof(DashboardService).FullName + "::dashboardGroups"] = groups;
 				saved["Policy"] = policy;
+				saved["ContactImport.TreeInfo"] = tree;
 				saved.Save();
 
 				Store loaded = new Store(file);
@@ -75,6 +87,7 @@ namespace YA.Tests
 				Assert.Equal(directoryUpdated, loaded[typeof(CorporateContactsSynchService).FullName]);
 				Assert.Equal(group, ((Dictionary<string, DashboardGroup>)loaded[typeof(DashboardService).FullName + "::dashboardGroups"])[group.Id]);
 				Assert.Equal(policy, loaded["Policy"]);
+				Assert.Equal(location.FolderPath, ((ContactLocation)((TreeInfo)loaded["ContactImport.TreeInfo"]).Cache[location.Key].Data).FolderPath);
 			}
 			finally
 			{

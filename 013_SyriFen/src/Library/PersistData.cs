@@ -43,7 +43,10 @@ namespace SyriFen.Library
 		/// each pair is made anew from its key and value. It skips the text of an enum inside an
 		/// ISerializable object's own data and hands back the enum's default: Load gives each such value
 		/// an id, so the reader keeps its text, and the enum is parsed from it before the object's own
-		/// constructor reads its data.
+		/// constructor reads its data. The reader's object manager holds back each reference to an
+		/// object whose surrogate may hand back another object until that object is complete, so a cycle
+		/// of such objects (the nodes of an import tree and their locations) never completes: the
+		/// surrogate of an ISerializable object, which keeps the object, is given as one for cycles.
 		/// </summary>
 		private sealed class PairAndEnumSurrogates : SurrogateSelector, ISerializationSurrogate
 		{
@@ -57,7 +60,7 @@ namespace SyriFen.Library
 					|| typeof(ISerializable).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly))
 				{
 					selector = this;
-					surrogate = this;
+					surrogate = IsPair(type) ? this : FormatterServices.GetSurrogateForCyclicalReference(this);
 				}
 				return surrogate;
 			}
