@@ -1146,8 +1146,14 @@ public static unsafe class Module1
 
 	private static void Notify(Switch sw, Call call, int type, ushort cause, SXEvent template)
 	{
+		// of a delivery the rung device is told first, then the caller (whose client may then
+		// answer at the rung device)
 		foreach (Connection c in call.Connections)
-			NotifyDevice(sw, call, c, type, cause, template);
+			if (type == EvDelivered && c.State == StReceived)
+				NotifyDevice(sw, call, c, type, cause, template);
+		foreach (Connection c in call.Connections)
+			if (type != EvDelivered || c.State != StReceived)
+				NotifyDevice(sw, call, c, type, cause, template);
 	}
 
 	private static void NotifyDevice(Switch sw, Call call, Connection c, int type, ushort cause, SXEvent template)

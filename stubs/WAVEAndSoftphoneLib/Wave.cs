@@ -122,10 +122,17 @@ namespace Stubs.WAVEAndSoftphoneLib
 			return 0;
 		}
 
+		/// <summary>Starts recording into the file, or goes on with its recording when it is paused.</summary>
 		public void startRecording(string filename)
 		{
 			lock (this)
-				this.recordings[filename] = new Recording();
+			{
+				Recording paused = (Recording)this.recordings[filename];
+				if (paused != null && paused.Paused)
+					this.pauseRecording(filename);
+				else
+					this.recordings[filename] = new Recording();
+			}
 		}
 
 		/// <summary>Pauses the recording of the file, or goes on with it when it is paused.</summary>

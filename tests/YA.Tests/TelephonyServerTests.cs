@@ -7,9 +7,19 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
 using System.Threading;
+using System.Windows.Forms;
 using Belikov.GenuineChannels.GenuineTcp;
+using SyriFen.BootStrapper;
+using SyriFen.Collaboration;
+using SyriFen.Contacts;
+using SyriFen.Controls.Services;
 using SyriFen.ElderixSoftphone;
+using SyriFen.Framework;
+using SyriFen.Presence.WiredRedService;
 using SyriFen.Telephony;
+using SyriFen.YA3;
+using SyriFen.YA3.CommunicationWindow;
+using SyriFen.YA3.ContactResolver;
 using Xunit;
 
 namespace YA.Tests
@@ -23,6 +33,7 @@ namespace YA.Tests
 		private const string SwitchIP = "127.0.0.1";
 		private static bool channelRegistered;
 		private readonly Process server;
+		private readonly int port;
 		private readonly TelephonyService service;
 		private readonly ISwitch phoneSystem;
 
@@ -30,7 +41,7 @@ namespace YA.Tests
 		{
 			TcpListener free = new TcpListener(IPAddress.Loopback, 0);
 			free.Start();
-			int port = ((IPEndPoint)free.LocalEndpoint).Port;
+			port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
 			server = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TelephonyServer.exe") + "\" " + port)
 			{
@@ -59,7 +70,7 @@ namespace YA.Tests
 			server.WaitForExit();
 		}
 
-		private static TelephonyDeviceParameters DeskPhone(string extension)
+		internal static TelephonyDeviceParameters DeskPhone(string extension)
 		{
 			return new TelephonyDeviceParameters(extension, PhoneModel.IP830, "", 4, "", "", DeviceType.DeskPhone, "", "");
 		}
@@ -69,7 +80,7 @@ namespace YA.Tests
 			return ((Device)phoneSystem.GetDevice(extension)).GetLines()[0];
 		}
 
-		private static void WaitFor(Func<bool> condition, string what)
+		internal static void WaitFor(Func<bool> condition, string what)
 		{
 			DateTime until = DateTime.Now.AddSeconds(10);
 			while (!condition())
@@ -79,7 +90,7 @@ namespace YA.Tests
 			}
 		}
 
-		private static LineStatus StatusOf(MitaiLine line)
+		internal static LineStatus StatusOf(MitaiLine line)
 		{
 			ICall call = line.Call;
 			return call == null ? LineStatus.Unknown : call.CallData.Status;
@@ -216,6 +227,74 @@ namespace YA.Tests
 			WaitFor(() => complete, "the tones");
 			// 020 raises each digit's event on its own thread, so they may be seen in another order.
 			Assert.Equal("#445577".ToCharArray(), tones.ToCharArray().OrderBy(c => c).ToArray());
+		}
+
+		/// <summary>
+		/// A call window joined to a call that rang and went away before the window was joined to it
+		/// (a redirected call) closes; the client's services live in an application domain of their own.
+		/// </summary>
+		[Fact]
+		public void ACallWindowJoinedToACallAlreadyGoneIdleCloses()
+		{
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			AppDomain domain = AppDomain.CreateDomain("CallWindowUser", null, setup);
+			try
+			{
+				CallWindowUser user = (CallWindowUser)domain.CreateInstanceAndUnwrap(typeof(CallWindowUser).Assembly.FullName, typeof(CallWindowUser).FullName);
+				Assert.True(user.JoinACallThatRangAndWentIdle(port), "the call window to close");
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+	}
+
+	/// <summary>A user of the client with its services booted as the boot manager does and its phone on the telephony server.</summary>
+	public class CallWindowUser : MarshalByRefObject
+	{
+		/// <summary>1001 calls 1002 and hangs up while 1002 rings; a call window is then joined to 1002's call as the controller joins it, with the status last seen (offered).</summary>
+		public bool JoinACallThatRangAndWentIdle(int port)
+		{
+			SyriFen.Branding.AppBrand.Initialize("YA.brf");
+			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			foreach (IBootable booted in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
+				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, AppearanceService.Instance, WiredRedClientService.Instance, SyriFen.MSN.MSNMessengerService.Instance })
+				booted.Initialize();
+			App.ServiceRegistry.Add(typeof(ContactResolverService).FullName, ContactResolverService.Instance);
+			App.ServiceRegistry.Add(typeof(CollaborationServiceProxy).FullName, CollaborationServiceProxy.Instance);
+
+			Hashtable properties = new Hashtable();
+			properties["name"] = "CallWindowUser";
+			ChannelServices.RegisterChannel(new GenuineTcpChannel(properties, null, null), false);
+			TelephonyService service = new TelephonyService("127.0.0.1", port.ToString());
+			service.Initialize();
+			try
+			{
+				service.ConfigureSwitch("127.0.0.1", false);
+				ISwitch phoneSystem = service.GetSwitch("127.0.0.1");
+				phoneSystem.ConfigureDevices(new TelephonyDeviceParameters[] { TelephonyServerTests.DeskPhone("1001"), TelephonyServerTests.DeskPhone("1002") });
+				ICall call;
+				Assert.True(phoneSystem.GetDevice("1001").Dial("1002", out call));
+				MitaiLine line = ((Device)phoneSystem.GetDevice("1002")).GetLines()[0];
+				TelephonyServerTests.WaitFor(() => TelephonyServerTests.StatusOf(line) == LineStatus.Offering, "1002 to ring");
+				ICall offered = line.Call;
+				call.Hangup();
+				TelephonyServerTests.WaitFor(() => offered.CallData.Status == LineStatus.Idle, "the call to go idle");
+
+				CommunicationWindow window = new CommunicationWindow();
+				window.AttachToLine(offered, phoneSystem.GetDevice("1002"), LineStatus.Offering);
+				window.Show();
+				for (int i = 0; i < 500 && !window.IsDisposed && window.Visible; i++, Thread.Sleep(10))
+					Application.DoEvents();
+				return window.IsDisposed || !window.Visible;
+			}
+			finally
+			{
+				service.Shutdown();
+			}
 		}
 	}
 }

@@ -411,7 +411,8 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			attachedToLine = true;
 			// The call may change state between the caller reading status and this handler
-			// subscribing. If it has already gone idle, the missed Idle event is replayed.
+			// subscribing. If it has already ended (its line gone idle), the missed Disconnected
+			// event is replayed.
 			// BeginInvoke runs it after AttachToLine returns, so the window finishes setting up
 			// first.
 			if (callData.Status != status)
@@ -419,8 +420,13 @@ namespace SyriFen.YA3.CommunicationWindow
 				Log.LogWarning("CommunicationWindow", "State of call changed while attaching to call " + status + "->" + callData.Status);
 				// This is scary; we replicate the work from EventDispatcher having been too late to attach.
 				// Unfortunately, async attachment is important enough we have to deal with it.
-				if (callData.Status == LineStatus.Disconnected)
+				if (callData.Status == LineStatus.Disconnected || callData.Status == LineStatus.Idle)
+				{
+					// A new window is joined before it is shown, so it may have no handle to run the replay on yet.
+					if (!IsHandleCreated)
+						CreateHandle();
 					this.BeginInvoke(new StatusChangeEventHandler(OnStatusChanged), new object[] { this, new StatusChangeEventArgs(call.Line.LineNumber, LineStatus.Disconnected, call.CallData, false) });
+				}
 			}
 		}
 
