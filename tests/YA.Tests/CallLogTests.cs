@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
+using System.Threading;
 using SyriFen.Database;
 using SyriFen.YA3.Calllog;
 using Xunit;
@@ -45,6 +47,30 @@ namespace YA.Tests
 				if (Directory.Exists(folder))
 					Directory.Delete(folder, true);
 			}
+		}
+
+		class SynchronizedHandler
+		{
+			public bool Locked;
+			public readonly ManualResetEvent Done = new ManualResetEvent(false);
+
+			[MethodImpl(MethodImplOptions.Synchronized)]
+			public void OnDisconnected(object sender, EventArgs e)
+			{
+				Locked = Monitor.IsEntered(this);
+				Done.Set();
+			}
+		}
+
+		// The call log service's synchronized handlers of a call's events and the annotation's
+		// write of the same entry under the service's lock keep each other's writes.
+		[Fact]
+		public void ACallEventRunsASynchronizedHandlerUnderItsLock()
+		{
+			var handler = new SynchronizedHandler();
+			SyriFen.Utilities.Events.RaiseAsync(new EventHandler(handler.OnDisconnected), this, EventArgs.Empty);
+			Assert.True(handler.Done.WaitOne(5000));
+			Assert.True(handler.Locked);
 		}
 	}
 }

@@ -296,9 +296,15 @@ namespace SyriFen.YA3
 
             Calllog.CallLogService callLogService = (Calllog.CallLogService)App.ServiceRegistry.Lookup(typeof(Calllog.CallLogService).FullName);
             // UpdateCallLogEntry does nothing with a null entry, but it is still passed to Update.
-            Calllog.ICallLogEntry2 clog = callLogService.GetCall(call.CallData.CallID);
-            UpdateCallLogEntry(clog);
-            callLogService.Update(clog);
+            // The call log service writes the call's duration on this same disconnect, on another
+            // thread and under its own lock (its methods are synchronized); the entry is read and
+            // written back under that lock, so neither write is lost to the other.
+            lock (callLogService)
+            {
+                Calllog.ICallLogEntry2 clog = callLogService.GetCall(call.CallData.CallID);
+                UpdateCallLogEntry(clog);
+                callLogService.Update(clog);
+            }
         }
 
         private void OnLineHold(object sender, StatusChangeEventArgs args)
@@ -368,7 +374,7 @@ namespace SyriFen.YA3
             {
                 Calllog.CallLogService callLogService = (Calllog.CallLogService)App.ServiceRegistry.Lookup(typeof(Calllog.CallLogService).FullName);
 
-                lock (this)
+                lock (callLogService)
                 {
                     Calllog.ICallLogEntry2 clog = callLogService.GetCall(call.CallData.CallID);
                     if (clog != null)

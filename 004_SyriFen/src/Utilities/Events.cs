@@ -28,6 +28,14 @@ namespace SyriFen.Utilities {
 				    synchronizingObject.Invoke(sink, args);
 			    }
 		    }
+		    else if(Type.GetType("Mono.Runtime") != null &&
+			    (sink.Method.MethodImplementationFlags & MethodImplAttributes.Synchronized) != 0) {
+			    // Mono's DynamicInvoke skips the lock a synchronized handler takes on .NET
+			    // (the call log service's handlers rely on it), so it is taken here
+			    lock(sink.Target) {
+				    sink.DynamicInvoke(args);
+			    }
+		    }
 		    else {
 			    // otherwise no synchronzation
 			    sink.DynamicInvoke(args);

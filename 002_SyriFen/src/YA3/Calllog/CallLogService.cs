@@ -699,6 +699,14 @@ namespace SyriFen.YA3.Calllog {
 									entry.Extension=callInProgress[lineId].Extension;
 									entry.Type = callInProgress[lineId].CallType;
 									entry.Date = callInProgress[lineId].Date;	
+									// The call's annotation may have written its note, recording
+									// and talk time to the entry already; they are kept.
+									if(entries.Length==1) {
+										entry.Annotation = entries[0].Annotation;
+										entry.Recording = entries[0].Recording;
+										entry.RecordingLength = entries[0].RecordingLength;
+										entry.StopWatch = entries[0].StopWatch;
+									}
 
 									// Times that differ mean the call date was changed (for
 									// example by offline sync), so the duration is measured
