@@ -51,6 +51,7 @@ namespace Stubs.YALoginServer
 						break;
 					case "contact":
 						IContact contact = new Contact(-1, f[2], f[3], "", "", f[4]);
+						contact.ContactType = ContactType.Corporate;
 						contact.Phones = new IPhone[] { new Phone("Work", f[5]) };
 						contact.Emails = new IEmail[] { new Email("Work", f[6]) };
 						contact.Messengers = f.Length > 8 && f[8].Length > 0
