@@ -236,10 +236,7 @@ namespace YA.Tests
 		[Fact]
 		public void ACallWindowJoinedToACallAlreadyGoneIdleCloses()
 		{
-			AppDomainSetup setup = new AppDomainSetup();
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-			AppDomain domain = AppDomain.CreateDomain("CallWindowUser", null, setup);
+			AppDomain domain = AppDomain.CreateDomain("CallWindowUser", null, AppDomain.CurrentDomain.SetupInformation);
 			try
 			{
 				CallWindowUser user = (CallWindowUser)domain.CreateInstanceAndUnwrap(typeof(CallWindowUser).Assembly.FullName, typeof(CallWindowUser).FullName);
