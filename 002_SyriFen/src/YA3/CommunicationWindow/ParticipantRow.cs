@@ -468,6 +468,9 @@ namespace SyriFen.YA3.CommunicationWindow
 			UpdateWiredRedInfo();
 			UpdateKnowledgeManagement();
 
+			// The label does not repaint when its text changes, and it sits in panel1, which Mono's
+			// Invalidate(true) does not reach (it repaints only the direct children; Windows all of them).
+			infoLabel.Invalidate();
 			Invalidate(true);
 		}
 
