@@ -184,6 +184,9 @@ namespace Stubs.MiSslTunnel
 					Socket remote = new Socket(gateway.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 					try
 					{
+						// A gateway at one of the tunnel's own listeners is one it cannot reach: closed as when refused.
+						if (tunnels.Exists(tunnel => tunnel.Key.Equals(gateway)))
+							throw new SocketException((int)SocketError.ConnectionRefused);
 						remote.Connect(gateway);
 					}
 					catch (SocketException)
@@ -204,6 +207,10 @@ namespace Stubs.MiSslTunnel
 			}
 			catch (ObjectDisposedException)
 			{
+			}
+			catch (InvalidOperationException)
+			{
+				// The listener was stopped before the next accept.
 			}
 		}
 
