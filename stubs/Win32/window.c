@@ -15,6 +15,7 @@
  * whose parameters are values the same way (a window's own WM_CLOSE). A search by a Windows class name
  * finds nothing. ShowWindow, SetForegroundWindow and
  * SetWindowPos (kept on top) act on the top-level X window through the X server and the window manager;
+ * GetWindowLong gives a window's owner (WM_TRANSIENT_FOR);
  * SystemParametersInfo gives the work area; GetAsyncKeyState reads the Ctrl key from the X keymap.
  * EnumWindows, GetClassName (WM_CLASS) and IsWindowVisible
  * read the top-level windows; FlashWindowEx asks for the user's attention.
@@ -366,6 +367,22 @@ int32_t SetWindowPos(HANDLE window, intptr_t after, int32_t x, int32_t y, int32_
 	tell_window_manager(whole, "_NET_WM_STATE", after == -1 ? 1 : 0, atom("_NET_WM_STATE_ABOVE"));
 	xcb_flush(connection);
 	return 1;
+}
+
+/* Only GWL_HWNDPARENT (-8): the window's owner, the window its top-level X window is transient for
+   (WM_TRANSIENT_FOR), by Mono's handle for it; 0 when it has none, and for every other index. */
+int32_t GetWindowLong(HANDLE window, int32_t index)
+{
+	pthread_once(&connected, connect_display);
+	xcb_window_t whole = connection && index == -8 ? whole_window(window) : 0;
+	xcb_get_property_reply_t *transient = whole ? xcb_get_property_reply(connection, xcb_get_property(connection, 0, whole, XCB_ATOM_WM_TRANSIENT_FOR, XCB_ATOM_WINDOW, 0, 1), NULL) : NULL;
+	xcb_window_t owner = transient && xcb_get_property_value_length(transient) == 4 ? *(xcb_window_t *)xcb_get_property_value(transient) : 0;
+	free(transient);
+	int n = 0;
+	xcb_window_t *client = owner && owner != root ? children(&owner, 1, &n) : NULL;
+	int32_t handle = n ? (int32_t)client[0] : 0;
+	free(client);
+	return handle;
 }
 
 /* SPI_GETWORKAREA (0x30): the screen less the panels, as the window manager gives it (_NET_WORKAREA), else

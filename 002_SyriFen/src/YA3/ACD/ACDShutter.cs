@@ -683,9 +683,13 @@ namespace SyriFen.YA3.ACD
 			if ( !ctxMenuItem.Checked )
 			{
 				// The owner is detached before going topmost and restored on the second click;
-				// savedOwnerForm is null until the first click.
+				// savedOwnerForm is null until the first click. Mono unmaps a shown form whose owner
+				// is taken away, so there the owner is kept (an owned window stays above there too).
 				this.savedOwnerForm = this.Owner;
-				this.Owner = null;
+				if ( Type.GetType( "Mono.Runtime" ) == null )
+				{
+					this.Owner = null;
+				}
 
 				Win32Utility.SetWindowPos( this.Handle, new IntPtr( Win32Utility.HWND_TOPMOST ), 0, 0, 0, 0, Win32Utility.SWP_NOSIZE | Win32Utility.SWP_NOMOVE );
 

@@ -429,7 +429,9 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 		/// <summary>
 		/// Menu item is checked only after the branch runs, so an unchecked item means "not yet
 		/// topmost". The owner is cleared before going topmost because an owned window follows its
-		/// owner's z-order. The owner is kept in savedOwnerForm so unchecking can restore it.
+		/// owner's z-order; not under Mono, which unmaps a shown form whose owner is taken away (an
+		/// owned window stays above there too). The owner is kept in savedOwnerForm so unchecking can
+		/// restore it.
 		/// </summary>
 		private void OnAlwaysOnTopToollStripMenuItemClick(object sender, System.EventArgs e)
 		{
@@ -438,7 +440,10 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 			if (!alwaysOnTopMenuItem.Checked)
 			{
 				savedOwnerForm = this.Owner;
-				this.Owner = null;
+				if (Type.GetType("Mono.Runtime") == null)
+				{
+					this.Owner = null;
+				}
 				Win32Utility.SetWindowPos(this.Handle, (IntPtr)Win32Utility.HWND_TOPMOST, 0, 0, 0, 0, 3);
 
 				int handle = (int)this.Handle;
