@@ -130,6 +130,9 @@ namespace SyriFen.Library
 		public static extern bool FlashWindowEx(ref FlashWInfo info);
 
 		[DllImport("user32.dll")]
+		public static extern bool IsWindowVisible(IntPtr hWnd);
+
+		[DllImport("user32.dll")]
 		public static extern bool MessageBeep(uint type);
 
 		[DllImport("shell32.dll", CharSet = CharSet.Auto)]

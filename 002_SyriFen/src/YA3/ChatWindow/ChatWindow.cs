@@ -877,7 +877,10 @@ namespace SyriFen.YA3.ChatWindow
                 // refresh the window since it was minimized
                 this.Refresh();
                 
-				if (!popupClosed)
+				// Under Mono a new title of the minimized window (Mono writes its _NET_WM_STATE anew, without
+				// _NET_WM_STATE_HIDDEN) makes WindowState read Normal while the window is still iconic: the
+				// popup is hidden only once the window is on screen.
+				if (!popupClosed && Win32Utility.IsWindowVisible(this.Handle))
                     {
                     popupClosed = true;
                     ActionListService actionListService = App.ServiceRegistry.Lookup(typeof(ActionListService).FullName) as ActionListService; 
