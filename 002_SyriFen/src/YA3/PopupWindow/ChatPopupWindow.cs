@@ -608,6 +608,9 @@ namespace SyriFen.YA3.PopupWindow
 			{
 				nameLabel.Text = "";
 				chatMessageLabel.Text = "";
+				// Hidden under the pointer (a click on it), Mono raises no MouseLeave: a popup left
+				// hovering would never reach the end of its time when shown again.
+				userIsHovering = false;
 				if (session != null)
 				{
 					session.Text -= new ChatTextHandler(OnSessionText);
