@@ -73,9 +73,10 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
         }
         private void OnScrollBarControlScrollTo(object sender, EventArgs e)
         {
-            // The AutoScrollPosition setter takes a positive offset, even though its getter
-            // returns a negative one.
-            flowLayoutPanel.AutoScrollPosition = new Point(0, this.scrollBarControl.ScrollPos);
+            // The flow panel is as tall as its items and moves up inside the outline, which clips
+            // it. It does not scroll itself: that would show its own scroll bar, and Mono's flow
+            // layout stacks scrolled rows on one another.
+            flowLayoutPanel.Top = this.controlOutline.Padding.Top - this.scrollBarControl.ScrollPos;
         }
         /// <summary>
         /// A dragged strip means reordering, so Move is shown. Anything else is items being added,
@@ -110,7 +111,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
             DashboardToolStrip dashboardToolStrip = sender as DashboardToolStrip;
             if (dashboardToolStrip != null)
             {
-                Point p = this.PointToClient(Control.MousePosition);
+                Point p = this.flowLayoutPanel.PointToClient(Control.MousePosition);
                 // Runs on every feedback tick while a strip is dragged, so the strip is reordered
                 // live. This branch handles a pointer before the strip: left of it on its rows, or
                 // anywhere above it.
@@ -184,13 +185,11 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
         {
             // Starting at the visible height keeps ItemCount from ever falling below ItemsVisible,
             // even with no controls.
-            int max = this.flowLayoutPanel.Height;
+            int max = this.controlOutline.DisplayRectangle.Height;
             foreach (Control control in this.flowLayoutPanel.Controls)
             {
-                // Bottom is measured in the scrolled view, so adding ScrollPos gives the position
-                // in the content. For example, ScrollPos 100, Bottom 300 and a bottom margin of 3
-                // give 403.
-                int alt = this.scrollBarControl.ScrollPos + control.Bottom + control.Margin.Bottom;
+                // For example, Bottom 400 and a bottom margin of 3 give 403.
+                int alt = control.Bottom + control.Margin.Bottom;
                 if (alt > max)
                 {
                     max = alt;
@@ -198,12 +197,14 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
             }
 
             this.scrollBarControl.ItemCount = max;
-            this.scrollBarControl.ItemsVisible = this.flowLayoutPanel.Height;
+            this.scrollBarControl.ItemsVisible = this.controlOutline.DisplayRectangle.Height;
+            this.flowLayoutPanel.Height = max;
         }
-        private void OnFlowLayoutPanelSizeChanged(object sender, EventArgs e)
+        private void OnControlOutlineSizeChanged(object sender, EventArgs e)
         {
-            this.UpdateScrollBar();
+            this.flowLayoutPanel.Width = this.controlOutline.DisplayRectangle.Width;
             this.UpdateToolStripItemWidths();
+            this.UpdateScrollBar();
         }
         private void UpdateToolStripItemWidths()
         {
@@ -265,6 +266,8 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
                         dashboardToolStrip.FixedWidth = value;
                     }
                 }
+                // Grid and Flow lay the items out in a different number of rows.
+                this.UpdateScrollBar();
             }
         }
 
@@ -512,11 +515,12 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
             this.controlOutline.Padding = new Padding(2, 3, 2, 3);
             this.controlOutline.Size = new Size(323, 351);
             this.controlOutline.TabIndex = 5;
+            // The flow panel is not docked, so it can move; it follows the outline's width here.
+            this.controlOutline.SizeChanged += new EventHandler(this.OnControlOutlineSizeChanged);
             // 
             // flowLayoutPanel
             // 
             this.flowLayoutPanel.AllowDrop = true;
-            this.flowLayoutPanel.Dock = DockStyle.Fill;
             this.flowLayoutPanel.Location = new Point(2, 3);
             this.flowLayoutPanel.Name = "flowLayoutPanel";
             this.flowLayoutPanel.Size = new Size(319, 5000);
@@ -524,7 +528,6 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
             this.flowLayoutPanel.DragDrop += new DragEventHandler(this.OnDragDrop);
             this.flowLayoutPanel.GiveFeedback += new GiveFeedbackEventHandler(this.OnDashboardToolStripGiveFeedback);
             this.flowLayoutPanel.DragEnter += new DragEventHandler(this.OnFlowLayoutPanelDragEnter);
-            this.flowLayoutPanel.SizeChanged += new EventHandler(this.OnFlowLayoutPanelSizeChanged);
             this.flowLayoutPanel.MouseWheel += new MouseEventHandler(this.OnFlowLayoutPanelMouseWheel);
             // 
             // DashboardPanel
