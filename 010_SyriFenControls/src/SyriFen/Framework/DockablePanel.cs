@@ -217,6 +217,12 @@ namespace SyriFen.Framework
 					manager.DockableReleased( this );
 				}
 			}
+			// A manager moves the panel to its slot while the pointer is over its dock area;
+			// dropped elsewhere, the panel goes back to its form's top left corner.
+			if ( ! docked )
+			{
+				Location = new Point( 0, 0 );
+			}
 		}
 
 		#endregion
