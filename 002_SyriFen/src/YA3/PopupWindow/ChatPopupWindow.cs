@@ -477,9 +477,12 @@ namespace SyriFen.YA3.PopupWindow
 			if (textDisplayed)
 			{
 				ActionListService als = (ActionListService)App.ServiceRegistry.Lookup(typeof(ActionListService).FullName);
+				// The chat window is shown before the popup hides: a clicked popup hidden first hands
+				// the focus back to the main window, whose late activation under Mono raises it over
+				// the chat window.
+				als.ExecuteAction("ShowChatWindow", this, session);
 				// Hide() can destroy popup window
 				Hide();
-				als.ExecuteAction("ShowChatWindow", this, session);
 			}
 		}
 
@@ -495,9 +498,9 @@ namespace SyriFen.YA3.PopupWindow
 				if (textDisplayed)
 				{
 					ActionListService als = (ActionListService)App.ServiceRegistry.Lookup(typeof(ActionListService).FullName);
+					als.ExecuteAction("ShowChatWindow", this, session);
 					// Hide() can destroy popup window
 					Hide();
-					als.ExecuteAction("ShowChatWindow", this, session);
 				}
 			}
 			else
