@@ -173,7 +173,9 @@ namespace SyriFen.Framework
 				return;
 			}
 			items.Remove(a);
-			if (a is System.Windows.Forms.Form)
+			// Mono's RemoveOwnedForm moves the window into its hidden parent window, where a later
+			// Attach cannot show it, so there the hidden form stays owned.
+			if (a is System.Windows.Forms.Form && Type.GetType("Mono.Runtime") == null)
 			{
 				container.RemoveOwnedForm((System.Windows.Forms.Form)a);
 			}
