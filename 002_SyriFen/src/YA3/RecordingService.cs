@@ -354,9 +354,9 @@ namespace SyriFen.YA3
                         ElderixSoftphone.SoundFactory.SoundInstance.StopRecording(this.currentRecording.FileName);
                         ElderixSoftphone.SoundFactory.SoundInstance.StopVoicePath();
                         Telephony.ICall[] activeCalls = ((Telephony.IPhone)softPhoneDevice).GetActiveCalls();
-                        // Assumes the conference still sits at the slot recorded by
-                        // RecordingThread. Any exception is logged so the stop always completes.
-                        if (activeCalls[softPhoneConferenceLineId].CanHangup)
+                        // When the other party left first, the conference leg ended with the
+                        // desk phone's call and the softphone has no call left to hang up.
+                        if (activeCalls.Length > softPhoneConferenceLineId && activeCalls[softPhoneConferenceLineId].CanHangup)
                         {
                             activeCalls[softPhoneConferenceLineId].Hangup();
                         }
