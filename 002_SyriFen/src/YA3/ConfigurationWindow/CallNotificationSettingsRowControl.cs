@@ -549,12 +549,14 @@ namespace SyriFen.YA3.ConfigurationWindow
         }
 
         /// <summary>
-        /// The last combo entry opens the ringtone manager instead of being a ringtone.
+        /// The last combo entry opens the ringtone manager instead of being a ringtone. The manager is
+        /// a window of Configuration, so it stays above it when Configuration gets the focus back
+        /// (under openbox, after a box of the manager is closed).
         /// </summary>
         private void OnRingtonesDropDownListLastItemSelected(object sender, EventArgs args)
         {
             InitializeManageRingtonesDialog();
-            DialogActivator.Activate(manageRingtonesDialog);
+            DialogActivator.Activate(FindForm(), manageRingtonesDialog);
         }
 
         /// <summary>

@@ -388,7 +388,9 @@ namespace SyriFen.YA3.ConfigurationWindow
 						}
 					}
 					else {
-						MessageHelper.ShowMessage( "ringtoneinvalid", "ringtoneinvalid", "ringtoneinvalidmessage", e.ToString(), ResourceHelper.GetResourceManager() );
+						// The box is a window of this one, so it stays above it: under Mono this window
+						// gets the focus back from the file dialog after the box is shown, and is raised.
+						MessageHelper.ShowMessage( "ringtoneinvalid", "ringtoneinvalid", "ringtoneinvalidmessage", e.ToString(), ResourceHelper.GetResourceManager() ).Owner = this;
 					}
 				}
 			}
