@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using SyriFen.DesktopAssistant.PIM;
+using SyriFen.Framework;
 using SyriFen.HidService;
 using SyriFen.Library;
 using SyriFen.Search.KMSearch;
@@ -91,6 +93,36 @@ namespace YA.Tests
 			}
 			finally
 			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void ARingtoneReadBackFromTheStoreIsAmongTheOfferedRingtones()
+		{
+			// A PCM WAV header (8 kHz, 8 bits, mono, no samples), added as Manage ringtones adds one.
+			string wav = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".wav");
+			string file = Path.GetTempFileName();
+			try
+			{
+				File.WriteAllBytes(wav, Encoding.ASCII.GetBytes("RIFF$\0\0\0WAVEfmt \x10\0\0\0\x01\0\x01\0@\x1f\0\0@\x1f\0\0\x01\0\x08\0data\0\0\0\0"));
+				RingtoneService.Instance.AddCustomRingtone(wav);
+				Dictionary<string, Ringtone> links = new Dictionary<string, Ringtone>();
+				links["1001"] = new Ringtone(Path.GetFileName(wav), Ringtone.RingtoneType.Custom);
+				Store saved = new Store(file);
+				saved.Load();
+				saved[typeof(RingtoneService).FullName + "::associatedRingtones"] = links;
+				saved.Save();
+
+				Store loaded = new Store(file);
+				loaded.Load();
+				Ringtone back = ((Dictionary<string, Ringtone>)loaded[typeof(RingtoneService).FullName + "::associatedRingtones"])["1001"];
+				Assert.Contains(back, RingtoneService.Instance.GetRingtones());
+			}
+			finally
+			{
+				RingtoneService.Instance.RemoveCustomRingtone(wav);
+				File.Delete(wav);
 				File.Delete(file);
 			}
 		}

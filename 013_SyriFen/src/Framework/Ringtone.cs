@@ -56,6 +56,17 @@ namespace SyriFen.Framework
 			}
 		}
 
+		public override bool Equals(object obj)
+		{
+			Ringtone other = obj as Ringtone;
+			return other != null && fileName == other.fileName && type == other.type;
+		}
+
+		public override int GetHashCode()
+		{
+			return (fileName + "|" + type).GetHashCode();
+		}
+
 		public override string ToString()
 		{
 			return fileName;
