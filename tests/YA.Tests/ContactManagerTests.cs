@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -145,6 +146,25 @@ namespace YA.Tests
 				AppDomain.Unload(domain);
 			}
 		}
+
+		[Fact]
+		public void AContactSearchForANumberThroughTheActionListListsTheContactOfThatNumberOnly()
+		{
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
+			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
+			AppDomain domain = AppDomain.CreateDomain("ContactPanel", null, setup);
+			try
+			{
+				ContactPanel panel = (ContactPanel)domain.CreateInstanceAndUnwrap(typeof(ContactPanel).Assembly.FullName, typeof(ContactPanel).FullName);
+				Assert.Equal(new[] { "Ada Lovelace" }, panel.SearchByNumber("5551234"));
+				Assert.Empty(panel.SearchByNumber("5559999"));
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
 	}
 
 	/// <summary>The contact panel of a client, its services booted as the boot manager does.</summary>
@@ -156,19 +176,8 @@ namespace YA.Tests
 		/// </summary>
 		public string DragContactOntoGroup(string lastName, string groupName)
 		{
-			SyriFen.Branding.AppBrand.Initialize("YA.brf");
-			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "store.dat");
-			foreach (IBootable service in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
-				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, SyriFen.Controls.Services.AppearanceService.Instance,
-				SyriFen.Presence.WiredRedService.WiredRedClientService.Instance, AdvisoryMessageService.Instance, SyriFen.YA3.Services.CorporateContactsSynchronizer.CorporateContactsSynchService.Instance,
-				DiagnosticsUpdateService.Instance, PresenceService.Instance, SyriFen.MSN.MSNMessengerService.Instance, ContactDisplaySettingsService.Instance })
-				service.Initialize();
-			// Working offline, as in demonstration mode: the panel does not wait for the corporate directory.
-			OfflineService.Instance.SetOffline(this, true, false);
+			IGroup root = BootWithPersonalRoot();
 			ContactsService contacts = ContactsService.Instance;
-			Group personal = new Group(Globals.PersonalContactsRootName);
-			personal.GroupType = GroupType.Personal;
-			IGroup root = contacts.CreateGroup(personal, null, OperationContext.DontCare);
 			IGroup group = contacts.CreateGroup(new Group(groupName), root);
 			IContact contact = new Contact("Ada", lastName);
 			contacts.CreateContact(contact, root);
@@ -204,6 +213,60 @@ namespace YA.Tests
 				if (Array.IndexOf(contacts.GetGroupIdsForContact(contact), held.ID) >= 0)
 					groups += held.Name;
 			return groups;
+		}
+
+		/// <summary>
+		/// Asks the action list to search the contacts for the number, as the Call History's Contact
+		/// search does, and gives the names the contact panel's search results then list. The first
+		/// call boots the panel with one personal contact, Ada Lovelace of number 555-1234.
+		/// </summary>
+		public string[] SearchByNumber(string number)
+		{
+			if (shutter == null)
+			{
+				IContact contact = new Contact("Ada", "Lovelace");
+				contact.Phones = new IPhone[] { new Phone("Work", "555-1234") };
+				ContactsService.Instance.CreateContact(contact, BootWithPersonalRoot());
+			}
+			List<string> names = new List<string>();
+			App.MainUIThread.Execute(new MethodInvoker(delegate
+			{
+				if (shutter == null)
+				{
+					shutter = new ContactShutter();
+					shutter.Init();
+					shutter.Show();
+				}
+				ActionListService.Instance.ExecuteAction("SearchContactsByPhoneNumber", this, new object[] { number });
+				ListViewContainer view = (ListViewContainer)shutter.Controls.Find("searchListView", true)[0];
+				for (int i = 0; i < view.Controller.RowCount; i++)
+				{
+					IRowData row = null;
+					view.Controller.GetRowAt(i, ref row);
+					names.Add(row.Label);
+				}
+			}));
+			return names.ToArray();
+		}
+
+		private ContactShutter shutter;
+
+		/// <summary>Boots the services and makes the personal contacts' root group, which it gives.</summary>
+		private IGroup BootWithPersonalRoot()
+		{
+			SyriFen.Branding.AppBrand.Initialize("YA.brf");
+			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "store.dat");
+			foreach (IBootable service in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
+				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, SyriFen.Controls.Services.AppearanceService.Instance,
+				SyriFen.Presence.WiredRedService.WiredRedClientService.Instance, AdvisoryMessageService.Instance, SyriFen.YA3.Services.CorporateContactsSynchronizer.CorporateContactsSynchService.Instance,
+				DiagnosticsUpdateService.Instance, PresenceService.Instance, SyriFen.MSN.MSNMessengerService.Instance, ContactDisplaySettingsService.Instance })
+				service.Initialize();
+			// Working offline, as in demonstration mode: the panel does not wait for the corporate directory.
+			OfflineService.Instance.SetOffline(this, true, false);
+			ContactsService contacts = ContactsService.Instance;
+			Group personal = new Group(Globals.PersonalContactsRootName);
+			personal.GroupType = GroupType.Personal;
+			return contacts.CreateGroup(personal, null, OperationContext.DontCare);
 		}
 	}
 }

@@ -85,6 +85,7 @@ namespace SyriFen.YA3
 			ToolStripMenuItem editMenuItem = new ToolStripMenuItem(LocalizationHelper.LoadString("edit", this.resourceManager));
 			contextMenu.Items.Add(editMenuItem);
 			editMenuItem.Click += OnEditMenuItemClick;
+			MouseUp += (sender, e) => { if (e.Button == MouseButtons.Right) contextMenu.Show(Cursor.Position); };
 		}
 
 		private string BuildFavoriteLabel()

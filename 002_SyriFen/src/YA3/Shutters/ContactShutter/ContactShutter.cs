@@ -99,6 +99,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			AttachView(corporateController, corporateListView, SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection);
 			AttachView(searchController, searchListView, SyriFen.Controls.ListViewControl.SelectionMode.MultiSelection);
 
+			// Other windows open a contact, and search for a number, through the action list.
+			ActionListService.Instance.RegisterAction("EditContact", EditContactHandler);
+			ActionListService.Instance.RegisterAction("SearchContactsByPhoneNumber", SearchContactsByPhoneNumberHandler);
+
 			this.LoadState();
 		}
 
@@ -244,6 +248,26 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			ShowView(ViewType.Search);
 		}
 
+		/// <summary>
+		/// Searches for the number as if it were typed into the search box.
+		/// </summary>
+		private void SearchContactsByPhoneNumberHandler(object initiator, params object[] args)
+		{
+			searchTextBox.Text = (string)args[0];
+		}
+
+		/// <summary>
+		/// A corporate contact opens from the corporate list, any other from the personal list.
+		/// </summary>
+		private void EditContactHandler(object initiator, params object[] args)
+		{
+			IContact contact = (IContact)args[0];
+			if (contact.ContactType == ContactType.Corporate)
+				corporateController.EditContact(contact);
+			else
+				personalController.EditContact(contact);
+		}
+
 		private void OnSearchKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode == Keys.Escape)
@@ -386,6 +410,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				disposed = true;
 
 				PCLContextMenus.DisposeInstance();
+				ActionListService.Instance.UnregisterAction("EditContact");
+				ActionListService.Instance.UnregisterAction("SearchContactsByPhoneNumber");
 
 				if (personalController != null)
 				{

@@ -72,12 +72,13 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             // subscribe to action messages
             SyriFen.Framework.ActionListService.Instance.RegisterAction("ActImportContacts", ActImportContactsActionHandler);
             SyriFen.Framework.ActionListService.Instance.RegisterAction("AddContactWithInitInfo", AddContactHandler);
+            SyriFen.Framework.ActionListService.Instance.RegisterAction("CreateContact", AddContactHandler);
         }
 
         private void AddContactHandler(object initiator, params object[] args)
         {
             IContact contact = args[0] as IContact;
-            AddContact( contact, null );
+            AddContact( contact, args.Length > 1 ? args[1] as IGroup : null );
         }
 
         private void ActImportContactsActionHandler(object initiator, params object[] args)
@@ -927,6 +928,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                 // unregister action handlers:
                 SyriFen.Framework.ActionListService.Instance.UnregisterAction("ActImportContacts");
                 SyriFen.Framework.ActionListService.Instance.UnregisterAction("AddContactWithInitInfo");
+                SyriFen.Framework.ActionListService.Instance.UnregisterAction("CreateContact");
             }
             base.Dispose();
         }
