@@ -309,6 +309,9 @@ namespace SyriFen.YA3
 			ShutterControl shutterControl = (ShutterControl)sender;
 			Size size = this.MaximumSize;
 			Size minimumSize = this.MinimumSize;
+			// Docked, the panel sits in the main window's dock area, out of this hidden form: it
+			// takes the form's new height itself, less the room it leaves in the form.
+			int panelMargin = Height - dockablePanel.Height;
 
 			if (shutterControl.Collapsed)
 			{
@@ -327,6 +330,10 @@ namespace SyriFen.YA3
 				minimumSize.Height = CollapsedHeight;
 				MinimumSize = minimumSize;
 				ResumeLayout(true);
+				if (dockablePanel.Docked)
+				{
+					dockablePanel.Height = Height - panelMargin;
+				}
 				Refresh();
 			}
 			else
@@ -341,6 +348,16 @@ namespace SyriFen.YA3
 				minimumSize.Height = expandedMinimumHeight;
 				MinimumSize = minimumSize;
 				ResumeLayout(true);
+				// The dock panel fills the width left of the side bar. For example, a 360 wide
+				// window with a 26 wide side bar gives 334. Docked, it keeps the dock's width.
+				if (dockablePanel.Docked)
+				{
+					dockablePanel.Height = Height - panelMargin;
+				}
+				else
+				{
+					dockablePanel.Width = Width - sideBarControl1.Width;
+				}
 
 				// While loading, the grab panel is left alone, so restoring the initial state does
 				// not change its layout.
@@ -348,9 +365,6 @@ namespace SyriFen.YA3
 				{
 					yaGrabPanel1.Collapsed(false, yaGrabPanel1.Width);
 				}
-				// The dock panel fills the width left of the side bar. For example, a 360 wide
-				// window with a 26 wide side bar gives 334.
-				dockablePanel.Width = Width - sideBarControl1.Width;
 				Refresh();
 			}
 

@@ -530,6 +530,11 @@ namespace SyriFen.YA3 {
 		protected override void ScaleCore(float dx, float dy) {
 			base.ScaleCore(dx, dy);
 			displayNameDrawRegion.X = (int)Math.Round(displayNameDrawRegion.X * dx);
+			// The room a control hidden by a collapse leaves in the panel scales with it.
+			foreach (Control c in new ArrayList(controlToMargin.Keys)) {
+				Size margin = (Size)controlToMargin[c];
+				controlToMargin[c] = new Size((int)Math.Round(margin.Width * dx), (int)Math.Round(margin.Height * dy));
+			}
 		}
 
 		protected override void OnPaintBackground(PaintEventArgs pevent) {
@@ -630,10 +635,11 @@ namespace SyriFen.YA3 {
 		private readonly Hashtable controlToAnchorState = new Hashtable();
 		private readonly Hashtable controlToDockState = new Hashtable();
 		private readonly Hashtable controlToPosition = new Hashtable();
+		private readonly Hashtable controlToMargin = new Hashtable();
 
 		/// <summary>
 		/// Hides every child below y = 37, so only the caption row stays visible, and records its
-		/// anchor, dock and location.
+		/// anchor, dock, location and the room it leaves at the right and bottom.
 		/// </summary>
 		private void DoCollapseOptimizations() {
 			foreach (Control c in Controls) {
@@ -641,6 +647,7 @@ namespace SyriFen.YA3 {
 					controlToAnchorState[c] = c.Anchor;
 					controlToDockState[c] = c.Dock;
 					controlToPosition[c] = c.Location;
+					controlToMargin[c] = new Size(ClientSize.Width - c.Right, ClientSize.Height - c.Bottom);
 					c.Visible = false;
 				}
 			}
@@ -652,11 +659,19 @@ namespace SyriFen.YA3 {
 		private void UndoCollapseOptimizations() {
 			foreach (Control c in controlToAnchorState.Keys) {
 				c.Visible = true;
+				// Mono lays out no hidden control: one hidden while the panel changed size (the
+				// main window scales its docked panels to its font as it first shows) keeps its
+				// old bounds, so it is fitted again to the room it left at the right and bottom.
+				if (c.Anchor == (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right)) {
+					Size margin = (Size)controlToMargin[c];
+					c.Size = new Size(ClientSize.Width - c.Left - margin.Width, ClientSize.Height - c.Top - margin.Height);
+				}
 			}
 
 			controlToAnchorState.Clear();
 			controlToDockState.Clear();
 			controlToPosition.Clear();
+			controlToMargin.Clear();
 		}
 
 		/// <summary>
