@@ -131,6 +131,21 @@ namespace YA.Tests
 		[Fact]
 		public void AContactDraggedOntoAGroupOfTheContactPanelIsMovedThere()
 		{
+			InContactPanel(panel => Assert.Equal("Family", panel.DragContactOntoGroup("Lovelace", "Family")));
+		}
+
+		[Fact]
+		public void AContactSearchForANumberThroughTheActionListListsTheContactOfThatNumberOnly()
+		{
+			InContactPanel(panel =>
+			{
+				Assert.Equal(new[] { "Ada Lovelace" }, panel.SearchByNumber("5551234"));
+				Assert.Empty(panel.SearchByNumber("5559999"));
+			});
+		}
+
+		private static void InContactPanel(Action<ContactPanel> test)
+		{
 			AppDomainSetup setup = new AppDomainSetup();
 			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
 			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
@@ -138,27 +153,7 @@ namespace YA.Tests
 			AppDomain domain = AppDomain.CreateDomain("ContactPanel", null, setup);
 			try
 			{
-				ContactPanel panel = (ContactPanel)domain.CreateInstanceAndUnwrap(typeof(ContactPanel).Assembly.FullName, typeof(ContactPanel).FullName);
-				Assert.Equal("Family", panel.DragContactOntoGroup("Lovelace", "Family"));
-			}
-			finally
-			{
-				AppDomain.Unload(domain);
-			}
-		}
-
-		[Fact]
-		public void AContactSearchForANumberThroughTheActionListListsTheContactOfThatNumberOnly()
-		{
-			AppDomainSetup setup = new AppDomainSetup();
-			setup.ApplicationBase = AppDomain.CurrentDomain.BaseDirectory;
-			setup.ConfigurationFile = AppDomain.CurrentDomain.SetupInformation.ConfigurationFile;
-			AppDomain domain = AppDomain.CreateDomain("ContactPanel", null, setup);
-			try
-			{
-				ContactPanel panel = (ContactPanel)domain.CreateInstanceAndUnwrap(typeof(ContactPanel).Assembly.FullName, typeof(ContactPanel).FullName);
-				Assert.Equal(new[] { "Ada Lovelace" }, panel.SearchByNumber("5551234"));
-				Assert.Empty(panel.SearchByNumber("5559999"));
+				test((ContactPanel)domain.CreateInstanceAndUnwrap(typeof(ContactPanel).Assembly.FullName, typeof(ContactPanel).FullName));
 			}
 			finally
 			{
