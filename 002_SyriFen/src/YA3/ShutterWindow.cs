@@ -54,6 +54,14 @@ namespace SyriFen.YA3
 		/// </summary>
 		private int expandedMaximumHeight;
 
+		/// <summary>
+		/// The room the dock panel leaves in the form, taken while the panel is still in it. Docked,
+		/// the panel sits in the main window's dock area, out of this hidden form, and other code
+		/// may change the form's height: the panel's collapsed and expanded heights are the form's
+		/// less this room.
+		/// </summary>
+		private int panelMargin;
+
 		
 		/// <summary>
 		/// Store disposed state to prevent disposed controls from being accessed
@@ -309,16 +317,13 @@ namespace SyriFen.YA3
 			ShutterControl shutterControl = (ShutterControl)sender;
 			Size size = this.MaximumSize;
 			Size minimumSize = this.MinimumSize;
-			// Docked, the panel sits in the main window's dock area, out of this hidden form: it
-			// takes the form's new height itself, less the room it leaves in the form.
-			int panelMargin = Height - dockablePanel.Height;
 
 			if (shutterControl.Collapsed)
 			{
 				SuspendLayout();
 				// Record the expanded height before the height is changed, so that expanding again
 				// can restore it.
-				expandedHeight = Height;
+				expandedHeight = dockablePanel.Parent == this ? Height : dockablePanel.Height + panelMargin;
 				yaGrabPanel1.Collapsed(true, yaGrabPanel1.Width);
 				// While collapsed, the maximum and minimum heights are both pinned to
 				// CollapsedHeight, so the window cannot be resized vertically until it is expanded
@@ -422,6 +427,7 @@ namespace SyriFen.YA3
 			// CollapsedHeight. Expanding restores them from these fields.
 			expandedMaximumHeight = MaximumSize.Height;
 			expandedMinimumHeight = MinimumSize.Height;
+			panelMargin = Height - dockablePanel.Height;
 			State state = null;
 			StoreService storeService = (StoreService)App.ServiceRegistry.Lookup("SyriFen.Framework.StoreService");
 			if (storeService != null)

@@ -384,7 +384,8 @@ namespace SyriFen.YA3.ConfigurationWindow
 							PopulateRingtones();
 						}
 						catch( ApplicationException ex ) {
-							MessageHelper.ShowMessage( "ringtoneaddfailed", "ringtoneaddfailed", "ringtoneaddfailedmessage", ex.ToString(), ResourceHelper.GetResourceManager() );
+							// A window of this one, as the invalid ringtone box below.
+							MessageHelper.ShowMessage( "ringtoneaddfailed", "ringtoneaddfailed", "ringtoneaddfailedmessage", ex.ToString(), ResourceHelper.GetResourceManager() ).Owner = this;
 						}
 					}
 					else {

@@ -840,6 +840,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             newContact.FirstName = subtypeName[0] as string;
             newContact.MiddleName = subtypeName[1] as string;
             newContact.LastName = subtypeName[2] as string;
+            newContact.ContactType = Contacts.ContactType.Personal;
 
             this.actionlistservice.ExecuteAction("CreateContact", this, new object[]{ (Contacts.IContact) newContact} );
         }
