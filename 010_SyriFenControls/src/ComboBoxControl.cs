@@ -657,7 +657,7 @@ namespace SyriFen.Controls {
 
         private void OnDropDownRequested(object sender, EventArgs e) {
             // Kept so that Escape can restore this text when nothing is selected.
-            oldText = comboBox.SelectedText;
+            oldText = comboBoxPiece.Text;
             comboBox.DroppedDown = true;
         }
 

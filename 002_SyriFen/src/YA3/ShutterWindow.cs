@@ -56,9 +56,9 @@ namespace SyriFen.YA3
 
 		/// <summary>
 		/// The room the dock panel leaves in the form, taken while the panel is still in it. Docked,
-		/// the panel sits in the main window's dock area, out of this hidden form, and other code
-		/// may change the form's height: the panel's collapsed and expanded heights are the form's
-		/// less this room.
+		/// the panel sits in the main window's dock area, out of this hidden form; undocked, it comes
+		/// back into the form at its own height. Other code may change the form's height: the panel's
+		/// collapsed and expanded heights are the form's less this room.
 		/// </summary>
 		private int panelMargin;
 
@@ -323,7 +323,7 @@ namespace SyriFen.YA3
 				SuspendLayout();
 				// Record the expanded height before the height is changed, so that expanding again
 				// can restore it.
-				expandedHeight = dockablePanel.Parent == this ? Height : dockablePanel.Height + panelMargin;
+				expandedHeight = dockablePanel.Height + panelMargin;
 				yaGrabPanel1.Collapsed(true, yaGrabPanel1.Width);
 				// While collapsed, the maximum and minimum heights are both pinned to
 				// CollapsedHeight, so the window cannot be resized vertically until it is expanded
@@ -335,10 +335,7 @@ namespace SyriFen.YA3
 				minimumSize.Height = CollapsedHeight;
 				MinimumSize = minimumSize;
 				ResumeLayout(true);
-				if (dockablePanel.Docked)
-				{
-					dockablePanel.Height = Height - panelMargin;
-				}
+				dockablePanel.Height = Height - panelMargin;
 				Refresh();
 			}
 			else
@@ -355,11 +352,8 @@ namespace SyriFen.YA3
 				ResumeLayout(true);
 				// The dock panel fills the width left of the side bar. For example, a 360 wide
 				// window with a 26 wide side bar gives 334. Docked, it keeps the dock's width.
-				if (dockablePanel.Docked)
-				{
-					dockablePanel.Height = Height - panelMargin;
-				}
-				else
+				dockablePanel.Height = Height - panelMargin;
+				if (!dockablePanel.Docked)
 				{
 					dockablePanel.Width = Width - sideBarControl1.Width;
 				}

@@ -779,6 +779,7 @@ namespace SyriFen.YA3.CommunicationWindow
 					contact.MiddleName	= name[1] as string;
 					contact.LastName	= name[2] as string;
 					contact.ContactType	= ContactType.Personal;
+					contact.Phones[0].ContactType	= ContactType.Personal;
 					contact.PIMType		= PIMType.Outlook;
 				}
 

@@ -1039,6 +1039,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				if (displayname.Length == 0)
 				{
 					ShowMessageBox("entervalidname");
+					listView.UpdateView();
 					return;
 				}
 

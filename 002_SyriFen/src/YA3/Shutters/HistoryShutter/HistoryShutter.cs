@@ -841,6 +841,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             newContact.MiddleName = subtypeName[1] as string;
             newContact.LastName = subtypeName[2] as string;
             newContact.ContactType = Contacts.ContactType.Personal;
+            newContact.Phones[0].ContactType = Contacts.ContactType.Personal;
 
             this.actionlistservice.ExecuteAction("CreateContact", this, new object[]{ (Contacts.IContact) newContact} );
         }
