@@ -76,6 +76,8 @@ namespace SyriFen.ElderixSoftphone
 				{
 					try
 					{
+						lock (this)
+						{
 						IHxVARIANTCollection coll = wave.getDeviceNames((int)SoundDevice.Input) as IHxVARIANTCollection;
 						string[] newInput = CollectionToStringArray(coll);
 
@@ -137,6 +139,7 @@ namespace SyriFen.ElderixSoftphone
 							alertDevices[outputDevices.Length] = ((ISound)this).EmptyDeviceName;
 							OnDeviceChange(new DeviceChangeEventArgs(this, changes));
 						}
+						}
 
 						// Devices are polled about once a second; a change shows up at most that
 						// long after it happens.
@@ -151,6 +154,15 @@ namespace SyriFen.ElderixSoftphone
 							// After a failure the COM object is rebuilt and the last chosen
 							// devices are reapplied; a null recent name means that device was
 							// never set and is skipped.
+							lock (this)
+							{
+							if (wave != null)
+							{
+								try { wave.shutdown(); }
+								catch { }
+								try { Marshal.ReleaseComObject(wave); }
+								catch { }
+							}
 							wave = new HxWave2Class();
 							wave.initialize(voiceEffectMode);
 							if (recentAlert != null)
@@ -159,8 +171,9 @@ namespace SyriFen.ElderixSoftphone
 								((ISound)this).SetWaveDevice(SoundDevice.Input, recentInput);
 							if (recentOutput != null)
 								((ISound)this).SetWaveDevice(SoundDevice.Output, recentOutput);
+							}
 						}
-						catch (InvalidCastException) { }
+						catch (Exception) { Thread.Sleep(1000); }
 					}
 				}
 			}
