@@ -156,14 +156,19 @@ namespace SyriFen.DesktopAssistant.PIM
 			}
 			remove
 			{
+				bool lastRemoved;
 				lock (synchObject)
 				{
 					advisoryUpdated -= value;
 
 					// Stops and releases Outlook only when the last subscriber has gone.
-					if (advisoryUpdated == null)
-						Stop();
+					lastRemoved = advisoryUpdated == null;
 				}
+
+				// Stop joins the building thread, whose finally block takes synchObject, so it
+				// is called outside the lock.
+				if (lastRemoved)
+					Stop();
 			}
 		}
 
