@@ -303,7 +303,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 				if ( StringTools.MeasureAccurateStringWidth(g, a, titleBar.Font) > a_title_width - t_width )
 				{
 					int ellipsis_width = StringTools.MeasureAccurateStringWidth(g, "...", titleBar.Font);
-					while ( StringTools.MeasureAccurateStringWidth(g, a, titleBar.Font) > a_title_width - (t_width + ellipsis_width) )
+					while ( a.Length > 0 && StringTools.MeasureAccurateStringWidth(g, a, titleBar.Font) > a_title_width - (t_width + ellipsis_width) )
 					{
 						a = a.Substring(0, a.Length-1);
 					}
@@ -1186,7 +1186,6 @@ namespace SyriFen.KMUserInterface.KMWindow
 						this.Set_ContactFullName();
 						this.Set_SearchCriteria();
 						this.Fit_ContactNameLabel();
-						this.InitializeInfoList();
 						break;
 					}
 				}
