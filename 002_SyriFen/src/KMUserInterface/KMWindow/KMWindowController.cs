@@ -90,6 +90,9 @@ namespace SyriFen.KMUserInterface.KMWindow
                             window.Close();
                         }
                     }
+					mapContactToWindow.Clear();
+					windowList.Clear();
+					windowStack.Clear();
 
 					actionlistservice.UnregisterAction("ShowKMWindow");
 
@@ -107,6 +110,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 				if (args[0]!=null && !(arg1 is IContact)) throw new ArgumentException("ShowKMWindow Action: invalid argument 0 (expected contact).");
 
 				contact=(IContact)arg1;
+				if (contact==null) return;
 
 				// The window is created on the main UI thread, whichever thread raised the action.
 				App.MainUIThread.Execute(new MyDelegate(DoShow), new object[] {contact});
