@@ -661,6 +661,10 @@ namespace SyriFen.KMUserInterface.PropertySheet {
         private void OnIndexOn(object sender, EventArgs e) {
 
             if (disposed) { return; }
+            if (theDialogHolder.ShowingDialog) {
+                theDialogHolder.Dialog.Activate();
+                return;
+            }
             KMPropertySheetIndexCriteria dlg = new KMPropertySheetIndexCriteria(OnIndexCriteriaResult);
             dlg.KMSettings = KMSettings.Clone() as SyriFen.Search.KMSearch.KMIndexSettings;
             dlg.StartPosition = FormStartPosition.CenterScreen;
@@ -817,6 +821,10 @@ namespace SyriFen.KMUserInterface.PropertySheet {
 
         private void OnNewOutlookFolder(object sender, EventArgs e) {
             if (disposed) { return; }
+            if (theDialogHolder.ShowingDialog) {
+                theDialogHolder.Dialog.Activate();
+                return;
+            }
             GetOutlookFolder(null, OnOutlookFolderBrowserResult_New);
         }
 
