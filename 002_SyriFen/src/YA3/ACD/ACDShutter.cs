@@ -871,6 +871,7 @@ namespace SyriFen.YA3.ACD
 		private void StartTimer()
 		{
 			m_Seconds = 0;
+			m_Minutes = 0;
 			TimerLabel.Text = SecondsToText();
 			timer.Enabled = true;
 			timer.Start();
@@ -1176,8 +1177,8 @@ namespace SyriFen.YA3.ACD
 					// This runs on the caller's thread, while SetBusy above is marshalled to the
 					// UI thread, so the two may not run in the order written.
 					AvailCombo.Text = ((IReason)AvailCombo.Items[1]).Label;
-					m_BusyPending = false;
 				}
+				m_BusyPending = false;
 				
 				if( !m_Busy )
 				{
