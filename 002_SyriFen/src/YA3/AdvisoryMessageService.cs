@@ -418,7 +418,7 @@ namespace SyriFen.YA3
             if (existing != holder.Type)
             {
                 // Register to Outlook advisory manager
-                if (holder.Type == AdvisoryType.OutlookCalendar)
+                if (holder.Type == AdvisoryType.OutlookCalendar && !offlineService.GetOffline())
                 {
                     OutlookAdvisoryManager.Instance.AdvisoryUpdated += new EventHandler(OnAdvisoryUpdated);
                 }
