@@ -184,6 +184,11 @@ namespace SyriFen.YA3
 
         private void OnLineConnected(object sender, StatusChangeEventArgs args)
         {
+            if (args.CallData.CallID != call.CallData.CallID)
+            {
+                return;
+            }
+
             // A reconnect after dialtone starts a fresh talk time; a resume from hold keeps the
             // time counted so far.
             if (isDisconnected)
