@@ -34,7 +34,7 @@ namespace SyriFen.YA3
 		/// <param name="context"></param>
 		protected Caller(SerializationInfo info, StreamingContext context)
 		{
-			// A missing entry leaves the field null, which then makes Equals and GetHashCode
+			// A missing entry leaves the field null, which then makes GetHashCode
 			// throw.
 			try{this.callerName	= info.GetString("CallerName");}catch (SerializationException){}
 			try{this.phoneLabel	= info.GetString("PhoneLabel");}catch (SerializationException){}
@@ -79,12 +79,12 @@ namespace SyriFen.YA3
 				return false;
 
 			Caller other = (Caller)obj;
-			// Needs non-null CallerName, PhoneLabel and PhoneNumber on this instance; a null on
-			// the other side just makes the result false.
+			// A null CallerName, PhoneLabel or PhoneNumber on either side is compared as a
+			// value; two nulls are equal.
 			if (
-				this.CallerName.Equals(other.CallerName) &&
-				this.PhoneLabel.Equals(other.PhoneLabel) &&
-				this.PhoneNumber.Equals(other.PhoneNumber))
+				string.Equals(this.CallerName, other.CallerName) &&
+				string.Equals(this.PhoneLabel, other.PhoneLabel) &&
+				string.Equals(this.PhoneNumber, other.PhoneNumber))
 			{
 				return true;
 			}
