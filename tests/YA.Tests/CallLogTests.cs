@@ -40,6 +40,11 @@ namespace YA.Tests
 					Assert.Equal(2, DbTableTools.GetNoOfEntries(connection, filter.SQLCount));
 					Assert.True(DbTableTools.ReadStringField(connection, filter.SQLFilter, out latest));
 					Assert.Equal("late", latest);
+
+					// Over two months, the latest day still comes first.
+					filter.MinDate = new DateTime(2026, 11, 1);
+					Assert.True(DbTableTools.ReadStringField(connection, filter.SQLFilter, out latest));
+					Assert.Equal("late", latest);
 				}
 			}
 			finally

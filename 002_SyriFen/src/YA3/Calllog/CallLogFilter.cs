@@ -262,12 +262,12 @@ namespace SyriFen.YA3.Calllog
 			string result = string.Empty;
 			if (sortOrder.Length > 0)
 			{
-				result = " order by " + FormatSortItem(sortOrder[0]);
+				result = " order by " + FormatDirectedSortItem(sortOrder[0]);
 				// The direction applies to every key, so all columns sort the same way.
 				if(!ascending) result  += " DESC";
 				for (int i=1;i<sortOrder.Length;i++)
 				{
-					result += "," + FormatSortItem(sortOrder[i]);
+					result += "," + FormatDirectedSortItem(sortOrder[i]);
 					if(!ascending) result  += " DESC";
 				}
 				// A calldate term is always appended last so rows that tie on the chosen keys
@@ -277,6 +277,17 @@ namespace SyriFen.YA3.Calllog
 			}
 
 			return result;
+		}
+
+		/// <summary>
+		/// Returns a sort item with the direction applied to every column but the last, which
+		/// the caller completes.
+		/// </summary>
+		private string FormatDirectedSortItem(SortOrder order)
+		{
+			string item = FormatSortItem(order);
+			if (!ascending) item = item.Replace("), ", ") DESC, ");
+			return item;
 		}
 
 		private static string FormatSortItem(SortOrder order)
