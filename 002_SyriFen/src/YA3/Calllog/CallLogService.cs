@@ -1192,6 +1192,8 @@ namespace SyriFen.YA3.Calllog {
 			// Open annotations are written into their log entries before the call state is saved.
 			foreach(CallAnnotation annotation in CallAnnotation.GetActiveAnnotations()) {
 				ICallLogEntry2 entry=GetCall(annotation.Call.CallData.CallID);
+				if(entry==null)
+					continue;
 				annotation.UpdateCallLogEntry(entry,true);
 				Update(entry);
 			}
