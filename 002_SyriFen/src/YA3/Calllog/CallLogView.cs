@@ -44,11 +44,12 @@ namespace SyriFen.YA3.Calllog {
                     throw;
                 }
 
-				// The filter is kept only as a clone; a filter that is not ICloneable, or whose
-				// clone is not an ICallLogFilter, leaves this.filter null.
+				// The filter is kept as a clone when possible; a filter that is not ICloneable, or whose
+				// clone is not an ICallLogFilter, is kept as passed in.
+				this.filter = filter;
 				ICloneable c = filter as ICloneable;
 				if(c != null) {
-					this.filter = c.Clone() as ICallLogFilter;
+					this.filter = (c.Clone() as ICallLogFilter) ?? filter;
 				}
             }
         }
