@@ -326,12 +326,11 @@ namespace SyriFen.YA3.ChatWindow
 					foreach (IPhone phone in clickedContact.Phones)
 					{
 						pn = phone.Number;
-						// The first account code is appended before comparing, but the menu text
-						// holds only Number, so a phone with account codes never matches and
-						// foundPhone stays null.
+						// The first account code is appended to pn, but the menu text holds only
+						// Number, so Number alone is compared.
 						if (phone.AccountCodes.Length > 0)
 							pn += phone.AccountCodes[0].Number;
-						if ((phone.Label == phoneLabel) && (pn == phoneNumber))
+						if ((phone.Label == phoneLabel) && (phone.Number == phoneNumber))
 						{
 							foundPhone = phone;
 							break;
