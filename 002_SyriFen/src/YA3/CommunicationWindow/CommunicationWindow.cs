@@ -2828,7 +2828,7 @@ namespace SyriFen.YA3.CommunicationWindow
 			//and there's a resolved contact, a contact can collab, and the contact is
 			//on our presence.
 
-			if(call.CallData == null)
+			if(call == null || call.CallData == null)
 				return;
 
 			if (!App.FeatureTable[(int)YAFeature.Collab].Enabled && !App.FeatureTable[(int)YAFeature.Video].Enabled)
