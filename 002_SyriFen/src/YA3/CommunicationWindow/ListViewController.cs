@@ -102,9 +102,9 @@ namespace SyriFen.YA3.CommunicationWindow
             }
             set
             {
-                // Only an ArrayList is accepted. Any other IList becomes null here, and later row
-                // access will then fail.
-                rowDataList = value as ArrayList;
+                // An ArrayList is used directly. Any other IList is wrapped so row access works on
+                // the same underlying list.
+                rowDataList = value as ArrayList ?? (value != null ? ArrayList.Adapter(value) : null);
                 UpdateView();
             }
         }
