@@ -603,7 +603,7 @@ namespace SyriFen.YA3.CommunicationWindow
 
 			// The icon is shown only for a single unambiguous match, since the shortcut opens the
 			// window for exactly one selected contact.
-			if(null != rowData && !rowData.ResolvedContact.MultipleMatches && null != rowData.ResolvedContact.SelectedContact)
+			if(null != rowData && null != rowData.ResolvedContact && !rowData.ResolvedContact.MultipleMatches && null != rowData.ResolvedContact.SelectedContact)
 			{
 				knowledgeManagementIconBox.Image = AppColors.FlatControl.ReplaceColor(Images.getImage(this.GetType().Assembly, "SyriFen.YA3.Resources.km_icon.ico"));
 				ToolTips.SetToolTip(knowledgeManagementIconBox, LocalizationHelper.LoadString("knowledgemanagement", ResourceHelper.GetResourceManager()));
