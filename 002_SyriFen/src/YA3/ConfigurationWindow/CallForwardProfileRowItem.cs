@@ -122,7 +122,8 @@ namespace SyriFen.YA3.ConfigurationWindow
 			
 			// This restores the name from when editing first started, and through the text-change
 			// handler also restores it on the profile.
-			Text = previousLabel;
+			if(previousLabel != null)
+				Text = previousLabel;
 			previousLabel = null;
 		}/* void CancelEditing() */
 
