@@ -385,6 +385,8 @@ namespace SyriFen.YA3.ConfigurationWindow
             else
             {
                 // Ringtone controls are always disabled for non-softphone lines
+                this.answerCheckBox.Enabled = true;
+                this.dialCheckBox.Enabled = true;
                 this.ringtonesDropDownList.Enabled = false;
                 this.playButton.Enabled = false;
                 this.stopButton.Enabled = false;
