@@ -227,7 +227,8 @@ namespace SyriFen.YA3.ConfigurationWindow
 			appSettingsScreenPopInfoTable = appSettings.ScreenPopInfoTable;
 
 			// HoldSettings indexes the table by every current line's extension, so any missing
-			// lines are added and written back before the rows are built.
+			// lines are added before the rows are built, and written back here when the default
+			// extension is new.
 			if (!appSettingsScreenPopInfoTable.Contains(appSettings.DefaultExtension))
 			{
 				AddNewScreenPopSettings(appSettingsScreenPopInfoTable);
@@ -262,6 +263,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 		/// </summary>
 		private void OnPhoneLinesChanged(object sender, LinesChangedEventArgs<MitaiLine> e)
 		{
+			AddNewScreenPopSettings(appSettingsScreenPopInfoTable);
 			screenPopInfoTable = HoldSettings(appSettingsScreenPopInfoTable);
 			originalScreenPopInfoTable = screenPopInfoTable.Clone();
 
