@@ -362,7 +362,7 @@ namespace SyriFen.YA3.ContactImportCheckerService
 		
 		protected override void Dispose( bool disposing )
 		{
-			if( disposing )
+			if( disposing && !this.IsDisposed )
 			{
 				if(components != null)
 				{
