@@ -377,7 +377,7 @@ namespace SyriFen.YA3.ContactResolver
         {
             this.userButtonClicked = true;
             this.HandleButtonClick(sender);
-            // The flag set above lets this Close pass through OnClosing without being cancelled.
+            // The flag set above lets this Close pass through OnClosing without a second report.
             this.Close();
         }
 
@@ -439,9 +439,9 @@ namespace SyriFen.YA3.ContactResolver
         {
             if (!this.userButtonClicked)
             {
-                // Any close not started by a button, such as Alt+F4, is cancelled here but still
-                // reports a cancel to subscribers; the form stays open.
-                e.Cancel = true;
+                // Any close not started by a button, such as Alt+F4, reports a cancel to
+                // subscribers once and is then allowed to proceed.
+                this.userButtonClicked = true;
                 this.HandleButtonClick(this.cancelButton);
             }
 
