@@ -331,10 +331,12 @@ namespace SyriFen.YA3.ContactResolver
 						req.Result.SetResolved(true);
 						break;
 					}
+
+					req = null;
 				}
 
-				// req is the last request visited, so when no job ID matched, that request is
-				// still marked idle and notified.
+				// req is the request whose job ID matched, or null when none matched, so no
+				// unrelated request is marked idle and notified.
 				if (req != null)
 				{
 					req.ResolvingInProgress = false;
