@@ -105,6 +105,7 @@ namespace SyriFen.YA3
 
 		Hashtable buttonsToValues = new Hashtable();
 		Hashtable keyValues = new Hashtable();
+		Hashtable keysDown = new Hashtable();
 
 
 		private System.Windows.Forms.Label label;
@@ -602,6 +603,7 @@ namespace SyriFen.YA3
 				// releases it.
 				DialPadButtonControl c = getButtonfromButtonValue(valPressed);
 				c.Pressed = true;
+				keysDown[e.KeyCode] = valPressed;
 
 				// Play the DTMF Tone
 				PlayTone(valPressed);
@@ -623,9 +625,14 @@ namespace SyriFen.YA3
 				return;
 			}
 
-			// The value on key-up is worked out from the Shift state at the moment of release, not
-			// the state when the key went down.
+			// The value on key-up is the one worked out when the key went down, so a change of the
+			// Shift state in between does not change it.
 			ButtonValues valPressed = getButtonValueFromKeyPress(e.KeyCode, e.Shift);
+			if(keysDown[e.KeyCode] != null)
+			{
+				valPressed = (ButtonValues)keysDown[e.KeyCode];
+				keysDown.Remove(e.KeyCode);
+			}
 
 			// As in OnKeyDown, unknown keys go to ButtonUp listeners with their KeyCode attached.
 			if(valPressed.Equals(ButtonValues.DPInvalid))
