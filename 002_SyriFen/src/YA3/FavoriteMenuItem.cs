@@ -220,7 +220,10 @@ namespace SyriFen.YA3
                                         IPhone p = SearchPhone();
                                         // This clears the flag on the phone whose label and
                                         // number-plus-account-code match this favourite.
-                                        p.Favorite = false;
+                                        if (p != null)
+                                        {
+                                                p.Favorite = false;
+                                        }
                                         break;
                                 }
                                 case FavoriteType.EmailAddress:
