@@ -142,7 +142,7 @@ namespace SyriFen.YA3
 		/// </summary>
 		protected override void OnInputTextBoxKeyDownEventHandler (object sender, KeyEventArgs e)
 		{
-			if (e.KeyCode == Keys.Return)
+			if (e.KeyCode == Keys.Return && this.okButton.Enabled)
 			{
 				base.DoCall (this, new PhoneEntryClosedEventArgs (this.InputText));
 			}
