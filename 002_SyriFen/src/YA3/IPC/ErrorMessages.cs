@@ -38,6 +38,14 @@ namespace SyriFen.YA3.IPC
         private static void ShowError(ErrorTypes type, string caption, 
             string title, string text)
         {
+            // The dialog is only touched on the thread that owns it.
+            Form dialog = errorDialog;
+            if (dialog != null && dialog.InvokeRequired)
+            {
+                dialog.Invoke(new ShowCallback(delegate { ShowError(type, caption, title, text); }));
+                return;
+            }
+
             //the same error is already shown, just bring it to the front
             if (errorType == type)
             {
