@@ -26,8 +26,8 @@ namespace SyriFen.YA3
 	public class LicensingManager
 	{
 		/// <summary>
-		/// DoShowMessage and HideSplash use this without a null check, so it must be set before
-		/// either runs. Only DetermineAuthenticatedUser allows it to be null.
+		/// HideSplash uses this without a null check, so it must be set before it runs. Only
+		/// DetermineAuthenticatedUser and DoShowMessage allow it to be null.
 		/// </summary>
 		public static Splash splashScreen = null ;
 
@@ -113,14 +113,16 @@ namespace SyriFen.YA3
 		private static bool DoShowMessage (string captionKey, string titleKey, string textKey, string details, bool ask)
 		{
 			// hide splashscreen and make sure's its truly hidden (invoke halts calling thread until the call is complete)
-			splashScreen.Invoke (new MethodInvoker (splashScreen.HideSplash));
+			if (splashScreen != null)
+				splashScreen.Invoke (new MethodInvoker (splashScreen.HideSplash));
 
 			// if the message does not need to have any response from the
 			// user, we can do a normal modal call (not a thread invokation)
 			if (!ask)
 			{
 				MessageHelper.ShowModalMessage(captionKey, titleKey, textKey, details, ResourceHelper.GetResourceManager ());
-				splashScreen.Invoke (new MethodInvoker (splashScreen.RestoreSplash));
+				if (splashScreen != null)
+					splashScreen.Invoke (new MethodInvoker (splashScreen.RestoreSplash));
 
 				return true ;
 			}
@@ -145,7 +147,8 @@ namespace SyriFen.YA3
 			}
 
 			//Continue showing the splash as we continue the login process
-			splashScreen.Invoke (new MethodInvoker (splashScreen.RestoreSplash));
+			if (splashScreen != null)
+				splashScreen.Invoke (new MethodInvoker (splashScreen.RestoreSplash));
 
 			return true;
 		}
