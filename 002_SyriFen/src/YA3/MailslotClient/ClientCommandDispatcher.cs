@@ -40,7 +40,7 @@ namespace SyriFen.YA3.MailslotClient {
 					mailslot.Receive(out cmd);
 
 					if (Perform != null) {
-						Events.FireAsync(new EventHandler(this.Perform), this, new EventArgs());
+						Events.FireAsync(new EventHandler(this.Perform), this, new CommandEventArgs(cmd));
 					}
 				} catch (Exception e) {
 					// Exceptions are swallowed here so one bad command does not end the listener
@@ -66,7 +66,13 @@ namespace SyriFen.YA3.MailslotClient {
 		/// <summary>Gets command received</summary>
 		public string Command { get { return cmd; } }
 
-		/// <summary>event fires when a command is recieved</summary>
+		/// <summary>event fires when a command is recieved; its args are a CommandEventArgs</summary>
 		public event EventHandler Perform;
+
+		/// <summary>Carries the command of one receive, which the next receive cannot overwrite</summary>
+		public class CommandEventArgs : EventArgs {
+			public readonly string Command;
+			public CommandEventArgs(string command) { Command = command; }
+		}
 	}
 }

@@ -124,12 +124,12 @@ namespace SyriFen.YA3.MailslotClient
         protected abstract void ProcessCommand(IDictionary cmd);
 
         /// <summary>
-        /// Raised by the dispatcher; the text is read from its current Command when the event
-        /// fires.
+        /// Raised by the dispatcher on a pool thread; the text comes with the event, so a command
+        /// received meanwhile does not replace it.
         /// </summary>
         void OnPerform(object sender, EventArgs e)
         {
-            ProcessCommand(Unpack(dispatcher.Command));
+            ProcessCommand(Unpack(((ClientCommandDispatcher.CommandEventArgs)e).Command));
         }
 
         private class MessageHash : Hashtable
