@@ -228,7 +228,7 @@ namespace SyriFen.YA3.MailslotClient
         /// <summary>
         /// Strips an extension prefix and the blanks after it, e.g. "ext 1234" becomes "1234".
         /// </summary>
-        private readonly string extPatten = @"(x|x.|ext|ext.|Ext|Ext.)\s+";
+        private readonly string extPatten = @"(x|x.|ext|ext.|Ext|Ext.)\s*(?=\d)";
         /// <summary>
         /// An extension of three to five digits with a prefix, e.g. "x 1234".
         /// </summary>
