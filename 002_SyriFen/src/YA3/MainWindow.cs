@@ -784,7 +784,10 @@ namespace SyriFen.YA3
                      dockable.Visible )
                 {
                     ShutterWindow shutter = dockable.OriginalOwnerForm as ShutterWindow;
-                    shutter.Collapsed = sideBar.Collapsed;
+                    if ( null != shutter )
+                    {
+                        shutter.Collapsed = sideBar.Collapsed;
+                    }
                 }
             }
 
