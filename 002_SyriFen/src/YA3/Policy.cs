@@ -53,6 +53,9 @@ namespace SyriFen.YA3
 		/// <param name="context"></param>
 		protected Policy(SerializationInfo info, StreamingContext context)
 		{			
+			this.name = string.Empty;
+			this.callers = new CallerList();
+			this.destination = new Destination(string.Empty, string.Empty);
 			try{this.name = info.GetString("Name");}catch (SerializationException){}
 			try
 			{
@@ -73,7 +76,7 @@ namespace SyriFen.YA3
 				else if (condString.Equals(LocalizationHelper.LoadString("isnotoneof", ResourceHelper.GetResourceManager())))
 					this.condition = PolicyConditionEnum.IsNotOneOf;
 			}
-			// A missing entry keeps the empty CallerList default from the field setup, but a
+			// A missing entry keeps the empty CallerList default set above, but a
 			// stored null leaves the list null, and Equals then returns false.
 			try{this.callers = info.GetValue("Callers", typeof(CallerList)) as CallerList;}catch (SerializationException){}
 			try{this.effectiveImmediately = info.GetBoolean("EffectiveImmediately");}catch (SerializationException){}
