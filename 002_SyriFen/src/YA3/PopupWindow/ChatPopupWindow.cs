@@ -371,6 +371,10 @@ namespace SyriFen.YA3.PopupWindow
 
 		private void GetMessengerContacts(IContact contact)
 		{
+			if (msnService == null)
+			{
+				return;
+			}
 			// Unhook before re-matching, so at most one OnMessengerContactStatusChanged
 			// subscription is held. The same either-contact test is used by every place that
 			// unhooks.
@@ -464,7 +468,7 @@ namespace SyriFen.YA3.PopupWindow
 			{
 				return;
 			}
-			if (session.Initiator.LoginName == args.contact.LoginName && presenceService != null)
+			if (session.Initiator.LoginName == args.contact.LoginName && wiredRedService != null)
 			{
 				telephonyPresenceIcon.Image = SyriFen.Controls.Library.AppColors.FlatControl.ReplaceColor(wiredRedService.GetTelephonyStatusImage(session.Initiator));
 			}
@@ -532,8 +536,11 @@ namespace SyriFen.YA3.PopupWindow
 
 		private void FlashChatWindow()
 		{
-			// Activate runs on whatever thread raised the session event, before the Invoke.
-			Activate();
+			// Activate is marshalled to the UI thread, before the Invoke.
+			if (IsHandleCreated)
+			{
+				Invoke(new MethodInvoker(Activate));
+			}
 			ActionListService als = (ActionListService)App.ServiceRegistry.Lookup(typeof(ActionListService).FullName);
 			als.ExecuteAction("FlashChatWindow", this, session);
 		}
@@ -631,7 +638,7 @@ namespace SyriFen.YA3.PopupWindow
 				lcsPresenceIcon.Image = null;
 				// The presence handler was added when the session UI was set up; this check gates
 				// its removal on the session having an initiator.
-				if (session != null && session.Initiator != null)
+				if (session != null && session.Initiator != null && presenceService != null)
 				{
 					presenceService.ContactStatusChanged -= new StatusChangeHandler(OnPresenceServiceContactStatusChanged);
 				}
