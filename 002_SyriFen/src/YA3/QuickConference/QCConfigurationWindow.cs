@@ -83,7 +83,7 @@ namespace SyriFen.YA3.QuickConference
 			// the indexer from being reached for an absent feature.
 			this.qcLicensed = App.FeatureTable.Features.Contains( (int)YAFeature.QCIntegration ) && App.FeatureTable[(int)YAFeature.QCIntegration].Enabled;
 
-			// The color handler is removed again in Dispose; the offline and controller handlers
+			// The color and offline handlers are removed again in Dispose; the controller handlers
 			// are not removed there.
 			SyriFen.Controls.Library.AppColors.Changed += new MethodInvoker( OnStockPaintObjectsChanged );
 			this.UpdateControls();
@@ -113,6 +113,7 @@ namespace SyriFen.YA3.QuickConference
 				}
 				
 				SyriFen.Controls.Library.AppColors.Changed -= new MethodInvoker( OnStockPaintObjectsChanged );
+				this.offlineSrv.Change -= new SyriFen.Framework.OfflineService.OfflineChanged(OnOfflineSrvChange);
 			}
 			base.Dispose( disposing );
 		}		
