@@ -19,7 +19,7 @@ namespace SyriFen.YA3.QuickConference
 				{
 					throw new ApplicationException("Service "+this.ID+"  is already started");
 				}
-				this.started = true;
+				this.Initialize();
 			}
 			return this.started;
 		}
