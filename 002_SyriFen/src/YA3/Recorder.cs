@@ -222,10 +222,9 @@ namespace SyriFen.YA3
                 }
 
                 this.Stopwatch.Stop();
+                // Runs only for this recorder's own recording.
+                this.RecordingState = RecordingState.stopped;
             }
-            // Runs for any recording's stop, not only this one, so every recorder's state becomes
-            // stopped.
-            this.RecordingState = RecordingState.stopped;
         }
 
         private void OnRecordingFailed(object sender, RecordingEventArgs e)
