@@ -291,6 +291,7 @@ namespace SyriFen.YA3
 			resources.ApplyResources(this.searchTextBox, "searchTextBox");
 			this.searchTextBox.Name = "searchTextBox";
 			this.searchTextBox.KeyDown += new System.Windows.Forms.KeyEventHandler(this.searchTextBox_KeyDown);
+			this.searchTextBox.TextChanged += new System.EventHandler(this.OnSearchTextBoxTextChanged);
 			// 
 			// titlebarControl1
 			// 
