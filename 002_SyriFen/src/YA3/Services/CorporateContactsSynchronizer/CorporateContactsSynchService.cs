@@ -187,10 +187,6 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
             mContact.ContactType = ContactType.Corporate;
         }
 
-        // update the last update DateTime in the store service
-        storeService[ registerKey ] = lastUpdateTime;
-        storeService[ previousServerRegisterKey ] = currentServerIPAndPort;
-
         // perform synchronization
         if ( memberships.Length > 0 )
         {
@@ -204,6 +200,10 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
           Log.LogInfo( "ContactsSynchronizer", "No changes in corporate directory; no need to synchronize." );
         }
 
+        // update the last update DateTime in the store service
+        storeService[ registerKey ] = lastUpdateTime;
+        storeService[ previousServerRegisterKey ] = currentServerIPAndPort;
+
         // fire an event to notify about synchronizaiton process finishing
         if(null != SynchronizingFinished)
         {
@@ -213,10 +213,10 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
       }
       catch ( ThreadAbortException )
       {
-        // Cancels the abort so the thread can log and exit normally instead of rethrowing.
+        // Cancels the abort so the thread can log and exit normally instead of rethrowing; no retry is made.
         Thread.ResetAbort();
         Log.LogError( "ContactsSynchronizer", "Corporate contacts synchronization was aborted." );
-        return false;
+        return true;
       }
       catch ( Exception ex )
       {
