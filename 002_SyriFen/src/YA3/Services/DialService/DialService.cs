@@ -779,7 +779,7 @@ namespace SyriFen.YA3.Services.DialService
 						if (contact.ContactType == SyriFen.Contacts.ContactType.Personal || phone.ContactType == SyriFen.Contacts.ContactType.Personal)
 						{
 							//only cache for Contact search result
-							if (this.IsCached(realPhoneNumber + numberSuffix))
+							if (this.IsCached(realPhoneNumber))
 							{
 								realPhoneNumber = (string)this.cache[realPhoneNumber];
 							}
