@@ -314,6 +314,8 @@ namespace SyriFen.YA3.SettingsShutter
 
 			if (disposing)
 			{
+				AppearanceService.Instance.Change -= new AppearanceService.AppearanceChanged(OnAppearanceServiceChanged);
+
 				if (profileSrv != null)
 				{
 					profileSrv.Changed -= new CallForwardProfilesService.CallForwardProfilesChangedEventHandler(OnProfileSrvChanged);
@@ -1450,10 +1452,11 @@ namespace SyriFen.YA3.SettingsShutter
 					}
 
 					// Reached when no line forwarding is active. Policies count as forwarding only
-					// when they are switched on and at least one exists. With a null activeProfile
-					// this dereference throws NullReferenceException, which the catch below does
-					// not handle; only ArgumentOutOfRangeException falls through to false.
-					return this.activeProfile.PoliciesActive &&
+					// when they are switched on and at least one exists. A null activeProfile
+					// counts as no forwarding. Only ArgumentOutOfRangeException is caught below
+					// and falls through to false.
+					return this.activeProfile != null &&
+						this.activeProfile.PoliciesActive &&
 						this.activeProfile.Policies != null &&
 						this.activeProfile.Policies.Count > 0;
 				}
