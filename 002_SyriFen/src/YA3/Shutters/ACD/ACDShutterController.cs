@@ -212,6 +212,7 @@ namespace SyriFen.YA3.Shutters.ACD {
                 this.m_Settings = SyriFen.YA3.ACD.ACDServiceProxy.GetSettings();
                 string no_reason = ACDShutterController.GetString("noreason");
                 this.m_Settings.BusyReasons[0].Label = no_reason;
+                this.TearDownDevice();
                 this.SubscribeForTelephonyEvents();
                 if ((this.m_Settings.BusyReasons == null)) {
                     SyriFen.Application.Log.LogError("ACD", "Could not get ACD settings from server.");
@@ -250,6 +251,7 @@ namespace SyriFen.YA3.Shutters.ACD {
             bool busy = false;
             if ((login.Length > 0)) {
                 busy = this.acdAgent.GetACDBusy();
+                this.m_Busy = busy;
                 this.m_LoggedIn = true;
                 this.m_AgentID = login;
                 string acdGroupDN = this.LookupACDGroupDN(login);
@@ -1042,7 +1044,7 @@ namespace SyriFen.YA3.Shutters.ACD {
                             // Each queued handler is caught and logged on its own, so one failing
                             // event does not drop the ones queued behind it.
                             try {
-                                ((SyriFen.Telephony.StatusChangeEventHandler)(parameters[0]))(parameters[1], ((SyriFen.Telephony.StatusChangeEventArgs)(parameters[2])));
+                                ((System.Delegate)(parameters[0])).DynamicInvoke(parameters[1], parameters[2]);
                             }
                             catch (System.Exception ex) {
                                 SyriFen.Application.Log.LogException("ACDShutterController", ex);
@@ -1082,7 +1084,7 @@ namespace SyriFen.YA3.Shutters.ACD {
                             object[] parameters;
                             parameters = (this.eventQueue.Dequeue() as object[]);
                             try {
-                                ((SyriFen.Telephony.StatusChangeEventHandler)(parameters[0]))(parameters[1], ((SyriFen.Telephony.StatusChangeEventArgs)(parameters[2])));
+                                ((System.Delegate)(parameters[0])).DynamicInvoke(parameters[1], parameters[2]);
                             }
                             catch (System.Exception ex) {
                                 SyriFen.Application.Log.LogException("ACDShutterController", ex);
