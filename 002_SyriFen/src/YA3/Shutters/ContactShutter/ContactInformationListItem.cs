@@ -47,8 +47,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
       ContactInformationWindow.MessengerListItemWarning MessengerWarning;
 
       /// <summary>
-      /// Stays true until the messenger value combo box is first filled, so PrepareValueComboBox
-      /// runs at most once per row even though Update runs many times.
+      /// Stays true until the messenger value combo box is filled, so PrepareValueComboBox runs
+      /// once per binding or kind change even though Update runs many times.
       /// </summary>
       bool firstRun;
 
@@ -797,6 +797,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
          if( row != null )
          {
             ContactInformationListData contactInformationRow = row as ContactInformationListData;
+            if( !ReferenceEquals( data, contactInformationRow ) )
+            {
+               firstRun = true;
+            }
             data              = contactInformationRow;
             labelEditLabel.Enabled     = true;
             valueEditLabel.Enabled     = true;
@@ -870,8 +874,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                defaultLabel.Text             = string.Empty;
             }
 
-            // The maximum length is set by kind: phone 60, e-mail 255, messenger 127. Communicator
-            // rows keep whatever limit the previous Update left.
+            // The maximum length is set by kind: phone 60, e-mail 255, messenger and communicator 127.
             if( contactInformationRow.Type == ContactInfoType.Phone )
             {
                valueEditLabel.MaxLength = 60;
@@ -881,7 +884,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                valueEditLabel.MaxLength = 255;
             }
 
-            if(contactInformationRow.Type == ContactInfoType.Messenger)
+            if(contactInformationRow.Type == ContactInfoType.Messenger ||
+               contactInformationRow.Type == ContactInfoType.Communicator)
             {
                valueEditLabel.MaxLength = 127;
                if(contactInformationRow.PresenceProvider == PresenceProvider.SIP)
@@ -1159,6 +1163,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
             data.IsDefault             = false;
 
             // Update the rest of the fields
+            firstRun = true;
             Update( data );
 
             // This check runs after Update, so it uses the row as it now stands. A value that
