@@ -268,7 +268,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		/// <summary>
 		/// Shortens contactName one character at a time until the name plus suffix, with room left
 		/// for "...", fits in the title bar minus a 16-pixel margin. The suffix is never shortened.
-		/// If the suffix alone is too wide, the name becomes empty and Substring throws.
+		/// If the suffix alone is too wide, the name becomes empty.
 		/// </summary>
 		private string GetDisplayableTitle(string contactName, string suffix)
 		{
@@ -280,7 +280,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				if (width > availableWidth)
 				{
 					int suffixLength = StringTools.MeasureAccurateStringWidth(g, "...", this.titleBar.Font);
-					while (StringTools.MeasureAccurateStringWidth(g, title, this.titleBar.Font) > availableWidth - suffixLength)
+					while (contactName.Length > 0 && StringTools.MeasureAccurateStringWidth(g, title, this.titleBar.Font) > availableWidth - suffixLength)
 					{
 						contactName = contactName.Substring(0, contactName.Length - 1);
 						title = contactName + suffix;
@@ -925,6 +925,23 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			}
 
 
+			if (phoneList.Count > 0)
+			{
+				theContact.Phones = (SyriFen.Contacts.IPhone[])phoneList.ToArray(typeof(SyriFen.Contacts.IPhone));
+				theContact.DefaultPhone = defaultPhone;
+			}
+			if (emailList.Count > 0)
+			{
+				theContact.Emails = (SyriFen.Contacts.IEmail[])emailList.ToArray(typeof(SyriFen.Contacts.IEmail));
+				theContact.DefaultEmail = defaultEmail;
+			}
+			if (presenceContactList.Count > 0)
+			{
+				theContact.Messengers = (SyriFen.Contacts.IPresenceContact[])presenceContactList.ToArray(typeof(SyriFen.Contacts.IPresenceContact));
+				foreach (SyriFen.Contacts.IPresenceContact pc in defaultPresenceContactList.Values)
+					theContact.SetDefaultMessenger(pc);
+			}
+
 			//check for possible no-op
 			if ((contact.ID != -1) && this.contact.Equals(theContact) && this.displaysettings == this.displayservice.GetSettings(this.contact))
 				return;
@@ -1128,7 +1145,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			{
 				// Writes the editor's current text into the data before it is removed from both
 				// lists.
-				listView.GetRowControl(data).Update(data);
+				if (listView.GetRowControl(data) != null)
+					listView.GetRowControl(data).Update(data);
 				int index = listController.IndexOf(data);
 				listRowsDataToDisplay.Remove(data);
 				listRowsData.Remove(data);
@@ -1182,7 +1200,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 						{
 							data.IsDefault = true;
 							SyriFen.Controls.ListViewControl.IRowControl rowControl = listView.GetRowControl(data);
-							rowControl.Update(data);
+							if (rowControl != null)
+								rowControl.Update(data);
 							break;
 						}
 					}
