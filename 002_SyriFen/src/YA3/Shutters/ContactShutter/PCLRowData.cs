@@ -279,9 +279,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
             set
             {
-                // Any value that is not a tree node is stored as null. IsContact is not
-                // recomputed, so the key is built with the old kind.
+                // Any value that is not a tree node is stored as null. IsContact is
+                // recomputed, so the key is built with the new kind.
                 this.data = value as ListViewTreeNode;
+                this.IsContact = !(this.data is ContactTreeGroupItem);
                 this.SetPrimaryKey();
             }
         }
