@@ -556,7 +556,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			{
 				IContact contact = rows[i].GetContact();
 
-				if (contact.GetDefaultMessenger(PresenceProvider.WiredRed) != null &&
+				if (contact != null && contact.GetDefaultMessenger(PresenceProvider.WiredRed) != null &&
 					contact.GetDefaultMessenger(PresenceProvider.WiredRed).LoginName !=
 					AppSettingsService.WiredRedUID)
 				{
