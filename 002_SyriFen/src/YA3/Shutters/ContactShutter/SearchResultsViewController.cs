@@ -41,6 +41,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		#region Private Data
 
 		private string[] searchTokens;
+		private IContactFilter lastSearchFilter;
 		private bool disposed;
 
 		#endregion
@@ -97,7 +98,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			base.DeleteContacts (groupsToContacts);
 
 			// after this delete take into account the deleted search results too
-			DoSearch (searchTokens);
+			if (lastSearchFilter != null)
+				DoSearch (lastSearchFilter);
+			else if (searchTokens != null)
+				DoSearch (searchTokens);
 		}
 
 		public override void CopyContactsToGroup(IContact[] contacts, IGroup destPimGroup)
@@ -136,6 +140,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			InitializeView();
 
 			searchTokens = nameTokens;
+			lastSearchFilter = null;
 
 			IContact[] foundContacts = null;
 
@@ -204,6 +209,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			DisableViewUpdates();
 			InitializeView();
 
+			lastSearchFilter = searchFilter;
+
 			// Results are requested in ascending order.
 			searchFilter.Ascending = true;
 
@@ -233,8 +240,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				UpdateFoundList(ref sortedlist, foundContacts);
 			}
 			
-			// The row list wraps the sorted list's values directly, so it is not a separate copy.
-			this.rowData = ArrayList.Adapter(sortedlist.GetValueList()); 
+			// The row list is a separate copy of the sorted list's values.
+			this.rowData = new ArrayList(sortedlist.GetValueList()); 
 			EnableViewUpdates();
 			Update();
 		}
