@@ -70,7 +70,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 				temp = string.Empty;
 			else
 				if (theEntry.Number == null || theEntry.Number.Length == 0)
-				temp = theEntry.Name;
+				temp = theEntry.Name == null ? string.Empty : theEntry.Name;
 			else if (theEntry.Name == null || theEntry.Name.Length == 0)
 				temp = theEntry.Number;
 			else
