@@ -50,7 +50,7 @@ namespace SyriFen.YA3
         {
             // Milliseconds are converted to ticks of 100 ns: 1500 ms gives 15,000,000 ticks, which
             // is 1.5 s.
-            ElapsedTime = TimeSpan.FromTicks(10000 * (Win32Utility.GetTickCount() - StopwatchStartTicks));
+            ElapsedTime = TimeSpan.FromTicks(10000L * (Win32Utility.GetTickCount() - StopwatchStartTicks));
         }
 
         public TimeSpan ElapsedTime
@@ -89,6 +89,10 @@ namespace SyriFen.YA3
             // Zero elapsed time means a fresh start; otherwise the start point is moved forward by
             // the paused interval. Example: started at 1000, stopped at 5000, restarted at 9000,
             // so the start becomes 5000 and the timer shows 4 s.
+            if (stopwatchTimer.Enabled)
+            {
+                return;
+            }
             if (ElapsedTime.Ticks == 0)
             {
                 // Start for the first time
