@@ -26,6 +26,7 @@ namespace SyriFen.YA3
 
         private bool isOutOfService = false;
         private System.Timers.Timer outOfServiceTimer;
+        private bool outOfServiceTimerArmed = false;
 
 
 
@@ -36,12 +37,14 @@ namespace SyriFen.YA3
 
         private void StartOutOfServerTimer()
         {
+            outOfServiceTimerArmed = true;
             outOfServiceTimer.Enabled = true;
             outOfServiceTimer.Start();
         }
 
         private void KillOutOfServiceTimer()
         {
+            outOfServiceTimerArmed = false;
             outOfServiceTimer.Stop();
             outOfServiceTimer.Enabled = false;
         }
@@ -60,6 +63,11 @@ namespace SyriFen.YA3
 
                 lock (this)
                 {
+                    if (!outOfServiceTimerArmed)
+                    {
+                        return;
+                    }
+
                     isOutOfService = true;
 
                     // Timer and switch events arrive off the UI thread, so mode changes are
@@ -69,7 +77,13 @@ namespace SyriFen.YA3
             }
             finally
             {
-                outOfServiceTimer.Start();
+                lock (this)
+                {
+                    if (outOfServiceTimerArmed)
+                    {
+                        outOfServiceTimer.Start();
+                    }
+                }
             }
         }
 
