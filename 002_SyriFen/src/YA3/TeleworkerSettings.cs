@@ -51,6 +51,10 @@ namespace SyriFen.YA3
 				{
 					Log.LogError("SslTunnelService", "The default .config file value for the entry 'DefaultTWEnabled' is not a valid TrueString or FalseString and cannot be parsed");
 				}
+				catch(System.ArgumentNullException ane)
+				{
+					Log.LogError("SslTunnelService", "The default .config file entry 'DefaultTWEnabled' is missing");
+				}
 				dn = appSettings["DefaultTWDN"];
 				mac = string.Empty;
 				gatewayIP = appSettings["DefaultTWGatewayIP"];
@@ -107,9 +111,9 @@ namespace SyriFen.YA3
 
 		public string GatewayIP
 		{
-			// Throws when gatewayIP is null, which the constructor can leave when the config key
+			// Returns empty when gatewayIP is null, which the constructor can leave when the config key
 			// is absent.
-			get { return gatewayIP.Trim(); }
+			get { return gatewayIP == null ? string.Empty : gatewayIP.Trim(); }
 			set { gatewayIP = value == null ? string.Empty : value.Trim(); }
 		}
 
@@ -197,7 +201,7 @@ namespace SyriFen.YA3
 
 			string tmpDN;
 			try {tmpDN = info.GetString("DN");
-				 dn	= tmpDN.Trim();
+				 dn	= tmpDN == null ? string.Empty : tmpDN.Trim();
 				 this.CalcMAC();
 				} 
 			catch(System.IO.FileNotFoundException fnfe) {}
