@@ -474,6 +474,8 @@ namespace SyriFen.YA3.TrayIcon
 			// Get the reference to each mitaiLine
 			IMitaiLine[] lines = ((Phone<MitaiLine>)device).GetLines();
 			this.lineMenuItems = new LineMenuItem[lines.Length];
+			if (lines.Length > 0 && !this.contextMenu.MenuItems.Contains(this.menuItemDivider2))
+				this.contextMenu.MenuItems.Add(this.menuItemDivider1.Index + 1, this.menuItemDivider2);
 
 			bool dnd = device.DND;
 			bool autoAnswer = device.AutoAnswer;
