@@ -99,7 +99,7 @@ namespace SyriFen.YA3 {
 			AppColors.Changed += OnStockPaintObjectsChanged;
 			BackColor = AppColors.FlatArea.Basis.Color;
 			constructed = true;
-			base.OnSizeChanged(null);
+			OnSizeChanged(EventArgs.Empty);
 		}
 
 		static void CreateSharedBrushes() {
@@ -411,8 +411,8 @@ namespace SyriFen.YA3 {
 		}
 
 		/// <summary>
-		/// Both guards are needed: the constructor calls the base handler early, and resizes can
-		/// arrive during teardown.
+		/// Both guards are needed: size changes can arrive before the constructor finishes, and
+		/// resizes can arrive during teardown.
 		/// </summary>
 		protected override void OnSizeChanged(EventArgs e) {
 			if (disposed) return;
@@ -502,21 +502,21 @@ namespace SyriFen.YA3 {
 			Gfx.ReplacePath(ref outerDarkGradient, pp);
 
 			Gfx.ReplaceBrush(ref verticalGradientBrush,
-				new LinearGradientBrush(new Rectangle(0, 10, 1, panelHeight - 15),
+				new LinearGradientBrush(new Rectangle(0, 10, 1, Math.Max(1, panelHeight - 15)),
 				AppColors.Surface.Shadow.Color,
 				AppColors.Surface.Highlight.Color,
 				90f, false));
 			(verticalGradientBrush as LinearGradientBrush).Blend = VerticalGradientBlend;
 
 			Gfx.ReplaceBrush(ref verticalGradientBrush,
-				new LinearGradientBrush(new Rectangle(0, 10, 1, panelHeight - 15),
+				new LinearGradientBrush(new Rectangle(0, 10, 1, Math.Max(1, panelHeight - 15)),
 				AppColors.Surface.Shadow.Color,
 				AppColors.Surface.Highlight.Color,
 				90f, false));
 			(verticalGradientBrush as LinearGradientBrush).Blend = VerticalGradientBlend;
 
 			Gfx.ReplaceBrush(ref diagonalGradientBrush,
-				new LinearGradientBrush(new Rectangle(0, 0, panelWidth, panelHeight),
+				new LinearGradientBrush(new Rectangle(0, 0, panelWidth, Math.Max(1, panelHeight)),
 				AppColors.Surface.Shadow.Color,
 				AppColors.Surface.Highlight.Color,
 				45f, true));
@@ -643,7 +643,7 @@ namespace SyriFen.YA3 {
 		/// </summary>
 		private void DoCollapseOptimizations() {
 			foreach (Control c in Controls) {
-				if (c.Top > 37) {
+				if (c.Top > 37 && (c.Visible || !Visible)) {
 					controlToAnchorState[c] = c.Anchor;
 					controlToDockState[c] = c.Dock;
 					controlToPosition[c] = c.Location;
