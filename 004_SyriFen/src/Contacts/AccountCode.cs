@@ -108,9 +108,9 @@ namespace SyriFen.Contacts
 				return false;
 			
 			IAccountCode tIAccountCode = (IAccountCode) obj;
-			// Compares the raw field with the other's Label property, which returns "" for null; a
-			// null label here therefore differs from an empty one there.
-			if (!Object.Equals(label, tIAccountCode.Label))
+			// Compares both Label properties, which return "" for null, so a null label equals an
+			// empty one.
+			if (!Object.Equals(Label, tIAccountCode.Label))
 				return false;
 			if (!Object.Equals(number, tIAccountCode.Number))
 				return false;
@@ -122,9 +122,8 @@ namespace SyriFen.Contacts
 		/// <returns>See Object.GetHashCode</returns>
 		public override int GetHashCode()
 		{
-			// Reference-based hash, so equal codes can hash differently; hashed collections will
-			// treat them as distinct.
-			return base.GetHashCode();
+			// Value-based hash over the same properties that Equals compares.
+			return Label.GetHashCode() ^ Number.GetHashCode();
 		}
 	}
 }

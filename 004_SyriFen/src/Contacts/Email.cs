@@ -57,7 +57,7 @@ namespace SyriFen.Contacts
 				&& favorite == other.favorite && contactType == other.contactType;
 		}
 		/// <summary>
-		/// Reference-based hash, as for Contact and AccountCode.
+		/// Reference-based hash, as for Contact.
 		/// </summary>
 		public override int GetHashCode()
 		{

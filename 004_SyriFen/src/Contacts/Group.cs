@@ -64,7 +64,7 @@ namespace SyriFen.Contacts
 				&& groupType == other.groupType && accountId == other.accountId;
 		}
 		/// <summary>
-		/// Reference-based hash, as for Contact and AccountCode.
+		/// Reference-based hash, as for Contact.
 		/// </summary>
 		public override int GetHashCode()
 		{

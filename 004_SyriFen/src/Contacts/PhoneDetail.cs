@@ -51,7 +51,7 @@ namespace SyriFen.Contacts
 			return true;
 		}
 		/// <summary>
-		/// Reference-based hash, as for Contact and AccountCode.
+		/// Reference-based hash, as for Contact.
 		/// </summary>
 		public override int GetHashCode()
 		{

@@ -98,7 +98,7 @@ namespace SyriFen.Contacts
 				&& contactType == other.contactType;
 		}
 		/// <summary>
-		/// Reference-based hash, as for Contact and AccountCode.
+		/// Reference-based hash, as for Contact.
 		/// </summary>
 		public override int GetHashCode()
 		{
