@@ -330,8 +330,8 @@ namespace SyriFen.Contacts
 				// The caller's array is kept, not copied. If the old default is gone, the first
 				// phone becomes the default.
 				phones = value;
-				if (defaultPhone == null || Array.IndexOf(phones, defaultPhone) < 0)
-				{ defaultPhone = phones[0]; }
+				int oldDefaultIndex = (defaultPhone == null) ? -1 : Array.IndexOf(phones, defaultPhone);
+				defaultPhone = (oldDefaultIndex < 0) ? phones[0] : phones[oldDefaultIndex];
 			}
 		}
 		internal IEmail[] emails;
