@@ -300,8 +300,8 @@ namespace SyriFen.Contacts
 
 					while ( rdr.Read() )
 						messengers.Add( new PresenceContactBase(
-							(string) rdr[ "Label" ] , (string) rdr[ "LoginName" ] ,
-							type , (bool) rdr[ "Favorite" ] ) );
+							DbTools.DBStringToString( rdr[ "Label" ] ) , DbTools.DBStringToString( rdr[ "LoginName" ] ) ,
+							type , DbTools.DBBoolToBool( rdr[ "Favorite" ] ) ) );
 
 					return messengers.ToArray( typeof ( IPresenceContact ) ) as IPresenceContact[];
 				}
@@ -1433,23 +1433,29 @@ namespace SyriFen.Contacts
 					// calls TestReload, which could call Reload again while the caches are half
 					// built.
 					this.reloading = true;
-					this.allContacts.Clear();
-					this.allGroups.Clear();
+					try
+					{
+						this.allContacts.Clear();
+						this.allGroups.Clear();
 
-					// Initialize the starting ID
-					IDMaker.Initialize( this.dbSettings );
+						// Initialize the starting ID
+						IDMaker.Initialize( this.dbSettings );
 
-					// Construct the root group
-					GroupHolder gh = new GroupHolder( this.RootGroup );
-					// The root entry must be in allGroups before LoadGroups runs, since child
-					// groups are attached under it and later lookups by RootGroupID expect it.
-					this.allGroups.Add( RootGroupID , gh );
+						// Construct the root group
+						GroupHolder gh = new GroupHolder( this.RootGroup );
+						// The root entry must be in allGroups before LoadGroups runs, since child
+						// groups are attached under it and later lookups by RootGroupID expect it.
+						this.allGroups.Add( RootGroupID , gh );
 
-					// Groups load before contacts because LoadContacts walks allGroups to rebuild
-					// the membership lists.
-					this.LoadGroups( gh );
-					this.LoadContacts();
-					this.reloading = false;
+						// Groups load before contacts because LoadContacts walks allGroups to rebuild
+						// the membership lists.
+						this.LoadGroups( gh );
+						this.LoadContacts();
+					}
+					finally
+					{
+						this.reloading = false;
+					}
 				}
 			}
 		}
