@@ -96,7 +96,11 @@ namespace SyriFen.Contacts
 
         public void Remove(ContactManagerItem item)
         {
-            List.Remove(item);
+            int index = (comparer != null) ? IndexOf(item) : -1;
+            if (index >= 0)
+                List.RemoveAt(index);
+            else
+                List.Remove(item);
         }
 
         public bool Contains(ContactManagerItem item)
