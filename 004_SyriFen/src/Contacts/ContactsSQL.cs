@@ -102,16 +102,15 @@ namespace SyriFen.Contacts
 			
 			sql.Append("SELECT COUNT(*) FROM CONTACTS");
 
-			// The name is checked first here, while FormatWhere checks the ID first; when both are
-			// set, GROUPS is listed in FROM but is never joined, so every matching row repeats
-			// once per group row.
-			if( f.Group.Name != string.Empty )
-			{
-				sql.Append(", CONTACT_PARENTS, GROUPS");
-			}
-			else if( f.Group.ID >= 0 )
+			// The ID is checked first here, as in FormatWhere, so the tables listed in FROM match
+			// the join conditions it adds.
+			if( f.Group.ID >= 0 )
 			{
 				sql.Append(", CONTACT_PARENTS");
+			}
+			else if( f.Group.Name != string.Empty )
+			{
+				sql.Append(", CONTACT_PARENTS, GROUPS");
 			}
 
             if (f.Contact.Phones.Length > 0)
