@@ -147,7 +147,7 @@ namespace SyriFen.Database
 		
 				if(!this.assemblyNameToVersion.ContainsKey(name))
 				{
-					this.assemblyNameToVersion[name] = calla.GetName().Version.ToString();
+					return true;
 				}
 				else
 				{
