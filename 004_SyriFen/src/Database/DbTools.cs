@@ -327,7 +327,7 @@ namespace SyriFen.Database
                 UpdateTable(conn, table, fields, false);
 
             }
-            catch (OleDbException)
+            catch (DbOperationException)
             {
                 //change the table name to rename it
                 Catalog catalog = OpenCatalog(path, file);
@@ -451,7 +451,7 @@ namespace SyriFen.Database
                 // server. The comparison is case-insensitive, and trailing spaces in stored names
                 // are ignored.
                 connection.ConnectionString = "Provider=SQLOLEDB;User ID=" + userid + ";PWD=" + password + ";Data Source="
-                    + server + ";Initial Catalog=master;Integrated Security=SSPI;";
+                    + server + ";Initial Catalog=master;" + (userid == null || userid.Length == 0 ? "Integrated Security=SSPI;" : "");
                 try
                 {
                     connection.Open();
@@ -510,7 +510,7 @@ namespace SyriFen.Database
                 // An empty Initial Catalog is used because the target database may not exist yet,
                 // or is about to be dropped.
                 connection.ConnectionString = "Provider=SQLOLEDB;User ID=" + userid + ";PWD=" + password + ";Data Source="
-                    + server + ";Initial Catalog=;Integrated Security=SSPI;";
+                    + server + ";Initial Catalog=;" + (userid.Length == 0 ? "Integrated Security=SSPI;" : "");
                 try
                 {
                     connection.Open();
@@ -546,7 +546,7 @@ namespace SyriFen.Database
             using (OleDbConnection connection = new OleDbConnection())
             {
                 connection.ConnectionString = "Provider=SQLOLEDB;User ID=" + userid + ";PWD=" + password + ";Data Source="
-                    + server + ";Initial Catalog=;Integrated Security=SSPI;";
+                    + server + ";Initial Catalog=;" + (userid == null || userid.Length == 0 ? "Integrated Security=SSPI;" : "");
                 try
                 {
                     connection.Open();
@@ -720,7 +720,7 @@ namespace SyriFen.Database
                 UpdateTable(conn, table, fields, true);
 
             }
-            catch (OleDbException)
+            catch (DbOperationException)
             {
                 using (OleDbConnection connection = new OleDbConnection(MakeConnectionString(server, userid, password, database)))
                 {
@@ -1200,8 +1200,7 @@ namespace SyriFen.Database
                 }
                 catch ( Exception ex )
                 {
-                    // Callers catch OleDbException to fall back to rename-and-recreate. This
-                    // wrapper is a DbOperationException, not an OleDbException.
+                    // Callers catch this DbOperationException to fall back to rename-and-recreate.
                     const string errmsg = "Failed to update data table; creating a new one.";
                     throw new DbOperationException( errmsg, ex );
                 }
