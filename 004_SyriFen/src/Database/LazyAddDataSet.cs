@@ -127,7 +127,7 @@ namespace SyriFen.Database
 					{
 						// An empty string will actually not be permitted as a string value
 						// We want to add [Null] values instead
-						rowNewEntry[fieldNames[i]] = null;
+						rowNewEntry[fieldNames[i]] = DBNull.Value;
 					}
 					else
 					{
