@@ -135,11 +135,11 @@ namespace SyriFen.Database
 			}
 
 			string result;
-			// DateTime(0) means no upper bound; an exact match then uses the current culture's
-			// short date, unlike the invariant range form.
+			// DateTime(0) means no upper bound; an exact match then uses the same invariant
+			// date form as the range.
 			if (upperBound == new DateTime(0))
 			{
-				result = "(" + fieldName + "= #" + lowerBound.ToShortDateString() + "#)";
+				result = "(" + fieldName + "= #" + lowerBound.ToString("d", DateTimeFormatInfo.InvariantInfo) + "#)";
 			}
 			else
 			{
