@@ -129,9 +129,10 @@ namespace SyriFen.Localization
             return;
 
           administratorCulture = value;
-          // Setting the administrator culture makes it current immediately even when a user
-          // culture exists; priority is applied only by UpdateCurrentCulture.
-          currentCulture = administratorCulture;
+          // Setting the administrator culture makes it current only when no user culture exists,
+          // since the user choice takes priority.
+          if (userCulture.Length == 0)
+            currentCulture = administratorCulture;
 
           SaveState();
 
@@ -224,11 +225,12 @@ namespace SyriFen.Localization
         if (cultureCode != null)
         {
           if (cutureDiscoverer.IsLanguageForCultureInstalled(cultureCode))
+          {
             currentCulture = cultureCode;
+            return;
+          }
         }
-        // When the config section exists the search stops here even if its code is missing or not
-        // installed, leaving currentCulture unset.
-        return;
+        // When the config section's code is missing or not installed, the search continues below.
       }
 
       if (cutureDiscoverer.IsLanguageForCultureInstalled(CultureInfo.InstalledUICulture.Name))
