@@ -298,6 +298,8 @@ namespace SyriFen.Networking
     public static string[] GetIPAddresses()
     {
       ArrayList ipAddresses = Adapter.GetAdapterIPs();
+      if (ipAddresses == null)
+        return new string[0];
 
       string[] addresses = new string[ipAddresses.Count];
 
@@ -332,6 +334,8 @@ namespace SyriFen.Networking
         return string.Empty;
 
       ArrayList adapterIps = Adapter.GetAdapterIPs();
+      if (adapterIps == null)
+        return string.Empty;
       return GetClosestIPFromSubnetOf(ip, adapterIps);
     }
 
