@@ -27,6 +27,6 @@ namespace SyriFen.Networking.Internal
 		/// </summary>
 		[PreserveSig] int GetJob(ref Guid guid, out IntPtr ptr);
 		[PreserveSig] int EnumJobs(Int32 flags, ref IEnumBackgroundCopyJobs ptr);
-		[PreserveSig] int GetErrorDescription(int error, int langID, out string description);
+		[PreserveSig] int GetErrorDescription(int error, int langID, [MarshalAs(UnmanagedType.LPWStr)] out string description);
 	}
 }
