@@ -61,8 +61,8 @@ namespace SyriFen.PIM.DragAndDrop
 			System.IO.MemoryStream ms = 
 				dragEvent.Data.GetData("+//ISBN 1-887687-00-9::versit::PDI//vCard")
 				as System.IO.MemoryStream;
-			// Decodes the vCard bytes as ASCII, so non-ASCII characters are lost.
-			string data = System.Text.Encoding.ASCII.GetString(ms.ToArray(), 0, (int)ms.Length);;
+			// Decodes the vCard bytes with the system code page, so non-ASCII characters are kept.
+			string data = System.Text.Encoding.Default.GetString(ms.ToArray(), 0, (int)ms.Length);;
 			return new VCardDragFormat(data, ((IDragSource)this).Signature);
 		}
 		#endregion
