@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Reflection;
+using System.Windows.Forms;
 using Act.Framework;
 using Domino;
 using SyriFen.Contacts;
@@ -9,9 +10,11 @@ using SyriFen.Database;
 using SyriFen.DesktopAssistant.PIM;
 using SyriFen.Framework;
 using SyriFen.PIM;
+using SyriFen.PIM.DragAndDrop;
 using SyriFen.PIMFramework.Services;
 using SyriFen.YA3;
 using SyriFen.YA3.ContactImportCheckerService;
+using SyriFen.YA3.Library;
 using SyriFen.YA3.Shutters.ContactShutter;
 using Xunit;
 
@@ -134,6 +137,22 @@ namespace YA.Tests
 
 			Assert.Equal("Actman", Assert.Single(found).LastName);
 			Assert.Equal("5553001", Assert.Single(found[0].Phones).Number);
+		}
+
+		// A drag from the address book, registered as the client's start does, whose flat buffer is
+		// no stream, so the entry is read from its text; the drop targets (dashboard, dial box) take
+		// its numbers.
+		[Fact]
+		public void TheNumberOfAnAddressBookEntryDraggedAsTextEndingInANewLineReachesTheDropTarget()
+		{
+			DragSourceManager.RegisterDragSourceFactory(new AddressBookDragSourceFactory());
+			DataObject data = new DataObject();
+			data.SetData("WABFlatBuffer", "");
+			data.SetData(DataFormats.Text, "Ada Lovelace\r\nBusiness: 555-1234\r\n");
+
+			ArrayList numbers = DragTools.NumbersFromDragEventArgs(new DragEventArgs(data, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None));
+
+			Assert.Equal("555-1234", ((IPhone)Assert.Single(numbers)).Number);
 		}
 
 		// The ACT! configuration window's OK stops listening for the plug-in, reopens the source and

@@ -20,9 +20,8 @@ namespace SyriFen.PIM.DragAndDrop
 
         /// <summary>
         /// Records are separated by blank lines. An email line, or a "label: value" line after the
-        /// first entry, adds to the current record. A record is added to the list only when a blank
-        /// line that is not the last line follows it, so data with no trailing blank line loses its
-        /// last record.
+        /// first entry, adds to the current record. A record is added to the list when a blank
+        /// line that is not the last line follows it, or when the data ends.
         /// </summary>
         IList IDragFormat.GetData()
         {
@@ -85,6 +84,8 @@ namespace SyriFen.PIM.DragAndDrop
                     }
                 }
             }
+            if (!dragData.IsEmpty())
+                list.Add(dragData);
             return list;
         }
     }
