@@ -213,8 +213,8 @@ namespace SyriFen.PIM.DragAndDrop
 			// the string is as follows:
 			// 0x8 <NOTE c0fe:-630S3D--:-630S3K- af286e SA=(TEMP)/NOTES/ORG> where c0fe:-630S3D--:-630S3K- is the id that we are lookging for
 			id = id.Substring(id.LastIndexOf("<NOTE ") + 6);
-			// Keeps text up to the first '>', so the trailing fields stay until split below.
-			id = id.Substring(0, id.IndexOf(">"));
+			// Keeps text up to the first space or '>', so the trailing fields are dropped.
+			id = id.Substring(0, id.IndexOfAny(new char[] {' ', '>'}));
 
 			// The String now looks like: c0fe:-630S3D--:-630S3K-
 			// The two pair up repeatedly [negative sign|letter][0000]
@@ -231,7 +231,7 @@ namespace SyriFen.PIM.DragAndDrop
 				// result is the document UNID.
 				if(( i % 2) == 0)
 				{
-					sb1.Append(parts[i].Substring(2));
+					sb1.Append(parts[i].Length >= 2 ? parts[i].Substring(2) : string.Empty);
 				}
 				else
 				{
