@@ -47,7 +47,7 @@ namespace SyriFen.PIM.DragAndDrop
                     {
                         // TYPE OF LINE:       data - also verify that we have something to append the 
                         // data onto and just set element as the name
-                        string value = line.Substring(pos + 2, line.Length - pos - 2);
+                        string value = line.Length > pos + 2 ? line.Substring(pos + 2, line.Length - pos - 2) : String.Empty;
                         if (AddressValidator.IsValidEmail(value))
                         {
                             dragData.Add(new EmailDragDataItem(line.Substring(0, pos), value));
