@@ -34,14 +34,23 @@ namespace SyriFen.PIM.DragAndDrop
 			// Appends straight onto the registered path, so that path is expected to end with a
 			// separator.
 			path += @"outllib.dll";
+			if(!System.IO.File.Exists(path))
+			{
+				return;
+			}
 			FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(path);
-			if(fvi == null)
+			if(fvi == null || fvi.FileVersion == null)
 			{
 				// shouldn't happen, but if we cant find the file we cant find its version info
 				return;
 			}
 			// Takes the major version before the first dot, e.g. "9.0.0.2711" gives 9.
-			int version = Convert.ToInt32(fvi.FileVersion.Substring(0, fvi.FileVersion.IndexOf('.')));
+			int dot = fvi.FileVersion.IndexOf('.');
+			int version;
+			if(!int.TryParse(dot < 0 ? fvi.FileVersion : fvi.FileVersion.Substring(0, dot), out version))
+			{
+				return;
+			}
 			if(version < 9)
 			{
 				is2000XP = false;
