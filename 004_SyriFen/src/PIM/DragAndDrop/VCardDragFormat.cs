@@ -71,7 +71,7 @@ namespace SyriFen.PIM.DragAndDrop
 						{
 							// the format of the data for a phone number
 							// looks like this: TEL;PREF;VOICE;HOME;CELL;MSG:(123) 123-1234
-							string csvTypes = currItem.Substring(4, index - 4);
+							string csvTypes = index > 4 ? currItem.Substring(4, index - 4) : "";
 							// Skips "TEL;" so each parameter becomes a word in the label, e.g.
 							// "pref voice home ".
 							string[] types = csvTypes.Split(';');
@@ -82,8 +82,8 @@ namespace SyriFen.PIM.DragAndDrop
 								type.Append(" ");
 							}
 							// The number is taken from two characters past the first ']'; with no
-							// ']' IndexOf gives -1 and pos is 1, dropping the first character.
-							int pos = data.IndexOf(']') + 2;
+							// ']' the whole value is the number.
+							int pos = data.IndexOf(']') < 0 ? 0 : data.IndexOf(']') + 2;
 							string phone = data.Substring(pos, data.Length - pos);
 							contactDragData.Add(new PhoneNumberDragDataItem(
 								type.ToString().ToLower(CultureInfo.InvariantCulture), phone));
