@@ -169,7 +169,11 @@ namespace SyriFen.PIM.LotusNotes
 				{
                     lock (LotusNotesEventListener.Instance.ItemPool.SyncRoot)
 					{
-						LotusNotesEventListener.Instance.ItemPool.Remove(ID.ToLower(CultureInfo.InvariantCulture));
+						string lowerID = ID.ToLower(CultureInfo.InvariantCulture);
+						if(ReferenceEquals(LotusNotesEventListener.Instance.ItemPool[lowerID], this))
+						{
+							LotusNotesEventListener.Instance.ItemPool.Remove(lowerID);
+						}
 					}
 				}
 			}
@@ -255,8 +259,9 @@ namespace SyriFen.PIM.LotusNotes
 				if(item != null && item != string.Empty)
 				{
 					// Keeps the text between the first "(" and ")", e.g. "Work (Business)" gives
-					// "Business"; if either bracket is missing, Substring throws.
-					item = item.Substring(item.IndexOf('(') + 1, item.IndexOf(')') - item.IndexOf('(') - 1);
+					// "Business"; if either bracket is missing, the text is used as it is.
+					int open = item.IndexOf('('), close = item.IndexOf(')');
+					if(open >= 0 && close > open) item = item.Substring(open + 1, close - open - 1);
 					foreach(IEmail email in tempEmailList)
 					{
 						// The default is matched by label text, so it only works when the label
@@ -271,7 +276,8 @@ namespace SyriFen.PIM.LotusNotes
 				item = Tools.GetItemValue(document, "PrimaryPickP");
 				if(item != null && item != string.Empty)
 				{
-					item = item.Substring(item.IndexOf('(') + 1, item.IndexOf(')') - item.IndexOf('(') - 1);
+					int open = item.IndexOf('('), close = item.IndexOf(')');
+					if(open >= 0 && close > open) item = item.Substring(open + 1, close - open - 1);
 					foreach(IPhone phone in tempPhoneList)
 					{
 						if(phone.Label == item)
