@@ -65,7 +65,7 @@ namespace SyriFen.PIM.LotusNotes
 
       /// <summary>
       /// Reads Notes 7 drag text. Text before the first "HYPERLINK" marker is skipped, and each
-      /// later segment yields the 32 characters that start 61 characters in.
+      /// later segment long enough to hold them yields the 32 characters that start 61 characters in.
       /// </summary>
       public static string[] GetNotes7Ids( string data ) 
       {
@@ -77,6 +77,8 @@ namespace SyriFen.PIM.LotusNotes
             {
                for (int i = 1; i < values.Length; i++)
                {
+                  if (values[i].Length < 93)
+                     continue;
                   String scale = values[i].Substring(61, 32);
                   ids.Add(scale);
                }
