@@ -65,6 +65,7 @@ namespace SyriFen.PIM.LotusNotes
                      else
                      {
                         CreateFolder(view, part, viewName, parent);
+                        parent = GetFolder(part);
                      }
                   }
                }
