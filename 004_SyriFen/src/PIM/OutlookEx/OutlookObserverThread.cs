@@ -135,6 +135,7 @@ namespace SyriFen.PIM.OutlookEx
 
 					reset = true;
 				}
+				Monitor.PulseAll(sync);
 			}
 		}
 
