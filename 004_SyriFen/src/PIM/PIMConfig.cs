@@ -32,7 +32,10 @@ namespace SyriFen.PIM
 			{
 				throw new ArgumentNullException("entry");
 			}
-			hash.Add(entry.Name, entry);
+			lock (hash.SyncRoot)
+			{
+				hash.Add(entry.Name, entry);
+			}
         }
 		public ICollection EntryNames
 		{
