@@ -603,7 +603,7 @@ namespace SyriFen.PIM
             get
             {
                 lock(sync)
-                    return allow && source.Application.IsInstalled;
+                    return allow && source.Application != null && source.Application.IsInstalled;
             }
         }
         #endregion
