@@ -52,13 +52,15 @@ namespace SyriFen.PatternMatching {
 		public bool IsMatch(string value) {
 			if (this.dirty)
 				this.Compile();
-			return this.compiledRegex.IsMatch(value);
+			return this.compiledRegex != null && this.compiledRegex.IsMatch(value);
 		}
 		
 		public IPatternMatchingRule GetMatch(string value) {
 			if (this.dirty)
 				this.Compile();
 			
+			if (this.compiledRegex == null)
+				return null;
 			Match match = this.CompiledRegex.Match(value);
 			if (!match.Success)
 				return null;
