@@ -11,7 +11,7 @@ namespace SyriFen.PatternMatching {
 	public class WildcardPatternMatchingRule : IPatternMatchingRule {
 
 		[NonSerialized]
-		private const string		regexEscapeCharacters = ".()|<>:=!{}+,^$\\#";
+		private const string		regexEscapeCharacters = ".()|<>:=!{}+,^$\\#[]";
 		private string				matchPattern;
 		private string				name;
 		private MatchOptions		matchOptions;
