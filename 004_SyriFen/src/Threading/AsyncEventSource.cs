@@ -113,7 +113,14 @@ namespace SyriFen.Threading
 					if (this.componentThread != null)
 					{
 						// Stop thread.
-						componentThread.Exit();
+						try
+						{
+							componentThread.Exit();
+						}
+						catch (InvalidOperationException)
+						{
+							// The thread was never started or has already stopped.
+						}
 						// Nulling the thread makes a second Dispose skip Exit.
 						componentThread = null;
 					}
