@@ -36,6 +36,15 @@ namespace SyriFen.Threading
 				catch(ObjectDisposedException)
 				{
 				}
+				catch(TargetInvocationException)
+				{
+					throw;
+				}
+				catch(Exception ex)
+				{
+					// Invoke rethrows the handler's exception unwrapped, so it is wrapped here to be reported.
+					throw new TargetInvocationException(ex);
+				}
 			}
 			else
 			{
