@@ -149,7 +149,7 @@ namespace TelephonyProxy
 				return;
 
 
-			IntPtr wHandle = FormX.FindWindow(null, this.name);
+			IntPtr wHandle = fx != null ? fx.Handle : IntPtr.Zero;
 			if (wHandle.Equals(IntPtr.Zero))
 				return;
 
