@@ -79,14 +79,10 @@ namespace SyriFen.Controls
 			{
 				return image;
 			}
-			// Assigning an image takes ownership of it: the previous image is disposed, even when
-			// the same object is being assigned again.
+			// Assigning an image replaces the reference only; the previous image is left to its
+			// owner, since it may be the same object or shared with other controls.
 			set
 			{
-				if ( image != null )
-				{
-					image.Dispose();
-				}
 				image = value;
 			}
 		}
