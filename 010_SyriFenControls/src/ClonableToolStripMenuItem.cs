@@ -76,10 +76,15 @@ namespace SyriFen.Controls
             Size = srcItem.Size;
             DropDownItems.Clear();
 
-            // Every sub-item must be a ClonableToolStripMenuItem. A separator or any other item
-            // type throws InvalidCastException here.
-            foreach (ClonableToolStripMenuItem subItem in srcItem.DropDownItems)
-                DropDownItems.Add(subItem.CloneMenu());
+            // Separators are copied as new separators; any other sub-item must be a
+            // ClonableToolStripMenuItem.
+            foreach (ToolStripItem subItem in srcItem.DropDownItems)
+            {
+                if (subItem is ToolStripSeparator)
+                    DropDownItems.Add(new ToolStripSeparator());
+                else
+                    DropDownItems.Add(((ClonableToolStripMenuItem)subItem).CloneMenu());
+            }
         }
 
         /// <summary>
@@ -139,10 +144,15 @@ namespace SyriFen.Controls
             if (!AutoSize)
                 newItem.Size = Size;
 
-            // Recursion goes through every submenu level, with the same item-type requirement as
-            // the protected overload.
-            foreach (ClonableToolStripMenuItem subItem in DropDownItems)
-                newItem.DropDownItems.Add(subItem.CloneMenu());
+            // Recursion goes through every submenu level. Separators are copied as new separators;
+            // any other sub-item must be a ClonableToolStripMenuItem.
+            foreach (ToolStripItem subItem in DropDownItems)
+            {
+                if (subItem is ToolStripSeparator)
+                    newItem.DropDownItems.Add(new ToolStripSeparator());
+                else
+                    newItem.DropDownItems.Add(((ClonableToolStripMenuItem)subItem).CloneMenu());
+            }
 
             return newItem;
         }
