@@ -163,7 +163,7 @@ namespace SyriFen.Controls
 			format.FormatFlags = StringFormatFlags.NoWrap;
 			format.Trimming = StringTrimming.EllipsisCharacter;
 			format.LineAlignment = StringAlignment.Near;
-			format.Alignment = StringAlignment.Near;
+			format.Alignment = this.stringFormat.Alignment;
 
 			if (this.RightToLeft == RightToLeft.Yes)
 			{
