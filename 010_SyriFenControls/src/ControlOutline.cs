@@ -92,9 +92,9 @@ namespace SyriFen.Controls
 			this.SetStyle(ControlStyles.UserPaint, true);
 			this.SetStyle(ControlStyles.ResizeRedraw, true);
 
-			// Calls the base handler rather than the override, so no outline path is built here;
-			// the path is first created when the size next changes.
-			base.OnSizeChanged(null);
+			// Calls the override so the outline path is built for the initial size; it is
+			// rebuilt whenever the size changes.
+			this.OnSizeChanged(EventArgs.Empty);
 		}
 	}
 }
