@@ -144,8 +144,8 @@ namespace SyriFen.Controls
 			// later, the region keeps the old ellipse.
 			createHitRegion();
 
-			// The handler is never removed, so the appearance service keeps a reference to every
-			// button created.
+			// The handler is removed in Dispose, so the appearance service does not keep a
+			// reference to a disposed button.
 			AppearanceService.Instance.Change += new AppearanceService.AppearanceChanged(
 				OnAppearanceServiceChanged);
         }
@@ -314,6 +314,9 @@ namespace SyriFen.Controls
 
 			if (disposing)
 			{
+				AppearanceService.Instance.Change -= new AppearanceService.AppearanceChanged(
+					OnAppearanceServiceChanged);
+
 				Gfx.DoDispose(components);
 
 				Gfx.DoDispose(hitRegion);

@@ -543,7 +543,7 @@ namespace SyriFen.YA3
 				{
 					components.Dispose();
 				}
-				AppColors.Changed -= new MethodInvoker(this.OnAppColorsChanged);
+				AppearanceService.Instance.Change -= new AppearanceService.AppearanceChanged(this.OnAppColorsChanged);
 			}
 
             base.Dispose(disposing);
