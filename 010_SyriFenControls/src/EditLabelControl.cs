@@ -438,7 +438,7 @@ namespace SyriFen.Controls
 
         /// <summary>
         /// Focus() alone would not raise Enter if the box already had focus, so the enter handler
-        /// is called directly to always raise StartedEditing.
+        /// is called directly in that case to always raise StartedEditing.
         /// </summary>
         public void Edit()
         {
@@ -450,8 +450,10 @@ namespace SyriFen.Controls
             this.label.Visible          = false;
             this.textBox.Enabled        = true;
             this.textBox.Visible        = true;
-            this.OnTextBoxEnter(this, EventArgs.Empty); // fire the enter event manually
-            this.textBox.Focus();
+            if (this.textBox.Focused || !this.textBox.Focus())
+            {
+                this.OnTextBoxEnter(this, EventArgs.Empty); // fire the enter event manually
+            }
         }
 
         /// <summary>
