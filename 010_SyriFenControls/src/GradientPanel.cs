@@ -68,10 +68,10 @@ namespace SyriFen.Controls
 
             this.greyBorderPen          = Library.AppColors.Surface.Outline.ThinPen;
 
-            // Calls the base method, not the override, so no gradient brush is built yet; the
-            // override runs on the first real size change. This panel's own disposed flag is not
+            // Calls the override so the gradient brush is built for the initial size; later size
+            // changes rebuild it. This panel's own disposed flag is not
             // set here.
-            base.OnSizeChanged(null);            
+            this.OnSizeChanged(EventArgs.Empty);            
             this.disposed = false;
             AppColors.Changed += new MethodInvoker(OnAppColorsChanged);
         }
