@@ -86,6 +86,7 @@ namespace SyriFen.Controls
 				if( value != null )
 				{
 					originalImage = value;
+					coloredImage = null;
 					if( color != null )
 					{
 						coloredImage = color.ReplaceColor( originalImage );
@@ -116,6 +117,9 @@ namespace SyriFen.Controls
 			get { return color; }
 			set
 			{
+				if( color != null )
+					color.Changed -= new EventHandler( OnColorChanged );
+
 				color = value;
 
 				if( color != null )
@@ -129,7 +133,7 @@ namespace SyriFen.Controls
 					if( originalDimmedImage != null )
 						dimmedImage = color.ReplaceColor( originalDimmedImage );
 
-					// Each assignment subscribes again; the handler is never removed.
+					// The handler is removed from the previous color and again on dispose.
 					color.Changed += new EventHandler( OnColorChanged );
 				}
 
@@ -165,6 +169,7 @@ namespace SyriFen.Controls
 				if( value != null )
 				{
 					originalPressedImage = value;
+					coloredPressedImage = null;
 
 					if( color != null )
 					{
@@ -198,6 +203,7 @@ namespace SyriFen.Controls
 				if( value != null )
 				{
 					originalDimmedImage = value;
+					coloredDimmedImage = null;
 					if( color != null )
 					{
 						coloredDimmedImage = color.ReplaceColor( originalDimmedImage );
@@ -270,6 +276,9 @@ namespace SyriFen.Controls
 				{
 					Gfx.DoDispose( pressedImage );
 					Gfx.DoDispose( dimmedImage );
+
+					if( color != null )
+						color.Changed -= new EventHandler( OnColorChanged );
 				}
 
 				disposed = true;
