@@ -54,7 +54,7 @@ namespace SyriFen.Controls.Library
 			// Returns the shared instance; callers must not dispose it.
 			get
 			{
-				return textFont;
+				return textFont ?? (textFont = new Font("Tahoma", 8.25F));
 			}
 		}
 
@@ -66,7 +66,7 @@ namespace SyriFen.Controls.Library
 			// Dial pad small button text is drawn at 5 points, well below the standard 8.25.
 			get
 			{
-				return DpbSmallTextFont;
+				return DpbSmallTextFont ?? (DpbSmallTextFont = new Font("Tahoma", 5F, FontStyle.Regular));
 			}
 		}
 
@@ -77,7 +77,7 @@ namespace SyriFen.Controls.Library
 		{
 			get
 			{
-				return DpbLargeTextFont;
+				return DpbLargeTextFont ?? (DpbLargeTextFont = new Font("Tahoma", 8F, FontStyle.Bold));
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace SyriFen.Controls.Library
 		{
 			get
 			{
-				return boldTextFont;
+				return boldTextFont ?? (boldTextFont = new Font("Tahoma", 8.25F, FontStyle.Bold));
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace SyriFen.Controls.Library
 		{
 			get
 			{
-				return editAreaFont;
+				return editAreaFont ?? (editAreaFont = new Font("Tahoma", 8.25F));
 			}
 		}
 	}
