@@ -262,6 +262,7 @@ namespace SyriFen.Controls.Library
 					verticalGradientBlendToo.Positions[1] = 0.06F;
 					verticalGradientBlendToo.Positions[2] = 0.45F;
 					verticalGradientBlendToo.Positions[3] = 0.45F;
+					verticalGradientBlendToo.Positions[4] = 0.93F;
 					verticalGradientBlendToo.Positions[5] = 1F;
 
 					verticalGradientBlendToo.Factors[0] = 0F;
@@ -269,8 +270,9 @@ namespace SyriFen.Controls.Library
 					verticalGradientBlendToo.Factors[2] = 0.3F;
 					verticalGradientBlendToo.Factors[3] = 1F;
 					verticalGradientBlendToo.Factors[4] = 0F;
+					verticalGradientBlendToo.Factors[5] = 0.5F;
 				}
-				return verticalGradientBlend;
+				return verticalGradientBlendToo;
 			}
 		}
 
@@ -464,14 +466,13 @@ namespace SyriFen.Controls.Library
 		}
 
 		/// <summary>
-		/// If nothing changed while suppressed, the suppression flag stays set and later changes
-		/// remain held back.
+		/// Clears the suppression flag and raises one event if anything changed while suppressed.
 		/// </summary>
 		internal static void ReleaseChangedEvent()
 		{
+			supressChangedEvent = false;
 			if (changeEventWasSupressed)
 			{
-				supressChangedEvent = false;
 				changeEventWasSupressed = false;
 				OnChanged();
 			}
