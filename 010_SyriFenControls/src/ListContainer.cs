@@ -374,9 +374,9 @@ namespace SyriFen.Controls
 			// 18			18
 			if (selectedIndexManager.SelectedIndices.Length > 1)
 			{
-				if (selectedIndexManager.IsIndexSelected(rowIndex))
+				if (selectedIndexManager.IsIndexSelected(rowIndex + TopIndex))
 				{
-					selectedIndexManager.RemoveSelected(rowIndex);
+					selectedIndexManager.RemoveSelected(rowIndex + TopIndex);
 				}
 			}
 			else if (SelectedIndex - TopIndex == rows.Count)
@@ -1084,7 +1084,7 @@ namespace SyriFen.Controls
 			if (rows.Count < visibleRows)
 			{
 				// only when the list has rows for it
-				if (cursorIndex > -1 && cursorIndex < rows.Count-1)
+				if (cursorIndex > -1 && cursorIndex < TopIndex + rows.Count-1)
 					cursorIndex++;
 				else
 					return;
