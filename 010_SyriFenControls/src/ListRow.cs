@@ -109,9 +109,9 @@ namespace SyriFen.Controls
         /// <param name="items">The array of items to add to this row.</param>
         public ListRow (IListRowItem [] items)
         {
-            // This passes 18 as the width and 150 as the height, the opposite of the default
+            // This passes 150 as the width and 18 as the height, matching the default
             // ListControl size of 150 by 18.
-            Init(18, 150);
+            Init(150, 18);
             AddItems(items);
         }
 
@@ -136,7 +136,7 @@ namespace SyriFen.Controls
         /// </summary>
         public ListRow ()
         {
-            Init(18, 150);
+            Init(150, 18);
             this.TabStop = false;
         }
 
@@ -214,6 +214,7 @@ namespace SyriFen.Controls
         public void Paint(ListPaintData paintData)
         {
             int colonStart = 0;
+            Rectangle baseRect = (paintData != null) ? paintData.Rect : Rectangle.Empty;
 
             for (int i = 0; i < items.Count; i++)
             {
@@ -221,11 +222,10 @@ namespace SyriFen.Controls
                 // Paint.
                 if (paintData != null)
                 {
-                    // Each item is shifted by the running widths of the items before it.
-                    // paintData.Rect is overwritten as the loop goes, so offsets add up from an
-                    // already shifted X. With a start X of 0 and widths of 50 and 60, the items
-                    // end up at 0, 50 and 160.
-                    Rectangle itemRect = new Rectangle(new Point(colonStart + paintData.Rect.X, paintData.Rect.Y), new Size(paintData.Rect.Width, paintData.Rect.Height));
+                    // Each item is shifted by the running widths of the items before it, from the
+                    // starting X of paintData.Rect, which is put back after the loop. With a start
+                    // X of 0 and widths of 50 and 60, the items end up at 0, 50 and 110.
+                    Rectangle itemRect = new Rectangle(new Point(colonStart + baseRect.X, baseRect.Y), new Size(baseRect.Width, baseRect.Height));
                     
                     paintData.Rect = itemRect;
                     ((IListRowItem) items[i]).ItemControl.Show();
@@ -233,6 +233,10 @@ namespace SyriFen.Controls
                 }
                 ((IListRowItem) items[i]).Paint(paintData);
                 colonStart += ((IListRowItem) items[i]).ItemControl.Width + itemBorderWidth;
+            }
+            if (paintData != null)
+            {
+                paintData.Rect = baseRect;
             }
         }
         
