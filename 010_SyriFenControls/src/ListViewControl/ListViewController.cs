@@ -376,6 +376,7 @@ namespace SyriFen.Controls.ListViewControl
 					topIndex = Math.Max(0, focusedIndex - view.RowsVisible + 2);
 				else if(focusedIndex < topIndex)
 					topIndex = focusedIndex;
+				scrollPos = topIndex;
 			}
 			this.OnSelectedRowsChanged(this, EventArgs.Empty);
         }
