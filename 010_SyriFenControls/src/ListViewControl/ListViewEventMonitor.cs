@@ -61,7 +61,10 @@ namespace SyriFen.Controls.ListViewControl
       }
 
       view = aView;
-      AttachToControl(view.Control);
+      if(view != null)
+      {
+        AttachToControl(view.Control);
+      }
     }
 
     private void AttachToControl(Control aView)
