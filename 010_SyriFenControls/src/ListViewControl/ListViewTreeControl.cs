@@ -154,9 +154,9 @@ namespace SyriFen.Controls.ListViewControl
 			while(currentLeaf != null) {
 				if (currentLeaf.ID == id)
 					return currentLeaf;
-				// The leaf chain ends at the first node that is not a leaf, such as a following
-				// peer branch, because the cast then yields null.
-				currentLeaf = currentLeaf.next as ListViewTreeLeaf;
+				// The leaf chain ends at this branch's last node, or at the first node that is not a
+				// leaf, such as a following peer branch, because the cast then yields null.
+				currentLeaf = currentLeaf == currentRoot.lastNode ? null : currentLeaf.next as ListViewTreeLeaf;
 			}
 			for (ListViewTreeBranch currentBranch = currentRoot.firstChildBranch; currentBranch != null; currentBranch = currentBranch.nextPeerBranch) {
 				currentLeaf = FindLeafNode(id, currentBranch);
@@ -388,7 +388,10 @@ namespace SyriFen.Controls.ListViewControl
         // Nodes inside the subtree keep their own next links. Expand relies on them when it
         // reattaches the subtree.
         this.next = p;
-        if (p != null)
+        ListViewTreeBranch a = this.parent;
+        while (a != null && a.expanded)
+          a = a.parent;
+        if (p != null && a == null)
           p.prev = this;
       }
     }
@@ -434,9 +437,10 @@ namespace SyriFen.Controls.ListViewControl
     /// </summary>
     protected virtual void AddLeaves() {
       // Every element must be a ListViewTreeLeaf, otherwise setting prev throws. An empty list
-      // leaves firstLeaf and lastNode as they were.
+      // clears firstLeaf and leaves lastNode as it was.
       ArrayList leaves = this.GetLeaves();
       this.leafCount = leaves.Count;
+      this.firstLeaf = null;
       ListViewTreeLeaf prevleaf = null; 
       for (int i = 0; i < leaves.Count; i++) {
         if (i == 0) {
@@ -459,6 +463,8 @@ namespace SyriFen.Controls.ListViewControl
           this.lastNode = prevleaf;
         }
       }
+      if (prevleaf != null)
+        prevleaf.next = null;
     }
 
     /// <summary>
@@ -469,6 +475,9 @@ namespace SyriFen.Controls.ListViewControl
       // Every element must be a ListViewTreeBranch, otherwise setting level throws.
       ArrayList branchList = this.GetChildBranches();
       ListViewTreeBranch prevbranch = null;
+      this.firstChildBranch = null;
+      this.lastNode = null;
+      this.next = null;
       if (branchList.Count > 0) {
         prevbranch = branchList[0] as ListViewTreeBranch;
         this.firstChildBranch = prevbranch;
