@@ -45,7 +45,8 @@ namespace SyriFen.Controls
 
 		/// <summary>
 		/// This flag is shared by all MenuForm instances. Only the first form constructed installs
-		/// the hook and creates the delegates.
+		/// the hook and creates the delegates; disposing that form clears the flag, so the next
+		/// form constructed installs them again.
 		/// </summary>
 		static	private	bool	hooked = false;
 
@@ -64,6 +65,12 @@ namespace SyriFen.Controls
 			nint	hwnd,
 			int			index,
 			nint	def);
+
+		[DllImport("User32.dll", CharSet = CharSet.Auto, EntryPoint = "SetWindowLongPtr")]
+		private static extern nint SetWindowLongPtr(
+			nint	hwnd,
+			int			index,
+			MyWndProc	my);
 
 		[DllImport("User32.dll", CharSet = CharSet.Auto)]
 		private static extern nint SetWindowsHookEx(
@@ -328,6 +335,11 @@ namespace SyriFen.Controls
 			}
 			// This runs whether or not disposing is true.
 			Win32.UnhookWindowsHookEx(hookHandle);
+			if (hookHandle != IntPtr.Zero)
+			{
+				hookHandle = IntPtr.Zero;
+				hooked = false;
+			}
 			// The delegates are released only after the hook has been removed.
 			subWndProc = null;
 			hookProc = null;
@@ -382,7 +394,9 @@ namespace SyriFen.Controls
 								// One field holds the previous procedure and is overwritten by
 								// each new popup. Every subclassed popup forwards unhandled
 								// messages to whatever it currently holds.
-								defaultWndProc = SetWindowLong(cwp.hwnd, -4, this.subWndProc);	// GWL_WNDPROC
+								defaultWndProc = IntPtr.Size == 8
+									? SetWindowLongPtr(cwp.hwnd, -4, this.subWndProc)
+									: SetWindowLong(cwp.hwnd, -4, this.subWndProc);	// GWL_WNDPROC
 							}
 						}
 						break;
@@ -395,7 +409,8 @@ namespace SyriFen.Controls
 						System.Drawing.Point	p = System.Windows.Forms.Control.MousePosition;
 						// The item is taken from the last Select event, not from the index carried
 						// in wParam.
-						if (this.lastSelectedMenuItem.Enabled
+						if (this.lastSelectedMenuItem != null
+							&& this.lastSelectedMenuItem.Enabled
 							&& this.lastSelectedMenuItem is SyriFen.Controls.MenuFormMenuItem
 							&& ((SyriFen.Controls.MenuFormMenuItem)lastSelectedMenuItem).ContextMenu != null)
 							MenuForm.Win32.TrackPopupMenuEx(((SyriFen.Controls.MenuFormMenuItem)lastSelectedMenuItem).ContextMenu.Handle, 
@@ -434,8 +449,8 @@ namespace SyriFen.Controls
 					// The window DC covers the non-client area, so DrawBorder's coordinates start
 					// at the outer corner of the popup.
 					nint		hDC = MenuForm.Win32.GetWindowDC(hwnd);
-					System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(hDC);
-					this.DrawBorder(g);
+					using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(hDC))
+						this.DrawBorder(g);
 					MenuForm.Win32.ReleaseDC(hwnd, hDC);
 				}
 					// The default procedure is not called, so the system frame is never drawn.
@@ -454,9 +469,8 @@ namespace SyriFen.Controls
 
 					// For WM_PRINT the target DC arrives in wParam.
 					nint		hDC = wparam;
-					System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(hDC);
-					this.DrawBorder(g);
-					MenuForm.Win32.ReleaseDC(hwnd, hDC);
+					using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHdc(hDC))
+						this.DrawBorder(g);
 					return rval;
 				}
 
