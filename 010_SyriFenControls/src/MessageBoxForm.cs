@@ -195,8 +195,8 @@ namespace SyriFen.Controls
 			// These offsets are read from the designer layout before any resizing. Every later
 			// size computation adds them around the measured message area.
 			this.DetailsBoxPadding = this.textBoxDetails.Top - this.richTextBoxMessage.Bottom;
-			this.TopOffset = this.richTextBoxMessage.Left;
-			this.LeftOffset = this.richTextBoxMessage.Top;
+			this.TopOffset = this.richTextBoxMessage.Top;
+			this.LeftOffset = this.richTextBoxMessage.Left;
 			this.RightOffset = this.Width - this.richTextBoxMessage.Right;
 			this.BottomMessageOffset = this.Height - this.richTextBoxMessage.Bottom - this.textBoxDetails.Height;
 			this.BottomDetailsOffset = this.Height - this.textBoxDetails.Bottom;
