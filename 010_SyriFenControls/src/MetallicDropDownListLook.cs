@@ -275,10 +275,11 @@ namespace SyriFen.Controls
 			// This is faster than going to the path. Not using that with this look.
 			if (x > clientRectangle.Width-16 && x < clientRectangle.Width)
 				return true;
-			// Both edge strips count as hits whatever the RightToLeft setting. With Width 100, x
-			// from 85 to 99 and x from 1 to 15 return true. The bounds are exclusive, so x = 0, x
+			// The right strip counts as a hit whatever the RightToLeft setting; the left strip
+			// counts only in right-to-left layout. With Width 100, x from 85 to 99 returns true,
+			// and x from 1 to 15 too when mirrored. The bounds are exclusive, so x = 0, x
 			// = 84 and x = 16 return false.
-			if (x > 0 && x<16)
+			if (rightToLeft != RightToLeft.No && x > 0 && x<16)
 				return true;
 			return false;
 		}
