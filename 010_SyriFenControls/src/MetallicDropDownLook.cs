@@ -265,8 +265,8 @@ namespace SyriFen.Controls
             Rectangle r = this.clientRectangle;
 
             // The button look paints at its own origin, so the transform moves it to the
-            // right-hand 16 pixels; this happens even for right-to-left.
-            g.TranslateTransform(r.Width - 16, 0);
+            // right-hand 16 pixels, or keeps it at the left edge for right-to-left.
+            g.TranslateTransform(this.rightToLeft == RightToLeft.No ? r.Width - 16 : 0, 0);
             this.arrowButtonLook.Paint(g, String.Empty,
                 AppFonts.TextFont, false, enabled);
             // The transform is reset before positioning the arrow, because the next translate is
@@ -321,7 +321,7 @@ namespace SyriFen.Controls
             Rectangle r = this.clientRectangle;
 
             // The button is painted pressed (true) and enabled whatever the control state.
-            g.TranslateTransform(r.Width - 16, 0);
+            g.TranslateTransform(this.rightToLeft == RightToLeft.No ? r.Width - 16 : 0, 0);
             this.arrowButtonLook.Paint(g, String.Empty,
                 AppFonts.TextFont, true, true);
             g.ResetTransform();
