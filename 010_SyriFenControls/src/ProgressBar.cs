@@ -102,9 +102,9 @@ namespace SyriFen.Controls {
 			Graphics graphics = pe.Graphics;
 			// outline
 			graphics.DrawRectangle( Pens.Black, 0, 0, Width - 1, Height - 1 );
-			// The fill uses currentValue/range without subtracting Minimum, so it is exact only
-			// when Minimum is 0. Example: value 25, range 100 gives 0.25 of (Width-6).
-			float c = currentValue;
+			// The fill uses (currentValue - Minimum)/range. Example: value 25, Minimum 0,
+			// range 100 gives 0.25 of (Width-6).
+			float c = currentValue - minValue;
 			float r = range;
 			float perc = c / r;
 			// Three pixels of padding on each side; for Width 106, a 0.5 fraction gives w = 50.
