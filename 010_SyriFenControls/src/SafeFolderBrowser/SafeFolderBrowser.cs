@@ -240,9 +240,9 @@ namespace SyriFen.Controls.SafeFolderBrowser {
             IntPtr selectedPidl = IntPtr.Zero;
             try {
                 var bi = new Win32API.Shell32.BROWSEINFO();
-                // MAX_PATH bytes are allocated, which is fewer than MAX_PATH wide characters; the
+                // MAX_PATH characters of the system character size are allocated; the
                 // buffer is freed right after the call.
-                IntPtr pszDisplayName = Marshal.AllocHGlobal( SafeFolderBrowser.MAX_PATH );
+                IntPtr pszDisplayName = Marshal.AllocHGlobal( SafeFolderBrowser.MAX_PATH * Marshal.SystemDefaultCharSize );
                 bi.pidlRoot = root;
                 bi.hwndOwner = ownerHandle;
                 bi.pszDisplayName = pszDisplayName;
