@@ -25,6 +25,26 @@ public class ShutterToolStripRenderer : ToolStripRenderer {
         new System.EventHandler(OnShutterColorChanged);
       AppColors.FlatArea.Changed +=
         new System.EventHandler(OnShutterColorChanged);
+      toolStrip.Disposed += OnToolStripDisposed;
+      toolStrip.RendererChanged += OnToolStripRendererChanged;
+    }
+
+    private void OnToolStripRendererChanged(object sender, System.EventArgs e) {
+      if(((ToolStrip)sender).Renderer != this) {
+        OnToolStripDisposed(sender, e);
+      }
+    }
+
+    private void OnToolStripDisposed(object sender, System.EventArgs e) {
+      ToolStrip toolStrip = (ToolStrip)sender;
+      toolStrip.Disposed -= OnToolStripDisposed;
+      toolStrip.RendererChanged -= OnToolStripRendererChanged;
+      AppearanceService.Instance.Change -=
+        new AppearanceService.AppearanceChanged(OnAppearanceServiceChanged);
+      AppColors.Surface.Changed -=
+        new System.EventHandler(OnShutterColorChanged);
+      AppColors.FlatArea.Changed -=
+        new System.EventHandler(OnShutterColorChanged);
     }
 
     private AppColor GetShutterColor() {
