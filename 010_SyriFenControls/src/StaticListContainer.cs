@@ -87,7 +87,7 @@ namespace SyriFen.Controls
                     // The selected row is above the visible window, so it becomes the top row.
                     this.list.TopIndex = this.selectedIndex;
                 }
-                else if (this.selectedIndex > this.list.TopIndex + this.list.RowsVisible)
+                else if (this.selectedIndex >= this.list.TopIndex + this.list.RowsVisible)
                 {
                     // The selected row is below the window, so it becomes the last visible row.
                     // For example, index 30 with 10 visible rows gives a top index of 21.
