@@ -178,8 +178,8 @@ namespace SyriFen.Framework
 			bool found = false;
 			foreach( IDockable dockable in dockables )
 			{
-				// Only a visible member is removed. A hidden one stays in the list.
-				if ( dockable == aDockable && dockable.Visible )
+				// Any member is removed, whether visible or hidden.
+				if ( dockable == aDockable )
 				{
 					found = true;
 					break;
@@ -675,8 +675,8 @@ namespace SyriFen.Framework
 				showFirstTime = false;
 			}
 			
-			// A minimized window is not shown.
-			if ( WindowState != FormWindowState.Minimized )
+			// A minimized window that is already visible is not shown again.
+			if ( WindowState != FormWindowState.Minimized || ! Visible )
 			{
 				base.Show();
 			}
