@@ -361,8 +361,8 @@ namespace SyriFen.Controls {
             //Draw the rounded rectangle
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             g.FillPath(AppColors.EditArea.Shadow.SolidBrush, textBoxOutsideCurve);
-            // Enabled selects the DisabledOutline pen.
-            g.DrawPath(Enabled ? AppColors.EditArea.DisabledOutline.ThinPen : AppColors.EditArea.Outline.ThinPen, textBoxOutsideCurve);
+            // Disabled selects the DisabledOutline pen.
+            g.DrawPath(Enabled ? AppColors.EditArea.Outline.ThinPen : AppColors.EditArea.DisabledOutline.ThinPen, textBoxOutsideCurve);
             g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.None;
             // Fills the inside with the edit colour so the rounded shadow shows only in the
             // 4-pixel margin.
