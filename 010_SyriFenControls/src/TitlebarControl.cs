@@ -489,10 +489,11 @@ namespace SyriFen.Controls
 
 			MouseDown += new MouseEventHandler(OnMyMouseDown);
 
-			// Tints the designer-supplied logo. originalImage stays null here, so the
-			// colour-change handler relies on the LogoImage setter having run.
+			// Tints the designer-supplied logo and keeps it in originalImage so the
+			// colour-change handler can recolour it.
 			if (LogoImage != null)
 			{
+				originalImage = LogoImage;
 				coloredLogoImage = AppColors.Surface.ReplaceColor(LogoImage, AppColors.Surface.Text.Color);
 				titlebarLogo.Image = coloredLogoImage;
 			}
@@ -503,11 +504,14 @@ namespace SyriFen.Controls
 
 		private void OnAppColorsChanged()
 		{
-			if (coloredLogoImage != null)
-				coloredLogoImage.Dispose();
+			if (originalImage != null)
+			{
+				if (coloredLogoImage != null)
+					coloredLogoImage.Dispose();
 
-            coloredLogoImage = AppColors.Surface.ReplaceColor(originalImage, AppColors.Surface.Text.Color);
-			titlebarLogo.Image = coloredLogoImage;
+	            coloredLogoImage = AppColors.Surface.ReplaceColor(originalImage, AppColors.Surface.Text.Color);
+				titlebarLogo.Image = coloredLogoImage;
+			}
 
 			textLabel.ForeColor = AppColors.Surface.Text.Color;
 
