@@ -82,7 +82,7 @@ namespace SyriFen.Controls
                     // Hiding is marshalled to the tooltip's thread when called from another
                     // thread.
                     if (toolTip.InvokeRequired)
-                        toolTip.Invoke(new MethodInvoker(toolTip.Hide));
+                        toolTip.BeginInvoke(new MethodInvoker(toolTip.Hide));
                     else
                         toolTip.Hide();
 
