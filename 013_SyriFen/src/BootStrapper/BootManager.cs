@@ -602,7 +602,7 @@ namespace SyriFen.BootStrapper
 		
 		/// <summary>
 		/// Looks up the prerequisites of docking managers, property sheet
-		/// managers and modules among the registered services.
+		/// managers and modules among the registered services and other bootables.
 		/// </summary>
 		private void CheckPrerequisites()
 		{
@@ -614,6 +614,15 @@ namespace SyriFen.BootStrapper
 			{
 				services.Add( entry.Name, entry );
 			}
+			// A prerequisite may also be another bootable, e.g. the docking manager
+			// MainWindowController, which ShutterController and ConfigurationWindowController name.
+			foreach( ArrayList entries in new ArrayList[] { dockingManagerEntries, propertySheetManagerEntries, moduleEntries } )
+			{
+				foreach( Entry entry in entries )
+				{
+					services[ entry.Name ] = entry;
+				}
+			}
 
 			CheckPrerequisites( dockingManagerEntries, services );
 			CheckPrerequisites( propertySheetManagerEntries, services );
@@ -621,7 +630,7 @@ namespace SyriFen.BootStrapper
 		}
 
 		/// <summary>
-		/// Looks up each prerequisite of each entry among the given services.
+		/// Looks up each prerequisite of each entry among the given registered entries.
 		/// </summary>
 		private static void CheckPrerequisites( ArrayList entries, Hashtable services )
 		{
@@ -630,9 +639,9 @@ namespace SyriFen.BootStrapper
 				string[] prerequisites = entry.Prerequisites;
 				foreach( string prerequisite in prerequisites )
 				{
-					// The lookup result is not used, so a missing prerequisite does not stop the
-					// boot at this step.
-					services.ContainsKey( prerequisite );
+					// A missing prerequisite stops the boot at this step.
+					if( !services.ContainsKey( prerequisite ) )
+						throw new ApplicationException( entry.Name + " depends on missing component " + prerequisite );
 				}
 			}
 		}
