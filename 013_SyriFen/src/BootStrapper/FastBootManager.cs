@@ -268,11 +268,11 @@ namespace SyriFen.BootStrapper
 			// listed name with no registered type yields null here.
 			for (int i = 0; i < BootOrder.Length; i++)
 			{
-				// The 'as' cast returns null when the name is not in the table, so
-				// PowerupWithCurrentThread gets a null bootable for any listed name that was not
-				// registered.
+				// The 'as' cast returns null when the name is not in the table, so any listed
+				// name that was not registered is skipped.
 				IBootable b = bootables[BootOrder[i]] as IBootable;
-				PowerupWithCurrentThread(b);
+				if (b != null)
+					PowerupWithCurrentThread(b);
 				// Pumping messages between bootables lets the UI repaint and lets a cancel or
 				// shutdown request be seen before the next one starts.
 				System.Windows.Forms.Application.DoEvents();
