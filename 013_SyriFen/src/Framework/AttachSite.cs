@@ -198,12 +198,12 @@ namespace SyriFen.Framework
 			// Prefer the right side of the container; use the left only when the right would
 			// overflow and the left has room. Example: X=800, width 400, widest 300, area 1280:
 			// 1500 > 1280 and 800 >= 300, so items go left.
-			if (container.Location.X + container.Width + attachableMaxWidth <= screenWorkingArea.Width)
+			if (container.Location.X + container.Width + attachableMaxWidth <= screenWorkingArea.Right)
 			{
 				left = container.Location.X + container.Width;
 				left2right = false;
 			}
-			else if (container.Location.X >= attachableMaxWidth)
+			else if (container.Location.X - screenWorkingArea.Left >= attachableMaxWidth)
 			{
 				left2right = true;
 			}
