@@ -246,6 +246,8 @@ namespace SyriFen.YA3
         private void InitializeLanguageCombo()
         {
             Language[] installedLanguages = this.languageService.GetInstalledLanguages();
+            if (installedLanguages == null)
+                installedLanguages = new Language[0];
             foreach (Language installedLanguage in installedLanguages)
             {
                 this.languageCombo.Items.Add(installedLanguage);

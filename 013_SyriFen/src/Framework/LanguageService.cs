@@ -317,6 +317,8 @@ namespace SyriFen.Framework
 			CultureInfo OSCulture = CultureInfo.InstalledUICulture;
 
 			Language[] installedLangs = GetInstalledLanguages();
+			if ( installedLangs == null )
+				return CultureInfo.InvariantCulture;
 			foreach ( Language lang in installedLangs )
 			{
 				if ( lang.Code == OSCulture.Name )
