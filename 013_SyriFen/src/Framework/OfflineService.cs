@@ -137,10 +137,13 @@ namespace SyriFen.Framework
 		{
 			bool offline = false;
 
-			if ( deferredOfflineRequests != null )
-				offline = deferredOfflineRequests.Contains( name );
-			if ( !offline )
-				offline = offlineNowRequests.Contains( name );
+			lock ( this )
+			{
+				if ( deferredOfflineRequests != null )
+					offline = deferredOfflineRequests.Contains( name );
+				if ( !offline && offlineNowRequests != null )
+					offline = offlineNowRequests.Contains( name );
+			}
 
 			return offline;
 		}
