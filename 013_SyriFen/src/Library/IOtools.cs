@@ -70,7 +70,7 @@ namespace SyriFen.Library
 						}
 					}
 					else // Process Keys here
-						if (line.IndexOf(key.Trim()) == 0)
+						if (line.IndexOf(key.Trim()) == 0 && (line.IndexOf("=") < 0 ? line : line.Substring(0, line.IndexOf("="))).Trim() == key.Trim())
 					{
 						if ( isSection )
 						{
@@ -137,12 +137,12 @@ namespace SyriFen.Library
 				//if the directory exists
 				if( System.IO.Directory.Exists( path ) ) 
 				{
-					var c = System.IO.File.Create(path + "ya.ya");
+					var c = System.IO.File.Create(Path.Combine(path, "ya.ya"));
 					c.WriteByte((byte) 'A');
 					c.Flush();
 					c.Close();
 					returnValue = true;
-					System.IO.File.Delete(path + "ya.ya");
+					System.IO.File.Delete(Path.Combine(path, "ya.ya"));
 					
 				}
 			}
