@@ -1,6 +1,7 @@
 using System;
 
 using System.Text;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -14,6 +15,22 @@ namespace SyriFen.Library
     {
         private string m_methodName;
         private object[] m_methodParams;
+
+        private sealed class InvocationBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName, false);
+                Type element = type;
+                while (element != null && element.IsArray)
+                    element = element.GetElementType();
+                if (type != null && (type == typeof(IPCInvocationHelper) || element.IsPrimitive || element == typeof(string)
+                    || element == typeof(decimal) || element == typeof(DateTime) || element == typeof(TimeSpan)
+                    || element == typeof(Guid) || (type.IsArray && element == typeof(object))))
+                    return type;
+                throw new SerializationException("Type not allowed: " + typeName);
+            }
+        }
 
         private IPCInvocationHelper(string methodName, object[] methodParams)
         {
@@ -31,6 +48,7 @@ namespace SyriFen.Library
         {
             MemoryStream stream = new MemoryStream(messageData);
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new InvocationBinder();
 
             IPCInvocationHelper message = null;
 
