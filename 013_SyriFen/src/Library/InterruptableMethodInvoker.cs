@@ -104,6 +104,18 @@ namespace SyriFen.Library
 					}
 				}
 				catch (ThreadInterruptedException) {}
+
+				lock (Sync)
+				{
+					if(Exec == Thread.CurrentThread)
+					{
+						if(Wait != null)
+							Wait.Interrupt();
+
+						Exec = Wait;
+						Wait = null;
+					}
+				}
 			}
 			else
 			{
