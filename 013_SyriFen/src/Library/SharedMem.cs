@@ -28,6 +28,8 @@ namespace SyriFen.Library
 		/// </summary>
 		private Mutex m_hFree;						// FREE mutex
 		private string m_name;
+		private volatile bool m_shutdown;
+		private Thread m_serverThread;
 		/// <summary>
 		/// Filled only by the server thread; each entry is a full copy of the shared area.
 		/// </summary>
@@ -110,7 +112,7 @@ namespace SyriFen.Library
 		[DllImport("kernel32", SetLastError=true, ExactSpelling=true)]
 		internal static extern int WaitForSingleObject(
 			IntPtr handle, // handle to object  
-			long milliseconds  // time-out interval 
+			uint milliseconds  // time-out interval 
 			);
 
 		/// <summary>Signal event</summary>
@@ -185,10 +187,18 @@ namespace SyriFen.Library
 		/// <remarks>Clients will get shutdown messages, server will be forced to quit, etc.</remarks>
 		public void Shutdown()
 		{
+			// Setting the stop flag and signalling the exec event ends the server thread's wait;
+			// the handles are closed once that thread has exited. Another program's thread waiting on
+			// the same named event may take the signal, so the wait for it is bounded; the stop flag
+			// keeps the thread from copying when it wakes later.
+			m_shutdown = true;
+			if(m_serverThread != null)
+			{
+				SetEvent(m_hExec);
+				m_serverThread.Join(1000);
+			}
 			// close handles
 			CloseHandle(m_hExec);
-			// Closing the exec handle makes the server thread's infinite wait fail, which is what
-			// ends that thread.
 			CloseHandle(m_hDone);
 			// The mutex is null if Shutdown runs before either Initialize method.
 			if(m_hFree != null)
@@ -241,6 +251,9 @@ namespace SyriFen.Library
 			// without reporting it.
 			if(m_hFree.WaitOne(250,false))	// trying to capture the mutex
 			{
+				// Clear any done signal left over from an earlier send
+				WaitForSingleObject(m_hDone,0);
+
 				// copy the message into shared memory area through the pointer
 				Marshal.Copy(messageBytes,0,m_pMsg,messageBytes.Length);
 
@@ -250,8 +263,8 @@ namespace SyriFen.Library
 				// wait for the server to finish processing
 				if(WaitForSingleObject(m_hDone,250) != 0)
 				{
-					// The mutex stays held when this is thrown, because the release below is
-					// skipped.
+					// The mutex is released before this is thrown, so other clients are not blocked.
+					m_hFree.ReleaseMutex();
 					throw new ApplicationException("Client timed out waiting for server to process data");
 				}
 				// Released only after the server signals done, so the next client cannot overwrite
@@ -301,6 +314,7 @@ namespace SyriFen.Library
 			t.IsBackground = true;
 			// Started last, so the events and view it uses already exist.
 			t.Start();
+			m_serverThread = t;
 		}
 		#endregion
 
@@ -319,13 +333,12 @@ namespace SyriFen.Library
 				// Wait for client to queue up message for reading from SharedMem..
 				eventResult = SharedMem.WaitForSingleObject(m_hExec,0xFFFFFFFF);
 										
-				// Must check value above, thread should exit when shutdown() is called (WAIT_FAILED).
+				// Must check value above, thread should exit when shutdown() is called.
 				// WaitForSingleObject returns 0 if exec event has been activated (bringing us out of INFINITE wait)
-				// Shutdown causes the m_hExec event to be closed (and that fails the WaitForSingleObject above)
-				if(eventResult != 0)
+				// Shutdown sets the stop flag and signals the m_hExec event to bring us out of the wait
+				if(eventResult != 0 || m_shutdown)
 				{
-					// Any nonzero result, such as a failed wait after Shutdown closes the handle,
-					// ends the loop.
+					// Any nonzero result, or the stop flag that Shutdown sets, ends the loop.
 					break;
 				}
 
