@@ -696,7 +696,7 @@ namespace SyriFen.Research.MiTaiClassLib
 		public bool AquireLockWait() {
 			try {
 				Monitor.Enter(this);
-				while(m_count < 0) {
+				while(m_count <= 0) {
 					if(!Monitor.Wait(this)) { Monitor.Exit(this); return false; }
 				}
 				m_count--;
