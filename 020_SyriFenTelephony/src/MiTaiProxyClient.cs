@@ -1450,12 +1450,14 @@ namespace SyriFen.Telephony
                     // is not compared in this case.
                     if (!this.connected)
                     {
+                        this.switchGUID = runningSwitchGUID;
                         HandleReEstablishedTelephonyConnection();
                     }
 					else if( this.switchGUID.Length == 0 ) {
 						this.switchGUID = runningSwitchGUID;
 					}
 					else if( this.switchGUID != runningSwitchGUID ) {
+						this.switchGUID = runningSwitchGUID;
 						throw new ApplicationException("New telephony server instance.");
 					}
 				}
