@@ -666,16 +666,16 @@ namespace SyriFen.Telephony
 
                     foreach (DeviceInfo devInfo in LastEvent.Parties)
                     {
-                        if (this.activeCall.PartiesMap.Find(
-                            delegate(Party party) { return devInfo.DN == party.Number; }) != null)
+                        if (devInfo.DN != line.PrimeExtension && this.activeCall.PartiesMap.Find(
+                            delegate(Party party) { return devInfo.DN == party.Number; }) == null)
                         {
                             // Check for non-null party and Non zero length update
                             if (p != null && devInfo.DN.Length > 0)
                             {
                                 UpdateParty(p, devInfo.DN, devInfo.NAME);
                             }
-                            // The loop stops at the first known match, whether or not an update
-                            // happened.
+                            // The loop stops at the first device not yet listed, whether or not an
+                            // update happened.
                             break;
                         }
                     }
@@ -745,11 +745,14 @@ namespace SyriFen.Telephony
                         Log.LogInfo("telephonydebug", "CallDelivered event with cause UnsupervisedTransfer while in state Connected");
                         this.LineStatus = LineStatus.Ringback;
                         this.activeCall.StatusDetail = LineStatusDetail.NONE;
-                        // FindParty can return null here. UpdateParty tolerates that, but the
-                        // Status assignment that follows does not.
+                        // FindParty can return null here. UpdateParty tolerates that, and the
+                        // Status assignment is skipped.
                         Party party1 = this.activeCall.FindParty(LineStatus.Idle);
                         UpdateParty(party1, LastEvent.CalledDevice.DN, LastEvent.CalledDevice.NAME);
-                        party1.Status = LineStatus.Ringback;
+                        if (party1 != null)
+                        {
+                            party1.Status = LineStatus.Ringback;
+                        }
 
                         this.RaiseTelephonyEvent(this.Ringback);
                         break;
@@ -2082,6 +2085,7 @@ namespace SyriFen.Telephony
             dialnum = ExtractMiTAIDiallableNumber(dialnum);
             if (!this.InvokeMitaiOperation(action, dialnum))
             {
+                this.StartOutpulseDigits(new String[0]);
                 return false;
             }
 
