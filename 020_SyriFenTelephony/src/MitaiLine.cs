@@ -465,7 +465,7 @@ namespace SyriFen.Telephony
                             break;
                     }
                 }
-                else if (me.MonitorHandle == AcdAgent.GroupMonitor && (MitaiEventReason)me.EventCause == MitaiEventReason.CallFailed && me.ACDAgentDevice.DN == PrimeExtension)
+                else if (me.MonitorHandle == AcdAgent.GroupMonitor && (MitaiEventReason)me.EventCause == MitaiEventReason.CallFailed && me.ACDAgentDevice.DN == PrimeExtension && CallInProgress)
                     ((MitaiCall)Call).HandleAcd2GroupEvent(me);
             }
         }
@@ -714,7 +714,7 @@ namespace SyriFen.Telephony
             // QueryConnectedDevice, which skip the block above.
             foreach (DeviceInfo party in me.Parties)
             {
-                if (party.DN != Extension && party.TRUNK_NUMBER != "0")
+                if (party.DN != Extension && party.TRUNK_NUMBER.Length > 0 && party.TRUNK_NUMBER != "0")
                 {
                     if (!trunkToDialledMap.ContainsKey(party.TRUNK_NUMBER))
                     {
