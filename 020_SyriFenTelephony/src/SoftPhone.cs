@@ -181,12 +181,12 @@ namespace SyriFen.Telephony
                 // Restart
                 Restart();
 
-                // And wait until connected before continuing
+                // And wait until connected, disconnected or timed out before continuing
                 connectedEvent.WaitOne();
                 connectedEvent.Close();
                 connectedEvent = null;
 
-                return true;
+                return this.status == Telephony.SoftphoneStatus.Connected;
             }
             catch (Exception e)
             {
@@ -245,8 +245,8 @@ namespace SyriFen.Telephony
 		}
 
 		/// <summary>
-		/// Maps the native state code to SoftphoneStatus; Connected also releases a ReRegister call
-		/// that is waiting.
+		/// Maps the native state code to SoftphoneStatus; Connected, Disconnected and Timedout also
+		/// release a ReRegister call that is waiting.
 		/// </summary>
 		private void softphone_OnPhoneState(int status)
 		{
@@ -254,6 +254,11 @@ namespace SyriFen.Telephony
 			{
 				case PhoneStateDisconnected:
                     this.status = Telephony.SoftphoneStatus.Closed;
+
+					if (connectedEvent != null)
+					{
+						connectedEvent.Set();
+					}
 					break;
 
 				case PhoneStateConnected:
@@ -272,6 +277,11 @@ namespace SyriFen.Telephony
 
 				case PhoneStateTimedout:
 					this.status = Telephony.SoftphoneStatus.Timedout;
+
+					if (connectedEvent != null)
+					{
+						connectedEvent.Set();
+					}
 					break;
 
 				default:
