@@ -283,8 +283,8 @@ namespace SyriFen.Telephony
             lock (syncLock)
             {
                 // The check uses the given address against keys that are resolved IPs. A name that
-                // is also a resolved key is ignored.
-                if (!switches.ContainsKey(switchParams.SwitchIP))
+                // is also a resolved key is ignored, and so is a name already configured, resolved or pending.
+                if (!switches.ContainsKey(switchParams.SwitchIP) && !name2ip.ContainsKey(switchParams.SwitchIP) && !pendingSwitches.ContainsKey(switchParams.SwitchIP))
                 {
                     ISwitch newSwitch = SwitchFactory.CreateSwitch();
 
@@ -383,6 +383,13 @@ namespace SyriFen.Telephony
                             }
                         }
                     }
+                    else if (switchIP != null && pendingSwitches.ContainsKey(switchIP))
+                    {
+                        ISwitch pendingSwitch = pendingSwitches[switchIP];
+                        pendingSwitch.SwitchAvailabilityChanged -= new SwitchAvailabilityChangedHandler(OnSwitchAvailabilityChanged);
+                        pendingSwitches.Remove(switchIP);
+                        pendingSwitch.Shutdown();
+                    }
                 }
             }
         }
@@ -470,12 +477,12 @@ namespace SyriFen.Telephony
 
                         // Another switch already serves this IP, so this duplicate is dropped and
                         // shut down. Its name now maps to the existing switch.
-                        if (switches.ContainsKey(resolvedIP))
+                        if (switches.ContainsKey(resolvedIP) && switches[resolvedIP] != theSwitch)
                         {
                             pendingSwitches.Remove(theSwitch.IP);
                             theSwitch.Shutdown();
                         }
-                        else
+                        else if (!switches.ContainsKey(resolvedIP))
                         {
                             theSwitch.ResolvedIP = resolvedIP;
 
