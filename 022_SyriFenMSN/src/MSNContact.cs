@@ -8,6 +8,7 @@ namespace SyriFen.MSN
 	/// <summary>
 	/// A MSN contact
 	/// </summary>
+	[Serializable]
 	public class MSNContact : SyriFen.Contacts.PresenceContactBase, ICloneable, ISerializable 
 	{
 		private MISTATUSW msnStatus;
