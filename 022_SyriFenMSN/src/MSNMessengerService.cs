@@ -256,6 +256,10 @@ namespace SyriFen.MSN
             // If this fails (becuase this is a corp client) we will attempt to initialize 
             // LCS (Live Communications Server)/OCS (Office Communications Server).
 
+            // Release the objects and handlers of any earlier initialization first.
+            CleanUpMSN();
+            CleanUpLCS();
+
             // MSN
             try
             {
@@ -1415,8 +1419,8 @@ namespace SyriFen.MSN
                 CheckLCSRequirements();
             }
 
-            // Each call with any provider enabled queues another initialization, which creates new
-            // COM objects and subscribes handlers again.
+            // Each call with any provider enabled queues another initialization, which releases the
+            // previous COM objects, creates new ones and subscribes handlers again.
             if (msnEnabled || lcsEnabled)
             {
                 InitializeMessengerCOMObject();
