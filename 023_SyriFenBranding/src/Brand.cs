@@ -181,6 +181,8 @@ namespace SyriFen.Branding
 		{
 			if (elements.ContainsKey(key))
 			{
+				if (key != newKey && elements.ContainsKey(newKey))
+					throw new ArgumentException("An element with the same key already exists.", "newKey");
 				object oldElements = elements[key];
 				elements.Remove(key);
 				elements.Add(newKey, oldElements);
