@@ -113,6 +113,7 @@ namespace SyriFen.Branding
 		private static string GetEscapedString(string original)
 		{
 			string retValue = original;
+			retValue = retValue.Replace(@"\", @"\\");
 			retValue = retValue.Replace("\r", @"\r");
 			retValue = retValue.Replace("\n", @"\n");
 			retValue = retValue.Replace("\"", "\\\"");
