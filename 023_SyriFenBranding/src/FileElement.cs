@@ -75,7 +75,7 @@ namespace SyriFen.Branding
 					if (filter.Filters.Length < 1)
 						continue;
 
-					if (i > 0)
+					if (builder.Length > 0)
 					{
 						builder.Append(@"|");
 					}
