@@ -31,7 +31,8 @@ namespace SyriFen.DesktopAssistant.PIM
                 {
                     Entry entry = (Entry)itemHash[item];
                     itemHash.Remove(item);
-                    dataHash.Remove(entry.data);
+                    if (dataHash[entry.data] == entry)
+                        dataHash.Remove(entry.data);
                 }
 
                 // Null data only removes the item.
