@@ -211,7 +211,7 @@ namespace SyriFen.HidService
 
         private void RaiseDisconnected()
         {
-            // Opened becomes false here. Nothing in this class sets reading back to true.
+            // Opened becomes false here. Open sets reading back to true.
             reading = false;
 
             if (Disconnected != null)
@@ -230,6 +230,7 @@ namespace SyriFen.HidService
             HidOpenFile(bEnableReading);
             // This must be set before the first Read, because Read does nothing while opened is
             // false.
+            reading = true;
             opened = true;
 
             // Schedule first read
