@@ -86,7 +86,8 @@ namespace SyriFen.HidService
 		private void controller_ButtonPressed(object sender, HidButtonPressEventArgs args)
         {
             // The mapping is looked up only when someone listens.
-            if (ActionRequested != null)
+            ActionEventHandler handler = ActionRequested;
+            if (handler != null)
             {
                 HidButtonActionEventArgs actionArgs;
                 IHidButtonControl ctrl = null;
@@ -110,7 +111,7 @@ namespace SyriFen.HidService
                 }
                 actionArgs = new HidButtonActionEventArgs(action, ctrl);
 
-                ActionRequested(this, actionArgs);
+                handler(this, actionArgs);
             }
 		}
 
