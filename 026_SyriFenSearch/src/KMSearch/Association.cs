@@ -119,12 +119,11 @@ namespace SyriFen.Search.KMSearch
 		}
 
 		/// <summary>
-		/// Starts from the reference-based base hash, so two equal instances usually hash
-		/// differently.
+		/// Combines the type, document and contact hashes, so equal instances hash alike.
 		/// </summary>
 		public override int GetHashCode ()
 		{
-			int hash = base.GetHashCode ();
+			int hash = 0;
 			hash ^= association_type.GetHashCode ();
 
 			if (document != null)
