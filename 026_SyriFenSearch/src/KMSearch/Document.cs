@@ -255,8 +255,8 @@ namespace SyriFen.Search.KMSearch
 
 		public override int GetHashCode ()
 		{
-			// Throws when id is null; the base hash is reference-based.
-			return base.GetHashCode () ^ id.GetHashCode ();
+			// Throws when id is null; the hash depends only on values compared by Equals.
+			return docType.GetHashCode () ^ id.GetHashCode ();
 		}
 
 		#endregion
