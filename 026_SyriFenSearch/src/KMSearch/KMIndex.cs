@@ -470,6 +470,7 @@ namespace SyriFen.Search.KMSearch
 		public void StartAutoIndexing()
 		{
 			// The first tick comes one full period after the start, not at once.
+			this.timerPeriod = 1800000; // 30 minutes
 			autoIndexTimer = new Timer(new TimerCallback(AutoIndexTimerCallBack), null, this.timerPeriod, this.timerPeriod);
 		}
 
