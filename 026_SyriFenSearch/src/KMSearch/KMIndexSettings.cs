@@ -122,8 +122,8 @@ namespace SyriFen.Search.KMSearch
 		protected KMIndexSettings(SerializationInfo info, StreamingContext context) 
 		{ 
 			// Every value is read on its own so data missing some keys still loads; a missing key
-			// leaves the field at its type default, not the default-constructor value, so a
-			// missing collection is null.
+			// leaves the field at its type default, not the default-constructor value, except
+			// that a missing collection is set to an empty one.
 			try
 			{this.AutoIndexEnabled = (bool)info.GetValue("AutoIndexEnabled", typeof(bool));} catch(SerializationException){}
 			try
@@ -134,6 +134,10 @@ namespace SyriFen.Search.KMSearch
 			{KMOutlookFolders = info.GetValue("KMOutlookFolders", typeof(System.Collections.Specialized.StringCollection)) as StringCollection;} catch(SerializationException){}
 			try
 			{KMFilePaths = info.GetValue("KMFilePaths", typeof(System.Collections.Specialized.StringCollection)) as StringCollection;} catch(SerializationException){}
+			if (KMOutlookFolders == null)
+				KMOutlookFolders = new StringCollection();
+			if (KMFilePaths == null)
+				KMFilePaths = new StringCollection();
 			try
 			{this.IndexOnFirstName = (bool)info.GetValue("IndexOnFirstName", typeof(bool));} catch(SerializationException){}
 			try
