@@ -83,5 +83,18 @@ namespace YA.Tests
 					Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void APimSourceRegisteredAgainAfterItsUnregisterCanBeUnregisteredAgainAndIsSavedOnce()
+		{
+			PIMIndex index = new PIMIndex(new PIMIndexSettings());
+			index.RegisterPIMDataSource("generic", "Address book", null);
+			index.UnregisterPIMDataSource("generic");
+			index.RegisterPIMDataSource("generic", "Address book", null);
+
+			index.UnregisterPIMDataSource("generic");
+
+			Assert.Single(index.IndexSettings.IndexParameterArray);
+		}
 	}
 }

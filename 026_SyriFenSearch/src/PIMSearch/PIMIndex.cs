@@ -384,6 +384,7 @@ namespace SyriFen.Search.PIMSearch
 				        // Hashtable.Add throws ArgumentException if this type ID is already
 				        // registered.
 				        indexes.Add(typeID, new PIMIndexParameters(displayName, null));
+				        unregisteredIndexes.Remove(typeID);
 
 				        bool filled = false;
 				        // If several stored entries match the type ID, the last one wins.
@@ -426,7 +427,7 @@ namespace SyriFen.Search.PIMSearch
 			      {
 				        if (indexes.Contains(typeID))
 				        {
-					          unregisteredIndexes.Add(typeID, indexes[typeID]);
+					          unregisteredIndexes[typeID] = indexes[typeID];
 					          indexes.Remove(typeID);
 				        }
 			      }
@@ -452,7 +453,7 @@ namespace SyriFen.Search.PIMSearch
 		    {
 			      if (AutoIndexEnabled && System.DateTime.Now >= AutoIndexTime)
 			      {
-				        if (activePIMIndex != string.Empty)
+				        if (ActivePIMIndex != string.Empty)
 				        {
 					          // A due time of -1 stops further ticks while indexing runs;
 					          // OnIndexingFinished restarts the timer.
