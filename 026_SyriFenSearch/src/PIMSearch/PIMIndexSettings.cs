@@ -92,7 +92,7 @@ namespace SyriFen.Search.PIMSearch
 			      }
 			      catch (SerializationException)
 			      {
-				        //Don't set variable
+				        this.IndexParameterArray = new IIndexParameters[0];
 			      }
 		    }
 		    #endregion
