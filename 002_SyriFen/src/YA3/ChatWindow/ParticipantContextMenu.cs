@@ -322,14 +322,10 @@ namespace SyriFen.YA3.ChatWindow
 					string phoneNumber = mi.Text.Substring(mi.Text.LastIndexOf(':')+2);
 					string phoneLabel = mi.Text.Substring(0, mi.Text.LastIndexOf(':'));
 					IPhone foundPhone = null;
-					string pn;
 					foreach (IPhone phone in clickedContact.Phones)
 					{
-						pn = phone.Number;
-						// The first account code is appended to pn, but the menu text holds only
-						// Number, so Number alone is compared.
-						if (phone.AccountCodes.Length > 0)
-							pn += phone.AccountCodes[0].Number;
+						// The menu text holds only Number, without account codes, so Number alone is
+						// compared.
 						if ((phone.Label == phoneLabel) && (phone.Number == phoneNumber))
 						{
 							foundPhone = phone;
