@@ -429,7 +429,7 @@ namespace SyriFen.Search.Engine
 
         public bool isIn(string wrd)
         {
-            int	i = 0;
+            int	i = -1;
             Monitor.Enter(dtsLockObj);
             try
             {	
