@@ -92,9 +92,9 @@ namespace SyriFen.Search.Engine
 		public static extern unsafe void dtssDoIndexJob( dtsIndexJob* _0, short* _1 );
 
 		/// <summary>
-		/// Bound by a mangled C++ name in MSVCRT.DLL rather than the C export memmove.
+		/// Bound to the C export memmove in MSVCRT.DLL.
 		/// </summary>
-		[DllImport( "MSVCRT.DLL", EntryPoint = "?memmove@@YAXPAX0I@Z", SetLastError = true, CallingConvention = CallingConvention.Cdecl )]
+		[DllImport( "MSVCRT.DLL", EntryPoint = "memmove", SetLastError = true, CallingConvention = CallingConvention.Cdecl )]
 		[MethodImpl( MethodImplOptions.Unmanaged )]
 		[SuppressUnmanagedCodeSecurity]
 		public static extern unsafe void* memmove( void* _0, void* _1, uint _2 );
