@@ -86,7 +86,7 @@ namespace PluginProxy
 			channel.SendMessage(VIDEOCOLLAB, ref msg, DESTINATION);
 		}
 
-		[DispId(3)]
+		[DispId(6)]
 		public void InviteToCustomCollab(string email)
 		{
 			byte[] msg = ASCIIEncoding.ASCII.GetBytes(email);
