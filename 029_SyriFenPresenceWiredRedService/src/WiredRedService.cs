@@ -246,7 +246,7 @@ namespace SyriFen.Presence.WiredRedService
                 this.connectComplete -= new ConnectCompleteHandler(value);
                 // Only WiredRedServerService handlers are counted, so only their removal lowers
                 // the count.
-                if(value.Target.GetType() == typeof(WiredRedServerService)) {
+                if(value.Target.GetType() == typeof(WiredRedServerService) && this.connectCompleteConsumers > 0) {
                     this.connectCompleteConsumers--;
                 }
             }
@@ -261,7 +261,7 @@ namespace SyriFen.Presence.WiredRedService
 		{
 			add
 			{
-                if(value.GetType() == typeof(WiredRedServerService)) {
+                if(value.Target != null && value.Target.GetType() == typeof(WiredRedServerService)) {
                     if(commsErrorConsumers == 0) {
 					    commsError += new CommsErrorHandler(value);
                         commsErrorConsumers++;
@@ -273,7 +273,8 @@ namespace SyriFen.Presence.WiredRedService
 			remove 
 			{
 				commsError -= new CommsErrorHandler(value);
-                commsErrorConsumers--;
+                if(value.Target != null && value.Target.GetType() == typeof(WiredRedServerService) && commsErrorConsumers > 0)
+                    commsErrorConsumers--;
 			}
 		}
 
@@ -283,7 +284,7 @@ namespace SyriFen.Presence.WiredRedService
 		{
 			add
 			{
-				if(value.GetType() == typeof(WiredRedServerService)) {
+				if(value.Target != null && value.Target.GetType() == typeof(WiredRedServerService)) {
                     if(disconnectedConsumers == 0) {
 					    disconnected += new DisconnectedHandler(value);
                         disconnectedConsumers++;
@@ -295,7 +296,8 @@ namespace SyriFen.Presence.WiredRedService
 			remove 
 			{
 				disconnected -= new DisconnectedHandler(value);
-                disconnectedConsumers--;
+                if(value.Target != null && value.Target.GetType() == typeof(WiredRedServerService) && disconnectedConsumers > 0)
+                    disconnectedConsumers--;
 			}
 		}
 
@@ -585,6 +587,8 @@ namespace SyriFen.Presence.WiredRedService
 				// telephony status.
 				this.m_wr.SetStatusIntegerUID(telephonyEvent.UID, 10045, (int)telephonyEvent.Status);
 				retVal = this.m_wr.SetStatusUID(telephonyEvent.UID, telephonyEvent.DisplayName);
+				if(!retVal)
+					this.m_currentTelephonyEventSent[telephonyEvent.UID] = null;
 			}
 			return retVal;
 		}
