@@ -190,13 +190,18 @@ namespace YA.Tests
 				CollaborationSettings settings = new CollaborationSettings();
 				settings.Topic = "Plans";
 				settings.Owner = "ada";
+				settings.Password = "R&D #1";
 				IContact guest = new Contact("Charles", "Babbage");
 				guest.Messengers = new IPresenceContact[] { new PresenceContactBase("Collaboration", "charles", PresenceProvider.Collaboration) };
 
 				string hostURL;
 				string[] guestURLs;
 				proxy.CreateCollaboration(settings, new[] { guest }, out hostURL, out guestURLs);
-				Assert.Contains("sid=ada", hostURL);
+				// A password with an ampersand, a blank and a hash stays one parameter of the query a
+				// browser sends (up to any '#'), and the sid still follows it.
+				string[] hostQuery = hostURL.Split('?')[1].Split('#')[0].Split('&').Select(WebUtility.UrlDecode).ToArray();
+				Assert.Contains("password=R&D #1", hostQuery);
+				Assert.Contains("sid=ada", hostQuery);
 				Assert.Contains("sid=charles", Assert.Single(guestURLs));
 
 				CollaborationSettings listed = Assert.Single(proxy.GetCollaborations("ada"));

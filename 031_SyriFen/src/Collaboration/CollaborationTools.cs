@@ -37,14 +37,15 @@ namespace SyriFen.Collaboration
 			if ((serverPort != null) && (serverPort.Length > 0))
 				strBuffer.Append(":"+serverPort);
 			strBuffer.Append("/join.html?dn=");
-			// The DN, password and sid are appended as given, without URL encoding.
-			strBuffer.Append(collabDN);
+			// The DN, password and sid are URL-encoded before being appended.
+			if (collabDN != null)
+				strBuffer.Append(System.Uri.EscapeDataString(collabDN));
 			
 			if ((password != null)&& (password.Length > 0))
-				strBuffer.Append("&password="+password);
+				strBuffer.Append("&password="+System.Uri.EscapeDataString(password));
 
 			if ((sid != null)&& (sid.Length > 0))
-				strBuffer.Append("&sid="+sid);
+				strBuffer.Append("&sid="+System.Uri.EscapeDataString(sid));
 
 			return strBuffer.ToString();
 		}
