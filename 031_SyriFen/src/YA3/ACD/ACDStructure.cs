@@ -99,7 +99,7 @@ namespace SyriFen.YA3.ACD
 		private Guid guid;
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return unchecked(((busyReasons == null ? 0 : busyReasons.Length) * 397) ^ (callReasons == null ? 0 : callReasons.Length));
 		}
 	}
 
@@ -183,7 +183,7 @@ namespace SyriFen.YA3.ACD
 
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return unchecked((firstValue * 397) ^ lastValue);
 		}
 
 		#endregion
@@ -284,7 +284,7 @@ namespace SyriFen.YA3.ACD
 
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return unchecked(((acdGroupDN == null ? 0 : acdGroupDN.GetHashCode()) * 397) ^ ((switchIP == null ? 0 : switchIP.GetHashCode()) * 31) ^ (agents == null ? 0 : agents.Length));
 		}
 
 		#endregion
@@ -384,7 +384,7 @@ namespace SyriFen.YA3.ACD
 		private Guid guid;
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return unchecked((acdSettings.GetHashCode() * 397) ^ (acdGroups == null ? 0 : acdGroups.Length));
 		}
 	}
 	
