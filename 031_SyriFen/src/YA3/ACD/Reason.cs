@@ -198,9 +198,9 @@ namespace SyriFen.YA3.ACD
 		/// <returns>A hash code for the current <see cref="Reason"/>.</returns>
 		public override int GetHashCode()
 		{
-			// The hash comes from the per-instance guid, not from Code or Label, so it can differ
-			// between two instances that Equals reports as equal.
-			return this.guid.GetHashCode();
+			// The hash comes from Code and Label, the same values that Equals compares.
+			int hash = this.code == null ? 0 : this.code.GetHashCode();
+			return unchecked(hash * 31 + (this.label == null ? 0 : this.label.GetHashCode()));
 		}
 
 		#endregion
