@@ -737,7 +737,7 @@ namespace SyriFen.YA3
 		#endregion
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return FirstName.GetHashCode() ^ LastName.GetHashCode() ^ CompanyName.GetHashCode();
 		}
 	}
 }
