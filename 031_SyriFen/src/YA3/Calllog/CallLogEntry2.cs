@@ -91,13 +91,14 @@ namespace SyriFen.YA3.Calllog {
         }
 
         public override bool Equals(object obj) {
+            // Null or any object that is not an entry is unequal; otherwise only Id is
+            // compared.
+            if(!(obj is ICallLogEntry2))
+                return false;
+            string otherId = ((ICallLogEntry2)obj).Id;
             lock(this) {
-                // Null or any object that is not an entry is unequal; otherwise only Id is
-                // compared.
-                if(!(obj is ICallLogEntry2))
-                    return false;
-                return ((ICallLogEntry2)obj).Id == id; } }
-        public override int GetHashCode() { return guid.GetHashCode(); }
+                return otherId == id; } }
+        public override int GetHashCode() { lock(this) { return id == null ? 0 : id.GetHashCode(); } }
         public ICallLogEntry2 Clone() {
             lock(this) {
                 // Members are explicit interface implementations, so they are reached through an
