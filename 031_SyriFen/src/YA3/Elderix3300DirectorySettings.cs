@@ -171,7 +171,8 @@ namespace SyriFen.YA3
 
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return ( mixmlserverip + "\n" + mixmlserverport + "\n" + password + "\n" + switchip + "\n" + userid ).GetHashCode()
+				^ interval.GetHashCode();
 		}
 		public override bool Equals( object obj )
 		{
