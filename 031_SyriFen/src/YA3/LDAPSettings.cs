@@ -11,7 +11,7 @@ namespace SyriFen.YA3
 	/// saving but takes no part in Equals.
 	/// </summary>
 	[Serializable]
-	public class LDAPSettings : ILDAPSettings
+	public class LDAPSettings : ILDAPSettings, ISerializable
 	{
 		private string deskPhoneProperty;
 		private string domainLoginProperty;
@@ -392,7 +392,11 @@ namespace SyriFen.YA3
 
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			ILDAPSettings me = this;
+			return me.DeskPhoneProperty.GetHashCode() ^ me.DomainLoginProperty.GetHashCode()
+				^ me.RootDirectoryPath.GetHashCode() ^ me.SoftPhoneProperty.GetHashCode()
+				^ me.SwitchProperty.GetHashCode() ^ me.TimeStampProperty.GetHashCode()
+				^ me.SearchType.GetHashCode();
 		}
 		#endregion
 	}
