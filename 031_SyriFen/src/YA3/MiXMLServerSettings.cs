@@ -167,7 +167,10 @@ namespace SyriFen.YA3
 		}
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return ( ip == null ? 0 : ip.GetHashCode() )
+				^ ( port == null ? 0 : port.GetHashCode() )
+				^ interval.GetHashCode()
+				^ startUpTime.GetHashCode();
 		}
 	}
 }
