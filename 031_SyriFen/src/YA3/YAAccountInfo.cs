@@ -7,8 +7,8 @@ using SyriFen.Text;
 namespace SyriFen.YA3
 {
 	/// <summary>
-	/// One user's account settings. Equals compares every exposed setting, while GetHashCode uses
-	/// only the guid. Saved data is read back key by key, so older data without some keys still
+	/// One user's account settings. Equals compares every exposed setting, and GetHashCode uses
+	/// some of those settings. Saved data is read back key by key, so older data without some keys still
 	/// loads.
 	/// </summary>
 	[Serializable]
@@ -52,8 +52,7 @@ namespace SyriFen.YA3
 			wrServerIP = string.Empty;
 			wrServerPort = 0;
 			yaSwitchSettingsId = -1;
-			// Each new account gets its own guid, which is kept across save and restore and used
-			// as the hash code.
+			// Each new account gets its own guid, which is kept across save and restore.
 			guid = Guid.NewGuid();
 		}
 
@@ -324,12 +323,12 @@ namespace SyriFen.YA3
         private int yaSwitchSettingsId;
         private Guid guid;
         /// <summary>
-        /// The hash depends only on the guid, so it stays the same when settings change or the
-        /// account is saved and restored.
+        /// The hash depends only on settings that Equals compares, so equal accounts share it. It
+        /// changes when those settings change.
         /// </summary>
         public override int GetHashCode()
         {
-            return this.guid.GetHashCode();
+            return this.contactID.GetHashCode() ^ (this.domainLogin == null ? 0 : this.domainLogin.GetHashCode());
         }
 
         /// <summary>
@@ -632,9 +631,9 @@ namespace SyriFen.YA3
 			{ this.yaSwitchSettingsId = info.GetInt32("yaSwitchSettingsId"); }
 			catch(SerializationException)
 			{ }
-			// The saved guid is restored so the hash code stays the same after a round trip. Data
+			// The saved guid is restored so it stays the same after a round trip. Data
 			// without a guid gets a fresh one, so two loads of the same old data end up with
-			// different hash codes.
+			// different guids.
 			try
 			{ this.guid= (Guid) info.GetValue("guid",typeof(Guid)); }
 			catch(SerializationException) 

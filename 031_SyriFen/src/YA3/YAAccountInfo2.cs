@@ -425,12 +425,12 @@ namespace SyriFen.YA3
 		}
 
 		/// <summary>
-		/// The hash comes from the guid, which is fixed at construction or restored from saved
-		/// data.
+		/// The hash comes from settings that Equals compares, so equal accounts share it. It
+		/// changes when those settings change.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return contactID.GetHashCode() ^ (domainLogin==null ? 0 : domainLogin.GetHashCode());
 		}
 
 		#region ISerializable Members
@@ -645,7 +645,7 @@ namespace SyriFen.YA3
 					schemeID=string.Empty;
 				}
 
-				// Reading the saved guid keeps GetHashCode stable across a save and load; data
+				// Reading the saved guid keeps it the same across a save and load; data
 				// without one gets a fresh guid.
 				try	{guid=(Guid)info.GetValue("guid", typeof(Guid));}
 				catch(SerializationException)
