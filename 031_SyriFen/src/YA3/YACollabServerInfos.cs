@@ -141,7 +141,7 @@ namespace SyriFen.YA3
 
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return id.GetHashCode();
 		}
 
 		public override string ToString()
