@@ -670,7 +670,7 @@ namespace SyriFen.YA3.YADirectory
 			}
 			try
 			{
-				// The guid is restored so the hash code stays the same across a save and load.
+				// The guid is restored so it stays the same across a save and load.
 				// Data saved without one gets a new guid.
 				guid = (Guid)info.GetValue("guid", typeof(System.Guid));
 			}
@@ -694,8 +694,8 @@ namespace SyriFen.YA3.YADirectory
 		}
 		/// <summary>
 		/// Two settings are equal when the user ID and both the desk and soft phone extensions
-		/// match. The id, names, flags and guid are not compared. CompareTo here is
-		/// culture-sensitive and case-sensitive.
+		/// match. The id, names, flags and guid are not compared. The comparison here is
+		/// culture-sensitive and case-sensitive, and a null field equals only another null.
 		/// </summary>
 		public override bool Equals(object obj) 
 		{
@@ -704,28 +704,31 @@ namespace SyriFen.YA3.YADirectory
 			{
 				return false;
 			}
-			if(newsettings.userid.CompareTo(userid) != 0)
+			if(string.Compare(newsettings.userid, userid) != 0)
 			{
 				return false;						
 			}
 		
 
-			if(newsettings.dpextension.CompareTo(dpextension) != 0)
+			if(string.Compare(newsettings.dpextension, dpextension) != 0)
 			{
 				return false;
 			}
-			if(newsettings.spextension.CompareTo(spextension) != 0)
+			if(string.Compare(newsettings.spextension, spextension) != 0)
 			{
 				return false;
 			}
 			return true;
 		}
 		/// <summary>
-		/// The hash comes from the guid, which is saved and restored with the object.
+		/// The hash comes from the user ID and both extensions, the same fields Equals compares.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			int hash = userid == null ? 0 : StringComparer.CurrentCulture.GetHashCode(userid);
+			hash = hash * 31 + (dpextension == null ? 0 : StringComparer.CurrentCulture.GetHashCode(dpextension));
+			hash = hash * 31 + (spextension == null ? 0 : StringComparer.CurrentCulture.GetHashCode(spextension));
+			return hash;
 		}
 	}
 }
