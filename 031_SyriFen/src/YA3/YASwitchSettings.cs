@@ -269,7 +269,7 @@ namespace SyriFen.YA3
 			}
 			try
 			{
-				// The guid is restored so GetHashCode gives the same result before and after a
+				// The guid is restored so it stays the same before and after a
 				// save. Older data without it gets a new guid.
 				guid = (Guid)info.GetValue("guid", typeof(System.Guid));
 			}
@@ -305,7 +305,7 @@ namespace SyriFen.YA3
 		}
 		public override int GetHashCode()
 		{
-			return guid.GetHashCode();
+			return id.GetHashCode();
 		}
 	}
 }
