@@ -28,7 +28,12 @@ namespace SyriFen.Library
 		private static extern IntPtr CreateFile(string name, FileAccess access, FileShare shareing,
 			IntPtr secattr, FileMode mode, int attr, IntPtr template);
 
+		[DllImport(KernelDLL)]
+		private static extern bool CloseHandle(IntPtr handle);
+
 		#endregion
+
+		private bool closed;
 
 		/// <summary>
         /// Opens the mailslot with the given name for writing.
@@ -56,6 +61,25 @@ namespace SyriFen.Library
 		/// Gets whether the underlying class has been created successfully.
 		/// </summary>
 		public bool IsCreated{get{return (handle!=(IntPtr)InvalidHandle);}}
+
+		/// <summary>
+		/// Closes the mailslot handle once, then the stream.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			try
+			{
+				if(!closed && IsCreated)
+				{
+					closed=true;
+					CloseHandle(handle);
+				}
+			}
+			finally
+			{
+				base.Dispose(disposing);
+			}
+		}
 
 	   /// <summary>
 		/// Dumps data to the mailslot server

@@ -13,6 +13,10 @@ namespace SyriFen.Library {
     private static extern bool WriteFile(IntPtr handle, byte[] buf, int len, ref int wlen, IntPtr overlapped);
     [DllImport(KernelDLL, EntryPoint="CreateFile")]
     private static extern IntPtr CreateFile(string name, FileAccess access, FileShare shareing, IntPtr secattr, FileMode mode, int attr, IntPtr template);
+    [DllImport(KernelDLL, EntryPoint="CloseHandle")]
+    private static extern bool CloseHandle(IntPtr handle);
+
+    private bool closed;
 
     private static readonly Encoding encoding = Encoding.UTF8;
     public void Send(string str) {
@@ -46,6 +50,17 @@ namespace SyriFen.Library {
     }
 
     public bool IsCreated { get { return handle!=(IntPtr)InvalidHandle; } }
+
+    protected override void Dispose(bool disposing) {
+      try {
+        if (!closed && IsCreated) {
+          closed = true;
+          CloseHandle(handle);
+        }
+      } finally {
+        base.Dispose(disposing);
+      }
+    }
 
     public void Dump() {
       int written = 0;
