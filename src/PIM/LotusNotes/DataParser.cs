@@ -223,11 +223,11 @@ namespace SyriFen.PIM.LotusNotes
          int[] offsets = new int[( stringToSplit.Length ) + 1];
          while ( k < stringToSplit.Length ) 
          {
-            int num4 = stringToSplit.IndexOf( splitterString, k );
-            if ( num4 != -1 ) 
+            int matchIndex = stringToSplit.IndexOf( splitterString, k );
+            if ( matchIndex != -1 ) 
             {
-               offsets[offset++] = num4;
-               k = num4 + splitterString.Length;
+               offsets[offset++] = matchIndex;
+               k = matchIndex + splitterString.Length;
             }
             else
             {

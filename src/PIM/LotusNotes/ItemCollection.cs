@@ -84,10 +84,10 @@ namespace SyriFen.PIM.LotusNotes
          // A null array or a negative index copies nothing and does not throw.
          if (( array != null ) && ( index >= 0 )) 
          {
-            int num = index;
+            int arrayIndex = index;
             foreach (IItem item in this) 
             {
-               array.SetValue( item, num++ );
+               array.SetValue( item, arrayIndex++ );
             }
          }
       }
