@@ -65,9 +65,9 @@ namespace EvnoLia
 		{
 			try 
 			{
-				Act.Framework.Companies.CompanyFieldDescriptor name = this.framework.Companies.GetCompanyFieldDescriptor(lookfor, true);
-				object o = name.GetValue(this.actCompany);
-				return o.ToString();
+				Act.Framework.Companies.CompanyFieldDescriptor descriptor = this.framework.Companies.GetCompanyFieldDescriptor(lookfor, true);
+				object value = descriptor.GetValue(this.actCompany);
+				return value.ToString();
 			}
 			catch
 			{

@@ -108,8 +108,8 @@ namespace EvnoLia
 		{
 			try 
 			{			
-				ContactFieldDescriptor money = this.framework.Contacts.GetContactFieldDescriptor(lookfor, true);
-				return money.GetValue(this.contact).ToString();
+				ContactFieldDescriptor descriptor = this.framework.Contacts.GetContactFieldDescriptor(lookfor, true);
+				return descriptor.GetValue(this.contact).ToString();
 			}
 			catch
 			{

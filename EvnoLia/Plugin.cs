@@ -54,7 +54,7 @@ namespace EvnoLia
 		private String name = null;
 
 		public delegate int EventHandler(Object sender, IPCMessageEventArgs e);
-		private EventHandler b;
+		private EventHandler messageReceived;
 		private bool initialized;
 		private Object syncobject = new Object();
 
@@ -64,10 +64,10 @@ namespace EvnoLia
 		/// </summary>
 		public event EventHandler MessageReceived {
 			[MethodImpl(MethodImplOptions.Synchronized)] add{
-				this.b += value;
+				this.messageReceived += value;
 			}
 			[MethodImpl(MethodImplOptions.Synchronized)] remove{
-				this.b -= value;
+				this.messageReceived -= value;
 			}
 		}
 
@@ -215,9 +215,9 @@ namespace EvnoLia
 		/// </summary>
 		internal void fire(int messageID, ref byte[] messageData)
 		{
-			if(this.b != null) 
+			if(this.messageReceived != null) 
 			{
-				this.b(this.b, new IPCMessageEventArgs(messageID, ref messageData));
+				this.messageReceived(this.messageReceived, new IPCMessageEventArgs(messageID, ref messageData));
 			}
 		}
 
@@ -232,7 +232,7 @@ namespace EvnoLia
 		/// </summary>
 		private class FormX : NativeWindow
 		{
-			private const int WCOPYDATA = 0x004a;
+			private const int WM_COPYDATA = 0x004a;
 			public const int WM_CLOSE = 0x0010;
 
 			[DllImport("user32.dll", EntryPoint="FindWindow")] 
@@ -254,7 +254,7 @@ namespace EvnoLia
 			[PermissionSet(SecurityAction.Demand, Name="FullTrust")]
 				protected override void WndProc(ref Message m)
 			{
-				if(WCOPYDATA == m.Msg)
+				if(WM_COPYDATA == m.Msg)
 				{
 					// lpData is valid only during this message, so the bytes are copied out before
 					// the handler runs.
@@ -297,7 +297,7 @@ namespace EvnoLia
 				cds.cbData = messageData.Length; 
 				
 				// wParam carries this window's handle so the receiver can identify the sender.
-				int retVal = SendMessage(IHWND, (uint)WCOPYDATA, (uint)(int)this.Handle, ref cds);			
+				int retVal = SendMessage(IHWND, (uint)WM_COPYDATA, (uint)(int)this.Handle, ref cds);			
 
 				System.Runtime.InteropServices.Marshal.FreeHGlobal(pMsg);
 				return retVal;
@@ -495,10 +495,10 @@ namespace EvnoLia
 				Act.Framework.Contacts.Contact contact = contactList[0];
 				if(actApp.InvokeRequired) 
 				{
-					ShowContactInvoker x = new ShowContactInvoker(ShowContactImpl);
-					object[] obj = new object[1];
-					obj[0] = contact;
-					actApp.Invoke(x, obj);
+					ShowContactInvoker invoker = new ShowContactInvoker(ShowContactImpl);
+					object[] args = new object[1];
+					args[0] = contact;
+					actApp.Invoke(invoker, args);
 				}
 				else 
 				{
@@ -527,8 +527,8 @@ namespace EvnoLia
 			for(int i = 0; i < list.Count; i++) 
 			{
 				Act.Framework.Activities.Activity candidate = list[i];
-				Guid id2 = candidate.ActivityId;
-				if (id2.ToString() == id) 
+				Guid activityId = candidate.ActivityId;
+				if (activityId.ToString() == id) 
 				{
 					activity = candidate;
 					break;
@@ -553,7 +553,7 @@ namespace EvnoLia
 		/// <summary>
 		/// Contacts are sorted by last name, then first name, before being offered in the picker.
 		/// </summary>
-		public void ExportContacts(string foo)
+		public void ExportContacts(string command)
 		{
 			Act.Framework.Contacts.ContactList contacts = this.actApp.ActFramework.Contacts.GetContacts(null);
 			Act.Framework.Contacts.ContactFieldDescriptor lastNameCFD = this.actApp.ActFramework.Contacts.GetContactFieldDescriptor(PConstants.LASTNAME, true);
@@ -751,22 +751,22 @@ namespace EvnoLia
 			Act.Framework.Companies.Company act = actApp.ApplicationState.CurrentCompany;
 			if (!HasContacts(act))
 			{
-				Company newContact = new Company(act, actApp.ActFramework);
-				BaseEntity oldContact;
+				Company newCompany = new Company(act, actApp.ActFramework);
+				BaseEntity oldCompany;
 				if (entityTable.ContainsKey(act.ID))
 				{
-					oldContact = entityTable[act.ID] as Company;
+					oldCompany = entityTable[act.ID] as Company;
 				}
 				else 
 				{
-					oldContact = new NullEntity();
+					oldCompany = new NullEntity();
 				}
 
-				if (EntityChanged(fieldName, newContact, oldContact)) 
+				if (EntityChanged(fieldName, newCompany, oldCompany)) 
 				{
-					entityTable[act.ID] = newContact;
+					entityTable[act.ID] = newCompany;
 					Company[] clist = new Company[1];
-					clist[0] = newContact;
+					clist[0] = newCompany;
 					SendUpdateMessage(clist, true);
 				}
 			}			
