@@ -467,7 +467,7 @@ namespace EvnoLia
 		private CommandBar GetConnectedMenu()
 		{
 			CommandBars cBars = this.actApp.Explorer.CommandBarCollection;
-			return cBars["Connected Menus"];
+			return cBars[PConstants.ConnectedMenus];
 		}
 
 		/// <summary>
