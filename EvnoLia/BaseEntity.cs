@@ -41,9 +41,7 @@ namespace EvnoLia
 		/// </summary>
 		public string ToXML()
 		{
-			string temp = PConstants.XMLMessage;
-        
-			string output = string.Format(temp,  Escape(FirstName),
+			return string.Format(PConstants.XMLMessage,  Escape(FirstName),
 			                              Escape(MiddleName),
 			                              Escape(LastName),
 			                              Escape(Phone),
@@ -54,7 +52,6 @@ namespace EvnoLia
 			                              Escape(TollFree),
 			                              Escape(CompanyName)
 			                              );
-			return output;
 		}
 
 		public abstract object ActEntity {get;}

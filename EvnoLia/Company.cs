@@ -49,8 +49,7 @@ namespace EvnoLia
 
 		public override string GetId()
 		{
-			Guid g = actCompany.ID;
-			return g.ToString();
+			return actCompany.ID.ToString();
 		}
 
 		public override string TollFree
