@@ -161,7 +161,7 @@ namespace Elderix
                             ordiElement.style.color = "#000000";
 
                             //Wrap Node in it
-                            mshtml.IHTMLDOMNode node2 = (mshtml.IHTMLDOMNode)node.cloneNode(false);
+                            mshtml.IHTMLDOMNode node2 = node.cloneNode(false);
                             node2.nodeValue = match.Value;
 
                             ((mshtml.IHTMLDOMNode)ordiElement).appendChild(node2);
