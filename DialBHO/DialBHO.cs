@@ -152,22 +152,22 @@ namespace Elderix
                             }
 
                             //adds hyperlink
-                            mshtml.IHTMLElement ordiElement = document.createElement("<a></a>");
+                            mshtml.IHTMLElement linkElement = document.createElement("<a></a>");
                             // The matched text is put into the link unchanged, including spaces
                             // and brackets.
-                            ordiElement.setAttribute("href", "DialFromYA://" + match.Value + "/", 0);
-                            ordiElement.setAttribute("title", "Dial from Your Assistant: " + match.Value, 1);
-                            ordiElement.style.backgroundColor = "#C0C0C0";
-                            ordiElement.style.color = "#000000";
+                            linkElement.setAttribute("href", "DialFromYA://" + match.Value + "/", 0);
+                            linkElement.setAttribute("title", "Dial from Your Assistant: " + match.Value, 1);
+                            linkElement.style.backgroundColor = "#C0C0C0";
+                            linkElement.style.color = "#000000";
 
                             //Wrap Node in it
-                            mshtml.IHTMLDOMNode node2 = node.cloneNode(false);
-                            node2.nodeValue = match.Value;
+                            mshtml.IHTMLDOMNode linkTextNode = node.cloneNode(false);
+                            linkTextNode.nodeValue = match.Value;
 
-                            ((mshtml.IHTMLDOMNode)ordiElement).appendChild(node2);
+                            ((mshtml.IHTMLDOMNode)linkElement).appendChild(linkTextNode);
 
                             //adds to document
-                            node.parentNode.insertBefore(ordiElement as mshtml.IHTMLDOMNode, node);
+                            node.parentNode.insertBefore(linkElement as mshtml.IHTMLDOMNode, node);
                             result = true;
 
                             // Marks where unconsumed text starts. A match at index 4 with length 8
