@@ -224,18 +224,18 @@ namespace SyriFen.PIM.DragAndDrop
 			// part.
 			char[] delimC = delim.ToCharArray();
 			string[] parts = id.Split(delimC);;
-			StringBuilder sb1 = new StringBuilder();
+			StringBuilder unid = new StringBuilder();
 			for(int i = 0; i < parts.Length; i++)
 			{
 				// Even parts lose their first two characters, odd parts are kept whole, and the
 				// result is the document UNID.
 				if(( i % 2) == 0)
 				{
-					sb1.Append(parts[i].Length >= 2 ? parts[i].Substring(2) : string.Empty);
+					unid.Append(parts[i].Length >= 2 ? parts[i].Substring(2) : string.Empty);
 				}
 				else
 				{
-					sb1.Append(parts[i]);
+					unid.Append(parts[i]);
 				}
 			}
 			// Now we have a UNID that we can pass to Notes to Find the contact
@@ -246,7 +246,7 @@ namespace SyriFen.PIM.DragAndDrop
 			foreach(NotesDatabase db in dbs)
 			{
 				db.Open();
-				NotesDocument doc = db.GetDocumentByUNID (sb1.ToString());
+				NotesDocument doc = db.GetDocumentByUNID (unid.ToString());
 				if (doc != null)
 				{
 					// Create a new Contact

@@ -105,8 +105,8 @@ namespace SyriFen.PIM.DragAndDrop
                     if (newList.Count == 0)
                         return list;
 
-                    ContactDragData dragData2 = new ContactDragData(sourceSignature);
-                    dragData2.Add(new NameDragDataItem(type, newList[0] as String));
+                    ContactDragData contactData = new ContactDragData(sourceSignature);
+                    contactData.Add(new NameDragDataItem(type, newList[0] as String));
                     newList.RemoveAt(0);
 
                     bool companyadded = false;
@@ -114,7 +114,7 @@ namespace SyriFen.PIM.DragAndDrop
                     {
                         if (AddressValidator.IsValidEmail(s))
                         {
-                            dragData2.Add(new EmailDragDataItem(emailType, s));
+                            contactData.Add(new EmailDragDataItem(emailType, s));
                             continue;
                         }
 
@@ -137,7 +137,7 @@ namespace SyriFen.PIM.DragAndDrop
 
                             if (PhoneParser.IsValidPhone(value))
                             {
-                                dragData2.Add(new PhoneNumberDragDataItem(label, value));
+                                contactData.Add(new PhoneNumberDragDataItem(label, value));
                                 continue;
                             }
 
@@ -148,13 +148,13 @@ namespace SyriFen.PIM.DragAndDrop
                         if (!foundLabel && !companyadded)
                         {
 
-                            dragData2.Add(new NameDragDataItem("company name", s));
+                            contactData.Add(new NameDragDataItem("company name", s));
                             companyadded = true;
                         }
 
                     }
 
-                    list.Add(dragData2);
+                    list.Add(contactData);
 
                 }
             }

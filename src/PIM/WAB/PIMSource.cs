@@ -27,8 +27,8 @@ namespace SyriFen.PIM.WAB
 		{
 			Version version = Environment.OSVersion.Version;
 			// Major version below 6 limits this provider to systems older than Windows Vista.
-			bool w32 = version.Major < 6;
-			return GetInstallPath() != null && CheckCurrentUser() && w32;
+			bool beforeVista = version.Major < 6;
+			return GetInstallPath() != null && CheckCurrentUser() && beforeVista;
 		}
 
 		private static bool CheckCurrentUser()
