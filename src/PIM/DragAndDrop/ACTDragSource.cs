@@ -62,7 +62,7 @@ namespace SyriFen.PIM.DragAndDrop
 				dragEvent.Data.GetData("+//ISBN 1-887687-00-9::versit::PDI//vCard")
 				as System.IO.MemoryStream;
 			// Decodes the vCard bytes with the system code page, so non-ASCII characters are kept.
-			string data = System.Text.Encoding.Default.GetString(ms.ToArray(), 0, (int)ms.Length);;
+			string data = System.Text.Encoding.Default.GetString(ms.ToArray(), 0, (int)ms.Length);
 			return new VCardDragFormat(data, ((IDragSource)this).Signature);
 		}
 		#endregion

@@ -223,7 +223,7 @@ namespace SyriFen.PIM.DragAndDrop
 			// Splits on ':' and on '-', not on the two-character pair, so each sign makes its own
 			// part.
 			char[] delimC = delim.ToCharArray();
-			string[] parts = id.Split(delimC);;
+			string[] parts = id.Split(delimC);
 			StringBuilder unid = new StringBuilder();
 			for(int i = 0; i < parts.Length; i++)
 			{
