@@ -2830,7 +2830,7 @@ namespace SyriFen.Contacts
 				nameToNumberMap = new Hashtable();
 				int i = 0;
 
-				// Changes here should also be made to BuildGetContactsBySQLQuery
+				// Changes here should also be made to ContactsSQL.SelectContacts
 				// Contact Table
 				nameToNumberMap[ "CONTACTS.ContactId" ] = i++;
 				nameToNumberMap[ "CONTACTS.PIMType" ] = i++;

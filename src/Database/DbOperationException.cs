@@ -10,14 +10,14 @@ namespace SyriFen.Database
 	public class DbOperationException : ApplicationException
 	{
 		/// <summary>
-		/// Creates a new instance of the DatabaseTools.DbOperationException class
+		/// Creates a new instance of the SyriFen.Database.DbOperationException class
 		/// </summary>
 		public DbOperationException()
 		{
 		}
 
 		/// <summary>
-		/// Initialize a new instance of the DatabaseTools.DbOperationException class
+		/// Initialize a new instance of the SyriFen.Database.DbOperationException class
 		/// using a specific message to describe the exception
 		/// </summary>
 		/// <param name="message"> A String describing the exception</param>
@@ -27,7 +27,7 @@ namespace SyriFen.Database
 		}
 
 		/// <summary>
-		/// Initializes a new instance of the DatabaseTools.DbOperationException class
+		/// Initializes a new instance of the SyriFen.Database.DbOperationException class
 		/// using a specific message to describe the exception, as well as
 		/// a reference to the inner exception that caused it
 		/// </summary>

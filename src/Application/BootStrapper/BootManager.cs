@@ -111,7 +111,7 @@ namespace SyriFen.Application.BootStrapper
 			}
 
 			// NOTE: many of these checks are redundant as they would be checked
-			// by RegisterTypeImpl, but we want to check them before hand so that people doing boottime
+			// by RegisterType, but we want to check them before hand so that people doing boottime
 			// registration code don't get hit by problems that they get caught only at the last minute
 			// when the boot manager actually starts booting
 
@@ -383,7 +383,7 @@ namespace SyriFen.Application.BootStrapper
 					, type.FullName));
 			}
 
-            // Else, add this to the ServicesList
+            // Else, add this to registeredServices or registeredModules
             Entry newEntry = new Entry(type.Assembly, type.FullName, (string[])prerequisites.ToArray(typeof(string)), mainThreadMember);
 
             switch (bootableAttribute.Type)
@@ -565,7 +565,7 @@ namespace SyriFen.Application.BootStrapper
 
 		/// <summary>
 		/// Shuts down the loaded modules and services when the 
-		/// ShutdownBootables method is called
+		/// Shutdown method is called
 		/// </summary>
 		private void Shutdown(ArrayList bootables, BootableType bootableType)
 		{
@@ -675,7 +675,7 @@ namespace SyriFen.Application.BootStrapper
 			foreach (Entry entry in registeredModules)
 			{
 				string[] prerequisites = entry.Prerequisites;
-				// check if the prerequisites exist within registeredSrvice hashtable
+				// check if the prerequisites exist within serviceHashtable
 				foreach (string prerequisite in prerequisites)
 				{
 					// Ok, does the prerequisite exist in our service hashtable?
@@ -711,7 +711,7 @@ namespace SyriFen.Application.BootStrapper
 			// prerequisites. Example: C needs B and B needs A, so A gets 0, B gets 1 and C gets 2.
 			bool foundDependentChange = true;
 
-			// Whenever we find that we had to update an item's mOrder attribute
+			// Whenever we find that we had to update an item's Order
 			// because it had a lower priority than in element, we loop thru the entire list again.
 			while (foundDependentChange)
 			{

@@ -186,7 +186,7 @@ namespace SyriFen.PIM.LotusNotes
 		/// <summary>
 		/// Gets a value indicating whether the Lotus Notes is opened.
 		/// </summary>
-		/// <value>true if the Lotus Notes was successfully opened using <c>InitializeTransfer</c> or <c>InitializeMigration</c>, otherwise false.</value>
+		/// <value>true if the Lotus Notes was successfully opened using <c>Open</c>, otherwise false.</value>
 		public override bool IsOpen
 		{ 
 			get

@@ -10,7 +10,7 @@ namespace SyriFen.PIM.LotusNotes
         /// <summary>
         /// Creates the instance of the Lotus Notes PIM source for unit test.
         /// </summary>
-        /// <param name="system">A Lotus Notes notesSessionProvider.</param>
+        /// <param name="system">An INotesSessionProvider.</param>
 		public static IPIMSource CreateSource(object system)
 		{
 			// The argument must implement INotesSessionProvider, or the cast throws
