@@ -270,7 +270,7 @@ namespace SyriFen.Application.BootStrapper
 		/// file and loads it into the registeredServices
 		/// and registeredModules collections.
 		/// </summary>
-		/// <param name="fileFullName"></param>
+		/// <param name="path"></param>
 		/// <returns></returns>
 		private void RegisterBootablesInFile(string path)
 		{
