@@ -80,7 +80,7 @@ namespace SyriFen.PIM.BaseClasses {
 
 		public bool IsInstalled {
 			get {
-				lock(at) {
+				lock(installStateLock) {
 					if(installState == InstallState.Unknown) {
 						installState = CheckIfInstalled() ? InstallState.Installed : InstallState.NotInstalled;
 					}
@@ -89,13 +89,13 @@ namespace SyriFen.PIM.BaseClasses {
 				return installState == InstallState.Installed;
 			}
 			set {
-				lock(at) {
+				lock(installStateLock) {
 					installState = value ? InstallState.Installed : InstallState.NotInstalled;
 				}
 			}
 		}
 
-		protected readonly object at = new object();
+		protected readonly object installStateLock = new object();
 		private InstallState installState;
 
 		public virtual bool IsDefaultMailer {
