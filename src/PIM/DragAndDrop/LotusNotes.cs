@@ -267,42 +267,42 @@ namespace SyriFen.PIM.DragAndDrop
 						StringBuilder cname = new StringBuilder();
 
 						// FirstName
-						string temp1 = getItemValue(doc, "FirstName");
-						if(temp1.Length > 0)
+						string itemValue = getItemValue(doc, "FirstName");
+						if(itemValue.Length > 0)
 						{
-							cname.Append(temp1);
+							cname.Append(itemValue);
 						}
 
 						// MiddleInitial
-						temp1 = getItemValue(doc, "MiddleInitial");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "MiddleInitial");
+						if(itemValue.Length > 0)
 						{
 							if(cname.Length > 0)
 							{
 								cname.Append(" ");
 							}
-							cname.Append(temp1);
+							cname.Append(itemValue);
 						}
 
 						// LastName
-						temp1 = getItemValue(doc, "LastName");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "LastName");
+						if(itemValue.Length > 0)
 						{
 							if(cname.Length > 0)
 							{
 								cname.Append(" ");
 							}
-							cname.Append(temp1);
+							cname.Append(itemValue);
 						}
 
 						//Company
-						temp1 = getItemValue(doc, "CompanyName");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "CompanyName");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new NameDragDataItem("Company Name", temp1));
+							contactData.Add(new NameDragDataItem("Company Name", itemValue));
 							if(cname.Length == 0)
 							{
-								cname.Append(temp1);
+								cname.Append(itemValue);
 							}
 						}
 						// Contact Title (Full Name)
@@ -321,40 +321,40 @@ namespace SyriFen.PIM.DragAndDrop
 							contactData.Add(new EmailDragDataItem("Email", emailAddress));
 						}
 						// Office Phone
-						temp1 = getItemValue(doc, "OfficePhoneNumber");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "OfficePhoneNumber");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new PhoneNumberDragDataItem("Office", temp1));
+							contactData.Add(new PhoneNumberDragDataItem("Office", itemValue));
 						}
 						// Home Phone Home
-						temp1 = getItemValue(doc, "PhoneNumber");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "PhoneNumber");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new PhoneNumberDragDataItem("Home", temp1));
+							contactData.Add(new PhoneNumberDragDataItem("Home", itemValue));
 						}
 						// Office Fax
-						temp1 = getItemValue(doc, "OfficeFAXPhoneNumber");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "OfficeFAXPhoneNumber");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new PhoneNumberDragDataItem("Office Fax", temp1));
+							contactData.Add(new PhoneNumberDragDataItem("Office Fax", itemValue));
 						}
 						// Home FAX
-						temp1 = getItemValue(doc, "HomeFAXPhoneNumber");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "HomeFAXPhoneNumber");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new PhoneNumberDragDataItem("Home Fax", temp1));
+							contactData.Add(new PhoneNumberDragDataItem("Home Fax", itemValue));
 						}
 						// Mobile Phone
-						temp1 = getItemValue(doc, "CellPhoneNumber");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "CellPhoneNumber");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new PhoneNumberDragDataItem("Mobile", temp1));
+							contactData.Add(new PhoneNumberDragDataItem("Mobile", itemValue));
 						}
 						// Personal Phone
-						temp1 = getItemValue(doc, "PhoneNumber_6");
-						if(temp1.Length > 0)
+						itemValue = getItemValue(doc, "PhoneNumber_6");
+						if(itemValue.Length > 0)
 						{
-							contactData.Add(new PhoneNumberDragDataItem("Other", temp1));
+							contactData.Add(new PhoneNumberDragDataItem("Other", itemValue));
 						}
 						contactDatas.Add(contactData);
 					}
