@@ -319,7 +319,7 @@ namespace SyriFen.Controls
         {
             // The position goes in the high word and the low word carries the thumb-position code.
             // For example, 300 becomes 0x012C0004.
-            int message = ((location << 16) | 4/*thumbposition*/);
+            int message = ((location << 16) | Win32Utility.SB_THUMBPOSITION);
             return message;
         }
 
