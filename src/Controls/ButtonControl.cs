@@ -194,7 +194,7 @@ namespace SyriFen.Controls
 				this.BackColor = this.Parent.BackColor;
 			Graphics grfx = pevent.Graphics;
 			originalClip = grfx.Clip;
-			newClip = (System.Drawing.Region) grfx.Clip.Clone();
+			newClip = grfx.Clip.Clone();
 			// Only a 5-pixel frame around the edge gets the background painted; the inner area is
 			// left for OnPaint. On a control 10 pixels or smaller in either direction, the
 			// excluded rectangle is empty.

@@ -19,7 +19,7 @@ namespace SyriFen.Controls
         /// Exposes the inner label so a tooltip can be attached to the part the user actually
         /// hovers; the text box is not covered.
         /// </summary>
-        public Control ToolTipTarget { get { return label as Control; } } 
+        public Control ToolTipTarget { get { return label; } } 
         /// <summary>
         /// Hides the inherited MouseHover and forwards subscriptions to the inner label, so
         /// hovering over the text box in edit mode does not raise it.

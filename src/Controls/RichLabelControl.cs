@@ -146,12 +146,12 @@ namespace SyriFen.Controls {
 				// trimming step does not cut the last glyph.
 				if ( RightToLeft == RightToLeft.No )
 					rect =
-						new RectangleF( (int)( job.distance ), (int)( 0 ), (int)( job.width + 10 ),
-												(int)( height ) );
+						new RectangleF( job.distance, 0, job.width + 10,
+												height );
 				else
 					rect =
-						new RectangleF( (int)( Width - job.distance - job.width - 10 ), (int)( 0 ), (int)( job.width + 10 ),
-												(int)( height ) );
+						new RectangleF( Width - job.distance - job.width - 10, 0, job.width + 10,
+												height );
 
 				graphics.DrawString( job.text, job.font, brush, rect, m_format );
 			}

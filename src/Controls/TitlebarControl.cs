@@ -125,7 +125,7 @@ namespace SyriFen.Controls
 						if (textLabel.Text.Length > 0)
 							num1 = StringTools.MeasureAccurateStringWidth(graphics, textLabel.Text, textLabel.Font, stringformat);
 
-						return (int)(titlebarLogo.Width + titlebarLogo.Left + num1 + Distance);
+						return titlebarLogo.Width + titlebarLogo.Left + num1 + Distance;
 					}
 				}
 			}

@@ -154,7 +154,7 @@ namespace SyriFen.Framework
 			}
 			a.Visible = true;
 			updateAttachableMaxWidth();
-			IAttachSite who = (IAttachSite)this;
+			IAttachSite who = this;
 			who.Refresh();
 		}
 
@@ -182,7 +182,7 @@ namespace SyriFen.Framework
 
 			a.Visible = false;
 			updateAttachableMaxWidth();
-			IAttachSite who = (IAttachSite)this;
+			IAttachSite who = this;
 			who.Refresh();
 		}
 
@@ -234,7 +234,7 @@ namespace SyriFen.Framework
 		private void OnScreenWorkingAreaChanged()
 		{
 			screenWorkingArea = System.Windows.Forms.Screen.GetWorkingArea(container);
-			IAttachSite who = (IAttachSite)this;
+			IAttachSite who = this;
 			who.Refresh();
 		}
 

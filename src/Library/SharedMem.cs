@@ -227,7 +227,7 @@ namespace SyriFen.Library
 			m_hFree = new Mutex(false,m_name+"Free");
 
 			// Map a view of the file mapping into the address space of the current process
-			m_pMsg = MapViewOfFile(m_hMap, (uint)2, 0, 0, (UIntPtr)Convert.ToUInt32(m_sharedMemSize)); 
+			m_pMsg = MapViewOfFile(m_hMap, 2, 0, 0, (UIntPtr)Convert.ToUInt32(m_sharedMemSize)); 
 
 			// Open events
 			m_hExec = CreateEvent(IntPtr.Zero,false,false,m_name+"Exec");
