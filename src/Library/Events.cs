@@ -44,8 +44,7 @@ namespace SyriFen.Library
 			}
 			foreach (Delegate sink in d.GetInvocationList())
 			{
-				Delegate s = sink;
-				ThreadPool.QueueUserWorkItem(delegate { Invoke(s, args); });
+				ThreadPool.QueueUserWorkItem(delegate { Invoke(sink, args); });
 			}
 		}
 

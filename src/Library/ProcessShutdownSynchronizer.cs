@@ -54,8 +54,7 @@ namespace SyriFen.Library
 				Int32[] arr;
 
 				// Get the thread id.
-				Int32[] arr1 = new Int32[1];
-				arr = arr1;
+				arr = new Int32[1];
 
 				Marshal.Copy( pSharedMem, arr, 0, 1 );
 
