@@ -121,11 +121,11 @@ namespace SyriFen.Controls
 					using (StringFormat stringformat = (StringFormat)StringFormat.GenericTypographic.Clone())
 					{
 						stringformat.LineAlignment = StringAlignment.Center;
-						int num1 = 0;
+						int textWidth = 0;
 						if (textLabel.Text.Length > 0)
-							num1 = StringTools.MeasureAccurateStringWidth(graphics, textLabel.Text, textLabel.Font, stringformat);
+							textWidth = StringTools.MeasureAccurateStringWidth(graphics, textLabel.Text, textLabel.Font, stringformat);
 
-						return titlebarLogo.Width + titlebarLogo.Left + num1 + Distance;
+						return titlebarLogo.Width + titlebarLogo.Left + textWidth + Distance;
 					}
 				}
 			}
@@ -213,10 +213,10 @@ namespace SyriFen.Controls
 				return;
 
 			// Adapt inner controls to the size of the control itself.
-			int num1 = Width - titlebarLogo.Width - titlebarLogo.Left;
+			int widthRightOfLogo = Width - titlebarLogo.Width - titlebarLogo.Left;
 			// The label fills the width to the right of the logo, minus Distance. For example, at
 			// width 320 with a 63 px logo at left 8, the label is 320 - 71 - 8 = 241 wide.
-			textLabel.Width = num1 - Distance;
+			textLabel.Width = widthRightOfLogo - Distance;
 			textLabel.Left = titlebarLogo.Width + Distance;
 
 			// Height is pinned to 26 whatever the designer or docking requests; setting it
@@ -473,10 +473,10 @@ namespace SyriFen.Controls
 			Dock = DockStyle.Top;
 
 			// Adapt inner controls to the size of the control itself.
-			int num1 = Width - titlebarLogo.Width - titlebarLogo.Left;
+			int widthRightOfLogo = Width - titlebarLogo.Width - titlebarLogo.Left;
 			// Provisional layout before the first OnResize; that resize then applies the Distance
 			// gap.
-			textLabel.Width = num1;
+			textLabel.Width = widthRightOfLogo;
 			textLabel.Left = titlebarLogo.Width;
 			textLabel.ForeColor = AppColors.Surface.Text.Color;
 

@@ -51,14 +51,14 @@ namespace SyriFen.Library
 				pSharedMem = MapViewOfFile( hMapFile, 2,0,0, new UIntPtr(Convert.ToUInt32(sharedBufferSize)));
 				if ( pSharedMem == IntPtr.Zero ) return;
 
-				Int32[] arr;
+				Int32[] threadId;
 
 				// Get the thread id.
-				arr = new Int32[1];
+				threadId = new Int32[1];
 
-				Marshal.Copy( pSharedMem, arr, 0, 1 );
+				Marshal.Copy( pSharedMem, threadId, 0, 1 );
 
-				PostThreadMessage( arr[0], Messages.WM_QUIT, code, 0 );
+				PostThreadMessage( threadId[0], Messages.WM_QUIT, code, 0 );
 			}
 			catch(Exception lp_exp)
 			{
