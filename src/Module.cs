@@ -15,9 +15,9 @@ internal class Module {
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static unsafe int _DllMainCRTStartup(
-        void* p0, 
-        uint p1, 
-        void* p2);
+        void* hinstDLL, 
+        uint fdwReason, 
+        void* lpvReserved);
     
     /// <summary>
     /// Each declaration keeps the native signature as is, so native return codes arrive unchanged
@@ -26,13 +26,13 @@ internal class Module {
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static void Sleep(
-        uint p0);
+        uint milliseconds);
     
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static unsafe int InterlockedExchange(
-        int* p0, 
-        int p1);
+        int* target, 
+        int value);
     
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
@@ -45,25 +45,25 @@ internal class Module {
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static unsafe int MSA_GetMacAddress(
-        IPPHONEMACINFO* p0);
+        IPPHONEMACINFO* info);
     
     /// <summary>
-    /// The length in p2 bounds the copy; the target buffer must be at least that large.
+    /// The length in count bounds the copy; the target buffer must be at least that large.
     /// </summary>
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static unsafe sbyte* strncpy(
-        sbyte* p0, 
-        sbyte* p1, 
-        uint p2);
+        sbyte* target, 
+        sbyte* source, 
+        uint count);
     
     /// <summary>
-    /// p0 must be a zero-terminated ANSI string that stays valid for the duration of the call.
+    /// cfgFile must be a zero-terminated ANSI string that stays valid for the duration of the call.
     /// </summary>
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static unsafe int MiSslTunnelInit(
-        sbyte* p0);
+        sbyte* cfgFile);
     
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
@@ -72,7 +72,7 @@ internal class Module {
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
     public extern static unsafe int MiSslTunnelGenerateCertRequest(
-        sbyte* p0);
+        sbyte* mac);
     
     [MethodImplAttribute(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurityAttribute()]
