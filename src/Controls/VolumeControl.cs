@@ -215,7 +215,6 @@ namespace SyriFen.Controls
 
     /// <summary>
     /// Argument of VolumeControl.ValueChanged; the new value is read from the control's Value.
-    /// Kept in this file because VolumeControl.cs is the one file written for the slider.
     /// </summary>
     public class ValueChangedArgs : EventArgs
     {
