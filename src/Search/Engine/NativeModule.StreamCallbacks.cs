@@ -22,22 +22,22 @@ namespace SyriFen.Search.Engine
 		/// <summary>
 		/// Native address of the read callback (DataSource_Read).
 		/// </summary>
-		static readonly IntPtr an = Marshal.GetFunctionPointerForDelegate( readCallback );
+		static readonly IntPtr readCallbackAddress = Marshal.GetFunctionPointerForDelegate( readCallback );
 
 		/// <summary>
 		/// Native address of the seek callback (DataSource_SetDocumentPos).
 		/// </summary>
-		static readonly IntPtr am = Marshal.GetFunctionPointerForDelegate( seekCallback );
+		static readonly IntPtr seekCallbackAddress = Marshal.GetFunctionPointerForDelegate( seekCallback );
 
 		/// <summary>
 		/// Native address of the close callback (DocumentSource_Delete).
 		/// </summary>
-		static readonly IntPtr ao = Marshal.GetFunctionPointerForDelegate( closeCallback );
+		static readonly IntPtr closeCallbackAddress = Marshal.GetFunctionPointerForDelegate( closeCallback );
 
 		/// <summary>
 		/// Clears a dtsFileInfo.
 		/// </summary>
-		unsafe internal static void dz( dtsFileInfo* pInfo )
+		unsafe internal static void ClearFileInfo( dtsFileInfo* pInfo )
 		{
 			byte* p = (byte*)pInfo;
 			for ( int i = 0; i < sizeof( dtsFileInfo ); i++ )

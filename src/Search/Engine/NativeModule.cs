@@ -394,9 +394,9 @@ namespace SyriFen.Search.Engine
 			*(int*)( (int)pCtx + TextLengthOffset ) = 0;
 			*(int*)( (int)pCtx + FieldDataOffset ) = 0;
 
-			// dz runs before the names are copied in, since both names lie inside the region
+			// ClearFileInfo runs before the names are copied in, since both names lie inside the region
 			// starting at DocNameOffset.
-			dz( (dtsFileInfo*)( (int)pCtx + DocNameOffset ) );
+			ClearFileInfo( (dtsFileInfo*)( (int)pCtx + DocNameOffset ) );
 
 			{
 				IntPtr ptr = Marshal.StringToHGlobalAnsi( ids.DocName );
@@ -564,9 +564,9 @@ namespace SyriFen.Search.Engine
 		unsafe internal static void InputStream_ConvertToNative( DocumentSource* pCtx, dtsInputStream* dest ) 
 		{
 			*( (int*)( (int)dest + 26 ) ) = (int)pCtx;
-			*( (int*)( (int)dest + 30 ) ) = (int)an;
-			*( (int*)( (int)dest + 38 ) ) = (int)ao;
-			*( (int*)( (int)dest + 34 ) ) = (int)am;
+			*( (int*)( (int)dest + 30 ) ) = (int)readCallbackAddress;
+			*( (int*)( (int)dest + 38 ) ) = (int)closeCallbackAddress;
+			*( (int*)( (int)dest + 34 ) ) = (int)seekCallbackAddress;
 
 			*( (int*)dest ) = (int)pCtx + DocNameOffset;
 			*( (int*)( (int)dest + 42 ) ) = (int)pCtx + DocUserNameOffset;
