@@ -547,8 +547,7 @@ namespace SyriFen.Search.Engine
 					*( (int*)( (int)pData ) ) = 0;
 				}
 
-				// Offset 12 is FieldDataOffset.
-				uint pFieldData = (uint)( *(int*)( (int)pData + 12 ) );
+				uint pFieldData = (uint)( *(int*)( (int)pData + FieldDataOffset ) );
 				if ( 0 != pFieldData )
 				{
 					IntPtr p1 = new IntPtr( pFieldData );
