@@ -346,7 +346,7 @@ namespace SyriFen.Search.Engine
 				// One UTF-16 unit needs at most 3 UTF-8 bytes, and 1 byte is kept for the
 				// terminator: 10 chars give 31 bytes.
 				int max8Count = ( str.Length * 3 ) + 1;
-				sbyte* utf8Out = (sbyte*)Marshal.AllocHGlobal( (int)max8Count ).ToPointer();
+				sbyte* utf8Out = (sbyte*)Marshal.AllocHGlobal( max8Count ).ToPointer();
 				dtssUtf8Encode( utf8Out, max8Count, utf16In, str.Length, 0 );
 				return utf8Out;
 			}
