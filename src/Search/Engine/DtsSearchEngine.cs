@@ -395,11 +395,11 @@ namespace SyriFen.Search.Engine
         }
 
         [SpecialName]
-        protected virtual void raise_IndexingComplete(object i1, IndexingCompleteEventArgs i2)
+        protected virtual void raise_IndexingComplete(object sender, IndexingCompleteEventArgs e)
         {
             IndexingCompleteEventHandler invocationList = IndexingCompleteHandle;
             if ((object)invocationList != null)
-                invocationList(i1, i2);
+                invocationList(sender, e);
         }
 
         public virtual event IndexingProgressEventHandler IndexingProgress
@@ -419,12 +419,12 @@ namespace SyriFen.Search.Engine
         }
 
         [SpecialName]
-        protected virtual void raise_IndexingProgress(object i1,
-            IndexingProgressEventArgs i2)
+        protected virtual void raise_IndexingProgress(object sender,
+            IndexingProgressEventArgs e)
         {
             IndexingProgressEventHandler invocationList = IndexingProgressHandle;
             if ((object)invocationList != null)
-                invocationList(i1, i2);
+                invocationList(sender, e);
         }
 
         public bool isIn(string wrd)
