@@ -247,7 +247,7 @@ namespace SyriFen.Presence.WiredRedService
 				NameValueCollection settings = ConfigurationManager.GetSection("YASettings") as NameValueCollection;
 				if (settings == null)	return wrIP;
 
-				wrIP = (string)settings.Get("WiredRedServer_IP");
+				wrIP = settings.Get("WiredRedServer_IP");
 				if ((wrIP == null) || (wrIP.Length <= 0))
 					wrIP = defaultIP;
 			}
@@ -279,7 +279,7 @@ namespace SyriFen.Presence.WiredRedService
 				NameValueCollection settings = ConfigurationManager.GetSection("YASettings") as NameValueCollection;
 				if (settings == null) return wrPort;
 			
-				string portS = (string)settings.Get("WiredRedServer_Port");
+				string portS = settings.Get("WiredRedServer_Port");
 				if ((portS == null) || (portS.Length <= 0)) portS = kDefPort.ToString();
                 try
                 {
