@@ -1187,7 +1187,7 @@ namespace SyriFen.Presence.WiredRedService
 			int msgType = m_wr.GetMessageInteger(MID, 10300);
 			// Type 1 is what Invite writes into this field, so these messages are collaboration
 			// invitations and never reach chat handling.
-			if (msgType == 1)
+			if (msgType == (int)CollabMessageType.Invite)
 			{
 				string commandArgs  = m_wr.GetMessageString(MID, 10301);
 				// The sender's display name is read but not used. The sender is resolved by UID
@@ -1361,7 +1361,7 @@ namespace SyriFen.Presence.WiredRedService
 		{
 			string mid = m_wr.CreateMessage();
 
-			m_wr.SetMessageInteger(mid, 10300, 1);
+			m_wr.SetMessageInteger(mid, 10300, (int)CollabMessageType.Invite);
 			m_wr.SetMessageString (mid, 10301, sessionUrl);
 			m_wr.SetMessageInteger(mid, 10302, (int)collabType);
 			// m_localContact must be set, since its name and UID go into the message.
