@@ -1246,15 +1246,15 @@ namespace SyriFen.Presence.WiredRedService
 				int senderChatStatus = m_wr.GetMessageInteger(MID, 10201);
 				// Messages with sender chat status 2 are dropped. Status 5 opens a
 				// file-transfer-only session, and status 3 means no window is raised.
-				if(senderChatStatus == 2)
+				if(senderChatStatus == (int)ChatMessageType.AddParticipant)
 				{
 					return;
 				}
-				if(senderChatStatus == 5)
+				if(senderChatStatus == (int)ChatMessageType.FileSession)
 				{
 					fileTransfer = true;
 				}
-				bool startNewChatSessionWindow = (senderChatStatus == 3);
+				bool startNewChatSessionWindow = (senderChatStatus == (int)ChatMessageType.RemoveParticipant);
 
 				// The candidate session is built from the message first so its participant list
 				// can be compared with the open sessions. If a match is found, it is discarded.
