@@ -1243,18 +1243,18 @@ namespace SyriFen.Presence.WiredRedService
 			{
 				//try to find chat session based on sender and recipients
 				bool fileTransfer = false;
-				int senderChatStatus = m_wr.GetMessageInteger(MID, 10201);
-				// Messages with sender chat status 2 are dropped. Status 5 opens a
-				// file-transfer-only session, and status 3 means no window is raised.
-				if(senderChatStatus == (int)ChatMessageType.AddParticipant)
+				int chatMessageType = m_wr.GetMessageInteger(MID, 10201);
+				// AddParticipant messages are dropped. FileSession opens a
+				// file-transfer-only session, and RemoveParticipant means no window is raised.
+				if(chatMessageType == (int)ChatMessageType.AddParticipant)
 				{
 					return;
 				}
-				if(senderChatStatus == (int)ChatMessageType.FileSession)
+				if(chatMessageType == (int)ChatMessageType.FileSession)
 				{
 					fileTransfer = true;
 				}
-				bool startNewChatSessionWindow = (senderChatStatus == (int)ChatMessageType.RemoveParticipant);
+				bool startNewChatSessionWindow = (chatMessageType == (int)ChatMessageType.RemoveParticipant);
 
 				// The candidate session is built from the message first so its participant list
 				// can be compared with the open sessions. If a match is found, it is discarded.
