@@ -503,11 +503,11 @@ namespace SyriFen.Presence.WiredRedService
         
         public bool SetStatus(PresenceStatus newStatus)
         {            
-			int    num = MapStateToStatus.GetStatus(newStatus);
-			string text = MapStateToStatus.GetStatusString(newStatus);
+			int    statusValue = MapStateToStatus.GetStatus(newStatus);
+			string statusText = MapStateToStatus.GetStatusString(newStatus);
 
-			m_wr.SetStatusInteger(101, num);
-			m_wr.SetStatusString(100, text);
+			m_wr.SetStatusInteger(101, statusValue);
+			m_wr.SetStatusString(100, statusText);
             return SetStatus();            
 		}
 
