@@ -174,7 +174,7 @@ namespace SyriFen.MSN
                 {
                     ServiceRegistry.Remove(GetType().FullName);
 
-                    ((ISynchronizeInvoke)synchronizingObject).Invoke(new MethodInvoker(ShutdownImpl), null);
+                    synchronizingObject.Invoke(new MethodInvoker(ShutdownImpl), null);
 
                     // Waits at most five seconds for the loop to end; after that started is
                     // cleared anyway, even if the thread is still running.
@@ -1344,7 +1344,7 @@ namespace SyriFen.MSN
                 // A fresh native Communicator object sets the status, because the LCSClass wrapper
                 // does not offer this write.
                 CommunicatorAPI.IMessenger3 communicatorMessenger3 = 
-                    (CommunicatorAPI.IMessenger3)(new CommunicatorAPI.MessengerNativeClass());
+                    new CommunicatorAPI.MessengerNativeClass();
                 // Only ONLINE becomes ON_THE_PHONE and only ON_THE_PHONE goes back to ONLINE, so a
                 // user set to Busy or Away is never overwritten.
                 if (setOnThePhone && communicatorService.MyStatus == MISTATUS.MISTATUS_ONLINE)
