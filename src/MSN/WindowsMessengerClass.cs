@@ -33,7 +33,7 @@ namespace SyriFen.MSN {
             get {
                 List<IMessengerContact> contacts = new List<IMessengerContact>();
                 // Builds a fresh list on every read, so each access wraps every contact again.
-                IMessengerContacts myContacts = (IMessengerContacts)messenger.MyContacts as IMessengerContacts;
+                IMessengerContacts myContacts = (IMessengerContacts)messenger.MyContacts;
                 foreach (MessengerAPI.IMessengerContact contact in myContacts) {
                     contacts.Add(new WindowsMessengerContact(contact));
                 }
