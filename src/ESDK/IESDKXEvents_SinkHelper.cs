@@ -21,13 +21,13 @@ namespace ESDK
         /// The 'OnClientError' event method.
         /// 
         /// </summary>
-        public void OnClientError(string a) {
+        public void OnClientError(string Msg) {
             // An unset delegate means the notification is dropped without any error. This check is
             // what lets a host subscribe to only the events it cares about.
             if ((this.m_OnClientErrorDelegate != null)) {
                 // Whatever the handler throws is not caught here, so the exception travels back
                 // through interop to the COM component that raised the event.
-                this.m_OnClientErrorDelegate(a);
+                this.m_OnClientErrorDelegate(Msg);
             }
             return;
         }
@@ -41,9 +41,9 @@ namespace ESDK
         /// The 'OnClientConnectProgress' event method.
         /// 
         /// </summary>
-        public void OnClientConnectProgress(string a) {
+        public void OnClientConnectProgress(string Msg) {
             if ((this.m_OnClientConnectProgressDelegate != null)) {
-                this.m_OnClientConnectProgressDelegate(a);
+                this.m_OnClientConnectProgressDelegate(Msg);
             }
             return;
         }
@@ -91,15 +91,15 @@ namespace ESDK
         /// The 'OnClientCertificateKeys' event method.
         /// 
         /// </summary>
-        public void OnClientCertificateKeys(ref bool a, ref string b, ref string c) {
+        public void OnClientCertificateKeys(ref bool CreateKeys, ref string PublicKey, ref string PrivateKey) {
             // The three ref parameters are handed to the handler by reference, so any value it
-            // writes replaces what the COM caller passed in. When no handler is attached, a, b and
-            // c return to the caller exactly as they arrived.
+            // writes replaces what the COM caller passed in. When no handler is attached,
+            // CreateKeys, PublicKey and PrivateKey return to the caller exactly as they arrived.
             if ((this.m_OnClientCertificateKeysDelegate != null)) {
                 // If this delegate holds several handlers, they run in order and each sees the
                 // values left by the one before it. Only the values left by the last handler reach
                 // the COM caller.
-                this.m_OnClientCertificateKeysDelegate(ref a, ref b, ref c);
+                this.m_OnClientCertificateKeysDelegate(ref CreateKeys, ref PublicKey, ref PrivateKey);
             }
             return;
         }
@@ -113,9 +113,9 @@ namespace ESDK
         /// The 'OnClientUID' event method.
         /// 
         /// </summary>
-        public void OnClientUID(string a) {
+        public void OnClientUID(string UID) {
             if ((this.m_OnClientUIDDelegate != null)) {
-                this.m_OnClientUIDDelegate(a);
+                this.m_OnClientUIDDelegate(UID);
             }
             return;
         }
@@ -129,13 +129,14 @@ namespace ESDK
         /// The 'OnClientLogon' event method.
         /// 
         /// </summary>
-        public void OnClientLogon(ref string a, ref string b, ref bool c) {
-            // The same by-reference rule applies here: a, b and c go back to the COM caller
-            // carrying whatever the handler set. Without a handler they are returned unchanged.
+        public void OnClientLogon(ref string Account, ref string Password, ref bool Abort) {
+            // The same by-reference rule applies here: Account, Password and Abort go back to the
+            // COM caller carrying whatever the handler set. Without a handler they are returned
+            // unchanged.
             if ((this.m_OnClientLogonDelegate != null)) {
                 // The handler must assign any out-going value before it returns. Anything set
                 // after this call completes is never seen by the COM caller.
-                this.m_OnClientLogonDelegate(ref a, ref b, ref c);
+                this.m_OnClientLogonDelegate(ref Account, ref Password, ref Abort);
             }
             return;
         }
@@ -149,9 +150,9 @@ namespace ESDK
         /// The 'OnClientChangePassword' event method.
         /// 
         /// </summary>
-        public void OnClientChangePassword(string a) {
+        public void OnClientChangePassword(string Password) {
             if ((this.m_OnClientChangePasswordDelegate != null)) {
-                this.m_OnClientChangePasswordDelegate(a);
+                this.m_OnClientChangePasswordDelegate(Password);
             }
             return;
         }
@@ -165,11 +166,11 @@ namespace ESDK
         /// The 'OnClientRegister' event method.
         /// 
         /// </summary>
-        public void OnClientRegister(string a, bool b) {
-            // b is passed by value, so the handler can read the flag but cannot send a changed
+        public void OnClientRegister(string Account, bool Registered) {
+            // Registered is passed by value, so the handler can read the flag but cannot send a changed
             // flag back.
             if ((this.m_OnClientRegisterDelegate != null)) {
-                this.m_OnClientRegisterDelegate(a, b);
+                this.m_OnClientRegisterDelegate(Account, Registered);
             }
             return;
         }
@@ -183,9 +184,9 @@ namespace ESDK
         /// The 'OnClientQuery' event method.
         /// 
         /// </summary>
-        public void OnClientQuery(int a) {
+        public void OnClientQuery(int Count) {
             if ((this.m_OnClientQueryDelegate != null)) {
-                this.m_OnClientQueryDelegate(a);
+                this.m_OnClientQueryDelegate(Count);
             }
             return;
         }
@@ -199,9 +200,9 @@ namespace ESDK
         /// The 'OnServerMessage' event method.
         /// 
         /// </summary>
-        public void OnServerMessage(string a) {
+        public void OnServerMessage(string Msg) {
             if ((this.m_OnServerMessageDelegate != null)) {
-                this.m_OnServerMessageDelegate(a);
+                this.m_OnServerMessageDelegate(Msg);
             }
             return;
         }
@@ -215,9 +216,9 @@ namespace ESDK
         /// The 'OnStatus' event method.
         /// 
         /// </summary>
-        public void OnStatus(string a) {
+        public void OnStatus(string UID) {
             if ((this.m_OnStatusDelegate != null)) {
-                this.m_OnStatusDelegate(a);
+                this.m_OnStatusDelegate(UID);
             }
             return;
         }
@@ -231,12 +232,12 @@ namespace ESDK
         /// The 'OnMessage' event method.
         /// 
         /// </summary>
-        public void OnMessage(string a, ref int b) {
-            // Only b is passed by reference, so only b goes back to the COM caller. Changes the
-            // handler makes to a stay on the managed side.
+        public void OnMessage(string MID, ref int Delivered) {
+            // Only Delivered is passed by reference, so only Delivered goes back to the COM caller.
+            // Changes the handler makes to MID stay on the managed side.
             if ((this.m_OnMessageDelegate != null)) {
-                // With no handler attached, b returns holding the value the caller supplied.
-                this.m_OnMessageDelegate(a, ref b);
+                // With no handler attached, Delivered returns holding the value the caller supplied.
+                this.m_OnMessageDelegate(MID, ref Delivered);
             }
             return;
         }
@@ -250,11 +251,11 @@ namespace ESDK
         /// The 'OnMessageDelivered' event method.
         /// 
         /// </summary>
-        public void OnMessageDelivered(string a, string b, string c, int d, double e) {
+        public void OnMessageDelivered(string MID, string UID, string Identity, int Delivered, double Received) {
             // All five values are passed by value. Nothing the handler does to them is returned to
             // the COM caller.
             if ((this.m_OnMessageDeliveredDelegate != null)) {
-                this.m_OnMessageDeliveredDelegate(a, b, c, d, e);
+                this.m_OnMessageDeliveredDelegate(MID, UID, Identity, Delivered, Received);
             }
             return;
         }
@@ -268,9 +269,9 @@ namespace ESDK
         /// The 'OnCommand' event method.
         /// 
         /// </summary>
-        public void OnCommand(string a) {
+        public void OnCommand(string RID) {
             if ((this.m_OnCommandDelegate != null)) {
-                this.m_OnCommandDelegate(a);
+                this.m_OnCommandDelegate(RID);
             }
             return;
         }
@@ -284,9 +285,9 @@ namespace ESDK
         /// The 'OnChatUser' event method.
         /// 
         /// </summary>
-        public void OnChatUser(string a, string b) {
+        public void OnChatUser(string HID, string UID) {
             if ((this.m_OnChatUserDelegate != null)) {
-                this.m_OnChatUserDelegate(a, b);
+                this.m_OnChatUserDelegate(HID, UID);
             }
             return;
         }
@@ -300,11 +301,11 @@ namespace ESDK
         /// The 'OnChatText' event method.
         /// 
         /// </summary>
-        public void OnChatText(string a, string b, string c, string d, double e) {
+        public void OnChatText(string HID, string UID, string Identity, string Text, double Logged) {
             // Every argument is passed by value, so this notification is one-way and the handler
             // cannot change anything on the caller's side.
             if ((this.m_OnChatTextDelegate != null)) {
-                this.m_OnChatTextDelegate(a, b, c, d, e);
+                this.m_OnChatTextDelegate(HID, UID, Identity, Text, Logged);
             }
             return;
         }
@@ -318,9 +319,9 @@ namespace ESDK
         /// The 'OnChatShow' event method.
         /// 
         /// </summary>
-        public void OnChatShow(string a) {
+        public void OnChatShow(string HID) {
             if ((this.m_OnChatShowDelegate != null)) {
-                this.m_OnChatShowDelegate(a);
+                this.m_OnChatShowDelegate(HID);
             }
             return;
         }
@@ -334,9 +335,9 @@ namespace ESDK
         /// The 'OnChatRoom' event method.
         /// 
         /// </summary>
-        public void OnChatRoom(string a) {
+        public void OnChatRoom(string HID) {
             if ((this.m_OnChatRoomDelegate != null)) {
-                this.m_OnChatRoomDelegate(a);
+                this.m_OnChatRoomDelegate(HID);
             }
             return;
         }
