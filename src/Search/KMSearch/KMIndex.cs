@@ -164,7 +164,7 @@ namespace SyriFen.Search.KMSearch
 		{
 			// 1) Only record the time if the indexing job was completed successfully.
 			// 2) If one job failed, other jobs are still recorded.
-			if (args.CompletionCode != 0)
+			if (args.CompletionCode != IndexingCompletionCode.Finish)
 				return;
 
 			lock (this)
