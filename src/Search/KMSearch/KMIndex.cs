@@ -356,8 +356,7 @@ namespace SyriFen.Search.KMSearch
 				{
 					// Callers get a copy, so changes they make cannot bypass the lock or the
 					// change event.
-					KMIndexSettings k = this.kmIndexSettings.Clone() as KMIndexSettings;
-					return k;
+					return this.kmIndexSettings.Clone() as KMIndexSettings;
 				}
 			}
 			set
