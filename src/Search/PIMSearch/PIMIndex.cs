@@ -455,9 +455,9 @@ namespace SyriFen.Search.PIMSearch
 			      {
 				        if (ActivePIMIndex != string.Empty)
 				        {
-					          // A due time of -1 stops further ticks while indexing runs;
-					          // OnIndexingFinished restarts the timer.
-					          autoIndexTimer.Change(-1, timerPeriod);
+					          // A due time of Timeout.Infinite stops further ticks while indexing
+					          // runs; OnIndexingFinished restarts the timer.
+					          autoIndexTimer.Change(Timeout.Infinite, timerPeriod);
 					          IndexActivePIM();
 				        }
 			      }
