@@ -336,14 +336,14 @@ namespace SyriFen.Search.KMSearch {
 			/// Any parse error is swallowed, and fields not yet read keep their empty or Unknown
 			/// defaults.
 			/// </summary>
-			public Info(string stuff) {
+			public Info(string infostr) {
 				this.Name     = String.Empty;
 				this.Date     = String.Empty;
 				this.Location = String.Empty;
 				this.Type     = DocumentType.Unknown;
 
 				try {
-					string[] items = stuff.Split(',');
+					string[] items = infostr.Split(',');
                     int index = 0;
 
 					this.Name     = Decode(items[index++]);
