@@ -167,8 +167,7 @@ namespace SyriFen.Search.KMSearch
 		public object GetDocumentFromID(string docFullName, string info)
 		{
 			DocumentType doctype = GetDocumentType(docFullName);
-			Document doc = new Document(docFullName, "", doctype);
-			return doc;
+			return new Document(docFullName, "", doctype);
 		}
 
 		public object AssociateDocumentToItem(object doc, object item, int score)
