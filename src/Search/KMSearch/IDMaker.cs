@@ -87,11 +87,11 @@ namespace SyriFen.Search.KMSearch
 
 			DataTable dataTable = dataSet.Tables[0];
 
-			object var = dataTable.Rows[0].ItemArray[0];
+			object maxId = dataTable.Rows[0].ItemArray[0];
 
-			if(!Convert.IsDBNull(var))
+			if(!Convert.IsDBNull(maxId))
 			{
-				return (int)var;
+				return (int)maxId;
 			}
 			else
 			{
