@@ -182,11 +182,11 @@ namespace SyriFen.Search.KMSearch
 			// Strings are added one by one so the clone never shares a collection with the source.
 			System.Collections.Specialized.StringEnumerator en = this.KMOutlookFolders.GetEnumerator();
 			while(en.MoveNext())
-				k.KMOutlookFolders.Add((string)en.Current);
+				k.KMOutlookFolders.Add(en.Current);
 
 			en = this.KMFilePaths.GetEnumerator();
 			while(en.MoveNext())
-				k.KMFilePaths.Add((string)en.Current);
+				k.KMFilePaths.Add(en.Current);
 
 			k.IndexOnFirstName = this.IndexOnFirstName;
 			k.IndexOnLastName = this.IndexOnLastName;
