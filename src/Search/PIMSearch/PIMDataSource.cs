@@ -152,8 +152,8 @@ namespace SyriFen.Search.PIMSearch {
             // The phones array must not be null. The test uses the sanitized number, but the
             // original text is written.
             foreach (IPhone p in phones) {
-                string sss = PIMDataSource.SanitizeNumber(p.Number);
-                if (sss != null && sss.Length > 0) {
+                string sanitized = PIMDataSource.SanitizeNumber(p.Number);
+                if (sanitized != null && sanitized.Length > 0) {
                     buf.Append("*phone");
                     buf.Append(number++);
                     buf.Append("\0");
