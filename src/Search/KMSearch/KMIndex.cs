@@ -533,25 +533,25 @@ namespace SyriFen.Search.KMSearch
 			// the flag order in the settings.
 			count = 0;
 			if (this.kmIndexSettings.IndexOnFirstName)
-				fields[count++] = 0;	// first name
+				fields[count++] = (uint)ContactSearchableFields.FirstName;	// first name
 			if (this.kmIndexSettings.IndexOnLastName)
-				fields[count++] = 1;	// last name
+				fields[count++] = (uint)ContactSearchableFields.LastName;	// last name
 			if (this.kmIndexSettings.IndexOnFirstNameLastName)
-				fields[count++] = 2;	// first name and last name
+				fields[count++] = (uint)ContactSearchableFields.FirstNameLastName;	// first name and last name
 			if (this.kmIndexSettings.IndexOnLastNameFirstName)
-				fields[count++] = 3;	// last name and first name
+				fields[count++] = (uint)ContactSearchableFields.LastNameFirstName;	// last name and first name
 			if (this.kmIndexSettings.IndexOnCompanyName)
-				fields[count++] = 4;	// company
+				fields[count++] = (uint)ContactSearchableFields.CompanyName;	// company
 			if (this.kmIndexSettings.IndexOnPhoneNumber)
-				fields[count++] = 5;	// phone number (business)
+				fields[count++] = (uint)ContactSearchableFields.PhoneNumber;	// phone number (business)
 			if (this.kmIndexSettings.IndexOnEmailAddress)
-				fields[count++] = 6;	// email address (business)
+				fields[count++] = (uint)ContactSearchableFields.EmailAddress;	// email address (business)
 			if (this.kmIndexSettings.IndexOnPersonalEmailAddress)
-				fields[count++] = 7;	// email address (personal)
+				fields[count++] = (uint)ContactSearchableFields.PersonalEmailAddress;	// email address (personal)
 			if (this.kmIndexSettings.IndexOnPersonalPhoneNumber)
-				fields[count++] = 8;	// phone number (personal)
+				fields[count++] = (uint)ContactSearchableFields.PersonalPhoneNumber;	// phone number (personal)
 			if (this.kmIndexSettings.IndexOnMSNID)
-				fields[count] = 9;		// MSN ID
+				fields[count] = (uint)ContactSearchableFields.MSNID;		// MSN ID
 
 			SearchFilter filter = new SearchFilter(contact, fields);
 			// Enabled fields can still produce an empty string when the contact has none of them

@@ -76,15 +76,15 @@ namespace SyriFen.Search.KMSearch {
 				// Field codes are applied in list order, and unknown codes add nothing.
 				for (int i = 0; i < inclusionList.Length; i++) {
 					switch (inclusionList[i]) {
-						case 0:
+						case (uint)ContactSearchableFields.FirstName:
 							SearchFilter.AppendString(searchStringBuilder, contact.FirstName, HyphensOptions.Split);
 							break;
 
-						case 1:
+						case (uint)ContactSearchableFields.LastName:
 							SearchFilter.AppendString(searchStringBuilder, contact.LastName, HyphensOptions.Split);
 							break;
 
-						case 2:
+						case (uint)ContactSearchableFields.FirstNameLastName:
 							// The full-name forms need both names, or a lone name would become a
 							// wrong phrase.
 							if (contact.FirstName != null && contact.FirstName.Length > 0 && contact.LastName != null && contact.LastName.Length > 0) {
@@ -99,7 +99,7 @@ namespace SyriFen.Search.KMSearch {
 							}
 							break;
 
-						case 3:
+						case (uint)ContactSearchableFields.LastNameFirstName:
 							if (contact.FirstName != null && contact.FirstName.Length > 0 && contact.LastName != null && contact.LastName.Length > 0) {
 								if (searchStringBuilder.Length > 0)
 									searchStringBuilder.Append(" ");
@@ -112,13 +112,13 @@ namespace SyriFen.Search.KMSearch {
 							}
 							break;
 
-						case 4:
+						case (uint)ContactSearchableFields.CompanyName:
 							SearchFilter.AppendString(searchStringBuilder, contact.CompanyName, HyphensOptions.Split);
 							break;
 
-						case 5:
+						case (uint)ContactSearchableFields.PhoneNumber:
 							// For non-person contacts only home and business phones are used here;
-							// code 8 adds the rest.
+							// PersonalPhoneNumber adds the rest.
 							if (contact.Phones != null && contact.Phones.Length > 0)
 								foreach (IPhone p in contact.Phones)
 									if (contact.ContactType != ContactType.Person)
@@ -127,7 +127,7 @@ namespace SyriFen.Search.KMSearch {
 
 							break;
 
-						case 6:
+						case (uint)ContactSearchableFields.EmailAddress:
 							// Home and business e-mails and MSN or AIM logins of non-person
 							// contacts go in together under this code.
 							if (contact.Emails != null && contact.Emails.Length > 0)
@@ -144,9 +144,9 @@ namespace SyriFen.Search.KMSearch {
 												SearchFilter.AppendString(searchStringBuilder, m.LoginName, HyphensOptions.Remove);
 							break;
 
-						case 7:
+						case (uint)ContactSearchableFields.PersonalEmailAddress:
 							// Person contacts give all e-mails; other contacts only their Other
-							// and Custom ones, which complements code 6.
+							// and Custom ones, which complements EmailAddress.
 							if (contact.Emails != null && contact.Emails.Length > 0)
 								foreach (IEmail e in contact.Emails)
 									if (contact.ContactType == ContactType.Person || e.ContactType == ContactType.Other || e.ContactType == ContactType.Custom)
@@ -154,7 +154,7 @@ namespace SyriFen.Search.KMSearch {
 
 							break;
 
-						case 8:
+						case (uint)ContactSearchableFields.PersonalPhoneNumber:
 							if (contact.Phones != null && contact.Phones.Length > 0)
 								foreach (IPhone p in contact.Phones)
 									if (contact.ContactType == ContactType.Person || p.ContactType == ContactType.Other || p.ContactType == ContactType.Custom)
@@ -162,7 +162,7 @@ namespace SyriFen.Search.KMSearch {
 
 							break;
 
-						case 9:
+						case (uint)ContactSearchableFields.MSNID:
 							// Put the IM addresses (MSN, AIM) into the search query
 							if (contact.Messengers != null && contact.Messengers.Length > 0)
 								foreach (IPresenceContact m in contact.Messengers)
