@@ -45,7 +45,7 @@ namespace SyriFen.Search.KMSearch
 				docTypeToDataSource.Add (DocumentType.Outlook_Unsupported, typeof (OutlookDataSource));
 
 				// for file system data source document types 200-227
-				for (uint doctype = 200; doctype <= 227; doctype++)
+				for (uint doctype = (uint)DocumentType.File_DOC; doctype <= (uint)DocumentType.File_WSD; doctype++)
 				{
 					docTypeToDataSource.Add ((DocumentType) doctype, typeof (FileSystemDataSource));
 				}

@@ -27,7 +27,7 @@ namespace SyriFen.Search.KMSearch
 					return;
 				}
 				extensionToDocType = new Hashtable ();
-				uint doctype = 200;
+				uint doctype = (uint)DocumentType.File_DOC;
 				foreach (string extension in supported_extensions)
 				{
 					// Types follow array order from 200, so reordering or inserting extensions
