@@ -156,8 +156,7 @@ namespace SyriFen.DesktopAssistant.PIM {
 				if (!match.Success) {
 					return number;
 				} else {
-					string result = match.Groups["subscriberNumber"].Captures[0].Value + match.Groups["suffix"].Captures[0].Value;
-					return result;
+					return match.Groups["subscriberNumber"].Captures[0].Value + match.Groups["suffix"].Captures[0].Value;
 				}
 			}
 		}
