@@ -6,7 +6,7 @@ using System.Runtime.Serialization;
 
 namespace SyriFen.YA3.ACD
 {
-	#region ICsotaAdmin - the main structure
+	#region IACDSettings - the main structure
 
 	[Serializable]
 	public struct ACDSettings : IACDSettings
@@ -105,9 +105,9 @@ namespace SyriFen.YA3.ACD
 
 
 	
-	#endregion ICsotaAdmin
+	#endregion IACDSettings
 
-	#region IAgentRange & ICsotaGroup
+	#region IAgentRange & IACDGroup
 	
 	#region AgentRange
 	[Serializable]
@@ -190,7 +190,7 @@ namespace SyriFen.YA3.ACD
 	}
 	#endregion
 
-	#region ICsotaGroup
+	#region IACDGroup
 	[Serializable]
 	public class ACDGroup : IACDGroup
 	{
@@ -222,7 +222,7 @@ namespace SyriFen.YA3.ACD
 				guid = Guid.NewGuid();
 			}
 		}
-		#region IAgentGroup Members
+		#region IACDGroup Members
 
 		private string acdGroupDN;
 		public string ACDGroupDN
@@ -294,7 +294,7 @@ namespace SyriFen.YA3.ACD
 	
 	#endregion
 
-	#region ICsotaAdmin2
+	#region IACDSettings2
 	[Serializable]
 	public struct ACDSettings2 : IACDSettings2, IACDSettings
 	{
