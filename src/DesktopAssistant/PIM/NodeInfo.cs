@@ -75,12 +75,12 @@ namespace SyriFen.DesktopAssistant.PIM {
 		/// These key strings must match GetObjectData, or saved settings stop loading.
 		/// </summary>
 		public NodeInfo(SerializationInfo info, StreamingContext context) {
-			key = (object)info.GetValue("key", typeof(object));
-			data = (object)info.GetValue("data", typeof(object));
+			key = info.GetValue("key", typeof(object));
+			data = info.GetValue("data", typeof(object));
 			nodes = (NodeInfoList)info.GetValue("nodes", typeof(NodeInfoList));
 
-			isExpanded = (bool)info.GetBoolean("isExpanded");
-			isChecked = (bool)info.GetBoolean("isChecked");
+			isExpanded = info.GetBoolean("isExpanded");
+			isChecked = info.GetBoolean("isChecked");
 			isRecursive = info.GetBoolean("isRecursive");
 		}
 
