@@ -352,8 +352,8 @@ namespace SyriFen.DesktopAssistant.PIM {
 		}
 
 		public static void SyncContactMessengers(IContact target, IContact source) {
-			object targetMessenger = (object)target.GetDefaultMessenger(PresenceProvider.Unknown);
-			object sourceMessenger = (object)source.GetDefaultMessenger(PresenceProvider.Unknown);
+			object targetMessenger = target.GetDefaultMessenger(PresenceProvider.Unknown);
+			object sourceMessenger = source.GetDefaultMessenger(PresenceProvider.Unknown);
 
 			Array messenger = Merge(target.Messengers, source.Messengers, new MessengerMerger(), ref targetMessenger, ref sourceMessenger);
 
