@@ -110,8 +110,7 @@ namespace SyriFen.CorporateDirectory
 					{
 						// Example: "OU=Child,OU=Root" gives "Child", then "Root", and after
 						// reversal {"Root", "Child"}.
-						string ss = distinguishedName.Substring(keywordIndex,searchStartIndex-keywordIndex);
-						groupLabels.Add(ss);
+						groupLabels.Add(distinguishedName.Substring(keywordIndex,searchStartIndex-keywordIndex));
 					}
 					else
 					{
