@@ -16,8 +16,8 @@ namespace SyriFen.MSN {
         List<IMessengerContact> MyContacts { get; }
         object GetContact(string bstrSigninName, string bstrServiceId);
         List<IMessengerService> Services { get; }
-        void SendMail(object p);
-        void InstantMessage(object p);
+        void SendMail(object vContact);
+        void InstantMessage(object vContact);
         MISTATUS MyStatus { get; set; }
     }
 

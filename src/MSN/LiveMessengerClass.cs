@@ -83,14 +83,14 @@ namespace SyriFen.MSN
 			}
 		}
 
-		public void SendMail(object p)
+		public void SendMail(object vContact)
 		{
-			messenger.SendMail(p);
+			messenger.SendMail(vContact);
 		}
 
-		public void InstantMessage(object p)
+		public void InstantMessage(object vContact)
 		{
-			messenger.InstantMessage(p);
+			messenger.InstantMessage(vContact);
 		}
 
 		public MISTATUS MyStatus

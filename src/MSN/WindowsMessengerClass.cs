@@ -61,12 +61,12 @@ namespace SyriFen.MSN {
         }
 
 
-        public void SendMail(object p) {
-            messenger.SendMail(p);
+        public void SendMail(object vContact) {
+            messenger.SendMail(vContact);
         }
 
-        public void InstantMessage(object p) {
-            messenger.InstantMessage(p);
+        public void InstantMessage(object vContact) {
+            messenger.InstantMessage(vContact);
         }
 
         /// <summary>
