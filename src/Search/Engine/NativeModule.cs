@@ -85,9 +85,9 @@ namespace SyriFen.Search.Engine
 			GCHandle h = (GCHandle)(IntPtr)(int)(*( (int*)pData ) );
 			IDataSource ids = (IDataSource)h.Target;
 
-			bool b = ( 0 == ids.Rewind() );
+			bool rewound = ( 0 == ids.Rewind() );
 
-			if ( b )
+			if ( rewound )
 				retVal = ~retVal;
 
 			return retVal;
@@ -113,7 +113,7 @@ namespace SyriFen.Search.Engine
 
 			DocumentSource* p = (DocumentSource*)@new( DocumentSourceSize );
 			DocumentSource* pCtxArray = null;
-			bool b = false;
+			bool constructed = false;
 
 			try
 			{
@@ -124,21 +124,21 @@ namespace SyriFen.Search.Engine
 					h = (GCHandle)(IntPtr)(int)(*( (int*)pData ) );
 					ds = (IDataSource)h.Target;
 					pCtxArray = DocumentSource_Construct( p, ds );
-					b = true;
+					constructed = true;
 				}
 				else
 				{
 					// When allocation fails, the stream still gets filled from a null source and 0
 					// is returned.
 					pCtxArray = null;
-					b = true;
+					constructed = true;
 				}
 			}
 			finally
 			{
-				// b stays false only if DocumentSource_Construct throws; in that case the
+				// constructed stays false only if DocumentSource_Construct throws; in that case the
 				// half-built block is released here.
-				if ( !b )
+				if ( !constructed )
 				{
 					delete( p );
 				}
