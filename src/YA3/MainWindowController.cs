@@ -62,7 +62,7 @@ namespace SyriFen.YA3
                     // delegate equality compares target and method.
                     SyriFen.ElderixSoftphone.SoundFactory.SoundInstance.DeviceChanged -= new SyriFen.ElderixSoftphone.DeviceChangeEventHandler(this.OnSoundInstanceDeviceChanged);
                     SyriFen.Framework.App.DockingManagerRegistry.Remove("YADockingManager");
-					// Cleared before the window is disposed, so later Phase15 progress skips
+					// Cleared before the window is disposed, so later ShutDown progress skips
 					// SaveDockablesOrder on a disposed window.
 					this.started = false;
 					this.mainWindow.Hide();
