@@ -114,8 +114,8 @@ namespace SyriFen.YA3
 				CreateParams cp = base.CreateParams;
 				// Adds window style bits and clears another to shape this borderless form's
 				// window.
-				cp.Style |= (int) 0x000A0000;
-				cp.Style &= ~((int) 0x00010000);
+				cp.Style |= 0x000A0000;
+				cp.Style &= ~0x00010000;
 				return cp;
 			}
 		}

@@ -1472,7 +1472,7 @@ namespace SyriFen.YA3
             object clientArgs = args[ 6 ];
             Form form = MessageHelper.AskUser( headerText, primaryText, secondaryText, addendum, checkBoxText, callback, clientArgs, resourceManager );
             form.Closed += OnMessageBoxClosed;
-            modalDialogs.Add( form as object );
+            modalDialogs.Add( form );
         }
 
         /// <summary>

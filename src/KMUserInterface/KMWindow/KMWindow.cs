@@ -1000,7 +1000,7 @@ namespace SyriFen.KMUserInterface.KMWindow
 
 			if (results.CompletionCode == SearchCompletionCode.OK)
 			{	// Update search results with asscoiations to display?
-				foreach(object item in (object[])results.Items)
+				foreach(object item in results.Items)
 				{
 					this.associationList.Add(item as Association);
 				}

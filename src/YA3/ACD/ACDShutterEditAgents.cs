@@ -406,7 +406,7 @@ namespace SyriFen.YA3.ACD{
 			
 			for(int i = 0; i < items.Length; i++){
 				// Each row holds exactly one item, as added by populateListBox.
-				SyriFen.Controls.IListRowItem item = (SyriFen.Controls.IListRowItem)items[i].RemoveItemAt(0);
+				SyriFen.Controls.IListRowItem item = items[i].RemoveItemAt(0);
 				item.Dispose();
 				items[i].Dispose();
 			}

@@ -192,7 +192,7 @@ namespace SyriFen.YA3.CallLogWindow {
 			row = null;
 			int newindex = index - topIndexInCache;
 			if( newindex >= 0 && newindex < dataCache.Count ) {
-				row = dataCache[newindex] as IRowData;
+				row = dataCache[newindex];
 			}
 			return row != null;
 		}
@@ -201,7 +201,7 @@ namespace SyriFen.YA3.CallLogWindow {
 			if( !dataIndexMap.ContainsKey( id ) ) {
 				return false;
 			}
-			row = dataCache[dataIndexMap[id]] as IRowData;
+			row = dataCache[dataIndexMap[id]];
 			return true;
 		}
 

@@ -249,7 +249,7 @@ namespace SyriFen.YA3.ChatWindow
             this.transcriptPanel.InitializeContextMenu( this );
             this.textEntryTextBox.InitializeContextMenu( this );
 
-            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ? (Color)SyriFen.Controls.Library.AppColors.Surface.Text.Color : (Color)SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
+            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ? SyriFen.Controls.Library.AppColors.Surface.Text.Color : SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
             verticalSplitter1.SetUpperControl(participantsGrabPanel, 350, 84);
             verticalSplitter1.SetLowerControl(this.dialogBackgroundControl1, 1000, minChatTextHeight);
             verticalSplitter1.MouseUp += new MouseEventHandler(verticalSplitter1_MouseUp);
@@ -693,7 +693,7 @@ namespace SyriFen.YA3.ChatWindow
         {
             if (disposed) return;
 
-            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ? (Color)SyriFen.Controls.Library.AppColors.Surface.Text.Color : (Color)SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
+            this.noParticipantsLabel.ForeColor = SyriFen.Controls.Services.AppearanceService.Instance.SurfaceStyle == SurfaceStyle.BlackGlass ? SyriFen.Controls.Library.AppColors.Surface.Text.Color : SyriFen.Controls.Library.AppColors.FlatArea.Text.Color;
             this.textEntryTextBox.BackColor = SyriFen.Controls.Library.AppColors.FlatArea.Basis.Color;
             this.transcriptPanel.UpdateColorScheme();
             this.Refresh();

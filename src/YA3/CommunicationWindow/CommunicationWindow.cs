@@ -653,10 +653,10 @@ namespace SyriFen.YA3.CommunicationWindow
 				CreateParams baseParams = base.CreateParams;
 				// This adds WS_MINIMIZEBOX and WS_SYSMENU (0x80000), so the borderless form still
 				// has a system menu and can be minimized from the taskbar.
-				baseParams.Style |= (int)0xA0000;
+				baseParams.Style |= 0xA0000;
 				// This clears WS_MAXIMIZEBOX, so the window cannot be maximized; the fixed
 				// MaximumSize already bounds its height.
-				baseParams.Style &= ~(int)(0x10000);
+				baseParams.Style &= ~0x10000;
 
 				return baseParams;
 			}

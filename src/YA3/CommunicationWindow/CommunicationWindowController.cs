@@ -397,7 +397,7 @@ namespace SyriFen.YA3.CommunicationWindow
                 }
                 else
                 {
-                    cw = (CommunicationWindow) commWindowPool.Dequeue();
+                    cw = commWindowPool.Dequeue();
                 }
 
                 cw.SessionEnded += OnWindowSessionEnded;

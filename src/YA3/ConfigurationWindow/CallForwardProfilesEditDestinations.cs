@@ -837,7 +837,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
             // After the sort the entry may move, so its new position is looked up rather than
             // reusing the old index.
             staticListContainer.SelectedIndex = destinations.IndexOf(newDestination);
-            Changed((object)this, new System.EventArgs());
+            Changed(this, new System.EventArgs());
         }
 
         private void OnAdd(object sender, System.EventArgs e) {
@@ -875,7 +875,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
                 buttonDelete.Enabled = true;
                 buttonUpdate.Enabled = true;
             }
-            Added((object)this, new System.EventArgs());
+            Added(this, new System.EventArgs());
         }
 
         private void OnDelete(object sender, System.EventArgs e) {

@@ -278,7 +278,7 @@ namespace SyriFen.YA3.ContactResolver
 					// Filter results
 					ArrayList filteredResults = new ArrayList();
 
-					foreach(Contacts.IContact contact in (object[])result.Items)
+					foreach(Contacts.IContact contact in result.Items)
 					{
 						foreach(Contacts.IPhone phone in contact.Phones)
 						{

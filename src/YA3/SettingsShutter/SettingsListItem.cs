@@ -407,7 +407,7 @@ namespace SyriFen.YA3.SettingsShutter
 				// 12 pixels of padding, then clamped between 50 and the row width. Example:
 				// longest item 70 gives 82; longest item 30 gives 42, raised to 50.
 				width += 12;
-				width =(int) Math.Min(this.Width,width);
+				width = Math.Min(this.Width,width);
 				this.comboBoxControl.DropDownWidth = Math.Max(50, width);
 			}
 		
@@ -482,7 +482,7 @@ namespace SyriFen.YA3.SettingsShutter
 							}
 						}
 						width += 12;
-						width =(int) Math.Min(this.Width,width);
+						width = Math.Min(this.Width,width);
 						this.comboBoxControl.DropDownWidth = Math.Max(50, width);
 					}
 					this.comboBoxControl.SelectedItem = data.ActiveItem;

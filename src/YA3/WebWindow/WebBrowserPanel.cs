@@ -164,26 +164,26 @@ namespace SyriFen.YA3.WebWindow
 			int flags = 0;
 			if ((this.allowJava == false))
 			{
-				flags = (int)(flags |
+				flags = (flags |
 					(int)SyriFen.YA3.Interop.DLCTL.NO_JAVA);
 			}
 			if ((this.allowScripts == false))
 			{
-				flags = (int)(flags |
+				flags = (flags |
 					(int)SyriFen.YA3.Interop.DLCTL.NO_SCRIPTS);
 			}
 			if ((this.downloadImages == true))
 			{
-				flags = (int)(flags |
+				flags = (flags |
 					(int)SyriFen.YA3.Interop.DLCTL.DLIMAGES);
 			}
 			if ((this.allowFrames == false))
 			{
-				flags = (int)(flags |
+				flags = (flags |
 					(int)SyriFen.YA3.Interop.DLCTL.NO_FRAMEDOWNLOAD);
 			}
 			// SILENT is always set, whatever the other options are.
-			flags = (int)(flags |
+			flags = (flags |
 				(int)SyriFen.YA3.Interop.DLCTL.SILENT);
 
 			return flags;

@@ -448,14 +448,14 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 
 				int handle = (int)this.Handle;
 
-				int parentHandle = (int)Win32Utility.GetWindowLong(this.Handle, Win32Utility.GWL_HWNDPARENT);
+				int parentHandle = Win32Utility.GetWindowLong(this.Handle, Win32Utility.GWL_HWNDPARENT);
 
 				// Follows GWL_HWNDPARENT up to the top window of the chain so the icon is sent to
 				// the outermost owner. The loop ends when a window reports no owner (0).
 				while (parentHandle != 0)
 				{
 					handle = parentHandle;
-					parentHandle = (int)Win32Utility.GetWindowLong((IntPtr)parentHandle, Win32Utility.GWL_HWNDPARENT);
+					parentHandle = Win32Utility.GetWindowLong((IntPtr)parentHandle, Win32Utility.GWL_HWNDPARENT);
 				}
 				// Handles are narrowed to int here, so this relies on them fitting in 32 bits.
 				Win32Utility.SendMessage((IntPtr)handle, Win32Utility.WM_SETICON, Win32Utility.ICON_BIG, this.Icon.Handle.ToInt32());

@@ -158,7 +158,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 		{
 			get
 			{
-				if (data == null || (object)((HistoryData)data).Entry == null)
+				if (data == null || ((HistoryData)data).Entry == null)
 					return null;
 				return ((HistoryData)data).Entry;
 			}

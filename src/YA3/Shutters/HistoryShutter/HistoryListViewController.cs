@@ -146,7 +146,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 						// MoveNext; storing it directly would make every row show the last call
 						// read.
 						HistoryListRowData newEntry = GetNewHistoryListRowData(iEntry);
-						HistoryListRowData existingEntry = (HistoryListRowData) currentList.GetEntryFor(newEntry);
+						HistoryListRowData existingEntry = currentList.GetEntryFor(newEntry);
 						if (existingEntry == null)
 						{
 							currentList.Add(newEntry);

@@ -398,9 +398,9 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
             // would have no effect because ListSettings is a value type held in a Hashtable. It
             // relies on InitListSettings having added all three keys; a missing key would fail the
             // unbox.
-            ListSettings tmpListSettings = (ListSettings) this.listSettings[(YA3.Calllog.CallType) type];
+            ListSettings tmpListSettings = (ListSettings) this.listSettings[type];
             tmpListSettings.TopIndex = this.controller.TopRow;
-            this.listSettings[(YA3.Calllog.CallType) type] = tmpListSettings;
+            this.listSettings[type] = tmpListSettings;
         }
 
         private void LoadListSettings( YA3.Calllog.CallType callType )
