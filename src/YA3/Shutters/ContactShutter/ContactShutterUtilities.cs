@@ -43,13 +43,10 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			// and an empty input gives an empty list.
 			ArrayList arrayList = new ArrayList(items.Count);
 
-			foreach (SyriFen.PIM.IAddressBookItem abSearchItem in items)
+			foreach (SyriFen.PIM.IAddressBookItem abItem in items)
 			{
-				if (abSearchItem != null)
+				if (abItem != null)
 				{
-					// Same object as abSearchItem, already typed by the foreach cast.
-					SyriFen.PIM.IAddressBookItem abItem = abSearchItem as SyriFen.PIM.IAddressBookItem;
-
 					IContact contact = new Contact();
 
 					// The following is a fix because PIM now uses the ContactType enum to differentiate contacts,
