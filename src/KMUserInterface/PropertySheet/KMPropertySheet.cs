@@ -421,8 +421,7 @@ namespace SyriFen.KMUserInterface.PropertySheet {
         }
 
         bool SyriFen.Framework.IPropertySheet.Validate() {
-            bool result = true;
-            return result;
+            return true;
         }
 
         void SyriFen.Framework.IPropertySheet.Save() {

@@ -472,8 +472,7 @@ namespace SyriFen.YA3.CallLogWindow
 		ICallLogEntry2 GetActiveEntry()
 		{
 			List<IRowData> rows = viewController.GetSelectedRows();
-			ICallLogEntry2 entry = (ICallLogEntry2)rows[0].Data;
-			return entry;
+			return (ICallLogEntry2)rows[0].Data;
 		}
 
 		void SetEntryControls(ICallLogEntry2 entry)
@@ -636,8 +635,7 @@ namespace SyriFen.YA3.CallLogWindow
 				return "(0/0)";
 			}
 			// Example: 2 selected out of 15 rows gives "(2/15)".
-			string ret = string.Concat("(", selectedCount, "/", viewController.RowCount, ")");
-            return ret;
+			return string.Concat("(", selectedCount, "/", viewController.RowCount, ")");
 		}
 
 		private string makeResultsListString()

@@ -134,9 +134,7 @@ namespace SyriFen.YA3.Calllog {
                     reader = command.ExecuteReader();
                     reader.Read();
                     
-                    long count = reader.GetInt32(0);
-                    
-                    return count;
+                    return reader.GetInt32(0);
                 } finally {
                     if(command != null) {
                         command.Dispose();

@@ -283,8 +283,7 @@ namespace SyriFen.YA3.ChatWindow
 				// Submenu items belong to the same context menu, so the clicked row is found the
 				// same way for top level and nested items.
 				ContextMenu menu = mi.GetContextMenu();
-				ParticipantRowItem row = menu.SourceControl as ParticipantRowItem;
-				return row;
+				return menu.SourceControl as ParticipantRowItem;
 			}
 			else
 			{

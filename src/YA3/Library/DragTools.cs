@@ -294,8 +294,7 @@ namespace SyriFen.YA3.Library
 		{
 			if (e.Data.GetDataPresent(theCallLogType2))
 			{
-				ICallLogEntry2 entry = (ICallLogEntry2)e.Data.GetData(theCallLogType2);
-				return entry;
+				return (ICallLogEntry2)e.Data.GetData(theCallLogType2);
 			}
 			// Null when no call-log entry is present.
 			return null;

@@ -571,8 +571,7 @@ namespace SyriFen.YA3.Services
 				RemotingTcpChannel.RegisterChannel();
 				IYAUSBDeviceAdminService service = Activator.GetObject(typeof(IYAUSBDeviceAdminService), "tcp://" + remoteServerIP + ":" + remoteServerPort + "/SyriFen.YA.Admin/IYAUSBDeviceAdminService") as IYAUSBDeviceAdminService;
 
-				HidDeviceConfigurationsDictionary configurations = service.GetAllDevicesConfigurations();
-				return configurations;
+				return service.GetAllDevicesConfigurations();
 			}
 			finally
 			{

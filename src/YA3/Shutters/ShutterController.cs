@@ -113,14 +113,12 @@ namespace SyriFen.YA3.Shutters
 
         private static SettingsShutter.SettingsShutter ConfigureSettingsShutter()
         {
-            SettingsShutter.SettingsShutter shutter = new SettingsShutter.SettingsShutter();
-            return shutter;
+            return new SettingsShutter.SettingsShutter();
         }
 
         private static DashboardShutter.DashboardShutter ConfigureDashboardShutter()
         {
-            DashboardShutter.DashboardShutter shutter = new DashboardShutter.DashboardShutter();
-            return shutter;
+            return new DashboardShutter.DashboardShutter();
         }
 
         /// <summary>

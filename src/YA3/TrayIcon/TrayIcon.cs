@@ -672,9 +672,7 @@ namespace SyriFen.YA3.TrayIcon
 			// then throws.
 			System.Reflection.Assembly ownInstance = System.Reflection.Assembly.GetAssembly(typeof (TrayIcon));
 			Stream iconStrm = ownInstance.GetManifestResourceStream("SyriFen.YA3.Resources." + iconFilename);
-			Icon iconResource = new Icon(iconStrm);
-
-			return iconResource;
+			return new Icon(iconStrm);
 		}
 
 		/// <summary>

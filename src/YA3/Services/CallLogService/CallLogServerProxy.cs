@@ -54,8 +54,7 @@ namespace SyriFen.YA3.Services.CallLogService
 
 				if(service!=null)
 				{
-					ICallLogEntry2[] result = service.GetEntries(userId, callid, lastCallTime);
-					return result;
+					return service.GetEntries(userId, callid, lastCallTime);
 				}
                 return null;
 			}

@@ -19,8 +19,7 @@ namespace SyriFen.YA3.Services.CallLogService {
 			string userID = SyriFen.Application.Environment.CurrentUserFullName;
 		    // The user's full name is written to the info log on every sync.
 		    Log.LogInfo("CallLogSynchronizer" , "Calling server with following credentials: " + userID);
-			ICallLogEntry2[] entries = CallLogServerProxy.GetEntries(userID, callid, lastCallTime);
-			return entries; 
+			return CallLogServerProxy.GetEntries(userID, callid, lastCallTime);
 		}
 	}
 }

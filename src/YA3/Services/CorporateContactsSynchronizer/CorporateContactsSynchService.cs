@@ -253,9 +253,7 @@ namespace SyriFen.YA3.Services.CorporateContactsSynchronizer
 				ICorporateDirectory cordir = Activator.GetObject( typeof( ICorporateDirectory ), "tcp://" + remoteServerIP + ":" + remoteServerPort + "/YAServer/CorporateDirectoryService" ) as ICorporateDirectory;
 				if ( cordir != null )
 				{
-					IContactMembership[] memberships = cordir.GetCorporateDirectoryWithNewContact( ref updateTime );
-
-					return memberships;
+					return cordir.GetCorporateDirectoryWithNewContact( ref updateTime );
 				}
 
 				return new IContactMembership[0];

@@ -760,8 +760,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 
 			ContextMenu parential = activesubmenuitem.GetContextMenu();
 
-			PCLRowItem row = parential.SourceControl as PCLRowItem;
-			return row;
+			return parential.SourceControl as PCLRowItem;
 		}
 
         #region Private Event Handling

@@ -518,8 +518,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 				// This assumes the item belongs to a context menu; an item under a main menu has
 				// no context menu and would fail here.
 				ContextMenu contextMenu = item.GetContextMenu();
-				PCLRowItem row = contextMenu.SourceControl as PCLRowItem;
-				return row;
+				return contextMenu.SourceControl as PCLRowItem;
 			}
 			return null;
 		}
@@ -530,8 +529,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			if (item != null)
 			{
 				ContextMenu contextMenu = item.GetContextMenu();
-				ParticipantRow row = contextMenu.SourceControl as ParticipantRow;
-				return row;
+				return contextMenu.SourceControl as ParticipantRow;
 			}
 			return null;
 		}
