@@ -1484,7 +1484,7 @@ namespace SyriFen.YA3
             lock ( this )
             {
                 string strURL = Convert.ToString( args[ 1 ], CultureInfo.InvariantCulture );
-                bool displayWebWindow = Convert.ToBoolean(args[ 0 ]) && strURL.Length > 7;
+                bool displayWebWindow = Convert.ToBoolean(args[ 0 ]) && strURL.Length > minimumUrlLength;
 
                 // Removing the pane disposes it, so showing it again must create a new one first.
                 if ( !displayWebWindow && panelBottom.Controls.Contains(webWindow) )

@@ -375,7 +375,7 @@ namespace SyriFen.YA3
 
         // keep track of the current state of the call, in case 
         // it changes before our hook procedure is fired
-        private int lastEvent = 1;
+        private int lastEvent = Disconnected;
         private ICall lastCall;
         private static TelephonyObserver _this = null;
         string lastEventDetail;

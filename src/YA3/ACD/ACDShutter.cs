@@ -704,7 +704,7 @@ namespace SyriFen.YA3.ACD
 					tempHandle = Win32Utility.GetWindowLong( new IntPtr( tempHandle ), Win32Utility.GWL_HWNDPARENT );
 				}
 
-				Win32Utility.SendMessage( new IntPtr( parentHandle ), Win32Utility.WM_SETICON, 1, this.Icon.Handle.ToInt32() );
+				Win32Utility.SendMessage( new IntPtr( parentHandle ), Win32Utility.WM_SETICON, Win32Utility.ICON_BIG, this.Icon.Handle.ToInt32() );
 
 				this.savedOwnerForm.Activate();
 				this.Activate();

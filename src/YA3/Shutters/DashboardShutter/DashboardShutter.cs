@@ -444,7 +444,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 				{
 					this.Owner = null;
 				}
-				Win32Utility.SetWindowPos(this.Handle, (IntPtr)Win32Utility.HWND_TOPMOST, 0, 0, 0, 0, 3);
+				Win32Utility.SetWindowPos(this.Handle, (IntPtr)Win32Utility.HWND_TOPMOST, 0, 0, 0, 0, Win32Utility.SWP_NOSIZE | Win32Utility.SWP_NOMOVE);
 
 				int handle = (int)this.Handle;
 
@@ -471,7 +471,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 				// without passing that branch, savedOwnerForm is null and the owner becomes null.
 				this.Owner = savedOwnerForm;
 				savedOwnerForm = null;
-				Win32Utility.SetWindowPos(this.Handle, (IntPtr)Win32Utility.HWND_NOTOPMOST, 0, 0, 0, 0, 3);
+				Win32Utility.SetWindowPos(this.Handle, (IntPtr)Win32Utility.HWND_NOTOPMOST, 0, 0, 0, 0, Win32Utility.SWP_NOSIZE | Win32Utility.SWP_NOMOVE);
 			}
 			alwaysOnTopMenuItem.Checked = !alwaysOnTopMenuItem.Checked;
 		}
