@@ -462,9 +462,7 @@ namespace SyriFen.Collaboration
 					contact.GetDefaultMessenger(Contacts.PresenceProvider.WiredRed);
 				if ( messengerContact != null )
 				{
-					IWiredRedContact wiredRedContact =
-						wiredRedService.GetContactByLoginName(messengerContact.LoginName) as IWiredRedContact;
-					return wiredRedContact;
+					return wiredRedService.GetContactByLoginName(messengerContact.LoginName) as IWiredRedContact;
 				}
 			}
 			return null;

@@ -624,9 +624,8 @@ namespace SyriFen.YA3
 			while (hours >= 99)
 				hours -= 99;
 
-			string label = string.Format("{0}:{1}:{2}", hours.ToString("00"),
+			return string.Format("{0}:{1}:{2}", hours.ToString("00"),
 				span.Minutes.ToString("00"), span.Seconds.ToString("00"));
-			return label;
 		}
 
 

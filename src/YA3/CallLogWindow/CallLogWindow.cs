@@ -691,14 +691,13 @@ namespace SyriFen.YA3.CallLogWindow
 			{
 				hours -= 99;
 			}
-			string ret = string.Format
+			return string.Format
 				(
 					"{0}:{1}:{2}",
 					hours.ToString("00"),
 					span.Minutes.ToString("00"),
 					span.Seconds.ToString("00")
 				);
-			return ret;
 		}
 
 		/// <summary>
