@@ -288,30 +288,30 @@ namespace SyriFen.KMUserInterface.KMWindow
 		{
 			using (System.Drawing.Graphics g = this.CreateGraphics())
 			{
-				string t = " - " +  LocalizationHelper.LoadString("knowledgemanagement", YA3.ResourceHelper.GetResourceManager());
-				string a = this.kmService.KMToDisplayName(contact);
+				string suffix = " - " +  LocalizationHelper.LoadString("knowledgemanagement", YA3.ResourceHelper.GetResourceManager());
+				string name = this.kmService.KMToDisplayName(contact);
 			
 				// Save the contact's full name for use elsewhere
 				this.labelContactName.Tag = this.labelContactName.Text;
-				this.labelContactName.Text = a;
+				this.labelContactName.Text = name;
 
 				int a_title_width = this.titleBar.AvailableTextWidth-16;
-				int t_width = StringTools.MeasureAccurateStringWidth(g, t, titleBar.Font);
+				int suffix_width = StringTools.MeasureAccurateStringWidth(g, suffix, titleBar.Font);
 				// The name is trimmed one character at a time until name, "..." and the suffix
 				// fit. With 300 px available and a 120 px suffix, a 200 px name is cut until it is
 				// no wider than 180 px minus the width of "...".
-				if ( StringTools.MeasureAccurateStringWidth(g, a, titleBar.Font) > a_title_width - t_width )
+				if ( StringTools.MeasureAccurateStringWidth(g, name, titleBar.Font) > a_title_width - suffix_width )
 				{
 					int ellipsis_width = StringTools.MeasureAccurateStringWidth(g, "...", titleBar.Font);
-					while ( a.Length > 0 && StringTools.MeasureAccurateStringWidth(g, a, titleBar.Font) > a_title_width - (t_width + ellipsis_width) )
+					while ( name.Length > 0 && StringTools.MeasureAccurateStringWidth(g, name, titleBar.Font) > a_title_width - (suffix_width + ellipsis_width) )
 					{
-						a = a.Substring(0, a.Length-1);
+						name = name.Substring(0, name.Length-1);
 					}
-					titleBar.Text = a + "..." + t;
+					titleBar.Text = name + "..." + suffix;
 				}
 				else
 				{
-					this.titleBar.Text = a+t;
+					this.titleBar.Text = name+suffix;
 				}
 
 				this.Text = this.titleBar.Text;

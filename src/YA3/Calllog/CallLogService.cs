@@ -1353,12 +1353,12 @@ namespace SyriFen.YA3.Calllog {
 
 		private void LogCallsInProgress() {			
 			for(var i=0;i < lines.Length;i++) {
-				var l = (MitaiLine) lines[i];	
-				if(l.Call != null) {
-					var callData = l.Call.CallData;
+				var line = (MitaiLine) lines[i];	
+				if(line.Call != null) {
+					var callData = line.Call.CallData;
 					if(callData != null && callData.Status == LineStatus.Connected && callData.Parties.Length > 0) {						
-						var c = new StatusChangeEventArgs(i , callData.Status ,callData, false);
-						OnConnected(l.Call,c);						
+						var args = new StatusChangeEventArgs(i , callData.Status ,callData, false);
+						OnConnected(line.Call,args);						
 					}
 				}
 			}

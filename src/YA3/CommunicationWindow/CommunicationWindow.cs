@@ -95,9 +95,9 @@ namespace SyriFen.YA3.CommunicationWindow
 				UpdateMuteSettings(args.MicOn);
 		}
 
-		private void UpdateMuteSettings(bool v)
+		private void UpdateMuteSettings(bool muted)
 		{
-			microphoneMuted = v;
+			microphoneMuted = muted;
 			micMuteButton.Text = microphoneMuted ? LocalizationHelper.LoadString("ampunmutemic", resourceManager) : LocalizationHelper.LoadString("ampmutemicrophone", resourceManager);
 		}
 
@@ -2320,15 +2320,15 @@ namespace SyriFen.YA3.CommunicationWindow
 			{
 				for(int i=listViewController.RowCount - activeCallParties.Length; i>0; i--)
 				{
-					int p = listViewController.RowData.Count - 1;
-					IRowControl rowControl = listViewContainer1.GetRowControl(listViewController.RowData[p] as IRowData);
+					int lastIndex = listViewController.RowData.Count - 1;
+					IRowControl rowControl = listViewContainer1.GetRowControl(listViewController.RowData[lastIndex] as IRowData);
 					if(rowControl != null && rowControl.Control.ContextMenu != null)
 					{
 						// Destroy the context menu and all associated event handlers.
 						rowControl.Control.ContextMenu.Dispose();
 						rowControl.Control.ContextMenu = null;
 					}
-					listViewController.RowData.RemoveAt(p);
+					listViewController.RowData.RemoveAt(lastIndex);
 				}
 				listViewController.UpdateView();
 			}

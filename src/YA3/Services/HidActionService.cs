@@ -281,11 +281,11 @@ namespace SyriFen.YA3.Services
 			if (this.sound != null && this.sound.VoicePathStarted)
 			{
 				// Steps by 10 and clamps to 0..100, for example 95 becomes 100 rather than 105.
-				int v = this.sound.SpeakerVolume;
-				v += 10;
-				if (v > 100)
-					v = 100;
-				this.sound.SpeakerVolume = v;
+				int volume = this.sound.SpeakerVolume;
+				volume += 10;
+				if (volume > 100)
+					volume = 100;
+				this.sound.SpeakerVolume = volume;
 			}
 		}
 
@@ -293,11 +293,11 @@ namespace SyriFen.YA3.Services
 		{
 			if (this.sound != null && this.sound.VoicePathStarted)
 			{
-				int v = this.sound.SpeakerVolume;
-				v -= 10;
-				if (v < 0)
-					v = 0;
-				this.sound.SpeakerVolume = v;
+				int volume = this.sound.SpeakerVolume;
+				volume -= 10;
+				if (volume < 0)
+					volume = 0;
+				this.sound.SpeakerVolume = volume;
 			}
 		}
 

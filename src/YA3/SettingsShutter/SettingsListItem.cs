@@ -180,13 +180,13 @@ namespace SyriFen.YA3.SettingsShutter
 		private void SetEnabledState()
 		{
 			SettingsListData blrd = rowData as SettingsListData;
-			bool b = this.offlineservice.GetOffline();
+			bool offline = this.offlineservice.GetOffline();
 			// Offline disables every row whatever Enabled says; the icon shows on only when
 			// online, enabled and IconOn.
-			this.TabStop = (!b && blrd.Enabled);
-			this.iconControl.On = !b && iconOn && blrd.Enabled;
-			iconControl.Enabled = !b && blrd.Enabled;
-			comboBoxControl.Enabled = !b && blrd.Enabled;
+			this.TabStop = (!offline && blrd.Enabled);
+			this.iconControl.On = !offline && iconOn && blrd.Enabled;
+			iconControl.Enabled = !offline && blrd.Enabled;
+			comboBoxControl.Enabled = !offline && blrd.Enabled;
 		}
 		
 		private void SetCursors()

@@ -763,8 +763,8 @@ namespace SyriFen.YA3.Shutters.ACD {
             if ((groups.Length == 0)) {
                 return null;
             }
-            int a;
-            a = System.Convert.ToInt32(agent);
+            int agentNumber;
+            agentNumber = System.Convert.ToInt32(agent);
             int i;
             for (i = 0; (i < groups.Length); i++) {
                 SyriFen.YA3.ACD.IACDGroup agroup = groups[i];
@@ -772,8 +772,8 @@ namespace SyriFen.YA3.Shutters.ACD {
                     int j;
                     for (j = 0; (j < agroup.Agents.Length); j++) {
                         SyriFen.YA3.ACD.IAgentRange ranges = agroup.Agents[j];
-                        if (((a >= ranges.FirstValue) 
-                                    && (a <= ranges.LastValue))) {
+                        if (((agentNumber >= ranges.FirstValue) 
+                                    && (agentNumber <= ranges.LastValue))) {
                             return agroup.ACDGroupDN;
                         }
                     }
