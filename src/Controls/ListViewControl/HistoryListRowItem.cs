@@ -8,7 +8,7 @@ using SyriFen.Library;
 using SyriFen.Controls.Library;
 using SyriFen.Controls.ListViewControl;
 
-using IUtilityData = SyriFen.YA3.Shutters.HistoryShutter.HistoryListRowData;
+using HistoryListRowData = SyriFen.YA3.Shutters.HistoryShutter.HistoryListRowData;
 
 namespace SyriFen.Controls.ListViewControl
 {
@@ -161,7 +161,7 @@ namespace SyriFen.Controls.ListViewControl
 		/// 1) Takes ownership of the row data<br></br>
 		/// 2) Forces an repaint via a refresh 
 		/// </summary> 
-		private void SetData (IUtilityData theData)
+		private void SetData (HistoryListRowData theData)
 		{
 			data = theData;
 			// Sets the menu again now that data exists, because the menu is only attached when the
@@ -197,7 +197,7 @@ namespace SyriFen.Controls.ListViewControl
 
 		#region Properties
 
-		private IUtilityData data
+		private HistoryListRowData data
 		{
 			set
 			{
@@ -207,7 +207,7 @@ namespace SyriFen.Controls.ListViewControl
 			}
 			get
 			{
-				return this.rowData as IUtilityData;
+				return this.rowData as HistoryListRowData;
 			}
 		}
 
@@ -393,7 +393,7 @@ namespace SyriFen.Controls.ListViewControl
         public override void Update(IRowData row)
 		{
 			// Rows that are not history rows leave the item empty.
-			SetData (row as IUtilityData);
+			SetData (row as HistoryListRowData);
 			base.Update (row);
 		}
 

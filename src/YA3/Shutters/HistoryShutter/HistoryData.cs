@@ -1,4 +1,4 @@
-using IUtilityData = SyriFen.YA3.Calllog.ICallLogEntry2;
+using ICallLogEntry2 = SyriFen.YA3.Calllog.ICallLogEntry2;
 
 namespace SyriFen.YA3.Shutters.HistoryShutter
 {
@@ -11,7 +11,7 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 		/// Number of calls merged into one history row.
 		/// </summary>
 		int			count;
-		IUtilityData	entry;
+		ICallLogEntry2	entry;
 
 		public int Count
 		{
@@ -19,13 +19,13 @@ namespace SyriFen.YA3.Shutters.HistoryShutter
 			set { count = value; }
 		}
 
-		public IUtilityData Entry
+		public ICallLogEntry2 Entry
 		{
 			get { return entry; }
 			set { entry = value; }
 		}
 
-		public HistoryData (int count, IUtilityData entry)
+		public HistoryData (int count, ICallLogEntry2 entry)
 		{
 			this.count = count;
 			this.entry = entry;
