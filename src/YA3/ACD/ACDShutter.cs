@@ -340,8 +340,8 @@ namespace SyriFen.YA3.ACD
 			int i;
 			for ( i = 0; i < last; ++i )
 			{
-				ACDEntity sp2 = AgentCombo.Items[i] as ACDEntity;
-				if ( ( sp2 != null ) && ( agent == sp2.Number ) )
+				ACDEntity entity = AgentCombo.Items[i] as ACDEntity;
+				if ( ( entity != null ) && ( agent == entity.Number ) )
 				{
 					AgentCombo.SelectedIndex = i;
 					break;

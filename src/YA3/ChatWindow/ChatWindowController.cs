@@ -170,7 +170,7 @@ namespace SyriFen.YA3.ChatWindow
 		private static void ShowFilesSentMessageBox(string[] filenames)
 		{
 			ResourceManager resmgr = ResourceHelper.GetResourceManager();
-			string ky;
+			string textKey;
 			// Several names are joined with newlines and no trailing newline, e.g. a, b, c becomes
 			// "a\nb\nc"; the text after %% is handed with the resource key to MessageHelper.
 			if (filenames.Length > 1)
@@ -181,15 +181,15 @@ namespace SyriFen.YA3.ChatWindow
 					filenamelist += filenames[i] + "\n";
 				}
 				filenamelist += filenames[filenames.Length-1];
-				ky = "sentchatfilesmessage%%" + filenamelist;
+				textKey = "sentchatfilesmessage%%" + filenamelist;
 			}
 			else
 			{
 				// Callers only reach here when Filenames has at least one entry, so index 0
 				// exists.
-				ky = "sentchatfilemessage%%" + filenames[0];
+				textKey = "sentchatfilemessage%%" + filenames[0];
 			}
-			MessageHelper.ShowMessage("sentchatfiles", null, ky, null, resmgr);
+			MessageHelper.ShowMessage("sentchatfiles", null, textKey, null, resmgr);
 		}
 
 		private void FlashChatWindowActionHandler(object initiator, params object[] args)

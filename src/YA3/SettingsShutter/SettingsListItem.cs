@@ -179,14 +179,14 @@ namespace SyriFen.YA3.SettingsShutter
 		
 		private void SetEnabledState()
 		{
-			SettingsListData blrd = rowData as SettingsListData;
+			SettingsListData settingsData = rowData as SettingsListData;
 			bool offline = this.offlineservice.GetOffline();
 			// Offline disables every row whatever Enabled says; the icon shows on only when
 			// online, enabled and IconOn.
-			this.TabStop = (!offline && blrd.Enabled);
-			this.iconControl.On = !offline && iconOn && blrd.Enabled;
-			iconControl.Enabled = !offline && blrd.Enabled;
-			comboBoxControl.Enabled = !offline && blrd.Enabled;
+			this.TabStop = (!offline && settingsData.Enabled);
+			this.iconControl.On = !offline && iconOn && settingsData.Enabled;
+			iconControl.Enabled = !offline && settingsData.Enabled;
+			comboBoxControl.Enabled = !offline && settingsData.Enabled;
 		}
 		
 		private void SetCursors()
@@ -201,8 +201,8 @@ namespace SyriFen.YA3.SettingsShutter
 			}
 			else
 			{
-		 	 	SettingsListData blrd = rowData as SettingsListData;
-		 	 	if(blrd != null && !blrd.Enabled && !blrd.AllowClickOnDisabled)
+		 	 	SettingsListData settingsData = rowData as SettingsListData;
+		 	 	if(settingsData != null && !settingsData.Enabled && !settingsData.AllowClickOnDisabled)
 		 	 	{
 					this.Cursor = Cursors.Default;
 					this.label.Cursor = Cursors.Default;
@@ -498,10 +498,10 @@ namespace SyriFen.YA3.SettingsShutter
 				{
 					try
 					{
-						SettingsListData rd1 = this.rowData as SettingsListData;
-						if(rd1 != null)
+						SettingsListData settingsData = this.rowData as SettingsListData;
+						if(settingsData != null)
 						{
-							this.comboBoxControl.SelectedItem = rd1.ActiveItem;
+							this.comboBoxControl.SelectedItem = settingsData.ActiveItem;
 						}
 					}
 					catch

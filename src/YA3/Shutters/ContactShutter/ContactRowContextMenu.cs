@@ -758,9 +758,9 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		{
 			MenuItem activesubmenuitem = (MenuItem)sender;
 
-			ContextMenu parential = activesubmenuitem.GetContextMenu();
+			ContextMenu contextMenu = activesubmenuitem.GetContextMenu();
 
-			return parential.SourceControl as PCLRowItem;
+			return contextMenu.SourceControl as PCLRowItem;
 		}
 
         #region Private Event Handling
