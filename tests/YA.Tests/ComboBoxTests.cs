@@ -7,7 +7,7 @@ namespace YA.Tests
 	public class ComboBoxTests
 	{
 		/// <summary>
-		/// An entry chosen with the arrow keys and Return is committed, once (010's combo; the ACD
+		/// An entry chosen with the arrow keys and Return is committed, once (SyriFen.Controls' combo; the ACD
 		/// availability acts on the commit).
 		/// </summary>
 		[Fact]

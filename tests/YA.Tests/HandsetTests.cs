@@ -11,7 +11,7 @@ namespace YA.Tests
 	{
 		/// <summary>
 		/// The handset stand-in of stubs/Win32 plugged in with a hook switch; a line written to its
-		/// buttons FIFO reaches 025's device as the action its button is laid out for.
+		/// buttons FIFO reaches HidService's device as the action its button is laid out for.
 		/// </summary>
 		[Fact]
 		public void APressOnTheHandsetComesAsTheActionOfItsButton()

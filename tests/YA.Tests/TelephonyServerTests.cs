@@ -25,7 +25,7 @@ using Xunit;
 namespace YA.Tests
 {
 	/// <summary>
-	/// The client's telephony classes (020) against TelephonyServer.exe, begun where the client goes
+	/// The client's telephony classes (SyriFen.Telephony) against TelephonyServer.exe, begun where the client goes
 	/// after its licence check: the switch and the desk phones a licensed account would have.
 	/// </summary>
 	public class TelephonyServerTests : IDisposable
@@ -158,7 +158,7 @@ namespace YA.Tests
 		}
 
 		/// <summary>
-		/// The softphone (001's sound and 020's SoftPhone, on the sound and softphone stand-in) registers
+		/// The softphone (SyriFen.ElderixSoftphone's sound and SyriFen.Telephony's SoftPhone, on the sound and softphone stand-in) registers
 		/// as 1004 with the phone system; a call from 1005 rings it, is answered, opens its voice path and
 		/// is recorded.
 		/// </summary>
@@ -225,7 +225,7 @@ namespace YA.Tests
 			Assert.Equal("", tones);
 			bridge.Call.Answer();
 			WaitFor(() => complete, "the tones");
-			// 020 raises each digit's event on its own thread, so they may be seen in another order.
+			// SyriFen.Telephony raises each digit's event on its own thread, so they may be seen in another order.
 			Assert.Equal("#445577".ToCharArray(), tones.ToCharArray().OrderBy(c => c).ToArray());
 		}
 

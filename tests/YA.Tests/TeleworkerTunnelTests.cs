@@ -24,7 +24,7 @@ namespace YA.Tests
 			gateway.Start();
 			int gatewayPort = ((IPEndPoint)gateway.LocalEndpoint).Port, localPort = FreePort();
 			string ini = Path.GetTempFileName();
-			// The layout 002's SslTunnelService.GenerateConfigFile writes, with free ports.
+			// The layout SslTunnelService.GenerateConfigFile writes, with free ports.
 			File.WriteAllLines(ini, new[] { "[general]", "version=0", "state=0", "[ca_settings]", "address=127.0.0.1", "[tunnels]", "count=1",
 				"tunnel.0=" + gatewayPort, "[" + gatewayPort + "]", "listen=127.0.0.1:" + localPort, "connect_to=127.0.0.1:" + gatewayPort });
 			MiSslTunnel tunnel = new MiSslTunnel();

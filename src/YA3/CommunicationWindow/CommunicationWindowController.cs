@@ -223,7 +223,7 @@ namespace SyriFen.YA3.CommunicationWindow
 	    {        
             if (args.CallData.Origin == Origin.Park)
                 return (appSettings.ScreenPopInfoTable[call.Extension].ComWindowOnOutgoingCall ||  usingSoftphone);
-            // 020 marks a call received from another extension Internal, a recalled one Offered.
+            // SyriFen.Telephony marks a call received from another extension Internal, a recalled one Offered.
             if (args.CallData.Origin == Origin.Offered || args.CallData.Origin == Origin.Internal)
                 return (appSettings.ScreenPopInfoTable[call.Extension].ComWindowOnIncomingCall || usingSoftphone); 
 	        return false;

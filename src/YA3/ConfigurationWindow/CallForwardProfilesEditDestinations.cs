@@ -6,7 +6,7 @@ namespace SyriFen.YA3.ConfigurationWindow {
     
     using SyriFen.Controls;
     
-    using ResourceHelper = SyriFen.YA3.ResourceHelper; // 010 has an internal ResourceHelper of its own
+    using ResourceHelper = SyriFen.YA3.ResourceHelper; // SyriFen.Controls has an internal ResourceHelper of its own
 	using SyriFen.Controls.Library;
 	using SyriFen.Framework;
 	using SyriFen.Library;

@@ -4,7 +4,7 @@ namespace SyriFen.YA3.ConfigurationWindow
 	using System.IO;
 	using System.Windows.Forms;
 	using SyriFen.Controls;
-	using ResourceHelper = SyriFen.YA3.ResourceHelper; // 010 has an internal ResourceHelper of its own
+	using ResourceHelper = SyriFen.YA3.ResourceHelper; // SyriFen.Controls has an internal ResourceHelper of its own
 	using SyriFen.Framework;
 	using SyriFen.Library;
 	using IWshRuntimeLibrary;

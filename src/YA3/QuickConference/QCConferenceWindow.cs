@@ -9,7 +9,7 @@ namespace SyriFen.YA3.QuickConference
 	using SyriFen.Framework;
 	using SyriFen.Library;
 	using SyriFen.Controls;
-	using ResourceHelper = SyriFen.YA3.ResourceHelper; // 010 has an internal ResourceHelper of its own
+	using ResourceHelper = SyriFen.YA3.ResourceHelper; // SyriFen.Controls has an internal ResourceHelper of its own
 	using SyriFen.Controls.Library;
 
 	public class QCConferenceWindow : System.Windows.Forms.Form

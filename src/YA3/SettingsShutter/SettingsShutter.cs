@@ -18,7 +18,7 @@ namespace SyriFen.YA3.SettingsShutter
 	using App = SyriFen.Framework.App;
 	using SyriFen.Library;
 	using SyriFen.Controls;
-	using ResourceHelper = SyriFen.YA3.ResourceHelper; // 010 has an internal ResourceHelper of its own
+	using ResourceHelper = SyriFen.YA3.ResourceHelper; // SyriFen.Controls has an internal ResourceHelper of its own
 	using SyriFen.Controls.Library;
 	using SyriFen.Controls.Services;
 	using SyriFen.Controls.ListViewControl;
