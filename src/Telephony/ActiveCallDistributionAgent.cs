@@ -301,7 +301,7 @@ namespace SyriFen.Telephony
 					break;
 				case EventType.BusyStatus:
 					// Busy events for any other feature code are ignored.
-					if (me.EventFeature == 1004)
+					if (me.EventFeature == MiTaiEvent.FeatureMakeBusy)
 					{
 						OnMakeBusyStatusChanged(new FeatureEnabledStatusChangedEventArgs(MitaiCall.GetFeatureEnableStatus(me.State)));
 					}

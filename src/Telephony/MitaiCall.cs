@@ -102,9 +102,9 @@ namespace SyriFen.Telephony
                     case MiTaiEvent.EvtTypeCallControlCallReceived:
                     case MiTaiEvent.EvtTypeCallControlCallRetrieved:
                     case MiTaiEvent.EvtTypeCallControlCallTransferred:
-                    // This numeric event type is routed to fireDeviceDropped through
+                    // Device-dropped events are routed to fireDeviceDropped through
                     // HandleCallControlEvent.
-                    case 3013:
+                    case MiTaiEvent.EventDeviceDropped:
                     case MiTaiEvent.EvtTypeCallControlConferenceHeld:
                     case MiTaiEvent.EvtTypeCallControlRemotePartyUpdate:
                     case MiTaiEvent.EvtTypeCallControlAccountCodeSet:
@@ -515,10 +515,10 @@ namespace SyriFen.Telephony
                     case MiTaiEvent.EvtTypeCallControlCallFailed:
                     case MiTaiEvent.EvtTypeCallControlCallHeld:
                     case MiTaiEvent.EvtTypeCallControlCallTransferred:
-                    case 3013:
-                    case 3015:
-                    case 3016:
-                    case 3017:
+                    case MiTaiEvent.EventDeviceDropped:
+                    case MiTaiEvent.EventInService:
+                    case MiTaiEvent.EventMonitorSet:
+                    case MiTaiEvent.EventOutOfService:
                     case MiTaiEvent.EvtTypeCallControlConferenceHeld:
                         waitCallSettled.Set();
                         ++this.callStatusChangedCounter;
@@ -528,9 +528,9 @@ namespace SyriFen.Telephony
                 {    
                     case MiTaiEvent.EvtTypeCallControlCallCleared:        
                     case MiTaiEvent.EvtTypeCallControlCallReceived:    
-                    case 3013:    
-                    case 3015: 
-                    case 3017: 
+                    case MiTaiEvent.EventDeviceDropped:    
+                    case MiTaiEvent.EventInService: 
+                    case MiTaiEvent.EventOutOfService: 
                     {
                         this.qcOriented = false;
                         this.moderatorURL = string.Empty;
@@ -922,7 +922,7 @@ namespace SyriFen.Telephony
                     this.activeCall.StatusDetail = LineStatusDetail.NONE;
 
                     // Track call start time, exempting times due to hold-away event.
-                    if (this.causeList.Count > 1 && this.causeList[this.causeList.Count - 2] != 201)
+                    if (this.causeList.Count > 1 && this.causeList[this.causeList.Count - 2] != MiTaiEvent.CauseRecallHeldParty)
                     {
                         this.activeCall.StartTime = TimerService.Instance.CurrentTime;
                     }
@@ -1097,7 +1097,7 @@ namespace SyriFen.Telephony
                     this.activeCall.StatusDetail = LineStatusDetail.SITE_OPEN;
                     this.RaiseTelephonyEvent(this.Holding);
                 }
-                else if ((LastEvent.EventCause == 133) &&
+                else if ((LastEvent.EventCause == MiTaiEvent.CauseConsultationHold) &&
                     (this.activeCall.Status == LineStatus.ConversationHold) &&
                     (this.activeCall.StatusDetail == LineStatusDetail.SITE_OPEN))
                 {
@@ -1213,7 +1213,7 @@ namespace SyriFen.Telephony
                 // A recall with cause 201, an empty connected DN and no private DN is treated as
                 // the consulted party returning. The consult party is removed and the call is
                 // offered again with detail CALL_CONSULTED.
-                if ((201 == LastEvent.EventCause) &&
+                if ((MiTaiEvent.CauseRecallHeldParty == LastEvent.EventCause) &&
                      (LastEvent.ConnectedDevice.DN.Length == 0) &&
                      (!LastEvent.ConnectedDevice2.PRIVATE_DN))
                 {
@@ -1230,7 +1230,7 @@ namespace SyriFen.Telephony
                         // For these causes, while the call is already offering, the call ends
                         // instead of being offered a second time.
                         if ((MiTaiEvent.CauseNewCall == LastEvent.EventCause) ||
-                            (385 == LastEvent.EventCause))
+                            (MiTaiEvent.CauseACDCallReceived == LastEvent.EventCause))
                         {
                             this.LineStatus = LineStatus.Disconnected;
                             this.activeCall.StatusDetail = LineStatusDetail.NONE;
@@ -1241,7 +1241,7 @@ namespace SyriFen.Telephony
                             return;
                         }
                     }
-                    bool isAutoRecallCall = 201 == LastEvent.EventCause;
+                    bool isAutoRecallCall = MiTaiEvent.CauseRecallHeldParty == LastEvent.EventCause;
                     string recallOrigin = null;
                     TimeSpan recallStartTime = TimeSpan.Zero;
                     string originalDestination = null;
@@ -1458,8 +1458,8 @@ namespace SyriFen.Telephony
                         this.activeCall.StatusDetail = LineStatusDetail.SCREEN_MONITOR; 
                         this.RaiseTelephonyEvent();
                         return;
-                    case 245:
-                    case 257:
+                    case MiTaiEvent.CauseConsHeldPartyDropped:
+                    case MiTaiEvent.CauseQueuedPartyDropped:
                         // For these causes a trans/conf state is mapped back to its plain state,
                         // for example TransConfRingback to Ringback.
                         this.LineStatus = ConvertTransConfStatusToStatus(this.LineStatus);                        
@@ -1672,14 +1672,13 @@ namespace SyriFen.Telephony
                 case MiTaiEvent.CauseForcedAvailable :
                     this.activeCall.StatusDetail = LineStatusDetail.BUSY;
                     break;
-                // These numeric causes map to details that have no named cause constant.
-                case 181:
+                case MiTaiEvent.CauseCallbackMatured:
                     this.activeCall.StatusDetail = LineStatusDetail.CALL_CONSULTED;
                     break;
-                case 385:
+                case MiTaiEvent.CauseACDCallReceived:
                     this.activeCall.StatusDetail = LineStatusDetail.AGENT_FORCED_AVAILABLE;
                     break;
-                case 201:
+                case MiTaiEvent.CauseRecallHeldParty:
                     this.activeCall.StatusDetail = LineStatusDetail.SITE_MONITORED;
                     break;
                 default:
@@ -1933,7 +1932,7 @@ namespace SyriFen.Telephony
                     // name. When a group monitor is active and the group event for this call ID
                     // has not arrived yet, the received event is kept and handling is left to
                     // HandleAcd2GroupEvent.
-                    if (LastEvent.EventCause == 385 && 
+                    if (LastEvent.EventCause == MiTaiEvent.CauseACDCallReceived && 
                         LastEvent.TransferringDevice.DN == string.Empty)
                     {
                         if (this.AcdAgent.GroupMonitor != -1)
@@ -1967,7 +1966,7 @@ namespace SyriFen.Telephony
                 case MiTaiEvent.EvtTypeCallControlConferenceHeld:
                     this.fireConferenceHeld();
                     break;
-                case 3013:
+                case MiTaiEvent.EventDeviceDropped:
                         this.fireDeviceDropped();
                     break;
             }

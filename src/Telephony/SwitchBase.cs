@@ -942,9 +942,9 @@ namespace SyriFen.Telephony
 
                 // Only these line types count as usable. Any other type returns false without
                 // being cached.
-                bool isUP = info.LINE_TYPE == 9211 
-                    || info.LINE_TYPE == 9208
-                    || info.LINE_TYPE == 9212;
+                bool isUP = info.LINE_TYPE == Research.MiTaiClassLib.MiTai.DeviceTypeKeyline 
+                    || info.LINE_TYPE == Research.MiTaiClassLib.MiTai.DeviceTypeMulticallGroup
+                    || info.LINE_TYPE == Research.MiTaiClassLib.MiTai.DeviceTypeVoiceSet;
                 
                 if (!isUP)
                 {
