@@ -48,8 +48,8 @@ namespace SyriFen.Telephony
         {
             switch (mte.EventCause)
             {
-                // Most names copy the constant name, but the two account-code causes are spelled
-                // out as AccountCode, so log searches must use that spelling.
+                // Each name copies the constant name, the two account-code causes spelled out as
+                // AccountCode, so log searches must use that spelling.
                 case MiTaiEvent.CauseAccountCodeSetSuccess:
                     return "CauseAccountCodeSetSuccess";
                 case MiTaiEvent.CauseACDCallReceived:
