@@ -525,7 +525,7 @@ namespace SyriFen.Telephony
                     mtCall.SignalCallStatus();
                 }
                 else if (LastEvent.State == (int) MitaiDeviceState.DiscardedState &&
-                            (PhoneModel)device.ModelNumber == PhoneModel.MiTAI2)
+                            device.ModelNumber == PhoneModel.MiTAI2)
                 // Using the crossware MiTAI, if the phone comes online and is already in discarded state
                 // then we assume it was disconnected before an InService event could arrive
                 {
@@ -533,7 +533,7 @@ namespace SyriFen.Telephony
                     MarkAsInitialized();
                 }
                 else if (LastEvent.State == (int)MitaiDeviceState.MessageWaiting &&
-                            (PhoneModel)device.ModelNumber != PhoneModel.MiTAI2)
+                            device.ModelNumber != PhoneModel.MiTAI2)
                 // With the nortel we are getting a message waiting event when the line comes online
                 // and we are treating it as out of service.
                 {
@@ -782,8 +782,8 @@ namespace SyriFen.Telephony
                     uint featuresAllowed = LastEvent.FeaturesAllowed;
                     // Two extra feature bits are set on the stored event before the status
                     // changes.
-                    featuresAllowed |= (uint)0x00040000;
-                    featuresAllowed |= (uint)0x00400000;
+                    featuresAllowed |= 0x00040000;
+                    featuresAllowed |= 0x00400000;
                     LastEvent.FeaturesAllowed = featuresAllowed;
 
                     LineStatus = LineStatus.OutgoingRing;

@@ -388,7 +388,7 @@ namespace SyriFen.Telephony
                                         // unavailable or logged out.
                                         if (isAvailable && (isLoggedOut == false))
                                         {
-                                            MiTaiEvent2 mte2 = e.InnerMiTaiEvent as MiTaiEvent2;
+                                            MiTaiEvent2 mte2 = e.InnerMiTaiEvent;
 
                                             if (mte2 != null)
                                             {

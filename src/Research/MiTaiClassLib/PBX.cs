@@ -234,7 +234,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<3, others are not important to me
-				uint ui = (uint)(m_allowedFeatures >> 3);
+				uint ui = m_allowedFeatures >> 3;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -245,7 +245,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<4
-				uint ui = (uint)(m_allowedFeatures >> 4);
+				uint ui = m_allowedFeatures >> 4;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -256,7 +256,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<5
-				uint ui = (uint)(m_allowedFeatures >> 5);
+				uint ui = m_allowedFeatures >> 5;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -267,7 +267,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<6
-				uint ui = (uint)(m_allowedFeatures >> 6);
+				uint ui = m_allowedFeatures >> 6;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -278,7 +278,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<7 
-				uint ui = (uint)(m_allowedFeatures >> 7);
+				uint ui = m_allowedFeatures >> 7;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -289,7 +289,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<13
-				uint ui = (uint)(m_allowedFeatures >> 13);
+				uint ui = m_allowedFeatures >> 13;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -300,7 +300,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<(14 SENDMSG, 15 CALLBACK, 17 SETFORWARD, 18 N7, 21 SISET)
-				uint ui = (uint)(m_allowedFeatures >> 14);
+				uint ui = m_allowedFeatures >> 14;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -311,7 +311,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<16
-				uint ui = (uint)(m_allowedFeatures >> 16);
+				uint ui = m_allowedFeatures >> 16;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -322,7 +322,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<18
-				uint ui = (uint)(m_allowedFeatures >> 18);
+				uint ui = m_allowedFeatures >> 18;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -333,7 +333,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<19
-				uint ui = (uint)(m_allowedFeatures >> 19);
+				uint ui = m_allowedFeatures >> 19;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -344,7 +344,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<21
-				uint ui = (uint)(m_allowedFeatures >> 21);
+				uint ui = m_allowedFeatures >> 21;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -355,7 +355,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<8
-				uint ui = (uint)(m_allowedFeatures >> 8);
+				uint ui = m_allowedFeatures >> 8;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -366,7 +366,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<22
-				uint ui = (uint)(m_allowedFeatures >> 22);
+				uint ui = m_allowedFeatures >> 22;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -377,7 +377,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<9
-				uint ui = (uint)(m_allowedFeatures >> 9);
+				uint ui = m_allowedFeatures >> 9;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -388,7 +388,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<29
-				uint ui = (uint)(m_allowedFeatures >> 29);
+				uint ui = m_allowedFeatures >> 29;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -399,7 +399,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<10
-				uint ui = (uint)(m_allowedFeatures >> 10);
+				uint ui = m_allowedFeatures >> 10;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -410,7 +410,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<30
-				uint ui = (uint)(m_allowedFeatures >> 30);
+				uint ui = m_allowedFeatures >> 30;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -421,7 +421,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<11
-				uint ui = (uint)(m_allowedFeatures >> 11);
+				uint ui = m_allowedFeatures >> 11;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -432,7 +432,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<12
-				uint ui = (uint)(m_allowedFeatures >> 12);
+				uint ui = m_allowedFeatures >> 12;
 				uint uiand = ui & 1;
 				return Convert.ToBoolean((byte)uiand);
 			}
@@ -443,7 +443,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			get
 			{
 				//1<<31
-				uint ui = (uint)(m_allowedFeatures >> 31);
+				uint ui = m_allowedFeatures >> 31;
 				return Convert.ToBoolean((byte)ui);
 			}
 		}
