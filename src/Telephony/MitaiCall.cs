@@ -1308,8 +1308,7 @@ namespace SyriFen.Telephony
                         this.activeCall.Origin = origin;
                     }
 
-                    String agenGroup = string.IsNullOrEmpty(LastEvent.ACDAgentGroup.NAME) ? LastEvent.ACDAgentGroup.DN : LastEvent.ACDAgentGroup.NAME;
-                    this.activeCall.AgentGroup = agenGroup;
+                    this.activeCall.AgentGroup = string.IsNullOrEmpty(LastEvent.ACDAgentGroup.NAME) ? LastEvent.ACDAgentGroup.DN : LastEvent.ACDAgentGroup.NAME;
 
                     Party p = new Party(LastEvent.CallingDevice.DN, LastEvent.CallingDevice.NAME,
                     LastEvent.TransferringDevice.DN, LastEvent.TransferringDevice.NAME, LineStatus.Offering);
@@ -2433,8 +2432,7 @@ namespace SyriFen.Telephony
         protected static DateTime Time_tToDateTime(int time_t)
         {
             DateTime d1 = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            DateTime d2 = d1 + new TimeSpan(0, 0, time_t);
-            return d2;
+            return d1 + new TimeSpan(0, 0, time_t);
         }
 
         #region Static methods

@@ -577,8 +577,7 @@ namespace SyriFen.Telephony
                 }
                 catch (Exception e)
                 {
-                    string switchIp = SwitchConfigParams.SwitchIP;
-                    Log.LogError("RemoteSwitch:" + switchIp, "The following error occurred while configuring the RemoteTelephonySwitch " + switchParams.SwitchIP + ":" + e.Message);
+                    Log.LogError("RemoteSwitch:" + SwitchConfigParams.SwitchIP, "The following error occurred while configuring the RemoteTelephonySwitch " + switchParams.SwitchIP + ":" + e.Message);
 
                     throw;
                 }

@@ -66,8 +66,7 @@ namespace SyriFen.Telephony
 				throw new InvalidOperationException("An instance of softphone already exists.");
 			}
 
-			SoftPhone value = new SoftPhone(tspParams);
-			instance = value;
+			instance = new SoftPhone(tspParams);
 
 			return instance;
 		}

@@ -1001,9 +1001,7 @@ namespace SyriFen.Telephony
             {
                 ArrayList devs = new ArrayList(this.Devices.Values);
                 
-                IDevice[] retVal = (IDevice[])devs.ToArray(typeof(IDevice));
-                
-                return retVal;
+                return (IDevice[])devs.ToArray(typeof(IDevice));
             }
         }
 	    

@@ -57,13 +57,11 @@ namespace SyriFen.Telephony.MiTai
             /// </summary>
             public static string  GetStatusChangedEventName2(string pbxIp, string extension)
             {
-                string retVal = GetStatusChangedEventName(pbxIp, extension);
-                return "v2" + "." + retVal;
+                return "v2" + "." + GetStatusChangedEventName(pbxIp, extension);
             }
             public static string  GetStatusChangedEventNameLite(string pbxIp, string extension)
             {
-                string retVal = GetStatusChangedEventName(pbxIp, extension);
-                return "Lite" + "." + retVal;
+                return "Lite" + "." + GetStatusChangedEventName(pbxIp, extension);
             }
             /// <summary>
             /// An empty or null login name yields the bare Logout name; otherwise the login name is
