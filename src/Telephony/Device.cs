@@ -600,10 +600,10 @@ namespace SyriFen.Telephony
         {
             if (this.Lines.Count > 0)
             {
-                int temp = 0;
-                if (InvokeMitaiOperation(operation, ref temp))
+                int state = 0;
+                if (InvokeMitaiOperation(operation, ref state))
                 {
-                    return temp > 0;
+                    return state > 0;
                 }
             }
             return false;
@@ -649,16 +649,16 @@ namespace SyriFen.Telephony
         {
             // Target numbers from info are sent for every case; only the flags decide which of
             // them are active.
-            int i = this.Mitai.SetCallForward(primeLine.Monitor,
+            int error = this.Mitai.SetCallForward(primeLine.Monitor,
                 info.Unconditional, unconditionalSet,
                 info.BusyExternal, busyExternalSet,
                 info.BusyInternal, busyInternalSet,
                 info.NaExternal, naExternalSet,
                 info.NaInternal, naInternalSet);
 
-            if (i != (int)MitaiError.X_SUCCESS)
+            if (error != (int)MitaiError.X_SUCCESS)
             {
-                Log.LogError("MiTAITelephonyService", this.Mitai.ErrorText(i) + ": Unable to set call forwarding.");
+                Log.LogError("MiTAITelephonyService", this.Mitai.ErrorText(error) + ": Unable to set call forwarding.");
                 return new SetForwardingErrorEventArgs(SetForwardingErrorCode.Unknown);
             }
 

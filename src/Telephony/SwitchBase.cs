@@ -386,7 +386,7 @@ namespace SyriFen.Telephony
 
 
         private readonly InterruptableMethodInvoker restartMonitorsInvoker = new InterruptableMethodInvoker();
-        private SwitchAvailabilityChangedHandler bo = null;
+        private SwitchAvailabilityChangedHandler switchAvailabilityChanged = null;
         private ISoftPhone softPhone = null;
 
         /// <summary>
@@ -407,19 +407,19 @@ namespace SyriFen.Telephony
 
         protected void OnSwitchAvailabilityChangedAsych( SwitchAvailabilityChangedEventArgs e )
         {
-            if ( bo != null )
+            if ( switchAvailabilityChanged != null )
             {
                 // The event is raised on another thread so the connection handlers are not held up
                 // by listeners.
-                SyriFen.Library.Events.FireAsync( bo, new object[] { this, e } );
+                SyriFen.Library.Events.FireAsync( switchAvailabilityChanged, new object[] { this, e } );
             }
         }
 
         protected void OnAvailabilityChanged(SwitchAvailabilityChangedEventArgs e)
         {
-            if (bo != null)
+            if (switchAvailabilityChanged != null)
             {
-                bo(this, e);
+                switchAvailabilityChanged(this, e);
             }
         }
 
@@ -822,12 +822,12 @@ namespace SyriFen.Telephony
             {
                 // The accessors are synchronized so that subscribing and firing see a consistent
                 // delegate.
-                bo += value;
+                switchAvailabilityChanged += value;
             }
             [MethodImpl(MethodImplOptions.Synchronized)]
             remove
             {
-                bo -= value;
+                switchAvailabilityChanged -= value;
             }
         }
 
