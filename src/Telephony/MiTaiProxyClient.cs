@@ -141,28 +141,28 @@ namespace SyriFen.Telephony
 					ArrayList removalList = new ArrayList();
 
 					int addedCount = 0, updatedCount = 0, removedCount = 0;
-					foreach (AdapterProperties o in adapters) {
+					foreach (AdapterProperties adapter in adapters) {
 						// Adapters without a MAC cannot be keyed in the table and are ignored
 						// entirely, so they never raise connect or disconnect notifications.
-						if (o.Mac == null || o.Mac.Length == 0) {
+						if (adapter.Mac == null || adapter.Mac.Length == 0) {
 							continue;
 						}
-						if (macAddressToAdapterTable.ContainsKey(o.Mac)) {
-							removedMACAddresses.Remove(o.Mac);
+						if (macAddressToAdapterTable.ContainsKey(adapter.Mac)) {
+							removedMACAddresses.Remove(adapter.Mac);
 							AdapterProperties existingAdapter = 
-								macAddressToAdapterTable[o.Mac] as AdapterProperties;
+								macAddressToAdapterTable[adapter.Mac] as AdapterProperties;
 							// don"t copy the mac address:
 							// We"ll use it to compare the new objects we"re getting from the
 							// MIB2 agent.
 							//
-							// o == new object, existingAdapter == previously cached properties object.
-							bool newState = Win32Utility.IsAdapterConnected(o);
+							// adapter == new object, existingAdapter == previously cached properties object.
+							bool newState = Win32Utility.IsAdapterConnected(adapter);
 							bool prevState = Win32Utility.IsAdapterConnected(existingAdapter);
 							// test for connected/disconnected state changes.
 							if (newState != prevState) {
 								if (newState) {
 									addedCount++;
-									addList.Add(o);
+									addList.Add(adapter);
 								}
 								else {
 									removedCount++;
@@ -172,7 +172,7 @@ namespace SyriFen.Telephony
 							// No state change. Inconsequential change.
 							else if (newState &&
 								existingAdapter != null &&
-								o.IP != existingAdapter.IP) {
+								adapter.IP != existingAdapter.IP) {
 								// A connected adapter whose IP changed is reported as Changed. The
 								// list holds the cached object, which still carries the old IP,
 								// because the table entry is replaced just below.
@@ -181,15 +181,15 @@ namespace SyriFen.Telephony
 							}
 
 							// update the object on the registry.
-							macAddressToAdapterTable[o.Mac] = o;
+							macAddressToAdapterTable[adapter.Mac] = adapter;
 						}
 						// Its the MAC address that really identifies
 						// an adapter.
-						else if (Win32Utility.IsAdapterConnected(o)) {
+						else if (Win32Utility.IsAdapterConnected(adapter)) {
 							// new connection. Save for firing the event
-							macAddressToAdapterTable.Add(o.Mac, o);
+							macAddressToAdapterTable.Add(adapter.Mac, adapter);
 							addedCount++;
-							addList.Add(o);
+							addList.Add(adapter);
 						}
 					}
 					// test for stale connections.

@@ -2431,8 +2431,8 @@ namespace SyriFen.Telephony
         /// </summary>
         protected static DateTime Time_tToDateTime(int time_t)
         {
-            DateTime d1 = new DateTime(1970, 1, 1, 0, 0, 0, 0);
-            return d1 + new TimeSpan(0, 0, time_t);
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0, 0);
+            return epoch + new TimeSpan(0, 0, time_t);
         }
 
         #region Static methods

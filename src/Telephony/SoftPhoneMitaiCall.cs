@@ -296,10 +296,10 @@ namespace SyriFen.Telephony
 
 		private bool IsInternalNumber(string number)
 		{
-            int IntExtLength = this.deviceParameters.InternalExtensionLength;
-			string xt = StringTools.ExtractNumber(number);
+            int internalExtensionLength = this.deviceParameters.InternalExtensionLength;
+			string digits = StringTools.ExtractNumber(number);
 			// For example, with a length of 4, "2001" is internal and "5551234" is not.
-			return (xt.Length <= IntExtLength);
+			return (digits.Length <= internalExtensionLength);
 		}
 
 		private bool AllOtherLinesIdleOrHold()

@@ -14,7 +14,7 @@ namespace SyriFen.Telephony
 
         readonly ISound sound;
 		ISoftPhone softPhone;
-        private readonly TelephonyDeviceParameters tdp;
+        private readonly TelephonyDeviceParameters deviceParameters;
         #endregion class private variables
         #region constructors/destructors *****************************
 
@@ -26,14 +26,14 @@ namespace SyriFen.Telephony
 		/// <param name="lcp">The LCP.</param>
 		/// <param name="primeDN">The prime DN.</param>
 		/// <param name="device">The device.</param>
-		/// <param name="tdp">The tdp.</param>
+		/// <param name="deviceParameters">The device parameters.</param>
 		/// <param name="softPhone">The soft phone.</param>
 		/// <param name="sound">The sound.</param>
-		public SoftPhoneMitaiLine(int lineNum, IMiTAIdotNETLite mitai, LineCreateParams lcp, string primeDN, IDevice device, TelephonyDeviceParameters tdp, ISoftPhone softPhone, ISound sound) : base(lineNum, mitai, lcp, primeDN, device)
+		public SoftPhoneMitaiLine(int lineNum, IMiTAIdotNETLite mitai, LineCreateParams lcp, string primeDN, IDevice device, TelephonyDeviceParameters deviceParameters, ISoftPhone softPhone, ISound sound) : base(lineNum, mitai, lcp, primeDN, device)
 		{
 			this.sound = sound;
 			this.softPhone = softPhone;
-			this.tdp = tdp;
+			this.deviceParameters = deviceParameters;
 		}
 
 		#endregion constructors/destructors
@@ -94,7 +94,7 @@ namespace SyriFen.Telephony
                 State = MitaiLineState.OutOfService;
             }
 
-			return new SoftPhoneMitaiCall(LineNumber, Mitai, Monitor, Extension, this, Device, tdp, softPhone, this.sound);
+			return new SoftPhoneMitaiCall(LineNumber, Mitai, Monitor, Extension, this, Device, deviceParameters, softPhone, this.sound);
 		}
 
 
