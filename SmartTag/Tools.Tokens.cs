@@ -58,8 +58,8 @@ namespace Elderix.YourAssistant.SmartTag
             if (Array.IndexOf(nameList, name) >= 0)
                 return true;
 
-            if (name.EndsWith(s, StringComparison.Ordinal))
-                name = name.Substring(0, name.Length - s.Length);
+            if (name.EndsWith(possessiveEnding, StringComparison.Ordinal))
+                name = name.Substring(0, name.Length - possessiveEnding.Length);
             name = name.TrimEnd('\u2019');
             return Array.IndexOf(nameList, name) >= 0;
         }

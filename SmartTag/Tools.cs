@@ -56,7 +56,7 @@ namespace Elderix.YourAssistant.SmartTag
         /// "Petra K" do not.
         /// </summary>
         private const string fullName                   = @"^[A-Z]+[a-zA-Z]*\s[A-Z]+([a-z]|\u2019|\u2019s|u2018|u2018)+[a-zA-Z]*$";
-        private const string s                          = @"s";
+        private const string possessiveEnding           = @"s";
 
         /// <summary>
         /// Collection initializer entries are added one by one, so a repeated key throws when the

@@ -64,15 +64,15 @@ namespace TelephonyProxy
 
 			protected override void WndProc(ref System.Windows.Forms.Message m)
 			{
-				byte[] b;
+				byte[] messageData;
 
 				if (m.Msg == WCOPYDATA_MSG)
 				{
 					object data = m.GetLParam(typeof(FormX.COPYDATASTRUCT));
 					object msgid = NewLateBinding.LateGet(data, null, "dwData", new object[0], null, null, null);
-					b = new byte[Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null))];
-					System.Runtime.InteropServices.Marshal.Copy((IntPtr)NewLateBinding.LateGet(data, null, "lpData", new object[0], null, null, null), b, 0,Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null)));
-					parent.fire(Conversions.ToInteger(msgid), ref b);
+					messageData = new byte[Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null))];
+					System.Runtime.InteropServices.Marshal.Copy((IntPtr)NewLateBinding.LateGet(data, null, "lpData", new object[0], null, null, null), messageData, 0,Conversions.ToInteger(NewLateBinding.LateGet(data, null, "cdData", new object[0], null, null, null)));
+					parent.fire(Conversions.ToInteger(msgid), ref messageData);
 				}
 				else if(WM_CLOSE == m.Msg)
 				{

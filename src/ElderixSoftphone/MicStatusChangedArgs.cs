@@ -5,8 +5,8 @@ namespace SyriFen.ElderixSoftphone {
     public class MicStatusChangedArgs : System.EventArgs {
         public readonly bool MicOn;
 
-        public MicStatusChangedArgs( bool v ) {
-            MicOn = v;
+        public MicStatusChangedArgs( bool micOn ) {
+            MicOn = micOn;
         }
     }
 }

@@ -5,8 +5,8 @@ namespace SyriFen.ElderixSoftphone {
     public class SpeakerStatusChangedArgs : System.EventArgs {
         public readonly bool SpeakerOn;
 
-        public SpeakerStatusChangedArgs( bool v ) {
-            SpeakerOn = v;
+        public SpeakerStatusChangedArgs( bool speakerOn ) {
+            SpeakerOn = speakerOn;
         }
     }
 }

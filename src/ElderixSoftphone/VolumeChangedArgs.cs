@@ -5,8 +5,8 @@ namespace SyriFen.ElderixSoftphone {
     public class VolumeChangedArgs : System.EventArgs {
 		public readonly int Value;
 
-		public VolumeChangedArgs( int v ) {
-			Value = v;
+		public VolumeChangedArgs( int value ) {
+			Value = value;
 		}
     }
 }

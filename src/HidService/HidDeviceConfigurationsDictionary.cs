@@ -24,24 +24,24 @@ namespace SyriFen.HidService
         /// </summary>
         public override bool Equals(object obj)
         {
-            HidDeviceConfigurationsDictionary dictionary2 = obj as HidDeviceConfigurationsDictionary;
-            if (dictionary2 == null)
+            HidDeviceConfigurationsDictionary other = obj as HidDeviceConfigurationsDictionary;
+            if (other == null)
             {
                 return false;
             }
-            if (this.Count != dictionary2.Count)
+            if (this.Count != other.Count)
             {
                 return false;
             }
 
             foreach (IHidDeviceInformation device in this.Keys)
             {
-                HidButtonsDictionary buttons2;
-                if (!dictionary2.TryGetValue(device, out buttons2))
+                HidButtonsDictionary otherButtons;
+                if (!other.TryGetValue(device, out otherButtons))
                 {
                     return false;
                 }
-                if (!Object.Equals(buttons2, this[device]))
+                if (!Object.Equals(otherButtons, this[device]))
                 {
                     return false;
                 }
