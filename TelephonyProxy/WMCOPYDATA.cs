@@ -154,7 +154,7 @@ namespace TelephonyProxy
 				return;
 
 
-			const uint WM_CLOSE_FORM = (uint)0x10;
+			const uint WM_CLOSE_FORM = FormX.WM_CLOSE;
 			FormX.PostMessage(wHandle, WM_CLOSE_FORM, IntPtr.Zero, IntPtr.Zero);
 
 			if (tWindow != null)
