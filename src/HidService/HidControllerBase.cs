@@ -44,7 +44,7 @@ namespace SyriFen.HidService
             {
                 // A handle that HidCloseFile has reset to zero means closed. Any other value,
                 // including one left by a failed open, blocks the change.
-                if (readWriteHandle != (System.IntPtr)0)
+                if (readWriteHandle != IntPtr.Zero)
                 {
                     throw new InvalidOperationException("Can't change USB device path once device is opened");
                 }
@@ -359,7 +359,7 @@ namespace SyriFen.HidService
                 {
                     // HidCloseFile takes the same lock again on this thread, which the reentrant
                     // lock allows.
-                    if (readWriteHandle != (System.IntPtr)0)
+                    if (readWriteHandle != IntPtr.Zero)
                     {
                         HidCloseFile();
                     }
@@ -370,7 +370,7 @@ namespace SyriFen.HidService
             {
                 // This is the same close without the outer lock. HidCloseFile still takes the lock
                 // itself.
-                if (readWriteHandle != (System.IntPtr)0)
+                if (readWriteHandle != IntPtr.Zero)
                 {
                     HidCloseFile();
                 }
