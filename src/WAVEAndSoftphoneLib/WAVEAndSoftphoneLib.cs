@@ -109,29 +109,29 @@ namespace WAVEAndSoftphoneLib
         /// </summary>
         public int m_dwCookie;
 
-        public void OnPhoneState(int a)
+        public void OnPhoneState(int status)
         {
             // A handler may be missing when no subscriber is attached; the check turns that event
             // into a no-op instead of a null call.
             if (this.m_OnPhoneStateDelegate != null)
             {
-                this.m_OnPhoneStateDelegate(a);
+                this.m_OnPhoneStateDelegate(status);
             }
         }
 
-        public void OnPhoneDisplay(string a)
+        public void OnPhoneDisplay(string display)
         {
             if (this.m_OnPhoneDisplayDelegate != null)
             {
-                this.m_OnPhoneDisplayDelegate(a);
+                this.m_OnPhoneDisplayDelegate(display);
             }
         }
 
-        public void OnPhoneDTMFDigit(string a)
+        public void OnPhoneDTMFDigit(string digit)
         {
             if (this.m_OnPhoneDTMFDigitDelegate != null)
             {
-                this.m_OnPhoneDTMFDigitDelegate(a);
+                this.m_OnPhoneDTMFDigitDelegate(digit);
             }
         }
 
