@@ -11,7 +11,7 @@ namespace SyriFen.Research.MiTaiClassLib
 		/// </summary>
 		private MiTaiCommStatus()
 		{
-			m_mapIPtoPBX = new Hashtable();
+			m_mapHandleToPBX = new Hashtable();
 			m_bInitialized = false;
 		}
 		
@@ -71,9 +71,9 @@ namespace SyriFen.Research.MiTaiClassLib
 			{
 				System.Threading.Monitor.Enter(this);
 			
-				if (!m_mapIPtoPBX.ContainsKey(hPbx))
+				if (!m_mapHandleToPBX.ContainsKey(hPbx))
 				{
-					m_mapIPtoPBX.Add(hPbx, pbx);
+					m_mapHandleToPBX.Add(hPbx, pbx);
 				}
 			}
 			finally
@@ -91,7 +91,7 @@ namespace SyriFen.Research.MiTaiClassLib
 			
 				// Hashtable returns null for a missing key, so an unknown handle gives null
 				// instead of an exception.
-				pPbx = m_mapIPtoPBX[hPbx] as MiTai;
+				pPbx = m_mapHandleToPBX[hPbx] as MiTai;
 			}
 			finally
 			{
@@ -108,7 +108,7 @@ namespace SyriFen.Research.MiTaiClassLib
 				System.Threading.Monitor.Enter(this);
 			
 				// Removing a handle that is not present is a no-op.
-				m_mapIPtoPBX.Remove(hPbx);
+				m_mapHandleToPBX.Remove(hPbx);
 			}
 			finally
 			{
@@ -121,7 +121,7 @@ namespace SyriFen.Research.MiTaiClassLib
 		//MiTAI_Y2K_Patch_v3
 		private static MiTaiCommStatus s_instance;
 
-		private Hashtable m_mapIPtoPBX;
+		private Hashtable m_mapHandleToPBX;
 			
 		public void Dispose()
 		{
