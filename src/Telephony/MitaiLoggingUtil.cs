@@ -48,8 +48,7 @@ namespace SyriFen.Telephony
         {
             switch (mte.EventCause)
             {
-                // Each name copies the constant name, the two account-code causes spelled out as
-                // AccountCode, so log searches must use that spelling.
+                // Each name is the constant's own name, so log searches use that spelling.
                 case MiTaiEvent.CauseAccountCodeSetSuccess:
                     return "CauseAccountCodeSetSuccess";
                 case MiTaiEvent.CauseACDCallReceived:
