@@ -1,6 +1,6 @@
-// Stand-in for the native teleworker tunnel library that 017's Module declares (C++/CLI bodies with no
+// Stand-in for the native teleworker tunnel library that MiSslTunnelLib's Module declares (C++/CLI bodies with no
 // IL, which Mono cannot run). The build step MiSslTunnelRetarget.targets points the client's calls of
-// Module at this class. It reads the tunnel.ini that 002's SslTunnelService writes, keeps the certificate
+// Module at this class. It reads the tunnel.ini that SslTunnelService writes, keeps the certificate
 // state in that file's [general] state line (the certificate authority is a sign-in service, answered
 // here in turn: a request made and sent is granted), and while started forwards each configured local
 // port ("listen") to its gateway address ("connect_to") as plain TCP.
@@ -15,7 +15,7 @@ namespace Stubs.MiSslTunnel
 {
 	public static unsafe class Module
 	{
-		// Results and states as 017's TunnelOperationResults and TunnelStatus number them.
+		// Results and states as MiSslTunnelLib's TunnelOperationResults and TunnelStatus number them.
 		const int Success = 0, BadConfig = 1, BadState = 2, TunnelFail = 17;
 		const int Uninitialized = 0, RequestNotCreated = 1, RequestNotSent = 2, AwaitingCertificate = 3, ReadyToGo = 4, TunnelsRunning = 5;
 

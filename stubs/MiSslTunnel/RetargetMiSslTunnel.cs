@@ -1,4 +1,4 @@
-// Build task of the tunnel stand-in (see MiSslTunnelRetarget.targets): 017's Module methods are native
+// Build task of the tunnel stand-in (see MiSslTunnelRetarget.targets): MiSslTunnelLib's Module methods are native
 // bodies with no IL, so each call of one of them in an assembly is pointed at the method of the same
 // name in Stubs.MiSslTunnel.Module (Stubs.dll).
 using System.IO;

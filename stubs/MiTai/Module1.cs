@@ -1,4 +1,4 @@
-// Stand-in for the native MiTAI phone-system library that MiTaiClassLib (018) calls through the
+// Stand-in for the native MiTAI phone-system library that MiTaiClassLib calls through the
 // global functions of Module1 (SX*): a small switch in this process. Every directory number made
 // of digits is a single-line voice set. The switch places, rings, answers, holds, transfers,
 // conferences and clears calls between those sets, keeps their features (do not disturb, auto

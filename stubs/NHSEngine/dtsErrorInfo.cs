@@ -1,6 +1,6 @@
 // Stand-in for the native structure dtsErrorInfo of the search engine library NHSEngine.dll (no
-// registry serves it): the errors of a job: five message strings and an error code. 027's
-// NativeModule reaches it only through pointers; the indexing and the search are done by 027's
+// registry serves it): the errors of a job: five message strings and an error code. SyriFen.Search.Engine's
+// NativeModule reaches it only through pointers; the indexing and the search are done by its
 // CdtSearchWrapper.
 using System.Runtime.InteropServices;
 

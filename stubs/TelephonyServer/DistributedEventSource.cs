@@ -1,4 +1,4 @@
-// Stand-in for the distributed event service of the telephony server (006's IDistributedEventSource):
+// Stand-in for the distributed event service of the telephony server (SyriFen.DistributedEventService's IDistributedEventSource):
 // keeps the subscribed sinks by event name and hands each signalled event to the sinks of its name.
 // A client process that subscribes again under the same sink name replaces its old sink (processes of
 // one user, such as the client and the YA server, each keep theirs), and a sink that can no longer be

@@ -1,5 +1,5 @@
-// Stand-in for the telephony server's remoted phone-system object (a subclass of 019's
-// MiTAIdotNETRemotedBase): one 018 MiTai per phone-system address, opened on first use. Each
+// Stand-in for the telephony server's remoted phone-system object (a subclass of SyriFen.Telephony.MiTai's
+// MiTAIdotNETRemotedBase): one MiTaiClassLib MiTai per phone-system address, opened on first use. Each
 // connection's events are read from its event queue on one thread and published, in the order
 // the phone system sent them, as MiTaiProxyEventLite under the name the client subscribes to for
 // the device (the ACD group name for group monitors). Monitor handles are the phone system's own.

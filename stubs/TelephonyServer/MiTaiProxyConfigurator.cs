@@ -1,4 +1,4 @@
-// Stand-in for the telephony server's configurator (019's IMiTaiProxyConfigurator): opens, refreshes
+// Stand-in for the telephony server's configurator (SyriFen.Telephony.MiTai's IMiTaiProxyConfigurator): opens, refreshes
 // and closes the connections to the phone systems, keeps the cache refresh settings the client
 // sets, and tells the other sessions of a login when it logs in elsewhere.
 using System;

@@ -1,10 +1,10 @@
-// Stand-in for the sound and softphone COM library WAVEAndSoftphoneLib (007): Mono cannot create its
+// Stand-in for the sound and softphone COM library WAVEAndSoftphoneLib: Mono cannot create its
 // classes, so the build step WaveRetarget.targets points the client's "new HxWave2Class()",
 // "new SoundPlayer2Class()" and "new SoftphoneClass()" at Create, which answers the library's coclass
 // interface from a plain object by member name (see stubs/ComBridge.cs): Wave (the sound devices),
 // SoundPlayer and Softphone. A list of device names comes back as the library's IHxVARIANTCollection;
-// what the softphone raises goes to the handlers the client added to the interface's events. 001's
-// and 020's Marshal.ReleaseComObject calls come to ReleaseComObject.
+// what the softphone raises goes to the handlers the client added to the interface's events. SyriFen.ElderixSoftphone's
+// and SyriFen.Telephony's Marshal.ReleaseComObject calls come to ReleaseComObject.
 using System;
 using System.Runtime.InteropServices;
 

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the USB handset (025 HidService reads its buttons): the hid and setupapi functions the
+ * Stand-in for the USB handset (HidService reads its buttons): the hid and setupapi functions the
  * client calls, and the device for kernel32's CreateFile (mailslot.c hands it the paths of this
  * machine's files). One handset is plugged in while the folder named by $YA_HANDSET holds its files:
  *   device   one line: vendorId|vendorName|productId|productName|version|page:usage;page:usage;...

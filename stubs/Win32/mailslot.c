@@ -1,6 +1,6 @@
 /*
  * Stand-in for the kernel32 mailslots (\\.\mailslot\name): the client reads the dial commands of the
- * dialler and the smart tag from them (013 MailslotStreamServer; MailslotStreamClient writes), and the
+ * dialler and the smart tag from them (MailslotStreamServer; MailslotStreamClient writes), and the
  * file calls on their handles (CreateFile, ReadFile, WriteFile, CloseHandle) are here too.
  * A mailslot is a local datagram socket, so one WriteFile is one message and a message never
  * splits. Its address, in Linux's abstract socket namespace (no file, and gone with the process that

@@ -1,8 +1,8 @@
 /*
- * Stand-in for Outlook's MAPI provider, MAPI32.DLL: 016 MAPISharp loads it with kernel32's LoadLibraryW
+ * Stand-in for Outlook's MAPI provider, MAPI32.DLL: MAPISharp loads it with kernel32's LoadLibraryW
  * and finds its exports with GetProcAddress (here a handle of this library and dlsym), then calls the
  * Extended MAPI entry points and the methods of the objects they give, by vtable slot. Only what the
- * Outlook source of 004 (PIM/OutlookEx) calls to list folders and import contacts is here; every other
+ * Outlook source (SyriFen.PIM.OutlookEx) calls to list folders and import contacts is here; every other
  * method answers MAPI_E_NO_SUPPORT.
  * The profiles are the "[profile]" sections (Name=) of Outlook's data file, the one the Outlook
  * automation stand-in reads: $XDG_CONFIG_HOME/Microsoft/Outlook/outlook.txt (~/.config/... without
@@ -46,7 +46,7 @@ typedef uint32_t ULONG;
 #define PT_BINARY 0x0102
 #define PROP_TAG(type, id) ((ULONG)(id) << 16 | (type))
 
-/* The structures as MAPI lays them out on 64 bits (016 Internals). */
+/* The structures as MAPI lays them out on 64 bits (MAPISharp.Internals). */
 typedef struct { ULONG cb; void *lpb; } SBinary;
 typedef struct {
 	ULONG ulPropTag;

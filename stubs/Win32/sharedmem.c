@@ -1,6 +1,6 @@
 /*
  * Stand-in for kernel32's named shared memory and named events, which another program (the NHTSP
- * telephony service provider) and the client share (013 SharedMem; 013 ProcessShutdownSynchronizer
+ * telephony service provider) and the client share (SharedMem; ProcessShutdownSynchronizer
  * opens a mapping): CreateFileMapping, OpenFileMapping, MapViewOfFile, UnmapViewOfFile, CreateEvent,
  * SetEvent and WaitForSingleObject; CloseHandle (mailslot.c) closes their handles.
  * A named object is the file $TMPDIR/YAWin32-<name> (/tmp without $TMPDIR), so the programs of one

@@ -1,4 +1,4 @@
-// Stand-in for the error-report server: receives the reports the client posts (004 ErrorReporter: a
+// Stand-in for the error-report server: receives the reports the client posts (ErrorReporter: a
 // multipart form with the error, the system, the product and the log file) at
 // http://<this machine>:<port>/ErrorReport/ and keeps each one as it was sent, in a file of its own
 // in the folder ErrorReports beside this program.

@@ -2,7 +2,7 @@
 // keeps the policy set last sent for each user and extension, and hands back the set it kept
 // until then (an empty set the first time). As the YA server does, it applies the set to the
 // extension's calls: it watches the extension on the telephony server of its YAServerSettings
-// (TelephonyServerIP, TelephonyServerPort) through the client's telephony classes (020), and a call
+// (TelephonyServerIP, TelephonyServerPort) through the client's telephony classes (SyriFen.Telephony), and a call
 // that rings the extension from a caller the first policy (by ordinal) names (IsOneOf) or does not
 // name (IsNotOneOf) is redirected to that policy's destination.
 using System;

@@ -32,9 +32,9 @@ namespace Stubs.YALoginServer
 		}
 
 		/// <summary>
-		/// The YA server's own services, at the addresses of its YAServerSettings: the presence agent (029
+		/// The YA server's own services, at the addresses of its YAServerSettings: the presence agent (SyriFen.Presence.WiredRedService
 		/// WiredRedServerService, after the store that keeps its UID), which logs in to the presence server and
-		/// stays logged in; and the licensed features, asked through 033's LicensingServerProxy of the
+		/// stays logged in; and the licensed features, asked through SyriFen.YA3.Licensing's LicensingServerProxy of the
 		/// licensing server, whose stand-in (RefusingLicensingServer) listens on the port the section names.
 		/// </summary>
 		private static void RunOwnServices()

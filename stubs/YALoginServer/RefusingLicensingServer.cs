@@ -1,4 +1,4 @@
-// Stand-in for the licensing server the YA server asks (033 LicensingServerProxy) at
+// Stand-in for the licensing server the YA server asks (SyriFen.YA3.Licensing's LicensingServerProxy) at
 // gtcp://<LicenseServer_IP>:<LicenseServer_Port>/YALicensingServer/LicensingService and
 // .../YALicensingServer/YALicensedFeaturesDirectory: a licence server that holds no licence, so it
 // always refuses: it licenses no features, has no seats to give or count, and refuses every
