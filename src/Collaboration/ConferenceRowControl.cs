@@ -301,12 +301,12 @@ namespace SyriFen.Collaboration
 				else
 				{
 					System.Resources.ResourceManager rm = SyriFen.YA3.ResourceHelper.GetResourceManager();
-					// The user count is appended to the resource key, so each count needs its own
-					// localized string. For example, a count of 3 asks for the key ending in
-					// "%%3".
+					// The user count follows the resource key after "%%", and LoadString puts it in
+					// place of the string's "%{0}". For example, a count of 3 gives "3 users in the
+					// conference".
 					string plural = SyriFen.Library.LocalizationHelper.LoadString( "collab_ConferencesWindow_ConfStatusIcon_Tooltip_XUsers%%" + data.UserCount.ToString(), rm );
 					// A count of exactly one uses the singular string loaded once at startup, and
-					// every other count, zero included, uses the per-count string.
+					// every other count, zero included, uses the counted string.
 					string users = data.UserCount == 1 ? StatusIconTooltipOneUser : plural;
 					string status = data.IsOnHold ? StatusIconTooltipOnHold : StatusIconTooltipOpen;
 					// An open conference shows the status image and one on hold shows none, since

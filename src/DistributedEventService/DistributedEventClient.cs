@@ -223,6 +223,7 @@ namespace SyriFen.DistributedEventService
 		{
 			ConnectedToServer = true;
 
+			ListeningForEvents = true;
 			StartEventListener();
 
 			if (!AutoReconnect)

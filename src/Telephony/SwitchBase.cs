@@ -578,9 +578,10 @@ namespace SyriFen.Telephony
                 }
                 catch ( Exception ex )
                 {
-                    // Any other failure is logged and the loop carries on. lineParams stays empty,
-                    // so the comparison below treats the device as having zero lines.
+                    // Any other failure is logged and the loop goes on with the next device, which
+                    // keeps its lines.
                     Log.LogError("SwitchBase:" + theSwitchParams.SwitchIP, "An unexpected error occurred while restarting monitors for " + extension, ex );
+                    continue;
                 }
 
                 // We have found new lines for this device.  We now want to set it up.

@@ -68,21 +68,21 @@ namespace SyriFen.Threading
 
 			// The lock is held for the whole round trip, so callers on other threads run one at a
 			// time. A delegate that calls Invoke on this object from the worker thread skips the
-			// queue, because InvokeRequired is false there.
-			lock (componentThread)
+			// queue and the lock, because InvokeRequired is false there.
+			if (InvokeRequired)
 			{
-				if (InvokeRequired)
+				lock (componentThread)
 				{
 					IAsyncResult ar = BeginInvoke(method, args);
 					return this.EndInvoke(ar);
-				}
-				else
-				{
-					// A call made on the worker thread runs inline, because queueing it would wait
-					// forever on itself.
-					return method.DynamicInvoke(args);
-				}
-			} // lock
+				} // lock
+			}
+			else
+			{
+				// A call made on the worker thread runs inline, because queueing it would wait
+				// forever on itself.
+				return method.DynamicInvoke(args);
+			}
 		}
 
 		/// <summary>

@@ -84,7 +84,37 @@ namespace SyriFen.Utilities {
 
 			Assembly ass = AppDomain.CurrentDomain.Load(assemblyName);
 			System.Type type = ass.GetType(typeName, true);
+			if(!IsDataType(type)) {
+				throw new SerializationException(typeName);
+			}
 			return type;
+		}
+
+		/// <summary>
+		/// The types a data file may hold: the program's own, from its folder, and the framework's
+		/// plain values, drawing values and collections of them, as the client's settings hold.
+		/// </summary>
+		private static bool IsDataType(Type type) {
+			if(type.IsArray) {
+				return IsDataType(type.GetElementType());
+			}
+			if(type.IsGenericType) {
+				foreach(Type argument in type.GetGenericArguments()) {
+					if(!IsDataType(argument)) {
+						return false;
+					}
+				}
+			}
+			if(type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+				|| type == typeof(DateTime) || type == typeof(TimeSpan) || type == typeof(Guid)) {
+				return true;
+			}
+			if(type.Namespace == "System.Collections" || type.Namespace == "System.Collections.Generic"
+				|| type.Namespace == "System.Collections.Specialized" || type.Namespace == "System.Drawing") {
+				return true;
+			}
+			return !type.Assembly.GlobalAssemblyCache && Path.GetFullPath(Path.GetDirectoryName(type.Assembly.Location)).TrimEnd(Path.DirectorySeparatorChar)
+				== Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory).TrimEnd(Path.DirectorySeparatorChar);
 		}
 
 		/// <summary>

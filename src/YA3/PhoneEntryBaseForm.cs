@@ -263,12 +263,12 @@ namespace SyriFen.YA3
 				return;
 			}
 
-			// keep track of the fact that the user has interacted with the form so we don't close it prematurely
-			userButtonClicked = true;
-
 			// only input that is a valid phone number can be used to place a call
 			if(SyriFen.Text.PhoneParser.IsValidPhone(inputComboBox.Text))
 			{
+				// keep track of the fact that the user has interacted with the form so we don't close it prematurely
+				userButtonClicked = true;
+
 				// The number goes into the dropdown history only after it has been checked as a
 				// valid phone number.
 				inputComboBox.InsertItemIntoDropdownList();
@@ -429,8 +429,8 @@ namespace SyriFen.YA3
 
 		#region Members that need to be initialized by subclasses
 		/// <summary>
-		/// Stays false until DoCancel or DoCall gets past its disposed check; while it is false,
-		/// every close is sent through DoCancel.
+		/// Stays false until DoCancel gets past its disposed check or DoCall is given a valid
+		/// number; while it is false, every close is sent through DoCancel.
 		/// </summary>
 		protected bool userButtonClicked;
 		#endregion Members that need to be initialized by subclasses

@@ -800,7 +800,7 @@ namespace SyriFen.YA3
 				return;
 			}
 			// Positions 0 to 3 pick a stored message, 4 the calendar advisory and 5 no message.
-			// Choosing a message only sets ActiveMessage and leaves Type untouched.
+			// Choosing a message sets ActiveMessage, which also makes Type TextBased.
 			int index = this.radioButtons.IndexOf(sender as RadioButtonControl);
 			if (index == radioButtons.Count - 1)
 			{

@@ -499,7 +499,7 @@ namespace SyriFen.YA3
 
                 lock( syncObj )
                 {
-                    TunnelStatus stat = tunnel.QueryTunnelStatus();
+                    TunnelStatus stat = tunnel == null ? TunnelStatus.UNINITIALIZED : tunnel.QueryTunnelStatus();
                     if( stat == TunnelStatus.UNINITIALIZED )
                     {
                         HandleTunnelEvent( TunnelOperation.InitTunnel, true, "rs_initializingtunnelservice" );

@@ -155,6 +155,21 @@ namespace YA.Tests
 			Assert.Equal("555-1234", ((IPhone)Assert.Single(numbers)).Number);
 		}
 
+		// An import of ten entries or fewer shows no progress window; its end still calls the
+		// contact panel back and releases the form.
+		[Fact]
+		public void TheEndOfASmallImportCallsBackWithoutAProgressWindow()
+		{
+			int completed = 0;
+			ContactImportProgressForm form = new ContactImportProgressForm(delegate { completed++; });
+			IImportController controller = form;
+			controller.Status = new ImportStatus("Ada Lovelace", 1, 1);
+			controller.Status = new ImportStatus(true);
+
+			Assert.Equal(1, completed);
+			Assert.True(form.IsDisposed);
+		}
+
 		// The ACT! configuration window's OK stops listening for the plug-in, reopens the source and
 		// listens again: the plug-in's window goes and comes back under the name the plug-in sends to.
 		[Fact]

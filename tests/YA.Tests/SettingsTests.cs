@@ -158,5 +158,29 @@ namespace YA.Tests
 				Directory.Delete(config, true);
 			}
 		}
+
+		/// <summary>
+		/// The data files of SyriFen.Utilities (the language chosen) read back the values saved, and no
+		/// object of a type the program does not keep there.
+		/// </summary>
+		[Fact]
+		public void ADataFileReadsBackItsValuesAndNoObjectOfAnotherType()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "store.dat");
+			try
+			{
+				System.Collections.Hashtable values = new System.Collections.Hashtable();
+				values["UserCulture"] = "fr";
+				SyriFen.Utilities.DataPersister.Save(file, values);
+				Assert.Equal("fr", ((System.Collections.Hashtable)SyriFen.Utilities.DataPersister.Load(file))["UserCulture"]);
+
+				SyriFen.Utilities.DataPersister.Save(file, new Uri("http://example.com/"));
+				Assert.Null(SyriFen.Utilities.DataPersister.Load(file));
+			}
+			finally
+			{
+				Directory.Delete(Path.GetDirectoryName(file), true);
+			}
+		}
 	}
 }

@@ -247,6 +247,25 @@ namespace YA.Tests
 				AppDomain.Unload(domain);
 			}
 		}
+
+		/// <summary>
+		/// The dial box keeps an invalid number open for correction; closed then from its system menu,
+		/// it reports a cancel as its Cancel button does.
+		/// </summary>
+		[Fact]
+		public void TheDialBoxClosedAfterAnInvalidNumberReportsACancel()
+		{
+			PhoneEntryForm form = new PhoneEntryForm();
+			int closed = 0;
+			form.PhoneEntryClosed += delegate { closed++; };
+			form.Show();
+			form.InputText = "abc";
+			typeof(PhoneEntryForm).GetMethod("OnOkButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+			Assert.True(form.Visible);
+
+			form.Close();
+			Assert.Equal(1, closed);
+		}
 	}
 
 	/// <summary>A user of the client with its services booted as the boot manager does and its phone on the telephony server.</summary>

@@ -1,7 +1,9 @@
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using SyriFen.MiSslTunnelLib;
+using SyriFen.YA3;
 using Xunit;
 
 namespace YA.Tests
@@ -59,6 +61,38 @@ namespace YA.Tests
 				tunnel.StopTunnels();
 				gateway.Stop();
 				File.Delete(ini);
+			}
+		}
+
+		/// <summary>
+		/// Asked for a certificate before any tunnel was made and with no tunnel.ini, the service
+		/// reports the missing file.
+		/// </summary>
+		[Fact]
+		public void ACertificateAskedForWithNoTunnelYetReportsTheMissingConfiguration()
+		{
+			SslTunnelService service = SslTunnelService.Instance;
+			service.Settings = new TeleworkerSettings();
+			string reported = null;
+			ManualResetEvent failed = new ManualResetEvent(false);
+			TunnelEventHandler handler = delegate(object sender, TunnelEventArgs args)
+			{
+				if (!args.Success)
+				{
+					reported = args.Message;
+					failed.Set();
+				}
+			};
+			service.OnTunnelEvent += handler;
+			try
+			{
+				service.RetrieveCertificate();
+				Assert.True(failed.WaitOne(10000));
+				Assert.Equal("rs_sslmissingconfigfile", reported);
+			}
+			finally
+			{
+				service.OnTunnelEvent -= handler;
 			}
 		}
 	}

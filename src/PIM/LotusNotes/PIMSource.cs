@@ -404,17 +404,16 @@ namespace SyriFen.PIM.LotusNotes
             if (id is null || id.Length == 0)
                 throw new ArgumentNullException("id");
 
-            // The open flag is read outside the lock, and a recreated session also runs outside
-            // it; only the lookup itself is serialized.
-            if (!open)
-                return null;
-
-            if (recreateSession)
-                RecreateSession();
-
+            // The open flag, a recreated session and the lookup share the lock that Close takes.
             NotesDocument doc;
             lock (syncObj)
             {
+                if (!open)
+                    return null;
+
+                if (recreateSession)
+                    RecreateSession();
+
                 string[] strs = id.Split('/');
                 string identity = strs[strs.Length - 1];
                 doc = Tools.GetDocument(identity, databases);

@@ -61,7 +61,7 @@ namespace SyriFen.YA3.ChatWindow
 
 		/// <summary>
 		/// Lazily looked up from the service registry. May still be null if no messenger service is
-		/// registered, so callers in the constructor and Dispose test for null.
+		/// registered, so callers in the constructor, Dispose and GetMessengerContacts test for null.
 		/// </summary>
 		internal static IMSNMessengerService MsnMessengerService
 		{
@@ -290,7 +290,7 @@ namespace SyriFen.YA3.ChatWindow
 		/// </summary>
 		private void GetMessengerContacts()
 		{
-			if (data != null)
+			if (data != null && MsnMessengerService != null)
 			{
 				if (data.MsnMessengerContact != null || data.LcsMessengerContact != null)
 				{

@@ -22,6 +22,14 @@ namespace SyriFen.PIM.InteropServices.Ole
 		/// </summary>
 		public AspectType AspectType;
 		/// <summary>
+		/// Width in pixels of the source data object.
+		/// </summary>
+		public int CX;
+		/// <summary>
+		/// Height in pixels of the source data object.
+		/// </summary>
+		public int CY;
+		/// <summary>
 		/// Horizontal offset in pixels from the mouse pointer to the upper
 		/// left corner of the source data object we are manipulating.
 		/// </summary>
@@ -31,14 +39,6 @@ namespace SyriFen.PIM.InteropServices.Ole
 		/// left corner of the source data object we are manipulation.
 		/// </summary>
 		public int Y;
-		/// <summary>
-		/// Width in pixels of the source data object.
-		/// </summary>
-		public int CX;
-		/// <summary>
-		/// Height in pixels of the source data object.
-		/// </summary>
-		public int CY;
 		/// <summary>
 		/// Offset from the beginning of the structure to the null-terminated
 		/// string containing the user type name of the object's class, such

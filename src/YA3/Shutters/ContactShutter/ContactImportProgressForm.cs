@@ -230,11 +230,11 @@ namespace SyriFen.YA3.Shutters.ContactShutter {
         private void SetStatus (ImportStatus status) {
             if (!IsHandleCreated) {
                 // Only an Importing stage with more than 10 items creates the window, e.g. Max 11 shows
-                // it and Max 10 does not. Until then every other stage is dropped.
+                // it and Max 10 does not. Until then every other stage but Done is dropped.
                 if (status.Stage == ImportStage.Importing && status.Max > 10) {
                     InitializeComponent ();
                     Show ();
-                } else {
+                } else if (status.Stage != ImportStage.Done) {
                     return;
                 }
             }

@@ -108,8 +108,8 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					}
 				}
 
-				// Offline, the loop always ends after one pass, even if no group was found. The
-				// created group is not stored, so RootGroupCorporate stays null on that path.
+				// Offline, the loop always ends after one pass, even if no group was found; the
+				// group created then becomes RootGroupCorporate.
 				if (offline)
 				{
 					// If we're offline then we just create an empty group for the corp contacts.
@@ -117,7 +117,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 					{
 						IGroup group = new Group(Globals.CorporateContactsRootName);
 						group.GroupType = GroupType.Corporate;
-						pimService.CreateGroup(group, null, OperationContext.DontCare);
+						RootGroupCorporate = pimService.CreateGroup(group, null, OperationContext.DontCare);
 					}
 					break;
 				}

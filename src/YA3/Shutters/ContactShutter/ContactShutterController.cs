@@ -59,6 +59,7 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 		{
 			// The Changed handler is attached before the window exists, so a message change during
 			// startup reaches the handler while the window is still being built.
+			offlineService = (OfflineService)App.ServiceRegistry.Lookup(typeof(OfflineService).FullName);
 			advisoryMessageService = (AdvisoryMessageService) App.ServiceRegistry.Lookup(typeof(AdvisoryMessageService).FullName);
 			advisoryMessageService.Changed += OnAdvisoryMessageService_Changed;
 
@@ -90,8 +91,6 @@ namespace SyriFen.YA3.Shutters.ContactShutter
 			// Subscribing after the direct call means a connection completing between the check
 			// and this line is not handled here.
 			wrs.ConnectComplete += OnWrsConnectComplete;
-
-			offlineService = (OfflineService)App.ServiceRegistry.Lookup(typeof(OfflineService).FullName);
 		}
 		#endregion
 

@@ -1097,7 +1097,6 @@ namespace SyriFen.YA3.Shutters.ContactShutter
                 catch (Exception exc)
                 {
                     Log.LogException("ContactImportCheckerAdapter", exc);
-                    throw exc;
                 }
                 finally
                 {

@@ -396,12 +396,10 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 				return;
 			}
 
-            // Name is written before the target is validated, so a rejected target still leaves
-            // the new name on the item.
-            dashboardItem.Name = labelTextBox.Text.Trim();
-
             if (!ValidTarget())
                 return;
+
+            dashboardItem.Name = labelTextBox.Text.Trim();
 
             dashboardItem.Target = targetTextBoxControl.Text.Trim();
 
