@@ -14,10 +14,25 @@ namespace YA.Tests
 		[Fact]
 		public void ADelegateInvokedFromAnotherThreadCanInvokeOnTheSameInvokable()
 		{
-			Invokable invokable = new Invokable("ThreadingTests");
+			ComponentThread thread = new ComponentThread("ThreadingTests");
+			thread.Start();
+			// Post refuses commands until the thread runs.
+			while (!thread.IsRunning)
+				Thread.Sleep(10);
+			Invokable invokable = new Invokable(thread);
 			object result = null;
 			Func<object> inner = delegate { return 42; };
-			Thread caller = new Thread(delegate() { result = invokable.Invoke(new Func<object>(delegate { return invokable.Invoke(inner); })); });
+			Thread caller = new Thread(delegate()
+			{
+				try
+				{
+					result = invokable.Invoke(new Func<object>(delegate { return invokable.Invoke(inner); }));
+				}
+				catch (Exception e)
+				{
+					result = e;
+				}
+			});
 			caller.IsBackground = true;
 			caller.Start();
 			Assert.True(caller.Join(10000));
