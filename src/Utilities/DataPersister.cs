@@ -113,7 +113,7 @@ namespace SyriFen.Utilities {
 				|| type.Namespace == "System.Collections.Specialized" || type.Namespace == "System.Drawing") {
 				return true;
 			}
-			return !type.Assembly.GlobalAssemblyCache && Path.GetFullPath(Path.GetDirectoryName(type.Assembly.Location)).TrimEnd(Path.DirectorySeparatorChar)
+			return Path.GetFullPath(Path.GetDirectoryName(type.Assembly.Location)).TrimEnd(Path.DirectorySeparatorChar)
 				== Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory).TrimEnd(Path.DirectorySeparatorChar);
 		}
 
