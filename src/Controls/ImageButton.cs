@@ -28,6 +28,8 @@ namespace SyriFen.Controls
 		private int buttonWidth = 18;
 		private bool m_down = false;
 		private bool m_pressed = false;
+		// Whether an enabled button is to look dimmed when it is not pressed.
+		private bool m_dimmed = false;
 		private bool disposed = false;
 
 		private Image pressedImage;
@@ -56,6 +58,7 @@ namespace SyriFen.Controls
 				// A disabled button stays Dimmed; the setter changes nothing then.
 				if( Enabled )
 				{
+					m_dimmed = value;
 					if( value && state != State.Dimmed )
 					{
 						state = State.Dimmed;
@@ -344,7 +347,7 @@ namespace SyriFen.Controls
 				}
 				else
 				{
-					state = State.Normal;
+					state = m_dimmed ? State.Dimmed : State.Normal;
 				}
 
 				this.Invalidate();
@@ -362,7 +365,7 @@ namespace SyriFen.Controls
 			if( e.X >= 0 && e.X < this.Width && e.Y >= 0 && e.Y < this.Height && m_pressed )
 			{
 				m_down = false;
-				state = State.Normal;
+				state = m_dimmed ? State.Dimmed : State.Normal;
 				this.Invalidate();
 			}
 			m_pressed = false;	

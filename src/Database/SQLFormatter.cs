@@ -168,11 +168,11 @@ namespace SyriFen.Database
 			}
 
 			string result;
-			// Same no-upper-bound rule as the date form; the exact match compares only the date,
-			// not the time.
+			// Same no-upper-bound rule as the date form; the exact match uses the same invariant
+			// date and time form as the range.
 			if (upperBound == new DateTime(0))
 			{
-				result = "(" + fieldName + "= #" + lowerBound.ToShortDateString() + "#)";
+				result = "(" + fieldName + "= #" + lowerBound.ToString("G", DateTimeFormatInfo.InvariantInfo) + "#)";
 			}
 			else
 			{

@@ -155,10 +155,13 @@ namespace SyriFen.DistributedEventService
 
 
 		private readonly System.Timers.Timer isAliveTimer;
+		// Whether the timer is meant to run; the timer itself is stopped while a check runs.
+		private bool isAliveStarted;
 
 
 		private void StopIsAliveMechanism()
 		{
+			isAliveStarted = false;
 			if (!isAliveTimer.Enabled)
 				return ;
 
@@ -166,6 +169,7 @@ namespace SyriFen.DistributedEventService
 		}
 		private void StartIsAliveMechanism()
 		{
+			isAliveStarted = true;
 			if (isAliveTimer.Enabled)
 				return ;
 
@@ -384,6 +388,7 @@ namespace SyriFen.DistributedEventService
 			isAliveTimer.Elapsed -= new ElapsedEventHandler(isAliveTimer_Elapsed);
 
 			// Stop Alive timer
+			StopIsAliveMechanism();
 			isAliveTimer.Close();
 
 		}
@@ -407,7 +412,9 @@ namespace SyriFen.DistributedEventService
 			}
 			finally
 			{
-				isAliveTimer.Start();
+				// Restarted only if no stop came during the check.
+				if (isAliveStarted)
+					isAliveTimer.Start();
 			}
 		}
 		#endregion

@@ -27,7 +27,7 @@ namespace SyriFen.PolicyBasedForwarding
         /// Registers the TCP channel for this call only. The finally block unregisters it even when
         /// the call fails. Errors are logged and never rethrown to the caller.
         /// </summary>
-        public static void UpdatePolicy(string remoteServerIP, string remoteServerPort, string switchIP, string extension, PolicySet policySet, string userId)
+        public static void UpdatePolicy(string remoteServerIP, string remoteServerPort, string switchIP, string extension, ref PolicySet policySet, string userId)
         {
             try
             {
@@ -187,14 +187,48 @@ namespace SyriFen.PolicyBasedForwarding
 
 		#endregion
 
+		/// <summary>
+		/// Policies are equal when all their fields and caller ids are, as a copy is.
+		/// </summary>
+		public override bool Equals(object obj)
+		{
+			Policy other = obj as Policy;
+			if (other == null || name != other.name || condition != other.condition ||
+				effectiveImmediately != other.effectiveImmediately || destination != other.destination ||
+				ordinal != other.ordinal || userId != other.userId)
+			{
+				return false;
+			}
+			if (callers == null || other.callers == null)
+			{
+				return callers == other.callers;
+			}
+			if (callers.Count != other.callers.Count)
+			{
+				return false;
+			}
+			for (int i = 0; i < callers.Count; i++)
+			{
+				if (!Object.Equals(callers[i], other.callers[i]))
+				{
+					return false;
+				}
+			}
+			return true;
+		}
+
+		public override int GetHashCode()
+		{
+			return ordinal;
+		}
+
 		public Policy GetCopy()
 		{
 			Policy copy = new Policy();
 			copy.name = this.name;
 			copy.condition = this.condition;
-			// The caller list is shared, not duplicated, so editing the copy's callers also
-			// changes the original's.
-			copy.callers = this.callers;
+			// The caller list is duplicated, so editing the copy's callers leaves the original's.
+			copy.callers = (this.callers != null) ? new ArrayList(this.callers) : null;
 			copy.effectiveImmediately = this.effectiveImmediately;
 			copy.destination = this.destination;
 			copy.ordinal = this.ordinal;

@@ -38,8 +38,7 @@ namespace SyriFen.PolicyBasedForwarding
 			return policySet;
 		}
 		/// <summary>
-		/// Compares position by position with Equals. Policy defines no Equals of its own, so this
-		/// tests object identity.
+		/// Compares position by position with Equals, which Policy answers by value.
 		/// </summary>
 		public bool CopyIsEqual(PolicySet copy)
 		{

@@ -28,11 +28,11 @@ namespace SyriFen.Telephony
             lock (sync)
             {
                 // Listeners run inside the lock, so a listener that registers or trades listeners
-                // on another thread's pump can deadlock. A listener added to this same list while
-                // it runs makes ForEach throw.
+                // on another thread's pump can deadlock. They run from a copy of the list, so a
+                // listener added to it while they run gets the next event, not this one.
                 if (clients.TryGetValue(monitor, out actions))
                 {
-                   actions.ForEach(method => method(mitaiEvent));
+                   new List<System.Action<MiTaiEvent2>>(actions).ForEach(method => method(mitaiEvent));
                 }
             }
         }
@@ -65,9 +65,13 @@ namespace SyriFen.Telephony
                 if (clients.TryGetValue(oldMonitor, out actions))
                 {
                     clients.Remove(oldMonitor);
-                    // Throws if newMonitor already has listeners. If oldMonitor has none, nothing
-                    // moves and newMonitor stays empty.
-                    clients.Add(newMonitor, actions);
+                    // Joins the listeners newMonitor already has. If oldMonitor has none, nothing
+                    // moves and newMonitor stays as it was.
+                    List<System.Action<MiTaiEvent2>> present;
+                    if (clients.TryGetValue(newMonitor, out present))
+                        present.AddRange(actions);
+                    else
+                        clients.Add(newMonitor, actions);
                 }
             }
         }

@@ -117,17 +117,25 @@ namespace SyriFen.Telephony
 
 				string extracted = StringTools.ExtractNumber(StringTools.NotNull(orig));
 
-				// The user's own phone on the user's switch, as the client's other dialling takes it.
-				SyriFen.YA3.AppSettingsService settings = SyriFen.YA3.AppSettingsService.Instance;
-				ISwitch sw = m_telephonyService.GetSwitch(settings.SwitchIP);
-				IDevice device = sw.GetDevice(settings.DefaultExtension);
+				try
+				{
+					// The user's own phone on the user's switch, as the client's other dialling takes it.
+					SyriFen.YA3.AppSettingsService settings = SyriFen.YA3.AppSettingsService.Instance;
+					ISwitch sw = m_telephonyService.GetSwitch(settings.SwitchIP);
+					IDevice device = sw.GetDevice(settings.DefaultExtension);
 
-				Log.LogInfo("NHTSPService", "Dialling " + extracted);
-				ICall call;
+					Log.LogInfo("NHTSPService", "Dialling " + extracted);
+					ICall call;
 
-				device.Dial(extracted, out call);
+					device.Dial(extracted, out call);
 
-				m_actionListService.ExecuteAction("SetQuickConnectDisplay", this, extracted, null, true);
+					m_actionListService.ExecuteAction("SetQuickConnectDisplay", this, extracted, null, true);
+				}
+				catch (Exception ex)
+				{
+					// A failed request is only logged, so the thread goes on to serve the next.
+					Log.LogException("NHTSPService", ex);
+				}
 			}
 		}
 		#endregion

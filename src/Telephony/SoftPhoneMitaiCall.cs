@@ -271,8 +271,8 @@ namespace SyriFen.Telephony
 		{
 			lock (sync)
 			{
-				// Only the speaker is stopped here. A headset tone started in fireCallReceived
-				// keeps playing until StopPlayingSound runs.
+				// The headset is stopped with the speaker, as the ring of fireCallReceived plays on
+				// both and clearing playingSound makes a later StopPlayingSound skip it.
 				if (playingSound)
 				{
 					playingSound = false;
@@ -281,6 +281,7 @@ namespace SyriFen.Telephony
 					if (this.Device.IsActive)
 					{
 						this.sound.WaveStopPlayingSound(SoundDevice.Output);
+						this.sound.WaveStopPlayingSound(SoundDevice.Phone);
 					}
 
 					lineIdPlayingOffering = -1;

@@ -563,10 +563,9 @@ namespace SyriFen.Telephony
                     if (!InvokeMitaiOperationWithCongestionControl<string, ArrayList, ArrayList>(Mitai.GetLineInfoForDevice, extension, ref createdLines, ref initEvents))
                     {
                         StoppingLineMonitorsForDevice(phoneDev);
-                        // A failed query (after the single congestion retry) abandons the whole
-                        // restart, not just this extension. Devices later in the iteration are
-                        // left with no monitors.
-                        return;
+                        // A failed query (after the single congestion retry) skips only this
+                        // extension; the devices after it still get their monitors.
+                        continue;
                     }
 
                     lineParams.AddRange((LineCreateParams[]) createdLines.ToArray(typeof(LineCreateParams)));

@@ -29,6 +29,9 @@ namespace SyriFen.Threading
 					 name + "_EventSource" + 
 					Interlocked.Increment( ref eventSourceThreadCount ));
 			componentThread.Start();
+			// Fire drops events until the thread runs, so the constructor waits for it.
+			while (!componentThread.IsRunning)
+				Thread.Sleep(0);
 		}
 
 		~AsyncEventSource()

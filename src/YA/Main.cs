@@ -28,15 +28,15 @@ namespace SyriFen.YA
             if (File.Exists(dest + @"\YA\ya.cfg"))
                 return 0;
 
-            // Checks run oldest first, so if several folders exist, only 3.3 is migrated.
-            if (Directory.Exists(dest + @"\YA3.3"))
-                return UpdateFrom(dest, "3.3");
+            // Checks run newest first, so if several folders exist, only the newest is migrated.
+            if (Directory.Exists(dest + @"\YA4.1"))
+                return UpdateFrom(dest, "4.1");
 
             if (Directory.Exists(dest + @"\YA4.0"))
                 return UpdateFrom(dest, "4.0");
 
-            if (Directory.Exists(dest + @"\YA4.1"))
-                return UpdateFrom(dest, "4.1");
+            if (Directory.Exists(dest + @"\YA3.3"))
+                return UpdateFrom(dest, "3.3");
 
             return 0;
         }

@@ -79,7 +79,7 @@ namespace SyriFen.YA3
 				MainClass.YASettings["YAAccountInfo_ServerPort"],
 				appSettings.SwitchIP,
 				appSettings.DefaultExtension,
-				policySet,
+				ref policySet,
 				userId);
 		}
 

@@ -399,9 +399,12 @@ namespace SyriFen.YA3
             {
                 // just stop the recording
                 ElderixSoftphone.SoundFactory.SoundInstance.StopRecording(this.currentRecording.FileName);
-                // end the softphone call
-                Telephony.ICall[] softCalls = ((Telephony.IPhone)softPhoneDevice).GetActiveCalls();
-                softCalls[softPhoneConferenceLineId].Hangup();
+                // end the softphone's conference leg; in softphone mode its call is the user's own
+                if (activeDevice == hardPhoneDevice)
+                {
+                    Telephony.ICall[] softCalls = ((Telephony.IPhone)softPhoneDevice).GetActiveCalls();
+                    softCalls[softPhoneConferenceLineId].Hangup();
+                }
             }
             catch
             {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Threading;
 using SyriFen.Research.MiTaiClassLib;
@@ -36,6 +37,26 @@ namespace YA.Tests
 			{
 				pbx.ClosePBX();
 			}
+		}
+
+		/// <summary>
+		/// The telephony classes' event pump: a listener adds another for its monitor while an event is
+		/// handled, and a monitor's listeners are moved onto one that has listeners already.
+		/// </summary>
+		[Fact]
+		public void TheEventPumpKeepsEveryListenerOfAMonitor()
+		{
+			object pump = Activator.CreateInstance(typeof(SyriFen.Telephony.MitaiLine).Assembly.GetType("SyriFen.Telephony.MitaiEventPump"));
+			Action<string, object[]> call = (name, args) => pump.GetType().GetMethod(name).Invoke(pump, args);
+			int heard = 0;
+			Action<MiTaiEvent2> listener = e => heard++;
+			call("AddListener", new object[] { 1, (Action<MiTaiEvent2>)(e => call("AddListener", new object[] { 1, listener })) });
+			call("Pump", new object[] { 1, new MiTaiEvent2() });
+			call("AddListener", new object[] { 2, listener });
+
+			call("TradeListeners", new object[] { 1, 2 });
+			call("Pump", new object[] { 2, new MiTaiEvent2() });
+			Assert.Equal(2, heard);
 		}
 
 		private static MiTaiEvent2 WaitFor(ArrayList events, AutoResetEvent arrived, uint monitor, int type)

@@ -137,6 +137,8 @@ namespace YA.Tests
 			{
 				string root = Path.GetDirectoryName(Win32Utility.RoamableUserDataDirectory);
 				Directory.CreateDirectory(Path.Combine(root, "YA4.1"));
+				// Of several older folders the newest is taken.
+				Directory.CreateDirectory(Path.Combine(root, "YA3.3"));
 				Store older = new Store(Path.Combine(Path.Combine(root, "YA4.1"), "ya.cfg"));
 				older.Load();
 				older["ContactShutterSettings:ActiveView"] = "Corporate";

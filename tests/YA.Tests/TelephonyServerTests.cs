@@ -137,6 +137,19 @@ namespace YA.Tests
 			WaitFor(() => Line("1001").Call == null && called.Call == null, "the call to be cleared");
 		}
 
+		/// <summary>The monitors restarted on the phone system's return go on past a device whose line query fails: 1001 behind it still rings.</summary>
+		[Fact]
+		public void AMonitorRestartGoesOnPastADeviceWhoseLineQueryFails()
+		{
+			((SwitchBase)phoneSystem).Devices[""] = new Device(null, "", SwitchIP, false, PhoneModel.IP830);
+			typeof(RemoteSwitch).GetMethod("HandleReEstablishedPbxConnection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(phoneSystem, null);
+			ICall call;
+			Assert.True(phoneSystem.GetDevice("1002").Dial("1001", out call));
+			WaitFor(() => StatusOf(Line("1001")) == LineStatus.Offering, "1001 to ring");
+			call.Hangup();
+			((SwitchBase)phoneSystem).Devices.Remove("");
+		}
+
 		/// <summary>1001's agent logs in as 2001 and makes busy; the switch's agent events come back as its state.</summary>
 		[Fact]
 		public void AnAgentLogsInAndMakesBusy()

@@ -31,8 +31,6 @@ namespace YA.Tests
 	/// </summary>
 	public class YAServerFixture
 	{
-		public readonly string Url;
-
 		public YAServerFixture()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
@@ -52,7 +50,6 @@ namespace YA.Tests
 			int port = ((IPEndPoint)free.LocalEndpoint).Port;
 			free.Stop();
 			Stubs.YALoginServer.Program.Publish(port, data);
-			Url = "tcp://127.0.0.1:" + port + "/";
 
 			NameValueCollection settings = new NameValueCollection();
 			settings["YAAccountInfo_ServerIP"] = "127.0.0.1";
@@ -121,20 +118,24 @@ namespace YA.Tests
 			update.Initialize();
 			try
 			{
-				IPolicyBasedForwardingUpdateService service = (IPolicyBasedForwardingUpdateService)Activator.GetObject(
-					typeof(IPolicyBasedForwardingUpdateService), server.Url + "YAServer/PolicyBasedForwardingUpdateService");
 				AppSettingsService appSettings = AppSettingsService.Instance;
 				PolicySet kept = new PolicySet();
 				for (int i = 0; i < 100 && kept.Count == 0; i++, Thread.Sleep(100))
 				{
 					kept = new PolicySet();
-					service.UpdatePolicy(appSettings.SwitchIP, appSettings.DefaultExtension, ref kept, appSettings.UserID);
+					SyriFen.PolicyBasedForwarding.Policy.UpdatePolicy(MainClass.YASettings["YAAccountInfo_ServerIP"], MainClass.YASettings["YAAccountInfo_ServerPort"],
+						appSettings.SwitchIP, appSettings.DefaultExtension, ref kept, appSettings.UserID);
 				}
 
 				SyriFen.PolicyBasedForwarding.Policy sent = Assert.IsType<SyriFen.PolicyBasedForwarding.Policy>(Assert.Single(kept));
 				Assert.Equal("Family", sent.Name);
 				Assert.Equal("5559999", sent.Destination);
 				Assert.Equal(new object[] { "5551001" }, sent.CallerIds.ToArray());
+				// A copy compares equal until its callers are edited, which leaves the set's own.
+				PolicySet copy = kept.Copy();
+				Assert.True(kept.CopyIsEqual(copy));
+				((SyriFen.PolicyBasedForwarding.Policy)copy[0]).CallerIds.Add("5551002");
+				Assert.False(kept.CopyIsEqual(copy));
 			}
 			finally
 			{

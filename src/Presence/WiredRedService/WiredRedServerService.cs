@@ -22,8 +22,8 @@ namespace SyriFen.Presence.WiredRedService
 		private bool m_wiredRedLoggedIn;
 		AutoResetEvent connectThreadSleep = new AutoResetEvent(false);
 		/// <summary>
-		/// Starts out set, so Shutdown does not block when no connect loop has ever run. Each loop
-		/// sets it when it ends.
+		/// Starts out set, so Shutdown does not block when no connect loop has ever run. It is reset
+		/// when a loop is queued, and each loop sets it when it ends.
 		/// </summary>
 		ManualResetEvent connectThreadFinished = new ManualResetEvent(true);
 		#region [B]ootstrap
@@ -39,6 +39,7 @@ namespace SyriFen.Presence.WiredRedService
 					Instance.started = true;
 					m_wrs.Initialize();
 					SubscribeToEvents(true);
+					connectThreadFinished.Reset();
 					ThreadPool.QueueUserWorkItem(new WaitCallback(ConnectToWiredRedThread));
 				}
 			}
@@ -246,6 +247,7 @@ namespace SyriFen.Presence.WiredRedService
 				{
 					m_bWiredRedConnectThread = true;
 					m_wcbConnect = new WaitCallback(ConnectToWiredRedThread);
+					connectThreadFinished.Reset();
 					ThreadPool.QueueUserWorkItem(m_wcbConnect);
 				}
 			}

@@ -57,8 +57,6 @@ namespace SyriFen.Search.KMSearch
 					return;
 				}
 
-				started = true;
-
 				OleDbCommand oleDbCommand = new OleDbCommand();
 				oleDbCommand.Connection = connection;
 
@@ -68,6 +66,8 @@ namespace SyriFen.Search.KMSearch
 				int newID = SearchDb(oleDbDataAdapter, associationsTableName, "ASSOCIATIONID");
 
 				ID = Math.Max (ID, newID);
+				// Set only once seeded, so a failed query is tried again on the next call.
+				started = true;
 
 				oleDbDataAdapter.Dispose();
 				oleDbCommand.Dispose();
