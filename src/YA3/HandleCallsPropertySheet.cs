@@ -117,21 +117,22 @@ namespace SyriFen.YA3
 			}
 			propertystore.PromptDeviceSelectionWindow = defaultStatus.promptme;
 
-			// Determine proper device names to save to persistor
+			// Determine proper device names to save to persistor; offline the combos hold only the
+			// system default, so the saved devices are kept
 			foreach (string key in inputDeviceNames.Keys)
-				if ((string)inputDeviceNames[key] == defaultStatus.microphone)
+				if ((string)inputDeviceNames[key] == defaultStatus.microphone && !offlineService.GetOffline())
 				{
 					propertystore.AudioInputDevice = key;
 					break;
 				}
 			foreach (string key in outputDeviceNames.Keys)
-				if ((string)outputDeviceNames[key] == defaultStatus.speaker)
+				if ((string)outputDeviceNames[key] == defaultStatus.speaker && !offlineService.GetOffline())
 				{
 					propertystore.AudioOutputDevice = key;
 					break;
 				}
 			foreach (string key in alertDeviceNames.Keys)
-				if ((string)alertDeviceNames[key] == defaultStatus.alert)
+				if ((string)alertDeviceNames[key] == defaultStatus.alert && !offlineService.GetOffline())
 				{
 					propertystore.AudioAlertDevice = key;
 					break;
@@ -139,7 +140,7 @@ namespace SyriFen.YA3
 
 			// Programming software can't change the selected item.  It may change the programming for that entry, and then probably has the z-order
 			// in such a way that the changes aren't visible until the user tabs (or clicks again) somewhere, and that's what we want to reflect.
-			if(usbCombo.SelectedItem is USBDeviceEntry)
+			if(usbCombo.SelectedItem is USBDeviceEntry && !offlineService.GetOffline())
 			{
 				USBDeviceEntry entry = (USBDeviceEntry)usbCombo.SelectedItem;
 				if(!object.Equals(hidActionService.PreferredUSBDevice, entry.device))
@@ -518,7 +519,7 @@ namespace SyriFen.YA3
 				return true;
 			}
 
-			if(usbCombo.SelectedItem is USBDeviceEntry)
+			if(usbCombo.SelectedItem is USBDeviceEntry && !offlineService.GetOffline())
 			{
 				USBDeviceEntry entry = (USBDeviceEntry)usbCombo.SelectedItem;
 				if(!object.Equals(hidActionService.PreferredUSBDevice, entry.device))
@@ -1090,9 +1091,13 @@ namespace SyriFen.YA3
 					// The combo shows the localized default label, which is mapped back to the
 					// SystemDefault name here. Any other display string is passed as it is, even
 					// when it was localized from a resource key.
-					SetWaveDevice(SoundDevice.Alert, (defaultStatus.alert == systemDefaultDisplay) ? SystemDefault : defaultStatus.alert);
-					SetWaveDevice(SoundDevice.Input, (defaultStatus.microphone == systemDefaultDisplay) ? SystemDefault : defaultStatus.microphone);
-					SetWaveDevice(SoundDevice.Output, (defaultStatus.speaker == systemDefaultDisplay) ? SystemDefault : defaultStatus.speaker);
+					// Offline the combos hold only the system default, so the devices in use are kept.
+					if (!offlineService.GetOffline())
+					{
+						SetWaveDevice(SoundDevice.Alert, (defaultStatus.alert == systemDefaultDisplay) ? SystemDefault : defaultStatus.alert);
+						SetWaveDevice(SoundDevice.Input, (defaultStatus.microphone == systemDefaultDisplay) ? SystemDefault : defaultStatus.microphone);
+						SetWaveDevice(SoundDevice.Output, (defaultStatus.speaker == systemDefaultDisplay) ? SystemDefault : defaultStatus.speaker);
+					}
 				}
 			}
 			catch (Exception e)

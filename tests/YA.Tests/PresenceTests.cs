@@ -80,6 +80,19 @@ namespace YA.Tests
 		}
 
 		[Fact]
+		public void AContactThatGoesOfflineIsReportedRemoved()
+		{
+			PresenceClient alice = this.LogOn("{A6}", "Alice");
+			ChatUser bob = (ChatUser)this.Domain("{B6}", AppDomain.CurrentDomain.SetupInformation.ConfigurationFile).CreateInstanceAndUnwrap(typeof(ChatUser).Assembly.FullName, typeof(ChatUser).FullName);
+			Assert.True(bob.LogOn("{B6}", "Bob", this.Port));
+			Assert.True(bob.WaitFor("{A6} online"));
+
+			alice.LogOff();
+
+			Assert.True(bob.WaitFor("{A6} removed"));
+		}
+
+		[Fact]
 		public void AChatTheUserStartsOpensItsWindow()
 		{
 			PresenceClient bob = this.LogOn("{B4}", "Bob");
@@ -192,6 +205,7 @@ namespace YA.Tests
 				CorporateContactsSynchService.Instance, DiagnosticsUpdateService.Instance, PresenceService.Instance, SyriFen.MSN.MSNMessengerService.Instance, ContactDisplaySettingsService.Instance })
 				service.Initialize();
 			new SyriFen.YA3.ChatWindow.ChatWindowController().Powerup(null);
+			PresenceService.Instance.ContactRemoved += delegate(object sender, StatusChangeEventArgs e) { this.Heard(e.contact.LoginName + " removed"); };
 			return base.LogOn(uid, name, port);
 		}
 
@@ -313,7 +327,7 @@ namespace YA.Tests
 			this.Heard((contact.UID + " " + contact.PresenceStatus + " " + contact.StatusMessage).Trim());
 		}
 
-		private void Heard(string what)
+		protected void Heard(string what)
 		{
 			lock (this.heard)
 				this.heard.Add(what);

@@ -716,6 +716,10 @@ namespace SyriFen.YA3.ChatWindow
 					MyPresenceService.ContactStatusChanged -= new StatusChangeHandler(MyPresenceService_ContactStatusChanged);
 					MyPresenceService.MyStatusChanged -= new StatusChangeHandler(MyPresenceService_ContactStatusChanged);
 				}
+				if ((data.MsnMessengerContact != null || data.LcsMessengerContact != null) && MsnMessengerService != null)
+				{
+					MsnMessengerService.ContactStatusChanged -= new SyriFen.Presence.StatusChangeHandler(OnMessengerContactStatusChanged);
+				}
 			}
 
 			// Layout is suspended for the whole refresh because icon images and label widths

@@ -858,6 +858,14 @@ namespace SyriFen.YA3.Services
 					Events.FireAsync(ContactStatusChangedDelegateTable[args.contact.LoginName],
 						new object[]{sender, args});
 				}					
+				// A contact going offline is also reported as removed, under the same mode rules.
+				if(args.contact.PresenceStatus == PresenceStatus.offline &&
+					(Mode == PresenceMode.AlwaysOn || subscriptions.ContainsKey(args.contact.LoginName)))
+				{
+					UpdateTList(this.TContactRemovedDelegateList, this.ContactRemovedDelegateTable);
+					Events.FireAsync(ContactRemovedDelegateTable[args.contact.LoginName],
+						new object[]{sender, args});
+				}
 			}
 		}
 

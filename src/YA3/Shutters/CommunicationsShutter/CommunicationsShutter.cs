@@ -1153,7 +1153,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 				// A chooser dialog opened for this line is closed without dialling once the line
 				// leaves Idle or DialTone, because its number would no longer be dialled on a free
 				// line. The handler is detached first so closing it does not start a dial.
-				if (lineDialogIfAny != null && e.CallData.Status != LineStatus.Idle && e.CallData.Status != LineStatus.Dialtone)
+				if (lineDialogIfAny != null && e.CallData != null && e.CallData.Status != LineStatus.Idle && e.CallData.Status != LineStatus.Dialtone)
 				{
 					lineDialogIfAny.DialogClosed -= new ContactNumberChooserDialog.DialogClosedHandler(OnContactNumberChooserDialogClosed);
 					this.contactNumberChooserDialogToLine.Remove(lineDialogIfAny);
@@ -1222,7 +1222,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
 				// Each call subscribes this handler in OnNewCall. Once the call reaches Idle it is
 				// done, so the handler detaches to avoid piling up subscriptions on finished
 				// calls.
-				if (e.CallData.Status == LineStatus.Idle)
+				if (e.CallData != null && e.CallData.Status == LineStatus.Idle)
 				{
 					((ICall) sender).StatusChanged -= new StatusChangeEventHandler(OnDeviceLineAll);
 				}
@@ -1893,7 +1893,7 @@ namespace SyriFen.YA3.Shutters.CommunicationsShutter
             {
                 // A lookup can finish after the call has changed. The result is applied only while
                 // the line's first party still has the number that was looked up.
-                if (line.DeviceLine != null && line.DeviceLine.Call.CallData != null &&
+                if (line.DeviceLine != null && line.DeviceLine.Call != null && line.DeviceLine.Call.CallData != null &&
                     line.DeviceLine.Call.CallData.Parties != null && line.DeviceLine.Call.CallData.Parties.Length > 0 &&
                     line.DeviceLine.Call.CallData.Parties[0].Number == theResult.Number)
                 {

@@ -128,6 +128,7 @@ namespace SyriFen.YA3.Shutters.DashboardShutter
 				{
 					components.Dispose();
 				}
+				appearanceService.Change -= OnAppearanceServiceChange;
 			}
 			base.Dispose( disposing );
 		}
