@@ -65,13 +65,6 @@ namespace YA.Tests
 
 	public class YAServerTests : IClassFixture<YAServerFixture>
 	{
-		private readonly YAServerFixture server;
-
-		public YAServerTests(YAServerFixture server)
-		{
-			this.server = server;
-		}
-
 		[Fact]
 		public void TheLoginIsStillRefused()
 		{
