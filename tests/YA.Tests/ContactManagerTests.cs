@@ -157,7 +157,7 @@ namespace YA.Tests
 			}
 			finally
 			{
-				AppDomain.Unload(domain);
+				TestRun.Unload(domain);
 			}
 		}
 	}

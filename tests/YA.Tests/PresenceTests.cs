@@ -40,7 +40,7 @@ namespace YA.Tests
 		{
 			this.listener.Stop();
 			foreach (AppDomain domain in this.domains)
-				AppDomain.Unload(domain);
+				TestRun.Unload(domain);
 		}
 
 		[Fact]

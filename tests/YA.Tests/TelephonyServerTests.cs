@@ -257,7 +257,7 @@ namespace YA.Tests
 			}
 			finally
 			{
-				AppDomain.Unload(domain);
+				TestRun.Unload(domain);
 			}
 		}
 
