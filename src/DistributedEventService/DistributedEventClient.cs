@@ -314,6 +314,7 @@ namespace SyriFen.DistributedEventService
 				throw new ApplicationException("The listener is already listening.");
 
 			ListeningForEvents = true;
+			ConnectedToServer = true;
 
 			StartIsAliveMechanism();
 

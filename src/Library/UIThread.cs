@@ -130,13 +130,13 @@ namespace SyriFen.Library
 			{
 				if (stopped) return;
 				stopped = true;
-				// ExitThread must run on the loop's own thread, so it is marshalled there and ends
-				// Application.Run in Run.
-				form.Invoke(new MethodInvoker(System.Windows.Forms.Application.ExitThread));
-				// Joining from the background thread itself would deadlock, so that case is
-				// skipped.
-				if (!Thread.CurrentThread.Equals(thread)) thread.Join();
 			}
+			// ExitThread must run on the loop's own thread, so it is marshalled there and ends
+			// Application.Run in Run.
+			form.Invoke(new MethodInvoker(System.Windows.Forms.Application.ExitThread));
+			// Joining from the background thread itself would deadlock, so that case is
+			// skipped.
+			if (!Thread.CurrentThread.Equals(thread)) thread.Join();
 		}
 
 		/// <summary>

@@ -81,7 +81,7 @@ namespace SyriFen.PatternMatching {
 		}
 
 		public virtual IPatternMatchingRule Clone() {
-			return this.Clone(new WildcardPatternMatchingRule());
+			return this.Clone((WildcardPatternMatchingRule)Activator.CreateInstance(this.GetType()));
 		}
 
 		protected virtual IPatternMatchingRule Clone(WildcardPatternMatchingRule newRule) {

@@ -200,7 +200,7 @@ namespace SyriFen.YA3
 						IPhone[] phones = this.contact.Phones;
 						for (int i = 0; i < phones.Length; i++)
 						{
-							if (this.contact.Phones[i].Favorite && this.label == phones[i].Label && this.value == phones[i].Number)
+							if (this.contact.Phones[i].Favorite && this.label == phones[i].Label && this.value == phones[i].Number + (phones[i].AccountCodes != null && phones[i].AccountCodes.Length > 0 ? phones[i].AccountCodes[0].Number : ""))
 							{
 								this.contact.Phones[i].Favorite = false;
 								break;

@@ -1088,15 +1088,14 @@ namespace SyriFen.YA3
 					}
 					// Playback is stopped before the wave devices are switched.
 					SyriFen.ElderixSoftphone.SoundFactory.SoundInstance.StopPlaySound();
-					// The combo shows the localized default label, which is mapped back to the
-					// SystemDefault name here. Any other display string is passed as it is, even
-					// when it was localized from a resource key.
+					// The combos show display strings; SaveChanges has mapped them back to the device
+					// names in the store, and those are what the sound layer is given.
 					// Offline the combos hold only the system default, so the devices in use are kept.
 					if (!offlineService.GetOffline())
 					{
-						SetWaveDevice(SoundDevice.Alert, (defaultStatus.alert == systemDefaultDisplay) ? SystemDefault : defaultStatus.alert);
-						SetWaveDevice(SoundDevice.Input, (defaultStatus.microphone == systemDefaultDisplay) ? SystemDefault : defaultStatus.microphone);
-						SetWaveDevice(SoundDevice.Output, (defaultStatus.speaker == systemDefaultDisplay) ? SystemDefault : defaultStatus.speaker);
+						SetWaveDevice(SoundDevice.Alert, propertystore.AudioAlertDevice);
+						SetWaveDevice(SoundDevice.Input, propertystore.AudioInputDevice);
+						SetWaveDevice(SoundDevice.Output, propertystore.AudioOutputDevice);
 					}
 				}
 			}

@@ -144,6 +144,12 @@ namespace YA.Tests
 			});
 		}
 
+		[Fact]
+		public void AFavouritePhoneWithAnAccountCodeRemovedFromTheFavouritesMenuIsAFavouriteNoMore()
+		{
+			InContactPanel(panel => Assert.False(panel.RemoveFavouritePhone("5551234", "99")));
+		}
+
 		private static void InContactPanel(Action<ContactPanel> test)
 		{
 			AppDomainSetup setup = new AppDomainSetup();
@@ -242,6 +248,31 @@ namespace YA.Tests
 				}
 			}));
 			return names.ToArray();
+		}
+
+		/// <summary>
+		/// Builds the main menu's favourites from a personal contact whose favourite phone has the
+		/// account code, removes that favourite as its context menu's Remove does, and gives whether
+		/// the contact's phone is still a favourite.
+		/// </summary>
+		public bool RemoveFavouritePhone(string number, string accountCode)
+		{
+			IContact contact = new Contact("Ada", "Lovelace");
+			IPhone phone = new Phone("Work", number, true);
+			phone.AccountCodes = new IAccountCode[] { new AccountCode(accountCode) };
+			contact.Phones = new IPhone[] { phone };
+			ContactsService.Instance.CreateContact(contact, BootWithPersonalRoot());
+			App.MainUIThread.Execute(new MethodInvoker(delegate
+			{
+				MainMenuStrip menu = new MainMenuStrip();
+				menu.RefreshFavouritesMenu(new IContact[] { contact });
+				ToolStripMenuItem favourites = (ToolStripMenuItem)typeof(MainMenuStrip).GetField("favouritesMenuItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(menu);
+				ToolStripItem favourite = favourites.DropDownItems[0];
+				favourite.GetType().GetMethod("OnDeleteMenuItemClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(favourite, new object[] { favourite, EventArgs.Empty });
+			}));
+			IContactFilter filter = new ContactFilter();
+			filter.Contact.LastName = "Lovelace";
+			return ContactsService.Instance.GetContacts(filter)[0].Phones[0].Favorite;
 		}
 
 		private ContactShutter shutter;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -12,6 +13,7 @@ using Belikov.GenuineChannels.GenuineTcp;
 using SyriFen.BootStrapper;
 using SyriFen.Collaboration;
 using SyriFen.Contacts;
+using SyriFen.DistributedEventService;
 using SyriFen.Controls.Services;
 using SyriFen.ElderixSoftphone;
 using SyriFen.Framework;
@@ -205,6 +207,37 @@ namespace YA.Tests
 			WaitFor(() => line.Call == null, "the call to be cleared");
 		}
 
+		/// <summary>
+		/// The distributed event client stopped and started again, as the proxy client does when the
+		/// telephony server comes back, takes its events on one listener thread.
+		/// </summary>
+		[Fact]
+		public void AnEventClientStartedAgainAfterAStopListensOnOneThread()
+		{
+			DistributedEventClient client = new DistributedEventClient("127.0.0.1", port.ToString());
+			client.IsAliveTimeSpan = TimeSpan.FromMilliseconds(50);
+			List<int> threads = new List<int>();
+			client.DistributedEventRecieved += delegate
+			{
+				lock (threads)
+					threads.Add(Thread.CurrentThread.ManagedThreadId);
+				Thread.Sleep(20);
+			};
+			client.Start();
+			Thread.Sleep(200);
+			client.Stop();
+			Thread.Sleep(200);
+			client.Start();
+			Thread.Sleep(500);
+			Assert.True(client.Subscribe("YA.Tests.Event"));
+			for (int i = 0; i < 10; i++)
+				client.Signal(new DistributedEvent("YA.Tests.Event"));
+			WaitFor(() => { lock (threads) return threads.Count == 10; }, "the events");
+			client.Stop();
+			client.Dispose();
+			Assert.Single(threads.Distinct());
+		}
+
 		/// <summary>1001 consults 1003 while 1002 waits and transfers: 1002 and 1003 talk, 1001 is free.</summary>
 		[Fact]
 		public void AConsultationTransferLeavesTheOtherTwoTalking()
@@ -262,6 +295,25 @@ namespace YA.Tests
 		}
 
 		/// <summary>
+		/// Handle calls, opened as the configuration window opens it with the softphone available, saves the
+		/// alert device "None" chosen there as the sound layer's empty device: alerts are off.
+		/// </summary>
+		[Fact]
+		public void HandleCallsSavesTheAlertDeviceNoneAsTheEmptyDevice()
+		{
+			AppDomain domain = AppDomain.CreateDomain("CallWindowUser", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				CallWindowUser user = (CallWindowUser)domain.CreateInstanceAndUnwrap(typeof(CallWindowUser).Assembly.FullName, typeof(CallWindowUser).FullName);
+				Assert.Equal("rs_none", user.SaveTheAlertDeviceNone(port));
+			}
+			finally
+			{
+				TestRun.Unload(domain);
+			}
+		}
+
+		/// <summary>
 		/// The dial box keeps an invalid number open for correction; closed then from its system menu,
 		/// it reports a cancel as its Cancel button does.
 		/// </summary>
@@ -287,22 +339,9 @@ namespace YA.Tests
 		/// <summary>1001 calls 1002 and hangs up while 1002 rings; a call window is then joined to 1002's call as the controller joins it, with the status last seen (offered).</summary>
 		public bool JoinACallThatRangAndWentIdle(int port)
 		{
-			SyriFen.Branding.AppBrand.Initialize("YA.brf");
-			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-			foreach (IBootable booted in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
-				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, AppearanceService.Instance, WiredRedClientService.Instance, SyriFen.MSN.MSNMessengerService.Instance })
-				booted.Initialize();
-			App.ServiceRegistry.Add(typeof(ContactResolverService).FullName, ContactResolverService.Instance);
-			App.ServiceRegistry.Add(typeof(CollaborationServiceProxy).FullName, CollaborationServiceProxy.Instance);
-
-			Hashtable properties = new Hashtable();
-			properties["name"] = "CallWindowUser";
-			ChannelServices.RegisterChannel(new GenuineTcpChannel(properties, null, null), false);
-			TelephonyService service = new TelephonyService("127.0.0.1", port.ToString());
-			service.Initialize();
+			TelephonyService service = Boot(port);
 			try
 			{
-				service.ConfigureSwitch("127.0.0.1", false);
 				ISwitch phoneSystem = service.GetSwitch("127.0.0.1");
 				phoneSystem.ConfigureDevices(new TelephonyDeviceParameters[] { TelephonyServerTests.DeskPhone("1001"), TelephonyServerTests.DeskPhone("1002") });
 				ICall call;
@@ -324,6 +363,56 @@ namespace YA.Tests
 			{
 				service.Shutdown();
 			}
+		}
+
+		/// <summary>
+		/// Opens Handle calls with the softphone 1004 available, chooses the alert device "None" (rs_none, localized)
+		/// and saves; gives the sound layer's alert device then.
+		/// </summary>
+		public string SaveTheAlertDeviceNone(int port)
+		{
+			TelephonyService service = Boot(port);
+			try
+			{
+				SoundFactory.Configure(false);
+				service.GetSwitch("127.0.0.1").ConfigureDevices(new TelephonyDeviceParameters[] { new TelephonyDeviceParameters("1004", PhoneModel.Model480, "", 4, "", "", DeviceType.SoftPhone, "", "") });
+				AppSettingsService.Instance.SwitchIP = "127.0.0.1";
+				AppSettingsService.Instance.SPExtension = "1004";
+				SyriFen.YA3.Services.HidActionService.Instance.Initialize();
+				App.MainUIThread.Execute(new MethodInvoker(delegate
+				{
+					HandleCallsPropertySheet sheet = new HandleCallsPropertySheet("Handle calls");
+					((IPropertySheet)sheet).Initialize();
+					((SyriFen.Controls.ComboBoxControl)((IPropertySheet)sheet).Content.Controls.Find("alertCombo", true)[0]).SelectedItem = "None";
+					((IPropertySheet)sheet).Save();
+				}));
+				return SoundFactory.SoundInstance.GetCurrentDevice(SoundDevice.Alert);
+			}
+			finally
+			{
+				service.Shutdown();
+			}
+		}
+
+		/// <summary>Boots the services as the boot manager does and the telephony service, on the server at the port, with its switch.</summary>
+		private static TelephonyService Boot(int port)
+		{
+			SyriFen.Branding.AppBrand.Initialize("YA.brf");
+			StoreService.StoreLocation = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+			foreach (IBootable booted in new IBootable[] { StoreService.Instance, OfflineService.Instance, AppSettingsService.Instance, LanguageService.Instance,
+				ActionListService.Instance, DatabaseStoreService.Instance, ContactsService.Instance, AppearanceService.Instance, WiredRedClientService.Instance, SyriFen.MSN.MSNMessengerService.Instance })
+				booted.Initialize();
+			App.ServiceRegistry.Add(typeof(ContactResolverService).FullName, ContactResolverService.Instance);
+			App.ServiceRegistry.Add(typeof(CollaborationServiceProxy).FullName, CollaborationServiceProxy.Instance);
+
+			Hashtable properties = new Hashtable();
+			properties["name"] = "CallWindowUser";
+			ChannelServices.RegisterChannel(new GenuineTcpChannel(properties, null, null), false);
+			TelephonyService service = new TelephonyService("127.0.0.1", port.ToString());
+			service.Initialize();
+			App.ServiceRegistry.Add(typeof(TelephonyService).FullName, service);
+			service.ConfigureSwitch("127.0.0.1", false);
+			return service;
 		}
 	}
 }

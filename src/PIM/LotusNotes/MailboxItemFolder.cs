@@ -203,7 +203,8 @@ namespace SyriFen.PIM.LotusNotes
       {
          get
          {
-            return col;
+            // The database-level folder wraps no view, so it has no items of its own.
+            return col != null ? (ICollection)col : new IItem[0];
          }
       }
 
